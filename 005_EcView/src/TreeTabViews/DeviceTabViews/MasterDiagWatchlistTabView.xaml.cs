@@ -1,0 +1,42 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Threading;
+using Infragistics.Windows.Controls;
+using Infragistics.Windows.Editors;
+using Infragistics.Windows.Ribbon;
+using Infragistics.Windows.Tiles;
+using Infragistics.Windows.ToolbarsManager;
+using EcViewModel.InterfaceSection;
+using Infragistics.Windows.DockManager;
+using Infragistics.Windows.DockManager.Dragging;
+using Infragistics.Windows.DockManager.Events;
+
+namespace EcView.TreeTabViews.DeviceTabViews
+{
+    public partial class MasterDiagWatchlistTabView : System.Windows.Controls.UserControl
+    {
+        /// <summary>
+        /// Same layout as the trace data view: two grids over two charts.
+        /// </summary>
+        public MasterDiagWatchlistTabView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Resources do not take part in DataContext inheritance, so vmAccess is pointed at each
+        /// new context here. It becomes null when the context is cleared.
+        /// </summary>
+        private void MasterDiagWatchlistDataContextChanged( object sender, DependencyPropertyChangedEventArgs e )
+        {
+            // access
+            ObjectDataProvider odp = Resources["vmAccess"] as ObjectDataProvider;
+
+            if( odp != null )
+            {
+                odp.ObjectInstance = DataContext as object;
+            }
+        }
+    }
+}

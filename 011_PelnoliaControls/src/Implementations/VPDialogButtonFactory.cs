@@ -1,0 +1,379 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Pelnolia.Controls.Language;
+using Pelnolia.VPSystem.VPManagement.DialogFactory;
+using Pelnolia.VPSystem.VPTypes.BaseTypes;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
+
+namespace Pelnolia.Controls.Implementations
+{
+    /// <summary>
+    /// Builds the localized dialog buttons for the standard button sets; every factory method
+    /// returns new button instances, so each dialog gets its own list and commands.
+    /// </summary>
+    public sealed class VPDialogButtonFactory
+    {
+        //*****************************************************************************
+        #region Members
+        // Singleton.
+        public static VPDialogButtonFactory Instance = new VPDialogButtonFactory();
+        #endregion Members
+
+        //*****************************************************************************
+        #region Construktor
+        /// <remarks>
+        /// private since singleton;
+        /// </remarks>
+        private VPDialogButtonFactory()
+        {
+        }
+        #endregion Constructor
+
+        //*****************************************************************************
+        #region Functions
+        /// <summary>
+        /// Entfernt einen Button anhand seines ButtonTypes.
+        /// </summary>
+        /// <param name="dialogButtons"></param>
+        /// <param name="buttonType"></param>
+        private static void RemoveButton(List<IVPDialogButton> dialogButtons, EVPDialogButtonTypes buttonType)
+        {
+            // Find returns only the first match, so only one button of that type is removed; a
+            // second button with the same type stays in the list.
+            IVPDialogButton actionResult = dialogButtons.Find(button => button.DialogButtonType == buttonType);
+
+            // Nothing to remove when the set never contained this type, for example asking to drop
+            // Yes from the OK/Cancel set.
+            if (actionResult != null)
+            {
+                dialogButtons.Remove(actionResult);
+            }
+        }
+
+        /// <summary>
+        /// Erstellt einen Dialogbutton mit den angegebenen Daten.
+        /// </summary>
+        /// <returns></returns>
+        public IVPDialogButton CreateButton(EVPDialogButtonTypes buttonType, Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // The label text is looked up under the same id as the OK button, with "@" plus the
+            // enum name as the fallback key; the OK icon, IsDefault and TabIndex 1 are used
+            // whatever the button type is.
+            return new CVPDialogButton
+            {
+                Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                Name = String.Format("_{0}", buttonType),
+                Label = VPControlsLanguageManager.Instance.GetText(100000100, String.Format("@{0}", buttonType)),
+                ImageSource = "/Pelnolia.Icons;component/Basic/OK_16.png",
+                MinWidth = 100,
+                HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                IsDefault = true,
+                TabIndex = 1,
+                Command = new VPDelegateCommand((o) => commandExecuting(buttonType), (o) => { commandExecuted(buttonType); }),
+                DialogButtonType = buttonType
+            };
+        }
+
+        /// <summary>
+        /// Erstellt die Standardbuttons
+        /// </summary>
+        /// <returns></returns>
+        public List<IVPDialogButton> CreateDefaultButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // OK is the default button (Enter) and Cancel the cancel button (Escape); TabIndex
+            // gives the keyboard order 1, 2.
+            return new List<IVPDialogButton>
+            {
+                new CVPDialogButton
+                {
+                    // Margin, MinWidth and alignment are repeated on every button so that all
+                    // dialogs lay out their buttons the same way.
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnOK",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000100, "@OK"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/OK_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsDefault = true,
+                    TabIndex = 1,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OK), (o) => { commandExecuted(EVPDialogButtonTypes.OK); }),
+                    DialogButtonType = EVPDialogButtonTypes.OK
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnCancel",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000101, "@Abbrechen"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Cancel_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 2,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
+                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                }
+            };
+        }
+
+        /// <summary>
+        /// Erstellt die Standardbuttons für einen JaNein Request
+        /// </summary>
+        /// <returns></returns>
+        public List<IVPDialogButton> CreateDefaultRequestButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // No and Cancel both set IsCancel, so more than one button in this set claims the
+            // Escape key.
+            return new List<IVPDialogButton>
+            {
+                new CVPDialogButton
+                {
+                    // Yes is the default button and keeps the OK icon; No uses the abort icon so
+                    // it looks different from Cancel.
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnYes",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000109, "@Ja"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/OK_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsDefault = true,
+                    TabIndex = 1,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Yes), (o) => { commandExecuted(EVPDialogButtonTypes.Yes); }),
+                    DialogButtonType = EVPDialogButtonTypes.Yes
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnNo",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000110, "@Nein"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Abort_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 2,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.No), (o) => { commandExecuted(EVPDialogButtonTypes.No); }),
+                    DialogButtonType = EVPDialogButtonTypes.No
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnCancel",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000101, "@Abbrechen"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Cancel_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 3,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
+                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                }
+            };
+        }
+
+        /// <summary>
+        /// Erstellt die Standardbuttons
+        /// </summary>
+        /// <returns></returns>
+        public List<IVPDialogButton> CreateDefaultLoginButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // The login button reports EVPDialogButtonTypes.OK and not a login type, so handlers
+            // written for OK also handle login, and removing OK by type also removes it.
+            return new List<IVPDialogButton>
+            {
+                new CVPDialogButton
+                {
+                    // Only the label id and icon differ from the OK button of the default set.
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnLogin",
+                    Label = VPControlsLanguageManager.Instance.GetText(80000006, "@Login"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Login_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsDefault = true,
+                    TabIndex = 1,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OK), (o) => { commandExecuted(EVPDialogButtonTypes.OK); }),
+                    DialogButtonType = EVPDialogButtonTypes.OK
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnCancel",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000101, "@Abbrechen"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Cancel_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 2,
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
+                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                }
+            };
+        }
+
+        /// <summary>
+        /// Erstellt die Switch Buttons
+        /// </summary>
+        public List<IVPDialogButton> CreateDefaultWizzardButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // Passing null as the async callback selects the synchronous VPDelegateCommand on
+            // every button.
+            return CreateDefaultWizzardButtons(commandExecuting, commandExecuted, null);
+        }
+
+        /// <summary>
+        /// Erstellt die Switch Buttons
+        /// </summary>
+        public List<IVPDialogButton> CreateDefaultWizzardButtonsAsync(Func<EVPDialogButtonTypes, bool> commandExecuting, Func<EVPDialogButtonTypes, Task> commandExecutedAsync)
+        {
+            // Passing null as the sync callback selects VPAsyncDelegateCommand; commandExecuting
+            // still runs synchronously as the can-execute check.
+            return CreateDefaultWizzardButtons(commandExecuting, null, commandExecutedAsync);
+        }
+
+        /// <summary>
+        /// Erstellt die Switch Buttons
+        /// </summary>
+        private List<IVPDialogButton> CreateDefaultWizzardButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted, Func<EVPDialogButtonTypes, Task> commandExecutedAsync)
+        {
+            // Exactly one of commandExecuted and commandExecutedAsync is expected to be non-null,
+            // and the choice is made only by checking commandExecutedAsync; the command whose
+            // callback is null would throw when run.
+            return new List<IVPDialogButton>
+            {
+                new CVPDialogButton
+                {
+                    // Tab order for the wizard is Prev 1, Next 2, Done 3, Cancel 4.
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnPrev",
+                    Label = VPControlsLanguageManager.Instance.GetText(80000007, "@Zurück"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/LEFT_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsDefault = true,
+                    TabIndex = 1,
+                    Command = commandExecutedAsync == null ? 
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Prev), (o) => { commandExecuted(EVPDialogButtonTypes.Prev); }) : 
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Prev), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Prev); }),
+                    DialogButtonType = EVPDialogButtonTypes.Prev
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnNext",
+                    Label = VPControlsLanguageManager.Instance.GetText(80000008, "@Weiter"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/RIGHT_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 2,
+                    Command = commandExecutedAsync == null ?
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Next), (o) => { commandExecuted(EVPDialogButtonTypes.Next); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Next), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Next); }),
+                    DialogButtonType = EVPDialogButtonTypes.Next
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnDone",
+                    Label = VPControlsLanguageManager.Instance.GetText(80000009, "@Fertig"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/OK_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 3,
+                    Command = commandExecutedAsync == null ?
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Apply), (o) => { commandExecuted(EVPDialogButtonTypes.Apply); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Apply), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Apply); }),
+                    DialogButtonType = EVPDialogButtonTypes.Apply
+                },
+                new CVPDialogButton
+                {
+                    Margin = new System.Windows.Thickness(10, 5, 10, 5),
+                    Name = "_btnCancel",
+                    Label = VPControlsLanguageManager.Instance.GetText(100000101, "@Abbrechen"),
+                    ImageSource = "/Pelnolia.Icons;component/Basic/Cancel_16.png",
+                    MinWidth = 100,
+                    HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
+                    IsCancel = true,
+                    TabIndex = 4,
+                    Command = commandExecutedAsync == null ?
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Cancel); }),
+                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                }
+            };
+        }
+
+        /// <summary>
+        /// Erstellt die Buttons anhand VPMessageButtons
+        /// </summary>
+        /// <param name="buttons"></param>
+        /// <returns></returns>
+        public List<IVPDialogButton> CreateDefaultButtons(EVPMessageButtons buttons, Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
+        {
+            // Starts from a full button group and then removes the buttons whose flags are not set
+            // in the value passed in.
+            List<IVPDialogButton> result = new List<IVPDialogButton>();
+
+            // The switch compares the whole value, so a flag combination that is not one of these
+            // cases falls to default and an empty list is returned.
+            switch (buttons)
+            {
+                // Ok, Cancel and OkCancel all build the OK/Cancel pair; the flag checks below then
+                // remove the button that was not asked for.
+                case EVPMessageButtons.Ok:
+                case EVPMessageButtons.Cancel:
+                case EVPMessageButtons.OkCancel:
+                    {
+                        result.AddRange(Instance.CreateDefaultButtons(commandExecuting, commandExecuted));
+                        break;
+                    }
+
+                // Login buttons carry the types OK and Cancel, so the same Ok and Cancel flag
+                // checks below also thin out this set.
+                case EVPMessageButtons.Login:
+                case EVPMessageButtons.LoginCancel:
+                    {
+                        result.AddRange(Instance.CreateDefaultLoginButtons(commandExecuting, commandExecuted));
+                        break;
+                    }
+                // For the request set, the Cancel button is kept only if the Cancel bit is part of
+                // the value, as for YesNoCancel.
+                case EVPMessageButtons.No:
+                case EVPMessageButtons.Yes:
+                case EVPMessageButtons.YesNo:
+                case EVPMessageButtons.YesNoCancel:
+                    {
+                        result.AddRange(Instance.CreateDefaultRequestButtons(commandExecuting, commandExecuted));
+                        break;
+                    }
+                default: break;
+            }
+
+            // Relies on EVPMessageButtons being a flag set in which composite values such as
+            // OkCancel contain the bits of Ok and Cancel; when the bit is missing the matching
+            // button is removed.
+            if ((buttons & EVPMessageButtons.Ok) == 0)
+            {
+                RemoveButton(result, EVPDialogButtonTypes.OK);
+            }
+            if ((buttons & EVPMessageButtons.Cancel) == 0)
+            {
+                RemoveButton(result, EVPDialogButtonTypes.Cancel);
+            }
+            if ((buttons & EVPMessageButtons.No) == 0)
+            {
+                RemoveButton(result, EVPDialogButtonTypes.No);
+            }
+            if ((buttons & EVPMessageButtons.Yes) == 0)
+            {
+                RemoveButton(result, EVPDialogButtonTypes.Yes);
+            }
+            // The list can be empty, either from the default case or when every button in the
+            // group was removed.
+            return result;
+        }
+        #endregion Functions
+    }
+}

@@ -1,0 +1,15 @@
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
+	/// <summary>
+	/// Represents a copy to clipboard edit action that appends the result to any existing text already on the clipboard.
+	/// </summary>
+	public class CopyAndAppendToClipboardAction : CopyToClipboardAction {
+		
+		/// <summary>
+		/// Gets whether the clip board data should be appended.
+		/// </summary>
+		protected override bool Append { 
+			// Makes PerformCutCopy prefix the current clipboard text to the copied text.
+			get { return true; } 
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using ActiproSoftware.Text;
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
+	/// <summary>
+	/// Represents an edit action to convert the selection to lowercase.
+	/// </summary>
+	public class MakeLowercaseAction : ChangeCharacterCasingAction {
+
+		/// <summary>
+		/// Gets the casing to apply when executed.
+		/// </summary>
+		protected override CharacterCasing Casing {
+			// This casing value drives the shared casing logic of the base action.
+			get { return CharacterCasing.Lower; }
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using ActiproSoftware.Text;
+using ActiproSoftware.Windows.Controls.SyntaxEditor.Outlining;
+using ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation;
+using ActiproSoftware.Text.Debugging;
+using Resources = ActiproSoftware.Windows.Controls.SyntaxEditor.Resources;
+using ActiproSoftware.ComponentModel.Design;
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
+	public class ExpandAllOutliningAction : EditActionBase {
+
+		/// <inheritdoc/>
+		public override bool CanExecute(IEditorView view) {
+			if (view == null)
+				throw new ArgumentNullException("view");
+
+			IEditorDocument document = view.SyntaxEditor.Document;
+			return ((document != null) && (document.OutliningManager != null) && (document.OutliningManager.ActiveMode != OutliningMode.None));
+		}
+
+		/// <inheritdoc/>
+		public override void Execute(IEditorView view) { 
+			if (view == null)
+				throw new ArgumentNullException("view");
+
+			IOutliningManager outliningManager = view.SyntaxEditor.Document.OutliningManager;
+			if (outliningManager != null) {
+				// Expanding changes line positions, so the view scrolls back to the caret
+				// afterwards.
+				outliningManager.ExpandAllOutlining();
+				view.Scroller.ScrollToCaret();
+			}
+		}
+	}
+}

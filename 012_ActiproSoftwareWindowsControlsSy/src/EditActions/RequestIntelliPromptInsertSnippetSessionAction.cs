@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using ActiproSoftware.Text;
+using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
+using ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation;
+using ActiproSoftware.Text.Debugging;
+using Resources = ActiproSoftware.Windows.Controls.SyntaxEditor.Resources;
+using ActiproSoftware.ComponentModel.Design;
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
+	[SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Intelli")]
+	public class RequestIntelliPromptInsertSnippetSessionAction : EditActionBase {
+
+		/// <inheritdoc/>
+		public override bool CanExecute(IEditorView view) {
+			if (view == null)
+				throw new ArgumentNullException("view");
+
+			// Enabled only when the document is editable, has a language, and at least one snippet
+			// provider is registered.
+			if ((!view.SyntaxEditor.Document.IsReadOnly) && (view.SyntaxEditor.Document.Language != null)) {
+				IList<ICodeSnippetProvider> providers = view.SyntaxEditor.GetServices<ICodeSnippetProvider>(false);
+				return ((providers != null) && (providers.Count > 0));
+			}
+
+			return false;
+		}
+
+		/// <inheritdoc/>
+		public override void Execute(IEditorView view) {
+			if (view == null)
+				throw new ArgumentNullException("view");
+
+			if (view.SyntaxEditor.Document.Language != null) {
+				// The view is activated before any provider is asked to open a session.
+				view.Activate();
+				
+				// Providers are asked in turn. The first that returns true has started the
+				// session, and the rest are skipped.
+				foreach (ICodeSnippetProvider provider in view.SyntaxEditor.GetServices<ICodeSnippetProvider>(true)) {
+					if (provider.RequestSelectionSession(view, CodeSnippetTypes.Expansion))
+						break;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Pelnolia.Diagnostic.Server.Adapter.Enumeration
+{
+    public enum EVPClientProxyType
+    {
+        Communication,    // for communication diagnostic
+        /// <summary>
+        /// Has no proxy; the factory returns null for it.
+        /// </summary>
+        MoreToBeDefine,   // not use
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace Pelnolia.Diagnostic.Server.Contract.Types.Enumeration
+{
+    /// <summary>
+    /// The contract name is DiagnosticType, not the name of the C# type. Clients match against that
+    /// name.
+    /// </summary>
+    [DataContract(Name = "DiagnosticType")]
+    public enum EVPDiagnosticServerStateEnum
+    {
+        [EnumMember] Alive,
+        [EnumMember] Running,
+        [EnumMember] Stopped,
+        [EnumMember] Faulted,
+        [EnumMember] ShutDown
+    }
+}

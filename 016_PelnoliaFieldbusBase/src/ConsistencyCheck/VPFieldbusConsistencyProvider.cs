@@ -1,0 +1,41 @@
+using Pelnolia.VPSystem.VPFunctions;
+using Pelnolia.VPSystem.VPManagement.Consistency;
+using Pelnolia.VPSystem.VPManagement.Language;
+using Pelnolia.VPSystem.VPManagement.OutputManagement;
+using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.VPModuls;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
+
+namespace Pelnolia.Fieldbus.Base.ConsistencyCheck
+{
+    /// <summary>
+    /// Provides a consistency checks for fieldbus configuration
+    /// </summary>
+    public class VPFieldbusConsistencyProvider : VPFieldbusConsistencyProviderBase
+    {
+        /// <inheritdoc />
+        public VPFieldbusConsistencyProvider(IVPConsistencyMember owner, IVPConsistencyEngineContext consistencyEngineContext) : base(owner, consistencyEngineContext)
+        {
+            // Registration order sets the order in which validators are registered; both have high
+            // priority.
+            RegisterConsistencyValidator<VPCouplerModuleCountConsistencyValidator>();
+            RegisterConsistencyValidator<VPDeviceEmptyBetweenSlotConsistencyValidator>();
+        }
+
+        /// <inheritdoc />
+        public override bool CheckConsistency()
+        {
+            // The device resets are only done when the owner implements IVPFieldbusProperties;
+            // OwnerDevice is not checked for null here.
+            if (Owner is Contracts.Elements.IVPFieldbusProperties owner)
+            {
+                // The resets are started but not awaited, so they may finish after the base check
+                // has produced new results.
+                owner.OwnerDevice.ResetConsistencyErrorAsync();
+                owner.OwnerDevice.ResetConsistencyWarningAsync();
+            }
+
+            return base.CheckConsistency();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace Pelnolia.Fieldbus.Base.Subnet
+{
+    /// <summary>
+    /// Holds the single manager instance that subnets use to check and adjust their own number,
+    /// name and ID.
+    /// </summary>
+    public static class VPSubnetToolbox
+    {
+        /// <summary>
+        /// Initializes the <see cref="VPSubnetToolbox"/> class.
+        /// </summary>
+        static VPSubnetToolbox()
+        {
+            SubnetFactoryManagerInstance = new VPFieldbusSubnetManager();
+        }
+
+        /// <summary>
+        /// Gets the ethernet subnet factory (singelton).
+        /// </summary>
+        /// <value>The subnet factory manager instance.</value>
+        public static IVPFieldbusSubnetManager SubnetFactoryManagerInstance { get; }
+    }
+}

@@ -1,0 +1,21 @@
+using EcCore;
+using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.Base;
+
+namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
+{
+    /// <summary>
+    /// Interface for the <see cref="VPEthercatMdpComponent"/>
+    /// </summary>
+    public interface IVPEthercatMdpComponent :
+        IVPEthercatSlaveLocalBusComponent
+    {
+        /// <summary>
+        /// Gets or sets the MDP slave.
+        /// </summary>
+        /// <value>
+        /// The MDP slave.
+        /// </value>
+        EcSlave MdpSlave { get; set; }
+    }
+}

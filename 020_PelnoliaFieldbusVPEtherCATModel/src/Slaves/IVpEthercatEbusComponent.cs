@@ -1,0 +1,21 @@
+using EcCore;
+using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.Base;
+
+namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
+{
+    /// <summary>
+    /// Interface for the <see cref="VPEthercatEbusComponent"/>
+    /// </summary>
+    public interface IVPEthercatEbusComponent :
+        IVPEthercatSlaveLocalBusComponent
+    {
+        /// <summary>
+        /// Gets or sets the EBus slave.
+        /// </summary>
+        /// <value>
+        /// The EBus slave.
+        /// </value>
+        EcSlave EBusSlave { get; set; }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+
+namespace Pelnolia.Fieldbus.VPEtherCAT.Model
+{
+    /// <summary>
+    /// Routes handlers to one private event per EVPEventType so views can subscribe and raise
+    /// notifications without referencing each other.
+    /// </summary>
+    public class VPViewMediator<T> : IVPEthercatHandler<T>
+    {
+        private event Action<T> NewAddressApplied;
+        private event Action<T> UpdateMainDialog;
+        private event Action<T> UpdateCursor;
+        private event Action<T> UpdateIpAddress;
+
+        /// <summary>
+        /// An unknown event type is ignored. Registering the same handler twice makes it run twice
+        /// per Invoke.
+        /// </summary>
+        public void RegisterHandler(EVPEventType eventType, Action<T> handler)
+        {
+            switch (eventType)
+            {
+                case EVPEventType.NewAddressApplied:
+                    this.NewAddressApplied += handler;
+                    break;
+                case EVPEventType.UpdateMainDialog:
+                    this.UpdateMainDialog += handler;
+                    break;
+                case EVPEventType.UpdateCursor:
+                    this.UpdateCursor += handler;
+                    break;
+                case EVPEventType.UpdateIpAddress:
+                    this.UpdateIpAddress += handler;
+                    break;
+                default:
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// Removing a handler that was never registered, or one for an unknown type, does nothing.
+        /// </summary>
+        public void UnRegisterHandler(EVPEventType eventType, Action<T> handler)
+        {
+            switch (eventType)
+            {
+                case EVPEventType.NewAddressApplied:
+                    this.NewAddressApplied -= handler;
+                    break;
+                case EVPEventType.UpdateMainDialog:
+                    this.UpdateMainDialog -= handler;
+                    break;
+                case EVPEventType.UpdateCursor:
+                    this.UpdateCursor -= handler;
+                    break;
+                case EVPEventType.UpdateIpAddress:
+                    this.UpdateIpAddress -= handler;
+                    break;
+                default:
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// Events with no subscribers are skipped. UpdateCursor handlers are accepted by
+        /// RegisterHandler but never run here, and an unknown type is ignored.
+        /// </summary>
+        public void Invoke(EVPEventType eventType, T slave)
+        {
+            switch (eventType)
+            {
+                case EVPEventType.NewAddressApplied:
+                    this.NewAddressApplied?.Invoke(slave);
+                    break;
+                case EVPEventType.UpdateMainDialog:
+                    this.UpdateMainDialog?.Invoke(slave);
+                    break;
+                case EVPEventType.UpdateCursor:
+                    break;
+                case EVPEventType.UpdateIpAddress:
+                    this.UpdateIpAddress?.Invoke(slave);
+                    break;
+            }
+        }
+    }
+}

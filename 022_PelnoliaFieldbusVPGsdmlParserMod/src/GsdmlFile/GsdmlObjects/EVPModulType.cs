@@ -1,0 +1,13 @@
+namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
+{
+    /// <summary>
+    /// Kind of data a module exchanges: none, input, output or both.
+    /// </summary>
+    public enum EVPModulType
+    {
+        NoDataModule,
+        InputModule,
+        OutputModule,
+        InOutputModule
+    };
+}

@@ -1,0 +1,114 @@
+using Pelnolia.VPSystem.VPInterfaces;
+using Pelnolia.VPSystem.VPManagement.CommandManagement;
+using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.VPData;
+using Pelnolia.VPSystem.VPObjects.VPFactories;
+using Pelnolia.VPSystem.VPObjects.VPModuls;
+using Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools;
+using Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools.WithRegistryEntry.Ixbeza;
+using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
+using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
+
+namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
+{
+  public class VPProfinetDriveDevice : VPDriveDevice
+  {
+    public static bool RegisterCreator()
+    {
+      return VPItemFactory.Instance.RegisterCreator((VPItemFactoryCreator) new VPProfinetDriveDevice.VPProfinetDriveDeviceCreator());
+    }
+
+    protected VPProfinetDriveDevice(IVPItemOwner owner, IVPItemDataObject data, IVPProject ownerProject) : base(owner, data, ownerProject)
+    {
+    }
+
+    public override void Init()
+    {
+      string str1 = this.ItemData.Definitions.GetValue("icon", "value");
+      string str2;
+      // A null or empty icon, or one starting with "images" in any case, uses the default drive
+      // icon. Any other value is prefixed, so "component/X.png" becomes
+      // "/Pelnolia.Icons;component/X.png".
+      if (string.IsNullOrEmpty(str1) || str1.ToLower().StartsWith("images"))
+        str2 = "/Pelnolia.Icons;component/Basic/DriveDevice_48.png";
+      else
+        str2 = "/Pelnolia.Icons;" + str1;
+      this.ItemUI.ExpandedImageSource = str2;
+      this.ItemUI.ImageSource = str2;
+      this.ComponentRackType = EVPDeviceRackType.DriveRack;
+      this.HardwareStructur.CountOfComponentStructurs = 1;
+      // Runs after the icon, rack type and structure count are set, so base initialization sees
+      // them.
+      base.Init();
+    }
+
+    public override bool CanExecuteCommand(IVPCommand command, object parameter)
+    {
+      // A null command is never executable.
+      if (command == null)
+        return false;
+      switch (command.Identifier.Name)
+      {
+        case "openSigmaWinPlus":
+          // These commands are enabled only when the external tool's program path exists.
+          return ((IVPExternalTools) VPSigmaWinPlus.Instance).ProgramPathExist;
+        case "openDriveManager":
+          return ((IVPExternalTools) VPDriveWizard.Instance).ProgramPathExist;
+        default:
+          return base.CanExecuteCommand(command, parameter);
+      }
+    }
+
+    public override void ExecuteCommand(IVPCommand command, object parameter)
+    {
+      if (command == null)
+        return;
+      switch (command.Identifier.Name)
+      {
+        case "openSigmaWinPlus":
+          ((IVPExternalTools) VPSigmaWinPlus.Instance).StartExternalTool();
+          break;
+        case "openDriveManager":
+          ((IVPExternalTools) VPDriveWizard.Instance).StartExternalTool();
+          break;
+        default:
+          base.ExecuteCommand(command, parameter);
+          break;
+      }
+    }
+
+    private class VPProfinetDriveDeviceCreator : VPItemFactoryCreator
+    {
+      public VPProfinetDriveDeviceCreator()
+      {
+      }
+
+      public override VPItem Create(IVPItemOwner owner, IVPItemDataObject data, IVPProject ownerProject)
+      {
+        if (data is null)
+        {
+          return null;
+        }
+
+        // All three values must match exactly and case-sensitively; otherwise no item is created.
+        if (data.ItemClass.Value == "device" && data.ItemCategory.Value == "driveDevice" &&
+            data.Definitions.GetValue("fieldbusType", "value") == "PROFINET")
+        {
+          VPProfinetDriveDevice profinetDriveDevice = new VPProfinetDriveDevice(owner, data, ownerProject);
+          // A null filter is left unchanged, because null?.Length is null and never equals 0; only
+          // an empty array gets the single default filter id.
+          if (profinetDriveDevice.ComponentFilter?.Length == 0)
+          {
+            profinetDriveDevice.ComponentFilter = new System.Guid[]
+            {
+              profinetDriveDevice.GetFilterIdForComponentType(data)
+            };
+          }
+
+          return (VPItem)profinetDriveDevice;
+        }
+        return (VPItem) null;
+      }
+    }
+  }
+}

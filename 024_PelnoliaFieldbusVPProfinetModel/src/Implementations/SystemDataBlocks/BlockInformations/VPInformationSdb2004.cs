@@ -1,0 +1,57 @@
+using System;
+using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2004;
+using Pelnolia.S7System.S7Configuration;
+using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations;
+
+namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockInformations {
+  /// <summary>
+  /// Builds the readable summary of a type 2004 block. The section order is fixed: type, header,
+  /// extension header and sub-blocks, parameters, components, trail.
+  /// </summary>
+  internal static class VPInformationSdb2004 {
+
+    /// <summary>
+    /// Erstellt Informationen des Sdbs
+    /// </summary>
+    /// <param name="sdb">Sdb mit Block 2004</param>
+    /// <returns>Informationen des Sdbs als String</returns>
+    public static string CreateInformations(VPS7SystemDataBlock2004 sdb) {
+      string result = string.Format("SDB Type: {0}", sdb.TypeIdentifier);
+      result += Environment.NewLine;
+      result += VPBaseInformationSdb.CreateHeaderInformation(sdb);
+      result += Environment.NewLine;
+      // CreateInfo takes the text built so far and returns it extended, so its result must be
+      // assigned back.
+      result = CreateInfo(sdb, result);
+      result += Environment.NewLine;
+
+      result += VPBaseInformationSdb.CreateParameterInformation(sdb);
+      result += Environment.NewLine;
+      result += Environment.NewLine;
+      result += VPBaseInformationSdb.CreateComponentInformation(sdb);
+      result += Environment.NewLine;
+
+      result += VPBaseInformationSdb.CreateTrailInformation(sdb);
+      return result;
+    }
+
+    #region Private Methoden
+    /// <summary>
+    /// Erstellt die spezifischen Informationen des Parameterblockes
+    /// </summary>
+    private static string CreateInfo(VPS7SystemDataBlock2004 sdb, string result) {
+      // The extension header is always printed. The sub-block list is optional and printed in
+      // parse order, each entry surrounded by line breaks.
+      result += sdb.ExtensionHeader.ToExtendedString();
+      if (sdb.AllBlocks != null) {
+        foreach (VPSdb2004BaseBlock block in sdb.AllBlocks) {
+          result += Environment.NewLine;
+          result += block.ToExtendedString();
+          result += Environment.NewLine;
+        }
+      }
+      return result;
+    }
+    #endregion
+  }
+}

@@ -1,0 +1,8 @@
+namespace Pelnolia.Framework.LicenceManagement.BusinessLogic
+{
+    public enum EVPMoviconLicenceTypes
+    {
+        Standard,
+        Demo
+    }
+}

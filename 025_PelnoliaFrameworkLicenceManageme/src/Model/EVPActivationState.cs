@@ -1,0 +1,9 @@
+namespace Pelnolia.Framework.LicenceManagement.Model
+{
+    public enum EVPActivationState
+    {
+        Abort,
+        Activate,
+        ActivateOffline
+    }
+}

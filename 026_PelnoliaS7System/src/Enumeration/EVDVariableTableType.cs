@@ -1,0 +1,12 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVDVariableTableType
+    {
+        System = 0,
+        UserDefined = 1,
+        /// <summary>
+        /// 0xFFFF marks the undefined value, apart from the real values that start at 0.
+        /// </summary>
+        Undefined = 0xFFFF
+    }
+}

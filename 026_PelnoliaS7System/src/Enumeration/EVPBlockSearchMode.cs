@@ -1,0 +1,8 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPBlockSearchMode
+    {
+        Normal = 0,
+        RegEx = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPFindVariableInDBResult
+    {
+        DBDoesNotExist,
+        DBVariableDoesNotExist,
+        DBVariableExists,
+        NoDBCall
+    }
+}

@@ -1,0 +1,8 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPGroupCreationResult
+    {
+        IsValid,
+        IsInvalid
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPSourceCodeProviderType
+    {
+        IL = 0,
+        Graphical = 1,
+        SCL = 2
+    }
+}

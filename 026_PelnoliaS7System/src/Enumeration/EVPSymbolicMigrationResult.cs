@@ -1,0 +1,9 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPSymbolicMigrationResult
+    {
+        Success,
+        Failed,
+        Canceled
+    }
+}

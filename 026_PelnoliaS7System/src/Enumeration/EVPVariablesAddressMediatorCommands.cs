@@ -1,0 +1,7 @@
+namespace Pelnolia.S7System.Enumeration
+{
+    public enum EVPVariablesAddressMediatorCommands
+    {
+        CheckAddresses
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pelnolia.S7System.Interfaces
+{
+    public interface IVPAsciiSourceProviderScl : IVPCodeSymbolProvider
+    {
+        void SetRawAsciiSource(string ascii);
+    }
+}

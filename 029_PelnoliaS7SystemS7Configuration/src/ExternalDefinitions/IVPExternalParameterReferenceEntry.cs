@@ -1,0 +1,9 @@
+namespace Pelnolia.S7System.S7Configuration.ExternalDefinitions
+{
+    public interface IVPExternalParameterReferenceEntry
+    {
+        int Number { get; set; }
+
+        int Offset { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0004;
+using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Comparers;
+
+namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
+{
+    internal static class VPComparerSdb0004
+    {
+        /// <summary>
+        /// Adds nothing beyond the base comparison.
+        /// </summary>
+        internal static bool Compare(VPS7SystemDataBlock0004 sourceBlock, Interfaces.IVPS7SystemDataBlock compareBlock)
+        {
+            return VPBaseComparerSdb.Compare(sourceBlock, compareBlock);
+        }
+    }
+}

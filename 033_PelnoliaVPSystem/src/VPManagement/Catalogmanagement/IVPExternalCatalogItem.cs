@@ -1,0 +1,10 @@
+namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
+{
+    using Pelnolia.VPSystem.VPObjects.VPActionObjects;
+
+    public interface IVPExternalCatalogItem : IVPFieldbusCatalogItemFolder
+    {
+        IVPExternalCatalogItemManager Manager { get; set; }
+        EVPExternalCatalogType CatalogType { get; set; }
+    }
+}

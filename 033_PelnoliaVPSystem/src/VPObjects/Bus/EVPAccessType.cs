@@ -1,0 +1,23 @@
+namespace Pelnolia.VPSystem.VPObjects.Bus
+{
+    /// <summary>
+    /// Describes the access type of an address.
+    /// </summary>
+    public enum EVPAccessType
+    {
+        /// <summary>
+        /// Input address.
+        /// </summary>
+        Input = 0,
+
+        /// <summary>
+        /// Output address.
+        /// </summary>
+        Output = 1,
+
+        /// <summary>
+        /// Diagnostic address.
+        /// </summary>
+        Diagnostic = 2,
+    }
+}

@@ -1,0 +1,83 @@
+namespace Pelnolia.VPSystem.VPObjects.Bus
+{
+    /// <summary>
+    /// Describes the type of a bus component.
+    /// </summary>
+    public enum EVPBusComponentType
+    {
+        /// <summary>
+        /// Digital input component.
+        /// </summary>
+        VBusDigitalInputComponent = 0,
+
+        /// <summary>
+        /// Digital output component.
+        /// </summary>
+        VBusDigitalOutputComponent = 1,
+
+        /// <summary>
+        /// Analog input component.
+        /// </summary>
+        VBusAnalogInputComponent = 2,
+
+        /// <summary>
+        /// Analog output component.
+        /// </summary>
+        VBusAnalogOutputComponent = 3,
+
+        /// <summary>
+        /// Digital input and output component.
+        /// </summary>
+        VBusDigitalInOutComponent = 4,
+
+        /// <summary>
+        /// Analog input and output component.
+        /// </summary>
+        VBusAnalogInOutComponent = 5,
+
+        /// <summary>
+        /// Input and output component.
+        /// </summary>
+        VBusInOutComponent = 6,
+
+        /// <summary>
+        /// Interface module component.
+        /// </summary>
+        VBusImComponent = 7,
+
+        /// <summary>
+        /// Interface module component with inputs and outputs.
+        /// </summary>
+        VBusImInOutComponent = 8,
+
+        /// <summary>
+        /// CPU component.
+        /// </summary>
+        VBusCpuComponent = 9,
+
+        /// <summary>
+        /// CP component.
+        /// </summary>
+        VBusCpComponent = 10,
+
+        /// <summary>
+        /// EM component.
+        /// </summary>
+        VBusEmComponent = 11,
+
+        /// <summary>
+        /// FM component.
+        /// </summary>
+        VBusFmComponent = 12,
+
+        /// <summary>
+        /// Motion component.
+        /// </summary>
+        VBusMotionComponent = 13,
+
+        /// <summary>
+        /// Unknown component type.
+        /// </summary>
+        Unknown = 14,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Pelnolia.VPSystem.VPObjects
+{
+    /// <summary>
+    /// Provides access to the owner of an item.
+    /// </summary>
+    public interface IVPItemOwner
+    {
+        /// <summary>
+        /// Gets the owner item.
+        /// </summary>
+        IVPItem ItemOwner { get; }
+    }
+}

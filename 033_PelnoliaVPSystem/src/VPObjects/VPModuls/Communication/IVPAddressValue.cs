@@ -1,0 +1,10 @@
+namespace Pelnolia.VPSystem.VPObjects.VPModuls.Communication
+{
+    /// <summary>
+    /// Anything that holds an address as a string.
+    /// </summary>
+    public interface IVPAddressValue
+    {
+        string Address { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelnolia.VPSystem.VPTypes.Enumeration
+{
+    public enum EVPCodeNoteStatus
+    {
+        ToDo = 0,
+        InProgress = 1,
+        Done = 2,
+        Rejected = 3
+    }
+}

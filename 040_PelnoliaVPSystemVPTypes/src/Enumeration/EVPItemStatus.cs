@@ -1,0 +1,45 @@
+namespace Pelnolia.VPSystem.VPTypes.Enumeration
+{
+    /// <summary>
+    /// The enum EVPItemStatus represents the status of class VpItem
+    /// </summary>
+    public enum EVPItemStatus
+    {
+        /// <summary>
+        /// The unknown status
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
+        /// Indicates that an item is loading
+        /// </summary>
+        Loading = 0x0002,
+        /// <summary>
+        /// Indicates that an item is empty
+        /// </summary>
+        Empty = 0x0001,
+        /// <summary>
+        /// Indicates that an item not changed
+        /// </summary>
+        Unchanged = 0x0003,
+        /// <summary>
+        /// Indicates that an item was added
+        /// </summary>
+        Added = 0x0004,
+        /// <summary>
+        /// Indicates that an item was changed
+        /// </summary>
+        Changed = 0x0005,
+        /// <summary>
+        /// Indicates that an item was deleted
+        /// </summary>
+        Deleted = 0x0006,
+        /// <summary>
+        /// Indicates that an item was saved
+        /// </summary>
+        Saved = 0x0010,
+        /// <summary>
+        /// Indicates that an item is inconsistent
+        /// </summary>
+        Inconsistent = 0x0020,
+    };
+}

@@ -1,0 +1,18 @@
+namespace Pelnolia.VPSystem.VPTypes.Enumeration
+{
+    /// <summary>
+    /// Reason of a verification result.
+    /// </summary>
+    public enum EVPProjectTreeMultiSelectionVerification
+    {
+        /// <summary>
+        /// No neutral member: the default value 0 is SameType, not unknown.
+        /// </summary>
+        SameType,
+        DifferentType,
+        NotSupportedType,
+        AlreadySelected,
+        FirstElement,
+        DifferentCpuDevices
+    }
+}

@@ -1,0 +1,31 @@
+namespace Pelnolia.VPSystem.VPTypes.Enumeration.Hardware
+{
+    /// <summary>
+    /// The enum represents the action to take place on template
+    /// </summary>
+    public enum EVPObjectAction
+    {
+        /// <summary>
+        /// The add
+        /// </summary>
+        Add,
+        /// <summary>
+        /// The remove
+        /// </summary>
+        Remove,
+        /// <summary>
+        /// The move
+        /// </summary>
+        Move,
+        /// <summary>
+        /// The changed
+        /// </summary>
+        Changed,
+        /// <summary>
+        /// OpenLeft, OpenRight and Compiled take implicit values 4, 5, 6; append after Compiled.
+        /// </summary>
+        OpenLeft,
+        OpenRight,
+        Compiled
+    }
+}
