@@ -171,7 +171,53 @@ namespace EcMasterDotNet
         EXTERNAL_SYNC_STATUS = 643,
         EXTERNAL_SYNC_SETTINGS = 644,
         FSOEFRAME = 645,
-        FSOECOMMPAR = 646
+        FSOECOMMPAR = 646,
+        /// <summary>
+        /// The same types under the e-prefixed names that callers use; BITARR3 is the 32-bit bit array.
+        /// </summary>
+        eNULL = UNKNOWN,
+        eBOOLEAN = BOOLEAN,
+        eBYTE = BYTE,
+        eWORD = WORD,
+        eDWORD = DWORD,
+        eBIT1 = BIT1,
+        eBIT2 = BIT2,
+        eBIT3 = BIT3,
+        eBIT4 = BIT4,
+        eBIT5 = BIT5,
+        eBIT6 = BIT6,
+        eBIT7 = BIT7,
+        eBIT8 = BIT8,
+        eBITARR8 = BITARR8,
+        eBITARR16 = BITARR16,
+        eBITARR32 = BITARR3,
+        eINT8 = INTEGER8,
+        eINT16 = INTEGER16,
+        eINT24 = INTEGER24,
+        eINT32 = INTEGER32,
+        eINT40 = INTEGER40,
+        eINT48 = INTEGER48,
+        eINT56 = INTEGER56,
+        eINT64 = INTEGER64,
+        eUINT8 = UNSIGNED8,
+        eUINT16 = UNSIGNED16,
+        eUINT24 = UNSIGNED24,
+        eUINT32 = UNSIGNED32,
+        eUINT40 = UNSIGNED40,
+        eUINT48 = UNSIGNED48,
+        eUINT56 = UNSIGNED56,
+        eUINT64 = UNSIGNED64,
+        eREAL32 = REAL32,
+        eREAL64 = REAL64,
+        eSTRING = VISIBLESTRING,
+        eOCTET_STRING = OCTETSTRING,
+        eWSTRING = UNICODESTRING,
+        eARRAY_OF_INT = ARRAY_OF_INT,
+        eARRAY_OF_SINT = ARRAY_OF_SINT,
+        eARRAY_OF_DINT = ARRAY_OF_DINT,
+        eARRAY_OF_UDINT = ARRAY_OF_UDINT,
+        eTIME_OF_DAY = TIMEOFDAY,
+        eTIME_DIFFERENCE = TIMEDIFFERENCE
     }
 
     /// <summary>
@@ -199,13 +245,15 @@ namespace EcMasterDotNet
     {
         UNDEFINED = 0x00,
         INTERRUPT = 0x01,
-        POLLING = 0x02
+        POLLING = 0x02,
+        EcLinkMode_POLLING = POLLING
     }
 
     public enum ELinkType : uint
     {
         UNDEFINED = 0x00,
         WINPCAP = 0x01,
+        EcLinkType_PCAP = WINPCAP,
         SOCKRAW = 0x02,
         I8254X = 0x03,
         I8255X = 0x04

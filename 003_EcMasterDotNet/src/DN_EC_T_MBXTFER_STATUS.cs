@@ -1,0 +1,9 @@
+namespace EcMasterDotNet
+{
+    /// <summary>
+    /// Status of a mailbox transfer; passed on as the native side numbers it.
+    /// </summary>
+    public enum DN_EC_T_MBXTFER_STATUS : uint
+    {
+    }
+}
