@@ -74,7 +74,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
 						// Only runs when whitespace was found; an empty range leaves the document
 						// untouched.
 						ITextChange textChange = reader.Snapshot.CreateTextChange(TextChangeTypes.Outdent, 
-							new EditorViewTextChangeOptions(this) { CheckReadOnly = true });
+							new EditorViewTextChangeOptions(view) { CheckReadOnly = true });
 						textChange.DeleteText(new TextRange(beginOffset, startOffset));
 						textChange.Apply();
 					}

@@ -5,9 +5,6 @@ using System.Windows;
 using ActiproSoftware.Text;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation;
-using ActiproSoftware.Text.Debugging;
-using Resources = ActiproSoftware.Windows.Controls.SyntaxEditor.Resources;
-using ActiproSoftware.ComponentModel.Design;
 
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
 	[SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Intelli")]

@@ -3,9 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using ActiproSoftware.Text;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation;
-using ActiproSoftware.Text.Debugging;
-using Resources = ActiproSoftware.Windows.Controls.SyntaxEditor.Resources;
-using ActiproSoftware.ComponentModel.Design;
 
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
 	[SuppressMessage("Microsoft.Naming", "CA1702:CompoundWordsShouldBeCasedCorrectly", MessageId = "Whitespace")]

@@ -1,8 +1,6 @@
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation {
 	using ActiproSoftware.Windows.Controls.SyntaxEditor;
-	using ActiproSoftware.Windows.Controls.SyntaxEditor.Folding;
 	using ActiproSoftware.Windows.Controls.SyntaxEditor.Primitives;
-	using ActiproSoftware.Windows.Controls.SyntaxEditor.TextDecorations;
 	using ActiproSoftware.Text;
 	using ActiproSoftware.Text.Implementation;
 	using ActiproSoftware.Text.Utility;

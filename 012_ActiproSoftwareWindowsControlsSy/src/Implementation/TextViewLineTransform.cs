@@ -1,7 +1,6 @@
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation {
 	using ActiproSoftware.Windows.Controls.SyntaxEditor;
 	using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
-	using ActiproSoftware.Windows.Controls.SyntaxEditor.TextDecorations;
 	using ActiproSoftware.Text;
 	using ActiproSoftware.Text.Implementation;
 

@@ -1,0 +1,5 @@
+// Stand-in (ActiproSoftware Ribbon), written from its callers in this project.
+namespace ActiproSoftware.Windows.Controls.Ribbon.Controls {
+	public class CheckBox : System.Windows.Controls.CheckBox {
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in (ActiproSoftware SyntaxEditor), written from its callers in this project.
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
+	public interface IPrinterViewLine : ITextViewLine {
+		IPrinterView View { get; }
+	}
+}

@@ -1,0 +1,4 @@
+// Stand-in (ActiproSoftware SyntaxEditor), written from its callers in this project.
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
+	public enum TextViewLineVisibility { Hidden, PartiallyVisible, FullyVisible }
+}

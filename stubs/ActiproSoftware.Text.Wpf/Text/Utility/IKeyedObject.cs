@@ -1,0 +1,6 @@
+// Stand-in (ActiproSoftware text library), written from its callers in this project.
+namespace ActiproSoftware.Text.Utility {
+	public interface IKeyedObject {
+		string Key { get; }
+	}
+}
