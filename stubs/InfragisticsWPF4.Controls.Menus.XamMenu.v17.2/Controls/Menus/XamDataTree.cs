@@ -1,0 +1,34 @@
+// Stand-in for the Infragistics XamDataTree, written from its callers in this project:
+// a plain WPF tree view whose ActiveNode is the node of the selected item.
+namespace Infragistics.Controls.Menus
+{
+    using System.Windows.Controls;
+
+    public class XamDataTree : TreeView
+    {
+        /// <summary>The node of the selected item; null while nothing is selected.</summary>
+        public XamDataTreeNode ActiveNode
+        {
+            get
+            {
+                TreeViewItem container = FindContainer(this, SelectedItem);
+                return container == null ? null : new XamDataTreeNode(container);
+            }
+        }
+
+        private static TreeViewItem FindContainer(ItemsControl parent, object item)
+        {
+            if (item == null)
+                return null;
+            if (parent.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem container)
+                return container;
+            foreach (object child in parent.Items)
+            {
+                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem childContainer
+                    && FindContainer(childContainer, item) is TreeViewItem found)
+                    return found;
+            }
+            return null;
+        }
+    }
+}
