@@ -21,6 +21,54 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// UDT (170) and DI (254) lie well outside the range 8 to 15 used by the other block kinds.
         /// </summary>
         UDT = 170,
-        DI = 254
+        DI = 254,
+
+        // Names under which the callers use the block types above.
+        UNKNOWN = UnKnown,
+        UNDEFINED = UnKnown,
+        None = UnKnown,
+        ObjectInvalid = UnKnown,
+        DataBlock = DB,
+        Db = DB,
+        GlobalDataBlock = DB,
+        PLC_DB = DB,
+        DT21 = DB,
+        SCLDBLOCK = DB,
+        VPSystem12_DB = DB,
+        PLC_FB = FB,
+        SCLFB = FB,
+        VPSystem254_FB = FB,
+        PLC_OB = OB,
+        VPSystem10_OB = OB,
+        PLC_SFB = SFB,
+        VPBlockSFB = SFB,
+        PLC_SFC = SFC,
+        VPBlockSFC = SFC,
+        VP_FC = FC,
+        VPSystem170_FC = FC,
+        PLC_UDT = UDT,
+        DataTypeBlock = UDT,
+        UDT21 = UDT,
+        VPSystem14_UDT = UDT,
+        SDB21 = SDB,
+        VPBlockSDB = SDB,
+        SystemDataFormat = SDB,
+        INSTDB = DI,
+        VPSystem15_TYPED_DB = DI,
+
+        // Block kinds that the S7 block type codes above do not distinguish.
+        NDB = 16,
+        DB_UDT = 17,
+        DB_PLC_TAG = 18,
+        STARTUP = 19,
+        SDBSeg = 20,
+        SFBSeg = 21,
+        VPSystem13_SFB_DB1 = 22,
+        FunctionBlockGlobal = 23,
+        FunctionBlockLocal = 24,
+        FunctionLocal = 25,
+        OrganizationBlockGlobal = 26,
+        ProgramBlockGlobal = 27,
+        SourceBlockGlobal = 28
     }
 }

@@ -14,5 +14,19 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         Csv,
         Audio,
         Xml,
+
+        // Names under which the callers use the formats above.
+        Image = Bitmap,
+        HTML = Html,
+        RTF = Rtf,
+        CSV = Csv,
+        WAV = Audio,
+
+        /// <summary>
+        /// The program's own text content, read back as plain text.
+        /// </summary>
+        Content,
+        XmlBmElementList,
+        ysComponent
     }
 }

@@ -47,6 +47,27 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// <summary>
         /// 0x40001000 is the highest bit in use that still keeps the value a positive int.
         /// </summary>
-        PasswordValid = 0x40001000
+        PasswordValid = 0x40001000,
+
+        // Names under which the callers use the states above.
+        Undefined = UnKnown,
+        Connected = Online,
+        Disconnected = Offline,
+        Info_NotOD = Warning,
+        CONNECTION_PASSWORD_SET = PasswordValid,
+        FILE_READ_EXISTFILES_SUCCESS = FileListReadDone,
+        FILE_READ_FILEDATA_SUCCESS = FileReadDone,
+
+        // States of the communication and of the device for the online icons, and results of a
+        // connection attempt.
+        CommOffline = 0x0040,
+        CommOnline = 0x0080,
+        DevOffline = 0x0100,
+        DongleOffline = 0x0200,
+        DongleCommOffline = 0x0400,
+        DongleDevOffline = 0x0800,
+        Timeout = 0x2000,
+        ACTION_CANCELED = 0x4000,
+        ConnectionLost = 0x8000
     }
 }

@@ -7,5 +7,7 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
     {
         None = 0,
         OpcUaConfiguration = 1,
+
+        OPCServerConfiguration = OpcUaConfiguration
     }
 }

@@ -10,6 +10,26 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         Warning = 1,
         Info = 2,
         Success = 3,
-        None = 4
+        None = 4,
+
+        // Names under which the callers use the types above.
+        Information = Info,
+        Notification = Info,
+        Message = Info,
+        SuccessfullyOperationState = Success,
+        Critical = Error,
+        LevelError = Error,
+        vpError = Error,
+        SoftError = Warning,
+        Empty = None,
+        Unknown = None,
+        Unkown = None,
+
+        // Sources of an error that the output lists show apart.
+        Communication = 5,
+        Consistency = 6,
+        Internal = 7,
+        PlcVisu_Error = 8,
+        TRACE_ERROR = 9
     }
 }

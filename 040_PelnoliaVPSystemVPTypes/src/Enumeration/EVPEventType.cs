@@ -11,6 +11,13 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         RemoveDevice = 2,
         RemoveComponent = 3,
         GeneralChange = 4,
-        AddressChange = 5
+        AddressChange = 5,
+
+        // Names under which the address manager uses the events above.
+        Add = AppendDevice,
+        Added = AppendComponent,
+        Remove = RemoveDevice,
+        Removed = RemoveComponent,
+        ChangeCurrent = AddressChange
     }
 }

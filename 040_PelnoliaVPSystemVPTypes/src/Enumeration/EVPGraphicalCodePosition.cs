@@ -9,6 +9,8 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         Box,
         Connector,
         Caption,
-        PresetValue
+        PresetValue,
+
+        DisplayName
     }
 }

@@ -28,6 +28,14 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// <summary>
         /// The warning
         /// </summary>
-        Warning
+        Warning,
+
+        // Names under which the callers use the states above.
+        ConsitencyErrorHardware = ConsistencyErrorHardware,
+        HardwareConsistencyError = ConsistencyErrorHardware,
+        ConsitencyWarningHardware = ConsistencyWarningHardware,
+        HardwareConsistencyWarning = ConsistencyWarningHardware,
+        InconsistentError = ConsistencyError,
+        FatalError = Error
     };
 }

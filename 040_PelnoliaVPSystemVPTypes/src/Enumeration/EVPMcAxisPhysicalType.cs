@@ -10,6 +10,10 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         Sigma7 = 3,
         VirtualAxis = 4,
         ExternalEncoder = 5,
-        NoneMotionAxis = 255
+        NoneMotionAxis = 255,
+
+        Virtual = VirtualAxis,
+        Unknown = NoneMotionAxis,
+        Invalid = NoneMotionAxis
     }
 }

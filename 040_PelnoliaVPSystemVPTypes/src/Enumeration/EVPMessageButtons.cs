@@ -44,6 +44,20 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// <summary>
         /// Adds button Login and Cancel to the message box.
         /// </summary>
-        LoginCancelButton = (LoginButton | CancelButton)
+        LoginCancelButton = (LoginButton | CancelButton),
+
+        // Names under which the callers use the buttons above.
+        OK = OkButton,
+        Ok = OkButton,
+        Cancel = CancelButton,
+        NOTOK = CancelButton,
+        No = NoButton,
+        Yes = YesButton,
+        Login = LoginButton,
+        OkCancel = OkCancelButton,
+        YesNo = YesNoButton,
+        YES_NO = YesNoButton,
+        YesNoCancel = YesNoCancelButton,
+        LoginCancel = LoginCancelButton
     }
 }

@@ -12,6 +12,9 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// <summary>
         /// Both (3) equals Config1 | Config2, so bit tests on 1 and 2 work.
         /// </summary>
-        Both = 3
+        Both = 3,
+
+        NONE = None,
+        NotAvailable = None
     }
 }

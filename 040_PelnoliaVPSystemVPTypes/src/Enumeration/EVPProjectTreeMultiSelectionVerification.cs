@@ -13,6 +13,14 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         NotSupportedType,
         AlreadySelected,
         FirstElement,
-        DifferentCpuDevices
+        DifferentCpuDevices,
+
+        // Names under which the project tree uses the results above.
+        Ok = SameType,
+        Startup = FirstElement,
+        AlreadyAdded = AlreadySelected,
+        IllegalCombination = DifferentType,
+        Error = NotSupportedType,
+        DifferentS7Project = DifferentCpuDevices
     }
 }

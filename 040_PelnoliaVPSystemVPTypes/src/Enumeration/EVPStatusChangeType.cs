@@ -41,6 +41,24 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// <summary>
         /// Indicates that an item format has changed
         /// </summary>
-        Format
+        Format,
+
+        // Names under which the callers use the changes above.
+        Changed = Change,
+        Add = Adddevice,
+        ItemAdded = Adddevice,
+        Remove = Removedevice,
+        Move = Movedevice,
+        Valued = Value,
+
+        NameChanged = 9,
+        CommentChanged,
+        PathChanged,
+        ClassicChanged,
+        NewAddress,
+        AllPropertiesSet,
+        RaisePropertyChanged,
+        Initialize,
+        IsRequired
     };
 }

@@ -25,5 +25,12 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// Debug trace level
         /// </summary>
         Debug,
+
+        // Names under which the online controllers use the levels above.
+        None = NoTrace,
+        Errors = Error,
+        Important = Warning,
+        Information = Info,
+        Verbose = Debug
     }
 }

@@ -13,5 +13,7 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         CyclAccess = 1,
         Ro = 2,
         Default = 3,
+
+        VALUE = 4
     }
 }

@@ -32,6 +32,8 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Communication
 	    /// <summary>
 	    /// The ok macro
 	    /// </summary>
-        Ok = 0x030
+        Ok = 0x030,
+
+        Connected = Online
     }
 }

@@ -10,6 +10,9 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Communication
         /// </summary>
         Flash = 0,
         Ram = 1,
-        Rom = 2
+        Rom = 2,
+
+        Device = 3,
+        ICE = 4
     }
 }

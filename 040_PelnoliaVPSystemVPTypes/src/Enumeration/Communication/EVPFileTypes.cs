@@ -11,6 +11,9 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Communication
         Firmware = 0,
         Fpga = 1,
         PlcPrograms = 2,
-        HmiFiles = 3
+        HmiFiles = 3,
+
+        Block = 4,
+        Wld = 5
     }
 }

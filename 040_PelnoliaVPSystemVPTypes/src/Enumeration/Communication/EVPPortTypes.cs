@@ -14,6 +14,8 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Communication
         /// <summary>
         /// Emulator follows SimatecNet, so it is 5; NetLinkPro is 7.
         /// </summary>
-        Emulator
+        Emulator,
+
+        ETHERNET = Ethernet
     }
 }

@@ -14,6 +14,11 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Communication
         Ftp,
         Emulator,
         Profinet,
-        EtherCat
+        EtherCat,
+
+        PN_IO = Profinet,
+        S7ON_TCP = TcpIp,
+        TCPIP = TcpIp,
+        Tcp = TcpIp
     }
 }

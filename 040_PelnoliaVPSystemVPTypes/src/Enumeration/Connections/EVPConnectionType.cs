@@ -12,6 +12,24 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Connections
         UndefinedS7,
         OneSidedS7,
         UndefinedIsoOnTcp,
-        UndefinedTcp
+        UndefinedTcp,
+
+        // Names under which the callers use the types above.
+        S7Connection = S7,
+        VPS7ConnectionNode = S7,
+        VPIsoOnTcpConnectionNode = IsoOnTcp,
+        TcpConnection = Tcp,
+        VPTcpConnectionNode = Tcp,
+        S7Undefined = UndefinedS7,
+        S7OneSidedRemote = OneSidedS7,
+        IsoOnTcpUndefined = UndefinedIsoOnTcp,
+        TcpUndefined = UndefinedTcp,
+
+        SendReceive = 8,
+        ModBusTcpMasterClient = 9,
+        ModBusTcpClientSlave = 10,
+        Dnp3TcpMasterServerPassive = 11,
+        SrTcpMasterIedServer = 12,
+        ValueItemThroughConnection = 13
     }
 }

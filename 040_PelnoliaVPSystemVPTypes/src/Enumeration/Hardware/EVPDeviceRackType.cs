@@ -13,5 +13,18 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Hardware
         GsdBusStructure,
         EsiBusStructure,
         GsdmlBusStructure,
+
+        // Rack types of the single device kinds.
+        Type300Structur = VBusStructure,
+        CPU200 = VBus200VStructure,
+        Slio = SlioBusStructure,
+        VIPAGSDMLDEVICE = GsdmlBusStructure,
+        EthercatValue = EsiBusStructure,
+        DefaultControllerRack = 8,
+        Centralized = DefaultControllerRack,
+        CPUSlio = 9,
+        TopHatRailDevice = 10,
+        DriveRack = 11,
+        UserDefinedFlexible = 12
     }
 }

@@ -26,6 +26,35 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Hardware
         /// </summary>
         OpenLeft,
         OpenRight,
-        Compiled
+        Compiled,
+
+        // Names under which the observers use the actions above.
+        Added = Add,
+        Append = Add,
+        Inserted = Add,
+        Removed = Remove,
+        Delete = Remove,
+        Deleted = Remove,
+        ItemDeleted = Remove,
+        Moved = Move,
+        MoveSlot = Move,
+        ElementMoved = Move,
+        Change = Changed,
+        Modify = Changed,
+        DataChanged = Changed,
+        PropertyChanged = Changed,
+        PropertyEdited = Changed,
+        NotifyModified = Changed,
+        Update = Changed,
+        UpdateData = Changed,
+
+        Swap = 7,
+        BeginUpdate,
+        ChangeAddress,
+        ChangeIpAddress,
+        OpenedElement,
+        PastAndChangePackage,
+        PastAndKeepPackageAddress,
+        PastAndRemovePackage
     }
 }

@@ -1,0 +1,9 @@
+namespace Pelnolia.VPSystem.VPTypes.Observer
+{
+    /// <summary>
+    /// Marker interface for the parameter that an observable hands to its observers.
+    /// </summary>
+    public interface IVPObserverParameter
+    {
+    }
+}
