@@ -15,7 +15,7 @@ namespace Pelnolia.VPSystem.VPException
     /// Systemausnahme, die als Eintrag in der Ausgabe erscheinen kann.
     /// Class VPSystemException
     /// </summary>
-    public class VPSystemException : VPExceptionBase, IVPOutputEntryExt
+    public class VPSystemException : VPExceptionBase, IVPOutputEntryExt, IVPOutputOwner
     {
         #region fields
         #region private fields
@@ -342,7 +342,7 @@ namespace Pelnolia.VPSystem.VPException
         /// </summary>
         public override void ShowError()
         {
-            DialogFactory.VPDialogProviderFactory.ShowSystemDialogDependingOnTheType(this);
+            VPManagement.DialogFactory.VPDialogProviderFactory.ShowSystemDialogDependingOnTheType(this);
         }
         #endregion
 

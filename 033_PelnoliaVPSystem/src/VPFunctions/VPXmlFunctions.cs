@@ -12,7 +12,7 @@ namespace Pelnolia.VPSystem.VPFunctions
     /// Returns empty for a null node, a node without attributes or a missing attribute. Only the
     /// empty namespace is searched.
     /// </summary>
-    public static string GetAttribute(IXPathNavigable path, string attributeName)
+    public static string GetAttribute(this IXPathNavigable path, string attributeName)
     {
       if (null == path)
         return string.Empty;
@@ -103,7 +103,7 @@ namespace Pelnolia.VPSystem.VPFunctions
     /// Creates the attribute when it is missing and then writes the value. A null node is ignored;
     /// null value is written as "0".
     /// </summary>
-    public static void SetAttribute(XmlNode nd, string name, object value)
+    public static void SetAttribute(this XmlNode nd, string name, object value)
     {
       if (value == null) value = 0;
       string strValue = value.ToString();

@@ -12,6 +12,7 @@ using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;
 using Pelnolia.VPSystem.VPManagement.Themes;
 using Pelnolia.VPSystem.VPManagement.ToolJunction;
+using Pelnolia.VPSystem.VPManagement.UserManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;

@@ -8,7 +8,6 @@ using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPPlugins;
 using System.Windows.Controls;
-using Pelnolia.VPSystem.VPTypes.Exceptions;
 using System.Windows.Media.Effects;
 using System.Threading;
 using Pelnolia.VPSystem.VPManagement.ToolJunction;

@@ -1,6 +1,5 @@
 using System;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPTypes.Exceptions;
 
 namespace Pelnolia.VPSystem.VPManagement
 {

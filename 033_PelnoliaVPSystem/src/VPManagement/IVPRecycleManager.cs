@@ -1,5 +1,4 @@
 using System;
-using Pelnolia.VPSystem.VPTypes.Exceptions;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.VPSystem.VPManagement

@@ -2,7 +2,6 @@ using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Xml.Linq;
-using Pelnolia.VPSystem.VPObjects.VPResultTreeObjects;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.VPSystem.VPManagement

@@ -1,4 +1,3 @@
-using Pelnolia.VPSystem.VPTypes.Exceptions;
 namespace Pelnolia.VPSystem.VPManagement
 {
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Pelnolia.VPSystem.Diagnostics;
 
 namespace Pelnolia.VPSystem.VPManagement
 {
@@ -477,9 +476,10 @@ namespace Pelnolia.VPSystem.VPManagement
 
         /// <summary>
         /// Does nothing when there is no application or main window. Setting Cursor is a dependency
-        /// property write, so it must run on the window's UI thread.
+        /// property write, so it must run on the window's UI thread. Without a cursor the window's
+        /// default cursor comes back.
         /// </summary>
-        public static void SetApplicationCursor(Cursor cursor)
+        public static void SetApplicationCursor(Cursor cursor = null)
         {
             if (Application.Current == null || Application.Current.MainWindow == null)
             {

@@ -38,7 +38,8 @@ namespace Pelnolia.VPSystem.VPManagement
     }
 
     /// <summary>
-    /// Log levels ordered from None to Trace. ProjectLog is an extra category after Trace.
+    /// Log levels ordered from None to Trace. ProjectLog and the categories after it are extra
+    /// categories after Trace.
     /// </summary>
     public enum VPLogCategory
     {
@@ -48,6 +49,12 @@ namespace Pelnolia.VPSystem.VPManagement
         Info,
         Debug,
         Trace,
-        ProjectLog
+        ProjectLog,
+        Warning,
+        Message,
+        System,
+        Diagnose,
+        UserInformation,
+        TraceReadWriteError
     }
 }

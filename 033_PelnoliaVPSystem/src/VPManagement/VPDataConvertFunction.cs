@@ -26,7 +26,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// Gets the time stamp.
         /// </summary>
         /// <param name="date">The date.</param>
-        public static uint GetUtcTimeStamp(DateTime date)
+        public static uint GetUtcTimeStamp(this DateTime date)
         {
             // ToUniversalTime treats an Unspecified kind as local time, so such dates are shifted
             // by the machine's UTC offset.
@@ -43,7 +43,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// Gets the local time.
         /// </summary>
         /// <param name="timestamp">The timestamp.</param>
-        public static DateTime GetLocalTime(long timestamp)
+        public static DateTime GetLocalTime(this long timestamp)
         {
             // Any exception from AddSeconds still propagates after the finally block runs. When it
             // succeeds, the result is the base date plus the given seconds, converted to local
@@ -96,7 +96,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <summary>
         /// Konvertiert Wert in Bytearray
         /// </summary>
-        public static System.Data.Linq.Binary ConvertToBinary(IVPContentValue value)
+        public static System.Data.Linq.Binary ConvertToBinary(this IVPContentValue value)
         {
             // A null value or null content yields a zero-length binary.
             System.Data.Linq.Binary ret = new byte[0];
@@ -398,7 +398,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <summary>
         /// Konvertiert Bytearray in string
         /// </summary>
-        public static string ConvertToString(byte[] value)
+        public static string ConvertToString(this byte[] value)
         {
             UnicodeEncoding encoding = new UnicodeEncoding();
             return encoding.GetString(value);
@@ -590,7 +590,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <summary>
         /// Konvertiert Bytearray in SQL komforme binäres Array
         /// </summary>
-        public static string MakeSqlBinaryStream(byte[] stream)
+        public static string MakeSqlBinaryStream(this byte[] stream)
         {
             string ret = string.Empty;
 
@@ -750,7 +750,24 @@ namespace Pelnolia.VPSystem.VPManagement
             RES4 = 253,     // reserved
             RES5 = 254,     // reserved
 
-            GUID = 255
+            GUID = 255,
+
+            // Other names of the types above, as the callers name them.
+            UnKnown = UNKNOWN,
+            VPUInt = UINT32,
+            String = STRING,
+            VPString = STRING,
+            VT_WSTR = STRING,
+            Time = DATETIME,
+            RawData = BINARY,
+            ByteArray = BINARY,
+            DbBinary = BINARY,
+            BinaryLarge = BINARY,
+            Xml = XML,
+            XElement = XML,
+            XmlStream = XML,
+            Element = XML,
+            Guid = GUID
         }
     }
 }

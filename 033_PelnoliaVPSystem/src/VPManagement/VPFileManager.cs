@@ -20,15 +20,12 @@ using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPManagement.FileManagement;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;
-using Pelnolia.VPSystem.VPManagement.Versioning;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.Solution;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPTypes.Types;
 
 #endregion
 

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Pelnolia.VPSystem.VPAccessor.Broker;
-using Pelnolia.VPSystem.VPAccessor.Project;
-using Pelnolia.VPSystem.VPAccessor.Project.Redirector;
-using Pelnolia.VPSystem.VPBase.Extensions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
@@ -23,7 +19,7 @@ namespace Pelnolia.VPSystem.VPObjects
     /// <summary>
     /// Basisobjekt für Besitzer von Projektelementen
     /// </summary>
-    public abstract class VPItem : VPObject, IVPItemOwner, IVPGlobalEventCacheOwner, IVPMessages, IVPReportItem
+    public abstract class VPItem : VPObject, IVPItem, IVPItemOwner, IVPGlobalEventCacheOwner, IVPMessages, IVPReportItem
     {
         #region fields
         /// <summary>

@@ -2,6 +2,7 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
+using Enumeration = Pelnolia.VPSystem.VPTypes.Enumeration;
 using System;
 using System.ComponentModel;
 using System.Threading;
@@ -96,6 +97,14 @@ namespace Pelnolia.VPSystem.VPObjects
                 //if the thread is not a main ui thread, you'll get an cross thread exception.
                 //need to catch that here.
             }
+        }
+
+        /// <summary>
+        /// Reports a change of no particular kind (EVPStatusChangeType.Change).
+        /// </summary>
+        public void OnObjectChanged()
+        {
+            OnObjectChanged(Enumeration.EVPStatusChangeType.Change);
         }
 
         /// <summary>

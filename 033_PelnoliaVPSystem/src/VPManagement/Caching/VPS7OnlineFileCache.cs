@@ -4,8 +4,6 @@ using System.Linq;
 
 using SysDiag = System.Diagnostics;
 
-using Pelnolia.VPSystem.VPTypes.Exceptions;
-using Pelnolia.VPSystem.VPTypes.ProgressTracker;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.VPSystem.VPManagement.Caching

@@ -7,7 +7,6 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
     using Pelnolia.VPSystem.VPManagement.CommandManagement;
     using Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters;
     using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-    using Pelnolia.VPSystem.VPObjects.VPData.ComposeFunctions;
 
     /// <summary>
     /// Contract for one catalog pane: identity, item collections, filtering, search, selection and

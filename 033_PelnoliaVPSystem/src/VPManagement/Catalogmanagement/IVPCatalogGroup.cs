@@ -1,7 +1,6 @@
 namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 {
     using System.Collections.Generic;
-    using Pelnolia.VPSystem.VPObjects.VPData.ComposeFunctions;
 
     public interface IVPCatalogGroup
     {

@@ -5,8 +5,7 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
     using System.ComponentModel;
     using System.Collections.ObjectModel;
     using System.Windows;
-    using VPAccessorDataContext;
-    using Pelnolia.VPSystem.VPObjects.VPData.ComposeFunctions;
+    using static VPAccessorDataContext;
     using Pelnolia.VPSystem.VPObjects.VPActionObjects;
     using Pelnolia.VPSystem.VPObjects.VPData;
 

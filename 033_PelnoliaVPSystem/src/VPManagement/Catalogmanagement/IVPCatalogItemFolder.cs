@@ -1,8 +1,6 @@
 namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 {
     using System.Windows;
-    using Pelnolia.VPSystem.VPObjects.VPData.ComposeFunctions;
-    using Pelnolia.VPSystem.VPTypes.Collections;
 
     /// <summary>
     /// A catalog item that groups other items and can be expanded in the tree.

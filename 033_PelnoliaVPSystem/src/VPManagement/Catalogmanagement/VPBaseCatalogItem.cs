@@ -3,13 +3,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
-using Pelnolia.VPSystem.VPManagement.Datamanagement.Data;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
-using Pelnolia.VPSystem.VPTypes.BaseClasses;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
 

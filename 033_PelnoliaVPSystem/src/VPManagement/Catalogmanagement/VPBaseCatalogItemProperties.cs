@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pelnolia.VPSystem.VPManagement.Datamanagement.Data;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 
 namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement

@@ -1,6 +1,5 @@
 using System;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.VPNotifications;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
 
 namespace Pelnolia.VPSystem.VPManagement.CompilerManagement

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.VPNotifications;
 
 namespace Pelnolia.VPSystem.VPManagement.CompilerManagement
 {

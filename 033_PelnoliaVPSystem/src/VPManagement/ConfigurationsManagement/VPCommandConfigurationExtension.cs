@@ -3,8 +3,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.VPAttributes;
-using Pelnolia.VPSystem.VPObjects.VPNotifications;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Constants;

@@ -327,6 +327,27 @@ namespace Pelnolia.VPSystem.VPManagement.Language
         public IVPCommand MainCommand{
             get{ return Commands.FirstOrDefault(cmd => cmd.Identifier.IsMainCommand); }
         }
+
+        private IVPCommands _commands;
+
+        /// <summary>
+        /// One command per loaded language, named by its language key as ExecuteCommand expects.
+        /// </summary>
+        public IVPCommands Commands{
+            get{
+                if (_commands == null && Languages != null){
+                    var commands = new VPCommands();
+                    foreach (var language in Languages){
+                        var command = new VPCommand(this);
+                        command.Identifier.Name = language.Key.ToString(CultureInfo.InvariantCulture);
+                        command.Title.CaptionId = language.CaptionId;
+                        commands.Add(command);
+                    }
+                    _commands = commands;
+                }
+                return _commands ?? new VPCommands();
+            }
+        }
         #endregion
 
     }

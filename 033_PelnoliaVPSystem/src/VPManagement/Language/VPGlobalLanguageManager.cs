@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPObjects.Interfaces;
 
 namespace Pelnolia.VPSystem.VPManagement.Language
 {

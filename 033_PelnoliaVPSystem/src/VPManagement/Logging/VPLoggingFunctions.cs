@@ -37,13 +37,13 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
         /// <param name="sender">object, der hier gelogged wird</param>
         /// <param name="message">gelogged NachrichtObjekt</param>
         /// <param name="category">klasse für messagewindow</param>
-        public static void Write(object sender, object message, VPLogCategory category){
+        public static void Write(this object sender, object message, VPLogCategory logCategory){
             //wenn noch kein LogManager zur verfügung steht,wird nachricht über den globaen eventcache an inizialisation weitergeleitet, bis der LM da ist.
             if (VPBindingManager.Instance.LogManager != null)
             {
                 // message.ToString() throws on a null message, so callers must pass a non-null
                 // message.
-                VPBindingManager.Instance.LogManager.Write(sender, message.ToString(), category);
+                VPBindingManager.Instance.LogManager.Write(sender, message.ToString(), logCategory);
             }
             else
             {
@@ -53,7 +53,7 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
             }
 
             //schreibt nachricht ins EnvirementWindowLogbook
-            WriteToOutputWindow(sender, message, category);
+            WriteToOutputWindow(sender, message, logCategory);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
         /// </summary>
         /// <param name="sender">object, der hier gelogged wird</param>
         /// <param name="message">gelogged NachrichtObjekt</param>
-        public static void Debug(object sender, object message){
+        public static void Debug(this object sender, object message){
             if (VPBindingManager.Instance.LogManager != null)
             {
                 VPBindingManager.Instance.LogManager.Write(sender, message.ToString(), VPLogCategory.Debug);
@@ -87,7 +87,7 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
         /// </summary>
         /// <param name="sender">object, der hier gelogged wird</param>
         /// <param name="message">gelogged NachrichtObjekt</param>
-        public static void Error(object sender, object message){
+        public static void Error(this object sender, object message){
             if (VPBindingManager.Instance.LogManager != null)
             {
                 VPBindingManager.Instance.LogManager.Write(sender, message.ToString(), VPLogCategory.Error);
@@ -102,7 +102,7 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
         /// </summary>
         /// <param name="sender">object, der hier gelogged wird</param>
         /// <param name="ex">Exception</param>
-        public static void Error(object sender, Exception ex){
+        public static void Error(this object sender, Exception ex){
             if (VPBindingManager.Instance.LogManager != null)
             {
                 VPBindingManager.Instance.LogManager.Write(sender, ex.Message+ "\n" + ex.StackTrace, VPLogCategory.Error);
@@ -111,6 +111,14 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
             {
                 VPDynamicEventManager.Instance.InvokeHandler(VPBindingManager.Instance, ModuleEvents.WriteStaticDebugMessage, new object[] { ex.Message + "\n" + ex.StackTrace });
             }
+        }
+
+        /// <summary>
+        /// Ausgabe als Fehler im LogManager, ohne Absender
+        /// </summary>
+        /// <param name="message">gelogged NachrichtObjekt</param>
+        public static void Error(object message){
+            Error(null, message);
         }
 
         /// <summary>

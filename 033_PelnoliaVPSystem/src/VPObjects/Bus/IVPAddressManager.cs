@@ -1,13 +1,10 @@
 namespace Pelnolia.VPSystem.VPObjects.Bus
 {
-    using Pelnolia.VPSystem.VPObjects.Helper;
     using Pelnolia.VPSystem.VPObjects.VPComponents;
     using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
     using Pelnolia.VPSystem.VPObjects.VPElements;
-    using Pelnolia.VPSystem.VPObjects.VPElements.Helper;
     using Pelnolia.VPSystem.VPObjects.VPModuls;
     using Pelnolia.VPSystem.VPTypes.BaseTypes;
-    using Pelnolia.VPSystem.VPTypes.Utilities;
 
     /// <summary>
     /// Address manager interface

@@ -21,7 +21,7 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
     /// Bus I/O module holding input, output and diagnostic addresses, channel sizes and alarm
     /// settings, with copy, cut and delete commands.
     /// </summary>
-    public class VPBusComponent : VPComponent, IVPBusComponent
+    public class VPBusComponent : VPComponent, IVPBusComponent, IVPCommandExecuter
     {
         #region fields
 

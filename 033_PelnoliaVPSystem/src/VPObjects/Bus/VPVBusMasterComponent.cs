@@ -6,10 +6,8 @@ using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPObjects.VPRessources;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
-using Pelnolia.VPSystem.VPTypes.EventArguments;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.VPSystem.VPObjects.Bus

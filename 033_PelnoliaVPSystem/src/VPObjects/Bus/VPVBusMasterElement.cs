@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Pelnolia.VPSystem.VPObjects.VPAssemblyManagement;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
-using Pelnolia.VPSystem.VPObjects.VPManagement;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;

@@ -1,4 +1,3 @@
-using Pelnolia.VPSystem.VPObjects.VPBaseClasses;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Observer;

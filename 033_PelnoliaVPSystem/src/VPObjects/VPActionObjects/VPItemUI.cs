@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Pelnolia.VPSystem.VPBinding;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Extension;

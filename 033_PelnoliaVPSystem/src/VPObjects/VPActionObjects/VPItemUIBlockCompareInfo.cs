@@ -39,10 +39,10 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
       set
       {
         _message = value;
-        RaisePropertyChanged(p => p.Message);
+        this.RaisePropertyChanged(p => p.Message);
         // The property path runs through Owner.Owner.ItemTree, so that chain has to reach the tree
         // items for this notification to be aimed at them.
-        RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
+        this.RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
       }
     }
 
@@ -63,8 +63,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
       set
       {
         _description = value;
-        RaisePropertyChanged(p => p.Description);
-        RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
+        this.RaisePropertyChanged(p => p.Description);
+        this.RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
       }
     }
 
@@ -85,8 +85,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
       set
       {
         _isEqual = value;
-        RaisePropertyChanged(p => p.IsEqual);
-        RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
+        this.RaisePropertyChanged(p => p.IsEqual);
+        this.RaisePropertyChanged(p => p.Owner.Owner.ItemTree.TreeItems);
       }
     }
     #endregion

@@ -58,7 +58,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
             {
                 _message = value;
                 OnPropertyChanged(nameof(Message));
-                OnPropertyChanged(nameof(TreeItems));
+                OnPropertyChanged(nameof(IVPTreeItemExtension.TreeItems));
             }
         }
 
@@ -71,7 +71,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
                 // Message is recalculated from these builders, so bindings to it must refresh here
                 // as well.
                 OnPropertyChanged(nameof(Message));
-                OnPropertyChanged(nameof(TreeItems));
+                OnPropertyChanged(nameof(IVPTreeItemExtension.TreeItems));
             }
         }
 
@@ -82,7 +82,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
             {
                 _createLanguageIndependentCompilerErrorText = value;
                 OnPropertyChanged(nameof(Message));
-                OnPropertyChanged(nameof(TreeItems));
+                OnPropertyChanged(nameof(IVPTreeItemExtension.TreeItems));
             }
         }
 
@@ -109,7 +109,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
             {
                 _description = value;
                 OnPropertyChanged(nameof(Description));
-                OnPropertyChanged(nameof(TreeItems));
+                OnPropertyChanged(nameof(IVPTreeItemExtension.TreeItems));
             }
         }
 

@@ -7,10 +7,8 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPLabelPrinting;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPTypes.Core;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
-using Pelnolia.VPSystem.VPTypes.Enumeration.Visualization;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.VPSystem.VPObjects.VPComponents

@@ -6,13 +6,11 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
-using Pelnolia.VPSystem.VPObjects.VPComponents.Configuration;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPObjects.VPFieldbusConfigurations.TreeNodes;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 

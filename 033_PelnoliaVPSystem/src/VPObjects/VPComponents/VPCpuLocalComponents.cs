@@ -7,7 +7,6 @@ using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
-using Pelnolia.VPSystem.VPObjects.VPComponents.Configuration;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPData;

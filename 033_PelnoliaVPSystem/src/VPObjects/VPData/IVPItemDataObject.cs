@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
+using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.VPSystem.VPObjects.VPData

@@ -56,7 +56,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
                                 // hardware configuration, as parameter (0, 21, 2); ElementAt(0)
                                 // throws if Plcs is empty.
                                 if (device.Plcs.ElementAt(0) is VPComponentCpu cpu && cpu.S7HardwareConfigurationProject != null)
-                                    _ = cpu.S7HardwareConfigurationProject.ChangeParameter(0, 21, 2, value);
+                                    cpu.S7HardwareConfigurationProject.ChangeParameter(0, 21, 2, value);
                             }
                         }
                     }
@@ -168,7 +168,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
                     {
                         // Each loaded parameter is passed to SetData. Only VPSystemException makes
                         // Init return false; other exceptions propagate.
-                        _ = Owner.DataManager.LoadConfiguration(Owner.Accessor, null, link,
+                        Owner.DataManager.LoadConfiguration(Owner.Accessor, null, link,
                                 SetData);
                     }
                 }
@@ -407,7 +407,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
                 throw new ArgumentNullException("configurationName");
             // Blank names are rejected as well as null. Removal only marks the content DELETED; it
             // stays in Data until saved.
-            if (configurationName.IsNullOrWhitespace())
+            if (string.IsNullOrWhiteSpace(configurationName))
                 throw new ArgumentException("configurationName is empty!", "configurationName");
 
             if (Data.TryGetValue(configurationName, out VPItemDataContent content))

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.UserManagement;
 
 namespace Pelnolia.VPSystem.VPObjects.VPData
 {

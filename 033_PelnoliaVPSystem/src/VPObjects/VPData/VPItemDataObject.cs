@@ -6,7 +6,7 @@ using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
+using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPTypes;
@@ -51,6 +51,14 @@ namespace Pelnolia.VPSystem.VPObjects.VPData {
         /// Initialisert die Subdaten von ItemDataObject, wird beim Aufruf von Init(), Init(subObjectLevel) durchgeführt
         /// </summary>
         internal abstract void InitSubData(int subObjectLevel);
+
+        /// <summary>
+        /// Initialises the sub data over all levels: a negative level never counts down to 0.
+        /// </summary>
+        internal void InitSubData()
+        {
+            InitSubData(-1);
+        }
 
         /// <summary>
         /// Name des Projektierungsobjektes

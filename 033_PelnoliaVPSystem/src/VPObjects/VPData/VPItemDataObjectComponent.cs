@@ -6,13 +6,10 @@ using System.Linq;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-using Pelnolia.VPSystem.VPManagement.Attribute;
-using Pelnolia.VPSystem.VPTypes.Translator;
 
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPData.Values;
 
-using Pelnolia.VPSystem.VPTypes.Transfer;
 using Pelnolia.VPSystem.VPManagement.Extension;
 
 using Pelnolia.VPSystem.VPFunctions;

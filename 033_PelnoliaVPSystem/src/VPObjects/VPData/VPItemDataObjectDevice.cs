@@ -9,7 +9,6 @@ using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPManagement.Extension;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
-using Pelnolia.VPSystem.VPTypes.NotationSystem.Metadata;
 
 
 namespace Pelnolia.VPSystem.VPObjects.VPData

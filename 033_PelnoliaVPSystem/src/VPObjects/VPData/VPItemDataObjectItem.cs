@@ -10,6 +10,7 @@ using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes;
+using Enumeration = Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.VPSystem.VPObjects.VPData
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.UserManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPManagement.Extension;

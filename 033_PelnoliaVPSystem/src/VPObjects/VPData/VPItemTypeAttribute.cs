@@ -1,5 +1,4 @@
 using System;
-using Pelnolia.VPSystem.VPTypes.Transfer;
 
 using System.Security.Cryptography;
 using Pelnolia.VPSystem.VPTypes.Enumeration;

@@ -5,19 +5,14 @@ using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPObjects.VPDocument.Initiator;
 using Pelnolia.VPSystem.VPObjects.VPFolders;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using System;
 using System.Drawing;
 using System.Windows;
-using Pelnolia.VPSystem.VPObjects.VPDialog;
 using System.Linq;
-using Pelnolia.VPSystem.VPConvert;
-using Pelnolia.VPSystem.VPObjects.VPTreeItem;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPObjects.VPModuls.CPU;
 
 
 namespace Pelnolia.VPSystem.VPObjects.VPDocument

@@ -2,7 +2,7 @@ using System;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
+using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 

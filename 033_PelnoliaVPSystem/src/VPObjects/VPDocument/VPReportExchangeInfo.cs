@@ -182,7 +182,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
 
     MemoryStream IVPReportExchangeInfo.ReportContentStream { get; set; }
 
-    Pelnolia.VPSystem.VPTypes.Enumeration.EVPReportType IVPReportExchangeInfo.ReportContentType { get; set; }
+    EVPReportType IVPReportExchangeInfo.ReportContentType { get; set; }
 
     Dictionary<string, IVPReportConfigurationDataContent> IVPReportExchangeInfo.ReportConfigurationData
     {

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
-using Pelnolia.VPSystem.Security.Application;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;

@@ -1,23 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelnolia.VPSystem.VPConvert;
-using Pelnolia.VPSystem.VPConvert.DisplayFormats;
-using Pelnolia.VPSystem.VPLogging;
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
-using Pelnolia.VPSystem.VPObjects.VPUI;
+using static Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPData.Values;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
-using Pelnolia.VPSystem.VPObjects.VPModuls.CPU;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using SMC = Pelnolia.VPSystem.VPManagement.SystemManagement.SystemManager;
-using Pelnolia.VPSystem.VPObjects.VPOperandAddress;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
-using Pelnolia.VPSystem.VPResource;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using static Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
+using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using System;
 
 namespace Pelnolia.VPSystem.VPObjects.VPElements
@@ -76,7 +68,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
     /// <summary>
     /// Provides necessary methods for Pelnolia Campus slave elements.
     /// </summary>
-    public interface IVPElementCpEthernet : IVPDeviceEthernetInterface, IVPS7NetworkPropertiesHolder, IVPElementCp
+    public interface IVPElementCpEthernet : IVPDeviceEthernetInterface, IVPS7NetworkPropertiesHolder, IVPElementCp, IVPTreeItemExtension
     {
         /// <summary>
         /// These three flags are independent booleans. Any combination is allowed by the contract.

@@ -1,9 +1,6 @@
 using System;
-using Pelnolia.VPSystem.Events;
-using Pelnolia.VPSystem.Exceptions;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPObjects.Managements.LastCreateItemDescriptions;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
@@ -16,7 +13,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
-using Pelnolia.VPSystem.VPTypes.Bit;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Interfaces;

@@ -6,15 +6,10 @@ using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.HwSystem.Process;
-using Pelnolia.VPSystem.VPObjects.S7000.Component;
-using Pelnolia.VPSystem.VPObjects.VPCnfg;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPLabelPrinting;
-using Pelnolia.VPSystem.VPObjects.VPModuls.ProfinetController.Diagnostic;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPRes;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 
 namespace Pelnolia.VPSystem.VPObjects.VPElements

@@ -8,7 +8,6 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.HardwareManagement;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
@@ -18,7 +17,6 @@ using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPTypes.ParameterType;
 
 
 namespace Pelnolia.VPSystem.VPObjects.VPElements

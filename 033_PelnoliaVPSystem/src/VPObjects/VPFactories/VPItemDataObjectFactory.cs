@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
+using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPObjects.VPData;
 
 namespace Pelnolia.VPSystem.VPObjects.VPFactories

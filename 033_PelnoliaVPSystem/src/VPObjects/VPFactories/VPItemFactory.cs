@@ -3,7 +3,7 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPObjects.VPProjectManagement.VPProjectSolution;
+using static Pelnolia.VPSystem.VPObjects.VPProjectManagement.VPProjectSolution;
 
 namespace Pelnolia.VPSystem.VPObjects.VPFactories
 {

@@ -106,6 +106,19 @@ namespace Pelnolia.VPSystem.VPObjects.VPFolders
 
         #endregion
 
+        #region [IVPExchangeable]
+
+        /// <summary>
+        /// A folder holds no data of its own; it hands the exchange on to its sub items and stops
+        /// at the first one that fails.
+        /// </summary>
+        public bool Exchange()
+        {
+            return SubItems.OfType<IVPExchangeable>().All(item => item.Exchange());
+        }
+
+        #endregion
+
         #endregion
 
         #region [Factories]

@@ -9,7 +9,6 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 	using Pelnolia.VPSystem.VPObjects.VPModuls;
 	using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 	using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
-	using Pelnolia.VPSystem.VPTypes.Interfaces.Factories;
 
 	/// <summary>
 	/// Device for the CPU200 CPU Type.

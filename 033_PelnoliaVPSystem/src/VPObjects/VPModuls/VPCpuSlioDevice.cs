@@ -6,7 +6,6 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 
 	using Pelnolia.VPSystem.VPManagement.Consistency;
 	using Pelnolia.VPSystem.VPObjects.Bus;
-	using Pelnolia.VPSystem.VPObjects.Cloning;
 	using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 	using Pelnolia.VPSystem.VPObjects.VPComponents;
 	using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
@@ -16,10 +15,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 	using Pelnolia.VPSystem.VPObjects.VPModuls.FeatureSet;
 	using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 	using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
-	using Pelnolia.VPSystem.VPTypes.Enumeration.Statusbar;
 	using Pelnolia.VPSystem.VPTypes.Extension;
-	using Pelnolia.VPSystem.VPTypes.Helper;
-	using Pelnolia.VPSystem.VPTypes.Interfaces.Factories;
 
 	/// <summary>
 	/// Device for the CpuSlio

@@ -1,4 +1,5 @@
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.UserManagement;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using System;

@@ -4,6 +4,7 @@ using System.Linq;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.UserManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;

@@ -8,6 +8,7 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters
     public interface IVPCatalogFilterOption
     {
         ICollection<VPCatalogItemFilterOptionBase> CatalogItemFilterOptions { get; } 
+        bool CompareTo(IVPCatalogFilterOption filterOption);
     }
 
     public abstract class VPCatalogFilterOptionBase : IVPCatalogFilterOption

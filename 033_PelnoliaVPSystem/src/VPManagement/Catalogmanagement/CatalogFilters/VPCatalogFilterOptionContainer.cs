@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelnolia.VPSystem.VPObjects.VPLanguage.Base;
 
 namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters
 {

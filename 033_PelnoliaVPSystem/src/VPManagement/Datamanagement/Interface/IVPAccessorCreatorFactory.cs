@@ -1,6 +1,6 @@
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPException.VPSystemErrorCode;
+using static Pelnolia.VPSystem.VPException.VPSystemErrorCode;
 using System;
 using Pelnolia.VPSystem.VPException;
 

@@ -20,7 +20,7 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Interface
         /// GetResult&lt;T&gt;, then dispose it.
         /// </summary>
         IMultipleResults SelectComponentData(int dataContext, Guid? id, int? link, int? templateItemLink, int? baseLink, object tag = null);
-        List<IVPDataItem> SelectItem(Guid? id, int? owner_link, string name, string basetype, string type, string category, object tag = null);
+        List<IVPDataItem> SelectItem(Guid? id, int? owner_link = null, string name = null, string basetype = null, string type = null, string category = null, object tag = null);
         IMultipleResults SelectItemData(Guid? id, int? link, object tag = null);
         List<IVPDataElement> SelectElement(int? dataContext, Guid? id, int? owner_link, int? parent_link, string name, string basetype, string type, string category, string sort, Guid? data_template_id, int? base_link, object tag = null);
         IMultipleResults SelectElementData(int dataContext, Guid? id, int? link, int? templateItemLink, int? baseLink, object tag = null);

@@ -11,7 +11,6 @@ using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPData.Values;
-using Pelnolia.VPSystem.VPTypes.Abstract;
 using Pelnolia.VPSystem.VPTypes.Constants.Keys;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
@@ -120,7 +119,7 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize
             // and no byte order mark is added by this code.
             using (FileStream fs = File.Create(this.FileFullName))
             {
-                byte[] b = Constants.VPEncodings.UiEncoding.GetBytes(source);
+                byte[] b = VPTypes.Constants.VPEncodings.UiEncoding.GetBytes(source);
                 fs.Write(b, 0, b.Length);
             }
 

@@ -348,6 +348,34 @@ namespace Pelnolia.VPSystem.VPManagement.OutputManagement
 
         ManualRepairInvalidSymbolic,
 
+        None,
+
+        Open,
+
+        GoTo,
+
+        GotoObject,
+
+        Public,
+
+        ShowProperties,
+
+        CopyToClipBoard,
+
+        CompileCodeUnit,
+
+        OpenConsistencySource,
+
+        MultiLevelNavigation,
+
+        DeclareUpdatingSymbolUsageRequired,
+
+        ConsistencyResolveNameErrorCode,
+
+        ConsistencyUsageResolveError,
+
+        FixProblem_SymbolFix,
+
         /// <summary>
         /// User actions start at 0x100 (256) so they stay apart from the built-in block.
         /// UserAction2 through UserAction10 follow implicitly, giving 0x101 to 0x109.
@@ -663,7 +691,9 @@ namespace Pelnolia.VPSystem.VPManagement.SettingsManagement
     {
         CustomPrefix,
 
-        HungarianNotation
+        HungarianNotation,
+
+        RegularPrefix
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPObjects.VPWorkingObjects;
 
 
 namespace Pelnolia.VPSystem.VPObjects.VPComponents.CpuComponents

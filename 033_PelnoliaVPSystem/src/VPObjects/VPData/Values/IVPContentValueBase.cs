@@ -1,4 +1,4 @@
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
+using static Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 
 namespace Pelnolia.VPSystem.VPObjects.VPData.Values
 {

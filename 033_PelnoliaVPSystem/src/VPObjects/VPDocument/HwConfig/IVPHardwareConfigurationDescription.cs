@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Pelnolia.VPSystem.VPConvert.Text;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPData.Values;
 using Pelnolia.VPSystem.VPObjects.VPElements;
@@ -8,7 +7,6 @@ using Pelnolia.VPSystem.VPObjects.VPElements.HwConfig;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
-using Pelnolia.VPSystem.VPUtilities;
 
 
 // ReSharper disable once CheckNamespace

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pelnolia.VPSystem.Exceptions;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPData;

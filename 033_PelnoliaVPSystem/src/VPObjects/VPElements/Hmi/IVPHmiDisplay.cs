@@ -5,15 +5,9 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Image = System.Drawing.Image;
 using Size = System.Drawing.Size;
-using Pelnolia.VPSystem.Configuration;
-using Pelnolia.VPSystem.Events;
-using Pelnolia.VPSystem.Exceptions;
-using Pelnolia.VPSystem.ExceptionSystem.VPEvent;
-using Pelnolia.VPSystem.ExtensionMethods;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPObjects.Managements.LastCreateItemDescriptions;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
@@ -31,7 +25,6 @@ using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Observer;
 using ColorFactory = System.Drawing.Color;
-using VPCommonPath = Pelnolia.VPSystem.VPManagement.VPCommonPath;
 
 namespace Pelnolia.VPSystem.VPObjects.VPElements.Hmi
 {

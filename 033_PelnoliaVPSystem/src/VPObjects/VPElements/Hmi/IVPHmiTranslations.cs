@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Pelnolia.VPSystem.Exceptions;
-using Pelnolia.VPSystem.VPObjects.Managements.LastCreateItemDescriptions;
-using Pelnolia.VPSystem.VPObjects.VPActionObjects.VPLanguage;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPData;

@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using System.Security;
-using Pelnolia.VPSystem.Exceptions;
-using Pelnolia.VPSystem.ExceptionSystem.VPEvent;
 using Pelnolia.VPSystem.Security;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPTypes.Enumeration;

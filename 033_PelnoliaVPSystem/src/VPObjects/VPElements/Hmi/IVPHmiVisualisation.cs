@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Pelnolia.VPSystem.Events;
-using Pelnolia.VPSystem.Exceptions;
-using Pelnolia.VPSystem.ExceptionSystem.VPEvent;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
-using Pelnolia.VPSystem.VPObjects.Managements.LastCreateItemDescriptions;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPCollections;
 using Pelnolia.VPSystem.VPObjects.VPData;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using Pelnolia.VPSystem.Exceptions;
-using Pelnolia.VPSystem.Resources;
-using Pelnolia.VPSystem.VPObjects.Managements.LastCreateItemDescriptions;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Hmi.Base;
-using Pelnolia.VPSystem.ExtensionMethods;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;

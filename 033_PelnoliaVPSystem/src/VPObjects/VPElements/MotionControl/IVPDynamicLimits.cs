@@ -44,7 +44,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.MotionControl
         /// The physical axis type defaults to virtual when the caller passes none, so physical axes
         /// must pass their type explicitly.
         /// </summary>
-        void CalculateValues    (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.MC_AxisTypeVirtual);
+        void CalculateValues    (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.VirtualAxis);
         /// <summary>
         /// Works the other way from CalculateValues, deriving the raw values from the application
         /// and user-unit values.

@@ -77,7 +77,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.MotionControl
         /// <summary>
         /// Defaults to a virtual axis type when none is given.
         /// </summary>
-        void CalculateValues(EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.MC_AxisTypeVirtual);
+        void CalculateValues(EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.VirtualAxis);
         void WriteValues(object axisRef);
         void Load(XElement dataObject);
         void Save(XElement dataObject);

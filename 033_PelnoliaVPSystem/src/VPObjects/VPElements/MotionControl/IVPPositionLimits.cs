@@ -24,7 +24,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.MotionControl
         int         MaxPositionLo          { get; set; }
         IVPAxisConfiguration OwnerAxisConfiguration    { get; set; }
 
-        void CalculateValues                 (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.MC_AxisTypeVirtual);
+        void CalculateValues                 (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.VirtualAxis);
         /// <summary>
         /// Works the other way, from the user-unit positions to the raw positions.
         /// </summary>

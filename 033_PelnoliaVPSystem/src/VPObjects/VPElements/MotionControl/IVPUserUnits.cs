@@ -38,7 +38,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.MotionControl
         IVPAxisConfiguration OwnerAxisConfiguration    { get; set; }
 
         void LoadDefault        (IVPMcDeviceDefinition deviceDefinition);
-        void CalculateValues    (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.MC_AxisTypeVirtual);
+        void CalculateValues    (EVPMcAxisPhysicalType axisType = EVPMcAxisPhysicalType.VirtualAxis);
         void WriteValues        (object ownerAxisRef);
         void Load               (XElement dataObject);
         void Save               (XElement dataObject);

@@ -1,4 +1,3 @@
-using Pelnolia.VPSystem.Exceptions;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPData;

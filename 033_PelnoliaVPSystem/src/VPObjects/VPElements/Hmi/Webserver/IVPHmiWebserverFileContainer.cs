@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pelnolia.VPSystem.Exceptions;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPModuls;

@@ -1,0 +1,9 @@
+namespace Pelnolia.VPSystem.VPObjects.VPModuls
+{
+    /// <summary>
+    /// Marks a SLIO bus coupler device.
+    /// </summary>
+    public interface IVPCouplerSlioDevice : IVPDevice
+    {
+    }
+}

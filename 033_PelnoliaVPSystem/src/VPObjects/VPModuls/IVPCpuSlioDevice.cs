@@ -1,0 +1,9 @@
+namespace Pelnolia.VPSystem.VPObjects.VPModuls
+{
+    /// <summary>
+    /// Marks a CPU device of the SLIO family.
+    /// </summary>
+    public interface IVPCpuSlioDevice : IVPCpuDevice
+    {
+    }
+}

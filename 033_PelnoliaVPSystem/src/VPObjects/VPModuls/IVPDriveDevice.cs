@@ -1,0 +1,9 @@
+namespace Pelnolia.VPSystem.VPObjects.VPModuls
+{
+    /// <summary>
+    /// Marks a drive device.
+    /// </summary>
+    public interface IVPDriveDevice : IVPDevice
+    {
+    }
+}
