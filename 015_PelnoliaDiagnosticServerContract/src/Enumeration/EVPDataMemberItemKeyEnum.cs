@@ -130,6 +130,21 @@ namespace Pelnolia.Diagnostic.Server.Contract.Types.Enumeration
         [EnumMember] UserField7,
         [EnumMember] UserField8,
         [EnumMember] UserField9,
-        [EnumMember] UserField10
+        [EnumMember] UserField10,
+
+        [EnumMember] IpV4,
+        [EnumMember] JobExecStackTrace,
+        [EnumMember] ResponseText,
+        [EnumMember] TelegramJobType,
+        [EnumMember] TelegramType,
+
+        /// <summary>
+        /// Names the online controller uses for the preset entries. They carry the values of the
+        /// keys they stand for and no EnumMember, so the wire keeps the preset names.
+        /// </summary>
+        ClientId = DiagnosticClientId,
+        ClientName = DiagnosticClientName,
+        DataGuid = Source,
+        DataContext = MessageDetail
     }
 }

@@ -13,6 +13,11 @@ namespace Pelnolia.Diagnostic.Server.Contract.Types.Enumeration
         [EnumMember] Running,
         [EnumMember] Stopped,
         [EnumMember] Faulted,
-        [EnumMember] ShutDown
+        [EnumMember] ShutDown,
+        [EnumMember] Active,
+        [EnumMember] Unknown,
+        [EnumMember] Failure,
+        [EnumMember] Failure_Ping_SCL,
+        [EnumMember] Failure_No_TraceConnection
     }
 }

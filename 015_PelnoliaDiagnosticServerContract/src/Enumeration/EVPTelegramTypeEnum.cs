@@ -29,5 +29,11 @@ namespace Pelnolia.Diagnostic.Server.Contract.Types.Enumeration
         [EnumMember] CtrlRuntime,
         [EnumMember] CtrlTelegramRequest,
         [EnumMember] CtrlTelegramReceive,
+
+        /// <summary>
+        /// The online controller's log telegrams: another name for CtrlRuntime, without a value
+        /// or contract name of its own.
+        /// </summary>
+        RecievedLog = CtrlRuntime,
     }
 }
