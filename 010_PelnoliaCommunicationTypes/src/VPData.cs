@@ -1,5 +1,6 @@
 namespace Pelnolia.Communication.Types {
     using System.Xml.Serialization;
+    using Pelnolia.VPSystem.VPObjects;
 
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]

@@ -15,7 +15,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.BStack;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.BStackArray;
 
         /// <inheritdoc />
         public override IEnumerable<IVPBStackEntryAnswer> TryCast(object value)

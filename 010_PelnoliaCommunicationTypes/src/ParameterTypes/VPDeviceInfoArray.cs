@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Pelnolia.Communication.Core.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
+using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.Communication.Types.ParameterTypes
 {
@@ -13,7 +14,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.DeviceInfos;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.DeviceInfoArray;
 
         /// <summary>
         /// The cast keeps the caller's sequence instead of copying it, so later changes to it show

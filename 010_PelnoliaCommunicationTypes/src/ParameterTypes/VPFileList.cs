@@ -14,7 +14,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.Files;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.FileList;
 
         /// <inheritdoc />
         public override IEnumerable<IVPFile> TryCast(object value)

@@ -14,7 +14,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.NetworkAdapter;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.NetworkDeviceArray;
 
         /// <inheritdoc />
         public override IEnumerable<IVPNetworkAdapter> TryCast(object value)

@@ -29,7 +29,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         /// <summary>
         /// Ermittelt/Legt ein Artverzeichnis eines Wertes fest
         /// </summary>
-        public virtual EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.ByteValue;
+        public virtual EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.SystemType;
 
         /// <summary>
         /// Throws NullReferenceException while no value has been set, because Value starts out as

@@ -25,7 +25,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
             /// <summary>
             /// Erstellt die Factory zur Ausführungszeit
             /// </summary>
-            public virtual IVPParam Create(TypeCode type, EVPValueBaseSubTypes subType = EVPValueBaseSubTypes.ByteValue)
+            public virtual IVPParam Create(TypeCode type, EVPValueBaseSubTypes subType = EVPValueBaseSubTypes.SystemType)
             {
                 // For TypeCode.Object the subType chooses the wrapper; for every other type the
                 // subType is ignored.
@@ -36,17 +36,17 @@ namespace Pelnolia.Communication.Types.ParameterTypes
                         {
                             // Each sub type maps to exactly one wrapper whose ValueSubTypeCode
                             // matches it; when adding a new one, both places must be kept in step.
-                            case EVPValueBaseSubTypes.ValueListeValue:
+                            case EVPValueBaseSubTypes.ValueArray:
                                 return new VPValueList();
                             case EVPValueBaseSubTypes.ByteArray:
                                 return new VPByteArray();
-                            case EVPValueBaseSubTypes.UshortArray:
+                            case EVPValueBaseSubTypes.UShortArray:
                                 return new VPUshortArray();
-                            case EVPValueBaseSubTypes.Files:
+                            case EVPValueBaseSubTypes.FileList:
                                 return new VPFileList();
-                            case EVPValueBaseSubTypes.DeviceInfos:
+                            case EVPValueBaseSubTypes.DeviceInfoArray:
                                 return new VPDeviceInfoArray();
-                            case EVPValueBaseSubTypes.NetworkAdapter:
+                            case EVPValueBaseSubTypes.NetworkDeviceArray:
                                 return new VPNetworkDeviceArray();
                             case EVPValueBaseSubTypes.RequestInfo:
                                 return new VPRequestInfo();
@@ -54,7 +54,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
                                 return new VPStatusCallingInfo();
                             case EVPValueBaseSubTypes.MemoryData:
                                 return new VPMemoryData();
-                            case EVPValueBaseSubTypes.BStack:
+                            case EVPValueBaseSubTypes.BStackArray:
                                 return new VPBStackArray();
                             case EVPValueBaseSubTypes.DiagnosticBuffer:
                                 return new VPDiagnosticBufferAnswer();
@@ -106,7 +106,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         /// </summary>
         public IVPParam CreateParam(TypeCode type, object initialValue = null)
         {
-            // Only the default sub type ByteValue is passed, so TypeCode.Object always falls
+            // Only the default sub type SystemType is passed, so TypeCode.Object always falls
             // through to the VPByte fallback in this overload.
             var instance = _creator.Create(type);
             if (instance != null)

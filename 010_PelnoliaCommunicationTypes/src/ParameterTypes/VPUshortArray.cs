@@ -13,7 +13,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.UshortArray;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.UShortArray;
 
         /// <inheritdoc />
         public override UInt16[] TryCast(object value)

@@ -14,7 +14,7 @@ namespace Pelnolia.Communication.Types.ParameterTypes
         public override TypeCode ValueTypeCode => TypeCode.Object;
 
         /// <inheritdoc />
-        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.ValueListeValue;
+        public override EVPValueBaseSubTypes ValueSubTypeCode => EVPValueBaseSubTypes.ValueArray;
 
         /// <inheritdoc />
         public override IEnumerable<IVPValue> TryCast(object value)

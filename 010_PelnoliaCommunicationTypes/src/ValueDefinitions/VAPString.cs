@@ -4,7 +4,6 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
 
     using System;
 
-    using Pelnolia.Communication.Core.Configuration;
     using Pelnolia.Communication.Core.Interfaces;
     using Pelnolia.VPSystem.VPTypes.Constants;
     using Pelnolia.VPSystem.VPTypes.Enumeration;

@@ -5,7 +5,7 @@ namespace Pelnolia.VPSystem.VPTypes.Interfaces
     /// <summary>
     /// Internal; addresses and mask are plain strings, not IPAddress.
     /// </summary>
-    internal interface IVPDeviceInfo
+    public interface IVPDeviceInfo
     {
         string Type { get; set; }
         string Description { get; set; }
