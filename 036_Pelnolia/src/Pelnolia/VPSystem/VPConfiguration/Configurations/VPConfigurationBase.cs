@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml.Linq;
 using EmbeddedResources;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
@@ -122,6 +123,14 @@ namespace Pelnolia.VPSystem.VPConfiguration.Configurations
             // Only checks that the file exists. It does not check that the file can be read or
             // parsed.
             return File.Exists(configFilePath);
+        }
+
+        /// <summary>
+        /// Loads the encrypted configuration file through the encrypted configuration loader.
+        /// </summary>
+        protected XDocument LoadConfigurationFac(object sender, string configFilePath, string key)
+        {
+            return EncryptedConfigLoader.VPDecryptLoadXDocument(sender, configFilePath, key);
         }
 
         #endregion
