@@ -41,6 +41,12 @@ namespace EcEniEngine
         }
 
 
+        public virtual EVPPelnoliaProductType GetProductName()
+        {
+            // The default file IO serves the stand-alone program (see LogFileName).
+            return EVPPelnoliaProductType.EtherCATManager;
+        }
+
         public virtual Stream GetReadEsiCacheStream()
         {
             return OpenFile(EsiCacheFilename, FileMode.Open, FileAccess.Read, FileShare.Read);

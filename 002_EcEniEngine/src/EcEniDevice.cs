@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcEniEngine
 {
@@ -782,7 +783,7 @@ namespace EcEniEngine
                     if (foundObject.Objects.IndexOf(processVariable) != 0)
                     {
                         string newName = GenerateVariableName(newProcessVariableNames, processVariable);
-                        processVariable.Parent.WriteName(processVariable, newName);
+                        processVariable.Parent.WriteName(processVariable, newName, false);
                         newProcessVariableNames.Add(newName);
                     }
                 }
@@ -1695,7 +1696,7 @@ namespace EcEniEngine
 
             // If the Hot Connect group cannot be removed, this returns false after the group
             // settings have already been reset.
-            if (!group.HeadSlave.RemoveHcGroup())
+            if (!group.HeadSlave.RemoveHcGroup(false))
             {
                 return false;
             }

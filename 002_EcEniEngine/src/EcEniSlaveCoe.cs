@@ -5,9 +5,9 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Collections.ObjectModel;
 using System.Xml;
-using EcHelper;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcEniEngine
 {

@@ -1,6 +1,5 @@
-using EcEniEngine.Helper;
-using EcEniEngine.Interface;
 using EcResources;
+using Logger = EcResources.Logger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EcEniEngine.Interface;
-using EcEniEngine.Helper;
 
 namespace EcEniEngine
 {

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 using EcResources;
+using Logger = EcResources.Logger;
 
 using System.Xml.Serialization;
 

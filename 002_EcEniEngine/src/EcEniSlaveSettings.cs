@@ -1,5 +1,6 @@
 using System.Linq;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcEniEngine
 {

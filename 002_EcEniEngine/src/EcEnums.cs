@@ -67,7 +67,13 @@ namespace EcEniEngine
   {
     None = 0,
     EtherCATManager = 1,
-    Speed7Studio = 2
+    Speed7Studio = 2,
+    /// <summary>
+    /// Names used by the data IO of the framework plug-in for the same products.
+    /// </summary>
+    NotDefined = None,
+    Ecm = EtherCATManager,
+    S7Framework = Speed7Studio
   }
   #endregion
   #region EEoeFrameType
@@ -121,7 +127,11 @@ namespace EcEniEngine
   public enum EcMboxStateModeType
   {
     EMboxState = 0,
-    EPolling = 1
+    EPolling = 1,
+    /// <summary>
+    /// The mailbox state is read cyclically (same as EMboxState).
+    /// </summary>
+    ECyclic = EMboxState
   }
   #endregion
   #region EcFmmuType
@@ -547,7 +557,15 @@ namespace EcEniEngine
     EArrayOfInteger16 = 41,
     EArrayOfInteger8 = 42,
     EArrayOfInteger32 = 43,
-    EArrayOfUnsigned32 = 44
+    EArrayOfUnsigned32 = 44,
+    /// <summary>
+    /// Data of the entry is kept as raw bytes only.
+    /// </summary>
+    RawDataType = 45,
+    /// <summary>
+    /// The type is an enum type of the dictionary; its constants are read separately.
+    /// </summary>
+    EnumDataType = 46
   }
   #endregion
   #region EcEniSoeOdDataType

@@ -8,7 +8,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using EcEniEngine.Logger;
 using EcResources.Logger;
 
 namespace EcEniEngine

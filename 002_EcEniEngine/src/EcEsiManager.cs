@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.XPath;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcEniEngine
 {

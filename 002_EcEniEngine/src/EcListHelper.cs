@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcEniEngine
 {

@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Infragistics.Collections;
 using Infragistics.Controls.Grids;
 using Infragistics.Controls.Grids.Primitives;
 using Pelnolia.Controls.Extensions;
@@ -84,6 +83,25 @@ namespace Pelnolia.Controls
         /// </summary>
         public static readonly RoutedEvent ColumnMovedEvent = EventManager.RegisterRoutedEvent(
             nameof(ColumnDropped), RoutingStrategy.Bubble, typeof(Column), typeof(CVPGrid));
+
+        // The routed events above carry their data as the Source of the RoutedEventArgs.
+        public event RoutedEventHandler InitializeRow { add => AddHandler(InitializeRowEvent, value); remove => RemoveHandler(InitializeRowEvent, value); }
+        public event RoutedEventHandler RowDeleting { add => AddHandler(RowDeletingEvent, value); remove => RemoveHandler(RowDeletingEvent, value); }
+        public event RoutedEventHandler RowDeleted { add => AddHandler(RowDeletedEvent, value); remove => RemoveHandler(RowDeletedEvent, value); }
+        public event RoutedEventHandler RowAdding { add => AddHandler(RowAddingEvent, value); remove => RemoveHandler(RowAddingEvent, value); }
+        public event RoutedEventHandler RowAdded { add => AddHandler(RowAddedEvent, value); remove => RemoveHandler(RowAddedEvent, value); }
+        public event RoutedEventHandler RowSelect { add => AddHandler(RowSelectEvent, value); remove => RemoveHandler(RowSelectEvent, value); }
+        public event RoutedEventHandler RowExpansionChanged { add => AddHandler(RowExpansionChangedEvent, value); remove => RemoveHandler(RowExpansionChangedEvent, value); }
+        public event RoutedEventHandler CellChanged { add => AddHandler(CellChangedEvent, value); remove => RemoveHandler(CellChangedEvent, value); }
+        public event RoutedEventHandler CellDoubleClicked { add => AddHandler(CellDoubleClickedEvent, value); remove => RemoveHandler(CellDoubleClickedEvent, value); }
+        public event RoutedEventHandler ColumnLayoutAssigned { add => AddHandler(ColumnLayoutAssignedEvent, value); remove => RemoveHandler(ColumnLayoutAssignedEvent, value); }
+        public event RoutedEventHandler ColumnsResized { add => AddHandler(ColumnsResizedEvent, value); remove => RemoveHandler(ColumnsResizedEvent, value); }
+        public event RoutedEventHandler ColumnVisibleChanged { add => AddHandler(ColumnVisibleChangedEvent, value); remove => RemoveHandler(ColumnVisibleChangedEvent, value); }
+        public event RoutedEventHandler RowStartEditMode { add => AddHandler(RowStartEditModeEvent, value); remove => RemoveHandler(RowStartEditModeEvent, value); }
+        public event RoutedEventHandler ColumnSorted { add => AddHandler(ColumnSortedEvent, value); remove => RemoveHandler(ColumnSortedEvent, value); }
+        public event RoutedEventHandler RowExitEditMode { add => AddHandler(RowExitEditModeEvent, value); remove => RemoveHandler(RowExitEditModeEvent, value); }
+        public event RoutedEventHandler RowExitingEditMode { add => AddHandler(RowExitingEditModeEvent, value); remove => RemoveHandler(RowExitingEditModeEvent, value); }
+        public event RoutedEventHandler ColumnDropped { add => AddHandler(ColumnMovedEvent, value); remove => RemoveHandler(ColumnMovedEvent, value); }
 
         /// <summary>
         /// Routes action parameters from the view to GridActionCommandBinding. Each parameter is

@@ -213,7 +213,7 @@ namespace Pelnolia.Controls
                 {
                     BorderBrush = new SolidColorBrush(Colors.Transparent);
 
-                    VScrollBar = GetVerticalScrollbar(view);
+                    VScrollBar = GetVerticalScrollbar(view.VisualElement);
                     // Applies the sizing rules to text that was set before the control loaded.
                     if (Document?.CurrentSnapshot != null)
                     {
@@ -244,7 +244,7 @@ namespace Pelnolia.Controls
         {
             // The scroll bar is looked up again because the template may have been replaced since
             // loading.
-            VScrollBar = GetVerticalScrollbar(view);
+            VScrollBar = GetVerticalScrollbar(view.VisualElement);
 
             if (VScrollBar != null)
             {

@@ -190,6 +190,15 @@ namespace Pelnolia.Controls
             SetVisibility(commandGrp);
         }
 
+        /// <summary>
+        /// A change of a group shown in this tray may change its visibility, so the toolbar of the
+        /// group is shown or collapsed again.
+        /// </summary>
+        private void OnCommandGrpPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            SetVisibility(sender as IVPCommandGroup);
+        }
+
         private bool ExistsToolbar(IVPCommandGroup commandGrp)
         {
             // Compares by reference, unlike SetVisibility, which uses Equals.

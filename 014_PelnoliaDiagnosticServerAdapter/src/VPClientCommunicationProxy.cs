@@ -12,7 +12,7 @@ namespace Pelnolia.Diagnostic.Server.Adapter {
     /// instead of throwing, and incoming callbacks are forwarded unchanged.
     /// </summary>
     public class VPClientCommunicationProxy :
-        IVPClientCommunicationProxy {
+        IVPClientCommunicationProxy, IVPClientCommunicationCallbackProxy {
         /// <summary>
         /// VPDiagnosticClientAdapter created in code
         /// </summary>

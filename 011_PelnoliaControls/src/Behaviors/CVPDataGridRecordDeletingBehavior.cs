@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
-using Infragistics.Windows.DataPresenter.Events;
 
 namespace Pelnolia.Controls.Behaviors
 {
@@ -50,6 +49,22 @@ namespace Pelnolia.Controls.Behaviors
             if (args.NewValue != null)
             {
                 @event.AddHandler(PrivateRecordsDeletingEvent, new RoutedEventHandler(EventHandler));
+            }
+        }
+
+        /// <summary>
+        /// Runs the command set on the sender with the routed event args, when it can execute.
+        /// </summary>
+        public static void EventHandler(object sender, RoutedEventArgs e)
+        {
+            if (!(sender is DependencyObject dependencyObject) || !(dependencyObject.GetValue(_property) is ICommand command))
+            {
+                return;
+            }
+
+            if (command.CanExecute(e))
+            {
+                command.Execute(e);
             }
         }
     }

@@ -2,7 +2,6 @@ namespace Pelnolia.Controls.Behaviors
 {
     using System.Windows;
     using System.Windows.Input;
-    using Pelnolia.Controls.CustomCtrl;
 
     /// <summary>
     /// Attached property that forwards the grid's row-start-edit routed event to a command, so the

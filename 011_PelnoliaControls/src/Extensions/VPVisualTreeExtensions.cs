@@ -65,6 +65,22 @@ namespace Pelnolia.Controls.Extensions
         /// Checks the element itself first, ignoring case. It climbs the logical parent and returns
         /// null once that parent is not a FrameworkElement.
         /// </summary>
+        /// <summary>
+        /// The element itself when it is a T, else its nearest ancestor that is one. Unlike
+        /// FindParent, it starts at the element and also climbs from content elements such as a
+        /// Run inside a TextBlock, through their logical parent.
+        /// </summary>
+        public static T FindAncestor<T>(this DependencyObject element) where T : DependencyObject
+        {
+            while (element != null && !(element is T))
+            {
+                element = element is Visual || element is System.Windows.Media.Media3D.Visual3D
+                    ? VisualTreeHelper.GetParent(element)
+                    : LogicalTreeHelper.GetParent(element);
+            }
+            return (T)element;
+        }
+
         public static FrameworkElement FindParentByName(this FrameworkElement child, string name)
         {
             if (child == null)

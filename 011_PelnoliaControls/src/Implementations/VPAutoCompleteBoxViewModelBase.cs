@@ -303,6 +303,25 @@ namespace Pelnolia.Controls.Implementations
 
         protected bool DisposedValue;
 
+        /// <summary>
+        /// Releases the items, the view and the event subscribers once; later calls do nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (DisposedValue)
+                return;
+
+            if (disposing)
+            {
+                FilterListChanged = null;
+                SelectionChanged = null;
+                InternalItems = null;
+                FilteredCollection = null;
+            }
+
+            DisposedValue = true;
+        }
+
         private bool _isEmptyItemAllowed;
 
         private bool _isInputError;

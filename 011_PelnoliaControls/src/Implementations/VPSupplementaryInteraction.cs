@@ -9,7 +9,7 @@ namespace Pelnolia.Controls.Implementations
     {
     }
 
-    public class VPTriggers : List<TriggerBase>
+    public class VPTriggers : List<System.Windows.Interactivity.TriggerBase>
     {
     }
 

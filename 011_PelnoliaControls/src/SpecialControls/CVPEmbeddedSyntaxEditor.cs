@@ -3,10 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
-using ActiproSoftware.Text.Bookmarks.Implementation;
-using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Languages;
 using Pelnolia.VPSystem;
-using Pelnolia.Controls.STEditor;
 using System.Collections.Concurrent;
 
 namespace Pelnolia.Controls.SpecialControls

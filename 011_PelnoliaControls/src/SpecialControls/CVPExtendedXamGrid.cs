@@ -11,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Infragistics.Controls.Grids;
 using Infragistics.Controls.Grids.Primitives;
+using Pelnolia.Controls.Extensions;
 using Pelnolia.Controls.Implementations;
 using Pelnolia.Controls.Implementations.DragDrop;
 using Pelnolia.VPSystem.VPManagement.DragDropManagement;

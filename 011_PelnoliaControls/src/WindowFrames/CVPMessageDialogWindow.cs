@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using Pelnolia.Controls.Implementations;
-using Pelnolia.Controls.WindowFrames.Windows;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;

@@ -12,8 +12,8 @@ namespace Pelnolia.Controls.WindowFrames
     /// </summary>
     public class CVPUserRequestDialogWin8Window : CVPMessageDialogWindowBase
     {
-        public static readonly DependencyProperty DialogResultCommandProperty = DependencyProperty.Register("DialogResultCommand", typeof(VPDelegateCommand<EVPDialogButtonTypes>), typeof(CVPErrorDialogWin8Window), new UIPropertyMetadata(null));
-        public static readonly DependencyProperty DialogResultProperty = DependencyProperty.Register("DialogResult", typeof(EVPDialogButtonTypes), typeof(CVPErrorDialogWin8Window), new UIPropertyMetadata(default(EVPDialogButtonTypes)));
+        public static readonly DependencyProperty DialogResultCommandProperty = DependencyProperty.Register("DialogResultCommand", typeof(VPDelegateCommand<EVPDialogButtonTypes>), typeof(CVPUserRequestDialogWin8Window), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty DialogResultProperty = DependencyProperty.Register("DialogResult", typeof(EVPDialogButtonTypes), typeof(CVPUserRequestDialogWin8Window), new UIPropertyMetadata(default(EVPDialogButtonTypes)));
 
 
         public VPDelegateCommand<EVPDialogButtonTypes> DialogResultCommand

@@ -2,7 +2,7 @@ namespace Pelnolia.Diagnostic.Server.Adapter.Enumeration
 {
     public enum EVPClientProxyType
     {
-        Communication,    // for communication diagnostic
+        CommunicationServer,    // for communication diagnostic
         /// <summary>
         /// Has no proxy; the factory returns null for it.
         /// </summary>

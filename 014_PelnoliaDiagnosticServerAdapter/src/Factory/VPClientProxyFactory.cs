@@ -25,7 +25,7 @@ namespace Pelnolia.Diagnostic.Server.Adapter.Factory
         {
             switch (type)
             {
-                case EVPClientProxyType.Communication:
+                case EVPClientProxyType.CommunicationServer:
                     return new VPClientCommunicationProxy();
                 case EVPClientProxyType.MoreToBeDefine:
                     // This type has no implementation, so callers must handle a null result.

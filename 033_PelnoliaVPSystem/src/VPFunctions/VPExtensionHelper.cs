@@ -23,7 +23,7 @@ namespace Pelnolia.VPSystem.VPFunctions
       }
       return null;
     }
-    public static void SetPropertyValue(object instance, string propertyName, object value)
+    public static void SetPropertyValue(this object instance, string propertyName, object value)
     {
       // Non-public properties are included, so private setters can be written too. Without a
       // writable property nothing happens.
@@ -37,7 +37,7 @@ namespace Pelnolia.VPSystem.VPFunctions
     /// Returns default unless a public property exists whose type is exactly TRetVal; derived or
     /// convertible types do not match.
     /// </summary>
-    public static TRetVal GetPropertyValue<TRetVal>(object instance, string propertyName)
+    public static TRetVal GetPropertyValue<TRetVal>(this object instance, string propertyName)
     {
       var property = instance?.GetType().GetProperty(propertyName);
       if (property != null && property.CanRead && property.PropertyType == typeof(TRetVal))

@@ -120,7 +120,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <param name="connectorId">Guid of the connector, can be empty </param>
         /// <param name="binding"></param>
         /// <returns>IVPDataAccessor.</returns>
-        IVPDataAccessor GetAccessor(Guid connectorId, VPAccessorDataContext.EVPBindingType binding);
+        IVPDataAccessor GetAccessor(Guid connectorId, VPAccessorDataContext.EVPBindingType binding = VPAccessorDataContext.EVPBindingType.Default);
 
         /// <summary>
         /// Name of the default application document.

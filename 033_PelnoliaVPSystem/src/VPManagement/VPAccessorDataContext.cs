@@ -44,7 +44,11 @@ namespace Pelnolia.VPSystem.VPManagement
             Lockmanagement,
             Versionmanagement,
             XmlStorage,
-            UserDefine
+            UserDefine,
+            Default,
+            OneTime,
+            BindByIdentity,
+            Xml = XmlStorage
         }
 
         public enum EVPDataSourceBaseContext : uint
@@ -67,6 +71,8 @@ namespace Pelnolia.VPSystem.VPManagement
             DeviceTemplate = 0x00100000U,
             ComponentTemplate = 0x00200000U,
             ElementTemplate = 0x00300000U,
+            // Devices are read in the Modul context.
+            Device = Modul,
         }
 
         public enum EVPDataSourceSubContext : uint

@@ -13,23 +13,19 @@ using Pelnolia.Controls.Language;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPManagement.DragDropManagement;
-using Pelnolia.VPSystem.VPManagement.EditManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize;
 using Clipboard = System.Windows.Clipboard;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPManagement.Interface;
-using Infragistics.Collections;
 using Infragistics.Controls.Grids;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
+using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
-using Pelnolia.VPSystem.VPManagement.VPAccessorDataContext.VPXmlAccessor;
 using System.Collections.Generic;
 using Pelnolia.Controls.Properties;
 using System.IO.Compression;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.Icons.Language;
 
 
 namespace Pelnolia.Controls.Implementations.ClipboardImpl

@@ -149,6 +149,60 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
         /// <summary>                   (ID -11000) </summary>
         HiddenCommandProjectTreeNodeRename = -11000,
         #endregion
+
+        #region Names the command executers use for the commands above
+        NewProject = New,
+        OpenProject = Open,
+        SaveProject = Save,
+        SaveAsProject = SaveAs,
+        MultiProjectExport = MultiExportProject,
+        ConsistencyCheckRepair = ConsistencyCheck,
+        ShowProjectSolution = ProjectSolution,
+        ShowMainCatalog = MainCatalog,
+        ShowSearchInBlock = SearchAndReplace,
+        ShowHmiTypedRepresentation = HmiTypedRepresentation,
+        GsdFileInstall = InstallNewGsdFile,
+        EtherCATDeviceFileInstall = InstallNewEsiFile,
+        ThemeActivateCommand = ThemeItem,
+        WindowLoadDefaultView = LoadStandardLayout,
+        WindowToggleTollwindows = SwitchAllToolWindows,
+        WindowCloseAll = CloseAllDocuments,
+        HelpMenu = Help,
+        MainAboutVpadm = About,
+        ApplicationSettings = Settings,
+        EditEthernetDevices = ShowEditEhernetDevices,
+        ReportingPrint1 = PrintReport,
+        ReportingCreate1 = CreateReport,
+        ReportingPreview = PreviewReport,
+        ReportingPrint2 = PrintSingleReport,
+        Pelnolia3LoadErrorDialog = HiddenCommandShowError,
+        Pelnolia3LoadUserRequestDialog = HiddenCommandShowUserRequest,
+        Pelnolia3LoadRequestDialog = HiddenCommandShowUserDefined,
+        Pelnolia3LoadUserAccountDialog = HiddenCommandShowLoginDialog,
+        #endregion
+
+        #region Further basic commands of the command executers (ID range: -1029 to -1049)
+        CreateProject = -1029,
+        ExportProject = -1030,
+        GsdmlFileInstall = -1031,
+        VpwzFileInstall = -1032,
+        AddLanguageDependentObject = -1033,
+        RenameLanguageDependentObject = -1034,
+        DeleteLanguageDependentObject = -1035,
+        // The executers also handle the id just below, which no command carries any more.
+        GlobalLanguageLibrariesInstall = -1040,
+        #endregion
+
+        #region Caption and key gesture text ids of the command executers
+        CaptionHelpMenu = 100000100,
+        CaptionWindowMenu = 100000101,
+        CaptionWindowsLayoutNormal = 100000102,
+        CaptionWindowsToolwindowSwitch = 100000103,
+        CaptionWindowsHideAll = 100000104,
+        CaptionMenuPrintExecute = 100000105,
+        CaptionMenuReportingVersionCreate = 100000106,
+        KeyGestureF1 = 100000107,
+        #endregion
     }
 
     /// <summary>
@@ -175,6 +229,14 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
         REPORTING = 8,
         /// <summary>                    (ID: 15) </summary>
         MNEMONIC = 15,
+        File = FILE,
+        View = VIEW,
+        LanguageCommands = LANGUAGE,
+        WindowMenu = WINDOW,
+        HelpMenu = HELP,
+        ThemeCommands = THEME,
+        ExtraViewCommands = EXTRA,
+        ReportingMenu = REPORTING,
         #endregion
 
         #region Sub Command Groups (ID range: 100 to 199)          
@@ -198,6 +260,7 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
 
         /// <summary>                    (ID: 109) </summary>
         RECENT_PROJECTS = 109,
+        SimulationCommands = SIMULATION,
         #endregion
 
         #region Fictive Command Groups (ID range: above 200)   

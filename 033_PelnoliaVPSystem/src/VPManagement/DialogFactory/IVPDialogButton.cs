@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Media;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
@@ -9,7 +10,7 @@ namespace Pelnolia.VPSystem.VPManagement.DialogFactory
 	///   <para>Button of a dialog window.
 	/// </para>
 	/// </summary>
-	public interface IVPDialogButton : IDisposable
+	public interface IVPDialogButton : IDisposable, IInputElement
 	{
         #region Concrete Methods
 

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace EcEniEngine
+{
+    /// <summary>
+    /// Data types of an object dictionary by name.
+    /// </summary>
+    public class EcInfoOdDataTypeMap : Dictionary<string, EcInfoOdDataType>
+    {
+    }
+}
