@@ -313,6 +313,10 @@ namespace Pelnolia.S7System.S7Code.Graphical {
         STATUSBITS_OPEN_ERGEBNISBIT_KLEINER,
         
         STATUSBITS_OPEN_ERGEBNISBIT_UNGLEICH,
+
+        StartSine,
+
+        CompareSine,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.7.3081.0")]

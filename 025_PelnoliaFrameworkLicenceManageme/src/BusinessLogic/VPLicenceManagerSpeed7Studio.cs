@@ -13,7 +13,6 @@ using Pelnolia.VPSystem.Security;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement.Toggle;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPManagement.MessageManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.Framework.LicenceManagement.BusinessLogic
@@ -200,19 +199,19 @@ namespace Pelnolia.Framework.LicenceManagement.BusinessLogic
         public EVPLicenseType GetLicenseType()
         {
             if(VPBindingManager.Instance.StartupArgumentManager == null)
-                return EVPLicenseType.Unknown;
+                return EVPLicenseType.Invalid;
             // When the app is started in toolmode it is considered to use a full version with all available features
             if (VPBindingManager.Instance.StartupArgumentManager.IsToolMode)
-                return EVPLicenseType.Full;
+                return EVPLicenseType.Professional;
 
             var licenseKey = VPCryptoExtension.ConvertToUnsecureString(GetLicenseKey());
             var keyParts = licenseKey.Split('-');
             if (keyParts.Length != 7)
-                return EVPLicenseType.Unknown;
+                return EVPLicenseType.Invalid;
 
             var keyRessourceNo = keyParts[keyParts.Length - 2];
             int licenceType;
-            return !int.TryParse(keyRessourceNo, out licenceType) ? EVPLicenseType.Unknown : (EVPLicenseType)licenceType;
+            return !int.TryParse(keyRessourceNo, out licenceType) ? EVPLicenseType.Invalid : (EVPLicenseType)licenceType;
         }
 
         /// <summary>
