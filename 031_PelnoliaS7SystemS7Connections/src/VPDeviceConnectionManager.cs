@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using Pelnolia.S7System.S7Connections.Model;
-using Pelnolia.VPSystem.VPCodeStructures.VPStructures;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPObjects.VPConnections;

@@ -7,7 +7,6 @@ using Pelnolia.S7System.S7Connections.Extensions;
 using Pelnolia.S7System.S7Connections.Languages;
 using Pelnolia.S7System.S7Connections.Model.StoreStrategy;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
-using Pelnolia.VPSystem.VPObjects.Properties;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
@@ -18,7 +17,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Connections;
 using Pelnolia.VPSystem.VPTypes.Observer;
-using Pelnolia.VPSystem.VPTypes.Utility.Configurations;
 
 namespace Pelnolia.S7System.S7Connections.Model
 {
@@ -313,7 +311,7 @@ namespace Pelnolia.S7System.S7Connections.Model
             // 1, 2 and 4 in use the result is 3. If all 128 are in use, Min throws on the empty
             // sequence.
             Id = (byte)(Device.GetConnections().Any()
-                            ? Enumerable.Range(1, 128).Except(Device.GetConnections().Select(conn => conn.Id)).Min()
+                            ? Enumerable.Range(1, 128).Except(Device.GetConnections().Select(conn => (int)conn.Id)).Min()
                             : 1);
             
             // Id is set first because the name includes it, e.g. "PLC1-3".

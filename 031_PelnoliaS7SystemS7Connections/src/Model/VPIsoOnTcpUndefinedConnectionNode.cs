@@ -5,7 +5,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Connections;
-using Pelnolia.VPSystem.VPUtility.Helper;
 
 
 namespace Pelnolia.S7System.S7Connections.Model

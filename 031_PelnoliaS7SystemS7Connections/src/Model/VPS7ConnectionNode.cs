@@ -72,7 +72,7 @@ namespace Pelnolia.S7System.S7Connections.Model
             base.InitDefaultValues();
             // Slot 4 only for an Ethernet CP whose owner is not a dynamic fieldbus master. Any
             // other interface, or none, gives 2.
-            CpSlotNumber = SelectedInterface is IVPElementCpEthernet ? ((IVPElementCpEthernet)SelectedInterface).OwnerObject is ICmpDynamicFieldbusMaster ? 2 : 4 : 2;
+            CpSlotNumber = SelectedInterface is IVPElementCpEthernet ? ((IVPElementCpEthernet)SelectedInterface).ItemOwner is ICmpDynamicFieldbusMaster ? 2 : 4 : 2;
             // Takes the CP's diagnostic address, else the fieldbus master's, else -1.
             CpStartAddress = (SelectedInterface as IVPElementCpEthernet)?.DiagnosticAddress ?? ((SelectedInterface as IVPIElemFieldbusMaster)?.FieldbusConfiguration.DiagnosticAddress ?? -1);
             // Takes the highest resource id among existing S7 connections, derived types included,

@@ -6,8 +6,6 @@ using Pelnolia.S7System.S7Connections.Model.StoreStrategy;
 using Pelnolia.VPSystem.VPObjects.VPConnections;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Connections;
-using Pelnolia.VPSystem.VPUtility.Helper;
-using Pelnolia.VPSystem.VPUtility.ModuleBase.Attributes.UIElementTypeAttributes;
 
 
 namespace Pelnolia.S7System.S7Connections.Model

@@ -6,8 +6,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Connections;
-using Pelnolia.VPSystem.VPUtility.Helper;
-using Pelnolia.VPSystem.VPUtility.ModuleBase.Attributes.UIElementTypeAttributes;
 
 
 namespace Pelnolia.S7System.S7Connections.Model

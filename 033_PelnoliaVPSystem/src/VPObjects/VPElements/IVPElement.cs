@@ -80,6 +80,11 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
         bool NetWithPgOp { get; set; }
 
         /// <summary>
+        /// S7 diagnostic address of the CP, the default start address of its connections.
+        /// </summary>
+        ushort DiagnosticAddress { get; }
+
+        /// <summary>
         /// The collection is settable, so callers may replace it wholesale as well as edit it.
         /// </summary>
         ICollection<IVPDevice> ConnectedDevices { get; set; }
