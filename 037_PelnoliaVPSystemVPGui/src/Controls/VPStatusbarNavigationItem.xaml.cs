@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
 using Pelnolia.VPSystem.VPObjects;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -48,6 +50,15 @@ namespace Pelnolia.VPSystem.VPGui.Controls
         public VPStatusbarNavigationItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Click feedback: replays the label's fade-in. The event stays unhandled, so the host
+        /// that placed the item can react to the click.
+        /// </summary>
+        private void OnMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            ((Storyboard)Resources["StoryboardLabel"]).Begin(this);
         }
     }
 }
