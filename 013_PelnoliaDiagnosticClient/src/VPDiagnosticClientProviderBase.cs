@@ -116,8 +116,7 @@ namespace Pelnolia.Diagnostic.Client
             {
                 try
                 {
-                    // While disconnected, telegrams stay queued. The pause below runs only when
-                    // the queue is empty, so a non-empty queue is rechecked without waiting.
+                    // While disconnected, telegrams stay queued and the pause below runs.
                     if (!IsConnected)
                         continue;
 
@@ -147,16 +146,16 @@ namespace Pelnolia.Diagnostic.Client
                 }
                 finally
                 {
-                    // The loop pauses only when nothing is left, so a backlog is sent back to
-                    // back.
-                    if (TelegramQueue.Count == 0)
+                    // The loop pauses when nothing is left or no server is connected, so a
+                    // backlog is sent back to back.
+                    if (TelegramQueue.Count == 0 || !IsConnected)
                     {
                         Thread.Sleep(100);
                     }
                 }
             }
             //Important: provide that there is no data in the client side after reconnect between to server!
-            TelegramQueue.Clear();
+            while (TelegramQueue.TryDequeue(out _)) { }
         }
 
         #endregion Private Functions
