@@ -56,7 +56,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 Title = 
                         {   CaptionId = VPLanguageID.StartPlcSimulation,
                             ImageId = VPImageID.SimulationStart },
-                UiPlacement = new VPUiPlacement(true),
+                UiPlacement = new VPCommandUiPlacement { IsMainMenu = true },
                 BusinessObject = item,
                 CommandExecuter = this,
             });
@@ -69,7 +69,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 Title = 
                         {   CaptionId = VPLanguageID.StopPlcSimulation,
                             ImageId = VPImageID.SimulationStop },
-                UiPlacement = new VPUiPlacement(true),
+                UiPlacement = new VPCommandUiPlacement { IsMainMenu = true },
                 BusinessObject = item,
                 CommandExecuter = this,
             });
@@ -87,7 +87,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 Title = 
                         {   CaptionId = VPLanguageID.SimulationSettings,
                             ImageId = VPImageID.SimulationSettings },
-                UiPlacement = new VPUiPlacement(true),
+                UiPlacement = new VPCommandUiPlacement { IsMainMenu = true },
                 BusinessObject = item,
                 CommandExecuter = this,
             };
