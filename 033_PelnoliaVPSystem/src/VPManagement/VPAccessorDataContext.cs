@@ -73,6 +73,9 @@ namespace Pelnolia.VPSystem.VPManagement
             ElementTemplate = 0x00300000U,
             // Devices are read in the Modul context.
             Device = Modul,
+            // Special access flags of the template readers (combined with |).
+            DataSourceSubset = 0x01000000U,
+            DataSourceDocumented = 0x02000000U,
         }
 
         public enum EVPDataSourceSubContext : uint

@@ -89,6 +89,10 @@ namespace Pelnolia.VPSystem.VPManagement
             Sort = "";
             SubContext = VPAccessorDataContext.EVPDataSourceSubContext.UnKnown;
         }
+        public VPDataAccessorReadArguments(string name, string basetype, string type, string category)
+            : this(name, basetype, type, category, "", "")
+        {
+        }
         /// <summary>
         /// Null arguments are stored as given, which overrides the "" defaults.
         /// </summary>

@@ -741,7 +741,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                 ProcessRequest(requests);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 VPLoggingFunctions.Error(this, "Error during ProcessCommandRequest " + ex);
             }
@@ -887,7 +887,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             _loginProcessing = true;
             // Telegrams left from the previous session are dropped before the login telegram is
             // queued first.
-            _commandQueue.Clear();
+            while (_commandQueue.TryDequeue(out _)) { }
             Initialize();
 
             // True only means the login telegram was queued. The success message is shown before
@@ -982,7 +982,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 call.SetFunctionCall(CommunicationObject?.GetCommand(EVPJobTypes.ReadState));
                 AddFunctionCall(call);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 VPLoggingFunctions.Error(this, e.Message + "\n[" + e.StackTrace);
             }
@@ -1018,7 +1018,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         /// </summary>
         protected void TelegramWorkerFault(IVPOnlineException error)
         {
-            _commandQueue.Clear();
+            while (_commandQueue.TryDequeue(out _)) { }
             TelegramWorkerSuspend();
             LastError = error;
             InvokeComStatusChanged(EVPComStatus.Timeout);
@@ -1132,7 +1132,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         /// <summary>
         /// Create and trace a diagnostic message for a fatal telegram error
         /// </summary>
-        protected void TraceFatalError(Exception ex)
+        protected void TraceFatalError(System.Exception ex)
         {
             if (ex == null)
             {
@@ -1186,7 +1186,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                 // The outer error wraps the code error as its inner exception. The duplicate check
                 // above relies on that.
-                LastError = new VPOnlineException(this, "::" + caption, message, LastError)
+                LastError = new VPOnlineException(this, "::" + caption, message, LastError as System.Exception)
                 {
                     Type = warningState ? EVPErrorTypes.Warning : EVPErrorTypes.Error,
                     MessageDetail = CommunicationObject.ExceptionManager.GetText(rc),
@@ -1307,7 +1307,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 CommunicationObject.GetCommand(EVPJobTypes.Logout).Execute();
 
                 // Cleanup queue for next login
-                _commandQueue.Clear();
+                while (_commandQueue.TryDequeue(out _)) { }
 
                 if (!InvokeTelegramBuffer.SafeWaitHandle.IsClosed)
                 {
@@ -1350,7 +1350,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     CancellationCommandWorker?.CancelAfter(TimeSpan.FromSeconds(1));
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 VPLoggingFunctions.Error(this, e.Message + "\n" + e.StackTrace);
             }
@@ -1452,7 +1452,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                 CancellationCommandWorker?.Dispose();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 TraceFatalError(ex);
                 VPLoggingFunctions.Error(this, ex.Message);

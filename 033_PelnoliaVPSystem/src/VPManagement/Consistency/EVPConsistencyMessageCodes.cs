@@ -5,6 +5,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
         /// <summary>
         /// This is the only member, and with an int backing None has the value 0.
         /// </summary>
-        None
+        None,
+        Undefined = None
     }
 }

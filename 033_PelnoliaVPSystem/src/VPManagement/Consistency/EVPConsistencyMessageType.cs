@@ -25,9 +25,20 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
 		SymbolNameUnUnique = 0x00020000,
 		SymbolAddressUnUnique = 0x00040000,
         /// <summary>
-        /// This is bit 24. Bits 1 to 3 and 19 to 23 are unused.
+        /// This is bit 24. Bits 21 to 23 are unused.
         /// </summary>
-        Other = 0x01000000
+        Other = 0x01000000,
+        CompileError = 0x00000002,
+        NameError = 0x00000004,
+        MultipleSymbolEntry = 0x00000008,
+        SymbolTable_NameError = 0x00080000,
+        SymbolTable_AddressError = 0x00100000,
+        // Names the S7 system's validators use for the kinds above.
+        Information = Valid,
+        Dependent = CompileRequired,
+        ConsistencySymbolUsageChanged = SymbolChanged,
+        ConsistencyErrorSymbolNameUnique = SymbolNameUnUnique,
+        ConsistencyErrorSymbolAddressUnique = SymbolAddressUnUnique
     }
 
 }

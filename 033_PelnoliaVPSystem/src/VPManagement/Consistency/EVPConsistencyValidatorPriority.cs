@@ -9,6 +9,12 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
         Low,
         Medium,
         High,
-        VeryHigh
+        VeryHigh,
+        // Names the validators use for the levels above.
+        Dependent = VeryLow,
+        SymbolValidator = Medium,
+        NameValidator = High,
+        NameError = High,
+        VERY_HIGH = VeryHigh
     }
 }

@@ -51,6 +51,14 @@ namespace Pelnolia.VPSystem.VPManagement.OutputManagement
         }
 
         /// <summary>
+        /// Position without a code element and column.
+        /// </summary>
+        public VPDisplayErrorCodePosition(string blockName, int networkNumber, int lineNumber)
+            : this(blockName, networkNumber, lineNumber, 0, null)
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="VPDisplayErrorCodePosition" /> class.
         /// </summary>
         /// <param name="blockName">Blockname</param>

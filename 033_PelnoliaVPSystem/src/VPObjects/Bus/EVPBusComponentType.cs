@@ -79,5 +79,37 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         /// Unknown component type.
         /// </summary>
         Unknown = 14,
+
+        /// <summary>
+        /// Component without a special type (handled like a digital one).
+        /// </summary>
+        Default = 15,
+
+        /// <summary>
+        /// Thermocouple (analog) module type.
+        /// </summary>
+        TCType = 16,
+
+        /// <summary>
+        /// PROFINET analog and digital input module types.
+        /// </summary>
+        PNAIType = 17,
+        PNDIType = 18,
+
+        // Names the S7 system and the field bus models use for the same component types.
+        DigitalInput = VBusDigitalInputComponent,
+        DigitalOutput = VBusDigitalOutputComponent,
+        DigitalInputOutput = VBusDigitalInOutComponent,
+        AnalogInput = VBusAnalogInputComponent,
+        AnalogOutput = VBusAnalogOutputComponent,
+        AnalogInputOutput = VBusAnalogInOutComponent,
+        CpCommunicationProcessor = VBusCpComponent,
+        FmTechProcessor = VBusFmComponent,
+        FmMotionControl = VBusMotionComponent,
+        DIType = VBusDigitalInputComponent,
+        DOType = VBusDigitalOutputComponent,
+        AIType = VBusAnalogInputComponent,
+        AOType = VBusAnalogOutputComponent,
+        CPType = VBusCpComponent,
     }
 }

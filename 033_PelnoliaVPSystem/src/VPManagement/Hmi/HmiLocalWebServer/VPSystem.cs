@@ -308,7 +308,22 @@ namespace Pelnolia.VPSystem.VPManagement.OutputManagement
 
         Automatic,
 
-        SemiAutomatic
+        SemiAutomatic,
+
+        // Further kinds the S7 system's consistency actions name; only SemiAutomatic changes how an action runs.
+        UndoAutomated,
+
+        PrivilegedAccess,
+
+        Extended,
+
+        MainAction,
+
+        MostOutput,
+
+        None = Manual,
+
+        Semi = SemiAutomatic
     }
 
     /// <summary>
@@ -443,7 +458,7 @@ namespace Pelnolia.VPSystem.VPManagement.OutputManagement
 
         EVPActionAutomationType AutomationType { get; set; }
 
-        void SetTooltipInfo(string header, string message, string description, string remark);
+        void SetTooltipInfo(string header, string message, string description = "", string remark = "");
 
         void OnExecuteAction(IVPOutputEntry param);
     }

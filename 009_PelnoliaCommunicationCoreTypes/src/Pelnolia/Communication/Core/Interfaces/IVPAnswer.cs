@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.Communication.Core.Interfaces
 {
@@ -8,5 +9,10 @@ namespace Pelnolia.Communication.Core.Interfaces
     public interface IVPAnswer
     {
         IDictionary<string, IVPParam> Parameters { get; }
+
+        /// <summary>
+        /// Return code of the job the answer belongs to.
+        /// </summary>
+        EVPCommunicationReturnCodes ReturnCode { get; }
     }
 }
