@@ -476,7 +476,7 @@ namespace EcCore
 
             // where it was saved
             metadata.ComputerName = Environment.MachineName;
-            metadata.OemData = EcEniEngineApp.GetProductVersionData();
+            metadata.OemData = EcEniEngineApp.GetProductVersionData(null);
             return metadata;
         }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EcConfiguration;
+using static EcCore.EcConfiguration;
 using EcResources.Logger;
 
 namespace EcCore

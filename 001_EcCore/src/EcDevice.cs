@@ -1034,7 +1034,7 @@ namespace EcCore
                 // When the EMI disables SoE, only the first slave that uses SoE is reported.
                 if (Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.EValue) == false)
                 {
-                    if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESoEmbx))
+                    if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESoe))
                     {
                         AppInstance.Notify(EcCoreCode.EErrProtocolIsNotSupportedFromMaster, slave.Name, "SoE");
                         break;
@@ -1052,7 +1052,7 @@ namespace EcCore
             {
                 foreach (EcDefaultSettings.BlockedSlaveRule rule in EcDefaultSettings.BlockedSlaveRules)
                 {
-                    if (rule.Type == EcDefaultSettings.EBlockedSlaveRuleType.EVendorIdAndProductCode)
+                    if (rule.Type == EcDefaultSettings.BlockedSlaveRule.EType.EVendorIdAndProductCode)
                     {
                         // A rule of this type keeps the vendor id in Data[0] and the product code
                         // in Data[1]. Both are cast to uint, so they must be stored as boxed uint
@@ -1226,7 +1226,7 @@ namespace EcCore
             uint count = 0;
             foreach (EcSlave slave in slaves)
             {
-                if (slave != null && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESlotConfiguration))
+                if (slave != null && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdp))
                     count++;
             }
             return count;
@@ -1292,7 +1292,7 @@ namespace EcCore
                         return false; // progress = cancel -> exit
 
                     // break for unsupported slaves
-                    if (!slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESlotConfiguration))
+                    if (!slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdp))
                         continue;
 
                     // scan
@@ -1340,7 +1340,7 @@ namespace EcCore
             // scan
             Dictionary<uint, uint> modules = MasterUnit.ReadSlotModuleList(
                     GetSlaveId(slave),
-                    slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ECoEFunctions),
+                    slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ECoeCompleteAccess),
                     0xF050,
                     slave.Address);
             if (modules == null)
@@ -1355,7 +1355,7 @@ namespace EcCore
             foreach (EcSlave slave in Slaves)
             {
                 // break for unsupported slaves
-                if (!slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESlotConfiguration))
+                if (!slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdp))
                     continue;
 
                 // break for slave that wasnt scanned
@@ -1387,7 +1387,7 @@ namespace EcCore
             // read pdo information
             List<EcMasterUnit.Pdo> pdoList = MasterUnit.ReadPdoInfo(
                     GetSlaveId(slave),
-                    slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ECoEFunctions));
+                    slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ECoeCompleteAccess));
             if (pdoList == null)
                 return false;
 
@@ -1540,7 +1540,7 @@ namespace EcCore
                         // check if revison is supported
                         if (ignoreRevision && EniFile.EsiManager.GetDevices(busScanSlave.VendorId, busScanSlave.ProductCode, busScanSlave.RevisionNo).Length == 0)
                         {
-                            List<EcEniEngine.EcEsiManager.Device> devices = EniFile.EsiManager.GetDevices(busScanSlave.VendorId, busScanSlave.ProductCode).Where(d => d.Physics.Equals(busScanSlave.Physics)).OrderByDescending(d => d.RevisionNo).ToList();
+                            List<EcEniEngine.EcEsiManager.Device> devices = EniFile.EsiManager.GetDevices(busScanSlave.VendorId, busScanSlave.ProductCode, null).Where(d => d.Physics.Equals(busScanSlave.Physics)).OrderByDescending(d => d.RevisionNo).ToList();
                             if (devices.Count > 0)
                                 busScanSlave.RevisionNo = devices[0].RevisionNo;
                         }
@@ -1611,7 +1611,7 @@ namespace EcCore
 
                         // disable sync out
                         EcSlave[] slaves = Slaves.Where(s =>
-                            s.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EDistributedClock) &&
+                            s.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EDc) &&
                             s.DcData.Settings2.OpMode.RegHelper.SyncOutEnabled).ToArray();
                         if (slaves.Length > 0)
                         {
@@ -1910,7 +1910,7 @@ namespace EcCore
             // result counts as compatible.
             if (newSlave == null)
                 return true;
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESlotConfiguration))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
             {
                 List<EcSlaveCfgMdp.ModuleEntry> moduleEntries = new List<EcSlaveCfgMdp.ModuleEntry>();
                 foreach (EcSlaveCfgMdp.Module moduleConfig in newSlave.MdpData.Modules)
@@ -1959,7 +1959,7 @@ namespace EcCore
             // update fixed mdp coupler data
             if (resetMdpCouplerData)
             {
-                if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESlotConfiguration))
+                if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
                 {
                     EcSlave esiSlave = EcSlave.CreateSlave(this, slave.VendorId, slave.ProductCode, slave.RevisionNo);
 
@@ -2180,7 +2180,7 @@ namespace EcCore
                                 if (MasterUnit.ReadSlaveRegister((ushort)slave.Address, register, 2, out data))
                                 {
                                     slave.SettingsData.Settings.IdentificationValue =
-                                        (ushort)EcTypeConverter.ReadItemValue(data, 0, 0, 16, "UINT");
+                                        (ushort)EcTypeConverter.ReadItemValue(data, 0, 0, 16, "UINT", false);
                                     if ((ushort)slave.SettingsData.Settings.IdentificationValue != 0)
                                         slave.SettingsData.Write(slave.SettingsData.Settings, false);
                                 }
@@ -2192,7 +2192,7 @@ namespace EcCore
                         {
                             // A slave without valid ESI information whose vendor and product have
                             // more than one ESI device makes a rescan without revision possible.
-                            if (EniFile.EsiManager.GetDevices(slave.VendorId, slave.ProductCode).Length > 1)
+                            if (EniFile.EsiManager.GetDevices(slave.VendorId, slave.ProductCode, null).Length > 1)
                             {
                                 IsScanWithoutRevisionPossible = true;
                                 break;
@@ -2272,10 +2272,10 @@ namespace EcCore
                 return false;
 
             // coupler slaves does not have auto pdo upload support
-            if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESlotConfiguration))
+            if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdp))
                 return false;
 
-            return slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EPdoConfiguration);
+            return slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ECoePdoConfig);
         }
 
 
@@ -2348,7 +2348,7 @@ namespace EcCore
             // load template
             using (EcAppInstance appInstance = new EcAppInstance(null, null))
             {
-                if (appInstance.Configuration.Load(projectTemplate.Path))
+                if (appInstance.Configuration.Load(projectTemplate.Path, ""))
                 {
                     // for each potential replaced slave - find replacement slave
                     foreach (uint addedSlave in slaves)
@@ -2637,9 +2637,9 @@ namespace EcCore
                 EcSlave slave = ProcessImage.GetSlave(parentEniSlave);
                 // The first call with true only tests whether the slave can be appended. The
                 // second call with false performs it.
-                if (slave != null && slave.AppendSlaveInt(newSlave, parentPort, true))
+                if (slave != null && slave.AppendSlaveInt(newSlave, (EcSlave.SlavePort.PortName)parentPort, true))
                 {
-                    slave.AppendSlaveInt(newSlave, parentPort, false);
+                    slave.AppendSlaveInt(newSlave, (EcSlave.SlavePort.PortName)parentPort, false);
                     UpdateDependencies();
                     return true;
                 }
@@ -2651,7 +2651,7 @@ namespace EcCore
                 EcSlave slave = ProcessImage.GetSlave(parentEniSlave);
                 if (slave != null && slave.CanInsertAfterSlaveInt())
                 {
-                    slave.InsertAfterSlaveInt(newSlave, parentPort, false);
+                    slave.InsertAfterSlaveInt(newSlave, (EcSlave.SlavePort.PortName)parentPort, false);
                     UpdateDependencies();
                     return true;
                 }

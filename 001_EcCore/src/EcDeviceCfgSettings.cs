@@ -219,7 +219,7 @@ namespace EcCore
             eniSettings.CycleTimeUs = settings.CycleTimeUs;
             eniSettings.InitCmdsRetries = settings.InitCmdsRetries;
             eniSettings.LocalEniFile = settings.LocalEniFile;
-            eniSettings.DcMode = settings.DcMode;
+            eniSettings.DcMode = (EcEniDevice.SettingsDcMode)settings.DcMode;
             eniSettings.ContinuousRunTimeMeasuring = settings.ContinuousRunTimeMeasuring;
             eniSettings.SyncWindowMonitoring = settings.SyncWindowMonitoring;
             eniSettings.SystemTime64Bit = settings.SystemTime64Bit;
@@ -247,7 +247,7 @@ namespace EcCore
             eniSettings.CycleTimeUs = settings.CycleTimeUs;
             eniSettings.InitCmdsRetries = settings.InitCmdsRetries;
             eniSettings.LocalEniFile = settings.LocalEniFile;
-            eniSettings.DcMode = settings.DcMode;
+            eniSettings.DcMode = (EcDeviceCfgSettings.SettingsDcMode)settings.DcMode;
             eniSettings.ContinuousRunTimeMeasuring = settings.ContinuousRunTimeMeasuring;
             eniSettings.SyncWindowMonitoring = settings.SyncWindowMonitoring;
             eniSettings.SystemTime64Bit = settings.SystemTime64Bit;

@@ -5,8 +5,6 @@ namespace EcCore
     using System.Collections.Generic;
     using System.Linq;
     using System.Xml.Serialization;
-    using EcResources.UI.Controls;
-    using EcCore.ESI;
 
     /// <summary>
     /// Per-device ordered list of trace variables; every mutating call raises

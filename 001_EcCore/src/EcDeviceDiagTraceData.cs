@@ -5,8 +5,6 @@ namespace EcCore
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Xml.Serialization;
-    using EcResources.UI.Controls;
-    using EcCore.ESI;
 
     /// <summary>
     /// Trace variables read from the running bus; the list is replaced as a whole on each

@@ -80,7 +80,7 @@ namespace EcCore
             EValue
         }
 
-        public Boolean GetAsBoolean(EObject obj)
+        public Boolean GetAsBoolean(EObject obj = EObject.EValue)
         {
             Boolean ret;
             // Text that is empty or not parsable as a boolean reads as false.
@@ -91,7 +91,7 @@ namespace EcCore
             return false;
         }
 
-        public UInt32 GetAsUint32(EObject obj)
+        public UInt32 GetAsUint32(EObject obj = EObject.EValue)
         {
             // Boolean properties map to 0 or 1, so "True" gives 1.
             if (DataType == EDataType.EBoolean)

@@ -158,9 +158,9 @@ namespace EcCore {
                 var tree = device.Tree;
                 foreach (var k in EcEniDevice.EniDeviceTree.FromEcDevice(eniDevice).SortedEntries) {
                     EcTreeDevice parent = null;
-                    if (k.Type == EcEniDevice.EniDeviceTree.EntryType.EMasterSlave) { 
+                    if (k.Type == EcEniDevice.EniDeviceTree.EntryType.EMaster) { 
                         parent = device;
-                    } else if(k.Type == EcEniDevice.EniDeviceTree.EntryType.ESlaveSlave) {
+                    } else if(k.Type == EcEniDevice.EniDeviceTree.EntryType.ESlave) {
                         // Tree entries refer to slaves by file address, so the parent is looked up
                         // by address. Entries whose parent or slave is missing are skipped.
                         var s = eniDevice.Slaves.FirstOrDefault(s1 => s1.Address == k.ParentSlave);
@@ -196,7 +196,7 @@ namespace EcCore {
                         });
                     }
                     else {
-                        if (k.Type == EcEniDevice.EniDeviceTree.EntryType.EMasterSlave) {
+                        if (k.Type == EcEniDevice.EniDeviceTree.EntryType.EMaster) {
                             // Only master-to-slave entries set this flag, and each one overwrites
                             // it. The last such entry decides whether the master entry becomes a
                             // hot-connect head.
@@ -288,7 +288,7 @@ namespace EcCore {
                 newSlave.XmlSlaveData.WriteXmlValues(newSlave.XmlSlaveData.Values, false);
             }
 
-            if (eniSlave.IsSupported(EcEniSlave.EFeature.EDistributedClocks)) {
+            if (eniSlave.IsSupported(EcEniSlave.EFeature.EDc)) {
                 // A differing distributed clocks cycle time is copied to the target's device
                 // settings before the DC settings are written. Dependencies are then re-verified.
                 if (eniSlave.Device.SettingsData.CycleTimeUs !=
@@ -338,7 +338,7 @@ namespace EcCore {
             newSlave.PdosData.WriteSyncUnits(newSlave.PdosData.SyncUnits, false);
 
 
-            if (eniSlave.IsSupported(EcEniSlave.EFeature.ECoE)) {
+            if (eniSlave.IsSupported(EcEniSlave.EFeature.ECoe)) {
                 EcListHelper.Update(new EcSlaveCfgCoe.Modifier(newSlave, newSlave.EniSlave),
                     new EcEniSlaveCoe.ItemListInitCmd(
                         eniSlave.CoeData.InitCmds.Where(c => !eniSlave.CoeData.IsGeneratedOnlyInitCmd(c)).ToList()
@@ -348,7 +348,7 @@ namespace EcCore {
                 newSlave.CoeData.WriteInitCmds(newSlave.CoeData.InitCmds, false);
             }
 
-            if (eniSlave.IsSupported(EcEniSlave.EFeature.ESoE)) {
+            if (eniSlave.IsSupported(EcEniSlave.EFeature.ESoe)) {
                 EcListHelper.Update(new EcSlaveCfgSoe.Modifier(newSlave, newSlave.EniSlave),
                     new EcEniSlaveSoe.ItemListInitCmd(eniSlave.SoeData.InitCmds),
                     new EcSlaveCfgSoe.ItemListInitCmd(newSlave.SoeData.InitCmds));
@@ -356,7 +356,7 @@ namespace EcCore {
                 newSlave.SoeData.WriteInitCmds(newSlave.SoeData.InitCmds, false);
             }
 
-            if (eniSlave.IsSupported(EcEniSlave.EFeature.EAoE)) {
+            if (eniSlave.IsSupported(EcEniSlave.EFeature.EAoe)) {
                 EcSlaveCfgAoe.ConvertSettings(eniSlave.AoeData.Settings, newSlave.AoeData.Settings);
 
                 newSlave.AoeData.Write(newSlave.AoeData.Settings, false);
@@ -368,7 +368,7 @@ namespace EcCore {
                 newSlave.AoeData.WriteInitCmds(newSlave.AoeData.InitCmds, false);
             }
 
-            if (eniSlave.IsSupported(EcEniSlave.EFeature.EEoE)) {
+            if (eniSlave.IsSupported(EcEniSlave.EFeature.EEoe)) {
                 EcSlaveCfgEoe.ConvertSettings(newSlave, eniSlave.EoeData.Settings, newSlave.EoeData.Settings);
 
                 newSlave.EoeData.Write(null, false);

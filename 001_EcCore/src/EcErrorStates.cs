@@ -31,7 +31,9 @@ namespace EcCore
             EWrnDcOversamplingNotSupported,
             EErrUnconnectedSlaveFound,
             EErrInvalidTopology,
-            EErrInvalidSlaveAddress
+            EErrInvalidSlaveAddress,
+            FixedIdPresent,
+            Set
         }
 
         public interface INotifier
@@ -131,7 +133,7 @@ namespace EcCore
         /// States in ignored are filtered out per category; null means nothing is ignored. An empty
         /// state list yields false.
         /// </summary>
-        public bool IsErrorStateSet(EErrorState[] ignored = null)
+        public bool IsErrorStateSet(params EErrorState[] ignored)
         {
             foreach (var state in _states)
             {

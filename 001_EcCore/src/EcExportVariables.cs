@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {

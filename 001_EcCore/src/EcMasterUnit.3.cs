@@ -81,7 +81,7 @@ namespace EcCore
             {
                 var val = (DN_EC_T_SLAVE_PRESENCE_NTFY_DESC)data;
                 AppInstance.Notify(
-                    val.bPresent == 1 ? EcCoreCode.EInfSlavePresent : EcCoreCode.EErrSlaveAbsent,
+                    val.bPresent == 1 ? EcCoreCode.EInfSlaveAdded : EcCoreCode.EInfSlaveRemoved,
                     val.wStationAddress);
             }
             else if (code == DN_NotifyCode.EC_E_NOTIFY_TOPOLOGY_CHANGE_DONE)
@@ -372,7 +372,7 @@ namespace EcCore
             AppInstance.Notify(EcCoreCode.EErrGenericMasterError, (uint) error, GetErrorText(error), functionName);
         }
 
-        private void SendGenericNotification(NotificationCode code, object data, string[] msgs)
+        private void SendGenericNotification(NotificationCode code, object data, string[] msgs = null)
         {
             // While a shutdown is prepared, every notification is dropped, including
             // connection-lost.
@@ -693,10 +693,10 @@ namespace EcCore
                 initParms.dwMaxAcycCmdsPerCycle = 20;
             }
 
-            if (EcDefaultSettings.MasterDebugMessageLevel != DN_EC_LOG_LEVEL.EC_LOG_LEVEL_SILENT)
+            if ((DN_EC_LOG_LEVEL)EcDefaultSettings.MasterDebugMessageLevel != DN_EC_LOG_LEVEL.EC_LOG_LEVEL_SILENT)
             {
                 initParms.bLogToLinkLayer = true;
-                initParms.dwLogLevel = EcDefaultSettings.MasterDebugMessageLevel;
+                initParms.dwLogLevel = (DN_EC_LOG_LEVEL)EcDefaultSettings.MasterDebugMessageLevel;
             }
 
             var currentDirectory = Directory.GetCurrentDirectory();
@@ -733,7 +733,7 @@ namespace EcCore
             // The OEM key is passed to the master only when the restriction check returns OK and
             // supplies an "OemCalcKey" entry.
             var result = EcEniEngineApp.CheckRestrictions(null, out var data);
-            if (result == EcEniEngineApp.Restriction.EStatus.EOk)
+            if (result == EcEniEngineApp.Restriction.EStatus.EValidOem)
             {
                 // OEM calc key was added
                 var calculatedOemKey = ulong.Parse(((Dictionary<string, string>)data)["OemCalcKey"]);
@@ -793,7 +793,7 @@ namespace EcCore
             var rasParms = new DN_EC_T_INITRASPARAMS { abyIpAddr = ipAddress, wPort = port };
 
             var result = EcEniEngineApp.CheckRestrictions(null, out var data);
-            if (result == EcEniEngineApp.Restriction.EStatus.EOk)
+            if (result == EcEniEngineApp.Restriction.EStatus.EValidOem)
             {
                 // OEM calc key was added
                 var calculatedOemKey = ulong.Parse(((Dictionary<string, string>)data)["OemCalcKey"]);
@@ -942,7 +942,7 @@ namespace EcCore
         {
             // Master debug messages are passed on only when the master's debug log level is not
             // silent.
-            if (EcDefaultSettings.MasterDebugMessageLevel != DN_EC_LOG_LEVEL.EC_LOG_LEVEL_SILENT)
+            if ((DN_EC_LOG_LEVEL)EcDefaultSettings.MasterDebugMessageLevel != DN_EC_LOG_LEVEL.EC_LOG_LEVEL_SILENT)
             {
                 AppInstance.Notify(EcCoreCode.EDebug, "[Master] " + msg);
             }

@@ -404,7 +404,7 @@ namespace EcCore
                 && (ECError)statusDescriptor.eResultCode != ECError.EcatERROR_CFG_CHANGED
                 && (ECError)statusDescriptor.eResultCode != ECError.EcatERROR_BUSCFG_MISMATCH)
             {
-                SetLastError(statusDescriptor.eResultCode);
+                SetLastError((ECError)statusDescriptor.eResultCode);
                 return false;
             }
 

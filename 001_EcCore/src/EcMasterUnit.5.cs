@@ -237,6 +237,19 @@ namespace EcCore
 
 				public PortName Name { get; private set; }
 				public BusScanSlave ConnectedSlave { get; set; }
+
+				/// <summary>
+				/// The port's number as the master counts ports (A = 0, B = 1, C = 2, D = 3).
+				/// </summary>
+				public int Number => (int)Name - 10;
+
+				/// <summary>
+				/// Physics strings of whole devices; "YY" is a device with two MII ports.
+				/// </summary>
+				public static class PhysicsType
+				{
+					public const string MII = "YY";
+				}
 			}
 
 			public BusScanSlave()
@@ -371,57 +384,57 @@ namespace EcCore
 		{
 			/// <summary>
 			/// Maps a master data type to the ENI object dictionary type. Any type not listed here
-			/// becomes EcEniCoeOdDataTypeUnknown.
+			/// becomes EUnknown.
 			/// </summary>
 			public static EcEniCoeOdDataType ConvertDataType(EDataTypes dt)
 			{
 				switch(dt)
 				{
-					case EDataTypes.eNULL: return EcEniCoeOdDataType.EcEniCoeOdDataTypeNull;
-					case EDataTypes.eBOOLEAN: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBool;
-					case EDataTypes.eBYTE: return EcEniCoeOdDataType.EcEniCoeOdDataTypeByte;
-					case EDataTypes.eWORD: return EcEniCoeOdDataType.EcEniCoeOdDataTypeWord;
-					case EDataTypes.eDWORD: return EcEniCoeOdDataType.EcEniCoeOdDataTypeDword;
-					case EDataTypes.eBIT1: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit1;
-					case EDataTypes.eBIT2: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit2;
-					case EDataTypes.eBIT3: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit3;
-					case EDataTypes.eBIT4: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit4;
-					case EDataTypes.eBIT5: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit5;
-					case EDataTypes.eBIT6: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit6;
-					case EDataTypes.eBIT7: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit7;
-					case EDataTypes.eBIT8: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBit8;
-					case EDataTypes.eBITARR8: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBitArr8;
-					case EDataTypes.eBITARR16: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBitArr16;
-					case EDataTypes.eBITARR32: return EcEniCoeOdDataType.EcEniCoeOdDataTypeBitArr32;
-					case EDataTypes.eINT8: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt8;
-					case EDataTypes.eINT16: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt16;
-					case EDataTypes.eINT24: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt24;
-					case EDataTypes.eINT32: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt32;
-					case EDataTypes.eINT40: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt40;
-					case EDataTypes.eINT48: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt48;
-					case EDataTypes.eINT56: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt56;
-					case EDataTypes.eINT64: return EcEniCoeOdDataType.EcEniCoeOdDataTypeInt64;
-					case EDataTypes.eUINT8: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint8;
-					case EDataTypes.eUINT16: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint16;
-					case EDataTypes.eUINT24: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint24;
-					case EDataTypes.eUINT32: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint32;
-					case EDataTypes.eUINT40: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint40;
-					case EDataTypes.eUINT48: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint48;
-					case EDataTypes.eUINT56: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint56;
-					case EDataTypes.eUINT64: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUint64;
-					case EDataTypes.eREAL32: return EcEniCoeOdDataType.EcEniCoeOdDataTypeFloat32;
-					case EDataTypes.eREAL64: return EcEniCoeOdDataType.EcEniCoeOdDataTypeFloat64;
-					case EDataTypes.eSTRING: return EcEniCoeOdDataType.EcEniCoeOdDataTypeVisibleString;
-					case EDataTypes.eOCTET_STRING: return EcEniCoeOdDataType.EcEniCoeOdDataTypeOctetString;
-					case EDataTypes.eWSTRING: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUnicodeString;
-					case EDataTypes.eARRAY_OF_INT: return EcEniCoeOdDataType.EcEniCoeOdDataTypeArrayOfInt;
-					case EDataTypes.eARRAY_OF_SINT: return EcEniCoeOdDataType.EcEniCoeOdDataTypeArrayOfSint;
-					case EDataTypes.eARRAY_OF_DINT: return EcEniCoeOdDataType.EcEniCoeOdDataTypeArrayOfDint;
-					case EDataTypes.eARRAY_OF_UDINT: return EcEniCoeOdDataType.EcEniCoeOdDataTypeArrayOfUdint;
-					case EDataTypes.eTIME_OF_DAY: return EcEniCoeOdDataType.EcEniCoeOdDataTypeTimeOfDay;
-					case EDataTypes.eTIME_DIFFERENCE: return EcEniCoeOdDataType.EcEniCoeOdDataTypeTimeDifference;
+					case EDataTypes.eNULL: return EcEniCoeOdDataType.ENoEntry;
+					case EDataTypes.eBOOLEAN: return EcEniCoeOdDataType.EBoolean;
+					case EDataTypes.eBYTE: return EcEniCoeOdDataType.EByte;
+					case EDataTypes.eWORD: return EcEniCoeOdDataType.EWord;
+					case EDataTypes.eDWORD: return EcEniCoeOdDataType.EDword;
+					case EDataTypes.eBIT1: return EcEniCoeOdDataType.EBit1;
+					case EDataTypes.eBIT2: return EcEniCoeOdDataType.EBit2;
+					case EDataTypes.eBIT3: return EcEniCoeOdDataType.EBit3;
+					case EDataTypes.eBIT4: return EcEniCoeOdDataType.EBit4;
+					case EDataTypes.eBIT5: return EcEniCoeOdDataType.EBit5;
+					case EDataTypes.eBIT6: return EcEniCoeOdDataType.EBit6;
+					case EDataTypes.eBIT7: return EcEniCoeOdDataType.EBit7;
+					case EDataTypes.eBIT8: return EcEniCoeOdDataType.EBit8;
+					case EDataTypes.eBITARR8: return EcEniCoeOdDataType.EBitArr8;
+					case EDataTypes.eBITARR16: return EcEniCoeOdDataType.EBitArr16;
+					case EDataTypes.eBITARR32: return EcEniCoeOdDataType.EBitArr32;
+					case EDataTypes.eINT8: return EcEniCoeOdDataType.EInteger8;
+					case EDataTypes.eINT16: return EcEniCoeOdDataType.EInteger16;
+					case EDataTypes.eINT24: return EcEniCoeOdDataType.EInteger24;
+					case EDataTypes.eINT32: return EcEniCoeOdDataType.EInteger32;
+					case EDataTypes.eINT40: return EcEniCoeOdDataType.EInteger40;
+					case EDataTypes.eINT48: return EcEniCoeOdDataType.EInteger48;
+					case EDataTypes.eINT56: return EcEniCoeOdDataType.EInteger56;
+					case EDataTypes.eINT64: return EcEniCoeOdDataType.EInteger64;
+					case EDataTypes.eUINT8: return EcEniCoeOdDataType.EUnsigned8;
+					case EDataTypes.eUINT16: return EcEniCoeOdDataType.EUnsigned16;
+					case EDataTypes.eUINT24: return EcEniCoeOdDataType.EUnsigned24;
+					case EDataTypes.eUINT32: return EcEniCoeOdDataType.EUnsigned32;
+					case EDataTypes.eUINT40: return EcEniCoeOdDataType.EUnsigned40;
+					case EDataTypes.eUINT48: return EcEniCoeOdDataType.EUnsigned48;
+					case EDataTypes.eUINT56: return EcEniCoeOdDataType.EUnsigned56;
+					case EDataTypes.eUINT64: return EcEniCoeOdDataType.EUnsigned64;
+					case EDataTypes.eREAL32: return EcEniCoeOdDataType.EReal32;
+					case EDataTypes.eREAL64: return EcEniCoeOdDataType.EReal64;
+					case EDataTypes.eSTRING: return EcEniCoeOdDataType.EVisibleString;
+					case EDataTypes.eOCTET_STRING: return EcEniCoeOdDataType.EOctetString;
+					case EDataTypes.eWSTRING: return EcEniCoeOdDataType.EUnicodeString;
+					case EDataTypes.eARRAY_OF_INT: return EcEniCoeOdDataType.EArrayOfInteger16;
+					case EDataTypes.eARRAY_OF_SINT: return EcEniCoeOdDataType.EArrayOfInteger8;
+					case EDataTypes.eARRAY_OF_DINT: return EcEniCoeOdDataType.EArrayOfInteger32;
+					case EDataTypes.eARRAY_OF_UDINT: return EcEniCoeOdDataType.EArrayOfUnsigned32;
+					case EDataTypes.eTIME_OF_DAY: return EcEniCoeOdDataType.ETimeOfDay;
+					case EDataTypes.eTIME_DIFFERENCE: return EcEniCoeOdDataType.ETimeDifference;
 
-					default: return EcEniCoeOdDataType.EcEniCoeOdDataTypeUnknown;
+					default: return EcEniCoeOdDataType.EUnknown;
 				}
 			}
 
@@ -494,14 +507,14 @@ namespace EcCore
 
 				switch (state)
 				{
-					case EcEniCoeOdEthercatState.EcEniCoeOdEthercatStatePreOp:
+					case EcEniCoeOdEthercatState.EPreop:
 						{
 							setFlag = preOpSet;
 							forceFlag = preOpForced;
 							break;
 						}
 
-					case EcEniCoeOdEthercatState.EcEniCoeOdEthercatStateSafeOp:
+					case EcEniCoeOdEthercatState.ESafeop:
 						{
 							setFlag = safeOpSet;
 							forceFlag = safeOpForced;
@@ -512,19 +525,19 @@ namespace EcCore
 				// Return matching access flags
 				if (setFlag && forceFlag)
 				{
-					return EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce;
+					return EcEniCoeOdAccessFlags.EReadWrite;
 				}
 				else if (setFlag)
 				{
-					return EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSet;
+					return EcEniCoeOdAccessFlags.EReadOnly;
 				}
 				else if (forceFlag)
 				{
-					return EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsForce;
+					return EcEniCoeOdAccessFlags.EWriteOnly;
 				}
 				else
 				{
-					return EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsNone;
+					return EcEniCoeOdAccessFlags.ENoAccess;
 				}
 			}
 
@@ -536,27 +549,27 @@ namespace EcCore
 			{
 				byte raw = 0;
 
-				if (preOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSet || preOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (preOpAccess == EcEniCoeOdAccessFlags.EReadOnly || preOpAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x01);
 				}
-				if (preOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsForce || preOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (preOpAccess == EcEniCoeOdAccessFlags.EWriteOnly || preOpAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x08);
 				}
-				if (safeOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSet || safeOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (safeOpAccess == EcEniCoeOdAccessFlags.EReadOnly || safeOpAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x02);
 				}
-				if (safeOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsForce || safeOpAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (safeOpAccess == EcEniCoeOdAccessFlags.EWriteOnly || safeOpAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x10);
 				}
-				if (opAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSet || opAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (opAccess == EcEniCoeOdAccessFlags.EReadOnly || opAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x04);
 				}
-				if (opAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsForce || opAccess == EcEniCoeOdAccessFlags.EcEniCoeOdAccessFlagsSetAndForce)
+				if (opAccess == EcEniCoeOdAccessFlags.EWriteOnly || opAccess == EcEniCoeOdAccessFlags.EReadWrite)
 				{
 					raw = (byte)((uint)raw | 0x20);
 				}

@@ -924,7 +924,7 @@ namespace EcCore
                     // A single bit mapped from an 8-bit unsigned object keeps its 1-bit length
                     // instead of taking the object's 8 bits.
                     if (pdoEntry.BitLen == 1 && coeEntry.wBitLen == 8 &&
-                        dataType == EcEniCoeOdDataType.UNSGNED8)
+                        dataType == EcEniCoeOdDataType.EUnsigned8)
                     {
                         coeEntry.wBitLen = 1;
                     }

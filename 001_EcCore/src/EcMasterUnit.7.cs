@@ -10,10 +10,8 @@ namespace EcCore
 {
     public partial class EcMasterUnit
     {
-        private class PdoUpload
+        private partial class PdoUpload
         {
-            private readonly EcMasterUnit _ecMasterUnit;
-
             /// <summary>
             /// Reads every PDO mapping object of one slave, builds a Pdo with its entries, and
             /// appends it to pdos. smMapping must already be filled by ReadSmMapping, or every PDO
@@ -87,7 +85,7 @@ namespace EcCore
                                         Name = string.Format("0x{0:X4}:{1:X2}", index, subindex),
                                         Index = index,
                                         Subindex = subindex,
-                                        Datatype = EcEniCoeOdDataType.UNKNOWN.GetName(),
+                                        Datatype = EcEniCoeOdDataTypeHelper.GetName(EcEniCoeOdDataType.EUnknown),
                                         BitLen = bitLength
                                     };
 
@@ -221,7 +219,7 @@ namespace EcCore
         /// non-Ok results are passed to the notifier. Some calls, such as GetProcessData, JobTask
         /// and GetErrorText, are forwarded without logging.
         /// </summary>
-        public class MasterWithLogging : IMaster
+        public partial class MasterWithLogging : IMaster
         {
             private ELogLevel LogLevel => EcDefaultSettings.GuiDebugMessageLevel;
 

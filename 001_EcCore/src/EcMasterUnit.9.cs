@@ -384,7 +384,7 @@ namespace EcCore
             /// <summary>
             /// Start master stack
             /// </summary>
-            EcMasterDotNet.ECError InitMaster(uint dwMasterInstanceId, EcMasterDotNet.DN_EC_T_INIT_MASTER_PARMS oInitMaster, EcMasterDotNet.DN_EC_T_INITRASPARAMS oRasParms, bool bUseAuxClock);
+            EcMasterDotNet.ECError InitMaster(uint dwMasterInstanceId, EcMasterDotNet.DN_EC_T_INIT_MASTER_PARMS oInitMaster, EcMasterDotNet.DN_EC_T_INITRASPARAMS oRasParms, bool bUseAuxClock = false);
             /// <summary>
             /// Free all resoruces and dispose the instance.
             /// </summary>

@@ -40,7 +40,7 @@ namespace EcCore
     private bool _clientRegistered;
     private EcEniEngine.EcProgressBar _curProgressBar;
     private IntPtr _curMbx;
-    private EcMasterUnitState _state = EcMasterUnitState.EInitial;
+    private EcMasterUnitState _state = EcMasterUnitState.EDisconnected;
     private bool _reportedConnectionLost;
     private bool _lastUpdateOnTimerIsRunning = false;
     private List<SlaveBus> _busSlaves = null;
@@ -349,8 +349,8 @@ namespace EcCore
               && s.PortSlaveIds[3] == UInt32.MaxValue)
             {
               if (s.PortPhysics != null && slave.PortPhysics != null
-                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port3)
-                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port0))
+                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortD)
+                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortA))
               {
                 // A physics mismatch moves on to the next placed slave without trying the
                 // remaining ports of this one. A slave that finds no parent stays unconnected.
@@ -367,8 +367,8 @@ namespace EcCore
               && s.PortSlaveIds[1] == UInt32.MaxValue)
             {
               if (s.PortPhysics != null && slave.PortPhysics != null
-                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port1)
-                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port0))
+                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortB)
+                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortA))
               {
                 continue;
               }
@@ -381,8 +381,8 @@ namespace EcCore
               && s.PortSlaveIds[2] == UInt32.MaxValue)
             {
               if (s.PortPhysics != null && slave.PortPhysics != null
-                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port2)
-                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.Port0))
+                && EcEniEngine.EcEniSlave.GetPortPhysics(s.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortC)
+                   != EcEniEngine.EcEniSlave.GetPortPhysics(slave.PortPhysics, EcEniEngine.EcEniSlave.SlavePort.PortName.EPortA))
               {
                 continue;
               }
@@ -970,8 +970,8 @@ namespace EcCore
           TxPdoMapping = entryDesc.bTxPdoMapping,
           Backup = entryDesc.bObCanBeUsedForBackup,
           Setting = entryDesc.bObCanBeUsedForSettings,
-          PreOpAccess = EcEniCoeOdEthercatStateHelper.GetAccess(EcEniEngine.EcEniCoeOdEthercatState.EPreOp, entryDesc.byObAccess),
-          SafeOpAccess = EcEniCoeOdEthercatStateHelper.GetAccess(EcEniEngine.EcEniCoeOdEthercatState.ESafeOp, entryDesc.byObAccess),
+          PreOpAccess = EcEniCoeOdEthercatStateHelper.GetAccess(EcEniEngine.EcEniCoeOdEthercatState.EPreop, entryDesc.byObAccess),
+          SafeOpAccess = EcEniCoeOdEthercatStateHelper.GetAccess(EcEniEngine.EcEniCoeOdEthercatState.ESafeop, entryDesc.byObAccess),
           OpAccess = EcEniCoeOdEthercatStateHelper.GetAccess(EcEniEngine.EcEniCoeOdEthercatState.EOp, entryDesc.byObAccess)
         }
       };

@@ -316,7 +316,7 @@ namespace EcCore
                 if (slave == null)
                     return moduleList;
 
-                if (!slave.IsSupportedByEniSlave(EcEniSlave.EFeature.SlotAssigned)) // if module management is not activated
+                if (!slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)) // if module management is not activated
                     return moduleList;
 
                 // When the master reports a bus mismatch, no modules are read and the slave shows
@@ -350,7 +350,7 @@ namespace EcCore
 
                 // Read actual module Ids
                 var moduleIdList = ReadModuleList(device, slave, device.GetSlaveId(slave), // Read Module IDs from Master
-                    slave.IsSupportedByEniSlave(EcEniSlave.EFeature.CompleteAccess),  // actual slave supports Complete Access?
+                    slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoeCompleteAccess),  // actual slave supports Complete Access?
                     idx);   // 0xF030 or 0xF050
 
                 if (moduleIdList == null)

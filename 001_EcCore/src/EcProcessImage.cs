@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using EcEniEngine;
-using EcMaster;
 
 namespace EcCore
 {
@@ -458,9 +457,9 @@ namespace EcCore
             {
                 EcTreeDevice parent = null;
 
-                if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.Device)
+                if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.EMaster)
                     parent = _device;
-                else if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.Slave)
+                else if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.ESlave)
                 {
                     // Entries whose parent address is not in the description are skipped, together
                     // with their port.
@@ -478,7 +477,7 @@ namespace EcCore
                 {
                     // Hot connect slaves hang off the device with their own group id rather than a
                     // parent port.
-                    if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.HotConnectSlave)
+                    if (entry.Type == EcEniDevice.EniDeviceTree.EntryType.EHcSlave)
                     {
                         tree.Add(new EcTree.Entry
                         {
@@ -929,7 +928,7 @@ namespace EcCore
                 newSlave.Device.VerifyUpdateDependencies(true);
             }
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.DistributedClock))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EDc))
             {
                 if (EcSlaveCfgDc.SettingsChanged(slave.DcData.Settings2, EcSlaveCfgDc.CreateSettings2(newSlave)))
                 {
@@ -938,7 +937,7 @@ namespace EcCore
                 }
             }
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.MailboxDataProtocol))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
             {
                 if (EcSlaveCfgMdp.SettingsChanged(slave.MdpData.Settings, EcSlaveCfgMdp.CreateSettings(newSlave)))
                 {
@@ -979,7 +978,7 @@ namespace EcCore
 
             newSlave.Device.VerifyUpdateDependencies();
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Coe))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoe))
             {
                 EcListHelper.Update(
                     new EcSlaveCfgCoe.Modifier(slave, newSlave),
@@ -989,7 +988,7 @@ namespace EcCore
                 newSlave.Device.VerifyUpdateDependencies();
             }
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Soe))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
             {
                 EcListHelper.Update(
                     new EcSlaveCfgSoe.Modifier(slave, newSlave),
@@ -999,7 +998,7 @@ namespace EcCore
                 newSlave.Device.VerifyUpdateDependencies();
             }
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Aoe))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EAoe))
             {
                 if (EcSlaveCfgAoe.SettingsChanged(slave.AoeData.Settings, EcSlaveCfgAoe.CreateSettings(newSlave)))
                 {
@@ -1014,7 +1013,7 @@ namespace EcCore
                 newSlave.Device.VerifyUpdateDependencies();
             }
 
-            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Eoe))
+            if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EEoe))
             {
                 if (EcSlaveCfgEoe.SettingsChanged(slave.EoeData.Settings, EcSlaveCfgEoe.CreateSettings(slave, newSlave)))
                 {

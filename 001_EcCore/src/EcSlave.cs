@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using EcMasterDotNet;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore {
     /// <summary>
@@ -199,8 +200,8 @@ namespace EcCore {
                         var port = new SlavePort();
                         port.Index = p.Index;
                         port.IsOutput = p.IsOutput;
-                        port.Name = p.Name;
-                        port.Type = p.Type;
+                        port.Name = (EcSlave.SlavePort.PortName)p.Name;
+                        port.Type = (EcSlave.SlavePort.PortType)p.Type;
                         Ports.Add(port);
                     }
                 }
@@ -448,7 +449,7 @@ namespace EcCore {
                 }
                 DcData.Write2(s.DcSettings2);
             }
-            if (IsSupportedByEniSlave(EcEniSlave.EFeature.EModular)) {
+            if (IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)) {
                 MdpData.Settings = s.MdpSettings;
                 // UpdateSettings must run before the slot/module pairs are written, because it
                 // produces the values those pairs rely on.
@@ -583,8 +584,8 @@ namespace EcCore {
                 var port = new SlavePort();
                 port.Index = p.Index;
                 port.IsOutput = p.IsOutput;
-                port.Name = p.Name;
-                port.Type = p.Type;
+                port.Name = (EcSlave.SlavePort.PortName)p.Name;
+                port.Type = (EcSlave.SlavePort.PortType)p.Type;
                 Ports.Add(port);
             }
 
@@ -707,7 +708,7 @@ namespace EcCore {
             if (IsSupportedByEniSlave(EcEniSlave.EFeature.EDc)) {
                 DcData.Read();
             }
-            if (IsSupportedByEniSlave(EcEniSlave.EFeature.EModular)) {
+            if (IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)) {
                 MdpData.Read();
             }
             if (IsSupportedByEniSlave(EcEniSlave.EFeature.ECoe)) {
@@ -765,7 +766,7 @@ namespace EcCore {
 
             // When a modular slave now resolves to a different ESI file, the modules cache is kept
             // instead of reset.
-            if (EniSlave.IsEsiInfoValid && IsSupportedByEniSlave(EcEniSlave.EFeature.EModular)) {
+            if (EniSlave.IsEsiInfoValid && IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)) {
                 string esiFileName = System.IO.Path.GetFileName(EniSlave.EsiFileName);
                 // This builds a complete temporary slave only to read its ESI file name, which
                 // draws another unique id from the device.
@@ -839,7 +840,7 @@ namespace EcCore {
             if (port == null) {
                 return EcEniSlave.SlavePort.PortType.EUnused;
             }
-            return port.Type;
+            return (EcEniSlave.SlavePort.PortType)port.Type;
         }
 
         [Obsolete("CanAppendSlave is deprecated, please use CanAppendSlave3 instead.")]
@@ -1092,11 +1093,11 @@ namespace EcCore {
                     if (portTemp != null) {
                         // only links to opposte slaves are created for HC, not the nodes to go inside the HC group.
                         // if that is the case on first item then take the connected port from parent node
-                        oldParentPortName = portTemp.Name;
+                        oldParentPortName = (EcSlave.SlavePort.PortName)portTemp.Name;
                     } else {
                         var compatiblePorts = EcEniDevice.GetCompatiblePorts(parentSlave, piSlave, true).ToList(); // go into hc group
                         if (compatiblePorts.Count > 0) {
-                            oldParentPortName = compatiblePorts[0].Name;
+                            oldParentPortName = (EcSlave.SlavePort.PortName)compatiblePorts[0].Name;
                         }
                     }
                 }
@@ -1108,14 +1109,14 @@ namespace EcCore {
                 }
                 // A remembered port that is not compatible on the new parent is dropped, and the
                 // first compatible port is used instead.
-                if (oldParentPortName != SlavePort.PortName.EPortUndef && compatiblePortNames.All(p => p.Name != oldParentPortName)) {
+                if (oldParentPortName != SlavePort.PortName.EPortUndef && compatiblePortNames.All(p => (SlavePort.PortName)p.Name != oldParentPortName)) {
                     // element does not exist
                     oldParentPortName = SlavePort.PortName.EPortUndef; // otherwise AppendSlaveInt() will fail
                 }
                 if (oldParentPortName == SlavePort.PortName.EPortUndef) {
-                    oldParentPortName = compatiblePortNames[0].Name;
+                    oldParentPortName = (EcSlave.SlavePort.PortName)compatiblePortNames[0].Name;
                 }
-                var childPort = parentSlave.Ports.FirstOrDefault(p => p.Name == oldParentPortName);
+                var childPort = parentSlave.Ports.FirstOrDefault(p => (SlavePort.PortName)p.Name == oldParentPortName);
                 if (childPort == null) {
                     Logger.InternalError.ShowAssertion(null);
                     Device.SetCaching(EcDevice.ECaching.EOff);
@@ -1269,7 +1270,7 @@ namespace EcCore {
                         newSlave.Deserialize(serializedData);
                         newSlave.UniqueId = parentDevice.NextUniqueId;
                         // append new slave
-                        parentSlave.InsertAfterSlaveInt(newSlave, parentSlavePort.Name, false);
+                        parentSlave.InsertAfterSlaveInt(newSlave, (EcSlave.SlavePort.PortName)parentSlavePort.Name, false);
                     } else {
                         Logger.InternalError.ShowAssertion(null);
                         return false;
@@ -1291,11 +1292,11 @@ namespace EcCore {
                         // we have to check if we are on the ROOT node
                         var port = piSlave.Parent.Ports.FirstOrDefault(p => p.ConnectedSlave == piSlave);
                         if (port != null) {
-                            oldParentPortName = port.Name;
+                            oldParentPortName = (EcSlave.SlavePort.PortName)port.Name;
                         }
                     }
                     var childPort = SlavePort.PortName.EPortUndef;
-                    if (oldParentPortName == SlavePort.PortName.EPortUndef || EcEniDevice.GetCompatiblePorts(eniSlave1, piSlave, true).Any(p => p.Name == oldParentPortName)) {
+                    if (oldParentPortName == SlavePort.PortName.EPortUndef || EcEniDevice.GetCompatiblePorts(eniSlave1, piSlave, true).Any(p => (SlavePort.PortName)p.Name == oldParentPortName)) {
                         childPort = oldParentPortName;
                     }
 
@@ -1644,7 +1645,7 @@ namespace EcCore {
             }
             entryFrom.Dst = newParentSlave;
             entryFrom.TypeDataAsUint = (EcTree.PortNameToPort(newParentPort));
-            entryFrom.Type = newParentSlave.IsRootSlave ? EcTree.EntryType.EMaster : EcTree.EntryType.ESlavePort;
+            entryFrom.Type = newParentSlave.IsRootSlave ? EcTree.EntryType.EMaster : EcTree.EntryType.ESlave;
             return true;
         }
 
@@ -1733,7 +1734,7 @@ namespace EcCore {
                         // the child port is incompatible, search best port
                         var slavePortFree = EcEniDevice.GetFirstCompatibleAndFreePort(lastEniSlave, nextEniSlave);
                         if (slavePortFree != null) {
-                            childPort = slavePortFree.Name;
+                            childPort = (EcSlave.SlavePort.PortName)slavePortFree.Name;
                         }
                     }
                 }
@@ -1868,7 +1869,7 @@ namespace EcCore {
                 if (childPortA == null) {
                     return false;
                 }
-                childPort = childPortA.Name;
+                childPort = (EcSlave.SlavePort.PortName)childPortA.Name;
             }
             return InsertAfterSlaveInt(slave, childPort, tryOnly);
         }
@@ -1887,7 +1888,7 @@ namespace EcCore {
                 if (childPortA == null) {
                     return false;
                 }
-                childPort = childPortA.Name;
+                childPort = (EcSlave.SlavePort.PortName)childPortA.Name;
             }
 
             if (tryOnly) {
@@ -2485,15 +2486,15 @@ namespace EcCore {
             public static EcEniSlave.SlavePort.PortName ToEniPort(PortName name) {
                 switch (name) {
                     case PortName.EPortA:
-                        return EcEniSlave.SlavePort.PortName.EPortA_MASTER_DO_NOT_USE;
+                        return EcEniSlave.SlavePort.PortName.EPortA;
                     case PortName.EPortB:
-                        return EcEniSlave.SlavePort.PortName.EPortB_MASTER_DO_NOT_USE;
+                        return EcEniSlave.SlavePort.PortName.EPortB;
                     case PortName.EPortC:
-                        return EcEniSlave.SlavePort.PortName.EPortC_MASTER_DO_NOT_USE;
+                        return EcEniSlave.SlavePort.PortName.EPortC;
                     case PortName.EPortD:
-                        return EcEniSlave.SlavePort.PortName.EPortD_MASTER_DO_NOT_USE;
+                        return EcEniSlave.SlavePort.PortName.EPortD;
                     case PortName.EPortBackplane:
-                        return EcEniSlave.SlavePort.PortName.EPortBackplane_MASTER_DO_NOT_USE;
+                        return EcEniSlave.SlavePort.PortName.EPortBackplane;
                 }
                 return EcEniSlave.SlavePort.PortName.EPortUndef;
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -70,7 +71,7 @@ namespace EcCore
                 // assigned as a shared collection.
                 foreach (var t in eniSlaveInitCmd.Transition)
                 {
-                    newSlaveInitCmd.Transition.Add(t);
+                    newSlaveInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
                 }
                 newInitCmds.Add(newSlaveInitCmd);
             }
@@ -184,7 +185,7 @@ namespace EcCore
             };
             foreach (var t in initCmd.Transition)
             {
-                result.Transition.Add(t);
+                result.Transition.Add((EcEniSlaveInitCmd.ETransition)t);
             }
             return result;
         }
@@ -350,7 +351,7 @@ namespace EcCore
                     };
                     foreach (var t in inItem.Transition)
                     {
-                        newItem.Transition.Add(t);
+                        newItem.Transition.Add((EcEniSlaveInitCmd.ETransition)t);
                     }
                     return _eniSlave.AoeData.AddInitCmd(newItem);
                 }
@@ -371,7 +372,7 @@ namespace EcCore
                     };
                     foreach (var t in inItem.Transition)
                     {
-                        newItem.Transition.Add(t);
+                        newItem.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
                     }
                     itemList.Add(newItem);
                     return true;
@@ -399,7 +400,7 @@ namespace EcCore
                     item.Transition.Clear();
                     foreach (var t in inItem.Transition)
                     {
-                        item.Transition.Add(t);
+                        item.Transition.Add((EcEniSlaveInitCmd.ETransition)t);
                     }
 
                     return _eniSlave.AoeData.EditInitCmd(item);
@@ -419,7 +420,7 @@ namespace EcCore
                     item.Transition.Clear();
                     foreach (var t in inItem.Transition)
                     {
-                        item.Transition.Add(t);
+                        item.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
                     }
 
                     return true;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -113,7 +114,7 @@ namespace EcCore
                     // list and does not share the description's.
                     foreach (var coeItem in coeInitCmd.Transition)
                     {
-                        initCmd.Transition.Add(coeItem);
+                        initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)coeItem);
                     }
                     _initCmds.Add(initCmd);
                 }
@@ -161,7 +162,7 @@ namespace EcCore
             };
             foreach (var transition in initCmd.Transition)
             {
-                eniInitCmd.Transition.Add(transition);
+                eniInitCmd.Transition.Add((EcEniSlaveInitCmd.ETransition)transition);
             }
             return eniInitCmd;
         }
@@ -185,7 +186,7 @@ namespace EcCore
             };
             foreach (var transition in initCmd.Transition)
             {
-                initcmd.Transition.Add(transition);
+                initcmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
             }
             return initcmd;
         }
@@ -375,7 +376,7 @@ namespace EcCore
                     };
                     foreach (var bitState in entry.Transition)
                     {
-                        eniEntry.Transition.Add(bitState);
+                        eniEntry.Transition.Add((EcEniSlaveInitCmd.ETransition)bitState);
                     }
                     return _eniSlave.CoeData.AddInitCmd(eniEntry);
                 }
@@ -395,7 +396,7 @@ namespace EcCore
                     };
                     foreach (var transition in eniEntry.Transition)
                     {
-                        cfgEntry.Transition.Add(transition);
+                        cfgEntry.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
                     }
                     configList.Add(cfgEntry);
                     return true;
@@ -424,7 +425,7 @@ namespace EcCore
                     eniEntry.Transition.Clear();
                     foreach (var bitState in entry.Transition)
                     {
-                        eniEntry.Transition.Add(bitState);
+                        eniEntry.Transition.Add((EcEniSlaveInitCmd.ETransition)bitState);
                     }
                     return _eniSlave.CoeData.EditInitCmd(eniEntry);
                 }
@@ -442,7 +443,7 @@ namespace EcCore
                     entry.Transition.Clear();
                     foreach (var bitState in eniEntry.Transition)
                     {
-                        entry.Transition.Add(bitState);
+                        entry.Transition.Add((EcSlaveCfgInitCmd.ETransition)bitState);
                     }
                     return true;
                 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -53,7 +54,7 @@ namespace EcCore
         {
             if (_slave.EniSlave == null)
                 return;
-            if (!_slave.EniSlave.IsSupported(EcEniSlave.EFeature.Dc))
+            if (!_slave.EniSlave.IsSupported(EcEniSlave.EFeature.EDc))
                 return;
             // Op modes are rebuilt only on first read or after the configured cycle time changed.
             // This keeps the current OpModes instances while the cycle is unchanged. OpModes2 is
@@ -467,14 +468,14 @@ namespace EcCore
 
         private static SyncUnit ConvertSyncUnit(EcEniSlaveDc.SyncUnit ecSyncUnit) => new SyncUnit()
         {
-            Mode = ecSyncUnit.Mode,
+            Mode = (EcSlaveCfgDc.ECylceTime)ecSyncUnit.Mode,
             CycleTime = ecSyncUnit.CycleTime,
             ShiftTime = ecSyncUnit.ShiftTime
         };
 
         private static EcEniSlaveDc.SyncUnit ConvertSyncUnit(SyncUnit ecSyncUnit) => new EcEniSlaveDc.SyncUnit()
         {
-            Mode = ecSyncUnit.Mode,
+            Mode = (EcEniSlaveDc.ECylceTime)ecSyncUnit.Mode,
             CycleTime = ecSyncUnit.CycleTime,
             ShiftTime = ecSyncUnit.ShiftTime
         };

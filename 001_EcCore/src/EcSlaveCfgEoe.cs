@@ -5,6 +5,7 @@ using System.Net;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -44,7 +45,7 @@ namespace EcCore
 		public void Read()
 		{
 			EoeSettings eoeSettings = Settings;
-			if ((_slave.EniSlave != null) && _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Eoe))
+			if ((_slave.EniSlave != null) && _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EEoe))
 			{
 				ConvertSettings(_slave, _slave.EniSlave.EoeData.Settings, eoeSettings);
 
@@ -64,7 +65,7 @@ namespace EcCore
 						var iCmd = new InitCmd() { Fixed = currentInitCmd.Fixed, Data = currentInitCmd.Data, Comment = currentInitCmd.Comment };
 						foreach (EcEniSlaveInitCmd.ETransition t in currentInitCmd.Transition)
 						{
-							iCmd.Transition.Add(t);
+							iCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
 						}
 						initCmds.Add(iCmd);
 					}
@@ -272,7 +273,7 @@ namespace EcCore
 					var cInitCmd = new InitCmd() { Fixed = iCmd.Fixed, Data = iCmd.Data, Comment = iCmd.Comment };
 					foreach (EcEniSlaveInitCmd.ETransition t in iCmd.Transition)
 					{
-						cInitCmd.Transition.Add(t);
+						cInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
 					}
 					cInitCmds.Add(cInitCmd);
 					return true;
@@ -303,7 +304,7 @@ namespace EcCore
 					cInitCmd.Transition.Clear();
 					foreach (EcEniSlaveInitCmd.ETransition t in iCmd.Transition)
 					{
-						cInitCmd.Transition.Add(t);
+						cInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
 					}
 					return true;
 				}

@@ -214,7 +214,7 @@ namespace EcCore
             var slaveCfgMdp = new EcSlaveCfgMdp(slave);
             // Devices without the modular-device feature get an object with empty Slots, Modules
             // and pairs, and all lookups then return null.
-            if (slave.EniSlave == null || !slave.EniSlave.IsSupported(EcEniSlave.EFeature.EModularDevice))
+            if (slave.EniSlave == null || !slave.EniSlave.IsSupported(EcEniSlave.EFeature.EMdp))
             {
                 // if the slave configuration doesn't support the feature modular device,
                 // there's nothing to do. In this case just return the empty object.
@@ -400,7 +400,7 @@ namespace EcCore
             _slave.EniSlave.Device.UpdateDependencyMode = EcEniDevice.EUpdateDependencyMode.Auto;
             _slave.EniSlave.Device.VerifyUniqueVariableNames(_slave.EniSlave.Device.Slaves);
             // Trigger notification
-            _slave.Device.Notifier.Add((movedAssignments.Count > 0 ? NotificationCode.EOnApplySlotAndMoveSubsequent : NotificationCode.EOnApplySlot), slot, _slave, movedAssignments);
+            _slave.Device.Notifier.Add((movedAssignments.Count > 0 ? NotificationCode.EOnAssignAndMoveSlot : NotificationCode.EOnAssignSlot), new object[] { slot, _slave, movedAssignments });
             return _slave.UpdateSlaveDependencies(skipUpdateDependencies);
         }
         //------------------------------------------
@@ -413,7 +413,7 @@ namespace EcCore
             var movedAssignments = new Dictionary<uint, uint>();
             if (!_slave.EniSlave.MdpData.ClearSlot(eniSlot, movedAssignments, moveSubsequentAssignments)) return false;
             // Trigger notification
-            _slave.Device.Notifier.Add((movedAssignments.Count > 0 ? NotificationCode.EOnClearSlotAndMoveSubsequent : NotificationCode.EOnClearSlot), slot, _slave);
+            _slave.Device.Notifier.Add((movedAssignments.Count > 0 ? NotificationCode.EOnClearAndMoveSlot : NotificationCode.EOnClearSlot), new object[] { slot, _slave });
             return _slave.UpdateSlaveDependencies(false);
         }
         //------------------------------------------

@@ -6,6 +6,7 @@ namespace EcCore
     using System.Linq;
     using EcEniEngine;
     using EcResources;
+    using Logger = EcResources.Logger;
 
     /// <summary>
     /// Local editable view of one slave's process-data mapping. It holds PDOs, sync units, sync
@@ -367,7 +368,7 @@ namespace EcCore
                 {
                     List<EcEniSlavePdo.Pdo> pdos = src.Select(pdo => pdo as EcEniSlavePdo.Pdo).ToList();
                     _eniSlave.PdosData.MovePdos(pdos.Where(p => p.IsOutput), true);
-                    _eniSlave.PdosData.MovePdos(pdos.Where(p => !p.IsOutput));
+                    _eniSlave.PdosData.MovePdos(pdos.Where(p => !p.IsOutput), false);
 
                     return true;
                 }
@@ -982,7 +983,7 @@ namespace EcCore
                             BitLen = entry.BitLen,
                             Comment = entry.Comment,
                             Datatype = entry.Datatype,
-                            SwapData = (EcEniSlavePdo.PdoEntry.ESwapDataType)entry.SwapData,
+                            SwapData = (EcEniSlavePdo.ESwapDataType)entry.SwapData,
                             RootVarName = entry.RootVarName,
                             SortingOrder = entry.SortingOrder
                         }

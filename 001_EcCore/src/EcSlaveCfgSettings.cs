@@ -2,6 +2,7 @@ using System;
 using EcMasterDotNet;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -178,7 +179,7 @@ namespace EcCore
 
 			eniSettings.CheckVendorId = settings.CheckVendorId;
 			eniSettings.CheckProductCode = settings.CheckProductCode;
-			eniSettings.CheckRevisionNo = settings.CheckRevisionNo;
+			eniSettings.CheckRevisionNo = (EcEniSlaveSettings.CheckType)settings.CheckRevisionNo;
 			eniSettings.CheckSerialNo = settings.CheckSerialNo;
 			eniSettings.UseLrdLwr = settings.UseLrdLwr;
 			eniSettings.WatchdogMultiplier = settings.WatchdogMultiplier;
@@ -206,12 +207,12 @@ namespace EcCore
 			eniSettings.WireLength = settings.WireLength;
 			eniSettings.PowerSupplyUs = settings.PowerSupplyUs;
 			eniSettings.MinVoltageUs = settings.MinVoltageUs;
-			eniSettings.CurrentTypeUs = settings.CurrentTypeUs;
+			eniSettings.CurrentTypeUs = (EcEniSlaveSettings.CurrentTypes)settings.CurrentTypeUs;
 			eniSettings.CurrentUs = settings.CurrentUs;
 			eniSettings.MaxCurrentUs = settings.MaxCurrentUs;
 			eniSettings.PowerSupplyUp = settings.PowerSupplyUp;
 			eniSettings.MinVoltageUp = settings.MinVoltageUp;
-			eniSettings.CurrentTypeUp = settings.CurrentTypeUp;
+			eniSettings.CurrentTypeUp = (EcEniSlaveSettings.CurrentTypes)settings.CurrentTypeUp;
 			eniSettings.CurrentUp = settings.CurrentUp;
 			eniSettings.MaxCurrentUp = settings.MaxCurrentUp;
 			eniSettings.LoadUs = settings.LoadUs;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -86,7 +87,7 @@ namespace EcCore
           };
           foreach (var transition in cmd.Transition)
           {
-            initCmd.Transition.Add(transition);
+            initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
           }
           _initCmds.Add(initCmd);
         }
@@ -147,7 +148,7 @@ namespace EcCore
       };
       foreach (var transition in initCmd.Transition)
       {
-        cmd.Transition.Add(transition);
+        cmd.Transition.Add((EcEniSlaveInitCmd.ETransition)transition);
       }
       return cmd;
     }
@@ -168,7 +169,7 @@ namespace EcCore
       };
       foreach (var transition in initCmd.Transition)
       {
-        cmd.Transition.Add(transition);
+        cmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
       }
       return cmd;
     }
@@ -305,7 +306,7 @@ namespace EcCore
           };
           foreach (var transition in initCmd.Transition)
           {
-            eniInitCmd.Transition.Add(transition);
+            eniInitCmd.Transition.Add((EcEniSlaveInitCmd.ETransition)transition);
           }
           return _eniSlave.SoeData.AddInitCmd(eniInitCmd);
         }
@@ -323,7 +324,7 @@ namespace EcCore
           };
           foreach (var transition in eniInitCmd.Transition)
           {
-            initCmd.Transition.Add(transition);
+            initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
           }
           cfgItems.Add(initCmd);
           return true;
@@ -347,7 +348,7 @@ namespace EcCore
           eniInitCmd.Transition.Clear();
           foreach (var transition in initCmd.Transition)
           {
-            eniInitCmd.Transition.Add(transition);
+            eniInitCmd.Transition.Add((EcEniSlaveInitCmd.ETransition)transition);
           }
           return _eniSlave.SoeData.EditInitCmd(eniInitCmd);
         }
@@ -363,7 +364,7 @@ namespace EcCore
           initCmd.Transition.Clear();
           foreach (var transition in eniInitCmd.Transition)
           {
-            initCmd.Transition.Add(transition);
+            initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)transition);
           }
           return true;
         }

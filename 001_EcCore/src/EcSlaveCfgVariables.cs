@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {

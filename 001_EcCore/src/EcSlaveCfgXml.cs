@@ -5,10 +5,10 @@ namespace EcCore
     using System;
     using System.Xml.Serialization;
     using System.Linq;
-    using EcConfiguration;
+    using static EcConfiguration;
     using EcEniEngine;
-    using EcEniEngine.EcXmlObjects;
     using EcResources;
+    using Logger = EcResources.Logger;
 
     public class EcSlaveCfgXml
     {

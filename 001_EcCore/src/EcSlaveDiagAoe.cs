@@ -1,6 +1,7 @@
 using System;
 using EcResources;
 using EcEniEngine;
+using Logger = EcResources.Logger;
 
 
 namespace EcCore

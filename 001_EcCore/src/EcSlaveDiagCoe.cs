@@ -4,6 +4,7 @@ using System.Linq;
 using EcResources;
 using EcEniEngine;
 using EcMasterDotNet;
+using Logger = EcResources.Logger;
 
 
 namespace EcCore
@@ -118,7 +119,7 @@ namespace EcCore
             // A slave at or below Init is refused before any mailbox access; a device-backed
             // instance skips this check.
             if (_slave != null
-                && _slave.Device.MasterUnit.GetSlaveStateByAddressFromCache(_slave.Address) <= EcSlaveState.EcInit)
+                && _slave.Device.MasterUnit.GetSlaveStateByAddressFromCache((ushort)_slave.Address) <= EcEtherCatState.EInit)
                 return false;
 
             // Returns an empty map when no dictionary could be built, which leaves OdEntries empty

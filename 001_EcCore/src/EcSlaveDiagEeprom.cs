@@ -6,6 +6,7 @@ using System.Xml;
 using EcResources;
 using EcEniEngine;
 using EcMasterDotNet;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {

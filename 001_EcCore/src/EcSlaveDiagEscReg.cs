@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using EcEniEngine;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {

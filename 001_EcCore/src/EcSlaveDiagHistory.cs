@@ -4,6 +4,7 @@ using System.Text;
 using EcResources;
 using EcMasterDotNet;
 using EcEniEngine;
+using Logger = EcResources.Logger;
 
 
 namespace EcCore

@@ -80,7 +80,7 @@ namespace EcCore
 							CustomName = processVariable.Name,
 							Offset = (uint)processVariable.BitOffs,
 							Size = (uint)processVariable.BitSize,
-							DataType = EcEniCoeOdDataTypeHelper.GetName(processVariable.DataType, 0u),
+							DataType = EcEniCoeOdDataTypeHelper.GetName(processVariable.DataType, 0),
 							IsInput = processVariable.IsInputData,
 							PdoIndex = processVariable.PdoIndex,
 							PdoEntryIndex = processVariable.PdoEntryIndex,

@@ -28,6 +28,14 @@ namespace EcCore
         }
 
         /// <summary>
+        /// The index as written on the drive (S/P-drive-number), e.g. 0x9023 gives "P-1-0035".
+        /// </summary>
+        public string GenerateIndexToWrite()
+        {
+            return string.Format("{0}-{1}-{2:D4}", (Index & 0x8000) != 0 ? "P" : "S", (Index >> 12) & 0x7, Index & 0x0FFF);
+        }
+
+        /// <summary>
         /// Updating all entries is a single read of this object, since it holds one value.
         /// </summary>
         public override void UpdateEntriesFromSlave(byte chn, uint size)

@@ -7,6 +7,7 @@ using EcEniEngine;
 using EcResources;
 using Slave = EcEniEngine.EcEniSlave;
 using PortName = EcCore.EcSlave.SlavePort.PortName;
+using Logger = EcResources.Logger;
 
 namespace EcCore
 {
@@ -345,6 +346,13 @@ namespace EcCore
                 tree.Entries.Add(entry.Clone() as Entry);
             }
             return tree;
+        }
+        /// <summary>
+        /// Links device to port B of parent, the port the master hands its first slave.
+        /// </summary>
+        public void Add(EcTreeDevice parent, EcTreeDevice device)
+        {
+            Add(parent, device, PortNameToPort(EcSlave.SlavePort.PortName.EPortB));
         }
         public void Add(EcTreeDevice parent, EcTreeDevice device, uint port)
         {
@@ -732,7 +740,7 @@ namespace EcCore
         /// <summary>
         /// Disconnects slaves from current parents and searches for compatible ports.
         /// </summary>
-        public EcTree DisconnectSlaves(List<EcSlave> slaves, bool allowMultipleParents, EcSlave.SlavePort.PortName parentPort2 = EcSlave.SlavePort.PortName.EPortUndef, EntryType type = EntryType.EUnknown)
+        public EcTree DisconnectSlaves(List<EcSlave> slaves, bool allowMultipleParents = false, EcSlave.SlavePort.PortName parentPort2 = EcSlave.SlavePort.PortName.EPortUndef, EntryType type = EntryType.EUnknown)
         {
             if (Logger.InternalError.AssertListArgument(slaves, "EcTree.DisconnectSlaves: slaves is null!"))
             {

@@ -2992,7 +2992,24 @@ namespace EcEniEngine
             /// <summary>
             /// Avoid the creation of the process image layout
             /// </summary>
-            ENoProcessImage = 0x0002
+            ENoProcessImage = 0x0002,
+
+            /// <summary>
+            /// Names the callers use for the default mode: this engine always rebuilds the slave
+            /// list and the tree when dependencies are verified.
+            /// </summary>
+            ENone = EDefault,
+            EOff = EDefault,
+            Auto = EDefault,
+            Maximum = EDefault,
+            ManualVerify = EDefault,
+            ERebuildTree = EDefault,
+
+            /// <summary>
+            /// Requests of the project upgrade; stored with the mode, not acted on by this engine.
+            /// </summary>
+            ECreateAliasForDisabledDasSlavesFromEni = 0x0004,
+            EGenerateNamesFromIdentity = 0x0008
         }
 
         /// <summary>

@@ -292,7 +292,7 @@ namespace EcCore.UpgradeV15
                     }
 
                     // The v4 to v5 upgrade only changes anything when some device has
-                    // EDeleteDeviceSlave tasks. Without any, only the version number moves
+                    // ECopySlave tasks. Without any, only the version number moves
                     // forward.
                     if (lastFileVersion == 4)
                     {
@@ -301,7 +301,7 @@ namespace EcCore.UpgradeV15
                         bool hasInternalTasks =
                             config.Devices.Sum(
                                     device =>
-                                    device.Tasks.Count(task => task.Type == (uint) EcTaskList.EType.EDeleteDeviceSlave))
+                                    device.Tasks.Count(task => task.Type == (uint) EcTaskList.EType.ECopySlave))
                             > 0;
 
                         // Apply upgrade v4 to v5
@@ -337,7 +337,7 @@ namespace EcCore.UpgradeV15
                             foreach (
                                 var slave in
                                     device.Slaves.Where(
-                                        s => s.IsSupportedByEniSlave(EcEniSlave.EFeature.EFeatureAllCoeMdp)))
+                                        s => s.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)))
                             {
                                 foreach (var slotModule in slave.MdpData.SlotModulePairs)
                                 {

@@ -548,7 +548,7 @@ namespace EcCore.UpgradeV15
                         {
                             var mandatory = pdo.Mandatory;
                             // A false flag is turned into unset (null). The task is then replaced
-                            // by its potted variant, which carries the adjusted pdo.
+                            // by a task of the same type that carries the adjusted pdo.
                             if (mandatory != null && mandatory == false)
                             {
                                 pdo.Mandatory = null;
@@ -567,7 +567,7 @@ namespace EcCore.UpgradeV15
                         if (modifiedPdo)
                         {
                             tasks[index] = EcTaskList.Create(
-                                (task.Type == EcTaskList.EType.EAddPdo ? EcTaskList.EType.EAddPottedPdo : EcTaskList.EType.EEditPottedPdo),
+                                (task.Type == EcTaskList.EType.EAddPdo ? EcTaskList.EType.EAddPdo : EcTaskList.EType.EEditPdo),
                                 slaveId, pdo);
                         }
                     }

@@ -682,7 +682,7 @@ namespace EcCore.UpgradeV15
 			{
 				// Only the first slave that needs SoE on a master without SoE support is reported,
 				// so there is at most one message per update.
-				if (!Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.EValue) && s.IsSupportedByEniSlave(EcEniSlave.EFeature.EFSoE))
+				if (!Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.EValue) && s.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
 				{
 					AppInstance.Notify(EcCoreCode.EErrProtocolIsNotSupportedFromMaster, new object[] { s.Name, "SoE" });
 					return;
@@ -699,7 +699,7 @@ namespace EcCore.UpgradeV15
             {
                 foreach(var rule in EcDefaultSettings.BlockedSlaveRules)
                 {
-                    if(rule.Type == EcDefaultSettings.BlockedSlaveRule.EType.VendorIdAndProductCode)
+                    if(rule.Type == EcDefaultSettings.BlockedSlaveRule.EType.EVendorIdAndProductCode)
                     {
                         // Data[0] is the vendor id and Data[1] the product code. Other rule types
                         // are ignored, and only the first blocked slave is reported.
@@ -812,7 +812,7 @@ namespace EcCore.UpgradeV15
 			uint slaveCount = 0;
 			foreach (var s in slaves)
 			{
-				if(s != null && s.IsSupportedByEniSlave(EcEniSlave.EFeature.EFMdp)) 
+				if(s != null && s.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)) 
 					slaveCount++;
 			}
 
@@ -1149,14 +1149,14 @@ namespace EcCore.UpgradeV15
             {
                 var ecCompatibleSlave = Slaves.FirstOrDefault(s => s.EniSlave == compatibleSlave);
                 if (ecCompatibleSlave != null)
-                    return ecCompatibleSlave.AppendSlave(newSlave, newSlavePort);
+                    return ecCompatibleSlave.AppendSlave(newSlave, (EcSlave.SlavePort.PortName)newSlavePort);
             }
 
             if (EcEniDevice.FindCompatibleParentSlave(Slaves.Select(s => s.EniSlave).ToList(), newSlave.EniSlave, true, out compatibleSlave, out newSlavePort))
             {
                 var ecCompatibleSlave = Slaves.FirstOrDefault(s => s.EniSlave == compatibleSlave);
                 if (ecCompatibleSlave != null)
-                    return ecCompatibleSlave.InsertAfterSlave(newSlave, newSlavePort);
+                    return ecCompatibleSlave.InsertAfterSlave(newSlave, (EcSlave.SlavePort.PortName)newSlavePort);
             }
             return false;
         }

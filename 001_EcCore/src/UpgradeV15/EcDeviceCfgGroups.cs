@@ -111,7 +111,7 @@ namespace EcCore.UpgradeV15
         {
             // The edit is only queued as a task, so Groups does not reflect it until Read() runs
             // again. Dependencies are refreshed after every single edit.
-            _device.TaskList.Add(EcCore.EcTaskList.EType.EGroupAdd, group);
+            _device.TaskList.Add(EcTaskList.EType.EGroupAdd, group);
             _device.UpdateDependencies();
             return true;
         }
@@ -124,7 +124,7 @@ namespace EcCore.UpgradeV15
         /// <returns>always returns true</returns>
         public bool Remove(Group group)
         {
-            _device.TaskList.Add(EcCore.EcTaskList.EType.EGroupRemove, group);
+            _device.TaskList.Add(EcTaskList.EType.EGroupRemove, group);
             _device.UpdateDependencies();
             return true;
         }
@@ -136,7 +136,7 @@ namespace EcCore.UpgradeV15
         /// <returns>always returns true</returns>
         public bool Update(Group group)
         {
-            _device.TaskList.Add(EcCore.EcTaskList.EType.EGroupEdit, group);
+            _device.TaskList.Add(EcTaskList.EType.EGroupEdit, group);
             _device.UpdateDependencies();
             return true;
         }
@@ -150,7 +150,7 @@ namespace EcCore.UpgradeV15
         {
             // The payload order is fixed as head slave unique id, then detach flag. The task
             // handler reads it by position.
-            _device.TaskList.Add(EcCore.EcTaskList.EType.EGroupMoveHcToEnd, new object[] { headSlave.UniqueSlaveId, detachHcNode });
+            _device.TaskList.Add(EcTaskList.EType.EGroupMoveHcToEnd, new object[] { headSlave.UniqueSlaveId, detachHcNode });
             _device.UpdateDependencies();
         }
 
@@ -173,7 +173,7 @@ namespace EcCore.UpgradeV15
             }
 
             // The payload is a one-element array holding the head slave's unique id.
-            _device.TaskList.Add(EcCore.EcTaskList.EType.EGroupRemoveHc, new object[] { headSlave.UniqueSlaveId });
+            _device.TaskList.Add(EcTaskList.EType.EGroupRemoveHc, new object[] { headSlave.UniqueSlaveId });
             _device.UpdateDependencies();
             return true;
         }

@@ -112,7 +112,7 @@ namespace EcCore.UpgradeV15
             settings.LocalEniFile = _device.EniDevice.SettingsData.LocalEniFile;
             // With no reference clock set, the address is stored as 0.
             settings.ReferenceClock = (uint)(_device.EniDevice.SettingsData.ReferenceClock != null ? _device.EniDevice.SettingsData.ReferenceClock.Address : 0);
-            settings.DcMode = _device.EniDevice.SettingsData.DcMode;
+            settings.DcMode = (EcDeviceCfgSettings.SettingsDcMode)_device.EniDevice.SettingsData.DcMode;
             settings.ContinuousRunTimeMeasuring = _device.EniDevice.SettingsData.ContinuousRunTimeMeasuring;
             settings.SyncWindowMonitoring = _device.EniDevice.SettingsData.SyncWindowMonitoring;
             settings.SystemTime64Bit = _device.EniDevice.SettingsData.SystemTime64Bit;

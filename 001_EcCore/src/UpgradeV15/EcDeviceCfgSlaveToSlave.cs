@@ -6,6 +6,7 @@ using System.Linq;
 using EcEniEngine;
 using EcMasterDotNet;
 using EcResources;
+using Logger = EcResources.Logger;
 #endregion
 
 namespace EcCore.UpgradeV15

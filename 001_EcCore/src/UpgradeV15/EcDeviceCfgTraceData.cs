@@ -6,6 +6,7 @@ using EcEniEngine;
 using EcMasterDotNet;
 using EcResources;
 using System;
+using Logger = EcResources.Logger;
 #endregion
 
 namespace EcCore.UpgradeV15

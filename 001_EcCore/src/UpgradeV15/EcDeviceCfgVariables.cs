@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using EcEniEngine;
 using EcMasterDotNet;
 using EcResources;
+using Logger = EcResources.Logger;
 #endregion
 
 namespace EcCore.UpgradeV15

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using EcResources;
 using System.Linq;
+using Logger = EcResources.Logger;
 #endregion
 
 namespace EcCore.UpgradeV15

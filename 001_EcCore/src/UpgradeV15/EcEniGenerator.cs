@@ -65,7 +65,7 @@ namespace EcCore.UpgradeV15
                 foreach (var slave in _device.Slaves)
                 {
                     var entry = new Entry() { Slave = slave.UniqueSlaveId, MdpAssignments = new List<uint>() };
-                    if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Mdp))
+                    if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
                     {
                         foreach (var module in slave.MdpData.SlotModulePairs)
                             entry.MdpAssignments.Add(module.ModuleEntry.ModuleIdent);
@@ -119,7 +119,7 @@ namespace EcCore.UpgradeV15
                 {
                     if (slaveId == entry.Slave)
                     {
-                        if (!eniSlave.IsSupported(EcEniSlave.EFeature.Mdp))
+                        if (!eniSlave.IsSupported(EcEniSlave.EFeature.EMdp))
                             break;
 
                         if (eniSlave.MdpData.SlotModulePairs.Count != entry.MdpAssignments.Count)
@@ -1214,7 +1214,7 @@ namespace EcCore.UpgradeV15
                 var tree = new EcEniDevice.EniDeviceTree();
                 foreach (var entry in cfgTree.Entries)
                 {
-                    tree.Add(entry.Slave, entry.ParentSlave, entry.ParentPort, entry.Type);
+                    tree.Add(entry.Slave, entry.ParentSlave, entry.ParentPort, (EcEniDevice.EniDeviceTree.EntryType)entry.Type);
                 }
 
                 eniFile.Device.RebuildTree(tree);
@@ -1308,7 +1308,7 @@ namespace EcCore.UpgradeV15
                 if (nextParentPort == null || (!string.IsNullOrEmpty(eniSlave.PortPhysics) &&
                     nextParentPort.Type != eniSlave.GetInputPortType()))
                 {
-                    var copySlavePort = eniSlave.Ports.FirstOrDefault(p => p.Name == EcEniSlave.SlavePort.PortName.Copy);
+                    var copySlavePort = eniSlave.Ports.FirstOrDefault(p => p.Name == EcEniSlave.SlavePort.PortName.EPortA);
                     if (copySlavePort == null)
                         return;
 
@@ -1359,7 +1359,7 @@ namespace EcCore.UpgradeV15
                 eniSettings.CycleTimeUs = settings.CycleTimeUs;
                 eniSettings.InitCmdsRetries = settings.InitCmdsRetries;
                 eniSettings.LocalEniFile = settings.LocalEniFile;
-                eniSettings.DcMode = settings.DcMode;
+                eniSettings.DcMode = (EcEniDevice.SettingsDcMode)settings.DcMode;
                 eniSettings.ContinuousRunTimeMeasuring = settings.ContinuousRunTimeMeasuring;
                 eniSettings.SyncWindowMonitoring = settings.SyncWindowMonitoring;
                 eniSettings.SystemTime64Bit = settings.SystemTime64Bit;
@@ -1698,7 +1698,7 @@ namespace EcCore.UpgradeV15
         /// </summary>
         private void HandleMdpTask(EcTaskList.EcTask task, EcEniSlave eniSlave, EcEniFile eniFile)
         {
-            if (!eniSlave.IsSupported(EcEniSlave.EFeature.Mdp))
+            if (!eniSlave.IsSupported(EcEniSlave.EFeature.EMdp))
                 return;
 
             if (task.Type == EcTaskList.EType.EAssignSlot)
@@ -1796,7 +1796,7 @@ namespace EcCore.UpgradeV15
         /// </summary>
         private void HandleDcTask(EcTaskList.EcTask task, EcEniSlave eniSlave)
         {
-            if (!eniSlave.IsSupported(EcEniSlave.EFeature.Dc))
+            if (!eniSlave.IsSupported(EcEniSlave.EFeature.EDc))
                 return;
 
             if (task.Type == EcTaskList.EType.EEditDc)
@@ -1826,7 +1826,7 @@ namespace EcCore.UpgradeV15
 
                 eniSettings.CheckVendorId = settings.CheckVendorId;
                 eniSettings.CheckProductCode = settings.CheckProductCode;
-                eniSettings.CheckRevisionNo = settings.CheckRevisionNo;
+                eniSettings.CheckRevisionNo = (EcEniSlaveSettings.CheckType)settings.CheckRevisionNo;
                 eniSettings.CheckSerialNo = settings.CheckSerialNo;
                 eniSettings.UseLrdLwr = settings.UseLrdLwr;
                 eniSettings.WatchdogMultiplier = settings.WatchdogMultiplier;
@@ -1942,7 +1942,7 @@ namespace EcCore.UpgradeV15
         /// </summary>
         private void HandleCoeInitCmdTask(EcTaskList.EcTask task, EcEniSlave eniSlave)
         {
-            if (!eniSlave.IsSupported(EcEniSlave.EFeature.Coe))
+            if (!eniSlave.IsSupported(EcEniSlave.EFeature.ECoe))
                 return;
 
             if (task.Type == EcTaskList.EType.EAddCoeInitCmd || task.Type == EcTaskList.EType.EEditCoeInitCmd ||
@@ -1988,7 +1988,7 @@ namespace EcCore.UpgradeV15
         /// </summary>
         private void HandleSoeInitCmdTask(EcTaskList.EcTask task, EcEniSlave eniSlave)
         {
-            if (!eniSlave.IsSupported(EcEniSlave.EFeature.Soe))
+            if (!eniSlave.IsSupported(EcEniSlave.EFeature.ESoe))
                 return;
 
             if (task.Type == EcTaskList.EType.EAddSoeInitCmd || task.Type == EcTaskList.EType.EEditSoeInitCmd ||
@@ -2034,7 +2034,7 @@ namespace EcCore.UpgradeV15
         /// </summary>
         private void HandleAoeInitCmdTask(EcTaskList.EcTask task, EcEniSlave eniSlave)
         {
-            if (!eniSlave.IsSupported(EcEniSlave.EFeature.Aoe))
+            if (!eniSlave.IsSupported(EcEniSlave.EFeature.EAoe))
                 return;
 
             if (task.Type == EcTaskList.EType.EAddAoeInitCmd || task.Type == EcTaskList.EType.EEditAoeInitCmd ||
@@ -2344,7 +2344,7 @@ namespace EcCore.UpgradeV15
 
                     ReferenceClock = (uint)(eniDevice.SettingsData.ReferenceClock != null ? eniDevice.SettingsData.ReferenceClock.Address : 0),
 
-                    DcMode = eniDevice.SettingsData.DcMode,
+                    DcMode = (EcDeviceCfgSettings.SettingsDcMode)eniDevice.SettingsData.DcMode,
                     ContinuousRunTimeMeasuring = eniDevice.SettingsData.ContinuousRunTimeMeasuring,
                     SyncWindowMonitoring = eniDevice.SettingsData.SyncWindowMonitoring,
                     SystemTime64Bit = eniDevice.SettingsData.SystemTime64Bit,
@@ -2549,8 +2549,8 @@ namespace EcCore.UpgradeV15
 
                     #region DC
 
-                    if (eniSlave.IsSupported(EcEniSlave.EFeature.Dc) &&
-                        cfgSlave.IsSupportedByEniSlave(EcEniSlave.EFeature.Dc))
+                    if (eniSlave.IsSupported(EcEniSlave.EFeature.EDc) &&
+                        cfgSlave.IsSupportedByEniSlave(EcEniSlave.EFeature.EDc))
                     {
                         device.TaskList.Add(EcTaskList.EType.EEditDc, new object[]
                         {
@@ -2623,7 +2623,7 @@ namespace EcCore.UpgradeV15
                     return false;
                 foreach (var eniSlave in eniDevice.Slaves)
                 {
-                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.Mdp))
+                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.EMdp))
                         continue;
 
                     var cfgSlave = device.Slaves.FirstOrDefault(s => s.UniqueSlaveId == eniSlaves[eniSlave]);
@@ -2661,7 +2661,7 @@ namespace EcCore.UpgradeV15
 
                 foreach (var eniSlave in eniDevice.Slaves)
                 {
-                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.Coe))
+                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.ECoe))
                         continue;
 
                     var cfgSlave = device.Slaves.FirstOrDefault(s => s.UniqueSlaveId == eniSlaves[eniSlave]);
@@ -2731,7 +2731,7 @@ namespace EcCore.UpgradeV15
 
                 foreach (var eniSlave in eniDevice.Slaves)
                 {
-                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.Soe))
+                    if (!eniSlave.IsSupported(EcEniSlave.EFeature.ESoe))
                         continue;
 
                     var cfgSlave = device.Slaves.FirstOrDefault(s => s.UniqueSlaveId == eniSlaves[eniSlave]);
@@ -2902,7 +2902,7 @@ namespace EcCore.UpgradeV15
         {
             #region Get parent slave and port
 
-            var parentPort = slave.Ports.FirstOrDefault(p => p.Name == EcEniSlave.SlavePort.PortName.Copy);
+            var parentPort = slave.Ports.FirstOrDefault(p => p.Name == EcEniSlave.SlavePort.PortName.EPortA);
             if (parentPort == null || parentPort.ConnectedSlave == null)
                 return false;
 

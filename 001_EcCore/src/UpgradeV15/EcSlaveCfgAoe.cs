@@ -6,6 +6,7 @@ using EcMasterDotNet;
 using EcResources;
 
 using EcEniEngine;
+using Logger = EcResources.Logger;
 namespace EcCore.UpgradeV15
 {
     /// <summary>
@@ -69,7 +70,7 @@ namespace EcCore.UpgradeV15
                 };
                 foreach (EcEniSlaveInitCmd.ETransition trans in ecInitCmd.Transition)
                 {
-                    entryInitCmd.Transition.Add(trans);
+                    entryInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)trans);
                 }
                 tmp.Add(entryInitCmd);
             }
@@ -102,7 +103,7 @@ namespace EcCore.UpgradeV15
             };
             foreach (EcSlaveCfgInitCmd.ETransition trans in initCmd.Transition)
             {
-                eniInitCmd.Transition.Add(trans);
+                eniInitCmd.Transition.Add((EcEniSlaveInitCmd.ETransition)trans);
             }
             return eniInitCmd;
         } /* EcSlaveAoe::CreateEniInitCmd(InitCmd) */

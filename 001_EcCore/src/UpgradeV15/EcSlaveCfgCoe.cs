@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using EcMasterDotNet.Logging;
-using EcMasterDotNet.Master;
 using EcResources;
 
 using EcEniEngine;
+using Logger = EcResources.Logger;
 
 namespace EcCore.UpgradeV15
 {
@@ -130,7 +129,7 @@ namespace EcCore.UpgradeV15
                         };
                         foreach (EcEniSlaveCoe.InitCmd.ETransition trans in ecInitCmd.Transition)
                         {
-                            initCmd.Transition.Add(trans);
+                            initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)trans);
                         }
                         _initCmds.Add(initCmd);
                     }
@@ -231,7 +230,7 @@ namespace EcCore.UpgradeV15
             };
             foreach (EcSlaveCfgInitCmd.ETransition trans in initCmd.Transition)
             {
-                eniInitCmd.Transition.Add(trans);
+                eniInitCmd.Transition.Add((EcEniSlaveInitCmd.ETransition)trans);
             }
             return eniInitCmd;
         } /* EcSlaveCoe::CreateEniInitCmd(InitCmd) */
@@ -255,7 +254,7 @@ namespace EcCore.UpgradeV15
             };
             foreach (EcEniSlaveCoe.InitCmd.ETransition trans in initCmd.Transition)
             {
-                coreInitCmd.Transition.Add(trans);
+                coreInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)trans);
             }
             return coreInitCmd;
         } /* EcSlaveCoe::CreateEniInitCmd(EcEniEngine.EcEniSlaveCoe.InitCmd) */

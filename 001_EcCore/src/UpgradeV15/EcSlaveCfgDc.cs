@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using EcMasterDotNet;
-using EcMasterDotNet.Logging;
 using EcResources;
 
 using EcEniEngine;
+using Logger = EcResources.Logger;
 namespace EcCore.UpgradeV15
 {
     /// <summary>
@@ -199,7 +199,7 @@ namespace EcCore.UpgradeV15
         {
             SyncUnit syncUnit = new SyncUnit()
             {
-                Mode = ecSyncUnit.Mode,
+                Mode = (EcSlaveCfgDc.ECylceTime)ecSyncUnit.Mode,
                 CycleTime = ecSyncUnit.CycleTime,
                 ShiftTime = ecSyncUnit.ShiftTime,
             };
@@ -210,7 +210,7 @@ namespace EcCore.UpgradeV15
         {
             EcEniEngine.EcEniSlaveDc.SyncUnit syncUnit = new EcEniEngine.EcEniSlaveDc.SyncUnit()
             {
-                Mode = ecSyncUnit.Mode,
+                Mode = (EcEniSlaveDc.ECylceTime)ecSyncUnit.Mode,
                 CycleTime = ecSyncUnit.CycleTime,
                 ShiftTime = ecSyncUnit.ShiftTime,
             };

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using EcResources;
 
 using EcEniEngine;
-using EcMasterDotNet.Master;
+using Logger = EcResources.Logger;
 
 namespace EcCore.UpgradeV15
 {
@@ -101,7 +101,7 @@ namespace EcCore.UpgradeV15
                 };
                 foreach (EcEniSlaveInitCmd.ETransition trans in ecInitCmd.Transition)
                 {
-                    entryInitCmd.Transition.Add(trans);
+                    entryInitCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)trans);
                 }
                 tmp.Add(entryInitCmd);
             }

@@ -137,7 +137,7 @@ namespace EcCore.UpgradeV15
 
             // A slave without network data or without profile support keeps the empty lists from
             // the constructor, so Slots and Modules are never null.
-            if (slave.EniSlave == null || !slave.EniSlave.IsSupported(EcEniSlave.EFeature.Mdp))
+            if (slave.EniSlave == null || !slave.EniSlave.IsSupported(EcEniSlave.EFeature.EMdp))
             {
                 return mdpDatas;
             }

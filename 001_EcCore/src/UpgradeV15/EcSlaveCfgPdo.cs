@@ -164,7 +164,7 @@ namespace EcCore.UpgradeV15
                 {
                     var syncManager = new SyncManager()
                     {
-                        Type = eniSyncManager.Type,
+                        Type = (EcSlaveCfgPdo.ESyncManagerType)eniSyncManager.Type,
                         DefaultSize = eniSyncManager.DefaultSize,
                         MinSize = eniSyncManager.MinSize,
                         MaxSize = eniSyncManager.MaxSize,
@@ -300,7 +300,7 @@ namespace EcCore.UpgradeV15
                         BitLen = eniPdoEntry.BitLen,
                         Comment = eniPdoEntry.Comment,
                         Datatype = eniPdoEntry.Datatype,
-                        SwapData = eniPdoEntry.SwapData,
+                        SwapData = (EcSlaveCfgPdo.ESwapDataType)eniPdoEntry.SwapData,
                         RootVarName = eniPdoEntry.RootVarName,
                         SortingOrder = eniPdoEntry.SortingOrder,
                     };
@@ -415,7 +415,7 @@ namespace EcCore.UpgradeV15
                     BitLen = eniPdoEntry.BitLen,
                     Comment = eniPdoEntry.Comment,
                     Datatype = eniPdoEntry.Datatype,
-                    SwapData = eniPdoEntry.SwapData,
+                    SwapData = (EcSlaveCfgPdo.ESwapDataType)eniPdoEntry.SwapData,
                     RootVarName = eniPdoEntry.RootVarName,
                     SortingOrder = eniPdoEntry.SortingOrder,
                 };
@@ -477,7 +477,7 @@ namespace EcCore.UpgradeV15
                     BitLen = pdoEntry.BitLen,
                     Comment = pdoEntry.Comment,
                     Datatype = pdoEntry.Datatype,
-                    SwapData = pdoEntry.SwapData,
+                    SwapData = (EcEniSlavePdo.ESwapDataType)pdoEntry.SwapData,
                     RootVarName = pdoEntry.RootVarName,
                     SortingOrder = pdoEntry.SortingOrder,
                 };

@@ -123,7 +123,7 @@ namespace EcCore.UpgradeV15
             {
                 CheckVendorId = eniSlave.SettingsData.Settings.CheckVendorId,
                 CheckProductCode = eniSlave.SettingsData.Settings.CheckProductCode,
-                CheckRevisionNo = eniSlave.SettingsData.Settings.CheckRevisionNo,
+                CheckRevisionNo = (EcSlaveCfgSettings.CheckType)eniSlave.SettingsData.Settings.CheckRevisionNo,
                 CheckSerialNo = eniSlave.SettingsData.Settings.CheckSerialNo,
                 UseLrdLwr = eniSlave.SettingsData.Settings.UseLrdLwr,
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System;
+using Logger = EcResources.Logger;
 
 namespace EcCore.UpgradeV15
 {
@@ -39,7 +40,7 @@ namespace EcCore.UpgradeV15
                         // Transition list rather than sharing the source's.
                         foreach (var t in cfgInitCmd.Transition)
                         {
-                            initCmd.Transition.Add(t);
+                            initCmd.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
                         }
 
                         _initCmds.Add(initCmd);
@@ -139,7 +140,7 @@ namespace EcCore.UpgradeV15
 
             foreach (var t in initCmd.Transition)
             {
-                initCmdNew.Transition.Add(t);
+                initCmdNew.Transition.Add((EcEniSlaveInitCmd.ETransition)t);
             }
 
             return initCmdNew;
@@ -164,7 +165,7 @@ namespace EcCore.UpgradeV15
 
             foreach (var t in initCmd.Transition)
             {
-                initCmdNew.Transition.Add(t);
+                initCmdNew.Transition.Add((EcSlaveCfgInitCmd.ETransition)t);
             }
 
             return initCmdNew;

@@ -4,6 +4,7 @@ using EcResources;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Logger = EcResources.Logger;
 
 namespace EcCore.UpgradeV15
 {

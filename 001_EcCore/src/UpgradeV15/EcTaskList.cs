@@ -234,7 +234,7 @@ namespace EcCore.UpgradeV15
             return Create(type, new object[] { data });
         }
 
-        public static EcTask Create(EType type, object[] data)
+        public static EcTask Create(EType type, params object[] data)
         {
             return new EcTask()
             {
@@ -296,7 +296,7 @@ namespace EcCore.UpgradeV15
             this.Items.Add(Create(type, data));
         }
 
-        public void Add(EType type, object[] data)
+        public void Add(EType type, params object[] data)
         {
             this.Items.Add(Create(type, data));
         }

@@ -4,19 +4,19 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using EcConfiguration;
-using EcDevice;
-using EcDeviceCfgGroups;
-using EcDeviceCfgSettings;
-using EcDeviceCfgTraceData;
+using static EcCore.UpgradeV15.EcConfiguration;
+using static EcCore.UpgradeV15.EcDevice;
+using static EcCore.UpgradeV15.EcDeviceCfgGroups;
+using static EcCore.UpgradeV15.EcDeviceCfgSettings;
+using static EcCore.UpgradeV15.EcDeviceCfgTraceData;
 using EcResources.Logger;
-using EcSlaveCfgAoe;
-using EcSlaveCfgCoe;
-using EcSlaveCfgDc;
-using EcSlaveCfgEoe;
-using EcSlaveCfgMdp;
-using EcSlaveCfgPdo;
-using EcSlaveCfgSettings;
+using static EcCore.UpgradeV15.EcSlaveCfgAoe;
+using static EcCore.UpgradeV15.EcSlaveCfgCoe;
+using static EcCore.UpgradeV15.EcSlaveCfgDc;
+using static EcCore.UpgradeV15.EcSlaveCfgEoe;
+using static EcCore.UpgradeV15.EcSlaveCfgMdp;
+using static EcCore.UpgradeV15.EcSlaveCfgPdo;
+using static EcCore.UpgradeV15.EcSlaveCfgSettings;
 
 namespace EcCore.UpgradeV15
 {
