@@ -10,11 +10,8 @@ using System.Windows.Controls;
 using EcCore;
 using EcEniEngine;
 using EcResources;
-using EcEniEngine.ViewPluginWrapper;
 using EcViewModel.ItemVM;
 using EcViewModel.TreeTabVM.RootVM;
-using EcViewModel.TreeTabVM.RootVM.MainVM;
-using EcViewModel.TreeTabVM.RootVM.SlaveVM;
 using EcViewPlugin;
 using Logger = EcResources.Logger;
 

@@ -1,5 +1,5 @@
 using EcCore;
-using EcCore.EcEmiProperty;
+using static EcCore.EcEmiProperty;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using EcCore;
-using EcCore.PdoBase;
 using EcEniEngine;
 using EcResources.Logger;
 

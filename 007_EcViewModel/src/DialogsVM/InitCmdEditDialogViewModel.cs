@@ -5,7 +5,7 @@ namespace EcViewModel.DialogsVM
     using System.Linq;
     using System.Windows.Input;
 
-    using EcCore.EcSlaveCfgCoe;
+    using static EcCore.EcSlaveCfgCoe;
     using EcEniEngine;
     using EcResources.Language;
 

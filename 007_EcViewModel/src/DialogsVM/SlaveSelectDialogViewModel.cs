@@ -4,15 +4,12 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using EcCore;
-using EcCore.EcSlaveCfgMdp;
+using static EcCore.EcSlaveCfgMdp;
 using EcEniEngine;
 using EcViewModel.DialogService;
 using EcViewModel.ItemVM;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using EcCore.EcSlaveCfg;
-using EcEniEngine.EcEniSlaveCfg;
-using EcViewModel.Utility;
 using EcViewResources;
 using SlavePort = EcCore.EcSlave.SlavePort;
 

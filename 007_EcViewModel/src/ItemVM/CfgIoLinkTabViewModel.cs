@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 using EcEniEngine;
 using EcCore;
-using EcCore.EcSlaveCfgXml;
+using static EcCore.EcSlaveCfgXml;
 
 using EcViewModel;
 using EcViewModel.DialogService;

@@ -1,6 +1,5 @@
 using EcCore;
 using EcResources;
-using EcViewModel.Watch;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;

@@ -4,11 +4,8 @@ using System.Text;
 using System.Windows.Media.Imaging;
 using System.Globalization;
 using EcCore;
-using EcCore.Language;
-using EcResources.Image;
 using EcResources.Language;
 using EcViewModel.TreeVM;
-using EcViewPlugin.View.ItemView;
 
 namespace EcViewModel.ItemVM
 {

@@ -4,12 +4,11 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using EcGuiDevice;
+using static EcViewModel.EcGuiDevice;
 
 using EcResources;
 using EcViewModel.DialogService;
 using EcViewModel.DialogsVM;
-using EcViewModel.SubVM;
 using EcViewModel.TreeVM;
 
 

@@ -6,7 +6,6 @@ using EcCore;
 
 using EcResources;
 using EcViewModel.DialogService;
-using EcViewModel.SubVM;
 
 
 namespace EcViewModel.ItemVM

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static EcGuiDevice;
+using static EcViewModel.EcGuiDevice;
 
 namespace EcViewModel.ItemVM
 {

@@ -4,7 +4,6 @@ using EcCore;
 using EcResources;
 using EcViewModel.DialogService;
 using EcViewModel.DialogsVM;
-using EcViewModel.SubVM;
 using EcViewModel.TreeVM;
 
 namespace EcViewModel.ItemVM

@@ -326,11 +326,11 @@ namespace EcViewModel.ItemVM
                         Comment = initCmd.Comment,
                         CompleteAccess = initCmd.CompleteAccess,
                         InitCmdValueAsString = EcTypeConverter.ConvertByteArrayToString(initCmd.Data),
-                        TransitionItoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeIp),
-                        TransitionPtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypePs),
-                        TransitionStoO = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeSo),
-                        TransitionStoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeSp),
-                        TransitionOtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeOs),
+                        TransitionItoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EIp),
+                        TransitionPtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EPs),
+                        TransitionStoO = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.ESo),
+                        TransitionStoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.ESp),
+                        TransitionOtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EOs),
                         EditMode = true
                         
                     }
@@ -370,9 +370,9 @@ namespace EcViewModel.ItemVM
                             Chn = initCmd.Chn,
                             Comment = initCmd.Comment,
                             InitCmdValueAsString = EcTypeConverter.ConvertByteArrayToString(initCmd.Data),
-                            TransitionItoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeIp),
-                            TransitionPtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypePs),
-                            TransitionStoO = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeSo),
+                            TransitionItoP = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EIp),
+                            TransitionPtoS = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.EPs),
+                            TransitionStoO = initCmd.Transition.Any(transitionType => transitionType == EcSlaveCfgInitCmd.ETransition.ESo),
                             EditMode = true
                         }
                     };
@@ -460,7 +460,7 @@ namespace EcViewModel.ItemVM
             foreach (var transitionType in transition)
             {
                 // None has no text entry and is skipped.
-                if (transitionType != EcSlaveCfgInitCmd.ETransition.EcSlvCfgInitCmdTransitionTypeNone)
+                if (transitionType != EcSlaveCfgInitCmd.ETransition.EUndef)
                 {
                     if (transitionList.Length > 0)
                     {

@@ -1,6 +1,5 @@
 using EcCore;
 using EcEniEngine;
-using EcGui;
 using EcViewModel.TreeVM;
 using System;
 using System.Collections.Generic;

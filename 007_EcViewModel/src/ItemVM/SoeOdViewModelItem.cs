@@ -1,5 +1,4 @@
 using EcCore;
-using EcGui;
 using System;
 using System.Collections.Generic;
 using EcViewModel.DialogsVM;

@@ -6,7 +6,6 @@ using System.Windows;
 using EcCore;
 using EcResources.Language;
 using EcViewModel.DialogsVM;
-using EcViewModel.Extensions;
 using EcViewModel.ItemVM;
 using EcViewResources;
 

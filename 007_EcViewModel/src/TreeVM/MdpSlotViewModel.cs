@@ -9,7 +9,6 @@ using EcResources.Language;
 using EcViewModel.DialogService;
 using EcViewModel.DialogsVM;
 using EcViewModel.ItemVM;
-using EcViewModel.TreeVM.Interfaces;
 using EcViewResources;
 
 namespace EcViewModel.TreeVM
@@ -425,7 +424,7 @@ namespace EcViewModel.TreeVM
         /// </summary>
         public override void OnOperationModeSwitch(OperationMode mode)
         {
-            var newContextMenu = mode == OperationMode.EConfigure ? _cfgContextMenu : _diagContextMenu;
+            var newContextMenu = mode == OperationMode.EConfig ? _cfgContextMenu : _diagContextMenu;
             ContextMenu.MenuItems.Clear();
             foreach (MenuItemViewModel menuItem in newContextMenu.MenuItems)
             {

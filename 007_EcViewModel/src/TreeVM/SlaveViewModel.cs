@@ -461,7 +461,7 @@ namespace EcViewModel.TreeVM
         {
             // The shown menu gets the items of the current mode's prepared list. The diagnose list
             // is built empty, so the menu is collapsed in diagnose mode.
-            var menu = mode == OperationMode.ECfg ? _cfgContextMenu : _diagContextMenu;
+            var menu = mode == OperationMode.EConfig ? _cfgContextMenu : _diagContextMenu;
             ContextMenu.MenuItems.Clear();
             foreach (var child in menu.MenuItems)
                 ContextMenu.MenuItems.Add(child);
@@ -588,7 +588,7 @@ namespace EcViewModel.TreeVM
             get
             {
                 if (IsDisposing) return false;
-                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.ECfg) return false;
+                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.EConfig) return false;
 
                 // Disabled slaves are allowed here, so they can be removed.
                 if (!CollectSelectedSlavesOnly(out var slaves, true)) return false;
@@ -954,7 +954,7 @@ namespace EcViewModel.TreeVM
             {
                 if (IsDisposing) return false;
                 if (Slave.IsDisconnected) return false;
-                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.ECfg) return false;
+                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.EConfig) return false;
                 if (!CollectSelectedSlavesOnly(out var slaves)) return false;
 
                 return Slave.Device.GroupsData.CanCreate(slaves);
@@ -1033,7 +1033,7 @@ namespace EcViewModel.TreeVM
             {
                 if (IsDisposing) return false;
                 if (Slave.IsDisconnected) return false;
-                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.ECfg) return false;
+                if (MainDialogVm == null || MainDialogVm.CurrOpMode != OperationMode.EConfig) return false;
 
                 if (!CollectSelectedSlavesOnly(out var slaves)) return false;
                 var group = Slave.Device.GroupsData.GetGroupBySlavesOrHeadSlave(slaves);

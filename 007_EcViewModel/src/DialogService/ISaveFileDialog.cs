@@ -1,0 +1,6 @@
+namespace EcViewModel.DialogService
+{
+    public interface ISaveFileDialog : IFileDialog
+    {
+    }
+}
