@@ -1,4 +1,6 @@
+using System.Linq;
 using Pelnolia.VPSystem.VPFunctions;
+using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
@@ -36,6 +38,20 @@ namespace Pelnolia.Fieldbus.Base.ConsistencyCheck
             }
 
             return base.CheckConsistency();
+        }
+
+        /// <summary>
+        /// Opens the device view of the device that the message names (the engine context), where
+        /// its modules are placed. Nothing happens when it has no such command.
+        /// </summary>
+        protected override void OpenContextCommand(object contextMessageObject)
+        {
+            var command = (contextMessageObject as IVPCommandExecuter)?.Commands.FirstOrDefault(item => item.Identifier.Name == "hwConfiguration");
+            if (command != null)
+            {
+                command.ActivParameters = contextMessageObject;
+                command.Execute();
+            }
         }
     }
 }
