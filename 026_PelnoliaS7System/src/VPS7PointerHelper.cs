@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 using Pelnolia.S7System.Properties;
-using VPT = Pelnolia.VPSystem.VPMemoryManagement.VPTypes;
 
 namespace Pelnolia.S7System
 {

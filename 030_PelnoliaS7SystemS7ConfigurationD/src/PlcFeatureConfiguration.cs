@@ -1,5 +1,25 @@
 #pragma warning disable 1591
 
+/// <summary>
+/// Feature description of one PLC, stored in its definitions as featureSetDescription: the
+/// features it offers and the groups that present them.
+/// </summary>
+[System.Xml.Serialization.XmlRootAttribute("PlcFeatureConfiguration")]
+public class PlcFeatureConfiguration {
+
+    [System.Xml.Serialization.XmlArrayAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+    [System.Xml.Serialization.XmlArrayItemAttribute("Group", Form=System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable=false)]
+    public PlcFeatureConfigurationGroup[] Groups { get; set; }
+
+    [System.Xml.Serialization.XmlArrayAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+    [System.Xml.Serialization.XmlArrayItemAttribute("Feature", Form=System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable=false)]
+    public PlcFeatureConfigurationFeature[] Features { get; set; }
+
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public string PlcOrderNumber { get; set; }
+}
+
+/// <remarks/>
 [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
 [System.SerializableAttribute()]
 [System.Diagnostics.DebuggerStepThroughAttribute()]

@@ -156,7 +156,7 @@ namespace Pelnolia.S7System.Consistency
 
                 return checkConsistency;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 // On a runtime failure the main message is turned into an error description
                 // carrying the exception text, and the check reports false.

@@ -4,10 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 
-using Pelnolia.BuildEnvironment.Contract.ConsistencyManagement;
-using Pelnolia.BuildEnvironment.Contract.ConsistencyManagement.Model;
-using Pelnolia.BuildEnvironment.Contract.EventManagement;
-using Pelnolia.Communication.Contract.Address;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPLogging;
@@ -17,7 +13,6 @@ using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.CommandManagment;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPFolders;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
@@ -160,7 +155,7 @@ namespace Pelnolia.S7System.Consistency
                     }
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // Ignored
             }
@@ -199,7 +194,7 @@ namespace Pelnolia.S7System.Consistency
                 // Call base implementation
                 return base.CheckConsistency();
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // Ignored
             }
@@ -338,7 +333,7 @@ namespace Pelnolia.S7System.Consistency
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 // The exception is reported through VPSystemException and the action returns
                 // false.

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPObjects.VPProjects;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 
 namespace Pelnolia.S7System.Consistency
@@ -165,7 +164,7 @@ namespace Pelnolia.S7System.Consistency
                     VPDynamicEventManager.Instance.InvokeHandler("{228C8056-31F8-415E-906B-C93A1CF3C284}");
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 VPLoggingFunctions.Error(this, e);
             }

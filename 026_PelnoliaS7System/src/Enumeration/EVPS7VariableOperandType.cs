@@ -28,7 +28,17 @@ namespace Pelnolia.S7System.Enumeration
         Local = 0x0108,
         ParameterBlock = 0x00aa,
 
+        // IEC and S7 timer/counter instances
+        TimeCounter = 0x0109,
+        S7TimeCounter = 0x010a,
+
         // not addressable
-        SymbolTable = 0x010f
+        SymbolTable = 0x010f,
+
+        // other names of the members above
+        Unknown = UnKnown,
+        Undefined = UnKnown,
+        PeripherySource = PInput,
+        PeriheryTarget = POutput
     }
 }

@@ -4,6 +4,8 @@ namespace Pelnolia.S7System.Enumeration
     {
         IL = 0,
         Graphical = 1,
-        SCL = 2
+        SCL = 2,
+        // The text (instruction list) source.
+        Text = IL
     }
 }

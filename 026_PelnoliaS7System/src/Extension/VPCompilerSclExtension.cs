@@ -6,13 +6,11 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Extension.Compiler;
 using Pelnolia.S7System.Extension.VariableTable;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Interfaces.Errors;
 using Pelnolia.S7System.Properties;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.Types;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPManagement.Messages;
 using Pelnolia.VPSystem.VPObjects.VPFolders;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
@@ -42,7 +40,7 @@ namespace Pelnolia.S7System.Extension {
           }
         }
       }
-      catch (Exception e) {
+      catch (System.Exception e) {
         // Exceptions are logged and turned into a false result, so callers never see them.
         VPLoggingFunctions.Error(context, e.Message);
       }
@@ -117,7 +115,7 @@ namespace Pelnolia.S7System.Extension {
         // project.
         return true;
       }
-      catch (Exception e) {
+      catch (System.Exception e) {
         VPLoggingFunctions.Error(context, e.Message);
       }
       return false;

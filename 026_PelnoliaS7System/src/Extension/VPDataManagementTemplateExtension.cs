@@ -281,7 +281,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 // Errors are not rethrown. They are attached to the accessor and the method
                 // returns null. If an exception is already stored, it becomes the inner exception
@@ -376,7 +376,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -415,7 +415,7 @@ namespace Pelnolia.S7System.Extension
             {
                 return NetworkItemTemplate.Value;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 VPLoggingFunctions.Error(manager, $"{e.Message}\n{e.StackTrace}");
             }
@@ -564,7 +564,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -672,7 +672,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -726,7 +726,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -800,7 +800,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -854,7 +854,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -915,7 +915,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1004,7 +1004,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1066,7 +1066,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1120,7 +1120,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1171,7 +1171,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1222,7 +1222,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {
@@ -1301,7 +1301,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 if (accessor != null)
                 {

@@ -36,7 +36,7 @@ namespace Pelnolia.S7System.Extension {
 
       var value = new VPValue {
         HashCode = onlineItem.HashCode,
-        Operant = onlineItem.OperandType,
+        Operant = (EVPValueOperants)onlineItem.OperandType,
         ValueType = EVPValueTypes.VALUE,
         DataType = SubstituateVapDataType(onlineItem, isWriting)
       };
@@ -76,7 +76,7 @@ namespace Pelnolia.S7System.Extension {
         value.Content = commObject.CreateContent(value.DataType,
             onlineItem.WriteValue.S7DataTypeSubstituation == S7DataTypeBaseDefinition.EVPS7DataTypes.TIMER
             ? S7DataTypeBaseDefinition.DT_S5_TIME.RawToByteStream(onlineItem.WriteValue.ValueAsString)
-            : onlineItem.WriteValue.DataType.DataTypeSpecification.RawToByteStream(onlineItem.WriteValue.ValueAsString));
+            : onlineItem.WriteValue.Owner.DataType.DataTypeSpecification.RawToByteStream(onlineItem.WriteValue.ValueAsString));
       }
       else if (value.Operant == EVPValueOperants.V_UNDEFINED) {
         // A read with an undefined operand and an Object or DateTime type is always encoded as S5

@@ -83,8 +83,8 @@ namespace Pelnolia.S7System.Extension
         internal static string Make32BitBinaryStream(long value)
         {
             //binary stream: high word, then low word
-            short low = ByteHelper.Instance.LoWord(value);
-            short hi = ByteHelper.Instance.HiWord(value);
+            ushort low = ByteHelper.Instance.LoWord(value);
+            ushort hi = ByteHelper.Instance.HiWord(value);
 
             return String.Format("{1}_{0}", Make16BitBinaryStream(low), Make16BitBinaryStream(hi));
         }
@@ -542,7 +542,7 @@ namespace Pelnolia.S7System.Extension
             return byteHelper.UShort0;
         }
 
-        internal static string CastDecimalToCharString(ByteHelper byteHelper, byte size)
+        internal static string CastDecimalToCharString(this ByteHelper byteHelper, byte size)
         {
             // Sizes other than 1, 2 or 4 return "$00".
             var result = "$00";

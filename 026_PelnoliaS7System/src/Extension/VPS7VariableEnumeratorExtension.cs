@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 
-using Pelnolia.Diagnostics;
 using Pelnolia.S7System.AddressManagement;
 using Pelnolia.S7System.AddressManagement.Calculator;
 using Pelnolia.S7System.AddressManagement.Interfaces;
 using Pelnolia.S7System.Contracts.Variables;
-using Pelnolia.S7System.Helper;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Datatype.Base;
 using Pelnolia.S7System.S7Variable;
-using Pelnolia.S7System.S7Variable.Types;
-using Pelnolia.VPSystem.VPCoreBase;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.S7System.Extension
@@ -28,6 +24,14 @@ namespace Pelnolia.S7System.Extension
         /// so the new item has no parent.
         /// </summary>
         public static IVPS7VariableEnumeratorItem CreateEnumeratorItem<TVariable>(this TVariable variable, IVPS7VariableEnumeratorItem parent, IVPS7VariableEnumeratorItem predeccessor) where TVariable : IVPS7VariableEnumeratorSource => new VPS7VariableEnumerationItem<TVariable>(((variable.Owner as IVPS7VariableEnumeratorOwner)?.VariableEnumerator), parent as VPS7VariableEnumerationItem<TVariable>, variable, predeccessor);
+
+        /// <summary>
+        /// Flattens a variable that is an enumerator source (see ExtractVariable); any other variable yields nothing.
+        /// </summary>
+        public static IEnumerable<IVPS7VariableEnumeratorItem> EnumerateVariable(this IVPS7Variable variable)
+        {
+            return variable is IVPS7VariableEnumeratorSource source ? source.ExtractVariable<IVPS7VariableEnumeratorSource>() : Enumerable.Empty<IVPS7VariableEnumeratorItem>();
+        }
 
         /// <summary>
         /// Flattens one top-level variable. Only leaf variables are yielded; structures and arrays

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using Pelnolia.S7System.AddressManagement.Calculator;
 using Pelnolia.S7System.CompilerManagement.Arguments;
 using Pelnolia.S7System.Contracts.Variables;
-using Pelnolia.S7System.Contracts.VariableTable;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Extension.Element;
 using Pelnolia.S7System.Extension.Environment;
@@ -15,7 +14,6 @@ using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
 using Pelnolia.S7System.Properties;
 using Pelnolia.S7System.S7Block;
-using Pelnolia.S7System.S7Block.Headers;
 using Pelnolia.S7System.S7Datatype;
 using Pelnolia.S7System.S7Datatype.Base;
 using Pelnolia.S7System.S7Variable;
@@ -24,7 +22,6 @@ using Pelnolia.S7System.S7Value.Interface;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPOnlineManagement.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.S7System.Extension
@@ -244,7 +241,7 @@ namespace Pelnolia.S7System.Extension
         /// </summary>
         /// <param name="operandType">Type of variable operand</param>
         /// <returns>operand type as string value</returns>
-        public static string OperandTypeAsString(EVPS7VariableOperandType operandType)
+        public static string OperandTypeAsString(this EVPS7VariableOperandType operandType)
         {
             // Any operand type not listed falls back to this text.
             var retVal = VPS7SystemLanguageManager.Instance.GetText(20000103, "@???");
@@ -419,7 +416,7 @@ namespace Pelnolia.S7System.Extension
                     }
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
             }
             return retVal;

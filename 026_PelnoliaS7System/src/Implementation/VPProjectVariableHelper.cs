@@ -25,7 +25,7 @@ namespace Pelnolia.S7System.Implementation
     /// Copies the operand type from the parsed address onto the owner. It replaces the owner's type
     /// tag only when the address implies a different data type.
     /// </summary>
-    public static void SubstituateAddress(IVPProjectVariableAddressOrNameOwner owner)
+    public static void SubstituateAddress(this IVPProjectVariableAddressOrNameOwner owner)
     {
       VPVariableAddressInfo info = owner?.AddressInfo;
       if( info != null )
@@ -76,7 +76,7 @@ namespace Pelnolia.S7System.Implementation
       {
         return TestVariableAddress(owner.AddressInfo, out error);
       }
-      catch(Exception ex)
+      catch (System.Exception ex)
       {
         VPLoggingFunctions.Error( owner, ex );
       }

@@ -9,9 +9,7 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.EventArguments;
 using Pelnolia.S7System.Extension.VariableTable;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Interfaces.CodeSymbols;
 using Pelnolia.S7System.S7Variable;
-using Pelnolia.S7System.VPS7CodeNetworks;
 using Pelnolia.S7System.S7VariableTable;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
@@ -730,7 +728,7 @@ namespace Pelnolia.S7System.Implementation
                         addMethod(s7Project.SymbolicCache);
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     VPLoggingFunctions.Error(s7Project, ex);
                 }

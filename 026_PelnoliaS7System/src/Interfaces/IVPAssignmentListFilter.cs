@@ -1,8 +1,5 @@
 using System.Linq;
-using Pelnolia.S7System.Dialogs;
 using Pelnolia.S7System.Enumeration;
-using Pelnolia.S7System.Script.Templates;
-using Pelnolia.S7System.ValidationRules;
 using Pelnolia.VPSystem;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 

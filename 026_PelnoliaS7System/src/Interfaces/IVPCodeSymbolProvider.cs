@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pelnolia.S7System.Contracts;
 using Pelnolia.S7System.Contracts.Blocks;
 using Pelnolia.S7System.S7Variable;
 using Pelnolia.S7System.Enumeration;

@@ -3,7 +3,7 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
-using Pelnolia.VPSystem.VPObjects.VPModuls.OnlineWatch;
+using Pelnolia.VPSystem.VPObjects.VPFolders;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;

@@ -1,11 +1,7 @@
 using Pelnolia.VPSystem.VPManagement.Consistency;
-using Pelnolia.S7System.DataType;
-using Pelnolia.S7System.Serialization;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
-using Pelnolia.VPSystem.VPObjects.VPDrivers.Event;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;
-using Pelnolia.VPSystem.VPObjects.Intermediate.Online;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 
 namespace Pelnolia.S7System.Interfaces

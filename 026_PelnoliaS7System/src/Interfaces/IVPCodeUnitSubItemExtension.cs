@@ -1,14 +1,9 @@
 using Pelnolia.S7System.Types;
-using Pelnolia.S7System.S7Code.Fragments.Assign;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPObjects.VPProject;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPManagement.Consistency;
-using Pelnolia.S7System.S7Code.Fragments.Network.Assignments;
-using Pelnolia.S7System.S7Code.Fragments.Assign.Filter;
-using Pelnolia.S7System.S7Code.Fragments.Network.Output;
 using Pelnolia.S7System.S7Code.Graphical;
 
 namespace Pelnolia.S7System.Interfaces

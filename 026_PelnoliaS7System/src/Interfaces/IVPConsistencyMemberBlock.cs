@@ -4,7 +4,6 @@ using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
-using Pelnolia.S7System.Project;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.S7Variable;
 

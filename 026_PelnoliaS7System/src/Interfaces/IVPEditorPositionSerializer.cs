@@ -1,5 +1,4 @@
 using Pelnolia.S7System.S7Block.Search;
-using Pelnolia.VPSystem.VPOnlineManagement.RcsSynchronization;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 
 namespace Pelnolia.S7System.Interfaces

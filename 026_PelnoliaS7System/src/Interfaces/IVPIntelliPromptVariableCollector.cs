@@ -1,5 +1,4 @@
 using System;
-using Pelnolia.S7System.Contracts;
 using Pelnolia.S7System.Contracts.IntelliPrompt;
 using Pelnolia.S7System.EventArguments;
 using System.Threading.Tasks;

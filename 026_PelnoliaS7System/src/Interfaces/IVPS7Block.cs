@@ -6,8 +6,6 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Types;
-using Pelnolia.S7System.Serialization;
-using Pelnolia.VPSystem.VPOnlineManagement.RcsSynchronization;
 using Pelnolia.S7System.Contracts.Blocks;
 
 namespace Pelnolia.S7System.Interfaces

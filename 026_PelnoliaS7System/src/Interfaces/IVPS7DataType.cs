@@ -1,5 +1,5 @@
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.VPS7DataType;
+using static Pelnolia.S7System.S7Datatype.VPS7DataType;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.S7System.Interfaces

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using Pelnolia.BuildEnvironment.Contracts;
 using Pelnolia.BuildEnvironment.Contracts.BuildManagement;
-using Pelnolia.S7System.CompilerManagement.Workflows;
 using Pelnolia.S7System.S7Block;
-using Pelnolia.S7System.S7Symbol;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
-using Pelnolia.VPSystem.VPManagement.KeywordsManagement;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPElements;
@@ -21,7 +18,7 @@ namespace Pelnolia.S7System.Interfaces
     /// reference list.
     /// </summary>
     public interface IVPS7Project : IElemS7Project, IElementConfiguration, IVPExchangeable, IVPS7CompilerOwner,
-                                    IVPS7DisassemblerOwner, IVPS7BlockStatusSettingsProvider
+                                    IVPS7DisassemblerOwner, IVPS7BlockStatusSettingsProvider, Pelnolia.VPSystem.VPTypes.Interfaces.IVPGlobalEventCacheOwner
     {
         /// <summary>
         /// Gets the item owner.

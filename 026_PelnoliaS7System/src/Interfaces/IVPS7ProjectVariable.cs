@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Pelnolia.S7System.AddressManagement.Interfaces;
 using Pelnolia.S7System.Contracts.Variables;
 using Pelnolia.S7System.Enumeration;
-using Pelnolia.S7System.S7Symbol;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 

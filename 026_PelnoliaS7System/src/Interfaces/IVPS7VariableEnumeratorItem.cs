@@ -41,6 +41,13 @@ namespace Pelnolia.S7System.Interfaces
         /// <summary>
         /// Frees the resources of this item.
         /// </summary>
+        /// <summary>
+        /// Position of the item in the enumeration of its variable.
+        /// </summary>
+        int Index { get; set; }
+
+        string Caption { get; }
+
         void Dispose();
     }
 }

@@ -14,7 +14,7 @@ namespace Pelnolia.S7System.Interfaces
     /// <summary>
     ///     Interface for an IVPS7VariableOwner (table with a collection of variable).
     /// </summary>
-    public interface IVPS7VariableOwner : IVPFolderOwner, IVPExchangeable
+    public interface IVPS7VariableOwner : IVPFolderOwner, IVPExchangeable, IVPGlobalEventCacheOwner
     {
         /// <summary>
         /// Raised when the variable collection of the table changes state.

@@ -171,5 +171,7 @@ namespace Pelnolia.S7System.Notification
         /// Change context to HMI symbol S7 variable reference ID.
         /// </summary>
         HmiS7VariableReference,
+
+        Unknown = UnKnown,
     }
 }

@@ -73,7 +73,7 @@ namespace Pelnolia.S7System.OnlineManagement
       {
         VPLoggingFunctions.Error(this, exception);
       }
-      catch (Exception exception)
+      catch (System.Exception exception)
       {
         VPLoggingFunctions.Error(this, exception);
       }

@@ -10,7 +10,6 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Extension;
 using Pelnolia.S7System.Extension.Element;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Interfaces.ProjectStructureInterface;
 using Pelnolia.S7System.Languages;
 using Pelnolia.S7System.Notification;
 using Pelnolia.S7System.Properties;
@@ -28,11 +27,6 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using IVPCodeUnit = Pelnolia.S7System.Interfaces.IVPCodeUnit;
-using IVPCodeUnits = Pelnolia.S7System.Interfaces.IVPCodeUnits;
-using IVPS7DataType = Pelnolia.S7System.Interfaces.IVPS7DataType;
-using IVPS7Project = Pelnolia.S7System.Interfaces.IVPS7Project;
-using IVPS7Variable = Pelnolia.S7System.Interfaces.IVPS7Variable;
 
 namespace Pelnolia.S7System.S7Datatype
 {
@@ -379,7 +373,7 @@ namespace Pelnolia.S7System.S7Datatype
                     }
                     this.RaisePropertyChanged(nameof(TagName));
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     // Exceptions are reported and not rethrown.
                     new VPSystemException(this, "::TagName", e).Flush();
@@ -881,7 +875,7 @@ namespace Pelnolia.S7System.S7Datatype
                 LBounds =
                 UBounds = null;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 // Failures during cleanup go to the debug provider, and base.OnDispose still runs.
                 VPDebugProvider.Fail(e.Message);
@@ -1118,7 +1112,7 @@ namespace Pelnolia.S7System.S7Datatype
                     }
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // Any failure is swallowed. A non-empty tag still leaves a child in place, which
                 // may keep its default BOOL type.

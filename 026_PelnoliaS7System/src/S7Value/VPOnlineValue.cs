@@ -3,7 +3,6 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Extension;
 using Pelnolia.S7System.S7Datatype.Base;
 using Pelnolia.S7System.S7Value.Interface;
-using Pelnolia.S7System.SUMCommunication.Information;
 
 namespace Pelnolia.S7System.S7Value
 {

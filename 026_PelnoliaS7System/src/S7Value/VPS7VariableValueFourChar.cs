@@ -4,11 +4,8 @@ using Pelnolia.S7System.Extension;
 using Pelnolia.S7System.Extension.VariableTable;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Code;
-using Pelnolia.S7System.S7Code.Interfaces;
 using Pelnolia.S7System.S7Value.Base;
 using Pelnolia.S7System.S7Value.Interface;
-using Pelnolia.S7System.S7VariableMapping;
-using Pelnolia.S7System.VPScada.VPDS.Value.S7Value.S7Value.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
@@ -25,7 +22,7 @@ namespace Pelnolia.S7System.S7Value
         /// Initialisiert eine neue Instanz der <see cref="VPS7VariableValueFourChar" /> Klasse.
         /// </summary>
         /// <param name="owner">Variablen Besitzer.</param>
-        public VPS7VariableValueFourChar(IVPS7Variable owner) : base(owner)
+        public VPS7VariableValueFourChar(IVPS7Variable owner) : base(owner, 0)
         {
     
         }

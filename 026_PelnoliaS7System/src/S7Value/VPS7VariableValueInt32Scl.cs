@@ -2,13 +2,9 @@ using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Value;
 using Pelnolia.S7System.S7Value.Base;
 using Pelnolia.S7System.S7Value.Interface;
-using Pelnolia.S7System.S7VariableMapping.Interfaces;
 using Pelnolia.S7System.Extension;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.VPSystem.VPTypes.Message;
 using Pelnolia.S7System.S7Code;
-using Pelnolia.S7System.NetWrapper.S7Csv.Extension.SymbolInfo;
-using Pelnolia.S7System.VPScada.VPDS.Value.S7Value.S7Value.Interfaces;
 
 namespace Pelnolia.S7System.S7Value
 {

@@ -13,7 +13,6 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using IVPS7DatatypeInfo = Pelnolia.S7System.Interfaces.IVPS7DatatypeInfo;
 
 namespace Pelnolia.S7System.S7Value
 {

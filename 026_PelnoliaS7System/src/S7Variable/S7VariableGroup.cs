@@ -108,7 +108,7 @@ namespace Pelnolia.S7System.S7Variable
                 if (Equals(_groupType, value)) { return; }
                 _groupType = value;
                 // The change is only raised when the type really changes.
-                RaisePropertyChanged(p => p.GroupType);
+                this.RaisePropertyChanged(p => p.GroupType);
             }
         }
 
@@ -132,7 +132,7 @@ namespace Pelnolia.S7System.S7Variable
                     return;
                 }
                 _comment = value;
-                RaisePropertyChanged(p => p.Comment);
+                this.RaisePropertyChanged(p => p.Comment);
                 // After the group comment changes, the owner is notified through the global event
                 // handler with the Comment context; this cast fails if the owner is not an
                 // IVPS7GlobalEventCacheOwner.
@@ -157,7 +157,7 @@ namespace Pelnolia.S7System.S7Variable
                 // always - because of reference types
                 GroupType = Owner.ExtractGroupTypeByName(value);
                 SetVariablesGroupName();
-                RaisePropertyChanged(p => p.Name);
+                this.RaisePropertyChanged(p => p.Name);
                 VPDynamicEventManager.Instance.InvokeHandler((IVPGlobalEventCacheOwner)Owner, "{02948E1A-ED10-4446-9556-3E45540CA667}", new object[] {null, EVPVariableChangeContext.Name });
             }
         }
@@ -175,7 +175,7 @@ namespace Pelnolia.S7System.S7Variable
             {
                 // RETURN groups never allow adding, whatever value is assigned.
                 Variables.AllowNew = value && GroupType != EVPS7VariableGroupType.RETURN;
-                RaisePropertyChanged(p => p.AllowVariableAdd);
+                this.RaisePropertyChanged(p => p.AllowVariableAdd);
             }
         }
 
@@ -192,7 +192,7 @@ namespace Pelnolia.S7System.S7Variable
             {
                 // RETURN groups never allow removing, whatever value is assigned.
                 Variables.AllowRemove = value && GroupType != EVPS7VariableGroupType.RETURN;
-                RaisePropertyChanged(p => p.AllowVariableDelete);
+                this.RaisePropertyChanged(p => p.AllowVariableDelete);
             }
         }
 
@@ -208,7 +208,7 @@ namespace Pelnolia.S7System.S7Variable
             set
             {
                 Variables.AllowEdit = value;
-                RaisePropertyChanged(p => p.AllowVariableEdit);
+                this.RaisePropertyChanged(p => p.AllowVariableEdit);
             }
         }
 
@@ -237,7 +237,7 @@ namespace Pelnolia.S7System.S7Variable
                 // Applying null leaves the variables' own flags unchanged; SetVariableAvailability
                 // only pushes a set value.
                 SetVariableAvailability();
-                RaisePropertyChanged(p => p.AvailabilityVisu);
+                this.RaisePropertyChanged(p => p.AvailabilityVisu);
             }
         }
 
@@ -256,7 +256,7 @@ namespace Pelnolia.S7System.S7Variable
                 // Unlike the visualization flag, the OPC UA value is always pushed to every
                 // project variable.
                 SetVariableAvailabilityOpcUa();
-                RaisePropertyChanged(p => p.AvailabilityOpcUa);
+                this.RaisePropertyChanged(p => p.AvailabilityOpcUa);
             }
         }
 
@@ -323,7 +323,7 @@ namespace Pelnolia.S7System.S7Variable
                     Variables.AllowNew = Variables.AllowRemove = false;
                 }
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 // Failures are wrapped and flushed, not rethrown, so a group can be left half
                 // initialized.

@@ -26,7 +26,7 @@ namespace Pelnolia.S7System.S7Variable
 
                 _name = value.Trim();
                 ExecuteObservers();
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(Name));
             }
         }
 
@@ -50,7 +50,7 @@ namespace Pelnolia.S7System.S7Variable
 
                 // Observers see the new address before PropertyChanged is raised.
                 ExecuteObservers();
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(Address));
                 OnPropertyChanged(nameof(AddressInfo));
             }
         }

@@ -13,7 +13,6 @@ using Pelnolia.S7System.Extension.Environment;
 using Pelnolia.S7System.Implementation;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Notification;
-using Pelnolia.S7System.Resources;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPFunctions.Xml;
 using Pelnolia.VPSystem.VPManagement;
@@ -27,7 +26,7 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 namespace Pelnolia.S7System.S7Variable
 {
     [Serializable]
-    public abstract class VPS7ProjectVariableBase : VPS7VariableBase, IVPS7ProjectVariable
+    public abstract class VPS7ProjectVariableBase : VPS7VariableBase, IVPS7ProjectVariable, IVPProjectVariableAddressOrNameOwner
     {
         #region abstracts
         /// <summary>
@@ -148,7 +147,7 @@ namespace Pelnolia.S7System.S7Variable
                         "{02948E1A-ED10-4446-9556-3E45540CA667}",
                         this, EVPVariableChangeContext.Error);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     new VPSystemException(this, "::Address", ex).Flush();
                 }
@@ -181,7 +180,7 @@ namespace Pelnolia.S7System.S7Variable
 
                     OnPropertyChanged(nameof(Name));
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     new VPSystemException(this, "::Name", ex).Flush();
                 }
@@ -232,7 +231,7 @@ namespace Pelnolia.S7System.S7Variable
                     this.RaisePropertyChanged(nameof(HasError));
                     this.RaisePropertyChanged(nameof(Error));
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     new VPSystemException(this, "::Column", ex).Flush();
                 }
@@ -371,7 +370,7 @@ namespace Pelnolia.S7System.S7Variable
                 // argument.
                 DataType?.Initialize(argument);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 new VPSystemException(this, "::Init", ex).Flush();
             }
@@ -421,7 +420,7 @@ namespace Pelnolia.S7System.S7Variable
 
         #region IConsistencyMember implementations
         string IVPConsistencyMember.MemberName => Name;
-        IVPConsistencyProvider IVPConsistencyMember.ConsistencyProvider
+        public IVPConsistencyProvider ConsistencyProvider
         {
             get
             {

@@ -447,7 +447,7 @@ namespace Pelnolia.S7System.S7Variable
 
                 InitValue(data.Attribute("initValue").GetString(), data.Attribute("actualValue").GetString());
             }
-            catch (Exception excep)
+            catch (System.Exception excep)
             {
                 // Any exception is logged rather than rethrown, so a faulty node yields a partly
                 // loaded variable.

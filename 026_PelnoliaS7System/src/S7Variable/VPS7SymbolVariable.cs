@@ -1,6 +1,3 @@
-using Pelnolia.S7System.CommunicationInterface.Information;
-using Pelnolia.S7System.Communication;
-using Pelnolia.S7System.CrossReferences;
 using Pelnolia.VPSystem.VPManagement;
 using System;
 using System.Linq;
@@ -11,14 +8,10 @@ using Pelnolia.S7System.Extension.Element;
 using Pelnolia.S7System.Extension.Compiler;
 using Pelnolia.S7System.Implementation;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.AddressManagement.Enumerations;
-using Pelnolia.S7System.AddressManagement.Storage;
 using Pelnolia.S7System.Notification;
 using Pelnolia.S7System.Properties;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.UDT;
-using Pelnolia.S7System.S7DatatypeSystem;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
@@ -82,7 +75,7 @@ namespace Pelnolia.S7System.S7Variable
                 // current ScopeName, is looked up in the project.
                 if(_scopeId == Guid.Empty) _scopeReference = null;
                 else SubstituateScope();
-                RaisePropertyChanged("ScopeId");
+                this.RaisePropertyChanged("ScopeId");
                 // The scope change is reported to the owner with the Scope context under the same
                 // handler key that name, address and type changes use.
                 VPDynamicEventManager.Instance.InvokeHandler(Owner,
@@ -114,7 +107,7 @@ namespace Pelnolia.S7System.S7Variable
                 if(Equals(base.GroupName, value)) return;
                 base.GroupName = value;
                 if(Owner == null || !Owner.NotificationActive) return;
-                RaisePropertyChanged("GroupName");
+                this.RaisePropertyChanged("GroupName");
                 // Initialize sets SuspendGroupMove, so loading from XML does not move the variable
                 // between groups.
                 if(!SuspendGroupMove)
@@ -280,8 +273,8 @@ namespace Pelnolia.S7System.S7Variable
                     // stored.
                     if (Owner == null && string.IsNullOrEmpty(value))
                     {
-                        RaisePropertyChanged("IsAddressError");
-                        RaisePropertyChanged("InValidAddressError");
+                        this.RaisePropertyChanged("IsAddressError");
+                        this.RaisePropertyChanged("InValidAddressError");
                         return;
                     }
                     // The value is trimmed and null is stored as an empty string before observers
@@ -292,12 +285,12 @@ namespace Pelnolia.S7System.S7Variable
                     // The operand type notifications are skipped while initializing.
                     if (!IsInitializing)
                     {
-                        RaisePropertyChanged("OperandType");
-                        RaisePropertyChanged("OperandTypeAsString");
+                        this.RaisePropertyChanged("OperandType");
+                        this.RaisePropertyChanged("OperandTypeAsString");
                     }
                     VPDynamicEventManager.Instance.InvokeHandler(Owner, "{02948E1A-ED10-4446-9556-3E45540CA667}", this, EVPVariableChangeContext.Address);
                 }
-                catch (Exception ex) { new VPSystemException(this, "::Address", ex).Flush(); }
+                catch (System.Exception ex) { new VPSystemException(this, "::Address", ex).Flush(); }
             }
         }
 
@@ -339,14 +332,14 @@ namespace Pelnolia.S7System.S7Variable
                     }
                     return base[columnName];
                 }
-                catch(Exception ex)
+                catch (System.Exception ex)
                 {
                     VPDebugProvider.Fail(ex.Message, null);
                 }
                 finally
                 {
-                    RaisePropertyChanged("HasError");
-                    RaisePropertyChanged("Error");
+                    this.RaisePropertyChanged("HasError");
+                    this.RaisePropertyChanged("Error");
                 }
                 // This is reached only when an exception was caught, and then returns null.
                 return retVal;
@@ -388,7 +381,7 @@ namespace Pelnolia.S7System.S7Variable
                 var id = Guid.Empty;
                 IsRemoveable = id.Equals(HwVariableReferenceId);
             }
-            catch(Exception ex)
+            catch (System.Exception ex)
             {
                 VPLoggingFunctions.Error(this, ex);
             }
@@ -523,14 +516,14 @@ namespace Pelnolia.S7System.S7Variable
                         SetError(EVPVariableErrorType.AddressError, false, 20010049);/*Operand unknown*/
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             { new VPSystemException(this, "::Address", ex).Flush(); }
             finally
             {
                 // These two notifications run even when validation throws or the helper rejects
                 // the address, so bound views always re-read the error state.
-                RaisePropertyChanged("IsAddressError");
-                RaisePropertyChanged("InValidAddressError");
+                this.RaisePropertyChanged("IsAddressError");
+                this.RaisePropertyChanged("InValidAddressError");
             }
         }
     }

@@ -315,7 +315,7 @@ namespace Pelnolia.S7System.S7Variable
         PdoInfo = null;
         OwnerTableReference = null;
       }
-      catch (Exception exception)
+      catch (System.Exception exception)
       {
         // Failures during cleanup are only reported, so the finally block still runs the base
         // disposal.
@@ -677,7 +677,7 @@ namespace Pelnolia.S7System.S7Variable
       get
       {
         // Requires an owner; a detached variable throws here.
-        VariableGroupBase group = Owner.GetVariableGroupOrDefault<VPS7VariableBase>(this);
+        S7VariableGroup<VPS7VariableBase> group = Owner.GetVariableGroupOrDefault<VPS7VariableBase>(this);
         return group.HasAddress;
       }
     }
@@ -1040,7 +1040,7 @@ namespace Pelnolia.S7System.S7Variable
         retVal.Add(datatypeStream);
         return retVal;
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         // Errors are flushed as a system exception and null is returned; callers must handle a
         // missing element.

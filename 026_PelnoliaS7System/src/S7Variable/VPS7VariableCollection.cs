@@ -15,8 +15,12 @@ namespace Pelnolia.S7System.S7Variable
     ///     <see cref="VPS7VariableBase" /> based types.
     /// </typeparam>
     public class VPS7VariableCollection<TVariable> :
-            VPSynchronizedObservableCollection<TVariable> where TVariable : VPS7VariableBase
+            VPSynchronizedObservableCollection<TVariable>, IDisposable where TVariable : VPS7VariableBase
     {
+        private bool _suspendedNotification;
+        private bool _hasSuspendedChange;
+        private bool _disposed;
+
         public VPS7VariableCollection()
         {
         }
@@ -24,6 +28,47 @@ namespace Pelnolia.S7System.S7Variable
         public VPS7VariableCollection(IEnumerable<IVPS7Variable> range)
         {
             AddRange(range);
+        }
+
+        /// <summary>
+        ///     While true, collection changes raise no notice; resetting it raises one Reset when
+        ///     something changed meanwhile.
+        /// </summary>
+        public bool SuspendedNotification
+        {
+            get { return _suspendedNotification; }
+            set
+            {
+                _suspendedNotification = value;
+                if (!value && _hasSuspendedChange)
+                {
+                    _hasSuspendedChange = false;
+                    RaiseCollectionChanged(this);
+                }
+            }
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (_disposed)
+            {
+                return;
+            }
+            if (_suspendedNotification)
+            {
+                _hasSuspendedChange = true;
+                return;
+            }
+            base.OnCollectionChanged(e);
+        }
+
+        /// <summary>
+        ///     Empties the collection; afterwards it raises no more change notices.
+        /// </summary>
+        public void Dispose()
+        {
+            Clear();
+            _disposed = true;
         }
 
         public bool AllowNew { get; set; }

@@ -23,7 +23,7 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.S7System.S7Variable
 {
-    public sealed class VPS7VariableEnumerationItem<TVariableSource> : VPObject, IVPS7VariableEnumeratorItem where TVariableSource : IVPS7VariableEnumeratorSource
+    public sealed class VPS7VariableEnumerationItem<TVariableSource> : VPObject, IVPS7VariableEnumeratorItem, IVPS7OnlineItem where TVariableSource : IVPS7VariableEnumeratorSource
     {
         #region Fields
 
@@ -304,7 +304,7 @@ namespace Pelnolia.S7System.S7Variable
                             );
                         }
                     }
-                    catch (Exception ex)
+                    catch (System.Exception ex)
                     {
                         VPLoggingFunctions.Error(this, $"Source:{GetType().Name}::ActualValue.Set  --> Error:{ex.Message}");
                     }
@@ -373,7 +373,7 @@ namespace Pelnolia.S7System.S7Variable
                         _onlineValue = null;
                         this.RaisePropertyChanged("OnlineValue");
                     }
-                    catch (Exception ex)
+                    catch (System.Exception ex)
                     {
                         VPLoggingFunctions.Error(this, $"Source:{GetType().Name}::ActualValue.Set  --> Error:{ex.Message}");
                     }
@@ -621,7 +621,7 @@ namespace Pelnolia.S7System.S7Variable
                 Variable = null;
                 PredeccessorItem = null;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Errors during cleanup are reported and not rethrown, so base.OnDispose still
                 // runs in finally.
@@ -818,7 +818,7 @@ namespace Pelnolia.S7System.S7Variable
                 var block = Owner.Owner.GetBlock();
                 if (block != null)
                 {
-                    _addressInfo.OperandType = block.Header.BlockType;
+                    _addressInfo.OperandType = (EVPS7VariableOperandType)block.Header.BlockType;
                     _addressInfo.OperantAddress = block.Header.BlockNumber;
                 }
                 return _addressInfo;

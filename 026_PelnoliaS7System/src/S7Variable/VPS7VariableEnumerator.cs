@@ -5,12 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using Pelnolia.S7System.AddressManagement.Calculator;
+using Pelnolia.S7System.Extension;
 using Pelnolia.S7System.Extension.Environment;
 using Pelnolia.S7System.Extension.OnlineValues;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Notification;
 using Pelnolia.S7System.OnlineManagement;
-using Pelnolia.S7System.OnlineVariable;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPOnlineManagement.Controller;
@@ -248,7 +248,7 @@ namespace Pelnolia.S7System.S7Variable
 
             VPS7VariableAddressCalculator.Instance.CalculateAbsoluteAddress(Content);
          }
-         catch (Exception exc)
+         catch (System.Exception exc)
          {
             new VPSystemException(this, "::Syncronize", exc).Flush();
          }
@@ -312,7 +312,7 @@ namespace Pelnolia.S7System.S7Variable
             // before the items are disposed.
             this.StartTaskObserved(ClearCollection);
          }
-         catch (Exception exc)
+         catch (System.Exception exc)
          {
             VPDebugProvider.Fail(exc.Message);
          }
@@ -485,7 +485,7 @@ namespace Pelnolia.S7System.S7Variable
                TargetCollection.Clear();
             }
          }
-         catch (Exception exc)
+         catch (System.Exception exc)
          {
             VPDebugProvider.Fail(exc.Message);
          }

@@ -393,7 +393,7 @@ namespace Pelnolia.S7System.S7Variable
                     }
                 }
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 VPLoggingFunctions.Error(this, exception.Message);
             }
@@ -486,7 +486,7 @@ namespace Pelnolia.S7System.S7Variable
 
                 ValidateAddressInfo();
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 VPLoggingFunctions.Error(this, exception.Message);
             }
@@ -500,7 +500,7 @@ namespace Pelnolia.S7System.S7Variable
 
                 SubstituateOperandInfo();
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 VPLoggingFunctions.Error(this, exception.Message);
             }
@@ -517,7 +517,7 @@ namespace Pelnolia.S7System.S7Variable
                 // An explicit token and prefix are trusted as valid. No text check is run.
                 IsValid = true;
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 VPLoggingFunctions.Error(this, exception.Message);
             }

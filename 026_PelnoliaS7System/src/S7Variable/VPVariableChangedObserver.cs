@@ -40,7 +40,7 @@ namespace Pelnolia.S7System.S7Variable
             _symbolVariable?.ConsistencyProvider?.QueueConsistencyCheck();
         }
 
-        public void OnError(Exception error)
+        public void OnError(System.Exception error)
         {
             VPLoggingFunctions.Error(this, $"{nameof(VPVariableChangedObserver)}:OnError: " + error);
         }

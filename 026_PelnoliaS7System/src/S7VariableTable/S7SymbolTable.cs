@@ -21,7 +21,7 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
+using static Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;
@@ -394,7 +394,7 @@ namespace Pelnolia.S7System.S7VariableTable
                 UICaption = string.Empty;
                 Comment = string.Empty;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 VPDebugProvider.Fail(ex.Message);
             }
@@ -802,7 +802,7 @@ namespace Pelnolia.S7System.S7VariableTable
                 }
                 return result;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 VPLoggingFunctions.Error(this, ex.Message);
             }
@@ -818,7 +818,7 @@ namespace Pelnolia.S7System.S7VariableTable
                 // the cache or raising events. It is intended for moves within the table.
                 return VariableGroups.Any(varGroup => varGroup.Variables.Remove((TVariable)variable));
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 VPLoggingFunctions.Error(this, ex.Message);
             }

@@ -1,11 +1,8 @@
 using System;
-using Pelnolia.S7System.Definitions.Interfaces;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Variable;
 using Pelnolia.S7System.Types;
-using Pelnolia.VPSystem.VPControls.VPStorage;
 using Pelnolia.VPSystem.VPManagement;
-using Pelnolia.VPSystem.VPManagement.Interfaces;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.SettingsManagement;
 using Pelnolia.VPSystem.VPObjects;
@@ -13,7 +10,6 @@ using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.ViewManagement.Interfaces;
 
 namespace Pelnolia.S7System.S7VariableTable
 {
@@ -120,7 +116,7 @@ namespace Pelnolia.S7System.S7VariableTable
             // returns without calling base.Exchange.
             if (ItemData.Status == EVPItemStatus.Deleted)
             {
-               VPBindingManager.Instance.SettingsManager?.ViewSettingsManager?.RemoveSettingFromStorage(RootSettingId, SettingId);
+               VPBindingManager.Instance.SettingsManager?.ViewSettingsManager?.RemoveSettingFromStorage(RootSettingId, SettingId, null);
                return true;
             }
             // The id is written again on every exchange so the stored definitions keep the current
@@ -128,7 +124,7 @@ namespace Pelnolia.S7System.S7VariableTable
             ItemData.Definitions.SetValue("settingIdent", "value", SettingId.ToString());
             ChangeInfo.Exchange();
          }
-         catch (Exception exc)
+         catch (System.Exception exc)
          {
             // Errors are logged and base.Exchange still runs.
             VPLoggingFunctions.Error(this, exc);

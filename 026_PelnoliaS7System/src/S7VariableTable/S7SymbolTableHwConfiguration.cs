@@ -25,7 +25,7 @@ using Pelnolia.VPSystem.VPTypes.Extension;
 
 namespace Pelnolia.S7System.S7VariableTable
 {
-    public class S7SymbolTableHwConfiguration : VPS7SymbolTableBase, IVPTreeItemPaste
+    public class S7SymbolTableHwConfiguration : VPS7SymbolTableBase, IVPTreeItemPaste, IVPCommandExecuter
     {
         #region static methods
 
@@ -198,7 +198,7 @@ namespace Pelnolia.S7System.S7VariableTable
             // related variables are written into the clone rather than the live data.
             IVPItemDataObject modifiedReportData = clonedReportData.FindObjectDataById(ItemData.DataGuid);
 
-            IVPS7VariableTable variableTableUsed = VPSymbolicSynchronisationHelper.GetVariableTable(this, EVDViewModelInterfaceType.AllVariablesSymbolicInterface);
+            IVPS7AliasVariableTable variableTableUsed = VPSymbolicSynchronisationHelper.GetVariableTable(this, EVDViewModelInterfaceType.AllVariablesSymbolicInterface);
 
             VPSymbolicSynchronisationHelper.WriteRelatedVariablesToDataContainer(variableTableUsed, this, modifiedReportData);
 
@@ -236,7 +236,7 @@ namespace Pelnolia.S7System.S7VariableTable
                     result = project.GetCodeUnits.CodeUnits.Any(cu => string.Equals(cu.Name, newName, StringComparison.CurrentCultureIgnoreCase));
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Any failure is logged and the method returns whatever result held at that point,
                 // which is false unless an earlier check already passed.

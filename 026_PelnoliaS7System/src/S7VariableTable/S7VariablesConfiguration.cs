@@ -14,15 +14,14 @@ using Pelnolia.VPSystem.VPTypes.Extension;
 using System.ComponentModel;
 using Pelnolia.VPSystem.VPObjects.VPFolders;
 using System.Xml.Linq;
-using Pelnolia.VPSystem.EDP.Contracts.ServiceContracts;
 using Pelnolia.S7System.EventArguments;
 using Pelnolia.VPSystem.VPManagement;
 using System.Windows;
 using Pelnolia.S7System.Notification;
 using Pelnolia.S7System.Enumeration;
-using Pelnolia.VPSystem.VPObjects.VPHardwarePorts;
 using Pelnolia.S7System.Contracts.Enumeration;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
+using Pelnolia.S7System.Extension;
 using Pelnolia.S7System.Extension.VariableTable;
 
 namespace Pelnolia.S7System.S7VariableTable
@@ -368,6 +367,35 @@ namespace Pelnolia.S7System.S7VariableTable
                 Variables.ForEach(v => v.IsRemoveable = true);
                 VPDynamicEventManager.Instance.InvokeHandler(this.OwnerElement.OwnerProject, _s7ProjectregisteredTo.EventKeyS7VariableListRemove, this);
             }
+        }
+
+        /// <summary>
+        /// Fills the group once: from the stored "variables" entry that Save writes, else with the
+        /// default variables of the owning component. Later calls keep the variables.
+        /// </summary>
+        public bool Init()
+        {
+            if (_variablesCreated)
+                return true;
+
+            var xmlStream = OwnerElement?.ItemData?.Configurations.GetXmlValue("variables", "x_value");
+            if (xmlStream != null)
+            {
+                foreach (var xVariable in xmlStream.Elements())
+                {
+                    var variable = new VPS7HardwareVariable { Owner = this };
+                    ((IVPS7Variable)variable).Inititalize(xVariable);
+                    VariableGroups[0].Variables.Add(variable);
+                }
+            }
+            else if (OwnerElement?.ItemOwner is VPItem item)
+            {
+                CreateDefaultVariables(item);
+            }
+
+            _variablesCreated = true;
+            OnVariablesChanged();
+            return true;
         }
 
         public bool Load()

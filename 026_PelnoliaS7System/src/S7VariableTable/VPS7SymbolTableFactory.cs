@@ -16,7 +16,7 @@ namespace Pelnolia.S7System.S7VariableTable {
 			// Cloning first keeps the shared template unchanged, so it can be reused for the next
 			// table.
 			var item = tableTemplate.Clone();
-			item.Data.SetValue("subCategory", "value",  subCategory);
+			item.Data.Attributs.SetValue("subCategory", "value",  subCategory);
 			item.Configurations.Name = name;
 			item.Definitions.SetValue("type", "value", (ushort)@type);
 

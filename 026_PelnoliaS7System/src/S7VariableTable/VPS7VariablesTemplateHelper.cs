@@ -9,7 +9,7 @@ namespace Pelnolia.S7System.S7VariableTable {
 	using Pelnolia.VPSystem.VPObjects.VPComponents;
 	using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 	using Pelnolia.VPSystem.VPObjects.VPElements;
-	using Pelnolia.VPSystem.VPObjects.VPObject;
+	using static Pelnolia.VPSystem.VPObjects.VPObject;
 
 	using Pelnolia.S7System.Enumeration;
 	using Pelnolia.S7System.S7Variable;

@@ -1,8 +1,5 @@
 using System;
 using Pelnolia.Communication.Core.Interfaces;
-using Pelnolia.S7System.Contracts.Interfaces;
-using Pelnolia.VPSystem.VPManagement.Base;
-using Pelnolia.VPSystem.VPManagement.Interfaces;
 
 namespace Pelnolia.S7System.Types
 {

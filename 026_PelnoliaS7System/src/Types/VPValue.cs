@@ -68,7 +68,7 @@ namespace Pelnolia.S7System.Types
         /// <value>
         /// The operant.
         /// </value>
-        public EVPOperants Operant { get; set; }
+        public EVPValueOperants Operant { get; set; }
 
         /// <summary>
         /// Gets or sets the length of the value.

@@ -14,7 +14,7 @@ namespace Pelnolia.VPSystem.VPFunctions
     /// null when instance is null or no public match exists, and also when the method itself
     /// returns null or void.
     /// </summary>
-    public static object InvokeMethod(object instance, string methodName, Type[] types, params object[] parameters)
+    public static object InvokeMethod(this object instance, string methodName, Type[] types, params object[] parameters)
     {
       var methodInfo = instance?.GetType().GetMethod(methodName, types);
       if (methodInfo != null && methodInfo.IsPublic)

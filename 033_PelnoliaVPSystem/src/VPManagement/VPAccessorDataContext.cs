@@ -73,6 +73,10 @@ namespace Pelnolia.VPSystem.VPManagement
             ElementTemplate = 0x00300000U,
             // Devices are read in the Modul context.
             Device = Modul,
+            // The feature set commands read element templates as BaseTemplate and project
+            // components as Instance, so each gets the data object of its kind.
+            BaseTemplate = ElementTemplate,
+            Instance = Component,
             // Special access flags of the template readers (combined with |).
             DataSourceSubset = 0x01000000U,
             DataSourceDocumented = 0x02000000U,

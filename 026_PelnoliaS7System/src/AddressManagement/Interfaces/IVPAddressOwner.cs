@@ -12,5 +12,10 @@ namespace Pelnolia.S7System.AddressManagement.Interfaces
         IVPS7VariableOwner Owner { get; }
         
         IVPS7DataType DataType { get; }
+
+        /// <summary>
+        /// Offset of the address within the owner.
+        /// </summary>
+        double AddressOffset { get; set; }
     }
 }

@@ -4,7 +4,6 @@ using Pelnolia.S7System.AddressManagement.Interfaces;
 using Pelnolia.S7System.AddressManagement.Strategy;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.Elementary;
 
 namespace Pelnolia.S7System.AddressManagement.Provider
 {

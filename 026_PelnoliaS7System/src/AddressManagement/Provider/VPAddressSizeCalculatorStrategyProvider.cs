@@ -3,7 +3,6 @@ using System.Linq;
 using Pelnolia.S7System.AddressManagement.Interfaces;
 using Pelnolia.S7System.AddressManagement.Strategy;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.Elementary;
 
 namespace Pelnolia.S7System.AddressManagement.Provider
 {

@@ -5,7 +5,6 @@ using Pelnolia.S7System.AddressManagement.Provider;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.Elementary;
 
 namespace Pelnolia.S7System.AddressManagement.Strategy
 {

@@ -1,26 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelnolia.S7System.Controls.Managers;
 using Pelnolia.S7System.CompilerManagement.Enumeration;
 using Pelnolia.S7System.CompilerManagement.Errors;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
-using Pelnolia.S7System.PLCopen;
 using Pelnolia.S7System.S7Block;
-using Pelnolia.S7System.VPCompilerLibraryInterface;
 using Pelnolia.VPSystem.VPManagement;
-using Pelnolia.VPSystem.VPManagement.ApplicationManagement;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.VPCommunication.VPAccessPath;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPObjects.VPFactory.VPDataFactory;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPUtilities;
 
 namespace Pelnolia.S7System.CompilerManagement.Arguments
 {

@@ -3,7 +3,6 @@ using Pelnolia.BuildEnvironment.Contracts;
 using Pelnolia.S7System.CompilerManagement.Enumeration;
 using Pelnolia.S7System.CompilerManagement.Errors;
 using Pelnolia.S7System.Enumeration;
-using Pelnolia.S7System.Misc;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPTypes.Enumeration;

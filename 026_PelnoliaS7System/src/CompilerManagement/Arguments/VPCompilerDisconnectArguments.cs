@@ -2,7 +2,6 @@ using Pelnolia.S7System.CompilerManagement.Enumeration;
 using Pelnolia.S7System.CompilerManagement.Errors;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Misc;
 using Pelnolia.VPSystem.VPObjects;
 
 namespace Pelnolia.S7System.CompilerManagement.Arguments

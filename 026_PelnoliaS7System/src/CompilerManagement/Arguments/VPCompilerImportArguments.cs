@@ -7,7 +7,6 @@ using Pelnolia.S7System.CompilerManagement.Errors;
 using Pelnolia.S7System.CompilerManagement.Interface;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Misc;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPObjects;
 

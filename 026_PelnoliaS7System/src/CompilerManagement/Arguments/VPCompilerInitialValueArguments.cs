@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Pelnolia.S7System.CompilerManagement.Enumeration;
 using Pelnolia.S7System.CompilerManagement.Errors;
+using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.S7Datatype;
 using Pelnolia.VPSystem.VPObjects;

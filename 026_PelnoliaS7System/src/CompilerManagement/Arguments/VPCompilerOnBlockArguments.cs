@@ -5,7 +5,6 @@ using Pelnolia.S7System.CompilerManagement.Enumeration;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Extension.Compiler;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.Misc;
 using Pelnolia.S7System.S7Block;
 using Pelnolia.S7System.S7Datatype;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;

@@ -1,17 +1,11 @@
 using Pelnolia.S7System.Contracts.Variables;
 using Pelnolia.S7System.CompilerManagement.Enumeration;
-using Pelnolia.S7System.Controls.Managers;
-using Pelnolia.S7System.Executions.Types;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Block;
-using Pelnolia.S7System.S7Code.Graphical.Root;
-using Pelnolia.S7System.S7Code.Testing;
-using Pelnolia.S7System.VPCompilerLibraryInterface;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPUtilities;
 
 namespace Pelnolia.S7System.CompilerManagement.Arguments
 {

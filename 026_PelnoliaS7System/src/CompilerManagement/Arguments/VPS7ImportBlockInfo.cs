@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
+using Pelnolia.S7System.S7Block;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.S7System.CompilerManagement.Arguments
@@ -89,7 +91,7 @@ namespace Pelnolia.S7System.CompilerManagement.Arguments
 
         void UpdateBlockStr()
         {
-            _blockName = (System.Enum.GetName(typeof(EVPBlockTypes), Typ) + Nr.ToString(CultureInfo.InvariantCulture));
+            _blockName = (S7BlockTypes.Parse(Typ) + Nr.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -102,6 +104,18 @@ namespace Pelnolia.S7System.CompilerManagement.Arguments
             {
                 UpdateBlockStr();
             }
+        }
+
+        /// <summary>
+        /// Splits a block name such as "OB1" or "DB 12" into type and number; false when the
+        /// letters name no block type or no number follows.
+        /// </summary>
+        public static bool Parse(string blockName, out EVPBlockTypes typ, out int nr)
+        {
+            var match = Regex.Match(blockName?.Trim() ?? string.Empty, @"^([A-Za-z]+)\s*(\d+)$");
+            typ = match.Success ? S7BlockTypes.Parse(match.Groups[1].Value) : EVPBlockTypes.UNKNOWN;
+            nr = 0;
+            return typ != EVPBlockTypes.UNKNOWN && int.TryParse(match.Groups[2].Value, NumberStyles.None, CultureInfo.InvariantCulture, out nr);
         }
 
         public override String ToString()

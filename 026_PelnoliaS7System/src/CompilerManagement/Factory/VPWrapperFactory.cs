@@ -147,7 +147,7 @@ namespace Pelnolia.S7System.CompilerManagement.Factory
                     {
                         InvokeError(new VPSystemException(this, "::Add", e.Message, e));
                     }
-                    catch (Exception e)
+                    catch (System.Exception e)
                     {
                         InvokeError(new VPSystemException(this, "::Add", e.Message, e));
                     }

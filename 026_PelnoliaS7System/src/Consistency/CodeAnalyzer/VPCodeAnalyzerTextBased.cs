@@ -290,7 +290,7 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
                     }
                 }
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 var ex2 = new VPSystemException(this, "::AnalyzeString", exception);
                 ex2.Flush();

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using Pelnolia.S7System.Functions.Compile;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
-using Pelnolia.S7System.S7Code.Interfaces;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
@@ -11,6 +9,7 @@ using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPTypes;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
 
 namespace Pelnolia.S7System.Consistency.Validators
@@ -69,7 +68,7 @@ namespace Pelnolia.S7System.Consistency.Validators
                 {
                     string text = String.Format(VPS7SystemLanguageManager.Instance.GetText(20001041, "@The symbol name {1}.{0} is used by another symbols."), symbolVariable.Name, symbolVariable.OwnerName);
                     IVPConsistencyOutputEntry entry = consistencyProvider.CreateConsistencyMessage(EVPErrorTypes.Consistency,
-                       text, EVPConsistencyMessageType.MultipleSymbolEntry | EVPConsistencyMessageType.NameError);
+                       text, EVPConsistencyMessageType.MultipleSymbolEntry | EVPConsistencyMessageType.NameError, true);
 
                     IVPConsistencyMessageAction symbolNamesDifferAction = entry.CreateAction(EVPActionTypes.Open, consistencyProvider.CallbackConsistencyAction);
                     if (symbolNamesDifferAction != null)

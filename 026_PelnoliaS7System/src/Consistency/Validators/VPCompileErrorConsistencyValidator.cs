@@ -1,15 +1,10 @@
-using Pelnolia.S7System.Functions.Compile;
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.VPSystem.VPFunctions.Interpreter.Interfaces;
-using Pelnolia.VPSystem.VPFunctions.Tokenizer;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.VPObjectInterfaces;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.S7System.Languages;
-using Pelnolia.S7System.S7Code.Interfaces;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 

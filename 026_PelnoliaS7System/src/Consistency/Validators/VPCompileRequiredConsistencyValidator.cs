@@ -1,33 +1,17 @@
 using System.Linq;
 using System;
-using Pelnolia.BuildEnvironment.Contracts.BuildMessages;
-using Pelnolia.S7System.Block.Management;
-using Pelnolia.S7System.Contracts.Exceptions;
-using Pelnolia.S7System.Exceptions;
 using Pelnolia.S7System.Extension;
-using Pelnolia.S7System.Extension.String;
-using Pelnolia.S7System.FunctionalBlock.Management;
 using Pelnolia.S7System.Implementation;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
-using Pelnolia.S7System.PLCProcessing;
-using Pelnolia.S7System.S7Context.Management;
-using Pelnolia.S7System.S7DataBlock.Management;
-using Pelnolia.S7System.S7ObjectRef;
-using Pelnolia.S7System.S7TagTable.Management;
 using Pelnolia.S7System.Types;
-using Pelnolia.VPSystem.VPExceptions;
 using Pelnolia.VPSystem.VPFunctions;
-using Pelnolia.VPSystem.VPManagement.BuildManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
-using Pelnolia.VPSystem.VPManagement.Extensions;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
-using Pelnolia.VPSystem.VPManagement.Resources;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
-using Pelnolia.VPSystem.VPWorkspace;
 
 namespace Pelnolia.S7System.Consistency.Validators
 {

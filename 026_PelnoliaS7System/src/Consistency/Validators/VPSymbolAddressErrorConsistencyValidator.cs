@@ -45,7 +45,7 @@ namespace Pelnolia.S7System.Consistency.Validators
 			{
 				hasConsistencyError = true;
 				var message = string.Format(VPS7SystemLanguageManager.Instance.GetText((int)TextConstantsS7.SymbolConsistencyAddressIsInvalidNumbered, "@The address {1} of symbol {2}.{0} is invalid"), variable.Name, variable.Address, variable.OwnerName);
-				var messageEntry = provider.CreateConsistencyMessage(EVPErrorTypes.SoftError, message, EVPConsistencyMessageType.SymbolTable_AddressError, isBindingMessage: true);
+				var messageEntry = provider.CreateConsistencyMessage(EVPErrorTypes.SoftError, message, EVPConsistencyMessageType.SymbolTable_AddressError, createDefaultAction: true);
 				messageEntry.MessageDetail = variable.InValidAddressError;
 				provider.AddConsistencyMessage(messageEntry);
 			}

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using Pelnolia.S7System.Contracts;
-using Pelnolia.S7System.Contracts.Extensions;
 using Pelnolia.S7System.Contracts.Variables;
 using Pelnolia.S7System.Enumeration;
-using Pelnolia.S7System.ExtensionClasses;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
 using Pelnolia.S7System.Notification;

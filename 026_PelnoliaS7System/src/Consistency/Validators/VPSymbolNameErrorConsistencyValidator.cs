@@ -42,7 +42,7 @@ namespace Pelnolia.S7System.Consistency.Validators
 			{
 				hasConsistencyError = true;
 				var message = string.Format(VPS7SystemLanguageManager.Instance.GetText((int)TextConstantsS7.SymbolNameIsInvalidNumbered, "@The symbol name of {1}.{0} is invalid."), variable.Name, variable.OwnerName);
-				var messageEntry = provider.CreateConsistencyMessage(EVPErrorTypes.SoftError, message, EVPConsistencyMessageType.SymbolTable_NameError, isBindingMessage: true);
+				var messageEntry = provider.CreateConsistencyMessage(EVPErrorTypes.SoftError, message, EVPConsistencyMessageType.SymbolTable_NameError, createDefaultAction: true);
 				messageEntry.MessageDetail = variable.InValidNameError;
 				provider.AddConsistencyMessage(messageEntry);
 			}

@@ -145,7 +145,7 @@ namespace Pelnolia.S7System.Extension.VariableTable
       return varStream;
     }
 
-    public static void GenerateStreamByGroup<TVar>(IVPS7VariableGroup<TVar> variableGroup, System.Xml.Linq.XElement stream) where TVar : VPS7VariableBase, new()
+    public static void GenerateStreamByGroup<TVar>(this IVPS7VariableGroup<TVar> variableGroup, System.Xml.Linq.XElement stream) where TVar : VPS7VariableBase, new()
     {
       var varGroupStream = System.Xml.Linq.XElement.Parse(Resource.S7VariableGroupDefinitionTemplate);
 

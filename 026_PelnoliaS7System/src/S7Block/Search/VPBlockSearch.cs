@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.VPSystem.VPManagement;
-using Pelnolia.VPSystem.VPManagement.Decoration;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPTypes;

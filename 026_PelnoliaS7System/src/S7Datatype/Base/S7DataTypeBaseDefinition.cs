@@ -62,7 +62,17 @@ namespace Pelnolia.S7System.S7Datatype.Base
             BLOCK_SDB,
             BLOCK_UDT,
 
-            None = 255
+            // Types outside the compiler's range.
+            STRUCT = 64,
+            LIST = 65,
+            STRUCT_S7_1200 = 66,
+            LIST_S7_1200 = 67,
+            DB = 68,
+            VARIANT = 69,
+
+            None = 255,
+            NONE = None,
+            Empty = None
         }
 
         /// <summary>
@@ -120,6 +130,8 @@ namespace Pelnolia.S7System.S7Datatype.Base
             FbRef = 2048,
 
             View = 4096,
+
+            AT = 8192, // Datatype is an AT overlay of its predecessor
 
             BlockPointerOB = 65536,
             BlockPointerSFB = 131072,
@@ -814,7 +826,7 @@ namespace Pelnolia.S7System.S7Datatype.Base
                 }
 
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // ignored
             }
@@ -848,7 +860,7 @@ namespace Pelnolia.S7System.S7Datatype.Base
                     }
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // ignored
             }
@@ -891,7 +903,7 @@ namespace Pelnolia.S7System.S7Datatype.Base
                     }
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // ignored
             }

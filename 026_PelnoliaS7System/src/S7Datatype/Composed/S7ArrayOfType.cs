@@ -55,7 +55,7 @@ namespace Pelnolia.S7System.S7Datatype.Composed
                 value = (TType)Convert.ChangeType(strVal, TypeCode.String);
                 return true;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 VPLoggingFunctions.Error(this, ex.Message);
             }

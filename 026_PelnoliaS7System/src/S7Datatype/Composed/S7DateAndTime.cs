@@ -196,7 +196,7 @@ namespace Pelnolia.S7System.S7Datatype.Composed
                     return true;
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 new VPSystemException(this,"::TryParse",ex.Message).Flush();
             }

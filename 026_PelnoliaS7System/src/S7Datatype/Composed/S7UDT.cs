@@ -1,6 +1,5 @@
 using System;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Datatype.Operand;
 namespace Pelnolia.S7System.S7Datatype.Composed {
     internal class S7UDT : S7Struct {
         internal S7UDT(string tag, string shorttag) : base(tag, shorttag) { }

@@ -111,7 +111,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
         if ((valueAsString.Length > 0) && System.Char.TryParse(valueAsString, out result))
           return result.ToString(CultureInfo.InvariantCulture);
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         return "Illegal characters or " + ex.Message;
       }

@@ -135,7 +135,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                 value = (TType)Convert.ChangeType(dtRet, TypeCode.DateTime);
                 return true;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 new VPSystemException(this, @"::", ex.Message).Flush();
                 return false;

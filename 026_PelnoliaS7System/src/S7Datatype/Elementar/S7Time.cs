@@ -120,7 +120,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                     p[4] = ushort.Parse(valueAsString.Substring(i, ii - i));
                 }
             }
-            catch (Exception) { }
+            catch (System.Exception) { }
             return p;
         }
 
@@ -149,7 +149,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                 value = (TType)(object)tsRet;
                 return true;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 new VPSystemException(this, @"::", ex.Message).Flush();
                 return false;

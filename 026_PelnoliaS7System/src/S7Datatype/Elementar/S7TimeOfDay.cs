@@ -101,7 +101,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                     value = (TType)(object)tOfD;
                     return true;
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     new VPSystemException(this,"::",ex.Message).Flush();
                 }

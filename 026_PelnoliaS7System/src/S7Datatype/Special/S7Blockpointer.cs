@@ -1,12 +1,8 @@
 using System;
 
-using Pelnolia.S7System.S7Logging;
 using Pelnolia.S7System.S7Datatype.Base;
 
-using Pelnolia.PLCLanguageSystem.Logging;
 
-using Vip = Pelnolia.PLCLanguageSystem;
-using S7 = VPNamespaces.VPS7Namespace;
 
 namespace Pelnolia.S7System.S7Datatype.Special
 {

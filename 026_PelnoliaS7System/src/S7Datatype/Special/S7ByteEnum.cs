@@ -1,19 +1,11 @@
 using System.Globalization;
 
-using Vip = Pelnolia.PLCLanguageSystem;
 
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Logging;
-using Pelnolia.S7System.S7Code.Graphical.OFONet;
-using Pelnolia.S7System.Contracts;
 
-using Pelnolia.PLCLanguageSystem.Logging;
-using Pelnolia.PLCLanguageSystem.Variable;
-using Pelnolia.S7System.S7Datatype.ArithmeticSubTypes;
 
 using Pelnolia.VPSystem.VPFunctions;
 
-using S7 = VPNamespaces.VPS7Namespace;
 
 namespace Pelnolia.S7System.S7Datatype.Special
 {

@@ -1,12 +1,8 @@
 using System;
 
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Code.Graphical.OFONet;
-using Pelnolia.S7System.Contracts;
 
-using Vip = Pelnolia.PLCLanguageSystem;
 
-using S7 = VPNamespaces.VPS7Namespace;
 
 namespace Pelnolia.S7System.S7Datatype.Special
 {

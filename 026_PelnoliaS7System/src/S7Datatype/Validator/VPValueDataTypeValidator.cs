@@ -162,7 +162,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
                     // sets variable to null, and the next iteration would throw on it.
                     for (int i = 1; i < variableParts.Length; i++)
                     {
-                        variable = variable.SubItems().FirstOrDefault(x => String.Equals(x.Name, GetVariableName(variableParts[i]), StringComparison.InvariantCultureIgnoreCase));
+                        variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, GetVariableName(variableParts[i]), StringComparison.InvariantCultureIgnoreCase));
                     }
                     // For arrays other than STRING, the element size is compared; otherwise the
                     // whole size must fit within dataTypeSize.
@@ -567,7 +567,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
             {
                 if (variable == null)
                     return false;
-                variable = variable.SubItems().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
+                variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
             }
             if (variable == null)
                 return false;
@@ -624,7 +624,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
                 previousVariable = variable;
                 if (variable == null)
                     return false;
-                variable = variable.SubItems().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
+                variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
             }
             if (variable == null)
                 return false;
@@ -751,7 +751,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
             {
                 // A missing intermediate member makes variable null, and the next iteration would
                 // then throw.
-                variable = variable.SubItems().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
+                variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
             }
 
             return variable;

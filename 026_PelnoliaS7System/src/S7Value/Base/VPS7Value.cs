@@ -1,20 +1,14 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using Pelnolia.S7System.AddressManagement.Datatype.Base;
-using Pelnolia.S7System.AddressManagement.Datatype.Class;
 using Pelnolia.S7System.AddressManagement.Interfaces;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Exception;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.Languages;
 using Pelnolia.S7System.S7Datatype.Base;
-using Pelnolia.S7System.S7Value.Class;
-using Pelnolia.VPSystem.VPBase;
-using Pelnolia.VPSystem.VPException.Interfaces;
 using Pelnolia.VPSystem.VPLogging;
 using Pelnolia.VPSystem.VPManagement;
-using Pelnolia.VPSystem.VPManagement.Map;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 

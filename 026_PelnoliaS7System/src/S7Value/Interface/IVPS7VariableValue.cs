@@ -1,6 +1,7 @@
 using System;
 using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Exception;
+using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Datatype.Base;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 

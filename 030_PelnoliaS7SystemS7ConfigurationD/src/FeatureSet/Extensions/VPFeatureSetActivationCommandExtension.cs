@@ -5,10 +5,12 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Extensions
 
     using Pelnolia.VPSystem.VPManagement;
     using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
+    using Pelnolia.VPSystem.VPObjects;
     using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
     using Pelnolia.VPSystem.VPObjects.VPData;
     using Pelnolia.VPSystem.VPObjects.VPFactories;
     using Pelnolia.VPSystem.VPObjects.VPModuls;
+    using Pelnolia.VPSystem.VPTypes.Enumeration;
 
     /// <summary>
     /// Helpers for activation commands that load data objects from the data store or pick a
@@ -86,6 +88,12 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Extensions
             // Returns the first fieldbus master among the CPU components, or null if there is
             // none.
             return device.CpuComponents.OfType<ICmpDynamicFieldbusMaster>().FirstOrDefault();
+        }
+
+        public static void OnProjectChanged(this IVPFeatureSetActivationCommand command, IVPDevice device)
+        {
+            // Registers the device's project as changed after a command changed its elements.
+            (device.OwnerProject as VPObject)?.OnObjectChanged(EVPStatusChangeType.Changed);
         }
     }
 }

@@ -5,7 +5,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FeatureSet;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Feature.Parameter;
 
 namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model
 {

@@ -36,6 +36,16 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
         /// <summary>
         /// Other device folder
         /// </summary>
-        OtherDevice
+        OtherDevice,
+
+        /// <summary>
+        /// Vendor or product family folder
+        /// </summary>
+        Vendor,
+
+        /// <summary>
+        /// Folder of the devices that share an order number
+        /// </summary>
+        Hwdir
     }
 }

@@ -18,5 +18,10 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
         EDS,
 
         Unknown,
+
+        /// <summary>
+        /// Manager whose catalog entries are data templates (GSD file manager).
+        /// </summary>
+        DataTemplate,
     }
 }

@@ -26,6 +26,47 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
         /// <summary>
         /// Sub modul, which is defined for use in device hierarchy.
         /// </summary>
-        SubModules = 3
+        SubModules = 3,
+
+        /// <summary>
+        /// Configuration templates: a family lists them directly, without device folders.
+        /// </summary>
+        ConfigData = 4,
+
+        /// <summary>
+        /// Device description (GSD) catalog; Gsd is the same value under another spelling.
+        /// </summary>
+        GSD = 5,
+        Gsd = GSD,
+
+        /// <summary>
+        /// No catalog type set; same value as Unknown.
+        /// </summary>
+        None = Unknown,
+
+        /// <summary>
+        /// No catalog type set (GSDML items); same value as Unknown.
+        /// </summary>
+        Undefined = Unknown,
+
+        /// <summary>
+        /// Sub items that are not offered by a catalog of their own (GSDML submodules).
+        /// </summary>
+        Unused = 6,
+
+        /// <summary>
+        /// GSDML catalog: a device per order number, modules filtered by device.
+        /// </summary>
+        GsdmlSingleCatalog = 7,
+
+        /// <summary>
+        /// GSDML catalog of modular devices: a device folder per order number holding its modules.
+        /// </summary>
+        GsdmlMultiCatalog = 8,
+
+        /// <summary>
+        /// GSDML devices listed with their modules and submodules below them.
+        /// </summary>
+        Fieldbus_GSDML = 9
     }
 }

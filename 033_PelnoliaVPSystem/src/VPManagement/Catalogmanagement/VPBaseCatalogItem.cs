@@ -66,7 +66,48 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 
             FileFolder,
 
-            Submodule
+            Submodule,
+
+            // Levels of the GSD catalog tree: Root groups by vendor, Vendor by family, Family
+            // lists devices (or CustomTemplate entries), Folder holds the entries of one device.
+            Root,
+
+            Vendor,
+
+            Family,
+
+            Folder,
+
+            CustomTemplate,
+
+            // Levels of the GSDML catalog tree (ROOT: vendors, FB: families, ADDRESSMAP: order
+            // numbers, HWDIR: devices of one order number, SLAVE/COMMUNICATIONMODULE: device,
+            // SLOT/MOD_DIR: modules) and its item kinds.
+            ROOT,
+
+            FB,
+
+            ADDRESSMAP,
+
+            HWDIR,
+
+            SLAVE,
+
+            COMMUNICATIONMODULE,
+
+            SLOT,
+
+            MOD_DIR,
+
+            CatalogItemGsdmlDevice,
+
+            CatalogItemGsdmlModule,
+
+            CatalogItemGsdmlSubModule,
+
+            GsdmlDevice,
+
+            GsdmlItem
         }
 
         #endregion

@@ -482,6 +482,10 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
         /// This holds the motion control setup that belongs to the project.
         /// </summary>
         MotionControl.IVPMotionControlSetup MotionControlSetup { get; set; }
+        /// <summary>
+        /// The items of the project (its IVPItem.SubItems).
+        /// </summary>
+        VPCollections.VPItemCollection SubItems { get; }
     }
 
     /// <summary>

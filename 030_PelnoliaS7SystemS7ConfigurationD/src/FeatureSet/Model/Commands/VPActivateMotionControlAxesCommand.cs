@@ -55,7 +55,7 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
         /// </summary>
         private bool ActOnAxesConfiguration(IVPDevice device, Func<IVPS7McAxesConfiguration, bool> func)
         {
-            var cpu = device.GetCpu(this);
+            var cpu = this.GetCpu(device);
             if (cpu != null)
             {
                 var setup = cpu.SubItems.OfType<IVPMotionControlSetup>().FirstOrDefault();
@@ -69,7 +69,7 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
 
         private bool IsMotionControlSetupAvailable(IVPDevice device)
         {
-            var cpu = device.GetCpu(this);
+            var cpu = this.GetCpu(device);
             return cpu != null && cpu.SubItems.OfType<IVPMotionControlSetup>().Any();
         }
 

@@ -1,0 +1,9 @@
+namespace Pelnolia.BuildEnvironment.Contracts
+{
+    /// <summary>
+    /// The service that prepares and parses the block status (monitoring) of a block.
+    /// </summary>
+    public interface IVPBlockStatusService
+    {
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace Pelnolia.S7System.S7Datatype.Base
+{
+    /// <summary>
+    /// Base of the 8-byte signed data types: range, size and the conversion between text and the
+    /// S7 byte order (big endian).
+    /// </summary>
+    internal class S7EightByteSigned : S7DataTypeBaseDefinition
+    {
+        internal S7EightByteSigned(string tag) : base(tag) { }
+
+        public override int SizeInByte { get { return 8; } }
+
+        public override Type ValueType { get { return typeof(long); } }
+
+        public override bool IsNumerical { get { return true; } }
+
+        public override double MinValue { get { return long.MinValue; } }
+
+        public override double MaxValue { get { return long.MaxValue; } }
+
+        /// <summary>
+        /// The value of the text, or 0 when it is no number of the type.
+        /// </summary>
+        public override double RawToDouble(string value)
+        {
+            long result;
+            return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? (double)result : 0;
+        }
+
+        public override byte[] RawToByteStream(string value)
+        {
+            long result;
+            if (!(long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result)))
+            {
+                result = 0;
+            }
+            return ToBigEndian(BitConverter.GetBytes(result));
+        }
+
+        public override string ByteToValueString(byte[] arr)
+        {
+            if (arr == null || arr.Length < 8)
+            {
+                return null;
+            }
+            return BitConverter.ToInt64(ToBigEndian(arr.Take(8).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
+        }
+
+        private static byte[] ToBigEndian(byte[] bytes)
+        {
+            if (BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(bytes);
+            }
+            return bytes;
+        }
+
+        public override S7DataTypeBaseDefinition Clone() { return new S7EightByteSigned(Tag); }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Pelnolia.S7System.S7Datatype.Base;
+
+namespace Pelnolia.S7System.S7Datatype.Special
+{
+    /// <summary>
+    /// Two-byte unsigned type whose values are the entries of a value list; stored like its base type.
+    /// </summary>
+    internal class S7UIntEnum : S7TwoByteUnsigned
+    {
+        internal S7UIntEnum(string tag) : base(tag) { }
+
+        public override S7DataTypeBaseDefinition Clone() { return new S7UIntEnum(Tag); }
+    }
+}
