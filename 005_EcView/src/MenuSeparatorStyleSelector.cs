@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using EcResources;
 using EcViewModel;
+using Logger = EcResources.Logger;
 
 namespace EcView
 {

@@ -5,16 +5,11 @@ using Pelnolia.S7System.S7Datatype;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPManagement.Configuration;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPManagement.MultiUserManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
-using Pelnolia.VPSystem.VPTypes.IOControl;
-using Pelnolia.VPSystem.VPProject;
-using Pelnolia.VPSystem.VPObjects.Notifications;
 
 namespace Pelnolia.S7System.S7Configuration
 {

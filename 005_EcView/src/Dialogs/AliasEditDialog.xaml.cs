@@ -4,8 +4,6 @@ using System.Windows.Threading;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Editors;
-using Infragistics.Windows.ToolbarsManager;
-using EcViewModel.InterfaceSection;
 using System.Windows.Controls.Primitives;
 
 namespace EcView.Dialogs

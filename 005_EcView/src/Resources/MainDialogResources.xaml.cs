@@ -4,9 +4,6 @@ using System.Windows.Threading;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.Ribbon;
-using Infragistics.Windows.Tiles;
-using Infragistics.Windows.ToolbarsManager;
-using EcViewModel.InterfaceSection;
 using EcViewModel;
 using Infragistics.Controls.Menus;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Pelnolia.Fieldbus.VPGsdmlParser.Helper;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.Language;

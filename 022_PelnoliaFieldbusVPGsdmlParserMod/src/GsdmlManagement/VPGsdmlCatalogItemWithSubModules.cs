@@ -91,7 +91,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement
             {
                 if (HasTranslationId)
                 {
-                    return (VPFieldbusGsdmlParserLanguageManager.Instance as Pelnolia.VPSystem.VPManagement.Language.VPAbstractLanguageManager).GetText(TranslationId);
+                    return (VPFieldbusGsdmlParserLanguageManager.Instance as Pelnolia.VPSystem.VPManagement.Language.VPAbstractLanguageManager).GetText((int)TranslationId);
                 }
                 else
                 {

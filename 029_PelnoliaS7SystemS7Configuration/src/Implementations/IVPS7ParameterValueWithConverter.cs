@@ -5,7 +5,6 @@ using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Datatype.Base;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPManagement.MultiUserManagement;
 using Pelnolia.VPSystem.VPTypes;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations

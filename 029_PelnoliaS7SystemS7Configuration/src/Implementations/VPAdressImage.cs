@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelnolia.S7System.S7Configuration.Language;
-using Pelnolia.S7System.Vps7Utility;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;

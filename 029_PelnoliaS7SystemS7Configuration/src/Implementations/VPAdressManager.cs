@@ -5,7 +5,6 @@ using Pelnolia.S7System.Enumeration;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Configuration.Data;
 using Pelnolia.S7System.S7Configuration.Language;
-using Pelnolia.S7System.S7Configuration.VPS7System.S7Connections;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;

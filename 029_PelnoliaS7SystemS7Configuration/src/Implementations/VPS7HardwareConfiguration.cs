@@ -25,7 +25,6 @@ using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
-using Pelnolia.VPSystem.VPObjects.VPComponents.Defines;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces.Hmi.Base;
@@ -34,11 +33,8 @@ using Pelnolia.VPSystem.VPObjects.VPCollections;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPElements.HwConfig;
-using Pelnolia.VPSystem.VPObjects.VPElements.Interfaces;
-using Pelnolia.VPSystem.VPObjects.VPElements.VPElementsIo;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
-using Pelnolia.VPSystem.VPObjects.VPModuls.Defines;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Hmi.Base;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
@@ -52,15 +48,10 @@ using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
-using Pelnolia.VPSystem.VPFunctions.VPSecurity;
-using Pelnolia.S7System.CompilerManagement.Kwpl;
-using Pelnolia.S7System.S7Configuration.Interfaces.Defines;
 using Pelnolia.S7System.Extension;
-using Pelnolia.VPSystem.VPTypes.Exchange.HwConfigExchange;
 using static Pelnolia.VPSystem.VPManagement.VPBindingManager;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations {
@@ -330,6 +321,21 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 
 		public bool Import() {
 			return true;
+		}
+
+		/// <summary>
+		/// Compares the system data blocks with those of the other configuration by block number;
+		/// the messages go to each block's compare information.
+		/// </summary>
+		public bool Compare(IElementConfiguration config) {
+			if (!(config is VPS7HardwareConfiguration other)) {
+				return false;
+			}
+			var result = SystemDataBlocks.Count() == other.SystemDataBlocks.Count();
+			foreach (var block in SystemDataBlocks.OfType<VPS7SystemDataBlock>()) {
+				result &= SystemDataBlocks.BlockComparers.VPComparerFactory.CompareSystemDataBlock(block, other[block.Header.BlockNumber]);
+			}
+			return result;
 		}
 
 		public void Save(string savePath) {

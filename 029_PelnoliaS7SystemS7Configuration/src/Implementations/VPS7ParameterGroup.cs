@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Text;
-using Pelnolia.S7System.S7Configuration.Data.ParameterGroup;
 using Pelnolia.S7System.S7Configuration.ExternalDefinitions;
 using Pelnolia.S7System.S7Configuration.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;

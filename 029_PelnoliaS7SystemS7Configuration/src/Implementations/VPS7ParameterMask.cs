@@ -5,13 +5,9 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.S7System.Converter;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPManagement.Database;
-using Pelnolia.VPSystem.VPManagement.Converter;
 using Pelnolia.VPSystem.VPManagement.Logging;
-using Pelnolia.S7System.Vps7Utility;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations
 {

@@ -5,8 +5,6 @@ using System.Linq;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.S7System.S7Configuration.Language;
 using Pelnolia.S7System.S7Configuration.Data;
-using Pelnolia.S7System.S7Configuration.Data.S7Parameters;
-using Pelnolia.S7System.S7Configuration.Data.S7Parameters.DataTypes;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations
 {

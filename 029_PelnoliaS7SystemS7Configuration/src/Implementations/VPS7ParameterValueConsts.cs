@@ -1,10 +1,8 @@
 using System;
 using System.Xml.XPath;
-using Pelnolia.S7System.Converter;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.S7System.Vps7Utility;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations
 {

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Pelnolia.VPSystem.Utilities;
 using System.Xml.XPath;
 
 

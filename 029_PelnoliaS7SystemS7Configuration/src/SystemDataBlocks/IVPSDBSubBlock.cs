@@ -2,7 +2,6 @@ using Pelnolia.S7System.S7Configuration.Language;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPManagement.MultiUserManagement;
 using Pelnolia.VPSystem.VPTypes;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks

@@ -4,12 +4,7 @@ using System.Windows.Threading;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.Ribbon;
-using Infragistics.Windows.Tiles;
-using Infragistics.Windows.ToolbarsManager;
-using EcViewModel.InterfaceSection;
 using Infragistics.Windows.DockManager;
-using Infragistics.Windows.DockManager.Dragging;
-using Infragistics.Windows.DockManager.Events;
 
 namespace EcView.TreeTabViews.DeviceTabViews
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects.Validation;
 using Pelnolia.S7System.S7Configuration.ExternalDefinitions;
 using Pelnolia.S7System.S7Datatype.Base;
 

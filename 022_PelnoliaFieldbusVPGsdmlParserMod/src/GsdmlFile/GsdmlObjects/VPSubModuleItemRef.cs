@@ -1,5 +1,4 @@
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
-using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects.Validation;
 
 namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using System.Globalization;
-using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects.Validation;
 
 namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0001;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockCreators;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Interfaces;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPObjects.VPConnections;
 using Pelnolia.VPSystem.VPTypes.Interfaces;

@@ -1,18 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0000;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0001;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0003;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0004;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block010X;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0200;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0700;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3003;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3107;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3118;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3119;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Comparers;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Interfaces;
 using Pelnolia.VPSystem.VPManagement.Logging;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers

@@ -1,10 +1,5 @@
 using Pelnolia.S7System.Interfaces;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0000;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Comparers;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Interfaces;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.ParameterGroups;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.ParameterGroups.Parameters;
 using Pelnolia.VPSystem.VPFunctions;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers

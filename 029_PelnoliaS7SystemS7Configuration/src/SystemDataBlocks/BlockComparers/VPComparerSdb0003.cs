@@ -1,4 +1,3 @@
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0003;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
 {
@@ -8,7 +7,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
         /// Runs the base comparison first, since it creates the compare information that the module
         /// messages below append to.
         /// </summary>
-        internal static bool Compare(VPS7SystemDataBlock0003 sourceBlock, Interfaces.IVPS7SystemDataBlock compareBlock)
+        internal static bool Compare(VPS7SystemDataBlock0003 sourceBlock, IVPS7SystemDataBlock compareBlock)
         {
             var success = VPBaseComparerSdb.Compare(sourceBlock, compareBlock);
             var sdb0003 = compareBlock as VPS7SystemDataBlock0003;

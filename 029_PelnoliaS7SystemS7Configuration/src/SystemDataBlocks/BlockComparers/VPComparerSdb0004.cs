@@ -1,5 +1,3 @@
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0004;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Comparers;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
 {
@@ -8,7 +6,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
         /// <summary>
         /// Adds nothing beyond the base comparison.
         /// </summary>
-        internal static bool Compare(VPS7SystemDataBlock0004 sourceBlock, Interfaces.IVPS7SystemDataBlock compareBlock)
+        internal static bool Compare(VPS7SystemDataBlock0004 sourceBlock, IVPS7SystemDataBlock compareBlock)
         {
             return VPBaseComparerSdb.Compare(sourceBlock, compareBlock);
         }

@@ -1,9 +1,7 @@
 using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block010X;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using System.Linq;
-using Pelnolia.S7System.S7Configuration.ProjectFolder.Io.NodeBinaryParameters.BinaryParameters;
 using System.Collections.ObjectModel;
 using System;
 using System.Xml.XPath;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3119;
 using Pelnolia.VPSystem.VPObjects.VPConnections;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers

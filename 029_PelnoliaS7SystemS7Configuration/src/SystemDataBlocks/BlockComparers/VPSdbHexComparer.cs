@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers

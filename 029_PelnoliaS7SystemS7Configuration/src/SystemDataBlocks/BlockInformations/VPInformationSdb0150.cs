@@ -1,4 +1,3 @@
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block0150;
 using System.Linq;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations

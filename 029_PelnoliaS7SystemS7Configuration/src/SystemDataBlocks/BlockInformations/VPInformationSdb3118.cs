@@ -1,5 +1,3 @@
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3003;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3118;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations
 {

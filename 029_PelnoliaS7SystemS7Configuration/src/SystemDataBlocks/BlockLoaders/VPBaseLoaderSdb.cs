@@ -3,8 +3,6 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.S7System.S7Configuration.Data;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.S7System.S7Configuration.Implementations.BlockLists;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3118;
 using Pelnolia.VPSystem.VPFunctions;
 
 namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockLoaders

@@ -1,13 +1,10 @@
 using System;
 using Pelnolia.S7System.S7Configuration.Data;
 using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.S7System.S7Configuration.Implementations.BlockLists;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockCreators;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3100;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3118;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

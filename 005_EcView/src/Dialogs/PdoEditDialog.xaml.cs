@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace EcView.Dialogs
+{
+    /// <summary>
+    /// edits name, index and flags of a PDO (PdoEditDialogViewModel)
+    /// </summary>
+    public partial class PdoEditDialog : Window
+    {
+        public PdoEditDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}
