@@ -262,9 +262,7 @@ namespace Pelnolia.Fieldbus.Base.Subnet
             else
             {
                 // If not unique found in list, everything is fine
-                _subNets.FirstOrDefault(bus => bus.NameOfBussystem == nameOfBussystem && bus != subnet);
-
-                return true;
+                return _subNets.FirstOrDefault(bus => bus.NameOfBussystem == nameOfBussystem && bus != subnet) == null;
             }
         }
 

@@ -11,7 +11,10 @@ namespace Pelnolia.Fieldbus.Base.Subnet
         /// </summary>
         static VPSubnetToolbox()
         {
-            SubnetFactoryManagerInstance = new VPFieldbusSubnetManager();
+            var manager = new VPFieldbusSubnetManager();
+            // Registers the project-closed handler that empties the subnet list.
+            manager.Init();
+            SubnetFactoryManagerInstance = manager;
         }
 
         /// <summary>
