@@ -358,7 +358,7 @@ namespace EcViewModel
             var sender = paramList[0];
             var e = (GenericNotificationEventArgs)paramList[1];
 
-            if (e.Code == NotificationCode.SlaveListChanged)
+            if (e.Code == NotificationCode.EBusTopologyChanged)
             {
                 // Both views are replaced before subscribers are notified, so SlaveListChanged
                 // handlers already see the new trees.

@@ -659,7 +659,7 @@ namespace EcViewModel
 
             GenericNotificationEventArgs args = new GenericNotificationEventArgs
             {
-                Code = NotificationCode.Plugin, 
+                Code = NotificationCode.EOnPluginNotify, 
                 Data = data,
                 Msgs = (msg != null) ? new[] {msg} : null
             };

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using EcCore;
+using EcResources;
 using EcResources.Language;
 
 namespace EcViewModel
@@ -25,6 +26,19 @@ namespace EcViewModel
         public EcLanguageManager LangMan
         {
             get { return EcLanguageManager.Instance; }
+        }
+
+        public EcOemDataManager OemDataManager
+        {
+            get { return EcOemDataManager.Instance; }
+        }
+
+        /// <summary>
+        /// Whether a dialog of this view model may be closed (cancel); not while it is disposed.
+        /// </summary>
+        public virtual bool CanClose
+        {
+            get { return !IsDisposing; }
         }
 
         public virtual string DisplayName { get; protected set; }

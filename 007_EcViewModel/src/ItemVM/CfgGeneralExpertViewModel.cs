@@ -903,7 +903,7 @@ namespace EcViewModel.ItemVM
 
         public override void OnGenericDeviceNotification(EcCore.NotificationCode code, object data, string msg)
         {
-            if (code == NotificationCode.NotifySettingsChanged || code == NotificationCode.NotifySettingsLoaded)
+            if (code == NotificationCode.EOnSettingsTabChanged || code == NotificationCode.EOnUpdateTree)
             {
                 Settings = _slave.SettingsData;
                 if (_device == null)

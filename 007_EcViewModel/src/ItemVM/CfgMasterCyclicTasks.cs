@@ -318,7 +318,7 @@ namespace EcViewModel.ItemVM
 
             };
             ServiceLocator.Resolve<IDialogService>().ShowDialog(_deviceVm.MainDialogVm, dialogVm);
-            if (dialogVm.DialogResult != DialogResult.Ok) return;
+            if (dialogVm.DialogResult != DialogResult.EOk) return;
             TreeSelectionHelper.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
             task.Task.Comment = dialogVm.Comment;
             // A cycle time of "0" from the dialog is stored as null, meaning the task has no cycle
@@ -417,7 +417,7 @@ namespace EcViewModel.ItemVM
                 OutputOffset = syncUnit.OutputOffset,
             };
             ServiceLocator.Resolve<IDialogService>().ShowDialog(_deviceVm.MainDialogVm, dialogVm);
-            if (dialogVm.DialogResult != DialogResult.Ok) return;
+            if (dialogVm.DialogResult != DialogResult.EOk) return;
             // A generated sync unit has no stored entry to edit, so only its task assignment is
             // passed on and all other dialog values are dropped.
             if (syncUnit.SyncUnit == null)
@@ -473,8 +473,8 @@ namespace EcViewModel.ItemVM
             // Without a main dialog there is no view to refresh or to check for activity.
             if (_deviceVm.MainDialogVm == null) return;
             // Not strictly necessary but refresh whenever something could have changed.
-            if (code == NotificationCode.EcDeviceProcessImageMappingChanged ||
-                code == NotificationCode.EcDeviceProcessImageMappingChangedAndSlaveConfigurationLoaded)
+            if (code == NotificationCode.EOnUpdateTree ||
+                code == NotificationCode.EOnCyclicTasksTabChanged)
             {
                 // Only the active view rebuilds right away; inactive views defer the rebuild until
                 // their next activation.

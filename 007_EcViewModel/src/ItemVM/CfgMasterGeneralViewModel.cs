@@ -397,7 +397,7 @@ namespace EcViewModel.ItemVM {
       public override void OnGenericDeviceNotification(NotificationCode code, object data, string msg) {
         if (_mainDialogVm == null) return;
 
-        if (code == NotificationCode.DeviceModified){
+        if (code == NotificationCode.EOnGeneralTabChanged){
           // When this view is not shown, the refresh waits until OnActivation.
           if (_deviceVm.MainDialogVm.IsActiveView(this))
             Update();

@@ -552,7 +552,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public override void OnGenericDeviceNotification(NotificationCode code, object data, string msg)
         {
-            if ((code == NotificationCode.PdoChanged) || (code == NotificationCode.PdosRefreshed))
+            if ((code == NotificationCode.EOnEditPdo) || (code == NotificationCode.EOnPdoTabChanged))
             {
                 if ((_mainDialogVm != null) && _mainDialogVm.IsActiveView(this))
                 {
@@ -729,7 +729,7 @@ namespace EcViewModel.ItemVM
             };
             pdoEditDialogVm.Init();
             ServiceLocator.Resolve<IDialogService>().ShowDialog(_mainDialogVm, pdoEditDialogVm);
-            if (pdoEditDialogVm.DialogResult != MsgBoxResult.OK)
+            if (pdoEditDialogVm.DialogResult != DialogResult.EOk)
             {
                 return;
             }

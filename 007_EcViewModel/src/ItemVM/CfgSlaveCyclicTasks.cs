@@ -337,7 +337,7 @@ namespace EcViewModel.ItemVM
                 return;
             }
 
-            if ((code == NotificationCode.ProcessImageInUseChanged) || (code == NotificationCode.NotifySlaveCyclicTasksChanged))
+            if ((code == NotificationCode.EOnUpdateTree) || (code == NotificationCode.EOnCyclicTasksTabChanged))
             {
                 if (_slaveVm.MainDialogVm.IsActiveView(this) == true)
                 {

@@ -1,5 +1,6 @@
 using EcCore;
 using EcResources;
+using Logger = EcResources.Logger;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;

@@ -441,7 +441,7 @@ namespace EcViewModel.ItemVM
                 return;
 
             // update view
-            if (code == NotificationCode.ConfigModified || code == NotificationCode.DeviceExplored)
+            if (code == NotificationCode.EOnGeneralTabChanged || code == NotificationCode.EBusScanFinished)
             {
                 // Updating only the visible page avoids raising property changes for hidden views.
                 // Hidden views are caught up in OnActivation.

@@ -297,9 +297,9 @@ namespace EcViewModel.ItemVM
     {
       switch (code)
       {
-      case NotificationCode.SlaveAdded:       // Fall through
-      case NotificationCode.SlaveRemoved:     // Fall through
-      case NotificationCode.SlaveMoved:
+      case NotificationCode.EOnAddSlave:       // Fall through
+      case NotificationCode.EOnRemoveSlave:     // Fall through
+      case NotificationCode.EOnMoveSlave:
       {
         // Rebuilding only while visible avoids repeated tree rebuilds for changes the user cannot
         // see yet.

@@ -217,8 +217,8 @@ namespace EcViewModel.ItemVM
             if (this.ParentVm.DeviceVm.MainDialogVm == null)
                 return;
 
-            if (code == NotificationCode.SlotDataChanged ||
-                code == NotificationCode.SlotDetectConfigChanged)
+            if (code == NotificationCode.EOnMdpTabChanged ||
+                code == NotificationCode.EOnUpdateTree)
             {
                 // Only the visible page refreshes at once; a hidden page marks itself pending and
                 // refreshes on its next activation.

@@ -1038,7 +1038,7 @@ namespace EcViewModel.ItemVM
             var editDialog = new TraceVariableEditDialogViewModel { Name = SelectedFirstItem.Name, EditMode = true, Filter = true };
             DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(_mainVm, editDialog);
 
-            if (editDialog.DialogResult != DialogResult.OK)
+            if (editDialog.DialogResult != DialogResult.EOk)
                 return;
 
             if (editDialog.Name != SelectedFirstItem.Name)
@@ -1071,7 +1071,7 @@ namespace EcViewModel.ItemVM
             var editDialog = new TraceVariableEditDialogViewModel { Name = SelectedThirdItem.Name, EditMode = true, Filter = true };
             DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(_mainVm, editDialog);
 
-            if (editDialog.DialogResult != DialogResult.OK)
+            if (editDialog.DialogResult != DialogResult.EOk)
                 return;
 
             if (editDialog.Name != SelectedThirdItem.Name)
@@ -1095,7 +1095,7 @@ namespace EcViewModel.ItemVM
             var editDialog = new TraceVariableEditDialogViewModel { Name = SelectedFourthItem.Name, EditMode = true, Filter = true };
             DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(_mainVm, editDialog);
 
-            if (editDialog.DialogResult != DialogResult.OK)
+            if (editDialog.DialogResult != DialogResult.EOk)
                 return;
 
             if (editDialog.Name != SelectedFourthItem.Name)

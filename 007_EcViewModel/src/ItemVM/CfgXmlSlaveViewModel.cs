@@ -121,8 +121,8 @@ namespace EcViewModel.ItemVM
         {
             switch (code)
             {
-                case NotificationCode.SlaveValueChanged:
-                case NotificationCode.BusSlaveValueChanged:
+                case NotificationCode.EOnXmlSlaveChanged:
+                case NotificationCode.EProcessDataChanged:
 
                     if (_mainVm != null && _mainVm.IsActiveView(this) == true)
                     {
@@ -613,8 +613,8 @@ namespace EcViewModel.ItemVM
         {
             switch (code)
             {
-                case NotificationCode.SlaveValueChanged:
-                case NotificationCode.BusSlaveValueChanged:
+                case NotificationCode.EOnXmlSlaveChanged:
+                case NotificationCode.EProcessDataChanged:
 
                     if (_mainDialogVm != null && _mainDialogVm.IsActiveView(this) == true)
                     {

@@ -149,7 +149,7 @@ namespace EcViewModel.ItemVM
         
         public override void OnGenericDeviceNotification(NotificationCode code, object data, string msg)
         {
-            if (code == NotificationCode.UpdateMasterPerfInfo)
+            if (code == NotificationCode.EOnPerformanceMeasured)
             {
                 if (_mainDialogVm.IsActiveView(this) == true)
                 {

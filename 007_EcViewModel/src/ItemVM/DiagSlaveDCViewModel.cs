@@ -3,6 +3,7 @@ using System.Windows.Threading;
 using EcViewModel.TreeVM;
 using EcCore;
 using EcResources;
+using Logger = EcResources.Logger;
 
 namespace EcViewModel.ItemVM
 {
@@ -157,7 +158,7 @@ namespace EcViewModel.ItemVM
         {
             // Polling only happens while this view is shown, to avoid bus traffic for hidden
             // pages.
-            if (code == NotificationCode.OnScanEvents && _mainDialogVm.IsActiveView(this))
+            if (code == NotificationCode.EBusScanFinished && _mainDialogVm.IsActiveView(this))
             {
                 // Outside Run state the values are not refreshed, so the last ones stay displayed.
                 if (_deviceVm.Device.State != EcMasterUnitState.MasterState_Run)

@@ -1,5 +1,6 @@
 using EcCore;
 using EcResources;
+using Logger = EcResources.Logger;
 using EcViewModel.TreeVM;
 using System;
 using System.Linq;

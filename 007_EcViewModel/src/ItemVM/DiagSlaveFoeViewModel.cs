@@ -2,6 +2,7 @@ using System.IO;
 using System.Windows.Input;
 using EcCore;
 using EcResources;
+using Logger = EcResources.Logger;
 using EcViewModel.DialogService;
 using EcViewModel.DialogsVM;
 using EcViewModel.TreeVM;

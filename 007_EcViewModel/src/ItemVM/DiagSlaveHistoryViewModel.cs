@@ -393,7 +393,7 @@ namespace EcViewModel.ItemVM
     /// </summary>
     public override void OnGenericDeviceNotification(NotificationCode code, object data, string msg)
     {
-      if (code != NotificationCode.DeviceStateChanged) return;
+      if (code != NotificationCode.ESlaveStateChanged) return;
 
       // Not from this view or in progress of changing parameters/dictionaries
       if ((!_mainVm.IsActiveView(this)) || EcProgress.IsRunning()) return;

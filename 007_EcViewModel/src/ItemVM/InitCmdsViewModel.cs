@@ -254,7 +254,7 @@ namespace EcViewModel.ItemVM
         {
             // Only device-change notifications matter here. An inactive view just marks itself
             // stale, so hidden tabs are never rebuilt.
-            if (code == NotificationCode.EcNotifyDeviceChanged || code == NotificationCode.EcNotifyDeviceChangedExt)
+            if (code == NotificationCode.EOnUpdateTree || code == NotificationCode.EOnInitCmdTabChanged)
             {
                 // Device data has been changed
                 if (MainVm.IsActiveView(this))

@@ -242,7 +242,7 @@ namespace EcViewModel.ItemVM
         {
             switch ( code )
             {
-                case NotificationCode.MasterStateChanged:
+                case NotificationCode.EMasterStateChanged:
                     State = EcEtherCatState.Unknown;
                     if (_deviceVm != null)
                     {
@@ -255,18 +255,18 @@ namespace EcViewModel.ItemVM
                     }
                     break;
 
-                case NotificationCode.MasterOnlineChanged:
+                case NotificationCode.EConnected:
                     State = EcEtherCatState.Unknown;
                     break;
 
-                case NotificationCode.SlaveStateChanged:
+                case NotificationCode.ESlaveStateChanged:
                     if (_device != null)
                     {
                         State = (EcEtherCatState)data;
                     } 
                     break;
 
-                case NotificationCode.SlaveOnlineChanged:
+                case NotificationCode.EBusTopologyChanged:
                     if (_slave != null)
                     {
                         State = _slave.GetSlaveStateByAddressFromCache();
@@ -279,7 +279,7 @@ namespace EcViewModel.ItemVM
                     }
                     break;
 
-                case NotificationCode.MonitoringHeartbeat:
+                case NotificationCode.ECyclicSlowest:
                     // Background polling runs only for the visible view, online, above Init, and
                     // while no progress operation is running.
                     if (Online && _mainVm.IsActiveView(this) && (_deviceVm != null) && (State > EcEtherCatState.Init) && (!EcProgress.IsRunning()))
@@ -294,8 +294,8 @@ namespace EcViewModel.ItemVM
                     }
                     break;
 
-                case NotificationCode.SlaveProjectChanged:
-                case NotificationCode.EtherCatDataChanged:
+                case NotificationCode.EOnSoeOdTabChanged:
+                case NotificationCode.EOnUpdateTree:
                     if (_mainVm != null && _mainVm.IsActiveView(this))
                     {
                         // This change came from this view's own edit; skip the reload once and

@@ -100,7 +100,7 @@ namespace EcViewModel.ItemVM
         /// Anything but Pre_Operational counts as online; reads false while disposing, so teardown
         /// never touches the main dialog.
         /// </summary>
-        public bool Online { get { return !IsDisposing && _deviceVm.MainDialogVm.CurrOpMode != EcDevicenetDevice.EOperationMode.Pre_Operational; } }
+        public bool Online { get { return !IsDisposing && _deviceVm.MainDialogVm.CurrOpMode != OperationMode.EConfig; } }
 
         public bool Expert { get { return !IsDisposing && _deviceVm.MainDialogVm.IsExpertModeOn; } }
 
@@ -327,7 +327,7 @@ namespace EcViewModel.ItemVM
 
             ServiceLocator.Resolve<IDialogService>().ShowDialog(_deviceVm.MainDialogVm, dlgvm);
 
-            if (dlgvm.DialogResult != TraceVariableEditDialogViewModel.EDialogResult.EOK)
+            if (dlgvm.DialogResult != DialogResult.EOk)
             {
                 return;
             }
@@ -390,7 +390,7 @@ namespace EcViewModel.ItemVM
             }
             ServiceLocator.Resolve<IDialogService>().ShowDialog(_deviceVm.MainDialogVm, dlgvm);
 
-            if (dlgvm.DialogResult != TraceVariableEditDialogViewModel.EDialogResult.EOK)
+            if (dlgvm.DialogResult != DialogResult.EOk)
             {
                 return;
             }
@@ -459,13 +459,13 @@ namespace EcViewModel.ItemVM
             switch (code)
             {
                 // Changes to the structure always rebuild, even if the view is hidden.
-                case NotificationCode.ENewSlaveConnected:
-                case NotificationCode.ETraceDataVariablesChanged:
+                case NotificationCode.EOnAddSlave:
+                case NotificationCode.EOnTraceDataTabChanged:
                     Update();
                     break;
 
-                case NotificationCode.ENewCyclicData:
-                case NotificationCode.ETraceDataActiveItemListChanged:
+                case NotificationCode.EOnUpdateTree:
+                case NotificationCode.EOnVariablesTabChanged:
                     // Hidden views postpone the rebuild until activation so unseen lists do no
                     // work.
                     if (_deviceVm.MainDialogVm.IsActiveView(this))
@@ -478,7 +478,7 @@ namespace EcViewModel.ItemVM
                     }
                     break;
 
-                case NotificationCode.ETraceDataVariableValueChanged:
+                case NotificationCode.ECyclicSlower:
                     // The Online check skips this work while disposing, because Online reads false
                     // then.
                     if (Online && _statistic != null && _deviceVm.MainDialogVm.IsActiveView(this))

@@ -1453,7 +1453,7 @@ namespace EcViewModel.TreeVM
          }
          dlgService.ShowDialog(MainDialogVm, eoeConfigurationDlg);
          // Nothing is written unless the dialog was confirmed with an adapter chosen.
-         if (eoeConfigurationDlg.DialogResult != DialogResult.ButtonPressed || eoeConfigurationDlg.AssignedNetworkAdapter == null)
+         if (eoeConfigurationDlg.DialogResult != DialogResult.EOk || eoeConfigurationDlg.AssignedNetworkAdapter == null)
             return;
 
          Device.Device.SettingsData.Settings.EoeUseEndPointDriver = eoeConfigurationDlg.UseEoeEndpoint;
@@ -1816,7 +1816,7 @@ namespace EcViewModel.TreeVM
          {
             if (code == NotificationCode.ErrorStateCountChanged ||
                 code == NotificationCode.WarningStateCountChanged ||
-                code == NotificationCode.MasterStateChanges)
+                code == NotificationCode.EMasterStateChanged)
             {
                // update state icons
                var bmp = Icon;
@@ -1846,7 +1846,7 @@ namespace EcViewModel.TreeVM
             {
                SaveSnapshot();
             }
-            if (code == NotificationCode.SaveScreenshot)
+            if (code == NotificationCode.EOnSaveSnapshot)
             {
                string[][] values = data as string[][];
                if (values == null)
@@ -2073,7 +2073,7 @@ namespace EcViewModel.TreeVM
          contextItems.Add(new MenuItemViewModel { FallbackText = "Collapse All", LanguageId = 256, MenuIconFromRessources = "edit.png", Command = CollapseAllCommand });
          contextItems.Add(MenuItemViewModel.Separator);
          contextItems.Add(new MenuItemViewModel { FallbackText = "Export ENI", LanguageId = 204, InputGestureText = "Ctrl+E", MenuIconFromRessources = "export.png", Command = GenerateEniCommand });
-         if (Root != null)
+         if (RootSlaveVm != null)
          {
            if (MainDialogVm.EnableEniBuilderSupport || MainDialogVm.EnableEsi2CSupport)
            {

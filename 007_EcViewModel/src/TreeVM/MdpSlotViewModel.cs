@@ -812,7 +812,7 @@ namespace EcViewModel.TreeVM
             dialogVm.Init();
 
             DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(mainDialogVm, dialogVm);
-            if (dialogVm.DialogResult != DialogResult.Ok)
+            if (dialogVm.DialogResult != DialogResult.EOk)
             {
                 return null;
             }

@@ -779,7 +779,7 @@ namespace EcViewModel.TreeVM
                         foreach (var connection in connections) dlgVm.AddPortConnection(connection);
 
                         DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(MainDialogVm, dlgVm);
-                        if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+                        if (dlgVm.DialogResult != DialogResult.EOk) return;
 
                         portName = dlgVm.SelectedParentOutputPort.PortConnection.InputPort.PortName;
                         if (dlgVm.SelectedOutputPortOfSlaves != null)
@@ -845,7 +845,7 @@ namespace EcViewModel.TreeVM
                         foreach (var connection in connections) dlgVm.AddPortConnection(connection);
 
                         DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(MainDialogVm, dlgVm);
-                        if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+                        if (dlgVm.DialogResult != DialogResult.EOk) return;
 
                         portName = dlgVm.SelectedParentOutputPort.PortConnection.InputPort.PortName;
                         if (dlgVm.SelectedOutputPortOfSlaves != null)
@@ -998,7 +998,7 @@ namespace EcViewModel.TreeVM
                 var dialogVm = new GroupDialogViewModel(Slave.Device.GroupsData.GetHeadSlaveOfGroup(group));
                 dialogService.ShowDialog(MainDialogVm, dialogVm);
 
-                if (dialogVm.DialogResult == BaseDialogViewModel.EDialogResult.DROk) return;
+                if (dialogVm.DialogResult == DialogResult.EOk) return;
 
                 Slave.Device.GroupsData.Remove(group, true);
             }
@@ -1110,7 +1110,7 @@ namespace EcViewModel.TreeVM
                         foreach (var connection in connections) dlgVm.AddPortConnection(connection);
 
                         DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(MainDialogVm, dlgVm);
-                        if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+                        if (dlgVm.DialogResult != DialogResult.EOk) return;
 
                         portName = dlgVm.SelectedParentOutputPort.PortConnection.InputPort.PortName;
                         // The chosen connection's port replaces the previous parent's output port.
@@ -1190,7 +1190,7 @@ namespace EcViewModel.TreeVM
                         foreach (var connection in connections) dlgVm.AddPortConnection(connection);
 
                         DialogService.ServiceLocator.Resolve<IDialogService>().ShowDialog(MainDialogVm, dlgVm);
-                        if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+                        if (dlgVm.DialogResult != DialogResult.EOk) return;
 
                         portName = dlgVm.SelectedParentOutputPort.PortConnection.InputPort.PortName;
                         parentOutputPortName = portName;
@@ -1363,7 +1363,7 @@ namespace EcViewModel.TreeVM
             }
 
             dialogService.ShowDialog(MainDialogVm, dlgVm);
-            if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+            if (dlgVm.DialogResult != DialogResult.EOk) return;
 
             var result = MessageBoxResult.No;
             var loadMdpTopEsi = false;
@@ -1466,7 +1466,7 @@ namespace EcViewModel.TreeVM
             }
 
             dialogService.ShowDialog(MainDialogVm, dlgVm);
-            if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+            if (dlgVm.DialogResult != DialogResult.EOk) return;
             
             // The slave is replaced by the one chosen from the template, not by a revision change.
             Slave.Device.ReplaceSlave(Slave, dlgVm.SelectedItem.Slave);
@@ -1770,7 +1770,7 @@ namespace EcViewModel.TreeVM
 
             var dialogService = DialogService.ServiceLocator.Resolve<IDialogService>();
             dialogService.ShowDialog(MainDialogVm, dlgVm);
-            if (dlgVm.DialogResult != BaseDialogViewModel.EDialogResult.DROk) return;
+            if (dlgVm.DialogResult != DialogResult.EOk) return;
 
             var esiSlaves = dlgVm.GetSelectedEsiSlaves();
 

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace EcViewModel.TreeVM
@@ -14,6 +15,9 @@ namespace EcViewModel.TreeVM
         private BitmapImage _icon;
         private bool _isExpanded;
         private bool _isSelected;
+        private Brush _textColor = DiagDeviceDefaultColor;
+        private string _toolTip;
+        private BitmapImage _groupIcon;
         private MainDialogViewModel _mainDialogVm;
 
         protected TreeViewItemViewModel(TreeViewItemViewModel parent)
@@ -32,7 +36,53 @@ namespace EcViewModel.TreeVM
 
         public static BitmapImage DiagDeviceOpIcon => ViewModelSettings.DiagDeviceOpIcon;
 
+        /// <summary>
+        /// Text colours of a node: normal, a checked device without findings, a device with a
+        /// finding (line crossed, bus mismatch).
+        /// </summary>
+        public static SolidColorBrush DiagDeviceDefaultColor => Brushes.Black;
+
+        public static SolidColorBrush DiagDeviceOkColor => Brushes.DarkGreen;
+
+        public static SolidColorBrush DiagDeviceWarnColor => Brushes.DarkOrange;
+
         public TreeViewItemViewModel Parent { get; protected set; }
+
+        public Brush TextColor
+        {
+            get { return _textColor; }
+            set
+            {
+                if (_textColor == value) return;
+                _textColor = value;
+                OnPropertyChanged("TextColor");
+            }
+        }
+
+        public string ToolTip
+        {
+            get { return _toolTip; }
+            set
+            {
+                if (_toolTip == value) return;
+                _toolTip = value;
+                OnPropertyChanged("ToolTip");
+            }
+        }
+
+        /// <summary>
+        /// Second icon of a node, the icon of the group the slave belongs to; null for none.
+        /// </summary>
+        public BitmapImage GroupIcon
+        {
+            get { return _groupIcon; }
+            set
+            {
+                if (_groupIcon == value) return;
+                _groupIcon = value;
+                OnPropertyChanged("GroupIcon");
+            }
+        }
 
         public ObservableCollection<TreeViewSubItemViewModel> Children { get; private set; }
 

@@ -32,6 +32,14 @@ namespace EcViewModel.TreeVM
         /// <summary>
         /// Rows of name and value that the main dialog shows as a short info of the node.
         /// </summary>
+        /// <summary>
+        /// Switches the texts of a context menu of this node to the active language.
+        /// </summary>
+        protected static void LanguageSwitch(MenuItemViewModel menu)
+        {
+            menu?.OnLanguageSwitch();
+        }
+
         public virtual string[][] GetShortInfo()
         {
             return new string[0][];
