@@ -20,6 +20,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
         {
             System300S = 0x0A000C01,
             SystemSlio = 0x7200C204,
+            // The names the program (019) switches on.
+            Classic = System300S,
+            Slio = SystemSlio,
         }
         //*********************************************************************
         /// <summary>
