@@ -6,7 +6,6 @@ using Pelnolia.S7System.Extension.Compiler;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Compiler.Controller;
 using Pelnolia.S7System.S7Compiler.Languages;
-using Pelnolia.VPSystem.VPLogger.Types;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
@@ -345,23 +344,23 @@ namespace Pelnolia.S7System.S7Compiler
             }
             switch (arg.Action)
             {
-                case CompilerManagement.Enumeration.EVPCompilerAction.CliCompiler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ClearBuffer:
                     var cliArgs = arg as IVPCompilerTargetArguments;
                     return cliArgs != null && (CheckCallParameter(cliArgs) && this[cliArgs.CompilerOwner][cliArgs.CompilerType].Call(arg));
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.GenCompiler:
-                case CompilerManagement.Enumeration.EVPCompilerAction.CManager:
-                case CompilerManagement.Enumeration.EVPCompilerAction.DCompiler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ReadStationInfo:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ReadSymbolInfo:
+                case CompilerManagement.Enumeration.EVPCompilerAction.Parse:
                     var genArgs = arg as IVPCompilerTargetArguments;
                     return genArgs != null && (CheckCallParameter(genArgs) && this[genArgs.CompilerOwner][genArgs.CompilerType].Call(arg));
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.S7Disassembler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.Disassemble:
                     var desArgs = arg as IVPCompilerTargetArguments;
                     return desArgs != null && (CheckCallParameter(desArgs) && this[desArgs.CompilerOwner][desArgs.CompilerType].Call(arg));
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.Explain:
-                case CompilerManagement.Enumeration.EVPCompilerAction.FixNetwork:
-                case CompilerManagement.Enumeration.EVPCompilerAction.CheckAccumulator:
+                case CompilerManagement.Enumeration.EVPCompilerAction.MonitoringPrepare:
+                case CompilerManagement.Enumeration.EVPCompilerAction.MonitoringParseData:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ByteOffsetOfLineAbsolute:
                     var sclArgs = arg as IVPCompilerTargetArguments;
                     return sclArgs != null && (CheckCallParameter(sclArgs) && this[sclArgs.CompilerOwner][sclArgs.CompilerType].Call(arg));
 
@@ -382,7 +381,7 @@ namespace Pelnolia.S7System.S7Compiler
             }
             switch (arg.Action)
             {
-                case CompilerManagement.Enumeration.EVPCompilerAction.CliCompiler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ClearBuffer:
                     var cliArgs = arg as IVPCompilerTargetArguments;
                     if (cliArgs != null)
                     {
@@ -392,9 +391,9 @@ namespace Pelnolia.S7System.S7Compiler
                     }
                     break;
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.GenCompiler: 
-                case CompilerManagement.Enumeration.EVPCompilerAction.CManager:        
-                case CompilerManagement.Enumeration.EVPCompilerAction.DCompiler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ReadStationInfo: 
+                case CompilerManagement.Enumeration.EVPCompilerAction.ReadSymbolInfo:        
+                case CompilerManagement.Enumeration.EVPCompilerAction.Parse:
                     var genArgs = arg as IVPCompilerTargetArguments;
                     if (genArgs != null)
                     {
@@ -404,7 +403,7 @@ namespace Pelnolia.S7System.S7Compiler
                     }
                     break;
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.S7Disassembler:
+                case CompilerManagement.Enumeration.EVPCompilerAction.Disassemble:
                     var desArgs = arg as IVPCompilerTargetArguments;
                     if (desArgs != null)
                     {
@@ -414,9 +413,9 @@ namespace Pelnolia.S7System.S7Compiler
                     }
                     break;
 
-                case CompilerManagement.Enumeration.EVPCompilerAction.Explain:
-                case CompilerManagement.Enumeration.EVPCompilerAction.FixNetwork:
-                case CompilerManagement.Enumeration.EVPCompilerAction.CheckAccumulator:
+                case CompilerManagement.Enumeration.EVPCompilerAction.MonitoringPrepare:
+                case CompilerManagement.Enumeration.EVPCompilerAction.MonitoringParseData:
+                case CompilerManagement.Enumeration.EVPCompilerAction.ByteOffsetOfLineAbsolute:
                     var sclArgs = arg as IVPCompilerTargetArguments;
                     if (sclArgs != null)
                     {

@@ -53,11 +53,11 @@ namespace Pelnolia.S7System.S7Compiler.Base
 
         public EVPMnemonicId Language
         {
-            // When not connected this returns Invalid, and a set is silently ignored.
+            // When not connected this returns None, and a set is silently ignored.
             get
             {
                 // return a invalid id, if the compile controller not connected
-                if (!IsConnected) return EVPMnemonicId.Invalid;
+                if (!IsConnected) return EVPMnemonicId.None;
                 // get the current compile language
                 return Wrapper.GetLanguage(Handle);
             }

@@ -19,17 +19,14 @@ using Pelnolia.S7System.S7Compiler.Languages;
 using Pelnolia.S7System.S7Variable;
 using Pelnolia.S7System.Types;
 using Pelnolia.VPSystem.VPException;
-using Pelnolia.VPSystem.VPException.VPSystemException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.VPCryptography;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPManagement.OutputManagement;
-using Pelnolia.VPSystem.VPManagement.OutputManagement.Interface;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
-using Pelnolia.VPSystem.VPObjects.VPObjectTypes;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
@@ -476,9 +473,9 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                     SetCompilerErrorInfo(arg, compilerException, 2);
                     var flags = (EVPCompilerStatusFlags)0;
                     if (response?.IsOperandInvalid == true)
-                        flags |= EVPCompilerStatusFlags.InvalidOperand;
+                        flags |= EVPCompilerStatusFlags.OperandInvalid;
                     if (response?.IsOperationInvalid == true)
-                        flags |= EVPCompilerStatusFlags.InvalidOperation;
+                        flags |= EVPCompilerStatusFlags.OperationInvalid;
                     arg.CompilerErrors.Add(new VPCompilerErrorItem(EVPCompilerAction.CheckSyntax)
                     {
                         CompilerStatusFlags = flags,
@@ -547,7 +544,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                 {
                     parameterExpression = parameterExpression.GetCodeLineWithoutComment();
                     parameterExpression = parameterExpression.Trim();
-                    var exists = arg.Source.SymbolTable.ExistsVariableByName(parameterExpression.Replace("#", ""));
+                    var exists = ((IVPCodeUnit)arg.Source).SymbolTable.ExistsVariableByName(parameterExpression.Replace("#", ""));
 
                     // A known variable without the '#' prefix gets its canonical name and the
                     // prefix. The non-short-circuit '&' still evaluates both sides, which is
@@ -555,7 +552,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                     if (!parameterExpression.StartsWith("#") & exists)
                     {
                         var textInCodeLineWithoutPrefix = parameterExpression;
-                        var variable = arg.Source.SymbolTable.VariableByName<S7Variable.S7Variable>(parameterExpression.Replace("#", ""));
+                        var variable = ((IVPCodeUnit)arg.Source).SymbolTable.VariableByName<S7Variable.S7Variable>(parameterExpression.Replace("#", ""));
                         if (variable != null)
                             parameterExpression = variable.Name;
                         parameterExpression = "#" + parameterExpression;
@@ -621,7 +618,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                 SetCompilerErrorInfo(arg, compilerException, 3);
                 arg.CompilerErrors.Add(new VPCompilerErrorItem(EVPCompilerAction.CheckParameter)
                 {
-                    CompilerStatusFlags = EVPCompilerStatusFlags.InvalidParameter,
+                    CompilerStatusFlags = EVPCompilerStatusFlags.CallParameterInvalid,
                     ErrorNumber = response.ErrorNumber,
                     ErrorDescription = arg.Error.Message
                 });
@@ -919,7 +916,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                     return CheckSyntax(arg as VPCompilerSyntaxCheckArguments);
                 case EVPCompilerAction.CheckParameter:
                     return CheckParameter(arg as VPCompilerParameterCheckArguments);
-                case EVPCompilerAction.InitValueArrayCheck:
+                case EVPCompilerAction.CheckInitialValue:
                     return CheckInitialValueOfArray(arg as VPCompilerInitialValueArguments);
                 default:
                     return false;

@@ -17,7 +17,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         #region Construction and Destructions
         public VPS7CompileControllerHwConfig()
         {
-            this.Type = EVPS7CompilerType.Unknown | EVPS7CompilerType.Hardware;
+            this.Type = EVPS7CompilerType.Sdb;
         }
         #endregion
 
@@ -100,7 +100,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             var action = arg.Action;
 
             // Short-circuits, so any other action returns false without compiling.
-            return (action == EVPCompilerAction.Compiliere) &&
+            return (action == EVPCompilerAction.Compile) &&
                 this.Compile(arg as VPCompilerCompileArguments);
         }
 

@@ -349,15 +349,15 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			switch (arg.Action)
 			{
 				#region Monitoring
-				case EVPCompilerAction.BlockMonitoringPrepare:
+				case EVPCompilerAction.MonitoringPrepare:
 					return BlockMonitoringPrepare(arg as VPCompilerBlockStatusPrepareArguments);
 
-				case EVPCompilerAction.BlockMonitoringParse:
+				case EVPCompilerAction.MonitoringParseData:
 					return BlockMonitoringParse(arg as VPCompilerBlockStatusParserArguments);
 				#endregion Monitoring
 
 				#region S7-Block SIMATIC-Manager
-				case EVPCompilerAction.AddressCodeOfLine:
+				case EVPCompilerAction.ByteOffsetOfLineAbsolute:
 					return GetCodeAddressOfLine(arg as VPCompilerByteAddressOfLineAbsArguments);
 					#endregion S7-Block SIMATIC-Manager
 			}

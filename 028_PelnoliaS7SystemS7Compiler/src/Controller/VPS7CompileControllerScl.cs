@@ -22,6 +22,7 @@ using Pelnolia.S7System.S7Compiler.Languages;
 using Pelnolia.S7System.Types;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPObjects;
@@ -41,15 +42,15 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 
 		private readonly VPCriticalSection _compilerLock =  new VPCriticalSection(LockRecursionPolicy.SupportsRecursion);
 
-		private VPS7CompileControllerAwl AWLCompileController => CompilerManager.GetCompileControllerByType(CompilerOwner as VPItem, EVPS7CompilerType.intern) as VPS7CompileControllerAwl;
+		private VPS7CompileControllerAwl AWLCompileController => CompilerManager.GetCompileControllerByType(CompilerOwner as VPItem, (int)EVPS7CompilerType.Awl) as VPS7CompileControllerAwl;
 
 
 		public VPS7CompileControllerScl()
 		{
 			// -1 marks that no translator connection exists.
 			Handle = -1;
-			Type = EVPS7CompilerType.SCL;
-			Wrapper = VPWrapperFactory.Instance.CreateWrapperInstance(EVPCompilerWrapperType.CPC) as IVPCompilerWrapperSCL;
+			Type = EVPS7CompilerType.Scl;
+			Wrapper = VPWrapperFactory.Instance.CreateWrapperInstance(EVPCompilerWrapperType.S7CompilerScl) as IVPCompilerWrapperSCL;
 			SystemInterfaceBuffer = new StringBuilder();
 			UserInterfaceBuffer = new StringBuilder();
 			InterfaceErrors = new List<VPCompilerErrorItem>();
@@ -244,7 +245,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 									blockMonitoringOwner.InProgressSclCompiling = true;
 									// Clears the STL block cache for this source before compiling
 									// the newly generated STL.
-									AWLCompileController.ClearBlockCache(VPCompilerArgumentFactory.CreateCallArgument(arg.Source, EVPCompilerAction.DestroyInstance) as VPCompilerCompileBufferArguments);
+									AWLCompileController.ClearBlockCache(VPCompilerArgumentFactory.CreateCallArgument(arg.Source, EVPCompilerAction.ClearBuffer) as VPCompilerCompileBufferArguments);
 									if (Call(new VPCompilerCompileArguments(arg.Source, false)))
 									{
 										bResult = true;
@@ -493,9 +494,9 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 
 				code.SetAsciiStream(arg.AsciiSource);
 				// A successful translation can still report messages. A hard error yields
-				// SclCompilerError, warnings only yield SclTranslateException, and only a clean
+				// SclCompletedWithErrors, warnings only yield SclTranslateException, and only a clean
 				// run returns true.
-				errorCode = Wrapper.HasError(handle) ? EVPS7CompilerExceptionCode.SclCompilerError : Wrapper.HasAnyErrors(handle) ? EVPS7CompilerExceptionCode.SclTranslateException : EVPS7CompilerExceptionCode.S7C_ERROR_KEIN_FEHLER;
+				errorCode = Wrapper.HasError(handle) ? EVPS7CompilerExceptionCode.SclCompletedWithErrors : Wrapper.HasAnyErrors(handle) ? EVPS7CompilerExceptionCode.SclTranslateException : EVPS7CompilerExceptionCode.S7C_ERROR_KEIN_FEHLER;
 			}
 			catch (System.Exception exc)
 			{
@@ -529,8 +530,8 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 							Network = 1,
 							Line = 0,
 							Column = 0,
-							ModelSource = blockCodeUnit,
-							OutputSourceCaption = GetOutputCaption(blockCodeUnit)
+							ModelSource = (IVPItem)blockCodeUnit,
+							OutputSourceCaption = GetOutputCaption((IVPItem)blockCodeUnit)
 						};
 						innerException.Type = EVPErrorTypes.Warning;
 						return innerException;
@@ -638,7 +639,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			// return true.
 			try
 			{
-				if (bufferArguments != null && bufferArguments.CompilerType == EVPS7CompilerType.SCL)
+				if (bufferArguments != null && bufferArguments.CompilerType == EVPS7CompilerType.Scl)
 				{
 					SystemInterfaceBuffer.Clear();
 					UserInterfaceBuffer.Clear();
@@ -783,11 +784,11 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 				case EVPCompilerAction.Compile:
 					return AWLCompileController.Compile(arg as VPCompilerCompileArguments);
 
-				// Only the internal compiler type clears the STL block cache. Null or any other
+				// Only the Awl compiler type clears the STL block cache. Null or any other
 				// type clears the SCL interface caches.
-				case EVPCompilerAction.DestroyInstance:
+				case EVPCompilerAction.ClearBuffer:
 					var bufferArguments = arg as VPCompilerCompileBufferArguments;
-					if (bufferArguments == null || bufferArguments.CompilerType != EVPS7CompilerType.intern)
+					if (bufferArguments == null || bufferArguments.CompilerType != EVPS7CompilerType.Awl)
 					{
 						return ClearStreamCache(bufferArguments);
 					}
@@ -808,7 +809,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 		}
 
 		/// <summary>
-		/// Runs synchronously despite async. Only Register and DestroyInstance are handled, and any
+		/// Runs synchronously despite async. Only Register and ClearBuffer are handled, and any
 		/// other action returns false.
 		/// </summary>
 		public override async Task<bool> CallAsync(IVPCompilerCallArguments arg)
@@ -818,9 +819,9 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			{
 				case EVPCompilerAction.Register:
 					return Register(arg as VPCompilerRegisterArguments);
-				case EVPCompilerAction.DestroyInstance:
+				case EVPCompilerAction.ClearBuffer:
 					var bufferArguments = arg as VPCompilerCompileBufferArguments;
-					return bufferArguments != null && bufferArguments.CompilerType == EVPS7CompilerType.intern ? AWLCompileController.ClearBlockCache(bufferArguments) : ClearStreamCache(bufferArguments);
+					return bufferArguments != null && bufferArguments.CompilerType == EVPS7CompilerType.Awl ? AWLCompileController.ClearBlockCache(bufferArguments) : ClearStreamCache(bufferArguments);
 			}
 			return false;
 		}

@@ -17,7 +17,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         // </summary>
         public VPS7DisassembleControllerAwl()
         {
-            Type = Pelnolia.S7System.Enumeration.EVPS7CompilerType.StlEditor;
+            Type = Pelnolia.S7System.Enumeration.EVPS7CompilerType.DisassembleAwl;
         }
 
         #endregion
@@ -161,7 +161,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                         };
                         // Also recorded as a compiler error item, so the list holds the raw number
                         // together with the resolved message.
-                        arg.CompilerErrors.Add(new Pelnolia.S7System.CompilerManagement.Errors.VPCompilerErrorItem(Pelnolia.S7System.CompilerManagement.Enumeration.EVPCompilerAction.BlockDisassembling)
+                        arg.CompilerErrors.Add(new Pelnolia.S7System.CompilerManagement.Errors.VPCompilerErrorItem(Pelnolia.S7System.CompilerManagement.Enumeration.EVPCompilerAction.Disassemble)
                         {
                             CompilerStatusFlags = Pelnolia.S7System.CompilerManagement.Enumeration.EVPCompilerStatusFlags.None,
                             ErrorNumber = response.ErrorNumber.Value,
@@ -460,7 +460,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             // exception through the catch in the base manner.
             switch (arg.Action)
             {
-                case Pelnolia.S7System.CompilerManagement.Enumeration.EVPCompilerAction.BlockDisassembling:
+                case Pelnolia.S7System.CompilerManagement.Enumeration.EVPCompilerAction.Disassemble:
                     {
                         return await Disassemble(arg as Pelnolia.S7System.CompilerManagement.Arguments.VPCompilerDisassembleArguments);
                     }

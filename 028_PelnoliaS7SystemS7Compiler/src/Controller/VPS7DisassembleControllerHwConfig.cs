@@ -1,6 +1,5 @@
 using System;
 
-using Pelnolia.S7System.S7HwConfig;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.S7System.S7Compiler.Base;
@@ -11,7 +10,6 @@ using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.S7System.S7Compiler.Exception;
 using Pelnolia.S7System.CompilerManagement.Errors;
-using Pelnolia.S7System.S7Compiler.Base.ObjectItems;
 using Pelnolia.S7System.CompilerManagement.Enumeration;
 
 namespace Pelnolia.S7System.S7Compiler.Controller
@@ -21,7 +19,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 		public VPS7DisassembleControllerHwConfig()
 			: base()
 		{
-			this.Type = Pelnolia.S7System.Enumeration.EVPS7CompilerType.DisassemblerHwConfig;
+			this.Type = Pelnolia.S7System.Enumeration.EVPS7CompilerType.DisassembleSdb;
 		}
 
 		/// <summary>
@@ -35,6 +33,25 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 				case EVPCompilerAction.Disassemble:
 					return this.Disassemble(arg as VPCompilerDisassembleArguments);
 			}
+			return false;
+		}
+
+		/// <summary>
+		/// Loads the system data block binary into the source block, the reverse of the hardware
+		/// configuration compile. A missing source or binary, or a binary that does not load,
+		/// is reported and yields false.
+		/// </summary>
+		private bool Disassemble(VPCompilerDisassembleArguments arg)
+		{
+			if (arg == null)
+				return false;
+			if (arg.Source != null && arg.BinaryStream != null && arg.Source.LoadBinaryStream(arg.BinaryStream))
+				return true;
+			arg.Error = new VPS7CompilerException(this, "::Disassemble", EVPS7CompilerExceptionCode.BlockReCompileInitFailed)
+			{
+				OutputSourceCaption = GetOutputCaption(arg.Source)
+			};
+			InvokeCompilerMessage(arg.Error);
 			return false;
 		}
 

@@ -19,7 +19,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         {
             // The library importer reuses every import step of the Simatic importer; only this
             // compiler type differs, so callers can route library imports separately.
-            Type = EVPS7CompilerType.VpStep7LibImportController;
+            Type = EVPS7CompilerType.LibraryImport;
         }
     }
 }

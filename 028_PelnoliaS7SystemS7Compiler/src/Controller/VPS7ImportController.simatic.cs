@@ -31,7 +31,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         /// </summary>
         public VPS7ImportControllerSimatic()
         {
-            Type = EVPS7CompilerType.VpStep7ImportController;
+            Type = EVPS7CompilerType.SimaticImport;
         }
         #endregion
 
@@ -48,9 +48,9 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             // returns false here, including the symbol read, which goes through Call.
             switch ((EVPCompilerAction)arg.Action)
             {
-                case EVPCompilerAction.SimaticImportStationRead:
+                case EVPCompilerAction.ReadStationInfo:
                     return await ReadS7ProjectStations(arg as VPCompilerImportStationArguments);
-                case EVPCompilerAction.SimaticImportParseStation: // Parse the block(s) of the specified station as source for the further compilation steps
+                case EVPCompilerAction.Parse: // Parse the block(s) of the specified station as source for the further compilation steps
                     return await ParseStationContent(arg as VPCompilerImportParseArguments);
             }
             return false;
@@ -66,7 +66,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             var action = arg.Action;
             // The symbol table export is the only synchronous action; the short-circuit skips the
             // read for every other action.
-            return (EVPCompilerAction)action == EVPCompilerAction.SimaticImportSymbolicRead && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
+            return (EVPCompilerAction)action == EVPCompilerAction.ReadSymbolInfo && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
         }
 
         #endregion

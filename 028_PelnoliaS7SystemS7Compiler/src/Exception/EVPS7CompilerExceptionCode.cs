@@ -368,6 +368,12 @@ namespace Pelnolia.S7System.S7Compiler.Exception
         _EndIndex = 10000,
 
         /// <summary>
+        /// Bit 30 (0x40000000) marks the codes of this library, the structured-text and graphical
+        /// codes below; their texts come from the compiler language manager.
+        /// </summary>
+        IsOwnException = 0x40000000,
+
+        /// <summary>
         /// Each structured-text code is 0x40000000 plus its ordinal. For example, SclErrorCode10 is
         /// 0x40000000 + 10 = 0x4000000A. All these values are positive ints with bit 30 set, so
         /// they never collide with the small positive or negative codes above.

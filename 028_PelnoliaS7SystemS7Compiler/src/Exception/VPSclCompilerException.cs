@@ -71,7 +71,7 @@ namespace Pelnolia.S7System.S7Compiler.Exception
                 }
                 // The generator reports warnings in error format; this flag turns the entry into a
                 // warning instead of an error.
-                if((errorSource.CompilerStatusFlags & VPS7GeneratorState.WarningsInErrorFormat) > 0)
+                if((errorSource.CompilerStatusFlags & CompilerManagement.Enumeration.EVPCompilerStatusFlags.Warning) > 0)
                 {
                     Type = EVPErrorTypes.Warning;
                 }

@@ -199,6 +199,45 @@ namespace Pelnolia.S7System.Extension.Compiler
             return line != null && Regex.IsMatch(line.Trim(), "^CALL[ \\t]+[^,]+,.+", RegexOptions.IgnoreCase);
         }
 
+        // A block call: CALL, CC or UC and the called block up to a comma or comment.
+        private static readonly Regex BlockCall = new Regex("^(CALL|CC|UC)[ \\t]+([^,;/]+)", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// True when the line calls a block with CALL, CC or UC, e.g. CALL FB 1, DB 1.
+        /// </summary>
+        public static bool IsBlockCallSequence(this string line)
+        {
+            return line != null && BlockCall.IsMatch(line.Trim());
+        }
+
+        /// <summary>
+        /// The called block of a call line, e.g. "FB 1" of "CALL FB 1, DB 1", or null for another line.
+        /// </summary>
+        public static string GetBlockTokenSequence(this string line)
+        {
+            var match = line == null ? null : BlockCall.Match(line.Trim());
+            return match != null && match.Success ? match.Groups[2].Value.Trim() : null;
+        }
+
+        /// <summary>
+        /// Type and number of a block token such as "FC 12" or "SFC14"; UNKNOWN and 0 when it names none.
+        /// </summary>
+        public static S7Block.VPS7BlockType GetCallTokenInfo(this string token)
+        {
+            var match = token == null ? null : Regex.Match(token.Trim(), @"^([A-Za-z]+)[ \t]*(\d+)$");
+            return match != null && match.Success && ushort.TryParse(match.Groups[2].Value, out var number)
+                ? new S7Block.VPS7BlockType(S7Block.S7BlockTypes.Parse(match.Groups[1].Value), number)
+                : new S7Block.VPS7BlockType();
+        }
+
+        /// <summary>
+        /// Type and number of the block that a call line calls.
+        /// </summary>
+        public static S7Block.VPS7BlockType GetCallTokenInstanceInfo(this string line)
+        {
+            return line.GetBlockTokenSequence().GetCallTokenInfo();
+        }
+
         public static bool IsPointer(this string text)
         {
             return text != null && text.TrimStart().StartsWith("P#", StringComparison.OrdinalIgnoreCase);

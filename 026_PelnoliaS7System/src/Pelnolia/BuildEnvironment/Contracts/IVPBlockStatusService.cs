@@ -5,5 +5,9 @@ namespace Pelnolia.BuildEnvironment.Contracts
     /// </summary>
     public interface IVPBlockStatusService
     {
+        void SetPduSize(int pduSize);
+        VPCreateBlockStatusSettingsResponse CreateBlockStatusSettings(VPCreateBlockStatusSettingsRequest request);
+        VPParseBlockStatusResponse ParseBlockStatus(VPParseBlockStatusRequest request);
+        VPGetAddressOfAbsoluteLineResponse GetAddressOfAbsoluteLine(VPGetAddressOfAbsoluteLineRequest request);
     }
 }

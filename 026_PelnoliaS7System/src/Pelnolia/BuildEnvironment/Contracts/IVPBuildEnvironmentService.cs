@@ -5,5 +5,7 @@ namespace Pelnolia.BuildEnvironment.Contracts
     /// </summary>
     public interface IVPBuildEnvironmentService
     {
+        VPRegisterBlockResponse RegisterBlock(VPRegisterBlockRequest request);
+        VPClearBlockCacheResponse ClearBlockCache(VPClearBlockCacheRequest request);
     }
 }

@@ -5,5 +5,10 @@ namespace Pelnolia.BuildEnvironment.Contracts
     /// </summary>
     public interface IVPSimaticImportService
     {
+        VPGetNumberOfStationsResponse GetNumberOfStations();
+        VPGetInfoAboutStationResponse GetInfoAboutStation(VPGetInfoAboutStationRequest request);
+        VPGetBlocksOfStationResponse GetBlocksOfStation(VPGetBlocksOfStationRequest request);
+        VPReadBlocksResponse ReadBlocks(VPReadBlocksRequest request);
+        VPReadSymbolicFileOfStationResponse ReadSymbolicFileOfStation(VPReadSymbolicFileOfStationRequest request);
     }
 }

@@ -5,5 +5,6 @@ namespace Pelnolia.BuildEnvironment.Contracts
     /// </summary>
     public interface IVPStlCompilerService : IVPBuildEnvironmentService
     {
+        VPCompileBlockResponse CompileBlock(VPCompileBlockRequest request);
     }
 }

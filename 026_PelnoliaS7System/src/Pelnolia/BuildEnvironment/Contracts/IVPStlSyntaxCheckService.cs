@@ -5,5 +5,9 @@ namespace Pelnolia.BuildEnvironment.Contracts
     /// </summary>
     public interface IVPStlSyntaxCheckService : IVPBuildEnvironmentService
     {
+        void SetSyntaxLanguage(EVPSyntaxLanguage language);
+        VPCheckLineSyntaxResponse CheckLineSyntax(VPCheckLineSyntaxRequest request);
+        VPCheckParameterLineResponse CheckParameterLine(VPCheckParameterLineRequest request);
+        VPIsInitialValueValidResponse IsInitialValueValid(VPIsInitialValueValidRequest request);
     }
 }
