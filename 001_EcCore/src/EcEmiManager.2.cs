@@ -41,7 +41,11 @@ namespace EcCore
         {
             EString,
             EBoolean,
-            EUint32
+            EUint32,
+            // Kinds of entry that the EMI group dialog offers.
+            ECategory,
+            EFamily,
+            EProperty
         }
 
         public EDataType DataType { get; set; }
@@ -225,6 +229,12 @@ namespace EcCore
                     return "Boolean";
                 case EcEmiProperty.EDataType.EUint32:
                     return "Uint32";
+                case EcEmiProperty.EDataType.ECategory:
+                    return "Category";
+                case EcEmiProperty.EDataType.EFamily:
+                    return "Family";
+                case EcEmiProperty.EDataType.EProperty:
+                    return "Property";
                 default:
                     return "String";
             }
@@ -242,6 +252,12 @@ namespace EcCore
                     return EcEmiProperty.EDataType.EBoolean;
                 case "Uint32":
                     return EcEmiProperty.EDataType.EUint32;
+                case "Category":
+                    return EcEmiProperty.EDataType.ECategory;
+                case "Family":
+                    return EcEmiProperty.EDataType.EFamily;
+                case "Property":
+                    return EcEmiProperty.EDataType.EProperty;
                 default:
                     return EcEmiProperty.EDataType.EString;
             }

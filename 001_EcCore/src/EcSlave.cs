@@ -2475,6 +2475,12 @@ namespace EcCore {
                 EPortBackplane  = 187    //<! backplane port name
             }
 
+            /// <summary>
+            /// Name value of the EoE port ("E", after A to D). The ports built from the description
+            /// never carry it, so nothing matches it yet.
+            /// </summary>
+            public const int PORT_NAME_EOE = 14;
+
             public enum PortType {
                 EUnused,
                 EEbus,      // Serial 

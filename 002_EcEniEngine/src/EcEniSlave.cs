@@ -2098,6 +2098,10 @@ namespace EcEniEngine
             ESoe,
             ESoeOfflineOd,
             EAoe,
+            // Named by the view models; no description sets them yet, so they read as unsupported.
+            EHotConnect,
+            EShortNotationPdoIndex,
+            ENoShortNotationPdoIndex,
         }
 
         public enum ERequiresType

@@ -81,7 +81,7 @@ namespace EcViewModel
                 // Without a device the state reads as unknown, which also keeps the background
                 // queue from being processed.
                 if (Device == null)
-                    return EcMasterUnitState.EC_MASTER_MACHINE_STATE_UNKOWN;
+                    return EcMasterUnitState.EDisconnected;
                 return Device.State;
             }
         }
@@ -159,7 +159,7 @@ namespace EcViewModel
 
             // Remote masters use a different worker sleep time from local ones; this overwrites
             // the field's default of 250.
-            WorkerSleepTimeMs = Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.CLIENT_MODE_MASTER_REMOTE
+            WorkerSleepTimeMs = Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.ERemote
                 ? EcDefaultSettings.MasterUnitRemoteWorkerSleepTimeMs
                 : EcDefaultSettings.MasterUnitLocalWorkerSleepTimeMs;
 
@@ -331,8 +331,8 @@ namespace EcViewModel
             {
                 // Background actions stay queued while the master is connecting or in the unknown
                 // state (which also covers a null Device), and accumulate until the state changes.
-                if (State != EcMasterUnitState.EC_MASTER_MACHINE_STATE_CONNECTING &&
-                    State != EcMasterUnitState.EC_MASTER_MACHINE_STATE_UNKOWN)
+                if (State != EcMasterUnitState.EDisconnecting &&
+                    State != EcMasterUnitState.EDisconnected)
                     ProcessPendingActions(false);
             }
             catch (Exception ex)
@@ -382,7 +382,7 @@ namespace EcViewModel
         // -> registering and processing of actions
         //--------------------------------------------
 
-        public void ScheduleAction(bool forGuiAccess, Action<object[]> action, object[] paramList)
+        public void ScheduleAction(bool forGuiAccess, Action<object[]> action, params object[] paramList)
         {
             if (forGuiAccess)
             {

@@ -114,7 +114,7 @@ namespace EcViewModel
                 
                 // When caching is disabled, no refresh is started here. Trigger then stays set, so
                 // the next OnUpdateDependencies call for this device is skipped once.
-                if (device.GetCaching() != EcDevice.ECaching.Disabled)
+                if (device.GetCaching() != EcDevice.ECaching.EOff)
                     device.UpdateDependencies(false);
             }
         }
@@ -148,7 +148,7 @@ namespace EcViewModel
 
                 // Slot entries are made only for slaves that support the MDP feature and are not
                 // imported safety slaves. Other slaves get only their slave-level entry.
-                if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.MdpSlave) &&
+                if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp) &&
                     !slave.IsImportedSafetySlave)
                 {
                     foreach (EcSlaveCfgMdp.Slot slot in slave.MdpData.Slots)
@@ -460,19 +460,19 @@ namespace EcViewModel
             string str;
             switch (type)
             {
-                case EcViewPluginBase.EMenuType.ConfigDevice:
+                case EcViewPluginBase.EMenuType.EConfigDevice:
                     str = "ConfigDevice";
                     break;
-                case EcViewPluginBase.EMenuType.DiagDevice:
+                case EcViewPluginBase.EMenuType.EDiagDevice:
                     str = "DiagDevice";
                     break;
-                case EcViewPluginBase.EMenuType.ConfigSlave:
+                case EcViewPluginBase.EMenuType.EConfigSlave:
                     str = "ConfigSlave";
                     break;
-                case EcViewPluginBase.EMenuType.DiagSlave:
+                case EcViewPluginBase.EMenuType.EDiagSlave:
                     str = "DiagSlave";
                     break;
-                case EcViewPluginBase.EMenuType.XmlFilter:
+                case EcViewPluginBase.EMenuType.EXmlFilter:
                     str = "XmlFilter";
                     break;
                 default:
@@ -674,7 +674,7 @@ namespace EcViewModel
 
         public object ExecuteCmd(EcCmd cmd, object[] data)
         {
-            if (cmd == EcCmd.AddMaster && _mainDialogVm.AppInstance.Configuration.Devices.Count == 0)
+            if (cmd == EcCmd.ENewConfiguration && _mainDialogVm.AppInstance.Configuration.Devices.Count == 0)
             {
                 // Without any device, a master is first created from the first EMI entry. The code
                 // assumes Emis is not empty.
@@ -682,7 +682,7 @@ namespace EcViewModel
                 cmdAddMasterUnit.Execute(null);
             }
 
-            if (cmd == EcCmd.LoadConfiguration)
+            if (cmd == EcCmd.ELoadConfiguration)
             {
                 string file = (string) data[0];
                 string emiFile = data.Length > 1 ? (string) data[1] : null;
@@ -745,7 +745,7 @@ namespace EcViewModel
 
                                     device.SettingsData.Write(device.SettingsData.Settings, false);
                                     
-                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.Online;
+                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
                                     masterGeneralVm.CaptureFileConnect();
 
                                     isLoaded = true;
@@ -793,7 +793,7 @@ namespace EcViewModel
                                     _mainDialogVm.SelectedDeviceTreeNode.Device.Emi.RemoteSystemGrp["Port"].Value = server[1];
                                     _mainDialogVm.SelectedDeviceTreeNode.Device.Emi.RemoteSystemGrp["MasterInstance"].Value = server[2];
 
-                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.Online;
+                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
                                     masterGeneralVm.RemoteConnect();
 
                                     isLoaded = true;
@@ -838,7 +838,7 @@ namespace EcViewModel
                                     masterGeneralVm.SelectedNetworkAdapter = masterGeneralVm.NetworkAdapters[idx];
                                     if (ViewModelSettings.UseEcLyserMode)
                                         masterGeneralVm.LocalEniFile = localEniFile;
-                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.Online;
+                                    masterGeneralVm.CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
                                     masterGeneralVm.LocalConnect();
 
                                     isLoaded = true;
@@ -851,13 +851,13 @@ namespace EcViewModel
                 return isLoaded;
             }
             
-            if (cmd == EcCmd.SaveConfiguration)
+            if (cmd == EcCmd.EExportEni)
             {
                 string file = (string) data[0];
                 _mainDialogVm.GetFirstDevice().GenerateEni(file);
             }
 
-            if (cmd == EcCmd.GenerateCompactEniXml)
+            if (cmd == EcCmd.EExportEbi)
             {
                 string file = (string)data[0];
                 EcEniBuilderConfig config = EcEniBuilderConfig.CreateConfiguration(_mainDialogVm.GetFirstDevice().Device.Device.ProcessImage.GetDevice());
@@ -865,37 +865,37 @@ namespace EcViewModel
                     config.SaveConfiguration(file);
             }
             
-            if (cmd == EcCmd.ExportProcessVariables)
+            if (cmd == EcCmd.EExportProcessVariables)
             {
                 string format = (string) data[0];
                 string file = (string) data[1];
                 _mainDialogVm.ExportProcessVariables(_mainDialogVm.GetFirstDevice(), format, file);
             }
             
-            if (cmd == EcCmd.Scan)
+            if (cmd == EcCmd.EScanBus)
             {
                 _mainDialogVm.ScanBus();
                 return _mainDialogVm.GetFirstDevice().Device.Device.Slaves.Count > 0;
             }
 
-            if (cmd == EcCmd.SetDiagMode)
+            if (cmd == EcCmd.EEnableDiagMode)
             {
                 return _mainDialogVm.SetMode(OperationMode.EDiagnose);
             }
             
-            if (cmd == EcCmd.ExitApp)
+            if (cmd == EcCmd.EExit)
             {
                 int exitCode = data != null ? (int) data[0] : 0;
                 _mainDialogVm.ApplicationExitCode = exitCode;
                 _mainDialogVm.Exit();
             }
             
-            if (cmd == EcCmd.HideToolBar)
+            if (cmd == EcCmd.EHideToolBar)
             {
                 _mainDialogVm.ToolBar.Show = false;
             }
           
-            if (cmd == EcCmd.SaveConfigProperty || cmd == EcCmd.SaveDefaultConfigProperty)
+            if (cmd == EcCmd.ESetEmiFeature || cmd == EcCmd.ESetGlobalEmiFeature)
             {
                 // The property path is "Group.Property.Attribute", for example
                 // "Master.CycleTime.Value", or "Group.Group.Visible" for the group itself.
@@ -904,7 +904,7 @@ namespace EcViewModel
 
                 // The master cycle time is also written to the selected device's settings. This
                 // happens only for the live configuration, not for the defaults.
-                if (cmd == EcCmd.SaveConfigProperty && data[0].Equals("Master.CycleTime.Value"))
+                if (cmd == EcCmd.ESetEmiFeature && data[0].Equals("Master.CycleTime.Value"))
                 {
                     uint cycleTime;
                     if (uint.TryParse(val, out cycleTime))
@@ -917,7 +917,7 @@ namespace EcViewModel
 
                 // SaveConfigProperty changes the EMI of every configured device.
                 // SaveDefaultConfigProperty changes the EMI templates used for new devices.
-                var emis = cmd == EcCmd.SaveConfigProperty 
+                var emis = cmd == EcCmd.ESetEmiFeature 
                     ? _mainDialogVm.AppInstance.Configuration.Devices.Select(device => device.Emi).ToList() 
                     : _mainDialogVm.AppInstance.EmiManager.Emis;
 
@@ -961,7 +961,7 @@ namespace EcViewModel
                 }
             }
 
-            if (cmd == EcCmd.LoadConfigProperty)
+            if (cmd == EcCmd.EGetEmiFeature)
             {
                 string[] propertyArg = ((string)data[0]).Split('.');
 
@@ -1016,7 +1016,7 @@ namespace EcViewModel
                 return null;
             }
 
-            if (cmd == EcCmd.SetEni)
+            if (cmd == EcCmd.ELoadEmiFromStream)
             {
                 string filename = data[0] as string;
                 Stream stream = data[1] as Stream;
@@ -1033,14 +1033,14 @@ namespace EcViewModel
                 }
             }
             
-            if (cmd == EcCmd.GetPluginVariableInfo)
+            if (cmd == EcCmd.EGetEditCustomProperties)
             {
                 VariableViewModel varVm = data[0] as VariableViewModel;
                 if (varVm != null)
                     return new EcViewEditCustomProperties(varVm.CustomProperties, varVm.ProcessVariable, varVm);
             }
 
-            if (cmd == EcCmd.UpdateDependencies && _mainDialogVm != null)
+            if (cmd == EcCmd.EUpdateDependencies && _mainDialogVm != null)
             {
                 if (_mainDialogVm.SelectedDeviceTreeNodeRecursive != null)
                 {
@@ -1055,7 +1055,7 @@ namespace EcViewModel
                 }
             }
 
-            if (cmd == EcCmd.AddToLog)
+            if (cmd == EcCmd.ELogMsg)
             {
                 string message = data[0] as string;
                 int level = data.Length > 1 ? (int) data[1] : 0;
@@ -1070,7 +1070,7 @@ namespace EcViewModel
 				}
 			}
 
-            if (cmd == EcCmd.SetConfigProperty)
+            if (cmd == EcCmd.ESetViewModelSettings)
             {
                 string property = data[0] as string;
                 if (property.Equals("WelcomePageMode"))
@@ -1086,13 +1086,13 @@ namespace EcViewModel
                     if (ViewModelSettings.UseEcLyserMode)
                     {
                         ViewModelSettings.HiddenEniEngineCodes.Clear();
-                        ViewModelSettings.HiddenEniEngineCodes.Add(EcEniEngineCode.GatewayMasterDetected);
-                        ViewModelSettings.HiddenEniEngineCodes.Add(EcEniEngineCode.DifferentProcessImageSizes);
+                        ViewModelSettings.HiddenEniEngineCodes.Add(EcEniEngineCode.EWrnEniImportCheckSettings);
+                        ViewModelSettings.HiddenEniEngineCodes.Add(EcEniEngineCode.EWrnEniImportCheckSlaves);
 
                         ViewModelSettings.HiddenCoreCodes.Clear();
-                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.TwinCAT_PortInUse);
-                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.VariableNotFound);
-                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.SlavePortHasNoSlave);
+                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.EWrnConfigFileFromOtherComputer);
+                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.EInfUnableToHandleCoeOdType);
+                        ViewModelSettings.HiddenCoreCodes.Add(EcCoreCode.EErrFailedToDetermineSlavePort);
                     }
 
                     _mainDialogVm.ToolBar.ExportEniBtn.Show = false;
@@ -1111,7 +1111,7 @@ namespace EcViewModel
                     ViewModelSettings.UseWutMode = (bool)data[1];
             }
             
-            if (cmd == EcCmd.GetConfigProperty)
+            if (cmd == EcCmd.EGetViewModelSettings)
             {
                 string property = data[0] as string;
                 if (property.Equals("WelcomePageMode"))
@@ -1129,14 +1129,14 @@ namespace EcViewModel
                 return null;
             }
 
-            if (cmd == EcCmd.CheckRestrictions)
+            if (cmd == EcCmd.EGetOemLicenseData)
             {
                 object restrictions;
                 EcEniEngineApp.CheckRestrictions(null, out restrictions);
                 return restrictions;
             }
 
-            if (cmd == EcCmd.GetString)
+            if (cmd == EcCmd.EGetDirPath)
             {
                 string param = data[0] as string;
                 if (param.Equals("InstallDir"))
@@ -1148,7 +1148,7 @@ namespace EcViewModel
                     return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "/" + EcOemDataManager.Instance.Get("ProductDirName") + "/";
             }
 
-            if (cmd == EcCmd.AddRestriction)
+            if (cmd == EcCmd.EAddBlockedSlaveRule)
             {
                 string param = data[0] as string;
                 object[] values = data[1] as object[];
@@ -1160,14 +1160,14 @@ namespace EcViewModel
                 // Only the vendor-id-and-product-code rule type is accepted. Any other type
                 // returns null without adding a rule.
                 if (param.Equals("VendorIdAndProductCode"))
-                    type = EcDefaultSettings.BlockedSlaveRule.EType.VendorIdAndProductCode;
+                    type = EcDefaultSettings.BlockedSlaveRule.EType.EVendorIdAndProductCode;
                 else
                     return null;
 
                 EcDefaultSettings.BlockedSlaveRules.Add(new EcDefaultSettings.BlockedSlaveRule { Type = type, Data = values });
             }
 
-            if (cmd == EcCmd.ActivateGatewayMasters)
+            if (cmd == EcCmd.EEnableGatewayMasters)
             {
                 EcEniEngineDefaults.EnableGatewayMasters = (bool) data[0];
                 return true;
@@ -1311,7 +1311,7 @@ namespace EcViewModel
                     // When complete variable names are not editable, the path plus the name is
                     // returned. Otherwise only the custom name is returned, or an empty string if
                     // none is set.
-                    if (!_pv.Slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.Device))
+                    if (!_pv.Slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.EValue))
                         return _pv.Path + _pv.Name;
                     return _pv.CustomName ?? "";
                 }
@@ -1335,7 +1335,7 @@ namespace EcViewModel
             {
                 if (_pv != null)
                 {
-                    bool completeName = _pv.Slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.Device);
+                    bool completeName = _pv.Slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.EValue);
                     _pv.Slave.VariablesData.WriteName(_pv, variableName, completeName, skipUpdateDependencies);
                 }
             }

@@ -17,7 +17,7 @@ namespace EcViewModel
         static ViewModelSettings()
         {
             CaptureFileSettings = new CaptureFileSettingsData();
-            CaptureFileCollectSettings = new CaptureFileCollectSettingsData { AutomaticMaxCount = 10 };
+            CaptureFileCollectSettings = new EcCaptureFile.CollectSettings();
             ProjectTemplate = new ProjectTemplateSettings();
             HiddenCoreCodes = new List<EcCoreCode>();
             HiddenEniEngineCodes = new List<EcEniEngineCode>();
@@ -76,7 +76,7 @@ namespace EcViewModel
 
         public static CaptureFileSettingsData CaptureFileSettings { get; private set; }
 
-        public static CaptureFileCollectSettingsData CaptureFileCollectSettings { get; private set; }
+        public static EcCaptureFile.CollectSettings CaptureFileCollectSettings { get; private set; }
 
         public static ProjectTemplateSettings ProjectTemplate { get; private set; }
 
@@ -99,14 +99,6 @@ namespace EcViewModel
                     name += "_" + IpAddress.Replace('.', '_').Replace("(", "").Replace(")", "");
                 return Path.Combine(Folder ?? "", name + "." + (EcDefaultSettings.CaptureFileExtension ?? "").TrimStart('.'));
             }
-        }
-
-        public class CaptureFileCollectSettingsData
-        {
-            /// <summary>
-            /// Number of snapshots a capture file collects automatically.
-            /// </summary>
-            public int AutomaticMaxCount { get; set; }
         }
 
         public class ProjectTemplateSettings

@@ -417,7 +417,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
 
                 _command = new OleDbCommand(_strSql, _connection);
                 // Matches rows by their PRODUCER column value.
-                _command.Parameters.AddWithValue("@PELNOLIA", "SPEED7");
+                _command.Parameters.AddWithValue("@PELNOLIA", VPSdbPgFormat.DefaultProducer);
 
                 _dr = _command.ExecuteReader();
 

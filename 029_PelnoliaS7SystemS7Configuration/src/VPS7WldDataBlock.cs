@@ -62,7 +62,7 @@ namespace Pelnolia.S7System.S7Configuration
                 {
                     stream.AppendBytes(block.CreateBinaryStream());
                 }
-                catch (Exception)
+                catch (System.Exception)
                 {
 
                 }

@@ -14,7 +14,12 @@ namespace Pelnolia.S7System.S7Configuration
 
         public byte[] PgStream { get; set; }
 
-        public string Producer { get; set; } = "Pelnolia";
+        /// <summary>
+        /// The PRODUCER entry under which the host's block list keeps the blocks this program writes.
+        /// </summary>
+        public const string DefaultProducer = "Pelnolia";
+
+        public string Producer { get; set; } = DefaultProducer;
 
         public string TimeStamp01 { get; set; }
 

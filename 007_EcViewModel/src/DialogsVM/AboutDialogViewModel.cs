@@ -54,17 +54,17 @@ namespace EcViewModel.DialogsVM
             // The returned object's type depends on the status: a DateTime for the evaluation
             // states, a string dictionary for OEM data.
             EcEniEngineApp.Restriction.EStatus wStatus = EcEniEngineApp.CheckRestrictions(null, out _restrictionData);
-            if (wStatus == EcEniEngineApp.Restriction.EStatus.eCanExecute_EvaluationTime)
+            if (wStatus == EcEniEngineApp.Restriction.EStatus.EValidUntil)
             {
                 // The evaluation time is limited ...
                 evaluationTime = (DateTime)_restrictionData;
             }
-            else if (wStatus == EcEniEngineApp.Restriction.EStatus.eCanExecute_EvaluationTimeReached)
+            else if (wStatus == EcEniEngineApp.Restriction.EStatus.EExpired)
             {
                 // Evaluation timed out
                 evaluationTime = (DateTime)_restrictionData;
             }
-            else if (wStatus == EcEniEngineApp.Restriction.EStatus.eCanExecute_OemData)
+            else if (wStatus == EcEniEngineApp.Restriction.EStatus.EValidOem)
             {
                 // We have an oem file ...
                 Dictionary<string, string> restrictionData = (Dictionary<string, string>)_restrictionData;

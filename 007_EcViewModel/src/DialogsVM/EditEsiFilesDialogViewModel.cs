@@ -456,23 +456,23 @@ namespace EcViewModel.DialogsVM
 
                 foreach (var entry in file.Enties)
                 {
-                    if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.Dependency ||
-                        entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.Esi)
+                    if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.ERefNotFound ||
+                        entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.ENotFound)
                     {
                         continue;
                     }
 
-                    if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.Schema)
+                    if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.EInvalid)
                     {
                         // The message takes the file name and three arguments from the entry; 845
                         // takes four, and 826 takes six.
                         DialogService.ServiceLocator.Resolve<DialogService.IDialogService>().ShowMessageBox(_ownerViewModel, string.Format(EcResources.Language.EcLanguageManager.Instance[825].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2]), EcCore.EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
-                    else if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.FileTooAdvanced)
+                    else if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.ERefInvalid)
                     {
                         DialogService.ServiceLocator.Resolve<DialogService.IDialogService>().ShowMessageBox(_ownerViewModel, string.Format(EcResources.Language.EcLanguageManager.Instance[845].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2], entry.ArgList[3]), EcCore.EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
-                    else if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.Referencing)
+                    else if (entry.Type == EcEniEngine.EcEsiManager.AddEsiResult.EType.EDuplicateDevice)
                     {
                         var err = string.Format(EcResources.Language.EcLanguageManager.Instance[826].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2], Path.GetFileName((string)entry.ArgList[3]), entry.ArgList[4], entry.ArgList[5]);
                         DialogService.ServiceLocator.Resolve<DialogService.IDialogService>().ShowMessageBox(_ownerViewModel, err, EcCore.EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -120,7 +120,7 @@ namespace EcViewModel.DialogsVM
             {
                 // Pinning is offered only when the device's process image layout is not fixed and
                 // at least one member has variables in some direction.
-                return Slave.Device.IsProcessImageLayoutFeatureSet(EcEniDevice.SettingsProcessImageLayout.FixedProcessImage) == false &&
+                return Slave.Device.IsProcessImageLayoutFeatureSet(EcEniDevice.SettingsProcessImageLayout.EWithProtocolHeaders) == false &&
                         (IsPinnedInputOffsetEnabled || IsPinnedOutputOffsetEnabled);
             }
         }

@@ -501,24 +501,24 @@ namespace EcViewModel.DialogsVM
                                 // true; the later ones are left as they were.
                                 this.TransitionItoP = false;
                                 this.TransitionPtoS = this.IsWriteAccess
-                                                          ? sub.Flags2.Contains(ECoeOdFlags.PreOpWrite)
-                                                          : sub.Flags2.Contains(ECoeOdFlags.PreOpRead);
+                                                          ? sub.Flags2.Contains(ECoeOdFlags.EPreOpAccessWrite)
+                                                          : sub.Flags2.Contains(ECoeOdFlags.EPreOpAccessRead);
 
                                 if (!this.TransitionPtoS)
                                 {
                                     this.TransitionStoO = this.IsWriteAccess
-                                                 ? sub.Flags2.Contains(ECoeOdFlags.SafeOpWrite)
-                                                 : sub.Flags2.Contains(ECoeOdFlags.SafeOpRead);
+                                                 ? sub.Flags2.Contains(ECoeOdFlags.ESafeOpAccessWrite)
+                                                 : sub.Flags2.Contains(ECoeOdFlags.ESafeOpAccessRead);
                                     if (!this.TransitionStoO)
                                     {
                                         this.TransitionOtoS = this.IsWriteAccess
-                                                   ? sub.Flags2.Contains(ECoeOdFlags.OpWrite)
-                                                   : sub.Flags2.Contains(ECoeOdFlags.OpRead);
+                                                   ? sub.Flags2.Contains(ECoeOdFlags.EOpAccessWrite)
+                                                   : sub.Flags2.Contains(ECoeOdFlags.EOpAccessRead);
                                         if (!this.TransitionOtoS)
                                         {
                                             this.TransitionStoP = this.IsWriteAccess
-                                                       ? sub.Flags2.Contains(ECoeOdFlags.SafeOpWrite)
-                                                       : sub.Flags2.Contains(ECoeOdFlags.SafeOpRead);
+                                                       ? sub.Flags2.Contains(ECoeOdFlags.ESafeOpAccessWrite)
+                                                       : sub.Flags2.Contains(ECoeOdFlags.ESafeOpAccessRead);
                                         }
                                     }
                                 }

@@ -61,7 +61,7 @@ namespace EcViewModel.DialogsVM
                 // EBUS ports are shown by name only; other ports also get the slave's port label
                 // when it has one.
                 var portName = CfgSlaveGeneralViewModel.GetPortName(EcResources.Language.EcLanguageManager.Instance, slave, slavePort);
-                if (slavePort.Type == EcSlave.SlavePort.PortType.Ebus)
+                if (slavePort.Type == EcSlave.SlavePort.PortType.EEbus)
                 {
                     return portName;
                 }

@@ -192,7 +192,7 @@ namespace EcViewModel.DialogsVM
             {
                 _allVendors = ReloadVendors(Slave.VendorId);
 
-                _selectedOutputPort = OutputPorts.FirstOrDefault(port => port.Port.Name == SlavePort.PortName.MDP);
+                _selectedOutputPort = OutputPorts.FirstOrDefault(port => port.Port.Name == SlavePort.PortName.EPortBackplane);
 
                 // The field is set directly, so no ExpandAll change notification is raised here.
                 _expandAll = true;
@@ -202,7 +202,7 @@ namespace EcViewModel.DialogsVM
                 // A zero OutputPortVendorId means no restriction. It maps to a null vendor id, so
                 // all vendors are listed with the "[ALL VENDORS]" entry first.
                 UInt32 outputVendorId =
-                    Slave.Device.Emi.MasterGrp["OutputPortVendorId"].GetAsUint32(EcEmiProperty.EObject.ActiveValue);
+                    Slave.Device.Emi.MasterGrp["OutputPortVendorId"].GetAsUint32(EcEmiProperty.EObject.EValue);
 
                 _allVendors = ReloadVendors(outputVendorId != 0 ? (uint?)outputVendorId : null);
                 _selectedOutputPort = OutputPorts.FirstOrDefault();
@@ -214,8 +214,8 @@ namespace EcViewModel.DialogsVM
 
             // For a non-MDP IO port, the vendor index saved from the previous use of the dialog is
             // restored.
-            if (_selectedOutputPort.Port.Name != SlavePort.PortName.MDP && 
-                Slave.Ports.FirstOrDefault(p => p.Name == _selectedOutputPort.Port.Name && p.Type == SlavePort.PortType.IO) != null)
+            if (_selectedOutputPort.Port.Name != SlavePort.PortName.EPortBackplane && 
+                Slave.Ports.FirstOrDefault(p => p.Name == _selectedOutputPort.Port.Name && p.Type == SlavePort.PortType.EEbus) != null)
             {
                 // The saved index is used only when it is greater than 0 and within range. An
                 // index of 0, or the -1 that IndexOf gives for an unknown vendor, falls back to
@@ -428,15 +428,15 @@ namespace EcViewModel.DialogsVM
                 } 
                 // With a slot (SlotVm set) only MDP ports are offered; without one only non-MDP
                 // ports are offered.
-                if (SlotVm == null && port.Type == SlavePort.PortType.MDP)
+                if (SlotVm == null && port.Type == SlavePort.PortType.EBackplane)
                 {
                     continue;
                 }
-                if (SlotVm != null && port.Type != SlavePort.PortType.MDP)
+                if (SlotVm != null && port.Type != SlavePort.PortType.EBackplane)
                 {
                     continue;
                 }
-                if (Mode == EMode.EMdp && port.Name != SlavePort.PortName.MDP)
+                if (Mode == EMode.EMdp && port.Name != SlavePort.PortName.EPortBackplane)
                 {
                     continue;
                 }
@@ -467,48 +467,48 @@ namespace EcViewModel.DialogsVM
         {
             string name = "Unknown";
 
-            if (port.Name == SlavePort.PortName.A)
+            if (port.Name == SlavePort.PortName.EPortA)
             {
                 name = LangMan[2021].Text;
             }
-            else if (port.Name == SlavePort.PortName.B)
+            else if (port.Name == SlavePort.PortName.EPortB)
             {
                 name = LangMan[2022].Text;
             }
-            else if (port.Name == SlavePort.PortName.C)
+            else if (port.Name == SlavePort.PortName.EPortC)
             {
                 name = LangMan[2023].Text;
             }
-            else if (port.Name == SlavePort.PortName.D)
+            else if (port.Name == SlavePort.PortName.EPortD)
             {
                 name = LangMan[2024].Text;
             }
-            else if (port.Name == SlavePort.PortName.MDP)
+            else if (port.Name == SlavePort.PortName.EPortBackplane)
             {
                 name = LangMan[2025].Text;
             }
 
             string type = "Unknown";
 
-            if (port.Type == SlavePort.PortType.IO)
+            if (port.Type == SlavePort.PortType.EEbus)
             {
                 type = LangMan[2030].Text;
             }
-            else if (port.Type == SlavePort.PortType.CiA402)
+            else if (port.Type == SlavePort.PortType.EEthernet)
             {
                 type = LangMan[2031].Text;
             }
-            else if (port.Type == SlavePort.PortType.MDP)
+            else if (port.Type == SlavePort.PortType.EBackplane)
             {
                 type = LangMan[2032].Text;
             }
-            else if (port.Type == SlavePort.PortType.ExternTrace)
+            else if (port.Type == SlavePort.PortType.EHotConnect)
             {
                 type = LangMan[2033].Text;
             }
 
             // Intern trace ports show only the port name, without the type or the port label.
-            if (port.Type == SlavePort.PortType.InternTrace)
+            if (port.Type == SlavePort.PortType.EUnused)
             {
                 return name;
             }
@@ -550,12 +550,12 @@ namespace EcViewModel.DialogsVM
 
                     // Switching to the MDP port narrows the vendors to the slave's own vendor.
                     // Switching away from it restores the full list, including "[ALL VENDORS]".
-                    if (_selectedOutputPort != null && _selectedOutputPort.Port.Name == SlavePort.PortName.MDP)
+                    if (_selectedOutputPort != null && _selectedOutputPort.Port.Name == SlavePort.PortName.EPortBackplane)
                     {
                         Vendors = ReloadVendors(Slave.VendorId);
                     }
                     
-                    if (previous != null && previous.Port.Name == SlavePort.PortName.MDP)
+                    if (previous != null && previous.Port.Name == SlavePort.PortName.EPortBackplane)
                     {
                         Vendors = ReloadVendors();
                     }
@@ -751,7 +751,7 @@ namespace EcViewModel.DialogsVM
             {
                 return null;
             }
-            if (SelectedOutputPort.Port.Name != SlavePort.PortName.MDP)
+            if (SelectedOutputPort.Port.Name != SlavePort.PortName.EPortBackplane)
             {
                 // The input filter always uses the physics of the chosen port.
                 if (forInput)
@@ -871,7 +871,7 @@ namespace EcViewModel.DialogsVM
         /// </summary>
         public void ReloadDevices(bool reselect = false)
         {
-            if (SelectedOutputPort.Port.Name == SlavePort.PortName.MDP)
+            if (SelectedOutputPort.Port.Name == SlavePort.PortName.EPortBackplane)
             {
                 ReloadDevicesFromMdp();
                 return;

@@ -232,12 +232,12 @@ namespace EcViewModel.ItemVM
 
         public bool CheckRevNo
         {
-            get {return Settings.Settings.CheckRevisionNo != EcSlaveCfgSettings.CheckType.Off;}
+            get {return Settings.Settings.CheckRevisionNo != EcSlaveCfgSettings.CheckType.ENone;}
             set
             {
                 // Switching the check on always resets the type to plain equality, dropping any HW
                 // or LW variant chosen before.
-                Settings.Settings.CheckRevisionNo = value ? EcSlaveCfgSettings.CheckType.On : EcSlaveCfgSettings.CheckType.Off;
+                Settings.Settings.CheckRevisionNo = value ? EcSlaveCfgSettings.CheckType.EEq : EcSlaveCfgSettings.CheckType.ENone;
                 UpdateSettings();
                 OnPropertyChanged("CheckRevNo");
                 OnPropertyChanged("VersionCheckType");
@@ -250,17 +250,17 @@ namespace EcViewModel.ItemVM
             {
                 switch (Settings.Settings.CheckRevisionNo)
                 {
-                    case EcSlaveCfgSettings.CheckType.On:
+                    case EcSlaveCfgSettings.CheckType.EEq:
                         return EqStr;
-                    case EcSlaveCfgSettings.CheckType.CheckHwOnly:
+                    case EcSlaveCfgSettings.CheckType.EHwEq:
                         return HwEqStr;
-                    case EcSlaveCfgSettings.CheckType.CheckLwOnly:
+                    case EcSlaveCfgSettings.CheckType.ELwEq:
                         return LwEqStr;
-                    case EcSlaveCfgSettings.CheckType.CheckHwOnlyAndIgnoreIfLess:
+                    case EcSlaveCfgSettings.CheckType.EEqOrG:
                         return EqOrGStr;
-                    case EcSlaveCfgSettings.CheckType.CheckLwEqualAndHwGreaterOrEqual:
+                    case EcSlaveCfgSettings.CheckType.ELwEqHwEqOrG:
                         return LwEqHwEqOrGStr;
-                    case EcSlaveCfgSettings.CheckType.CheckHwEqualAndLwGreaterOrEqual:
+                    case EcSlaveCfgSettings.CheckType.EHwEqLwEqOrG:
                         return HwEqLwEqOrGStr; 
                     // Any unlisted check type, including Off, shows as "==".
                     default:
@@ -279,22 +279,22 @@ namespace EcViewModel.ItemVM
                 switch (value)
                 {
                     case EqStr:
-                        type = EcSlaveCfgSettings.CheckType.On;
+                        type = EcSlaveCfgSettings.CheckType.EEq;
                         break;
                     case HwEqStr:
-                        type = EcSlaveCfgSettings.CheckType.CheckHwOnly;
+                        type = EcSlaveCfgSettings.CheckType.EHwEq;
                         break;
                     case LwEqStr:
-                        type = EcSlaveCfgSettings.CheckType.CheckLwOnly;
+                        type = EcSlaveCfgSettings.CheckType.ELwEq;
                         break;
                     case EqOrGStr:
-                        type = EcSlaveCfgSettings.CheckType.CheckHwOnlyAndIgnoreIfLess;
+                        type = EcSlaveCfgSettings.CheckType.EEqOrG;
                         break;
                     case LwEqHwEqOrGStr:
-                        type = EcSlaveCfgSettings.CheckType.CheckLwEqualAndHwGreaterOrEqual;
+                        type = EcSlaveCfgSettings.CheckType.ELwEqHwEqOrG;
                         break;
                     case HwEqLwEqOrGStr:
-                        type = EcSlaveCfgSettings.CheckType.CheckHwEqualAndLwGreaterOrEqual;
+                        type = EcSlaveCfgSettings.CheckType.EHwEqLwEqOrG;
                         break;
                 }
 
@@ -766,7 +766,7 @@ namespace EcViewModel.ItemVM
                 // during Apply.
                 if (_device != null)
                     return true;
-                return _slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.Mailbox);
+                return _slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBox);
             }
         }
 
@@ -776,7 +776,7 @@ namespace EcViewModel.ItemVM
             {
                 if (_device != null)
                     return true;
-                return _slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.MailboxPollingMode);
+                return _slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBoxState);
             }
         }
 
@@ -886,9 +886,9 @@ namespace EcViewModel.ItemVM
                 _changeTimeouts = true;
                 _changeProcessData = IsProcessDataChangeable();
                 _changeWatchdog = true;
-                _changeMailbox = slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.Mailbox);
+                _changeMailbox = slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBox);
                 _changeMailBoxSize = false;
-                if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.Mailbox))
+                if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBox))
                     _changeMailBoxSize = IsMailBoxSizeChangeable(true) || IsMailBoxSizeChangeable(false);
                 _changeIdentification = true;
             }
@@ -937,7 +937,7 @@ namespace EcViewModel.ItemVM
                     slaveSettings.Settings.BackToInitTimeout = Settings.Settings.BackToInitTimeout;
                     slaveSettings.Settings.BackToSafeopTimeout = Settings.Settings.BackToSafeopTimeout;
                 }
-                if (_changeProcessData && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ProcessDataLrdLwr))
+                if (_changeProcessData && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EChangeProcessDataMode))
                 {
                     slaveSettings.Settings.UseLrdLwr = Settings.Settings.UseLrdLwr;
                 }
@@ -981,15 +981,15 @@ namespace EcViewModel.ItemVM
                     slaveSettings.Settings.PdiWatchdog = Settings.Settings.PdiWatchdog;
                     slaveSettings.Settings.SmWatchdog = Settings.Settings.SmWatchdog;
                 }
-                if (_changeMailbox && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.Mailbox))
+                if (_changeMailbox && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBox))
                 {
                     slaveSettings.Settings.MailboxPollingPeriod = Settings.Settings.MailboxPollingPeriod;
                     // Slaves that do not support the polling mode feature always get polling mode
                     // true, whatever the controller page has chosen.
-                    slaveSettings.Settings.MailboxPollingMode = !slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.MailboxPollingMode) ||
+                    slaveSettings.Settings.MailboxPollingMode = !slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBoxState) ||
                                                                 Settings.Settings.MailboxPollingMode;
                 }
-                if (_changeMailBoxSize && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.Mailbox))
+                if (_changeMailBoxSize && slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMailBox))
                 {
                     if (Settings.Settings.MailBoxInputSize != null)
                         SetMailBoxSizeBySlave(slave, slaveSettings, true, Settings.Settings.MailBoxInputSize.Value);
@@ -1085,7 +1085,7 @@ namespace EcViewModel.ItemVM
             // The input mailbox size is taken from the sync manager of type Output and the output
             // size from type Input; the same pairing is used in every lookup below.
             var sm = _slave.PdosData.SyncManagers.FirstOrDefault(s =>  
-                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.Output : s.Type == EcSlaveCfgPdo.ESyncManagerType.Input);
+                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.EOutputs : s.Type == EcSlaveCfgPdo.ESyncManagerType.EInputs);
             if (sm != null)
             {
                 if(sm.DefaultSize != null)
@@ -1112,7 +1112,7 @@ namespace EcViewModel.ItemVM
         private static bool SetMailBoxSizeBySlave(EcSlave slave, EcSlaveCfgSettings settings, bool forInput, uint value)
         {
             var sm = slave.PdosData.SyncManagers.FirstOrDefault(s =>
-                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.Output : s.Type == EcSlaveCfgPdo.ESyncManagerType.Input);
+                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.EOutputs : s.Type == EcSlaveCfgPdo.ESyncManagerType.EInputs);
             if (sm == null)
                 return false;
             // Clamps into the range of the sync manager; with a minimum above the maximum the
@@ -1131,7 +1131,7 @@ namespace EcViewModel.ItemVM
         private bool IsMailBoxSizeChangeable(bool forInput)
         {
             var sm = _slave.PdosData.SyncManagers.FirstOrDefault(s =>
-                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.Output : s.Type == EcSlaveCfgPdo.ESyncManagerType.Input);
+                forInput ? s.Type == EcSlaveCfgPdo.ESyncManagerType.EOutputs : s.Type == EcSlaveCfgPdo.ESyncManagerType.EInputs);
             if (sm == null)
                 return false;
 
@@ -1148,7 +1148,7 @@ namespace EcViewModel.ItemVM
             // Admin mode allows the process data option even for slaves without the feature.
             if (_mainDialogVm.EnableAdminMode)
                 return true;
-            if (!_slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ProcessDataLrdLwr))
+            if (!_slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EChangeProcessDataMode))
                 return false;
             // Only slaves with both input and output variables can use the option.
             return _slave.VariablesData.Variables.Any(v => v.IsInput) &&
@@ -1203,7 +1203,7 @@ namespace EcViewModel.ItemVM
                     uint dummy;
                     // Integer properties accept only text that parses as uint; other input is
                     // dropped silently.
-                    if (_property.DataType == EcEmiProperty.EDataType.Int && !uint.TryParse(value, out dummy))
+                    if (_property.DataType == EcEmiProperty.EDataType.EUint32 && !uint.TryParse(value, out dummy))
                         return;
                     SetPropertyValue(value);
                     OnPropertyChanged("Value");
@@ -1212,7 +1212,7 @@ namespace EcViewModel.ItemVM
 
             public bool IsBoolean
             {
-                get { return _property != null && _property.DataType == EcEmiProperty.EDataType.Bool; }
+                get { return _property != null && _property.DataType == EcEmiProperty.EDataType.EBoolean; }
             }
 
             public bool IsChecked

@@ -455,8 +455,8 @@ namespace EcViewModel.ItemVM
         {
             switch (code)
             {
-                case NotificationCode.DEVICE_ID_CHANGED:
-                case NotificationCode.GUI_DATA_CHANGED:
+                case NotificationCode.EOnSlaveReplaced:
+                case NotificationCode.EOnSettingsTabChanged:
                     {
                         // Only the visible tab reloads at once; a hidden one just marks itself so
                         // the next activation reloads.

@@ -262,7 +262,7 @@ namespace EcViewModel.ItemVM {
           get {
             if (!IsWinPcapInstalled()) return false;
             if (NetworkAdapters == null || !NetworkAdapters.Any()) return false;
-            if (CurrentMode != EcDeviceCfgSettings.MasterMode.Offline) return false;
+            if (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline) return false;
             return !Device.Emi.LocalSystemGrp["NetworkAdapter"].Fixed;
           }
         }
@@ -271,7 +271,7 @@ namespace EcViewModel.ItemVM {
         
         public bool IsIpAddressEnabled {
           get {
-            if (CurrentMode != EcDeviceCfgSettings.MasterMode.Offline ) return false;
+            if (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline ) return false;
             return !Device.Emi.RemoteSystemGrp["IPAddress"].Fixed;
           }
         }
@@ -279,14 +279,14 @@ namespace EcViewModel.ItemVM {
         public bool IsPortEnabled {
           get {
             if (Device.Emi.RemoteSystemGrp["Port"].Fixed) return false;
-            return CurrentMode == EcDeviceCfgSettings.MasterMode.Offline;
+            return CurrentMode == EcDeviceCfgSettings.MasterMode.EOffline;
           }
         }
 
         public bool IsMasterInstanceEnabled {
           get {
             if (Device.Emi.RemoteSystemGrp["MasterInstance"].Fixed) return false;
-            return CurrentMode == EcDeviceCfgSettings.MasterMode.Offline;
+            return CurrentMode == EcDeviceCfgSettings.MasterMode.EOffline;
           }
         }
 
@@ -298,7 +298,7 @@ namespace EcViewModel.ItemVM {
         public bool IsUseLocalEniFileEnabled {
             get {
               if (!IsWinPcapInstalled()) return false;
-              if (CurrentMode != EcDeviceCfgSettings.MasterMode.Offline) return false;
+              if (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline) return false;
               return !Device.Emi.LocalSystemGrp["NetworkAdapter"].Fixed;
             }
         }
@@ -360,19 +360,19 @@ namespace EcViewModel.ItemVM {
 
 
             UpdateNetworkAdapters();
-            // Without WinPcap 4 or later, or without any adapter, a saved EthControl mode is
+            // Without WinPcap 4 or later, or without any adapter, a saved ELocal mode is
             // changed to Offline before the connect flags below are derived from it. The change is
             // made in memory only and is not written back to the settings here.
             if (!IsWinPcapInstalled() || NetworkAdapters == null || !NetworkAdapters.Any()) {
-              if (Device.Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.EthControl)
-                Device.Device.SettingsData.Settings.Mode = EcDeviceCfgSettings.MasterMode.Offline;
+              if (Device.Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.ELocal)
+                Device.Device.SettingsData.Settings.Mode = EcDeviceCfgSettings.MasterMode.EOffline;
             } 
             
             // The property setters run here to set the toggle state and the button texts from the
             // stored mode. At most one of the three flags ends up true.
-            IsLocalConnected   = CurrentMode == EcDeviceCfgSettings.MasterMode.EthControl;
-            IsRemoteConnected  = CurrentMode == EcDeviceCfgSettings.MasterMode.Remote;
-            IsCaptureFileConnected = CurrentMode == EcDeviceCfgSettings.MasterMode.CaptureFile;
+            IsLocalConnected   = CurrentMode == EcDeviceCfgSettings.MasterMode.ELocal;
+            IsRemoteConnected  = CurrentMode == EcDeviceCfgSettings.MasterMode.ERemote;
+            IsCaptureFileConnected = CurrentMode == EcDeviceCfgSettings.MasterMode.ECaptureFile;
 
             // This handler is removed in OnDispose. A view model that is never disposed stays
             // subscribed to the static event.
@@ -414,14 +414,14 @@ namespace EcViewModel.ItemVM {
               // When the local configuration file field is shown, a local connect also needs a
               // file to have been chosen.
               if (IsLocalEniFileVisible && string.IsNullOrEmpty(LocalEniFile)) return false;
-              return CurrentMode == EcDeviceCfgSettings.MasterMode.Offline || CurrentMode == EcDeviceCfgSettings.MasterMode.EthControl;
+              return CurrentMode == EcDeviceCfgSettings.MasterMode.EOffline || CurrentMode == EcDeviceCfgSettings.MasterMode.ELocal;
             } 
         }
         public void LocalConnect() {
-          // This toggles the mode: anything other than EthControl becomes EthControl, and
-          // EthControl goes back to Offline. CanLocalConnect allows it only from Offline or
-          // EthControl, so the other modes are never reached from here.
-          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.EthControl) ? CurrentMode = EcDeviceCfgSettings.MasterMode.EthControl : CurrentMode = EcDeviceCfgSettings.MasterMode.Offline;
+          // This toggles the mode: anything other than ELocal becomes ELocal, and
+          // ELocal goes back to EOffline. CanLocalConnect allows it only from EOffline or
+          // ELocal, so the other modes are never reached from here.
+          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.ELocal) ? CurrentMode = EcDeviceCfgSettings.MasterMode.ELocal : CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
           // After every mode change the device view model gets -1 for SetToOperational, whichever
           // way the toggle went.
           _deviceVm.SetToOperational = -1;
@@ -433,12 +433,12 @@ namespace EcViewModel.ItemVM {
         private bool CanRemoteConnect {
             get { 
               if (IsDisposing) return false;
-              return CurrentMode == EcDeviceCfgSettings.MasterMode.Offline || CurrentMode == EcDeviceCfgSettings.MasterMode.Remote;
+              return CurrentMode == EcDeviceCfgSettings.MasterMode.EOffline || CurrentMode == EcDeviceCfgSettings.MasterMode.ERemote;
             }
         }
         public void RemoteConnect() {
           // This toggles between Remote and Offline, in the same way as LocalConnect.
-          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.Remote) ? CurrentMode = EcDeviceCfgSettings.MasterMode.Remote : CurrentMode = EcDeviceCfgSettings.MasterMode.Offline;
+          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.ERemote) ? CurrentMode = EcDeviceCfgSettings.MasterMode.ERemote : CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
           _deviceVm.SetToOperational = -1;
           if (this.DeviceWelcomePageMode != EWelcomePageMode.EOff)
             CheckWelcomePageMode((DeviceWelcomePageMode == EWelcomePageMode.ERemoteConfiguration) ? EWelcomePageMode.EScanBus : EWelcomePageMode.ESwitchToDiagMode);
@@ -448,13 +448,13 @@ namespace EcViewModel.ItemVM {
           get { 
             if (IsDisposing) return false;
             if (string.IsNullOrEmpty(CaptureFile)) return false;
-            return CurrentMode == EcDeviceCfgSettings.MasterMode.Offline || CurrentMode == EcDeviceCfgSettings.MasterMode.CaptureFile;
+            return CurrentMode == EcDeviceCfgSettings.MasterMode.EOffline || CurrentMode == EcDeviceCfgSettings.MasterMode.ECaptureFile;
           }
         }
         public void CaptureFileConnect() {
           // This toggles between CaptureFile and Offline. A capture file only replays recorded
           // traffic, so an active welcome step always moves on to diagnosis.
-          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.CaptureFile) ? CurrentMode = EcDeviceCfgSettings.MasterMode.CaptureFile : CurrentMode = EcDeviceCfgSettings.MasterMode.Offline;
+          CurrentMode = (CurrentMode != EcDeviceCfgSettings.MasterMode.ECaptureFile) ? CurrentMode = EcDeviceCfgSettings.MasterMode.ECaptureFile : CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
           _deviceVm.SetToOperational = -1;
           if (this.DeviceWelcomePageMode != EWelcomePageMode.EOff)
             CheckWelcomePageMode(EWelcomePageMode.ESwitchToDiagMode);
@@ -484,7 +484,7 @@ namespace EcViewModel.ItemVM {
         public bool CanBrowseCaptureFile {
           get {
             if (IsDisposing) return false;
-            if (CurrentMode != EcDeviceCfgSettings.MasterMode.Offline) return false;
+            if (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline) return false;
             return true;
           }
         }
@@ -571,9 +571,9 @@ namespace EcViewModel.ItemVM {
         }
 
         public bool VerifyNetworkSelection(){
-          // Only EthControl, Remote and CaptureFile count as connected. In any other mode a
+          // Only ELocal, ERemote and ECaptureFile count as connected. In any other mode a
           // warning is shown and false is returned.
-          if (CurrentMode != EcDeviceCfgSettings.MasterMode.EthControl && CurrentMode != EcDeviceCfgSettings.MasterMode.Remote && CurrentMode != EcDeviceCfgSettings.MasterMode.CaptureFile) {
+          if (CurrentMode != EcDeviceCfgSettings.MasterMode.ELocal && CurrentMode != EcDeviceCfgSettings.MasterMode.ERemote && CurrentMode != EcDeviceCfgSettings.MasterMode.ECaptureFile) {
             ServiceLocator.Resolve<IDialogService>().ShowMessageBox(_mainDialogVm, LangMan[327].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
             return false;
           }

@@ -291,7 +291,7 @@ namespace EcViewModel.ItemVM
                 {
                     return false;
                 }
-                return _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.PdoAssignment);
+                return _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoePdoAssign);
             }
         }
 
@@ -346,7 +346,7 @@ namespace EcViewModel.ItemVM
                 {
                     return false;
                 }
-                if (!_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.PdoAssignment))
+                if (!_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoePdoAssign))
                 {
                     return false;
                 }
@@ -418,9 +418,9 @@ namespace EcViewModel.ItemVM
                 {
                     return true;
                 }
-                return (_slave != null) && _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.PdoAssignmentScan) &&
+                return (_slave != null) && _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoePdoUpload) &&
                        !_slave.IsImportedSafetySlave && !_slave.LinkedCopyLinkSlave &&
-                       !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.HotConnect);
+                       !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EHotConnect);
             }
         }
 
@@ -576,8 +576,8 @@ namespace EcViewModel.ItemVM
             {
                 return;
             }
-            InputPdosEnabled = _slave.PdosData.SyncManagers.Any(sm => sm.Type == EcSlaveCfgPdo.ESyncManagerType.PdoInput);
-            OutputPdosEnabled = _slave.PdosData.SyncManagers.Any(sm => sm.Type == EcSlaveCfgPdo.ESyncManagerType.PdoOutput);
+            InputPdosEnabled = _slave.PdosData.SyncManagers.Any(sm => sm.Type == EcSlaveCfgPdo.ESyncManagerType.EInputs);
+            OutputPdosEnabled = _slave.PdosData.SyncManagers.Any(sm => sm.Type == EcSlaveCfgPdo.ESyncManagerType.EOutputs);
             // The selection is saved before the helpers run, so it can be restored if both helpers
             // leave both lists without a selected item.
             object selectedInputPdo = SelectedInputItem;
@@ -646,8 +646,8 @@ namespace EcViewModel.ItemVM
                 // Short notation splits the 16-bit index: bit 15 picks P or S, bits 12 to 14 the
                 // sync manager, bits 0 to 11 the number. Example: 0x9005 gives P-1-0005, 0x1A02
                 // gives S-1-2562.
-                if (_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ShortNotationPdoIndex) &&
-                    !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.NoShortNotationPdoIndex))
+                if (_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EShortNotationPdoIndex) &&
+                    !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ENoShortNotationPdoIndex))
                 {
                     uint prefix = pdo.Index & 0x8000;
                     uint sm = (pdo.Index >> 12) & 0x7;
@@ -664,7 +664,7 @@ namespace EcViewModel.ItemVM
                         HexIndex = $"0x{pdoEntry.Index:X4}:{(uint) (pdoEntry.Subindex ?? 0):00}",
                         BitLen = pdoEntry.BitLen.ToString()
                     };
-                    if (_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ShortNotationPdoIndex) && !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.NoShortNotationPdoIndex))
+                    if (_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EShortNotationPdoIndex) && !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ENoShortNotationPdoIndex))
                     {
                         uint prefix = pdoEntry.Index & 0x8000;
                         uint sm = (pdoEntry.Index >> 12) & 0x7;

@@ -362,7 +362,7 @@ namespace EcViewModel.ItemVM
         {
             get
             {
-                return _slave != null && _slave.Device != null && _slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.Value);
+                return _slave != null && _slave.Device != null && _slave.Device.Emi.MasterGrp["EditCompleteVariableName"].GetAsBoolean(EcEmiProperty.EObject.EValue);
             }
         }
     }

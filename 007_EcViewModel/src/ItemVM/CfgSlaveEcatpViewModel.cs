@@ -198,15 +198,15 @@ namespace EcViewModel.ItemVM
                 // the three; the strings must match the entries in LoadTypes.
                 if (_slave.SettingsData.Settings.EtherCatpSupported)
                 {
-                    if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.SwitchingRegulator)
+                    if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.ESwRegulator)
                     {
                         return "Sw Regulator [W]";
                     }
-                    else if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.LDO)
+                    else if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.ELdo)
                     {
                         return "LDO [A]";
                     }
-                    else if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.Resistor)
+                    else if (_slave.SettingsData.Settings.CurrentTypeUs == EcSlaveCfgSettings.CurrentTypes.EResistor)
                     {
                         return "Resistor [Ω]";
                     }
@@ -219,15 +219,15 @@ namespace EcViewModel.ItemVM
                 // and notifications still raised.
                 if (value == "Sw Regulator [W]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.SwitchingRegulator;
+                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.ESwRegulator;
                 }
                 else if (value == "LDO [A]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.LDO;
+                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.ELdo;
                 }
                 else if (value == "Resistor [Ω]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.Resistor;
+                    _slave.SettingsData.Settings.CurrentTypeUs = EcSlaveCfgSettings.CurrentTypes.EResistor;
                 }
                 _slave.SettingsData.Write(_slave.SettingsData.Settings, false);
                 OnPropertyChanged("SelectedLoadTypeUs");
@@ -245,15 +245,15 @@ namespace EcViewModel.ItemVM
             {
                 if (_slave.SettingsData.Settings.EtherCatpSupported)
                 {
-                    if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.SwitchingRegulator)
+                    if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.ESwRegulator)
                     {
                         return "Sw Regulator [W]";
                     }
-                    else if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.LDO)
+                    else if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.ELdo)
                     {
                         return "LDO [A]";
                     }
-                    else if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.Resistor)
+                    else if (_slave.SettingsData.Settings.CurrentTypeUp == EcSlaveCfgSettings.CurrentTypes.EResistor)
                     {
                         return "Resistor [Ω]";
                     }
@@ -265,15 +265,15 @@ namespace EcViewModel.ItemVM
             {
                 if (value == "Sw Regulator [W]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.SwitchingRegulator;
+                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.ESwRegulator;
                 }
                 else if (value == "LDO [A]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.LDO;
+                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.ELdo;
                 }
                 else if (value == "Resistor [Ω]")
                 {
-                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.Resistor;
+                    _slave.SettingsData.Settings.CurrentTypeUp = EcSlaveCfgSettings.CurrentTypes.EResistor;
                 }
                 _slave.SettingsData.Write(_slave.SettingsData.Settings, false);
                 OnPropertyChanged("SelectedLoadTypeUp");

@@ -287,7 +287,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public BitmapImage PortStatusA
         {
-            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.A); }
+            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.EPortA); }
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public BitmapImage PortStatusB
         {
-            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.B); }
+            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.EPortB); }
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public BitmapImage PortStatusC
         {
-            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.C); }
+            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.EPortC); }
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public BitmapImage PortStatusD
         {
-            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.D); }
+            get { return GetPortStatus(EcCore.EcSlave.SlavePort.PortName.EPortD); }
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortNameA
         {
-            get { return "A " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.A); }
+            get { return "A " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.EPortA); }
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortNameB
         {
-            get { return "B " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.B); }
+            get { return "B " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.EPortB); }
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortNameC
         {
-            get { return "C " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.C); }
+            get { return "C " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.EPortC); }
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortNameD
         {
-            get { return "D " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.D); }
+            get { return "D " + GetPortLabel(EcCore.EcSlave.SlavePort.PortName.EPortD); }
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortConnectionA
         {
-            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.A); }
+            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.EPortA); }
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortConnectionB
         {
-            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.B); }
+            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.EPortB); }
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortConnectionC
         {
-            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.C); }
+            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.EPortC); }
         }
 
         /// <summary>
@@ -375,7 +375,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public string PortConnectionD
         {
-            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.D); }
+            get { return GetPortConnection(EcCore.EcSlave.SlavePort.PortName.EPortD); }
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public bool PortPresenceA
         {
-            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.A) != EcSlave.SlavePort.PortType.NoPort; }
+            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.EPortA) != EcSlave.SlavePort.PortType.EUnused; }
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public bool PortPresenceB
         {
-            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.B) != EcSlave.SlavePort.PortType.NoPort; }
+            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.EPortB) != EcSlave.SlavePort.PortType.EUnused; }
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public bool PortPresenceC
         {
-            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.C) != EcSlave.SlavePort.PortType.NoPort; }
+            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.EPortC) != EcSlave.SlavePort.PortType.EUnused; }
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public bool PortPresenceD
         {
-            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.D) != EcSlave.SlavePort.PortType.NoPort; }
+            get { return GetPortPhysics(EcCore.EcSlave.SlavePort.PortName.EPortD) != EcSlave.SlavePort.PortType.EUnused; }
         }
         #endregion Properties
 
@@ -542,20 +542,20 @@ namespace EcViewModel.ItemVM
                     else
                     {
                         // port open configuration (no disabled port!)
-                        if (name == EcSlave.SlavePort.PortName.A
+                        if (name == EcSlave.SlavePort.PortName.EPortA
                             && Slave.Device.GroupsData.IsHeadOfDetachedHcGroup(Slave))
                         {
                             return LangMan[(int)LangCgfDevDialog.PortDetached].Text;
                         }
-                        else if (name == EcSlave.SlavePort.PortName.A
+                        else if (name == EcSlave.SlavePort.PortName.EPortA
                             && Slave.IsDisabled)
                         {
                             return LangMan[(int)LangCgfDevDialog.PortDisabled].Text;
                         }
                         // no connection yet - only have physical connection
-                        else if (prt.Type == EcSlave.SlavePort.PortType.MII
-                            || prt.Type == EcSlave.SlavePort.PortType.EBUS
-                            || prt.Type == EcSlave.SlavePort.PortType.FastEBUS)
+                        else if (prt.Type == EcSlave.SlavePort.PortType.EEthernet
+                            || prt.Type == EcSlave.SlavePort.PortType.EEbus
+                            || prt.Type == EcSlave.SlavePort.PortType.EHotConnect)
                         {
                             return LangMan[(int)LangCgfDevDialog.PortOpenConfiguration].Text;
                         }
@@ -577,19 +577,19 @@ namespace EcViewModel.ItemVM
             // "Unknown" is returned for any port name other than A to D or the EoE port.
             string sPortName = "Unknown";
             // set port name
-            if (EcSlave.SlavePort.PortName.A == port.Name)
+            if (EcSlave.SlavePort.PortName.EPortA == port.Name)
             {
                 sPortName = langMan[(int)LangCgfDevDialog.PortNameA].Text;
             }
-            else if (EcSlave.SlavePort.PortName.B == port.Name)
+            else if (EcSlave.SlavePort.PortName.EPortB == port.Name)
             {
                 sPortName = langMan[(int)LangCgfDevDialog.PortNameB].Text;
             }
-            else if (EcSlave.SlavePort.PortName.C == port.Name)
+            else if (EcSlave.SlavePort.PortName.EPortC == port.Name)
             {
                 sPortName = langMan[(int)LangCgfDevDialog.PortNameC].Text;
             }
-            else if (EcSlave.SlavePort.PortName.D == port.Name)
+            else if (EcSlave.SlavePort.PortName.EPortD == port.Name)
             {
                 sPortName = langMan[(int)LangCgfDevDialog.PortNameD].Text;
             }
@@ -614,19 +614,19 @@ namespace EcViewModel.ItemVM
             // including NoPort.
             string sPortPhys = "Unknown";
             // set port name for physics
-            if (EcSlave.SlavePort.PortType.EBUS == port.Type)
+            if (EcSlave.SlavePort.PortType.EEbus == port.Type)
             {
                 sPortPhys = langMan[(int)LangCgfDevDialog.PortEbus].Text;
             }
-            else if (EcSlave.SlavePort.PortType.MII == port.Type)
+            else if (EcSlave.SlavePort.PortType.EEthernet == port.Type)
             {
                 sPortPhys = langMan[(int)LangCgfDevDialog.PortMii].Text;
             }
-            else if (EcSlave.SlavePort.PortType.FO == port.Type)
+            else if (EcSlave.SlavePort.PortType.EEthernet == port.Type)
             {
                 sPortPhys = langMan[(int)LangCgfDevDialog.PortFo].Text;
             }
-            else if (EcSlave.SlavePort.PortType.FastEBUS == port.Type)
+            else if (EcSlave.SlavePort.PortType.EHotConnect == port.Type)
             {
                 sPortPhys = langMan[(int)LangCgfDevDialog.PortFastEbus].Text;
             }
@@ -657,9 +657,9 @@ namespace EcViewModel.ItemVM
             // slave.EniSlave, so that must be set.
             switch (name)
             {
-                case EcSlave.SlavePort.PortName.A:
+                case EcSlave.SlavePort.PortName.EPortA:
                     {
-                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.A);
+                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.EPortA);
                         if(port != null)
                         {
                             res = EcEniEngine.EcEniSlave.SlavePort.GetPortEsiLabel(slave.EniSlave, port);
@@ -677,9 +677,9 @@ namespace EcViewModel.ItemVM
                         }
                         break;
                     }
-                case EcSlave.SlavePort.PortName.B:
+                case EcSlave.SlavePort.PortName.EPortB:
                     {
-                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.B);
+                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.EPortB);
                         if(port != null)
                         {
                             res = EcEniEngine.EcEniSlave.SlavePort.GetPortEsiLabel(slave.EniSlave, port);
@@ -694,9 +694,9 @@ namespace EcViewModel.ItemVM
                         }
                         break;
                     }
-                case EcSlave.SlavePort.PortName.C:
+                case EcSlave.SlavePort.PortName.EPortC:
                     {
-                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.C);
+                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.EPortC);
                         if(port != null)
                         {
                             res = EcEniEngine.EcEniSlave.SlavePort.GetPortEsiLabel(slave.EniSlave, port);
@@ -711,9 +711,9 @@ namespace EcViewModel.ItemVM
                         }
                         break;
                     }
-                case EcSlave.SlavePort.PortName.D:
+                case EcSlave.SlavePort.PortName.EPortD:
                     {
-                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.D);
+                        var port = slave.EniSlave.Ports.FirstOrDefault(p => p.Name == EcEniEngine.EcEniSlave.SlavePort.PortName.EPortD);
                         if(port != null)
                         {
                             res = EcEniEngine.EcEniSlave.SlavePort.GetPortEsiLabel(slave.EniSlave, port);
@@ -750,7 +750,7 @@ namespace EcViewModel.ItemVM
             // PortPresence properties.
             var port = Slave.Ports.FirstOrDefault(p => p.Name == name);
             if (port == null)
-                return EcSlave.SlavePort.PortType.NoPort;
+                return EcSlave.SlavePort.PortType.EUnused;
             else
                 return port.Type;
         }
@@ -763,7 +763,7 @@ namespace EcViewModel.ItemVM
         BitmapImage GetPortStatus(EcSlave.SlavePort.PortName name)
         {
             // Port A always shows the operational icon, whether it is connected or not.
-            if (name == EcSlave.SlavePort.PortName.A)
+            if (name == EcSlave.SlavePort.PortName.EPortA)
             {
                 return ViewModelSettings.DiagDeviceOpIcon;
             }
@@ -781,9 +781,9 @@ namespace EcViewModel.ItemVM
                             return ViewModelSettings.DiagDeviceOpIcon;
                         }
                         // no connection yet - only have physical connection
-                        else if (prt.Type == EcSlave.SlavePort.PortType.MII
-                        || prt.Type == EcSlave.SlavePort.PortType.EBUS
-                        || prt.Type == EcSlave.SlavePort.PortType.FastEBUS)
+                        else if (prt.Type == EcSlave.SlavePort.PortType.EEthernet
+                        || prt.Type == EcSlave.SlavePort.PortType.EEbus
+                        || prt.Type == EcSlave.SlavePort.PortType.EHotConnect)
                         {
                             return ViewModelSettings.DiagDevicePreOpIcon;
                         }

@@ -448,8 +448,8 @@ namespace EcViewModel.ItemVM
         {
             switch (code)
             {
-                case NotificationCode.Cmd_ReadSlaveFileAsPDI:
-                case NotificationCode.Cmd_WriteSlaveFileAsPDI:
+                case NotificationCode.EOnXmlSlaveChanged:
+                case NotificationCode.EOnUpdateTree:
                     if (_mainVm != null && _mainVm.IsActiveView(this))
                         Update();
                     else

@@ -235,17 +235,17 @@ namespace EcViewModel.ItemVM
                 {
                     if (_filter == CoeOdFilter.ETxRx)
                     {
-                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.Tx) && !entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.Rx))
+                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ETxPdoMapping) && !entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ERxPdoMapping))
                             return true;
                     }
                     else if (_filter == CoeOdFilter.ERx)
                     {
-                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.Rx))
+                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ERxPdoMapping))
                             return true;
                     }
                     else if (_filter == CoeOdFilter.ETx)
                     {
-                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.Tx))
+                        if (!entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ETxPdoMapping))
                             return true;
                     }
                     else if (_filter == CoeOdFilter.EReadOnly)
@@ -253,15 +253,15 @@ namespace EcViewModel.ItemVM
                         // EReadOnly keeps only entries carrying one of these three flags and
                         // rejects everything else. EWriteOnly below works the same way with its
                         // own three flags.
-                        if (entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.TxPDO) || entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.TxPDO_RW) ||
-                            entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.TPDO_RX_RW))
+                        if (entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ETxPdoMapping) || entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ETxPdoMapping) ||
+                            entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ETxPdoMapping))
                             return false;
                         return true;
                     }
                     else if (_filter == CoeOdFilter.EWriteOnly)
                     {
-                        if (entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.RxPDO) || entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.RxPDO_RW) ||
-                            entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.RPDO_TX_RW))
+                        if (entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ERxPdoMapping) || entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ERxPdoMapping) ||
+                            entry.Flags.Contains(EcEniSlaveCoe.ECoeOdFlags.ERxPdoMapping))
                             return false;
                         return true;
                     }
@@ -413,7 +413,7 @@ namespace EcViewModel.ItemVM
 
         public bool IsExportOdVisible
         {
-            get { return Online && SdoInfo && _coeOdHelper.IsSlaveOd && _slave != null && _slave.IsSupported(EcSlave.EFeature.CoE); }
+            get { return Online && SdoInfo && _coeOdHelper.IsSlaveOd && _slave != null && _slave.IsSupported(EcSlave.EFeature.ECoeOnlineOd); }
         }
 
         public EcEtherCatState State { get; set; }
@@ -499,11 +499,11 @@ namespace EcViewModel.ItemVM
                     if (_slave == null)
                     {
                         // State is only meaningful online. Offline it keeps its previous value.
-                        State = _deviceVm != null ? _deviceVm.Device.GetMasterState() : EcEtherCatState.Unknown;
+                        State = _deviceVm != null ? _deviceVm.Device.GetMasterState() : EcEtherCatState.EUnknown;
                     }
                     else
                     {
-                        State = _deviceVm != null ? _slave.GetSlaveStateByAddressFromCache() : EcEtherCatState.Unknown;
+                        State = _deviceVm != null ? _slave.GetSlaveStateByAddressFromCache() : EcEtherCatState.EUnknown;
                     }
                 }
 
@@ -544,10 +544,10 @@ namespace EcViewModel.ItemVM
         {
             switch (code)
             {
-                case NotificationCode.NotifyOperationModeSwitch:
+                case NotificationCode.EOnSwitchToDiagMode:
                     break;
-                case NotificationCode.NotifyDeviceRescanDone:
-                    State = EcEtherCatState.Unknown;
+                case NotificationCode.EBusScanFinished:
+                    State = EcEtherCatState.EUnknown;
                     // data is the rescan success flag. The master state is only read back after a
                     // successful rescan.
                     if (_deviceVm != null && (bool)data)
@@ -555,34 +555,34 @@ namespace EcViewModel.ItemVM
                         State = _deviceVm.Device.GetMasterState();
                     }
                     break;
-                case NotificationCode.NotifyDeviceRescanStarted:
-                    State = EcEtherCatState.Unknown;
+                case NotificationCode.EBusTopologyChanged:
+                    State = EcEtherCatState.EUnknown;
                     break;
-                case NotificationCode.NotifyDeviceMasterStateChanged:
+                case NotificationCode.EMasterStateChanged:
                     if (_device != null)
                     {
                         var tmpState = (EcEtherCatState)data;
                         State = tmpState;
                     }
                     break;
-                case NotificationCode.NotifyDeviceSlaveStateChanged:
+                case NotificationCode.ESlaveStateChanged:
                     if (_slave != null)
                     {
                         State = _slave.GetSlaveStateByAddressFromCache();
                         // At Init or below the dictionary cannot be read, so the current list is
                         // marked stale and reloaded on the next activation.
-                        if (Items != null && State <= EcEtherCatState.Init)
+                        if (Items != null && State <= EcEtherCatState.EInit)
                         {
                             _isRefreshPending = true;
                         }
                     }
                     break;
-                case NotificationCode.NotifyDeviceSlaveStateReadingStateChanged:
+                case NotificationCode.ECyclicSlower:
                     // Background re-read only if this view is visible, online, above Init, no
                     // progress dialog is running, and the job monitor reports the job stopped
                     // (with 30 as its argument). This keeps periodic notifications from stacking
                     // reads.
-                    if (Online && _mainVm.IsActiveView(this) && _deviceVm != null && State > EcEtherCatState.Init &&
+                    if (Online && _mainVm.IsActiveView(this) && _deviceVm != null && State > EcEtherCatState.EInit &&
                         !EcProgress.IsRunning() && _deviceVm.Device.JobMon.IsStopped(_job, 30))
                     {
                         _deviceVm.Device.JobMon.Start(_job);
@@ -591,12 +591,12 @@ namespace EcViewModel.ItemVM
                         _deviceVm.Device.ScheduleAction(false, ReadItemsInBackground, new object[] { true });
                     }
                     break;
-                case NotificationCode.NotifyDeviceRefreshing:
+                case NotificationCode.ECyclic:
                     break;
-                case NotificationCode.NotifySlaveParameterChanged:
+                case NotificationCode.EOnSettingsTabChanged:
                     break;
-                case NotificationCode.NotifyCoeOdSettingsChanged:
-                case NotificationCode.NotifyCfgParamsChanged:
+                case NotificationCode.EOnCoeOdTabChanged:
+                case NotificationCode.EOnInitCmdTabChanged:
                     // Configuration changes only rebuild the offline view of a slave while this
                     // view is active. Otherwise the rebuild is deferred to the next activation.
                     if (_mainVm != null && _mainVm.IsActiveView(this))
@@ -1000,7 +1000,7 @@ namespace EcViewModel.ItemVM
             var newItems = new ObservableCollection<CoeOdViewModelItem>();
             foreach (var item in items)
             {
-                if (item.Flags2.Any(flag => flag == EcEniSlaveCoe.ECoeOdFlags.MASTER))
+                if (item.Flags2.Any(flag => flag == EcEniSlaveCoe.ECoeOdFlags.ESetting))
                 {
                     newItems.Add(item);
                 }
@@ -1013,7 +1013,7 @@ namespace EcViewModel.ItemVM
                         {
                             foreach (var flag in subItem.Flags2)
                             {
-                                if (flag == EcEniSlaveCoe.ECoeOdFlags.MASTER)
+                                if (flag == EcEniSlaveCoe.ECoeOdFlags.ESetting)
                                 {
                                     newSubItems.Add(subItem);
                                 }
@@ -1169,7 +1169,7 @@ namespace EcViewModel.ItemVM
             {
                 Index = coeEntry.Parent.Index,
                 SubIndex = coeEntry.SubIndex,
-                Transition = { EcSlaveCfgInitCmd.ETransition.IP }
+                Transition = { EcSlaveCfgInitCmd.ETransition.EIp }
             };
             cmd.Comment = "Download to " + coeEntry.Name;
             _slave.CoeData.AddInitCmd(cmd);

@@ -149,23 +149,23 @@ namespace EcViewModel.ItemVM
                 if (Online)
                 {
                     List<EcEniSlaveCoe.ECoeOdFlags> flagsData = Flags2;
-                    if (State == EcEtherCatState.StateOp)
+                    if (State == EcEtherCatState.EOp)
                     {
-                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.EOpRw))
+                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.EOpAccessWrite))
                         {
                             return true;
                         }
                     }
-                    else if (State == EcEtherCatState.StatePreOp)
+                    else if (State == EcEtherCatState.EPreop)
                     {
-                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.EPreOpRw))
+                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.EPreOpAccessWrite))
                         {
                             return true;
                         }
                     }
-                    else if (State == EcEtherCatState.StateSafeOp)
+                    else if (State == EcEtherCatState.ESafeop)
                     {
-                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.ESafeOpRw))
+                        if (flagsData.Contains(EcEniSlaveCoe.ECoeOdFlags.ESafeOpAccessWrite))
                         {
                             return true;
                         }
@@ -173,7 +173,7 @@ namespace EcViewModel.ItemVM
                 }
                 else
                 {
-                    if (Flags2.Contains(EcEniSlaveCoe.ECoeOdFlags.EPreOpRw))
+                    if (Flags2.Contains(EcEniSlaveCoe.ECoeOdFlags.EPreOpAccessWrite))
                     {
                         return true;
                     }

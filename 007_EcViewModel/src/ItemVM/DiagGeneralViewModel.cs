@@ -257,19 +257,19 @@ namespace EcViewModel.ItemVM
 
         #region 命令属性
 
-        private bool CanChangeStateToInit => CanChangeState(EcEtherCatState.StateInit);
+        private bool CanChangeStateToInit => CanChangeState(EcEtherCatState.EInit);
 
-        private bool CanChangeStateToPreOp => CanChangeState(EcEtherCatState.StatePreOp);
+        private bool CanChangeStateToPreOp => CanChangeState(EcEtherCatState.EPreop);
 
-        private bool CanChangeStateToSafeOp => CanChangeState(EcEtherCatState.StateSafeOp);
+        private bool CanChangeStateToSafeOp => CanChangeState(EcEtherCatState.ESafeop);
 
-        private bool CanChangeStateToOp => CanChangeState(EcEtherCatState.StateOp);
+        private bool CanChangeStateToOp => CanChangeState(EcEtherCatState.EOp);
 
         /// <summary>
         /// Bootstrap is offered only to slaves that support bootstrap mailbox or FoE bootstrap, as
         /// determined in the constructor.
         /// </summary>
-        private bool CanChangeStateToBootStrap => (_enableBootstrap && CanChangeState(EcEtherCatState.StateBootstrap));
+        private bool CanChangeStateToBootStrap => (_enableBootstrap && CanChangeState(EcEtherCatState.EBootstrap));
 
         private bool CanClearBusDiagnosisCounters => true;
 
@@ -297,8 +297,8 @@ namespace EcViewModel.ItemVM
 
             if (_slave != null)
             {
-                _enableBootstrap = _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.SupBootstrapMbx) ||
-                                   _slave.IsSupported(EcSlave.EFeature.EFoEBootstrap);
+                _enableBootstrap = _slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EBootstrap) ||
+                                   _slave.IsSupported(EcSlave.EFeature.EBootstrapOnline);
                 _currentState = _slave.GetSlaveStateByAddressFromCache();
                 _requestedState = _currentState;
                 _errorState = 0;
@@ -383,11 +383,11 @@ namespace EcViewModel.ItemVM
             // The data for these codes is a bool that tells whether the device is still usable.
             // States are reset to Unknown first and read back from the master only when it is
             // true.
-            if (code == NotificationCode.MbRdStateChanged
-                || code == NotificationCode.MbDevDisconnect)
+            if (code == NotificationCode.EBusScanFinished
+                || code == NotificationCode.EConnected)
             {
-                _currentState = EcEtherCatState.StateUnknown;
-                _requestedState = EcEtherCatState.StateUnknown;
+                _currentState = EcEtherCatState.EUnknown;
+                _requestedState = EcEtherCatState.EUnknown;
                 _errorState = 0;
                 if ((bool)data)
                 {
@@ -397,10 +397,10 @@ namespace EcViewModel.ItemVM
                 OnPropertyChanged("CurrentState");
                 OnPropertyChanged("RequestedState");
             }
-            else if (code == NotificationCode.MbDevInvalidEni)
+            else if (code == NotificationCode.EDisconnected)
             {
-                _currentState = EcEtherCatState.StateUnknown;
-                _requestedState = EcEtherCatState.StateUnknown;
+                _currentState = EcEtherCatState.EUnknown;
+                _requestedState = EcEtherCatState.EUnknown;
                 _errorState = 0;
                 OnPropertyChanged("CurrentState");
                 OnPropertyChanged("RequestedState");
@@ -411,7 +411,7 @@ namespace EcViewModel.ItemVM
             // reacts to master state or statistics.
             if (IsMasterMode())
             {
-                if (code == NotificationCode.MbMasterStateChanged)
+                if (code == NotificationCode.EMasterStateChanged)
                 {
                     EcEtherCatState state = (EcEtherCatState)data;
                     _currentState = state;
@@ -419,12 +419,12 @@ namespace EcViewModel.ItemVM
                     _requestedState = state;
                     OnPropertyChanged("RequestedState");
                 }
-                else if (code == NotificationCode.MbMasterStatisticsChanged)
+                else if (code == NotificationCode.ECyclicSlowest)
                 {
                     // Master info is read only while this page is visible and the device is
                     // opened, which avoids reading the device for hidden pages.
                     bool active = _mainDialogVm.IsActiveView(this);
-                    if (active && _deviceVm.Device.State == EcMasterUnitState.StateOpened)
+                    if (active && _deviceVm.Device.State == EcMasterUnitState.EConnectedAndBusScanned)
                     {
                         if (!_deviceVm.Device.Device.ReadMasterInfo(out var masterInfo))
                         {
@@ -437,10 +437,10 @@ namespace EcViewModel.ItemVM
                     }
                 }
             }
-            else if (code == NotificationCode.MbRdStateChanged
-                     || code == NotificationCode.MbAlStatusChanged)
+            else if (code == NotificationCode.EBusScanFinished
+                     || code == NotificationCode.ECyclicSlower)
             {
-                if (_deviceVm.Device.State == EcMasterUnitState.StateOpened)
+                if (_deviceVm.Device.State == EcMasterUnitState.EConnectedAndBusScanned)
                 {
                     // _slave is non-null on this branch, because IsMasterMode was false.
                     if (_slave.GetSlaveErrorInfo(out var slaveErr))
@@ -458,7 +458,7 @@ namespace EcViewModel.ItemVM
 
                 UpdateStateMachineOfSlave();
             }
-            else if (code == NotificationCode.MbSlaveStateChanged)
+            else if (code == NotificationCode.ESlaveStateChanged)
             {
                 UpdateStateMachineOfSlave();
             }
@@ -471,7 +471,7 @@ namespace EcViewModel.ItemVM
         /// </summary>
         private void UpdateStateMachineOfSlave()
         {
-            if (_deviceVm.Device.State == EcMasterUnitState.StateOpened)
+            if (_deviceVm.Device.State == EcMasterUnitState.EConnectedAndBusScanned)
             {
                 if (_slave.IsSlaveUnmanaged())
                 {
@@ -499,12 +499,12 @@ namespace EcViewModel.ItemVM
                     bool ok = _slave.GetSlaveStateByAddressFromCache(out alState, out reqState);
                     if (ok)
                     {
-                        if (alState != EcEtherCatState.StateUnknown && alState != _currentState)
+                        if (alState != EcEtherCatState.EUnknown && alState != _currentState)
                         {
                             _currentState = alState;
                             OnPropertyChanged("CurrentState");
                         }
-                        if (reqState != EcEtherCatState.StateUnknown && reqState != _requestedState)
+                        if (reqState != EcEtherCatState.EUnknown && reqState != _requestedState)
                         {
                             _requestedState = reqState;
                             OnPropertyChanged("RequestedState");
@@ -524,8 +524,8 @@ namespace EcViewModel.ItemVM
             ECableQuality[] cableQuality = new ECableQuality[4];
             // Counters mean nothing before the slave is running, so Unknown and Init show all
             // ports as Good.
-            if (_currentState == EcEtherCatState.StateUnknown
-                || _currentState == EcEtherCatState.StateInit)
+            if (_currentState == EcEtherCatState.EUnknown
+                || _currentState == EcEtherCatState.EInit)
             {
                 CableQuality = cableQuality;
                 return;
@@ -636,27 +636,27 @@ namespace EcViewModel.ItemVM
 
         private void ChangeStateToInit()
         {
-            ChangeState(EcEtherCatState.StateInit);
+            ChangeState(EcEtherCatState.EInit);
         }
 
         private void ChangeStateToPreOp()
         {
-            ChangeState(EcEtherCatState.StatePreOp);
+            ChangeState(EcEtherCatState.EPreop);
         }
 
         private void ChangeStateToSafeOp()
         {
-            ChangeState(EcEtherCatState.StateSafeOp);
+            ChangeState(EcEtherCatState.ESafeop);
         }
 
         private void ChangeStateToOp()
         {
-            ChangeState(EcEtherCatState.StateOp);
+            ChangeState(EcEtherCatState.EOp);
         }
 
         private void ChangeStateToBootStrap()
         {
-            ChangeState(EcEtherCatState.StateBootstrap);
+            ChangeState(EcEtherCatState.EBootstrap);
         }
 
         private void ClearBusDiagnosisCounters()
@@ -680,8 +680,8 @@ namespace EcViewModel.ItemVM
         /// </summary>
         private bool CanChangeState(EcEtherCatState state)
         {
-            if (_deviceVm.Device.State != EcMasterUnitState.StateClosed
-                && _deviceVm.Device.State != EcMasterUnitState.StateInit)
+            if (_deviceVm.Device.State != EcMasterUnitState.EDisconnected
+                && _deviceVm.Device.State != EcMasterUnitState.EConnected)
             {
                 if (IsMasterMode())
                 {
@@ -697,12 +697,12 @@ namespace EcViewModel.ItemVM
                 if (_currentState != state)
                 {
                     //我们可以总是切换到/从引导状态（在同一轮中切换到预操作+引导）
-                    if (_currentState == EcEtherCatState.StateBootstrap)
+                    if (_currentState == EcEtherCatState.EBootstrap)
                     {
                         return true;
                     }
 
-                    if (state == EcEtherCatState.StateBootstrap)
+                    if (state == EcEtherCatState.EBootstrap)
                     {
                         return true;
                     }
@@ -738,9 +738,9 @@ namespace EcViewModel.ItemVM
             {
                 // A slave change needs the master in a known state, so the master is first moved
                 // to Init. The result of that call is ignored.
-                if (_deviceVm.Device.GetMasterState() == EcEtherCatState.StateUnknown)
+                if (_deviceVm.Device.GetMasterState() == EcEtherCatState.EUnknown)
                 {
-                    _deviceVm.SetMasterStateWithProgress(EcEtherCatState.StateInit);
+                    _deviceVm.SetMasterStateWithProgress(EcEtherCatState.EInit);
                 }
 
                 if (_slave.SetSlaveStateByAddress(newState))

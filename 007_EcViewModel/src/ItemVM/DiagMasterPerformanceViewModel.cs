@@ -155,7 +155,7 @@ namespace EcViewModel.ItemVM
                 {
                     // Performance data is read only in the Operational state; if the read fails,
                     // an empty MasterInfo resets all values.
-                    if ((_deviceVm.Device.State != EcMasterUnitState.Invalid) && (_deviceVm.Device.State == EcMasterUnitState.Operational))
+                    if ((_deviceVm.Device.State != EcMasterUnitState.EDisconnected) && (_deviceVm.Device.State == EcMasterUnitState.EConnectedAndBusScanned))
                     {
                         MasterInfo masterInfo;
 

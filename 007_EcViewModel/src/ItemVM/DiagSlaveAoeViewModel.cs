@@ -307,7 +307,7 @@ namespace EcViewModel.ItemVM
 
         public override void OnGenericDeviceNotification(NotificationCode code, object data, string msg)
         {
-            if (code == NotificationCode.OnChangedDeviceMode)
+            if (code == NotificationCode.EOnSwitchToDiagMode)
             {
                 this._mainVm.IsActiveView(this);
             }

@@ -161,7 +161,7 @@ namespace EcViewModel.ItemVM
             if (code == NotificationCode.EBusScanFinished && _mainDialogVm.IsActiveView(this))
             {
                 // Outside Run state the values are not refreshed, so the last ones stay displayed.
-                if (_deviceVm.Device.State != EcMasterUnitState.MasterState_Run)
+                if (_deviceVm.Device.State != EcMasterUnitState.EConnectedAndBusScanned)
                 {
                     return;
                 }

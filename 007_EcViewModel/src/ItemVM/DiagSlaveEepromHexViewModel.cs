@@ -236,7 +236,7 @@ namespace EcViewModel.ItemVM
         {
             // While the memory is assigned to the PDI, access is refused unless the slave is in
             // INIT; true means the caller must abort.
-            if (_slave.SettingsData.Settings.AssignToPdi && (_slave.GetSlaveStateByAddressFromCache() != EcEtherCatState.EcEtherCatState_INIT))
+            if (_slave.SettingsData.Settings.AssignToPdi && (_slave.GetSlaveStateByAddressFromCache() != EcEtherCatState.EInit))
             {
                 DialogService.ServiceLocator.Resolve<DialogService.IDialogService>().ShowMessageBox(_deviceVm.MainDialogVm,
                     LangMan[3839].Text,
@@ -474,8 +474,8 @@ namespace EcViewModel.ItemVM
 
                 // Port C of the real slave decides which virtual parent is built, so the dialog
                 // offers devices matching that bus type.
-                var port = _slave.Ports.FirstOrDefault(p => p.Name == EcSlave.SlavePort.PortName.C);
-                if (port != null && port.Type == EcSlave.SlavePort.PortType.Ebus)
+                var port = _slave.Ports.FirstOrDefault(p => p.Name == EcSlave.SlavePort.PortName.EPortC);
+                if (port != null && port.Type == EcSlave.SlavePort.PortType.EEbus)
                 {
                     // Create virtual 1100 -> select Terminal
 
@@ -485,7 +485,7 @@ namespace EcViewModel.ItemVM
                     if (virtualBuscoupler == null
                         || !virtualBuscoupler.EniSlave.IsEsiInfoValid)
                     {
-                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.ECENGINE_CREATE_SLAVE_FAILED,
+                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.EErrNoEsiEntryFoundInCache,
                                                                   "EK1100", 2, 0x044c2c52, 0x00110000);
                         return;
                     }
@@ -497,9 +497,9 @@ namespace EcViewModel.ItemVM
                     dialog.Init();
 
                     dialog.SelectedOutputPort =
-                        dialog.OutputPorts.FirstOrDefault(o => o.Port.Type == EcSlave.SlavePort.PortType.Ebus);
+                        dialog.OutputPorts.FirstOrDefault(o => o.Port.Type == EcSlave.SlavePort.PortType.EEbus);
                 }
-                else if (port != null && port.Type == EcSlave.SlavePort.PortType.LightBus)
+                else if (port != null && port.Type == EcSlave.SlavePort.PortType.EHotConnect)
                 {
                     // Create virtual 1100 including child 1122-0080 -> select lichtbusbox054
 
@@ -507,7 +507,7 @@ namespace EcViewModel.ItemVM
                     if (virtualBuscoupler == null
                         || !virtualBuscoupler.EniSlave.IsEsiInfoValid)
                     {
-                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.ECENGINE_CREATE_SLAVE_FAILED,
+                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.EErrNoEsiEntryFoundInCache,
                                                                   "EK1100", 2, 0x044c2c52, 0x00110000);
                         return;
                     }
@@ -518,14 +518,14 @@ namespace EcViewModel.ItemVM
                     if (terminal == null
                         || !terminal.EniSlave.IsEsiInfoValid)
                     {
-                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.ECENGINE_CREATE_SLAVE_FAILED,
+                        _slave.Device.AppInstance.EniEngine.Notify(EcEniEngineCode.EErrNoEsiEntryFoundInCache,
                                                                   "EK1122-0080", 2, 0x04622c52, 0x00110050);
                         return;
                     }
 
                     // The terminal hangs off port D of the coupler, and the dialog then offers
                     // devices for its LightBus output.
-                    virtualBuscoupler.AppendSlave3(terminal, EcSlave.SlavePort.PortName.D, false);
+                    virtualBuscoupler.AppendSlave3(terminal, EcSlave.SlavePort.PortName.EPortD, false);
 
                     dialog.Slave = terminal;
 
@@ -533,7 +533,7 @@ namespace EcViewModel.ItemVM
 
                     dialog.SelectedOutputPort =
                         dialog.OutputPorts.FirstOrDefault(
-                            o => o.Port.Type == EcSlave.SlavePort.PortType.LightBus);
+                            o => o.Port.Type == EcSlave.SlavePort.PortType.EHotConnect);
                 }
                 else
                 {
@@ -543,7 +543,7 @@ namespace EcViewModel.ItemVM
                     dialog.Init();
 
                     dialog.SelectedOutputPort =
-                        dialog.OutputPorts.FirstOrDefault(o => o.Port.Type == EcSlave.SlavePort.PortType.D);
+                        dialog.OutputPorts.FirstOrDefault(o => o.Port.Name == EcSlave.SlavePort.PortName.EPortD);
                 }
 
                 // preset vendor

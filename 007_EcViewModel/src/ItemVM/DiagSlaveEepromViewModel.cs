@@ -160,7 +160,7 @@ namespace EcViewModel.ItemVM
         private bool CheckAssignToPdi()
         {
             // The memory is readable only when PDI assignment is off or the slave is in INIT.
-            if (_slave.SettingsData.Settings.AssignToPdi && _slave.GetSlaveStateByAddressFromCache() != EcCore.EcEtherCatState.INIT)
+            if (_slave.SettingsData.Settings.AssignToPdi && _slave.GetSlaveStateByAddressFromCache() != EcCore.EcEtherCatState.EInit)
             {
                 return true;
             }
@@ -169,7 +169,7 @@ namespace EcViewModel.ItemVM
 
         public override void OnGenericDeviceNotification(EcCore.NotificationCode code, object data, string msg)
         {
-            if (code != EcCore.NotificationCode.UpdateObjectDictValue)
+            if (code != EcCore.NotificationCode.ESlaveStateChanged)
             {
                 return;
             }
@@ -401,7 +401,7 @@ namespace EcViewModel.ItemVM
             }
 
             // set slave state: INIT
-            if (!_slave.SetSlaveStateByAddress(EcCore.EcEtherCatState.INIT))
+            if (!_slave.SetSlaveStateByAddress(EcCore.EcEtherCatState.EInit))
             {
                 return;
             }

@@ -166,7 +166,7 @@ namespace EcViewModel.ItemVM
             // Polling runs only for the visible view, outside a running progress operation, and
             // when the job monitor reports _job as stopped given the argument 5, so bursts of
             // messages do not queue overlapping reads.
-            if (code == EcCore.NotificationCode.MailboxReceived &&
+            if (code == EcCore.NotificationCode.ECyclic &&
                 _mainVm.IsActiveView(this) &&
                 !EcEniEngine.EcProgress.IsRunning() &&
                 _deviceVm.Device.JobMon.IsStopped(_job, 5))

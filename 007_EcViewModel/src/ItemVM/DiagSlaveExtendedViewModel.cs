@@ -297,7 +297,7 @@ namespace EcViewModel.ItemVM
         {
             // Counters are read only in the Identify state; in any other state the last shown
             // values stay unchanged.
-            if (_deviceVm.Device.State == EcMasterUnitState.Identify)
+            if (_deviceVm.Device.State == EcMasterUnitState.EConnectedAndBusScanned)
             {
                 SlaveErr errorData;
                 if (!_slave.GetSlaveErrorInfo(out errorData))
@@ -386,7 +386,7 @@ namespace EcViewModel.ItemVM
         {
             // Counters are reread on CoE read notifications, and only while this view is active,
             // to avoid device traffic for hidden views.
-            if (code == NotificationCode.CoeRead && _mainDialogVm.IsActiveView(this))
+            if (code == NotificationCode.ECyclicSlowest && _mainDialogVm.IsActiveView(this))
             {
                 Update();
             }

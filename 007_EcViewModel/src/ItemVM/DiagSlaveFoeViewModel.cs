@@ -162,7 +162,7 @@ namespace EcViewModel.ItemVM
                 }
 
                 var stateVm = (DiagGeneralViewModel)_slaveVm.ViewModels["GeneralDiag"];
-                if (stateVm.CurrentStateAsEnum == EcEtherCatState.INIT)
+                if (stateVm.CurrentStateAsEnum == EcEtherCatState.EInit)
                 {
                     return false;
                 }
@@ -180,7 +180,7 @@ namespace EcViewModel.ItemVM
                 }
 
                 var stateVm = (DiagGeneralViewModel)_slaveVm.ViewModels["GeneralDiag"];
-                if (stateVm.CurrentStateAsEnum == EcEtherCatState.INIT)
+                if (stateVm.CurrentStateAsEnum == EcEtherCatState.EInit)
                 {
                     return false;
                 }

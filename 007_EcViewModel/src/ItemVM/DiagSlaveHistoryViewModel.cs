@@ -306,56 +306,56 @@ namespace EcViewModel.ItemVM
       if ((task == null) || (task.Action == EAction.ENone)) return;
 
       // EObsolete marks "no mapping" so unhandled actions fall through without writing.
-      EcSlaveDiagHistory.ETask caTask = EcSlaveDiagHistory.ETask.EObsolete;
+      EcSlaveDiagHistory.ETask caTask = EcSlaveDiagHistory.ETask.ENone;
       bool enable = false;
 
       switch (task.Action)
       {
         case EAction.EEnableInfoMessages:
         case EAction.EDisableInfoMessages:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryEnableInfoMsg;
+          caTask = EcSlaveDiagHistory.ETask.EEnableInfoMessages;
           enable = task.Action == EAction.EEnableInfoMessages;
           break;
 
         case EAction.EEnableWarningMessages:
         case EAction.EDisableWarningMessages:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryEnableWarningMsg;
+          caTask = EcSlaveDiagHistory.ETask.EEnableWarningMessages;
           enable = task.Action == EAction.EEnableWarningMessages;
           break;
 
         case EAction.EEnableErrorMessages:
         case EAction.EDisableErrorMessages:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryEnableErrorMsg;
+          caTask = EcSlaveDiagHistory.ETask.EEnableErrorMessages;
           enable = task.Action == EAction.EEnableErrorMessages;
           break;
 
         case EAction.EEnableEmergencyMessages:
         case EAction.EDisableEmergencyMessages:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryEnableEmergency;
+          caTask = EcSlaveDiagHistory.ETask.EEnableEmergencyMessages;
           enable = task.Action == EAction.EEnableEmergencyMessages;
           break;
 
         case EAction.EEnableAcknowledgeMode:
         case EAction.EDisableAcknowledgeMode:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryEnableAck;
+          caTask = EcSlaveDiagHistory.ETask.EEnableAcknowledgeMode;
           enable = task.Action == EAction.EEnableAcknowledgeMode;
           break;
 
         case EAction.EClearAllMessages:
         case EAction.EClearAcknowledgedMessages:
           // Both clear actions send the same task with enable false.
-          caTask = EcSlaveDiagHistory.ETask.EHistoryClear;
+          caTask = EcSlaveDiagHistory.ETask.EClearAllMessages;
           break;
 
         case EAction.EAcknowledgeAllMessages:
-          caTask = EcSlaveDiagHistory.ETask.EHistoryAck;
+          caTask = EcSlaveDiagHistory.ETask.EAcknowledgeAllMessages;
           break;
       }
 
-      if (caTask == EcSlaveDiagHistory.ETask.EObsolete) return;
+      if (caTask == EcSlaveDiagHistory.ETask.ENone) return;
 
       // If slave is null, this method is used for a device as a whole and not for a specific slave
-      if (EcSlaveDiagHistory.Write(_slave == null ? _deviceVm.Device.Device : _slave.Device, _slave == null ? (ushort)0 : _slave.Address, caTask, enable))
+      if (EcSlaveDiagHistory.Write(_slave == null ? _deviceVm.Device.Device : _slave.Device, _slave == null ? (ushort)0 : (ushort)_slave.Address, caTask, enable))
       {
         // Resetting to the placeholder keeps the same action from being sent twice by accident.
         SelectedTask = Tasks[0];
@@ -456,19 +456,19 @@ namespace EcViewModel.ItemVM
       {
         var item = new DiagSlaveHistoryViewModelItem();
 
-        if (entry.Type == EcSlaveDiagHistory.EType.EInfoMessage)
+        if (entry.Type == EcSlaveDiagHistory.EType.EInfo)
           item.Icon = EcIconManager.Instance["info.png"];
 
-        else if (entry.Type == EcSlaveDiagHistory.EType.EWarningMessage)
+        else if (entry.Type == EcSlaveDiagHistory.EType.EWarning)
           item.Icon = EcIconManager.Instance["warn.png"];
 
         else
           item.Icon = EcIconManager.Instance["error.png"];
 
-        if (entry.Type == EcSlaveDiagHistory.EType.EInfoMessage)
+        if (entry.Type == EcSlaveDiagHistory.EType.EInfo)
           item.Type = "INF";
 
-        else if (entry.Type == EcSlaveDiagHistory.EType.EWarningMessage)
+        else if (entry.Type == EcSlaveDiagHistory.EType.EWarning)
           item.Type = "WRN";
 
         else

@@ -114,7 +114,7 @@ namespace EcViewModel.ItemVM
             {
                 // IsDisposing is checked first, so Slave is not read once disposal has begun.
                 // OnDispose sets Slave to null.
-                return !IsDisposing && (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureCoe) || Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureSoe));
+                return !IsDisposing && (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoe) || Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe));
             }
         }
 
@@ -346,7 +346,7 @@ namespace EcViewModel.ItemVM
 
             // Channels is only rebuilt when SoE is supported. Otherwise it keeps its previous
             // value, which is null until first set.
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureSoe))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
             {
                 Channels = new List<char>();
                 foreach (var initCmd in Slave.SoeData.InitCmds)
@@ -395,7 +395,7 @@ namespace EcViewModel.ItemVM
 
             // EoE and AoE items get no edit dialog and no ValueToWrite; CanEdit and CanCopy are
             // false for them.
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureEoE))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EEoe))
             {
                 foreach (var initCmd in Slave.EoeData.InitCmds)
                 {
@@ -414,7 +414,7 @@ namespace EcViewModel.ItemVM
                 }
             }
 
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureAoE))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EAoe))
             {
                 foreach (var initCmd in Slave.AoeData.InitCmds)
                 {
@@ -484,11 +484,11 @@ namespace EcViewModel.ItemVM
         {
             // When both protocols are supported, CoE takes precedence. CanNew guarantees that at
             // least one of them is supported.
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureCoe))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoe))
             {
                 CreateNewCoe(null);
             }
-            else if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EcFeatureSoe))
+            else if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
             {
                 CreateNewSoe(null);
             }

@@ -204,11 +204,11 @@ namespace EcViewModel.ItemVM
                 {
                     if (_slave == null)
                     {
-                        State = _deviceVm != null ? _deviceVm.Device.GetMasterState() : EcEtherCatState.Unknown;
+                        State = _deviceVm != null ? _deviceVm.Device.GetMasterState() : EcEtherCatState.EUnknown;
                     }
                     else
                     {
-                        State = _deviceVm != null ? _slave.GetSlaveStateByAddressFromCache() : EcEtherCatState.Unknown;
+                        State = _deviceVm != null ? _slave.GetSlaveStateByAddressFromCache() : EcEtherCatState.EUnknown;
                     }
                 }
 
@@ -243,7 +243,7 @@ namespace EcViewModel.ItemVM
             switch ( code )
             {
                 case NotificationCode.EMasterStateChanged:
-                    State = EcEtherCatState.Unknown;
+                    State = EcEtherCatState.EUnknown;
                     if (_deviceVm != null)
                     {
                         // data carries a bool; the master state is queried only when it is true,
@@ -256,7 +256,7 @@ namespace EcViewModel.ItemVM
                     break;
 
                 case NotificationCode.EConnected:
-                    State = EcEtherCatState.Unknown;
+                    State = EcEtherCatState.EUnknown;
                     break;
 
                 case NotificationCode.ESlaveStateChanged:
@@ -272,7 +272,7 @@ namespace EcViewModel.ItemVM
                         State = _slave.GetSlaveStateByAddressFromCache();
                         // Dropping to Init or below marks the list stale so the next activation
                         // reloads it.
-                        if ((Items != null) && State <= EcEtherCatState.Init)
+                        if ((Items != null) && State <= EcEtherCatState.EInit)
                         {
                             _isRefreshPending = true;
                         }
@@ -282,7 +282,7 @@ namespace EcViewModel.ItemVM
                 case NotificationCode.ECyclicSlowest:
                     // Background polling runs only for the visible view, online, above Init, and
                     // while no progress operation is running.
-                    if (Online && _mainVm.IsActiveView(this) && (_deviceVm != null) && (State > EcEtherCatState.Init) && (!EcProgress.IsRunning()))
+                    if (Online && _mainVm.IsActiveView(this) && (_deviceVm != null) && (State > EcEtherCatState.EInit) && (!EcProgress.IsRunning()))
                     {
                         // Starts a new read only when the previous job has been stopped; 30 is
                         // passed to IsStopped as given.
@@ -551,7 +551,7 @@ namespace EcViewModel.ItemVM
         public InitCmdsViewModelSoeItem NewInitCommand(EcSlaveCfgSoe.OdEntry soeEntry)
         {
             var soeInitCmd = new EcSlaveCfgSoe.InitCmd() { Idn = soeEntry.Index, Chn = _chn, Comment = soeEntry.Name };
-            soeInitCmd.Transition.Add(EcSlaveCfgInitCmd.ETransition.PS);
+            soeInitCmd.Transition.Add(EcSlaveCfgInitCmd.ETransition.EPs);
 
             _slave.SoeData.AddInitCmd(soeInitCmd);
             ((InitCmdsViewModel)_svm.ViewModels["InitCmds"]).Update();

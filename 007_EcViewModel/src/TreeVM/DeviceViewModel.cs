@@ -312,7 +312,7 @@ namespace EcViewModel.TreeVM
 
       public bool IsCaptureFileMode
       {
-         get { return ((CfgMasterGeneralViewModel)ViewModels["General"]).CurrentMode == EcDeviceCfgSettings.MasterMode.EPcapfile; }
+         get { return ((CfgMasterGeneralViewModel)ViewModels["General"]).CurrentMode == EcDeviceCfgSettings.MasterMode.ECaptureFile; }
       }
 
       public bool IsNotCaptureFileMode
@@ -475,8 +475,8 @@ namespace EcViewModel.TreeVM
          ViewModels["CoeOd"] = new CoeOdViewModel(MainDialogVm, this, CoeOdViewModel.CoeOdFilter.EMaster);
 
          // Diag view 
-         ViewModels["GeneralDiag"] = new DiagGeneralViewModel(MainDialogVm, this);
-         ViewModels["History"] = new DiagSlaveHistoryViewModel(MainDialogVm, this);
+         ViewModels["GeneralDiag"] = new DiagGeneralViewModel(MainDialogVm, this, null);
+         ViewModels["History"] = new DiagSlaveHistoryViewModel(MainDialogVm, this, null);
          ViewModels["Watchlist"] = new VariablesViewModel(this, true);
          ViewModels["Performance"] = new DiagMasterPerformanceViewModel(MainDialogVm, this);
 
@@ -635,7 +635,7 @@ namespace EcViewModel.TreeVM
 
           bool rasIsConfigured = true;
           bool isFallback = false;
-          if (CurrentMode == EcDeviceCfgSettings.MasterMode.EPcap)
+          if (CurrentMode == EcDeviceCfgSettings.MasterMode.ERemote)
           {
               if (Device.Device.GetConfigCheckSum() != 0)
               {
@@ -647,7 +647,7 @@ namespace EcViewModel.TreeVM
                   rasIsConfigured = false;
                   isFallback = true;
               }
-              else if (rasIsConfigured && Device.Device.IsMasterVersionSmaller("02.05.01.00", true) && Device.GetMasterState() > EcEtherCatState.Unknown)
+              else if (rasIsConfigured && Device.Device.IsMasterVersionSmaller("02.05.01.00", true) && Device.GetMasterState() > EcEtherCatState.EUnknown)
               {
                   rasIsConfigured = false;
                   isFallback = true;
@@ -881,12 +881,12 @@ namespace EcViewModel.TreeVM
       }
 
       /// <summary>
-      /// Only EPc and EPcap modes can scan PDOs or modules. The master is first brought to Preop,
-      /// and in EPcap mode through a generated Preop ENI.
+      /// Only ELocal and ERemote modes can scan PDOs or modules. The master is first brought to Preop,
+      /// and in ERemote mode through a generated Preop ENI.
       /// </summary>
       public bool PdoOrMdpScan(EcSlave slave, DeviceViewModel.EScanType scanType, object eepromValue = null)
       {
-         if ((CurrentMode != EcDeviceCfgSettings.MasterMode.EPc) && (CurrentMode != EcDeviceCfgSettings.MasterMode.EPcap))
+         if ((CurrentMode != EcDeviceCfgSettings.MasterMode.ELocal) && (CurrentMode != EcDeviceCfgSettings.MasterMode.ERemote))
          {
             ServiceLocator.Resolve<IDialogService>().ShowMessageBox(MainDialogVm,
                LangMan[327].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -905,11 +905,11 @@ namespace EcViewModel.TreeVM
 
          // Caching stays on only for the duration of the scan and is switched off before any
          // dialog or disconnect.
-         Device.Device.SetCaching(EcDevice.ECaching.Master | EcDevice.ECaching.Device);
+         Device.Device.SetCaching(EcDevice.ECaching.ENoNotifications | EcDevice.ECaching.ENoProcessImageUpdate);
 
          var result = false;
          var cancelled = false;
-         var configureMasterFallback = (CurrentMode != EcDeviceCfgSettings.MasterMode.EPc);
+         var configureMasterFallback = (CurrentMode != EcDeviceCfgSettings.MasterMode.ELocal);
 
          if (scanType == DeviceViewModel.EScanType.EPdoScan)
          {
@@ -932,7 +932,7 @@ namespace EcViewModel.TreeVM
             }
          }
 
-         Device.Device.SetCaching(EcDevice.ECaching.None);
+         Device.Device.SetCaching(EcDevice.ECaching.EOff);
 
          if (!cancelled)
          {
@@ -947,8 +947,8 @@ namespace EcViewModel.TreeVM
          }
 
          // With the current assignment this condition is never true: configureMasterFallback is
-         // false whenever the mode is EPc.
-         if (result == false && cancelled == false && CurrentMode == EcDeviceCfgSettings.MasterMode.EPc && configureMasterFallback)
+         // false whenever the mode is ELocal.
+         if (result == false && cancelled == false && CurrentMode == EcDeviceCfgSettings.MasterMode.ELocal && configureMasterFallback)
          {
             ServiceLocator.Resolve<IDialogService>().ShowMessageBox(MainDialogVm,
                 LangMan[5607].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -983,7 +983,7 @@ namespace EcViewModel.TreeVM
                // GenerateEni leaves the stream at its end. Without the rewind the master would
                // receive no data.
                eniData.Position = 0;
-               if (!Device.Device.ConfigureMaster(eniData, CurrentMode == EcDeviceCfgSettings.MasterMode.EPcap))
+               if (!Device.Device.ConfigureMaster(eniData, CurrentMode == EcDeviceCfgSettings.MasterMode.ERemote))
                {
                   return EConfigureMasterError.EFailed;
                }
@@ -1002,7 +1002,7 @@ namespace EcViewModel.TreeVM
          // The file is opened only for the upload and closed when the upload call returns.
          using (var eniData = File.OpenRead(Device.Device.SettingsData.Settings.LocalEniFile))
          {
-            return Device.Device.ConfigureMaster(eniData);
+            return Device.Device.ConfigureMaster(eniData, false);
          }
       }
 
@@ -1018,12 +1018,12 @@ namespace EcViewModel.TreeVM
       }
 
       /// <summary>
-      /// Configures the master only when it is below PreopPluggedIn. Otherwise it just checks the
+      /// Configures the master only when it is below EPreop. Otherwise it just checks the
       /// Preop state. Returns false if configuring fails, and logs that failure.
       /// </summary>
       bool ConfigureMasterForPreopWithProgress(bool genPreopEni)
       {
-         if (Device.Device.GetMasterStateNoCache() < EcEtherCatState.PreopPluggedIn)
+         if (Device.Device.GetMasterStateNoCache() < EcEtherCatState.EPreop)
          {
             if (ConfigureMasterWithProgress(genPreopEni) == EConfigureMasterError.ESuccess)
             {
@@ -1111,7 +1111,7 @@ namespace EcViewModel.TreeVM
             }
          }
          // The Init state is set before the bus-mismatch check, and Preop is verified last.
-         lastScanDevice.SetMasterState(EcEtherCatState.Init);
+         lastScanDevice.SetMasterState(EcEtherCatState.EInit);
          if (lastScanDevice.IsBusMisMatch)
          {
             return false;
@@ -1563,7 +1563,7 @@ namespace EcViewModel.TreeVM
         if (ViewModelSettings.CaptureFileSettings.AddIpAddressToFileName)
         {
           EcDevice device = Device.Device;
-          if (device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.EPcap)
+          if (device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.ERemote)
           {
             ViewModelSettings.CaptureFileSettings.IpAddress = device.Emi.RemoteSystemGrp["IPAddress"].Value;
           }
@@ -1723,10 +1723,10 @@ namespace EcViewModel.TreeVM
          string[] msgs = e.Msgs;
          NotificationElem[] notifications = EcNotifier.GetAllNotifications(code, data);
 
-         if (code == NotificationCode.RootSlaveChanged)
+         if (code == NotificationCode.EOnUpdateTree)
          {
             UpdateChildren();
-            var changes = notifications.Where(c => c.Code == NotificationCode.RootSlaveFeatureChanged).ToList();
+            var changes = notifications.Where(c => c.Code == NotificationCode.EOnAddSlave).ToList();
             // Scrolls only when exactly one root-slave feature change is reported.
             if (changes.Count == 1)
             {
@@ -1741,7 +1741,7 @@ namespace EcViewModel.TreeVM
          
          if (MainDialogVm.CurrOpMode == OperationMode.EConfig)
          {
-            var changes = notifications.Where(c => c.Code == NotificationCode.SlaveSelected).ToList();
+            var changes = notifications.Where(c => c.Code == NotificationCode.EOnRemoveSlave).ToList();
             if (changes.Count == 1)
             {
                // The SlaveSelected payload is a slave list whose element [1] is the newly selected
@@ -1761,7 +1761,7 @@ namespace EcViewModel.TreeVM
                   MainDialogVm.SelectedTreeNode = this;
                }
             }
-            changes = notifications.Where(c => c.Code == NotificationCode.SlotSelected || c.Code == NotificationCode.CfgSlotChanged).ToList();
+            changes = notifications.Where(c => c.Code == NotificationCode.EOnClearSlot || c.Code == NotificationCode.EOnClearAndMoveSlot).ToList();
             if (changes.Count == 1)
             {
                object[] objs = changes[0].Data as object[];
@@ -1778,7 +1778,7 @@ namespace EcViewModel.TreeVM
                }
             }
 
-            changes = notifications.Where(c => c.Code == NotificationCode.SlotInserted || c.Code == NotificationCode.SlotModuleExchanged).ToList();
+            changes = notifications.Where(c => c.Code == NotificationCode.EOnAssignAndMoveSlot || c.Code == NotificationCode.EOnAssignSlot).ToList();
             if (changes.Count == 1)
             {
                object[] objs = changes[0].Data as object[];
@@ -1814,8 +1814,8 @@ namespace EcViewModel.TreeVM
 
          if (MainDialogVm.CurrOpMode == OperationMode.EDiagnose)
          {
-            if (code == NotificationCode.ErrorStateCountChanged ||
-                code == NotificationCode.WarningStateCountChanged ||
+            if (code == NotificationCode.EMasterError ||
+                code == NotificationCode.EMasterWarn ||
                 code == NotificationCode.EMasterStateChanged)
             {
                // update state icons
@@ -1826,11 +1826,11 @@ namespace EcViewModel.TreeVM
                   UpdateChildrenState();
                }
             }
-            if (code == NotificationCode.MasterUnitCrashed)
+            if (code == NotificationCode.EConnectionLost)
             {
                 // The crash message and the switch back to config mode happen only for a unit not
                 // already marked invalid. The event is not forwarded in either case.
-                if (Device.State != EcMasterUnitState.EMuStateInvalid)
+                if (Device.State != EcMasterUnitState.EDisconnected)
                 {
                     ServiceLocator.Resolve<IDialogService>().ShowMessageBox(MainDialogVm,
                         LangMan[1054].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1838,15 +1838,15 @@ namespace EcViewModel.TreeVM
                 }
                 return;
             }
-            if (code == NotificationCode.NetworkStateChanges)
+            if (code == NotificationCode.EBusTopologyChanged)
             {
                ReloadBusTopology();
             }
-            if (code == NotificationCode.EnableAutomaticModeChanges && CanSaveSnapshotInt)
+            if (code == NotificationCode.EOnSaveSnapshot && CanSaveSnapshotInt)
             {
                SaveSnapshot();
             }
-            if (code == NotificationCode.EOnSaveSnapshot)
+            if (code == NotificationCode.EOnPerformanceMeasured)
             {
                string[][] values = data as string[][];
                if (values == null)
@@ -1873,7 +1873,7 @@ namespace EcViewModel.TreeVM
          {
             if (viewModel.Value != null)
             {
-               viewModel.Value.OnGenericDeviceNotification(code, data, msgs);
+               viewModel.Value.OnGenericDeviceNotification(code, data, msgs == null ? null : string.Join(Environment.NewLine, msgs));
             }
          }
 
@@ -1902,13 +1902,13 @@ namespace EcViewModel.TreeVM
             // Get root slave state
             switch (((DiagGeneralViewModel)ViewModels["GeneralDiag"]).CurrentStateAsEnum)
             {
-               case EcEtherCatState.PreopPluggedIn:
+               case EcEtherCatState.EPreop:
                   icon = DiagDevicePreOpIcon;
                   break;
-               case EcEtherCatState.SafeOp:
+               case EcEtherCatState.ESafeop:
                   icon = DiagDeviceSafeOpIcon;
                   break;
-               case EcEtherCatState.Op:
+               case EcEtherCatState.EOp:
                   icon = DiagDeviceOpIcon;
                   break;
                default:
@@ -1976,7 +1976,7 @@ namespace EcViewModel.TreeVM
             DiagAutoSaveSnapshotMenu = new MenuItemViewModel { FallbackText = "Auto Save Diagnosis Data", LanguageId = 1076, IsCheckable = true, Command = AutoSaveSnapshotCommand };
             contextItems.Add(DiagAutoSaveSnapshotMenu);
             if (Device.Device.CaptureFile != null &&
-               Device.Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.EPcapfile &&
+               Device.Device.SettingsData.Settings.Mode == EcDeviceCfgSettings.MasterMode.ECaptureFile &&
                !string.IsNullOrEmpty(Device.Device.SettingsData.Settings.CaptureFile))
             {
                SelectSnapshotMenuItem = new MenuItemViewModel() { FallbackText = "Select Diagnosis Data", LanguageId = 1077 };
@@ -2011,7 +2011,7 @@ namespace EcViewModel.TreeVM
          _diagPerfMonitoringMenu = new MenuItemViewModel { FallbackText = "Enable Performance Monitoring", LanguageId = 209, MenuIconFromRessources = "diag32x32.png", IsCheckable = true, Command = EnablePerfMonitoringCommand };
          contextItems.Add(_diagPerfMonitoringMenu);
 
-         MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EMasterDiag, _diagContextMenu);
+         MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EDiagDevice, _diagContextMenu);
       }
 
       private void UpdateSnapshotContextMenu()
@@ -2092,7 +2092,7 @@ namespace EcViewModel.TreeVM
          contextItems.Add(new MenuItemViewModel { FallbackText = "Change Master Unit", LanguageId = 243, MenuIconFromRessources = "edit.png", Command = ChangeMasterUnitCommand });
          contextItems.Add(new MenuItemViewModel { FallbackText = "Edit Topology", LanguageId = 251, MenuIconFromRessources = "edit.png", Command = EditTopologyCommand });
 
-         MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EMasterCfg, _cfgContextMenu);
+         MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EConfigDevice, _cfgContextMenu);
       }
 
       /// <summary>
@@ -2130,7 +2130,7 @@ namespace EcViewModel.TreeVM
             {
                // MDP nodes are used only for slaves with slave-config support that are neither
                // imported safety slaves nor have E-Bus output ports.
-               if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.ESlaveCfg) && !slave.IsImportedSafetySlave 
+               if (slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdp) && !slave.IsImportedSafetySlave 
                   && !slave.HasEbusOutputPorts)
                {
                   svm = MdpSlaveViewModel.Create(treeNode, this);
@@ -2294,7 +2294,7 @@ namespace EcViewModel.TreeVM
       }
 
       /// <summary>
-      /// Connects only in EPc, EPcap and EPcapfile modes. A failed attempt that was not cancelled
+      /// Connects only in ELocal, ERemote and ECaptureFile modes. A failed attempt that was not cancelled
       /// shows error 320 and resets the connection.
       /// </summary>
       public bool Connect()
@@ -2302,9 +2302,9 @@ namespace EcViewModel.TreeVM
          if (Device.Device == null) return false;
          if (Device.Device.IsConnected) return true;
 
-         if (CurrentMode != EcDeviceCfgSettings.MasterMode.EPc &&
-             CurrentMode != EcDeviceCfgSettings.MasterMode.EPcap &&
-             CurrentMode != EcDeviceCfgSettings.MasterMode.EPcapfile)
+         if (CurrentMode != EcDeviceCfgSettings.MasterMode.ELocal &&
+             CurrentMode != EcDeviceCfgSettings.MasterMode.ERemote &&
+             CurrentMode != EcDeviceCfgSettings.MasterMode.ECaptureFile)
          {
             return false;
          }
@@ -2348,16 +2348,16 @@ namespace EcViewModel.TreeVM
          {
             if (IsDisposing) return false;
             if (IsMultiSelection) return false;
-            return (CurrentMode != EcDeviceCfgSettings.MasterMode.ERaw);
+            return (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline);
          }
       }
 
       /// <summary>
-      /// ERaw mode has no connection to close. The call still returns true.
+      /// EOffline mode has no connection to close. The call still returns true.
       /// </summary>
       public bool Disconnect()
       {
-         if (CurrentMode != EcDeviceCfgSettings.MasterMode.ERaw)
+         if (CurrentMode != EcDeviceCfgSettings.MasterMode.EOffline)
          {
             ProgressDialogViewModelHelper.Show(MainDialogVm, LangMan[1057].Text, () =>
                                                                         {
@@ -2370,8 +2370,8 @@ namespace EcViewModel.TreeVM
       }
 
       /// <summary>
-      /// Brings the master to a configured state: from a local ENI in EPc, via fallback rules in
-      /// EPcap, otherwise by generating and sending an ENI. It then scans, optionally goes to Op,
+      /// Brings the master to a configured state: from a local ENI in ELocal, via fallback rules in
+      /// ERemote, otherwise by generating and sending an ENI. It then scans, optionally goes to Op,
       /// and shows warnings. Returns false on any failure shown to the user.
       /// </summary>
       public bool Configure()
@@ -2379,7 +2379,7 @@ namespace EcViewModel.TreeVM
          var scanRequired = true;
          var isFallback = false;
          var localEniConfigured = false;
-         if (CurrentMode == EcDeviceCfgSettings.MasterMode.EPc)
+         if (CurrentMode == EcDeviceCfgSettings.MasterMode.ELocal)
          {
             if (ViewModelSettings.UseEcLyserMode || MainDialogVm.EnableLocalEniFile)
             {
@@ -2399,7 +2399,7 @@ namespace EcViewModel.TreeVM
             }
          }
 
-         if (CurrentMode == EcDeviceCfgSettings.MasterMode.EPcap)
+         if (CurrentMode == EcDeviceCfgSettings.MasterMode.ERemote)
          {
             if (Device.Device.GetConfigCheckSum() != 0)
             {
@@ -2411,12 +2411,12 @@ namespace EcViewModel.TreeVM
                scanRequired = false;
                isFallback = true;
             }
-            else if (scanRequired && Device.Device.IsMasterVersionSmaller("02.05.01.00", true) && Device.GetMasterState() > EcEtherCatState.Unknown)
+            else if (scanRequired && Device.Device.IsMasterVersionSmaller("02.05.01.00", true) && Device.GetMasterState() > EcEtherCatState.EUnknown)
             {
                scanRequired = false;
                isFallback = true;
             }
-            // With no slaves configured in EPcap mode, no configuration pass is made.
+            // With no slaves configured in ERemote mode, no configuration pass is made.
             if (Device.Device.Slaves.Count == 0)
             {
                scanRequired = false;
@@ -2440,7 +2440,7 @@ namespace EcViewModel.TreeVM
                // scan busdevice
                if (ConfigureMasterWithProgress(true) == EConfigureMasterError.ESuccess && ScanWithProgress(false, true))
                {
-                  Device.Device.SetMasterState(EcEtherCatState.PreopPluggedIn);
+                  Device.Device.SetMasterState(EcEtherCatState.EPreop);
                   ShowMasterError(5619);// msg.5619: "Config does not fit to connected topology. The current topology has been imported."
                   return true;
                }
@@ -2457,7 +2457,7 @@ namespace EcViewModel.TreeVM
                {
                   if (ConfigureMasterWithProgress(true) == EConfigureMasterError.ESuccess && ScanWithProgress(false))
                   {
-                     Device.Device.SetMasterState(EcEtherCatState.PreopPluggedIn);
+                     Device.Device.SetMasterState(EcEtherCatState.EPreop);
                      ShowMasterError(5609);// Generation of slave configuration failed: {0} (ErrCode: 0x{1:X}) -> Config does not fit to connected topology. The topology has been imported.
                      return true;
                   }
@@ -2484,9 +2484,9 @@ namespace EcViewModel.TreeVM
             return false;
          }
 
-         if (scanRequired && masterState == EcEtherCatState.Unknown && Device.GetMasterState() > EcEtherCatState.Init)
+         if (scanRequired && masterState == EcEtherCatState.EUnknown && Device.GetMasterState() > EcEtherCatState.EInit)
          {
-            if (!Device.Device.SetMasterState(EcEtherCatState.Init))
+            if (!Device.Device.SetMasterState(EcEtherCatState.EInit))
             {
                ShowMasterError(5611);
                return false;
@@ -2515,7 +2515,7 @@ namespace EcViewModel.TreeVM
             }
             if (_setToOperational == 1)
             {
-               SetMasterStateWithProgress(EcEtherCatState.Op);
+               SetMasterStateWithProgress(EcEtherCatState.EOp);
             }
          }
          // show warnings
@@ -2523,8 +2523,8 @@ namespace EcViewModel.TreeVM
          {
              ShowMasterError(4112); // Network-Mismatch occured. Parts of configured network cannot be reached. Check network.         
          }
-         if (Device.Device.State == EcMasterUnitState.EMuStateCrashed ||
-             Device.Device.State == EcMasterUnitState.EMuStateInvalid)
+         if (Device.Device.State == EcMasterUnitState.EDisconnecting ||
+             Device.Device.State == EcMasterUnitState.EDisconnected)
          {
             ServiceLocator.Resolve<IDialogService>().ShowMessageBox(MainDialogVm,
                LangMan[1054].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Information);

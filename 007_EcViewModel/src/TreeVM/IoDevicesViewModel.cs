@@ -95,7 +95,7 @@ namespace EcViewModel.TreeVM
                 var devVm = allDeviceVmsToDelete.ContainsKey(ecDev) ? allDeviceVmsToDelete[ecDev] : DeviceViewModel.Create(ecDev, this);
 
                 allDeviceVmsToDelete.Remove(ecDev);
-                devVm.UpdateChildren(updateAlsoCurrentInactiveChildren: false); //because maybe not anymore the same slaves are connected
+                devVm.UpdateChildren(); //because maybe not anymore the same slaves are connected
                 Children.Add(devVm);
             }
 
@@ -200,7 +200,7 @@ namespace EcViewModel.TreeVM
 
             // ToArray hands the reader a copy, so the backup array cannot be altered through the
             // loaded configuration.
-            return EcConfiguration.LoadConfigurationForRead(_currentConfigInConfigMode.ToArray(), isNetcxFileWithProperTscFile: false);
+            return EcConfiguration.LoadConfigurationForRead(_currentConfigInConfigMode.ToArray());
         }
 
         public void RemoveDevice(EcGuiDevice device)

@@ -159,7 +159,7 @@ namespace EcViewModel.TreeVM
                     return false;
                 }
 
-                return ParentVm != null && ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.BackwardCompatible);
+                return ParentVm != null && ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdpAnyWithAny);
             }
         }
 
@@ -232,12 +232,12 @@ namespace EcViewModel.TreeVM
             var forceUpdate = false;
             // forceUpdate is set only when the slave supports the backward-compatible feature and
             // a slot follows this one.
-            if (ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.BackwardCompatible) && FindNextSlot(SlotVm) != null)
+            if (ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdpAnyWithAny) && FindNextSlot(SlotVm) != null)
             {
                 forceUpdate = true;
             }
 
-            ParentVm.Slave.MdpData.ClearSlot(SlotVm, forceUpdate: forceUpdate);
+            ParentVm.Slave.MdpData.ClearSlot(SlotVm, moveSubsequentAssignments: forceUpdate);
         }
 
         private bool CanCut
@@ -481,10 +481,10 @@ namespace EcViewModel.TreeVM
                 var diagGeneralVm = (DiagGeneralViewModel)ParentVm.ViewModels["GeneralDiag"];
                 switch (diagGeneralVm.CurrentStateAsEnum)
                 {
-                    case EcEtherCatState.EPreOp:
+                    case EcEtherCatState.EPreop:
                         icon = TreeViewItemViewModel.DiagDevicePreOpIcon;
                         break;
-                    case EcEtherCatState.ESafeOp:
+                    case EcEtherCatState.ESafeop:
                         icon = TreeViewItemViewModel.DiagDeviceSafeOpIcon;
                         break;
                     case EcEtherCatState.EOp:
@@ -510,7 +510,7 @@ namespace EcViewModel.TreeVM
             {
                 if (viewModelPair.Value != null)
                 {
-                    viewModelPair.Value.OnGenericDeviceNotification(code, data, msgs);
+                    viewModelPair.Value.OnGenericDeviceNotification(code, data, msgs == null ? null : string.Join(Environment.NewLine, msgs));
                 }
             }
         }
@@ -655,12 +655,12 @@ namespace EcViewModel.TreeVM
                 {
                     ProgressDialogViewModelHelper.Show(mainDialogVm, mainDialogVm.LangMan[1058].Text, () =>
                                                                                                       {
-                                                                                                          config = EcConfiguration.LoadConfigurationForRead(globalData.ConfigFile, isNetcxFileWithProperTscFile: false);
+                                                                                                          config = EcConfiguration.LoadConfigurationForRead(globalData.ConfigFile);
                                                                                                       }, false);
                 }
                 else
                 {
-                    config = EcConfiguration.LoadConfigurationForRead(globalData.ConfigFile, isNetcxFileWithProperTscFile: false);
+                    config = EcConfiguration.LoadConfigurationForRead(globalData.ConfigFile);
                 }
 
                 if (config == null)
@@ -856,7 +856,7 @@ namespace EcViewModel.TreeVM
                               };
             list.Add(_removeMenuItem);
 
-            if (!ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.BackwardCompatible))
+            if (!ParentVm.Slave.IsSupportedByEniSlave(EcEniEngine.EcEniSlave.EFeature.EMdpAnyWithAny))
             {
                 return;
             }

@@ -128,7 +128,7 @@ namespace EcViewModel.TreeVM
             /// </summary>
             public static bool GetGlobalDataFast(out EcSlave.SlavePort.PortType inputPortType, out bool isConfigFileLoaded)
             {
-                inputPortType = EcSlave.SlavePort.PortType.Unknown;
+                inputPortType = EcSlave.SlavePort.PortType.EUnused;
                 isConfigFileLoaded = false;
 
                 if (!(EcClipboardManager.Instance.GetData(DataFormat) is GlobalData data)) return false;
@@ -381,14 +381,14 @@ namespace EcViewModel.TreeVM
             ViewModels["InitCmds"] = new InitCmdsViewModel(DeviceVm, Slave, MainDialogVm);
             ViewModels["Pdos"] = new CfgPdoViewModel(MainDialogVm, DeviceVm, Slave);
             ViewModels["Advanced"] = new CfgGeneralExpertViewModel(MainDialogVm, null, Slave, DeviceVm);
-            ViewModels["Dc"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.DC) ? new CfgDcViewModel(DeviceVm, Slave) : null;
+            ViewModels["Dc"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EDc) ? new CfgDcViewModel(DeviceVm, Slave) : null;
             ViewModels["EcatP"] = new CfgSlaveEcatpViewModel(Slave);
-            ViewModels["Eoe"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Eoe) ? new EoeViewModel(MainDialogVm, Slave) : null;
+            ViewModels["Eoe"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EEoe) ? new EoeViewModel(MainDialogVm, Slave) : null;
             ViewModels["CoeOd"] = new CoeOdViewModel(MainDialogVm, DeviceVm, Slave, this, CoeOdViewModel.CoeOdFilter.ENone);
             ViewModels["SoeOd"] = new SoeOdViewModel(MainDialogVm, DeviceVm, Slave, this);
             // The module tab is left out for imported safety slaves even when MDP is supported.
             ViewModels["Mdp"] =
-                    Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.MDP) &&
+                    Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp) &&
                     !Slave.IsImportedSafetySlave
                 ? new CfgMdpViewModel(MainDialogVm, DeviceVm, Slave)
                 : null;
@@ -417,8 +417,8 @@ namespace EcViewModel.TreeVM
             ViewModels["SoeDiag"] = new DiagSlaveSoeViewModel(DeviceVm, Slave);
             ViewModels["Aoe"] = new DiagSlaveAoeViewModel(MainDialogVm, DeviceVm, Slave);
             ViewModels["Foe"] = new DiagSlaveFoeViewModel(this);
-            ViewModels["History"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.History) ? new DiagSlaveHistoryViewModel(MainDialogVm, DeviceVm, Slave) : null;
-            ViewModels["DcDiag"] = Slave.IsSupported(EcSlave.EFeature.DC) ? new DiagSlaveDcViewModel(MainDialogVm, DeviceVm, Slave) : null;
+            ViewModels["History"] = Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ECoeDiagHistory) ? new DiagSlaveHistoryViewModel(MainDialogVm, DeviceVm, Slave) : null;
+            ViewModels["DcDiag"] = Slave.IsSupported(EcSlave.EFeature.EDcOnline) ? new DiagSlaveDcViewModel(MainDialogVm, DeviceVm, Slave) : null;
 
             base.Init();
             // A null mapping means every child view model is created fresh.
@@ -520,15 +520,15 @@ namespace EcViewModel.TreeVM
             {
                 switch (((DiagGeneralViewModel)ViewModels["GeneralDiag"]).CurrentStateAsEnum)
                 {
-                    case EcEtherCatState.PreOp:
+                    case EcEtherCatState.EPreop:
                         img = DiagDevicePreOpIcon;
                         break;
 
-                    case EcEtherCatState.SafeOp:
+                    case EcEtherCatState.ESafeop:
                         img = DiagDeviceSafeOpIcon;
                         break;
 
-                    case EcEtherCatState.Op:
+                    case EcEtherCatState.EOp:
                         img = DiagDeviceOpIcon;
                         break;
 
@@ -711,7 +711,7 @@ namespace EcViewModel.TreeVM
                 // accepts any target.
                 if (EcClipboard.GetGlobalDataFast(out var inputPortType, out var isConfigFileLoaded))
                 {
-                    if (inputPortType != EcSlave.SlavePort.PortType.Unknown &&
+                    if (inputPortType != EcSlave.SlavePort.PortType.EUnused &&
                         !Slave.Ports.Any(p => p.IsOutput && p.Type == inputPortType))
                         return false;
 
@@ -770,7 +770,7 @@ namespace EcViewModel.TreeVM
                 {
                     EcSlave.SlavePort.PortName portName;
                     EcTreeDevice nextParentSlave = null;
-                    var nextParentPortName = EcSlave.SlavePort.PortName.Unknown;
+                    var nextParentPortName = EcSlave.SlavePort.PortName.EPortUndef;
 
                     // display port selection dialog
                     if (connections.Count > 1 || connections[0].OutputPorts.Count > 1)
@@ -837,7 +837,7 @@ namespace EcViewModel.TreeVM
                 {
                     EcSlave.SlavePort.PortName portName;
                     EcTreeDevice nextParentSlave = null;
-                    var nextParentPortName = EcSlave.SlavePort.PortName.Unknown;
+                    var nextParentPortName = EcSlave.SlavePort.PortName.EPortUndef;
 
                     if (connections.Count > 1 || connections[0].OutputPorts.Count > 1)
                     {
@@ -1090,7 +1090,7 @@ namespace EcViewModel.TreeVM
 
             var result = false;
 
-            var nextParentPortName = EcSlave.SlavePort.PortName.Unknown;
+            var nextParentPortName = EcSlave.SlavePort.PortName.EPortUndef;
             EcSlave.SlavePort.PortName portName;
             EcTreeDevice nextParentSlave = null;
 
@@ -1172,7 +1172,7 @@ namespace EcViewModel.TreeVM
 
             var result = false;
 
-            var nextParentPortName = EcSlave.SlavePort.PortName.Unknown;
+            var nextParentPortName = EcSlave.SlavePort.PortName.EPortUndef;
             EcSlave.SlavePort.PortName portName;
             EcTreeDevice nextParentSlave = null;
 
@@ -1313,7 +1313,7 @@ namespace EcViewModel.TreeVM
 
             // Only asked when a module slave is selected. Cancel aborts, No reloads without the
             // top ESI, Yes loads it.
-            if (slaves.Any(s => s.IsSupportedByEniSlave(EcEniSlave.EFeature.MDP)))
+            if (slaves.Any(s => s.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp)))
             {
                 var result = DialogService.ServiceLocator.Resolve<IDialogService>().ShowMessageBox(MainDialogVm,
                     LangMan[5614].Text, EcDefaultSettings.ProductName,
@@ -1377,7 +1377,7 @@ namespace EcViewModel.TreeVM
                     MessageBoxButton.YesNo, MessageBoxImage.Question);
             }
 
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.MDP))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
             {
                 loadMdpTopEsi = dialogService.ShowMessageBox(MainDialogVm,
                                     string.Format(MainDialogVm.LangMan[1534].Text, Slave.Type), EcDefaultSettings.ProductName,
@@ -1479,7 +1479,7 @@ namespace EcViewModel.TreeVM
         public void NotifyGenericDeviceNotification(NotificationCode code, object data, string[] msgs)
         {
             foreach (var vm in ViewModels)
-                vm.Value?.OnGenericDeviceNotification(code, data, msgs);
+                vm.Value?.OnGenericDeviceNotification(code, data, msgs == null ? null : string.Join(Environment.NewLine, msgs));
 
             var children = DeviceVm?.RootSlaveVm == this ? DeviceVm.Children : Children;
             foreach (var child in children)
@@ -1557,7 +1557,7 @@ namespace EcViewModel.TreeVM
             items.Add(MenuItemViewModel.Separator);
 
             // Module items are only offered to slaves whose ESI supports modules.
-            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.Modules))
+            if (Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp))
             {
                 items.Add(new MenuItemViewModel
                 {
@@ -1654,7 +1654,7 @@ namespace EcViewModel.TreeVM
 
 #region Plugin
             // Plugins add their items last, after the built-in menu.
-            MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.Slave, _cfgContextMenu);
+            MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EConfigSlave, _cfgContextMenu);
             #endregion
         }
 
@@ -1713,7 +1713,7 @@ namespace EcViewModel.TreeVM
                 var slv = childNode.Slave;
                 if (mapping == null || !mapping.ContainsKey(slv))
                 {
-                    svm = slv.IsSupportedByEniSlave(EcEniSlave.EFeature.MDP) && !slv.IsImportedSafetySlave && !slv.HasEbusOutputPorts
+                    svm = slv.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdp) && !slv.IsImportedSafetySlave && !slv.HasEbusOutputPorts
                             ? MdpSlaveViewModel.Create(childNode, this)
                             : Create(childNode, this);
                 }
@@ -1783,8 +1783,8 @@ namespace EcViewModel.TreeVM
                 {
                     // If the master lacks SoE while this slave supports it, the whole selection is
                     // dropped rather than only one entry.
-                    if (!Slave.Device.Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.Supported) &&
-                        Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.SoE))
+                    if (!Slave.Device.Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.EValue) &&
+                        Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
                     {
                         MainDialogVm.Logger.LogMsg(EcResources.Logger.LogMsg.FeatureNotSupportedByMaster, esiSlave.Name, "SoE");
                         esiSlaves.Clear();

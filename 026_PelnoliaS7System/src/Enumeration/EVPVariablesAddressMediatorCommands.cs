@@ -2,6 +2,7 @@ namespace Pelnolia.S7System.Enumeration
 {
     public enum EVPVariablesAddressMediatorCommands
     {
-        CheckAddresses
+        CheckAddresses,
+        CheckAvailability = CheckAddresses
     }
 }

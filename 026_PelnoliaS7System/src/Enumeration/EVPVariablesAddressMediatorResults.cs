@@ -3,6 +3,7 @@ namespace Pelnolia.S7System.Enumeration
     public enum EVPVariablesAddressMediatorResults
     {
         AddressesAreUnique,
-        AddressesOverlap
+        AddressesOverlap,
+        VariablesDoOverlapWithProjectVariables = AddressesOverlap
     }
 }

@@ -57,7 +57,7 @@ namespace Pelnolia.S7System.S7Block
 
         public long FileLength => Stream?.Length ?? CreateBinaryStream().Length;
 
-        public VPSdbCompareInformation SdbCompareInformation { get; } = new VPSdbCompareInformation();
+        public VPSdbCompareInformation SdbCompareInformation { get; set; } = new VPSdbCompareInformation();
 
         public virtual byte[] CreateBinaryStream()
         {

@@ -339,7 +339,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                 {
                     var vpLanguageManager = VPS7SystemConfigurationLanguageManager.Instance;
 
-                    var name = OwnerAdressManager.CpuComponent?.TreeCaption ?? OwnerAdressManager.CpuDevice?.TreeCaption ?? startAdress.ToString();
+                    var name = (OwnerAdressManager.CpuComponent as global::Pelnolia.VPSystem.VPObjects.VPActionObjects.IVPTreeItem)?.TreeCaption ?? OwnerAdressManager.CpuDevice?.TreeCaption ?? startAdress.ToString();
                     var msg = string.Format(vpLanguageManager.GetText(22007187, "Für die Komponente '{0}' konnte kein gültiger Adressbereich generiert werden. Bitte die Konfiguration prüfen und das Problem manuell beheben."), name);
                     var exc = new VPSystemException(this, "::AppendNewComponentAndCalcAdress", msg);
 

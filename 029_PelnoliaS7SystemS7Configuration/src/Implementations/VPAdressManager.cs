@@ -1111,7 +1111,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             }
 
             if (currentImage.ContainsAddress(newStartAddress,
-                                                            newEndAddress, entry, out itemExistsInEntry)
+                                                            newEndAddress, entry, ref itemExistsInEntry)
                 && itemExistsInEntry != null)
             {
                 try
@@ -1159,9 +1159,9 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         entry.EndAdress,
                         itemExistsInEntry.Component.ItemOwner.Name));
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
-                    throw new Exception(string.Format(
+                    throw new System.Exception(string.Format(
                         LanguageManager.GetText(
                             22007184,
                             "{7} - Device: {0}, Slave: {1}, neue Startadresse: {2}, neue Endadresse: {3}, alte Startadresse: {4}, alte Endadresse: {5}, Adresse momentan vergeben an: {6}"),
@@ -1198,7 +1198,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             }
 
             if (adressImage.ContainsAddress(
-                (int)entry.StartAdress, (int)entry.EndAdress, entry, out itemExistsInEntry)
+                (int)entry.StartAdress, (int)entry.EndAdress, entry, ref itemExistsInEntry)
                 && itemExistsInEntry != null)
             {
                 error = string.Format(

@@ -53,9 +53,11 @@ using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPManagement.ConfigurationsManagement;
 using Pelnolia.S7System.Extension;
 using static Pelnolia.VPSystem.VPManagement.VPBindingManager;
+using Constants = Pelnolia.VPSystem.VPTypes.Constants;
+using EVPValueType = Pelnolia.VPSystem.VPManagement.VPDataConvertFunction.EVPValueType;
 
 namespace Pelnolia.S7System.S7Configuration.Implementations {
-	public class VPS7HardwareConfiguration : VPElement, IVPIElemS7HardwareConfiguration, IVPS7CompilerOwner, IVPS7DisassemblerOwner, IVPMultiThreaded, IVPS7HardwareProjectConsistencyEngineContext {
+	public class VPS7HardwareConfiguration : VPElement, IVPIElemS7HardwareConfiguration, IVPS7CompilerOwner, IVPS7DisassemblerOwner, IVPMultiThreaded, IVPS7HardwareProjectConsistencyEngineContext, IVPCommandExecuter {
 		#region Properties
 
 		private VPAdressManager _adressManager;
@@ -190,7 +192,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 				OnNotifyMessage(this, new VPSystemException(this, "::Constructor", "S7 configuration compiler controller is not registered"));
 				return;
 			}
-			IVPConfigurationNode compileRootNode = Instance.ConfigurationManager[Constants.SVPConfigurationConstants.SystemConfigCompilerControllerId];
+			IVPConfiguration compileRootNode = Instance.ConfigurationManager[Constants.SVPConfigurationConstants.SystemConfigCompilerControllerId];
 			IEnumerable<IVPConfigurationNode> conundrumCompilerControllers = compileRootNode.GetCompilerControllersByBaseType("configuration");
 			foreach (IVPConfigurationNode compilerController in conundrumCompilerControllers) {
 				if (!CompileManager.Register(this, compilerController)) {
@@ -333,7 +335,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 			}
 			var result = SystemDataBlocks.Count() == other.SystemDataBlocks.Count();
 			foreach (var block in SystemDataBlocks.OfType<VPS7SystemDataBlock>()) {
-				result &= SystemDataBlocks.BlockComparers.VPComparerFactory.CompareSystemDataBlock(block, other[block.Header.BlockNumber]);
+				result &= global::Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers.VPComparerFactory.CompareSystemDataBlock(block, other[block.Header.BlockNumber]);
 			}
 			return result;
 		}
@@ -357,7 +359,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 							}
 						}
 					}
-				} catch (Exception ex) {
+				} catch (System.Exception ex) {
 					if (OutputController != null) {
 						VPApplicationDispatcherContainer.BackgroundActionAsync(() => OutputController.AddEntry(new VPSystemException(this, "::Save", ex)));
 					}
@@ -599,7 +601,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 						return true;
 					}
 					VPLoggingFunctions.Error(this, "Invalid Address configuration, abort");
-				} catch (Exception ex) {
+				} catch (System.Exception ex) {
 					VPLoggingFunctions.Write(this, VPS7SystemConfigurationLanguageManager.Instance.GetText(22007170) + @" " + Environment.NewLine + @" " + ex.Message + @" " + Environment.NewLine + @" " + ex.StackTrace, VPLogCategory.Error);
 					return false;
 				}
@@ -614,7 +616,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 					foreach (IVPS7SystemDataBlock block in SystemDataBlocks) {
 						block.CreateBinaryStream();
 					}
-				} catch (Exception) {
+				} catch (System.Exception) {
 				}
 			}
 			VPLoggingFunctions.Write(this, VPS7SystemConfigurationLanguageManager.Instance.GetText(22006005), VPLogCategory.Message);
@@ -820,7 +822,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 			}
 			// The whole active project is compiled after validation. The download objects were
 			// already collected, so the file receives the streams captured beforehand.
-			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile();
+			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile(false);
 			if (withDialogResult) {
 				VPDialogProviderFactory.ShowProgress(ProgressAnimationColor.Blue, VPS7SystemConfigurationLanguageManager.Instance.GetText(22006142), 16);
 			}
@@ -845,7 +847,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 			if (String.IsNullOrEmpty(path)) {
 				return;
 			}
-			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile();
+			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile(false);
 			if (withDialogResult) {
 				VPDialogProviderFactory.ShowProgress(ProgressAnimationColor.Blue, VPS7SystemConfigurationLanguageManager.Instance.GetText(22006142), 16);
 			}
@@ -865,7 +867,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 			if (String.IsNullOrEmpty(path)) {
 				return;
 			}
-			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile();
+			Instance.ModelViewManager.ProjectManager.ProjectSolution.ActiveProject.Compile(false);
 			if (withDialogResult) {
 				VPDialogProviderFactory.ShowProgress(ProgressAnimationColor.Blue, VPS7SystemConfigurationLanguageManager.Instance.GetText(22006142), 16);
 			}
@@ -877,7 +879,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 					fs.Write(hwDefinitons, 0, hwDefinitons.Length);
 					fs.Close();
 					success = true;
-				} catch (Exception ex) {
+				} catch (System.Exception ex) {
 					VPLoggingFunctions.Error(this, ex.Message);
 				}
 			}
@@ -928,7 +930,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 					fs.Write(hwDefinitons, 0, hwDefinitons.Length);
 					fs.Close();
 					return true;
-				} catch (Exception ex) {
+				} catch (System.Exception ex) {
 					VPLoggingFunctions.Error(this, ex.Message);
 				}
 			}

@@ -277,7 +277,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         this.DefaultParameter[i] = byte.Parse(value, NumberStyles.HexNumber);
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     VPLoggingFunctions.Error(this, "Fehler beim Einlesen der Default Parameter einer Baugruppe: " + ex.Message);
                 }

@@ -111,7 +111,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 				{
 					// Every key of zero or more is looked up in the translation table, so a set
 					// key always wins over FixString.
-					VPLanguageKey key = VPS7SystemConfigurationLanguageManager.Instance[this.LangKey];
+					VPLanguageTextItem key = VPS7SystemConfigurationLanguageManager.Instance[this.LangKey];
 
 					return key.Text;
 				}

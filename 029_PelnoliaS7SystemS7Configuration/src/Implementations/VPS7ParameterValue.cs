@@ -79,7 +79,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             // "dataType" attribute again, so a missing attribute ends in a null reference instead.
             if (DataType == null)
             {
-                throw new Exception("S7Datentyp " + xdefinition.Attribute("dataType").Value + " nicht bekannt !!!");
+                throw new System.Exception("S7Datentyp " + xdefinition.Attribute("dataType").Value + " nicht bekannt !!!");
             }
             // Order matters: valid values need the default value, and dependencies need the valid
             // values.
@@ -95,7 +95,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             DataType = S7DataTypeBaseDefinition.ParseParameterDataType(gsdParameter.DataType);
             if (DataType == null)
             {
-                throw new Exception(string.Format(
+                throw new System.Exception(string.Format(
                     VPS7SystemConfigurationLanguageManager.Instance.GetText(22007188, "Kein gültiger S7Datentyp: '{0}'"),
                     gsdParameter.DataType));
             }

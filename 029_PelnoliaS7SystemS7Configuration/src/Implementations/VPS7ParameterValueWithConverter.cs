@@ -14,7 +14,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
         private string _converterParameter;
 
         // Default constructor.
-        public VPS7ParameterValueWithConverter() : base(null, null) { }
+        public VPS7ParameterValueWithConverter() : base() { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="VPS7ParameterValueWithConverter"/> class.

@@ -773,9 +773,9 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         break;
                 }
             }
-            catch (Exception exc)
+            catch (System.Exception exc)
             {
-                Pelnolia.VPSystem.VPManagement.Logging.VPLoggingFunctions.Write(this, string.Format(VPS7SystemConfigurationLanguageManager.Instance.GetText(22007172), (Value.Owner as VPS7Parameter)?.Caption, Value.ValueAsString, Environment.NewLine, exc.Message));
+                Pelnolia.VPSystem.VPManagement.Logging.VPLoggingFunctions.Write(this, string.Format(VPS7SystemConfigurationLanguageManager.Instance.GetText(22007172), (Value.Owner as VPS7Parameter)?.Caption, Value.ValueAsString, Environment.NewLine, exc.Message), Pelnolia.VPSystem.VPManagement.VPLogCategory.Error);
             }
         }
         #endregion
@@ -950,7 +950,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             Identifier = gsdParameter.Identifier;
             _caption = gsdParameter.Name;
             Value.ChangeGsdLanguage(gsdParameter);
-            RaisePropertyChanged(p => p.Caption);
+            this.RaisePropertyChanged(p => p.Caption);
             SubParameters?.ForEach(subParam => subParam.ChangeGsdLanguage(gsdParameter));
         }
 

@@ -235,7 +235,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                         }
                     }
                 }
-                catch (Exception exc)
+                catch (System.Exception exc)
                 {
                     // Any exception in the extended part is only logged. The method still returns
                     // true, with the fixed fields and ParseSize already set.

@@ -190,7 +190,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             var b = BitHelper.SetBits(_rackNumber, 0, 5, 0);
             // Bit 5 of the rack byte is always set on write, though ExtractStream reads only bits
             // 0-4 back.
-            b = BitHelper.SetBit(b, 5);
+            b = BitHelper.SetBit(b, 5, true);
             rst[++x] = b;
 
             b = 0;
@@ -245,7 +245,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 case EVPBusComponentType.Analog:
                     if (inoutType == 1)
                     {
-                        _moduleType = BitHelper.SetBit(_moduleType, 7);
+                        _moduleType = BitHelper.SetBit(_moduleType, 7, true);
                         // For a CP the analog output record still takes the input address and
                         // input size.
                         if (cmp is VPComponentCp)
@@ -269,7 +269,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 case EVPBusComponentType.DigitalInputStandard:
                     if (inoutType == 1)
                     {
-                        _moduleType = BitHelper.SetBit(_moduleType, 7);
+                        _moduleType = BitHelper.SetBit(_moduleType, 7, true);
                         _byteLenght = (byte) cmp.ByteSizeOutput;
                     }
                     // Digital components always use the output start address; in the input case
@@ -281,7 +281,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
 
                     if (inoutType == 1)
                     {
-                        _moduleType = BitHelper.SetBit(_moduleType, 7);
+                        _moduleType = BitHelper.SetBit(_moduleType, 7, true);
                         ByteHelper.Instance.Integer0 = cmp.OutputStartAddress;
                         _byteLenght = (byte) cmp.ByteSizeOutput;
                     }
@@ -308,7 +308,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 rackNr = 0;
 
             var b = BitHelper.SetBits((byte) rackNr, 0, 5, 0);
-            b = BitHelper.SetBit(b, 5);
+            b = BitHelper.SetBit(b, 5, true);
 
             rst[++x] = b;
 
@@ -379,7 +379,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 {
                     logAdress = ioElement.OutputStartAdress;
                     bytesize = ioElement.ByteSizeOutput;
-                    modType = BitHelper.SetBit(modType, 7);
+                    modType = BitHelper.SetBit(modType, 7, true);
                 }
                 else
                 {
@@ -396,7 +396,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             rst[++x] = _processAlarmOb;
 
             var b = BitHelper.SetBits((byte) cpuComponent.RackNumber, 0, 5, 0);
-            b = BitHelper.SetBit(b, 5);
+            b = BitHelper.SetBit(b, 5, true);
 
             rst[++x] = b;
 

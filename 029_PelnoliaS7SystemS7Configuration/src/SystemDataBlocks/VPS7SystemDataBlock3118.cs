@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations;
+using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3118;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;

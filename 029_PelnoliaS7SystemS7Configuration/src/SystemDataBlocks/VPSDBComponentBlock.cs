@@ -75,7 +75,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                     var componentInfo = new VPS7BaugruppenInfo(ComponentInfoStream, streamIndex);
                     ComponentInfos.Add(componentInfo);
                     // Each entry reports its own parsed length, so entries must be read in order.
-                    streamIndex += componentInfo.ParseSize;
+                    streamIndex += (int)componentInfo.ParseSize;
                 }
             }
             

@@ -92,7 +92,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             var pos = 0;
             while (pos < ParameterStream.Length - VPS7ParameterGroup.PARAMETEROFFSET)
             {
-                var group = new VPS7ParameterGroup(Owner, null) { ParameterStartIndex = VPS7ParameterGroup.PARAMETEROFFSET };
+                var group = new VPS7ParameterGroup(Owner) { ParameterStartIndex = VPS7ParameterGroup.PARAMETEROFFSET };
                 if (!group.ExtractStream(ParameterStream, pos) || group.ByteLenght == 0)
                 {
                     break;

@@ -1,26 +1,18 @@
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
-    /// Base of the 8-byte floating point data types: range, size and the conversion between text and the
-    /// S7 byte order (big endian).
+    /// Base of the 8-byte floating point data types.
     /// </summary>
-    internal class S7EightByteFloat : S7DataTypeBaseDefinition
+    internal class S7EightByteFloat : S7BigEndianNumber
     {
-        internal S7EightByteFloat(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 8; } }
-
-        public override Type ValueType { get { return typeof(double); } }
-
-        public override bool IsNumerical { get { return true; } }
-
-        public override double MinValue { get { return double.MinValue; } }
+        internal S7EightByteFloat(string tag) : base(tag, 8, typeof(double)) { }
 
         public override bool IsDecimalPoint { get { return true; } }
+
+        public override double MinValue { get { return double.MinValue; } }
 
         public override double MaxValue { get { return double.MaxValue; } }
 
@@ -30,36 +22,12 @@ namespace Pelnolia.S7System.S7Datatype.Base
         public override double RawToDouble(string value)
         {
             double result;
-            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? (double)result : 0;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
-        public override byte[] RawToByteStream(string value)
-        {
-            double result;
-            if (!(double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result)))
-            {
-                result = 0;
-            }
-            return ToBigEndian(BitConverter.GetBytes(result));
-        }
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes(RawToDouble(value)); }
 
-        public override string ByteToValueString(byte[] arr)
-        {
-            if (arr == null || arr.Length < 8)
-            {
-                return null;
-            }
-            return BitConverter.ToDouble(ToBigEndian(arr.Take(8).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
-        }
-
-        private static byte[] ToBigEndian(byte[] bytes)
-        {
-            if (BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
-        }
+        protected override IFormattable FromBytes(byte[] bytes) { return BitConverter.ToDouble(bytes, 0); }
 
         public override S7DataTypeBaseDefinition Clone() { return new S7EightByteFloat(Tag); }
     }

@@ -1,22 +1,14 @@
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
-    /// Base of the 8-byte signed data types: range, size and the conversion between text and the
-    /// S7 byte order (big endian).
+    /// Base of the 8-byte signed data types.
     /// </summary>
-    internal class S7EightByteSigned : S7DataTypeBaseDefinition
+    internal class S7EightByteSigned : S7BigEndianNumber
     {
-        internal S7EightByteSigned(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 8; } }
-
-        public override Type ValueType { get { return typeof(long); } }
-
-        public override bool IsNumerical { get { return true; } }
+        internal S7EightByteSigned(string tag) : base(tag, 8, typeof(long)) { }
 
         public override double MinValue { get { return long.MinValue; } }
 
@@ -25,38 +17,16 @@ namespace Pelnolia.S7System.S7Datatype.Base
         /// <summary>
         /// The value of the text, or 0 when it is no number of the type.
         /// </summary>
-        public override double RawToDouble(string value)
+        public override double RawToDouble(string value) { return Parse(value); }
+
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes(Parse(value)); }
+
+        protected override IFormattable FromBytes(byte[] bytes) { return BitConverter.ToInt64(bytes, 0); }
+
+        private static long Parse(string value)
         {
             long result;
-            return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? (double)result : 0;
-        }
-
-        public override byte[] RawToByteStream(string value)
-        {
-            long result;
-            if (!(long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result)))
-            {
-                result = 0;
-            }
-            return ToBigEndian(BitConverter.GetBytes(result));
-        }
-
-        public override string ByteToValueString(byte[] arr)
-        {
-            if (arr == null || arr.Length < 8)
-            {
-                return null;
-            }
-            return BitConverter.ToInt64(ToBigEndian(arr.Take(8).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
-        }
-
-        private static byte[] ToBigEndian(byte[] bytes)
-        {
-            if (BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
+            return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
         public override S7DataTypeBaseDefinition Clone() { return new S7EightByteSigned(Tag); }

@@ -1,60 +1,30 @@
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
-    /// Base of the 8-byte unsigned data types: range, size and the conversion between text and the
-    /// S7 byte order (big endian).
+    /// Base of the 8-byte unsigned data types.
     /// </summary>
-    internal class S7EightByteUnsigned : S7DataTypeBaseDefinition
+    internal class S7EightByteUnsigned : S7BigEndianNumber
     {
-        internal S7EightByteUnsigned(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 8; } }
-
-        public override Type ValueType { get { return typeof(ulong); } }
-
-        public override bool IsNumerical { get { return true; } }
+        internal S7EightByteUnsigned(string tag) : base(tag, 8, typeof(ulong)) { }
 
         public override double MaxValue { get { return ulong.MaxValue; } }
 
         /// <summary>
         /// The value of the text, or 0 when it is no number of the type.
         /// </summary>
-        public override double RawToDouble(string value)
+        public override double RawToDouble(string value) { return Parse(value); }
+
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes(Parse(value)); }
+
+        protected override IFormattable FromBytes(byte[] bytes) { return BitConverter.ToUInt64(bytes, 0); }
+
+        private static ulong Parse(string value)
         {
             ulong result;
-            return ulong.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? (double)result : 0;
-        }
-
-        public override byte[] RawToByteStream(string value)
-        {
-            ulong result;
-            if (!(ulong.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result)))
-            {
-                result = 0;
-            }
-            return ToBigEndian(BitConverter.GetBytes(result));
-        }
-
-        public override string ByteToValueString(byte[] arr)
-        {
-            if (arr == null || arr.Length < 8)
-            {
-                return null;
-            }
-            return BitConverter.ToUInt64(ToBigEndian(arr.Take(8).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
-        }
-
-        private static byte[] ToBigEndian(byte[] bytes)
-        {
-            if (BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
+            return ulong.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
         public override S7DataTypeBaseDefinition Clone() { return new S7EightByteUnsigned(Tag); }

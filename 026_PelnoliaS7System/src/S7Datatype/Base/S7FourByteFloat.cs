@@ -1,22 +1,13 @@
 using System;
-using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
-    /// Base of the 4-byte float S7 data types: range, size and the conversion between text and the
-    /// S7 byte order (big endian).
+    /// Base of the 4-byte float S7 data types.
     /// </summary>
-    internal class S7FourByteFloat : S7DataTypeBaseDefinition
+    internal class S7FourByteFloat : S7BigEndianNumber
     {
-        internal S7FourByteFloat(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 4; } }
-
-        public override Type ValueType { get { return typeof(float); } }
-
-        public override bool IsNumerical { get { return true; } }
+        internal S7FourByteFloat(string tag) : base(tag, 4, typeof(float)) { }
 
         public override bool IsDecimalPoint { get { return true; } }
 
@@ -24,43 +15,8 @@ namespace Pelnolia.S7System.S7Datatype.Base
 
         public override double MaxValue { get { return float.MaxValue; } }
 
-        /// <summary>
-        /// The value of the text, or 0 when it is no number in the range of the type.
-        /// </summary>
-        public override double RawToDouble(string value)
-        {
-            double result;
-            if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) || result < MinValue || result > MaxValue)
-            {
-                return 0;
-            }
-            return result;
-        }
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes((float)RawToDouble(value)); }
 
-        public override byte[] RawToByteStream(string value)
-        {
-            return ToBigEndian(BitConverter.GetBytes((float)RawToDouble(value)));
-        }
-
-        public override string ByteToValueString(byte[] arr)
-        {
-            if (arr == null || arr.Length < 4)
-            {
-                return null;
-            }
-            return BitConverter.ToSingle(ToBigEndian(arr.Take(4).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// Turns bytes of this machine's order into the S7 order and back.
-        /// </summary>
-        protected static byte[] ToBigEndian(byte[] bytes)
-        {
-            if (BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
-        }
+        protected override IFormattable FromBytes(byte[] bytes) { return BitConverter.ToSingle(bytes, 0); }
     }
 }

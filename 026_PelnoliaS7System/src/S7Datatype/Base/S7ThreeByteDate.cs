@@ -1,21 +1,14 @@
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
     /// A date held in three bytes (big endian), read and written as its number.
     /// </summary>
-    internal class S7ThreeByteDate : S7DataTypeBaseDefinition
+    internal class S7ThreeByteDate : S7BigEndianNumber
     {
-        internal S7ThreeByteDate(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 3; } }
-
-        public override Type ValueType { get { return typeof(uint); } }
-
-        public override bool IsNumerical { get { return true; } }
+        internal S7ThreeByteDate(string tag) : base(tag, 3, typeof(uint)) { }
 
         public override double MaxValue { get { return 0xFFFFFF; } }
 
@@ -30,19 +23,12 @@ namespace Pelnolia.S7System.S7Datatype.Base
             return uint.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) && result <= MaxValue ? result : 0;
         }
 
-        public override byte[] RawToByteStream(string value)
-        {
-            var number = (uint)RawToDouble(value);
-            return new[] { (byte)(number >> 16), (byte)(number >> 8), (byte)number };
-        }
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes((uint)RawToDouble(value)); }
 
-        public override string ByteToValueString(byte[] arr)
+        protected override IFormattable FromBytes(byte[] bytes)
         {
-            if (arr == null || arr.Length < 3)
-            {
-                return null;
-            }
-            return ((arr[0] << 16) | (arr[1] << 8) | arr[2]).ToString(CultureInfo.InvariantCulture);
+            bytes = ToBigEndian(bytes);
+            return (bytes[0] << 16) | (bytes[1] << 8) | bytes[2];
         }
 
         public override S7DataTypeBaseDefinition Clone() { return new S7ThreeByteDate(Tag); }

@@ -1,64 +1,20 @@
 using System;
-using System.Globalization;
-using System.Linq;
 
 namespace Pelnolia.S7System.S7Datatype.Base
 {
     /// <summary>
-    /// Base of the 2-byte signed S7 data types: range, size and the conversion between text and the
-    /// S7 byte order (big endian).
+    /// Base of the 2-byte signed S7 data types.
     /// </summary>
-    internal class S7TwoByteSigned : S7DataTypeBaseDefinition
+    internal class S7TwoByteSigned : S7BigEndianNumber
     {
-        internal S7TwoByteSigned(string tag) : base(tag) { }
-
-        public override int SizeInByte { get { return 2; } }
-
-        public override Type ValueType { get { return typeof(short); } }
-
-        public override bool IsNumerical { get { return true; } }
+        internal S7TwoByteSigned(string tag) : base(tag, 2, typeof(short)) { }
 
         public override double MinValue { get { return short.MinValue; } }
 
         public override double MaxValue { get { return short.MaxValue; } }
 
-        /// <summary>
-        /// The value of the text, or 0 when it is no number in the range of the type.
-        /// </summary>
-        public override double RawToDouble(string value)
-        {
-            double result;
-            if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) || result < MinValue || result > MaxValue)
-            {
-                return 0;
-            }
-            return result;
-        }
+        protected override byte[] ToBytes(string value) { return BitConverter.GetBytes((short)RawToDouble(value)); }
 
-        public override byte[] RawToByteStream(string value)
-        {
-            return ToBigEndian(BitConverter.GetBytes((short)RawToDouble(value)));
-        }
-
-        public override string ByteToValueString(byte[] arr)
-        {
-            if (arr == null || arr.Length < 2)
-            {
-                return null;
-            }
-            return BitConverter.ToInt16(ToBigEndian(arr.Take(2).ToArray()), 0).ToString(CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// Turns bytes of this machine's order into the S7 order and back.
-        /// </summary>
-        protected static byte[] ToBigEndian(byte[] bytes)
-        {
-            if (BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
-        }
+        protected override IFormattable FromBytes(byte[] bytes) { return BitConverter.ToInt16(bytes, 0); }
     }
 }

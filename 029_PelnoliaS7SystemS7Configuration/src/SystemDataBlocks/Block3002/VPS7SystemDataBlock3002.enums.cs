@@ -15,6 +15,9 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block3002
         KbusId,
         MpiDpBusId,
         ProfibusBusId,
-        UnknownBusId
+        UnknownBusId,
+        ProfiNet,
+        EthernetIndustrial,
+        CP
     }
 }

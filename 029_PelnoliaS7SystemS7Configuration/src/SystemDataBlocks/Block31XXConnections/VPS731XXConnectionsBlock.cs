@@ -108,7 +108,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block31XXConnection
             if (0x03000600 !=
                 ByteHelper.Instance.MakeUInt32Rev(stream[pos], stream[++pos], stream[++pos], stream[++pos]))
             {
-                throw new Exception("Unexpected block identifier!");
+                throw new System.Exception("Unexpected block identifier!");
             }
 
             // Reads the count and skips the zero byte, leaving pos on the first sub-block.

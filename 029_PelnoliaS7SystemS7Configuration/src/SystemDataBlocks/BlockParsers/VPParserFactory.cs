@@ -391,7 +391,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockParsers
 					var pos = 0;
 					while (pos <= sdb.ParameterBlock.ParameterStream.Length)
 					{
-						var group = new VPS7ParameterGroup(sdb0007, null);
+						var group = new VPS7ParameterGroup(sdb0007);
 
 						group.ByteLenght = 22;
 						group.GroupIdentifier = 1;

@@ -19,5 +19,9 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         /// Diagnostic address.
         /// </summary>
         Diagnostic = 2,
+
+        // Names the S7 address manager uses.
+        InputAccess = Input,
+        OutputAccess = Output,
     }
 }

@@ -111,5 +111,17 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         AIType = VBusAnalogInputComponent,
         AOType = VBusAnalogOutputComponent,
         CPType = VBusCpComponent,
+
+        // Kinds the S7 address manager and the SDB module records tell apart: onboard parts of a
+        // CPU, the FIL module, and the digital input variants.
+        OnboardCS = 30,
+        OnboardPeripheral = 31,
+        OnboardAnalog = 32,
+        FIL = 33,
+        Digital = 34,
+        DigitalInputStandard = 35,
+        DigitalInputFast = 36,
+        DigitalInputSafe = 37,
+        Analog = 38,
     }
 }

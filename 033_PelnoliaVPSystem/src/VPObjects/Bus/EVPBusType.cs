@@ -34,5 +34,10 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         /// EtherCAT.
         /// </summary>
         Ethercat = 5,
+
+        // Names the S7 configuration uses for the CPU's backplane bus, on which the CPU is master
+        // and the modules are slaves.
+        CPU = Vbus,
+        MasterSlave = Vbus,
     }
 }

@@ -362,7 +362,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
     /// <summary>
     /// Provides necessary methods for Pelnolia Campus parameter elements.
     /// </summary>
-    public interface IElemParameter
+    public interface IElemParameter : IVPElement
     {
         /// <summary>
         /// The parameter configuration is settable, so it can be swapped for another instance.
@@ -391,7 +391,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
     /// <summary>
     /// Provides necessary methods for Pelnolia Campus variables elements.
     /// </summary>
-    public interface IElemVariables
+    public interface IElemVariables : IVPElement
     {
         IElemVariablesConfiguration VariablesConfiguration { get; set; }
     }

@@ -14,6 +14,10 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
 		/// </summary>
 		Hardware = 1,
 		/// <summary>
+		/// System data (hardware configuration), the name the S7 configuration uses
+		/// </summary>
+		System = Hardware,
+		/// <summary>
 		/// Programming ctx area
 		/// </summary>
 		Programming = 2,
