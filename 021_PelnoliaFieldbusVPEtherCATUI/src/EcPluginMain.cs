@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using EcResources.Language;
 using EcViewModel;
-using EcViewModel.TreeTabVM.DeviceVM;
 using EcViewModel.TreeTabVM.RootVM;
-using EcViewModel.TreeTabVM.SlaveVM;
 using EcViewPlugin;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 

@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using Infragistics.Controls.Grids;
 using EcResources.Language;
 using EcViewModel;
+using EcViewModel.TreeTabVM.RootVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 

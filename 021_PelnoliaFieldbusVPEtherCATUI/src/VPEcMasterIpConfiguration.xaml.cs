@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using EcResources.Language;
 using EcViewModel;
+using EcViewModel.TreeTabVM.RootVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 

@@ -7,7 +7,6 @@ using EcCore;
 using Pelnolia.Fieldbus.VPEtherCAT.Data;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves;
-using Pelnolia.VPSystem.VPObjects.Base;
 using Pelnolia.VPSystem.VPObjects.Bus;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager

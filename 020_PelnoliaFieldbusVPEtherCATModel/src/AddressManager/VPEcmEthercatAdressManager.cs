@@ -648,6 +648,29 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         }
 
         /// <summary>
+        /// Takes the component's image sizes from the slave's process data, as the S7 address
+        /// manager does.
+        /// </summary>
+        public override void UpdateComponentsImageSize(EcSlave slave, VPSystem.VPObjects.Bus.VPBusComponent component)
+        {
+            var tempSlave = new VPEcSlaveVm();
+            CalcInputImageSize(slave, tempSlave);
+            CalcOutputImageSize(slave, tempSlave);
+            component.ByteSizeInput = tempSlave.InputImageSize;
+            component.BitSizeInput = component.ByteSizeInput * 8;
+            component.ByteSizeOutput = tempSlave.OutputImageSize;
+            component.BitSizeOutput = component.ByteSizeOutput * 8;
+        }
+
+        /// <summary>
+        /// A standalone master has no S7 bus components whose addresses it configures.
+        /// </summary>
+        public override bool UpdateBusComponentAddressConfiguration(VPSystem.VPObjects.Bus.IVPBusComponent busComponent)
+        {
+            return false;
+        }
+
+        /// <summary>
         /// Checks the first input S7 address found.
         /// </summary>
         /// <param name="referenceSlave">The referenceSlave<see cref="ISlave" />.</param>

@@ -11,7 +11,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
     using Pelnolia.Fieldbus.VPEtherCAT.Languages;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves;
-    using Pelnolia.Fieldbus.VPEtherCAT.Properties;
     using Pelnolia.Fieldbus.VPEtherCAT.Slaves;
     using Pelnolia.S7System.S7Configuration.Implementations;
     using Pelnolia.S7System.S7Variable;

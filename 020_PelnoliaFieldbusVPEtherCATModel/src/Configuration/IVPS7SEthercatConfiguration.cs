@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using EcCore;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
-using Pelnolia.Fieldbus.VPEtherCAT.Model.Deployment;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves;
-using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlNode;
-using Pelnolia.VPSystem.VPManagement.Validation;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
@@ -15,7 +12,6 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
-using Pelnolia.VPSystem.VPTypes.GenericResources;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 {

@@ -26,7 +26,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
     using System.IO;
     using EcViewModel.TreeVM;
     using EcViewModel;
-    using Pelnolia.VPSystem.VPTypes.RibbonBase;
     using Pelnolia.VPSystem.VPObjects.VPComponents;
 
     /// <summary>

@@ -13,7 +13,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
     using Pelnolia.VPSystem.VPManagement;
     using Pelnolia.VPSystem.VPManagement.Attributes;
     using Pelnolia.VPSystem.VPManagement.Logging;
-    using Pelnolia.VPSystem.VPManagement.VPVisualizerStore;
     using Pelnolia.VPSystem.VPObjects;
     using Pelnolia.VPSystem.VPObjects.Bus;
     using Pelnolia.VPSystem.VPObjects.VPComponents;
@@ -21,10 +20,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
     using Pelnolia.VPSystem.VPObjects.VPConnections;
     using Pelnolia.VPSystem.VPTypes;
     using Pelnolia.VPSystem.VPTypes.BaseTypes;
-    using Pelnolia.VPSystem.VPTypes.RibbonBase;
-    using VPCommunicationController;
-    using VPCommunicationController.VPCommunicationService;
-    using VPEcCore;
     using EcCore;
     using EcResources.Language;
     using Pelnolia.VPSystem.VPObjects.VPModuls;
@@ -32,7 +27,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
     using EcEniEngine;
     using Pelnolia.Fieldbus.Base.Subnet;
     using EcViewModel.TreeVM;
-    using CommunicationInterface;
 
     /// <summary>
     /// Shared base for bus master configurations. It holds the slave list, the address manager, the

@@ -13,13 +13,11 @@ using Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Drives;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement;
-using Pelnolia.Fieldbus.VPEtherCAT.Model.SddbManagement;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters;
-using Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogProvider.Interfaces;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPManagement.Language;
 using Pelnolia.VPSystem.VPManagement.Logging;
@@ -36,7 +34,7 @@ using Pelnolia.S7System.S7Variable;
 using Pelnolia.S7System.S7VariableTable;
 using Pelnolia.Fieldbus.Base.Subnet;
 using Pelnolia.Fieldbus.Base.Subnet.Ethernet;
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
+using static Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
@@ -3063,6 +3061,35 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// An element's variables are laid out again through its owning component.
+        /// </summary>
+        public bool UpdateElementsVariables(IVPElementIo element)
+        {
+            return element?.ItemOwner is IVPBusComponent component && UpdateComponentsVariables(component);
+        }
+
+        /// <summary>
+        /// The configuration goes to and comes from the device only as system data blocks (see
+        /// SdbManager), never on its own.
+        /// </summary>
+        public bool Download() => false;
+
+        public bool Upload() => false;
+
+        public bool Export() => false;
+
+        public bool Import() => false;
+
+        /// <summary>
+        /// Two EtherCAT configurations are equal when they generated the same ENI file.
+        /// </summary>
+        public bool Compare(IElementConfiguration config)
+        {
+            return ReferenceEquals(config, this) || (config is IVPEthercatConfiguration other && ActualEniFile != null
+                && other.ActualEniFile != null && ActualEniFile.SequenceEqual(other.ActualEniFile));
         }
     }
 }

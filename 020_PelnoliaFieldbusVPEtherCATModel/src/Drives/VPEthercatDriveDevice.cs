@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.Buildprocess;
-using Pelnolia.VPSystem.VPObjects.Check;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPObjects.VPEvent;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools;
 using Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools.WithRegistryEntry.Ixbeza;
-using Pelnolia.VPSystem.VPObjects.VPParameters;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
-using Pelnolia.VPSystem.VPObjects.VPTasks;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
 {

@@ -13,9 +13,6 @@ using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPObjects.VPElements.Contracts;
-using Pelnolia.VPSystem.VPObjects.VPElements.Definitions;
-using Pelnolia.VPSystem.VPObjects.VPElements.LogicalAxisData;
 using Pelnolia.VPSystem.VPObjects.VPElements.MotionControl;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters;
-using Pelnolia.VPSystem.VPObjects.VPUI;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using EcEniEngine;
 using EcCore;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using EcCore;
 using EcEniEngine;
-using Pelnolia.Controls.MessageBox;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPTypes.Extension;
 

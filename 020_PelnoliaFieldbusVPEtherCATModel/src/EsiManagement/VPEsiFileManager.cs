@@ -12,8 +12,6 @@ using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPTypes.Enums;
-using Pelnolia.VPSystem.VPObjects.VPModuleTypes;
 using Pelnolia.Fieldbus.VPEtherCAT.Languages;
 using System.IO.Compression;
 

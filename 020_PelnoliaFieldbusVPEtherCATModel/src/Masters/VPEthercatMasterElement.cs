@@ -25,7 +25,6 @@ using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Communication;
 using Pelnolia.VPSystem.VPTypes.Observer;
-using Pelnolia.S7System.Enumerations;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Masters
 {
@@ -784,6 +783,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Masters
                 return (IVPDevice)ItemOwner.ItemOwner;
             }
         }
+
+        public IVPDevice OwnerDevice => InterfaceOwnerDevice;
         #endregion
 
         #region IVPEthernetIpController Members

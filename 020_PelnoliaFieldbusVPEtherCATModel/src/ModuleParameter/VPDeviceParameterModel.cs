@@ -7,8 +7,6 @@ using EcEniEngine;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter.DataImport;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.VPSystem.VPObjects.VPEntities;
-using Pelnolia.VPSystem.VPObjects.VPIdentifiers;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.S7System.S7Datatype.Base;

@@ -1,6 +1,5 @@
 using EcCore;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.VPSystem.VPObjects.Base;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 {

@@ -1,5 +1,4 @@
 using Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement;
-using Pelnolia.VPSystem.VPObjects.Base;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;

@@ -1,6 +1,5 @@
 using EcCore;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement;
-using Pelnolia.VPSystem.VPObjects.Base;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;

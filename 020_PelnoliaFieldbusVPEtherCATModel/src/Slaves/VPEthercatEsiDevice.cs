@@ -10,7 +10,6 @@ using Pelnolia.Fieldbus.VPEtherCAT.Languages;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
-using Pelnolia.Fieldbus.VPEtherCAT.UIService;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
@@ -21,18 +20,12 @@ using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
-using Pelnolia.VPSystem.VPObjects.VPElements.VPPublic;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.VPSystem.VPTypes.S5.Variables;
-using Pelnolia.VPSystem.VPTypes.S7.Variables;
-using Pelnolia.VPSystem.VPTypes.Variables;
-using Pelnolia.VPSystem.VPVisualisation;
-using Pelnolia.VPSystem.VPVisualisation.Tree;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 {

@@ -10,10 +10,9 @@ using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPManagement.Language;
-using Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
+using static Pelnolia.VPSystem.VPManagement.VPDataConvertFunction;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.VPAddress;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
@@ -21,13 +20,11 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPTypes.Attributes;
-using Pelnolia.VPSystem.VPTypes.Attributes.Elements;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using EcCore;
 using EcEniEngine;
-using EcEniEngine.EcEsiCacheDb;
+using static EcEniEngine.EcEsiCacheDb;
 using EcResources.Language;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
@@ -334,7 +331,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                         var guid = Guid.NewGuid();
                         string slaveGuid = guid.ToString();
                         newCmp.ItemData.Definitions.SetValue("templ_name", "value", appendedSlave.DisplayName);
-                        esiModule.ItemData.Configurations.SetValue("slaveGuid", "value", slaveGuid, EVPValueType.Time);
+                        esiModule.ItemData.Configurations.SetValue("slaveGuid", "value", slaveGuid, EVPValueType.String);
                         esiModule.EBusSlave.CustomProperties[VPEcCustomProperties.SLAVE_GUID] = slaveGuid;
                     }
 
@@ -348,7 +345,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                     {
                         var guid = Guid.NewGuid();
                         string slaveGuid = guid.ToString();
-                        esiSlaveNode.ItemData.Configurations.SetValue("slaveGuid", "value", slaveGuid, EVPValueType.Time);
+                        esiSlaveNode.ItemData.Configurations.SetValue("slaveGuid", "value", slaveGuid, EVPValueType.String);
                         esiSlaveNode.EBusSlave.CustomProperties[VPEcCustomProperties.SLAVE_GUID] = slaveGuid;
                     }
 

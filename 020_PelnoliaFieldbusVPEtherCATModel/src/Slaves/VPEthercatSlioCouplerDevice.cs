@@ -1,23 +1,14 @@
 using System;
 using System.Linq;
-using Pelnolia.Controls.PropertyCategory.Controls;
 using Pelnolia.Fieldbus.Base.Contracts;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter;
-using Pelnolia.Fieldbus.VPEtherCAT.MVVM;
-using Pelnolia.Fieldbus.VPEtherCAT.Presenter;
-using Pelnolia.Fieldbus.VPEtherCAT.Util;
-using Pelnolia.Fieldbus.VPEtherCAT.View;
-using Pelnolia.Fieldbus.VPEtherCAT.ViewModel;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement.CatalogFilters;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.Bus.VPBus;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPObjects.VPEditors;
-using Pelnolia.VPSystem.VPObjects.VPEditors.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
@@ -25,7 +16,6 @@ using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves;
-using Pelnolia.Fieldbus.VPEtherCAT.Util.EtherCAT;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 {

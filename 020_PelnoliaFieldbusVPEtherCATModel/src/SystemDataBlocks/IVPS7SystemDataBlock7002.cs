@@ -1,9 +1,7 @@
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Configuration;
-using Pelnolia.S7System.S7ModuleParameters;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.Global;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes.Interfaces;

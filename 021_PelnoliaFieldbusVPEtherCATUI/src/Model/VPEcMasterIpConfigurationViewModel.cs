@@ -15,9 +15,6 @@ using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.VPSystem.VPTypes.S7SystemParameter;
-using Pelnolia.VPSystem.VPTypes.S7SystemParameter.IpParameter;
-using Pelnolia.VPSystem.VPTypes.S7SystemParameter.SubnetParameter;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
 {

@@ -9,7 +9,6 @@ using EcViewModel.DialogsVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Data;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
-using Pelnolia.Fieldbus.VPEtherCAT.Properties;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement.Logging;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using EcCore;
-using EcEniEngine.EcEniSlaveMdp;
+using static EcEniEngine.EcEniSlaveMdp;
 using EcViewModel;
 using EcViewModel.TreeVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;

@@ -11,7 +11,6 @@ using Pelnolia.S7System.S7Configuration;
 using Pelnolia.VPSystem.VPException;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
-using Pelnolia.VPSystem.VPManagement.File;
 using Pelnolia.VPSystem.VPTypes.BaseTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using EcResources;

@@ -15,7 +15,6 @@ using Pelnolia.VPSystem.VPManagement.OutputManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPPlugins;
-using Pelnolia.VPSystem.VPProjectManagement.VPLanguage;
 using Pelnolia.VPSystem.VPTypes;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin

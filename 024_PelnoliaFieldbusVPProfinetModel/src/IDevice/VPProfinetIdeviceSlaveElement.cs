@@ -12,7 +12,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
     using VPSystem.VPManagement.Logging;
     using VPSystem.VPObjects;
     using VPSystem.VPObjects.Bus;
-    using VPSystem.VPObjects.DeviceImportExport;
     using VPSystem.VPObjects.VPComponents;
     using VPSystem.VPObjects.VPComponents.Interfaces;
     using VPSystem.VPObjects.VPData;

@@ -3,12 +3,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Extension;
     using External;
-    using Pelnolia.Fieldbus.Base.Subnet.Implementations;
     using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
     using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement;
-    using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlObjects.External;
     using Pelnolia.S7System.Enumeration;
     using Pelnolia.S7System.S7Datatype.Base;
     using Pelnolia.S7System.S7Variable;
@@ -23,7 +20,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
     using Pelnolia.VPSystem.VPObjects.VPData;
     using Pelnolia.VPSystem.VPObjects.VPElements;
     using Pelnolia.VPSystem.VPObjects.VPFactories;
-    using Pelnolia.VPSystem.VPObjects.VPFactories.Interfaces;
     using Pelnolia.VPSystem.VPObjects.VPModuls;
     using Pelnolia.VPSystem.VPTypes.Enumeration;
     using Pelnolia.VPSystem.VPTypes.Extension;

@@ -16,20 +16,16 @@ using Pelnolia.Fieldbus.VPProfinet.Model.IDevice;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp;
-using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockComparers;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockCreators;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockParsers;
 using Pelnolia.S7System.S7Configuration.Implementations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockCreators;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockParsers;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockCreators.Subslot;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Catalogmanagement;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
-using Pelnolia.VPSystem.VPManagement.Filter;
 using Pelnolia.VPSystem.VPManagement.OnlineManagement;
-using Pelnolia.VPSystem.VPManagement.Validation;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
@@ -37,12 +33,8 @@ using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
-using Pelnolia.VPSystem.VPObjects.VPGuiViews;
-using Pelnolia.VPSystem.VPObjects.VPGuiViews.Edit;
-using Pelnolia.VPSystem.VPObjects.VPGuiViews.Report;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
-using Pelnolia.VPSystem.VPObjects.VPModuls.Communication.Ip;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
@@ -53,7 +45,6 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 using Pelnolia.VPSystem.VPTypes.Observer;
 using Pelnolia.VPSystem.VPTypes.Validation;
 using System.Collections;
-using Pelnolia.VPSystem.VPObjects.VPModuls.VPResources;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 {
@@ -62,7 +53,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
   /// <summary>
   ///   Implementation of a PROFINET master device
   /// </summary>
-  public class VPProfinetMasterElement : VPElementCp, IVPProfinetMasterElement
+  public class VPProfinetMasterElement : VPElementCp, IVPProfinetMasterElement, IVPTreeItemExtension, IVPTreeItemSingleExtension
   {
     #region Construction
 
@@ -371,6 +362,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
     {
       get { return (IVPDevice)ItemOwner.ItemOwner; }
     }
+
+    public IVPDevice OwnerDevice => InterfaceOwnerDevice;
 
     #endregion // IVPSubnetInterface members
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Pelnolia.Fieldbus.VPProfinet.Model.Interfaces;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using Pelnolia.VPSystem.VPObjects;
@@ -9,7 +8,6 @@ using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
-using Pelnolia.VPSystem.VPObjects.VPFactories.VPFactoryExtensions.VPElementFactoryExtensions;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 

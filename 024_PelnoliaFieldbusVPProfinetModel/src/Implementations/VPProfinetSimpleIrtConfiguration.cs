@@ -1,4 +1,3 @@
-using Pelnolia.Fieldbus.VPProfinet.Model.Controller;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 {

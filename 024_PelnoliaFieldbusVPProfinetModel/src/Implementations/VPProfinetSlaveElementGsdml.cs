@@ -1,4 +1,3 @@
-using Pelnolia.Fieldbus.Base.Subnet.Model.Contracts;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External;
 using Pelnolia.VPSystem.VPObjects;

@@ -11,7 +11,6 @@ using System.Linq;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using System;
-using Pelnolia.VPSystem.VPManagement.DataAccessor;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPObjects.Bus;

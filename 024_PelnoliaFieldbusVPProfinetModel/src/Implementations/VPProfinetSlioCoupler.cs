@@ -8,6 +8,7 @@ using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
@@ -53,6 +54,11 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
             get { return (Elements.OfType<VPProfinetSlaveElement>().FirstOrDefault())?.ParameterConfiguration; }
             set { }
         }
+
+        /// <summary>
+        /// The Profinet slave elements of the coupler.
+        /// </summary>
+        public IEnumerable<IElemFieldbusSlave> SlaveElements => Elements.OfType<IElemFieldbusSlave>();
 
         #region Methods
 

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
-using Pelnolia.Fieldbus.Base.Subnet.Presentation.EditorPresentationControl.Presentation;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement;
-using Pelnolia.Fieldbus.VPProfinet.Model.Controller;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement.CompatibilityManagement;
+using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPActionObjects;
 using Pelnolia.VPSystem.VPObjects.VPComponents;

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using EcCore;
+using EcEniEngine;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement;

@@ -3,13 +3,13 @@ using System.Linq;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 {
     using System;
-    using EniEngine.Contracts.EniModel.Contracts.ValueElements.AttributeGroups;
     using S7System.S7Configuration;
     using S7System.S7Configuration.SystemDataBlocks;
     using S7System.S7Configuration.SystemDataBlocks.BlockCreators;
-    using VPFunctions;
+    using VPSystem.VPFunctions;
     using VPSystem.VPObjects.Bus;
     using Implementations;
+    using SubBlocks;
     using EcCore;
 
     /// <summary>

@@ -4,7 +4,6 @@ using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks;
 using Pelnolia.S7System.Interfaces;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.SubBlocks;
 using Pelnolia.VPSystem.VPFunctions;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockInformations

@@ -1,5 +1,4 @@
 using System;
-using Pelnolia.Fieldbus.VPEtherCAT.Model.Profinet.DataBlocks.BlockInformations;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations;

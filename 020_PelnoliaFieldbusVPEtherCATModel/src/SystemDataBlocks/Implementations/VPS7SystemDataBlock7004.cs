@@ -3,7 +3,6 @@ using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockInformations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
 using Pelnolia.VPSystem.VPObjects.VPData;
-using Pelnolia.VPSystem.VPTypes.DataTypes.DataItems;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
 {

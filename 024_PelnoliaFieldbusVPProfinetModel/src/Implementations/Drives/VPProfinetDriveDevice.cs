@@ -1,4 +1,3 @@
-using Pelnolia.VPSystem.VPInterfaces;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;

@@ -3,6 +3,7 @@ using System.Linq;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External;
+using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPComponents;
 using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
@@ -12,10 +13,6 @@ using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes.Extension;
-using Pelnolia.VPSystem.VPLanguages;
-using Pelnolia.VPSystem.VPLanguages.LanguageManagement;
-using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects.VPDeviceDescription;
-using Pelnolia.VPSystem.VPObjects.VPProjectManagement.Storage;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement;
 using Pelnolia.VPSystem.VPFunctions;
 
@@ -251,6 +248,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
 		public override uint ProductCode { get; }
 
 		public override uint VendorId { get; }
+
+		/// <summary> Mapping element of the telegram, null while it has none. </summary>
+		public override IVPElemS7MotionControlMapping MotionControlMapping => SubItems.OfType<IVPElemS7MotionControlMapping>().FirstOrDefault();
 
 		#endregion
 

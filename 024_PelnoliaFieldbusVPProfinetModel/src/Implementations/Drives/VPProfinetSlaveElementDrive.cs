@@ -3,15 +3,11 @@ using System.Linq;
 using Pelnolia.Fieldbus.Base;
 using Pelnolia.VPSystem;
 using Pelnolia.VPSystem.VPObjects;
-using Pelnolia.Fieldbus.Base.Constants;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects;
-using Pelnolia.Fieldbus.VPProfinet.Model.Abstractions;
 using Pelnolia.VPSystem.VPObjects.Bus;
-using Pelnolia.VPSystem.VPObjects.Bus.Datapoints;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
-using Pelnolia.VPSystem.VPRunTime.VPMemoryManagement;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
 {

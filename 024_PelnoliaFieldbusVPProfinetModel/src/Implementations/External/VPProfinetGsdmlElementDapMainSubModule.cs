@@ -1,6 +1,5 @@
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External 
 {
-   using Pelnolia.VPSystem.VPUnits;
    using Pelnolia.VPSystem.VPObjects;
    using System.Diagnostics.CodeAnalysis;
    using System.Linq;
@@ -12,9 +11,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
    /// Main submodule of the device access point. Unlike the IO variant, it looks for its variable
    /// and parameter elements among its own children.
    /// </summary>
-   [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented", Justification = "Model", SuppressionFile = "SuppressMessages.cs"), 
-   SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileNameMustMatchTypeName", Justification = "path in git-repo", SuppressionFile = "SuppressMessages.cs"),
-   SuppressMessage("StyleCop.CSharp.ReadabilityRules", "SA1118:ParameterMustNotSpanMultipleLines", Justification = "for Code-Generator", SuppressionFile = "SuppressMessages.cs")]
+   [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented", Justification = "Model"), 
+   SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileNameMustMatchTypeName", Justification = "path in git-repo"),
+   SuppressMessage("StyleCop.CSharp.ReadabilityRules", "SA1118:ParameterMustNotSpanMultipleLines", Justification = "for Code-Generator")]
    public class VPProfinetGsdmlElementDapMainSubModule : VPProfinetGsdmlElementIo, IVPElementIoDeviceComponent
    {
       #region ctor

@@ -1,6 +1,5 @@
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External 
 {
-   using Pelnolia.VPSystem.VPUnits;
    using Pelnolia.VPSystem.VPObjects;
    using System.Diagnostics.CodeAnalysis;
    using System.Linq;
@@ -12,9 +11,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
    /// Main submodule of an IO module. Its variable and parameter elements sit under the owning
    /// item, not under this submodule.
    /// </summary>
-   [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented", Justification = "Model", SuppressionFile = "SuppressMessages.cs"), 
-   SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileNameMustMatchTypeName", Justification = "path in git-repo", SuppressionFile = "SuppressMessages.cs"),
-   SuppressMessage("StyleCop.CSharp.ReadabilityRules", "SA1118:ParameterMustNotSpanMultipleLines", Justification = "for Code-Generator", SuppressionFile = "SuppressMessages.cs")]
+   [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented", Justification = "Model"), 
+   SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileNameMustMatchTypeName", Justification = "path in git-repo"),
+   SuppressMessage("StyleCop.CSharp.ReadabilityRules", "SA1118:ParameterMustNotSpanMultipleLines", Justification = "for Code-Generator")]
    public class VPProfinetGsdmlElementIoMainSubModule : VPProfinetGsdmlElementIo, IVPElementIoPnExt
    {
       #region ctor

@@ -2,20 +2,17 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Pelnolia.Fieldbus.VPProfinet.Interface.SystemDataBlocks;
-using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Channels;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockInformations;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2002;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2005;
 using Pelnolia.S7System;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
-using Pelnolia.VPSystem.VPGeneral;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
-using Pelnolia.VPSystem.VPObjects.VPSubModuls.Slio;
 using System;
 
 

@@ -1,6 +1,5 @@
 using System;
 using Pelnolia.Fieldbus.VPProfinet.Interface.SystemDataBlocks;
-using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Channels;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockInformations;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2002;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2003;
@@ -9,14 +8,12 @@ using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb200
 using Pelnolia.S7System;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
-using Pelnolia.VPSystem.VPGeneral;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.Bus;
 using Pelnolia.VPSystem.VPObjects.VPConnections;
 using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
-using Pelnolia.VPSystem.VPObjects.VPSubModuls.Slio;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using Pelnolia.Fieldbus.VPProfinet.Interface.SystemDataBlocks;
-using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Channels;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.BlockInformations;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2002;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2004;
 using Pelnolia.S7System;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
-using Pelnolia.VPSystem.VPGeneral;
 using Pelnolia.VPSystem.VPManagement.CompilerManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPObjects;

@@ -22,7 +22,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
             {
                 if (_ipAddressStream == null)
                 {
-                    var owner = Owner as Models.VPS7SystemDataBlock2002;
+                    var owner = Owner as VPS7SystemDataBlock2002;
                     if (owner == null || owner.PnController == null)
                         return new byte[6];
                     var stringArray = ((IVPEthernetIpInterface)owner.PnController).IpAddress.ToString().Split('.');
@@ -42,7 +42,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
             {
                 if (_subNetMaskStream == null)
                 {
-                    var owner = Owner as Models.VPS7SystemDataBlock2002;
+                    var owner = Owner as VPS7SystemDataBlock2002;
                     if (owner == null || owner.PnController == null)
                         return new byte[6];
                     var stringArray = ((IVPEthernetIpControllerInterface)owner.PnController).SubnetMask.ToString().Split('.');
@@ -62,7 +62,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
             {
                 if (_routerAddressStream == null)
                 {
-                    var owner = Owner as Models.VPS7SystemDataBlock2002;
+                    var owner = Owner as VPS7SystemDataBlock2002;
                     if (owner == null || owner.PnController == null)
                         return new byte[6];
                     var stringArray = ((IVPEthernetIpControllerInterface)owner.PnController).RouterAddress.ToString().Split('.');
@@ -83,7 +83,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
                 // Without a controller it returns 2000, which the diagnostic dump labels as µs.
                 if (_ioCycle == 0)
                 {
-                    var owner = Owner as Models.VPS7SystemDataBlock2002;
+                    var owner = Owner as VPS7SystemDataBlock2002;
                     if (owner == null || owner.PnController == null)
                         return 2000;
                     else
@@ -108,7 +108,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
             Binary.AppendBytes(CreateSubBlock((ushort)EVPSubBlockIdentifiers.IpAddrId, IpAddressStream));
             Binary.AppendBytes(CreateSubBlock((ushort)EVPSubBlockIdentifiers.SubnetAddrId, SubNetMaskStream));
             Binary.AppendBytes(CreateSubBlock((ushort)EVPSubBlockIdentifiers.RouterAddrId, RouterAddressStream));
-            if (Owner is Models.VPS7SystemDataBlock2002 blockWithIpData)
+            if (Owner is VPS7SystemDataBlock2002 blockWithIpData)
                 AppendDhcpSettings(blockWithIpData.EthernetInterface);
             Binary.AppendBytes(CreateSubBlock((ushort)0x3009, 0, 0));
 

@@ -4,8 +4,6 @@ using Pelnolia.VPSystem;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Sdb91;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.Sdb2003;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2003
 {

@@ -1,6 +1,5 @@
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2002;
 using Pelnolia.S7System.S7Configuration;
-using Pelnolia.VPSystem.VPGeneral;
 using Pelnolia.S7System;
 
 namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2005

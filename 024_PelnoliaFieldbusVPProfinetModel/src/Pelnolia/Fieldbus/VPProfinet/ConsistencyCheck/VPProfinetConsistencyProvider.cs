@@ -2,14 +2,11 @@ using System.Linq;
 using Pelnolia.Fieldbus.Base.ConsistencyCheck;
 using Pelnolia.Fieldbus.Base.Contracts.Elements;
 using Pelnolia.Fieldbus.VPProfinet.Model;
-using Pelnolia.Fieldbus.VPProfinet.ModelProxy;
-using Pelnolia.VPSystem.Resources;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using Pelnolia.VPSystem.VPManagement.Consistency;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
-using Pelnolia.VPSystem.VPObjects.VPModuls.HardwareStructure;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 
