@@ -263,7 +263,15 @@ namespace EcCore
 		/// <summary>
 		/// Notification that double clicking a slot will switch the user to config mode
 		/// </summary>
-		EOnSwitchToConfigMode
+		EOnSwitchToConfigMode,
+		/// <summary>
+		/// Codes the EtherCAT model handles that no part of this program raises yet
+		/// </summary>
+		HotConnectFinished,
+		MdpInitFault,
+		SelectedModuleMinCntChanged,
+		SelectedModuleMaxCntChanged,
+		SelectedModulesDeleted
 	}
 
 	/// <summary>

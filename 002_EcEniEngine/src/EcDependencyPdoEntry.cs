@@ -8,6 +8,7 @@ namespace EcEniEngine
         public EcDependencyPdoEntry(EcInfoPdoEntry information)
         {
             Information = information;
+            information.Dependency = this;
         }
 
         public EcInfoPdoEntry Information { get; private set; }

@@ -8,7 +8,7 @@ namespace EcEniEngine
     /// ('Y' Ethernet, 'K' E-Bus, 'H' Hot Connect, 'B' backplane, ' ' unused).
     /// Output ports are kept in the order D, B, C (the order a frame passes them).
     /// </summary>
-    internal class EcEniPortInfo
+    public class EcEniPortInfo
     {
         public EcEniPortInfo()
         {

@@ -42,6 +42,11 @@ namespace EcEniEngine
         public List<EcInfoPdoEntry> PdoEntries { get; private set; }
 
         /// <summary>
+        /// Place of this PDO in the process image, set by the last layout.
+        /// </summary>
+        public EcDependencyPdo Dependency { get; internal set; }
+
+        /// <summary>
         /// Sum of the entry bit lengths; set by CalcBitLen.
         /// </summary>
         public uint BitLen { get; set; }

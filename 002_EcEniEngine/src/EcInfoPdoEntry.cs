@@ -21,6 +21,11 @@ namespace EcEniEngine
         public bool DependOnSlot { get; set; }
         public bool DependOnSlotGroup { get; set; }
 
+        /// <summary>
+        /// Place of this entry in the process image, set by the last layout.
+        /// </summary>
+        public EcDependencyPdoEntry Dependency { get; internal set; }
+
         internal EcInfoPdoEntry Clone(uint indexIncrement = 0)
         {
             var entry = (EcInfoPdoEntry)MemberwiseClone();

@@ -15,7 +15,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model
 	/// <summary>
 	/// Profinet master element interface
 	/// </summary>
-	public interface IVPProfinetMasterElement : IVPElementCp, IVPIElemFieldbusMaster, IVPPnController
+	public interface IVPProfinetMasterElement : IVPElementCp, IVPIElemFieldbusMaster, IVPPnController, System.IObservable<System.Tuple<object, EVPObjectAction, System.EventArgs>>
 	{
 		#region Properties
 

@@ -26,6 +26,7 @@ using Pelnolia.VPSystem.VPObjects.VPModuls.Communication;
 using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 using Pelnolia.VPSystem.VPTypes;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Interfaces;
 using System.Xml.Linq;
@@ -381,7 +382,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                     Basetype = "elementIDevice",
                     Class = "element",
                     Group = "IO"
-                });
+                }, VPAccessorDataContext.EVPDataSourceBaseContext.ElementTemplate);
 
             EVPAccessType addressRegionType;
 
@@ -488,7 +489,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                                   Type = "cpElementPnPort",
                                   Sort = "template",
                                   Name = "cpElementPnPort"
-                              }).Clone(VPAccessorDataContext.EVPDataSourceBaseContext.Project, true);
+                              }, VPAccessorDataContext.EVPDataSourceBaseContext.ElementTemplate).Clone(VPAccessorDataContext.EVPDataSourceBaseContext.Project, true);
 
             elementItemDataObject.Status = EVPItemStatus.Physical;
             return (IVPProfinetPortElement)VPItemFactory.Instance.CreateItem(this, elementItemDataObject, OwnerProject);
@@ -518,7 +519,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                                   Basetype = "elementIo",
                                   Type = "elementIo",
                                   Group = "IO"
-                              });
+                              }, VPAccessorDataContext.EVPDataSourceBaseContext.ElementTemplate);
 
             ioDataItem.Definitions.SetValue("bitSizeInput", "value", 0);
             ioDataItem.Definitions.SetValue("byteSizeInput", "value", 0);
@@ -532,7 +533,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
             // change allocates one.
             ioDataItem.Configurations.SetValue("diagnosticAddress", "value", -1);
             ioDataItem.Configurations.SetValue("Comment", "value", string.Empty);
-            ioDataItem.Configurations.SetValue<object>("name", "value", "PROFINET iDevice");
+            ioDataItem.Configurations.SetValue("name", "value", "PROFINET iDevice");
 
             _diagnosticAddressIoElement = (IVPElementIo)VPItemFactory.Instance.CreateItem(this, ioDataItem, OwnerProject);
             _diagnosticAddressIoElement.ItemData.Configurations.SetValue("Comment", "value", "PnControllerSlaveElementDiagnosticAddress");

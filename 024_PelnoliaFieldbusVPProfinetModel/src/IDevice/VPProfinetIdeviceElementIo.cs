@@ -35,6 +35,15 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
         {
         }
 
+        /// <summary>
+        /// Comment of the transfer region, kept in the "Comment" configuration entry.
+        /// </summary>
+        public string Comment
+        {
+            get { return ItemData.Configurations.GetValue("Comment", "value"); }
+            set { ItemData.Configurations.SetValue("Comment", "value", value); }
+        }
+
         public new static bool RegisterCreator()
         {
             return VPElementFactory.Instance.RegisterCreator(new VPProfinetIdeviceElementIoCreator());

@@ -206,7 +206,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                     // The diagnostic address is taken from the owner device's address manager
                     // before the element is registered, so the next request to the manager will
                     // not return the same address.
-                    this._diagnosticAddressIoElement.DiagnosticAddress = (UInt16)this.OwnerDevice.AddressManager.GetNextFreeStartAddress();
+                    this._diagnosticAddressIoElement.DiagnosticAddress = (UInt16)this.OwnerDevice.AddressManager.GetNextFreeStartAddress(EVPAccessType.Input, 0);
 
                     this.OwnerDevice.AddressManager.AppendNewItem((IVPBusComponent)this.ItemOwner, this._diagnosticAddressIoElement);
 
@@ -311,7 +311,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                 foreach (var component in this.OwnerDevice.Components.OfType<IVPProfinetIdeviceComponent>().Where(c => c.IsIDeviceComponent))
                 {
                     this.OwnerDevice.RemoveComponent((VPComponent)component, true, false);
-                    this.OwnerDevice.AddressManager.RemoveAddresses(component, reserved: true);
+                    this.OwnerDevice.AddressManager.RemoveAddresses(component);
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                 // their stored addresses and are only registered again with the address manager.
                 if (resetAddresses)
                 {
-                    portElement.OnBoardValues.VBusInputAdress = (int)this.OwnerDevice.AddressManager.GetNextFreeStartAddress();
+                    portElement.OnBoardValues.VBusInputAdress = (int)this.OwnerDevice.AddressManager.GetNextFreeStartAddress(EVPAccessType.Input, 0);
                 }
 
                 this.OwnerDevice.AddressManager.AppendNewItem((IVPBusComponent)this.ItemOwner, portElement);
@@ -376,7 +376,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
         {
             var templateReadArgs = new VPDataAccessorReadArguments { Type = "cpElementPnPort", Sort = "template", Name = "cpElementPnPort" };
 
-            IVPItemDataObject dataObject = VPProfinetHelper.GetElementItemDataObjectFromTemplate<IVPDataElement>(templateReadArgs).Clone();
+            IVPItemDataObject dataObject = VPProfinetHelper.GetElementItemDataObjectFromTemplate<IVPDataElement>(templateReadArgs, VPAccessorDataContext.EVPDataSourceBaseContext.ElementTemplate).Clone();
             dataObject.Status = EVPItemStatus.New;
 
             return (IVPProfinetPortElement)VPItemFactory.Instance.CreateItem(this, dataObject, this.OwnerProject);
@@ -387,7 +387,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
             const string iodataitem = @"elementIo";
             var templateReadArgs = new VPDataAccessorReadArguments { Basetype = iodataitem, Type = iodataitem, Group = "IO" };
 
-            var itemData = VPProfinetHelper.GetElementItemDataObjectFromTemplate<IVPDataElement>(templateReadArgs);
+            var itemData = VPProfinetHelper.GetElementItemDataObjectFromTemplate<IVPDataElement>(templateReadArgs, VPAccessorDataContext.EVPDataSourceBaseContext.ElementTemplate);
             itemData.Definitions.SetValue("bitSizeInput", "value", 0);
             itemData.Definitions.SetValue("byteSizeInput", "value", 0);
             itemData.Configurations.SetValue("inputStartAddress", "value", 0);
@@ -412,7 +412,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
             // IVPBusComponent causes a null dereference here.
             this._diagnosticAddressIoElement.ItemData.Configurations.SetValue("name", "value", $"X{itemOwner.SlotNumber} PROFINET IDevice");
 
-            this.SubItems.Add(this._diagnosticAddressIoElement);
+            this.SubItems.Add((VPItem)this._diagnosticAddressIoElement);
             // A child slot of -1 keeps the diagnostic element apart from the port elements, which
             // use slots from 3 upward.
             this._diagnosticAddressIoElement.ChildSlot = -1;

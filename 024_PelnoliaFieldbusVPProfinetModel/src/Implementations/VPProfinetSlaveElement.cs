@@ -30,6 +30,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
    using Pelnolia.VPSystem.VPObjects.VPModuls;
    using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
    using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
+   using Pelnolia.VPSystem.VPTypes.Enumeration;
    using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
    using Pelnolia.VPSystem.VPTypes.Extension;
    using Profinet_VPProfinetNameValidation = Pelnolia.VPSystem.VPTypes.Validation.VPProfinetNameValidation;
@@ -621,7 +622,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
          // subscription is made last, so notifications only arrive after the element is set up.
          this.Load();
 
-         this._parameterConfiguration = new VPS7ParameterConfiguration(this);
+         this._parameterConfiguration = new VPS7ParameterConfiguration((IVPExternalDevice)this);
          this._parameterConfiguration.Init();
          this._parameterConfiguration.Load();
          // The subscription is disposed in Close. Without it, module append, remove and swap

@@ -40,7 +40,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 
         public IElemParameter ElemParameter
         {
-            get { return this; }
+            // The coupler's parameters are those of its parameter element (the slave element).
+            get { return Elements.OfType<IElemParameter>().FirstOrDefault(); }
         }
 
         public bool HasExternalVariablesDefinition

@@ -60,7 +60,7 @@ namespace Pelnolia.S7System.S7Variable
 
         public string OffsetAsS7Format => IsBitAddress ? string.Format(CultureInfo.InvariantCulture, "{0}.{1}", ByteAddress, BitAddress) : ByteAddress.ToString(CultureInfo.InvariantCulture);
 
-        public int ByteAddress { get; protected set; }
+        public int ByteAddress { get; set; }
 
         public int BitAddress { get; protected set; }
 

@@ -103,7 +103,7 @@ namespace Pelnolia.VPSystem.VPFunctions
             Bytes = GeneralFunctions.AddByteArray(Bytes, helper);
         }
 
-		public void AppendBytes(byte[] bytes)
+		public void AppendBytes(params byte[] bytes)
 		{
 			Bytes = GeneralFunctions.AddByteArray(Bytes, bytes);
 		}

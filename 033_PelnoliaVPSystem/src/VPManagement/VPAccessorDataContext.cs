@@ -77,6 +77,14 @@ namespace Pelnolia.VPSystem.VPManagement
             // components as Instance, so each gets the data object of its kind.
             BaseTemplate = ElementTemplate,
             Instance = Component,
+            // The PROFINET model reads its component and element templates, the system database
+            // templates and project clones under these names.
+            ProfinetComponents = ComponentTemplate,
+            IoElements = ElementTemplate,
+            DefaultModifiable = ElementTemplate,
+            Container = ElementTemplate,
+            SystemDataBase = Template,
+            Project = ItemProject,
             // Special access flags of the template readers (combined with |).
             DataSourceSubset = 0x01000000U,
             DataSourceDocumented = 0x02000000U,

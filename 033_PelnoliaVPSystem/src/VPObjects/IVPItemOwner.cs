@@ -9,5 +9,10 @@ namespace Pelnolia.VPSystem.VPObjects
         /// Gets the owner item.
         /// </summary>
         IVPItem ItemOwner { get; }
+
+        /// <summary>
+        /// Gets the items this owner holds.
+        /// </summary>
+        VPCollections.VPItemCollection SubItems { get; }
     }
 }

@@ -8,6 +8,10 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
         NoDataModule,
         InputModule,
         OutputModule,
-        InOutputModule
+        InOutputModule,
+        // Names the PROFINET model uses.
+        Input = InputModule,
+        Output = OutputModule,
+        Both = InOutputModule
     };
 }

@@ -12,6 +12,7 @@ using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPObjects.VPFactories;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
+using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement;
 using Pelnolia.VPSystem.VPFunctions;
@@ -295,7 +296,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
 
 		public override void SendMessageToAllSubItems(UInt32 messageId)
 		{
-			if ((UInt32)EVPComponentEvents.InitSubComponents == messageId)
+			if (EVPMessageId.AddedToProject == messageId)
 			{
 				// On copy MainSubModule may not exist, because the object has not been initialized, jet.
 				if (MainSubModule == null && _driveDevice?.AddressManager != null)
@@ -311,7 +312,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
 					// addresses are tracked.
 					iDev?.AddressManager?.AppendNewItem(this);
 				}
-				// InitSubComponents is never forwarded to the base, even when this block is
+				// This message is never forwarded to the base, even when this block is
 				// skipped.
 				return;
 			}

@@ -235,7 +235,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                 ParameterGroups = new Collection<Collection<IVPExternalParameterDefinition>>();
             }
 
-            ModuleParameterConfiguration = new VPS7ParameterConfiguration(this);
+            ModuleParameterConfiguration = new VPS7ParameterConfiguration((IVPExternalDeviceModule)this);
             ModuleParameterConfiguration.Init();
             // ReSharper disable once UseNullPropagation
             if (!(ElemParameter is VPElementParameter elemParameter)) return;

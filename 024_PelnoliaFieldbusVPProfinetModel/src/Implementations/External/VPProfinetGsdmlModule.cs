@@ -81,7 +81,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                     return null;
                 }
 
-                var moduleId = ItemData.Definitions.GetValue("moduleId");
+                var moduleId = ItemData.Definitions.GetValue("moduleId", "value");
                 // The module is matched first by the stored moduleId. If that finds nothing, the
                 // fallback below matches by caption and order number, so both must still agree
                 // with the description file for the lookup to succeed.
@@ -243,7 +243,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
             {
                 // A missing, empty or non-boolean value such as "1" is treated as not mandatory.
                 // Convert.ToBoolean accepts only "true" or "false", ignoring case.
-                var mandatory = ItemData.Definitions.GetValue(@"isMandatory");
+                var mandatory = ItemData.Definitions.GetValue(@"isMandatory", "value");
 
                 if(!string.IsNullOrEmpty(mandatory))
                 {
@@ -344,11 +344,11 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
             // diagnostic address unless something sets it later.
             IsDiagnosticAddress = false;
             int address;
-            if (int.TryParse(ItemData.Configurations.GetValue("inputStartAddress"), out address))
+            if (int.TryParse(ItemData.Configurations.GetValue("inputStartAddress", "value"), out address))
                 MainSubModule.InputStartAdress = address;
-            if (int.TryParse(ItemData.Configurations.GetValue("outputStartAddress"), out address))
+            if (int.TryParse(ItemData.Configurations.GetValue("outputStartAddress", "value"), out address))
                 MainSubModule.OutputStartAdress = address;
-            if (!int.TryParse(ItemData.Configurations.GetValue("diagnosticAddress"), out address))
+            if (!int.TryParse(ItemData.Configurations.GetValue("diagnosticAddress", "value"), out address))
             {
                 if (MainSubModule.DiagnosticAddress < 0)
                     MainSubModule.DiagnosticAddress = 0;
@@ -370,8 +370,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
             // The module is looked up by moduleId first, then by order number. If the access
             // point, the module or its reference is missing, the data is returned unchanged and
             // uncloned.
-            var moduleId = data.Definitions.GetValue(@"moduleId");
-            var orderNo = data.Definitions.GetValue(@"orderNo");
+            var moduleId = data.Definitions.GetValue(@"moduleId", "value");
+            var orderNo = data.Definitions.GetValue(@"orderNo", "value");
             var moduleItemRef = gsdmlDevice.AccessPointItem.ModuleItemReferences.FirstOrDefault(
                                 moduleRef => moduleRef.ModuleReference.ModuleId == moduleId) ??
                             gsdmlDevice.AccessPointItem.ModuleItemReferences.FirstOrDefault(
@@ -505,7 +505,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
             {
                 // actual added sub-module already in module? (Submodule can be existent multiple times, but only once per slot)
                 ulong slotNumber;
-                if (ulong.TryParse(data.Definitions.GetValue("interfaceSubSlotNumber"), out slotNumber))
+                if (ulong.TryParse(data.Definitions.GetValue("interfaceSubSlotNumber", "value"), out slotNumber))
                 {
                     // The ulong subslot is cast to int for the comparison, so values above
                     // int.MaxValue wrap.

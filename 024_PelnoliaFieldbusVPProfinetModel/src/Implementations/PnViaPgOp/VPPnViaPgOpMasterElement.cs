@@ -178,7 +178,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
                 {
                     return;
                 }
-                ItemUI.SetObjectAsChanged();
+                this.SetObjectAsChanged();
                 SetCompileRequired();
             }
         }
@@ -206,7 +206,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
                 // On the first assignment, for example during Load, oldValue is null. OnIpChanged
                 // passes null as the old string in that case.
                 OnIpChanged(oldValue, _ipAddressCp);
-                ItemUI.SetObjectAsChanged();
+                this.SetObjectAsChanged();
                 SetCompileRequired();
             }
         }
@@ -250,7 +250,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
                 {
                     return;
                 }
-                ItemUI.SetObjectAsChanged();
+                this.SetObjectAsChanged();
             }
         }
 
@@ -646,7 +646,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
         private void ConnectedDevicesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             ItemData.Status = EVPItemStatus.Changed;
-            ItemUI.SetObjectAsChanged();
+            this.SetObjectAsChanged();
         }
         #endregion
 

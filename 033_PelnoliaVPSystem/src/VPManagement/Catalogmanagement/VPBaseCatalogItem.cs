@@ -107,7 +107,16 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 
             GsdmlDevice,
 
-            GsdmlItem
+            GsdmlItem,
+
+            // Levels of the ESI catalog tree: View lists vendors, a Group folder the slaves of one
+            // device group, a Slave folder its modules, an Allocation folder the modules of one
+            // slot; ObjectItem is an entry that carries a device or module.
+            View,
+            Group,
+            Slave,
+            Allocation,
+            ObjectItem
         }
 
         #endregion

@@ -23,5 +23,14 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         // Names the S7 address manager uses.
         InputAccess = Input,
         OutputAccess = Output,
+
+        // Names the PROFINET model uses: read/incoming is the input side, write/outgoing the
+        // output side of the controller.
+        Read = Input,
+        Write = Output,
+        Incoming = Input,
+        Outgoing = Output,
+        PROCESS_INPUT = Input,
+        PROCESS_OUTPUT = Output,
     }
 }

@@ -96,6 +96,15 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         PNAIType = 17,
         PNDIType = 18,
 
+        /// <summary>
+        /// PROFINET output module type and HMI device.
+        /// </summary>
+        NetworkO = 19,
+        HmiDevice = 20,
+        // Names the PROFINET model uses for the input module types.
+        NetworkAI = PNAIType,
+        NetworkI = PNDIType,
+
         // Names the S7 system and the field bus models use for the same component types.
         DigitalInput = VBusDigitalInputComponent,
         DigitalOutput = VBusDigitalOutputComponent,
@@ -123,5 +132,11 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
         DigitalInputFast = 36,
         DigitalInputSafe = 37,
         Analog = 38,
+        // Kinds of a bus coupler by the process image it occupies (EtherCAT SLIO coupler).
+        InputOutputDataRelevant = 40,
+        OnlyParameterRelevant = 41,
+        InputImageRelevant = 42,
+        OutputImageRelevant = 43,
+        MixedImageRelevant = 44,
     }
 }

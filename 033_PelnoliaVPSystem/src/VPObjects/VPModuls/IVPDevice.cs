@@ -38,6 +38,16 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
         bool IsFieldbusSlave { get; }
 
         /// <summary>
+        /// Queues a consistency check of the device and its items.
+        /// </summary>
+        void PerformConsistencyCheckAsync();
+
+        /// <summary>
+        /// Raises PropertyChanged for the named property.
+        /// </summary>
+        void OnPropertyChanged(string propertyName);
+
+        /// <summary>
         /// Hardware structure of the device; it can be replaced.
         /// </summary>
         VPDeviceHardwareStructur HardwareStructur { get; set; }

@@ -1858,6 +1858,14 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 
     #region GUI Commands
 
+    /// <summary>
+    /// Sends IsChanged to the device and its items, which queues their consistency checks.
+    /// </summary>
+    public void PerformConsistencyCheckAsync()
+    {
+      SendMessageToAllSubItems(EVPMessageId.IsChanged);
+    }
+
     public override void SendMessageToAllSubItems(uint messageId)
     {
       // Message ids 3 and 6 register the consistency engine and start it before the message is

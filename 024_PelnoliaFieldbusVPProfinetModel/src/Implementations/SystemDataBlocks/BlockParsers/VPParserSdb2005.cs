@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sdb2005;
+using Pelnolia.S7System;
 using Pelnolia.VPSystem.VPFunctions;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;

@@ -74,12 +74,19 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
             if (sourceProperty == null || targetProperty == null)
                 return true;
 
-            var sourceValue = sourceProperty.GetValue(source);
-            var targetValue = targetProperty.GetValue(target);
+            return CompareValue(memberName, sourceProperty.GetValue(source), targetProperty.GetValue(target), out message);
+        }
+
+        /// <summary>
+        /// Compares two values; on a difference message reads "name: source --> target".
+        /// </summary>
+        protected static bool CompareValue(string name, object sourceValue, object targetValue, out string message)
+        {
+            message = string.Empty;
             if (Equals(sourceValue, targetValue))
                 return true;
 
-            message = string.Format("{0}: {1} --> {2}", memberName, sourceValue, targetValue);
+            message = string.Format("{0}: {1} --> {2}", name, sourceValue, targetValue);
             return false;
         }
 

@@ -13,7 +13,12 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.HwConfig
     {
         None,
         BusMaster,
-        BusSlave
+        BusSlave,
+        // A PROFINET controller that is also an I-Device of another controller.
+        ControllerIDeviceMode,
+        // A PROFINET controller only: the bus master mode.
+        ControllerMode = BusMaster,
+        NormalMode = BusMaster
     }
 
     public interface IVPSwitchCpModeElement : IVPS7HardwareConfigurationElement

@@ -24,7 +24,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls.Communication
         /// </summary>
         Bytes480 = 0x01E0,
 
-        Bytes960 = 0x03C0
+        Bytes960 = 0x03C0,
+        // Name the PROFINET model uses.
+        PduSize960 = Bytes960
     }
 
     /// <summary>
