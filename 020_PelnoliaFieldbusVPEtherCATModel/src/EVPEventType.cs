@@ -11,6 +11,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         SlaveAddressChanged,
         UpdateMainDialog,
         ShowWaitCursor,
-        UpdateIpAddresses
+        UpdateIpAddresses,
+        AddressSpaceModelChanged,
+        EtherCatMasterDeleteAddressFlagChanged,
+        EtherCatMasterAddressesUpdated
     }
 }

@@ -36,13 +36,13 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 				return;
 
             EVPS7VariableOperandType operandType;
-            if (pdo.Type == EcPdoType.EcPdoTypeInput)
+            if (pdo.Type == EcPdoType.EInput)
             {
-                operandType = EVPS7VariableOperandType.S7_VARTAB_OPERAND_INPUT;
+                operandType = EVPS7VariableOperandType.Input;
             }
             else
             {
-                operandType = EVPS7VariableOperandType.S7_VARTAB_OPERAND_OUTPUT;
+                operandType = EVPS7VariableOperandType.Output;
             }
             GenerateVariables(slaveVm, pdo, operandType, variablesConfiguration);
         }
@@ -66,7 +66,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         private static void GenerateVariables(VPEcSlaveVm slaveVm, EcInfoPdo pdo, EVPS7VariableOperandType operandType, S7VariablesConfiguration variablesConfiguration = null)
         {
             string operandTypeAddressPrefix = VPHardwareVariablesManager.GetOperandTypeAddressPrefix(operandType);
-            int currentAddress = operandType == EVPS7VariableOperandType.S7_VARTAB_OPERAND_INPUT
+            int currentAddress = operandType == EVPS7VariableOperandType.Input
                                                     ? slaveVm.S7StartAdressInput
                                                     : slaveVm.S7StartAdressOutput;
             // A new slave or a new direction starts again at the slave's start address; otherwise
@@ -107,19 +107,19 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
                             string directionString;
                             if (currentEntry.BitLen < 8)
                             {
-                                directionString = operandType == EVPS7VariableOperandType.S7_VARTAB_OPERAND_INPUT
+                                directionString = operandType == EVPS7VariableOperandType.Input
                                     ? DigitalInput
                                     : DigitalOutput;
                             }
                             else if (!string.IsNullOrEmpty(pdo.Name) && pdo.Name.ToUpper().Contains(AnalogInput))
                             {
-                                directionString = operandType == EVPS7VariableOperandType.S7_VARTAB_OPERAND_INPUT
+                                directionString = operandType == EVPS7VariableOperandType.Input
                                     ? AnalogInput
                                     : AnalogOutput;
                             }
                             else
                             {
-                                directionString = operandType == EVPS7VariableOperandType.S7_VARTAB_OPERAND_INPUT
+                                directionString = operandType == EVPS7VariableOperandType.Input
                                     ? "VI"
                                     : "VO";
                             }

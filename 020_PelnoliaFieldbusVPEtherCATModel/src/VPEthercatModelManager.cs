@@ -250,7 +250,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
                     if (instance.EcMainDialogViewModel.SelectedDeviceTreeNode != null)
                     {
-                        instance.EcMainDialogViewModel.SelectedDeviceTreeNode.MasterGeneralViewModel.CurrentMode = EcDeviceCfgSettings.MasterMode.ExclusivlyOwnBus;
+                        instance.EcMainDialogViewModel.SelectedDeviceTreeNode.MasterGeneralViewModel.CurrentMode = EcDeviceCfgSettings.MasterMode.EOffline;
                         instance.EcMainDialogViewModel.SelectedDeviceTreeNode.MasterGeneralViewModel.IsRemoteConnected =true;
                         instance.EcMainDialogViewModel.SelectedDeviceTreeNode.MasterGeneralViewModel.RemoteConnect();
                     }
@@ -272,7 +272,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
                             if (busComponent.ItemUI?.ItemUIOwner != null)
                             {
                                 busComponent.SetObjectAsChanged();
-                                ((IVPS7SEthercatMasterElement)masterElement).OwnerProject.OnObjectChanged(EVPStatusChangeType.Changed);
+                                (((IVPS7SEthercatMasterElement)masterElement).OwnerProject as Pelnolia.VPSystem.VPTypes.Interfaces.IVPObject)?.OnObjectChanged(EVPStatusChangeType.Changed);
                             }
                         }
 
@@ -365,9 +365,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
         private void ChangeToConfigurationMode(VPEthercatModel instance)
         {
-            if (instance.EcMainDialogViewModel.VPCurrOpMode != OperationMode.Configuration)
+            if (instance.EcMainDialogViewModel.CurrOpMode != OperationMode.EConfig)
             {
-                instance.EcMainDialogViewModel.SetMode(OperationMode.Configuration);
+                instance.EcMainDialogViewModel.SetMode(OperationMode.EConfig);
             }
         }
 

@@ -90,7 +90,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
     /// SystemDataBlocks from scratch. Returns false when addresses are invalid or generation fails,
     /// before any block is created.
     /// </summary>
-    public bool CheckConfiguration(bool init)
+    public bool CheckConfiguration(bool init = false)
     {
       // Check AdressManager
 

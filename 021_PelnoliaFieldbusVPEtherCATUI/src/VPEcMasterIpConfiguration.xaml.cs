@@ -47,7 +47,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
             {
                 var viewModel = new VPEcMasterIpConfigurationViewModel(this._ethercatModel.EcMasterElement);
                 // Register handler for updating  the ip address value
-                this._ethercatModel.ViewMediator.RegisterHandler(EVPEventType.UpdateIpAddress, (slave) =>
+                this._ethercatModel.ViewMediator.RegisterHandler(EVPEventType.UpdateIpAddresses, (slave) =>
                 {
                     // Any UpdateIpAddress event refreshes the view model. The slave argument is
                     // ignored.

@@ -222,6 +222,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         }
 
         /// <summary>
+        /// Kind of the S7 diagnostic address, as stored in S7DiagnosticAdressType
+        /// </summary>
+        public enum EVirtualLogicAddressType
+        {
+            Diagnostic = 1,
+            Input = 2,
+            Output = 3
+        }
+
+        /// <summary>
         /// Gets or sets the type of the slave.
         /// </summary>
         /// <value>

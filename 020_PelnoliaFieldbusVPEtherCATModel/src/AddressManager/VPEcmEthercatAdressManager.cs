@@ -83,7 +83,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
             // Addresses are recomputed only in Config mode. In other modes the previous result and
             // the validity flag are left untouched.
             if (EthercatConfiguration == null ||
-                EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.VPCurrOpMode != VPEcMainDialogViewModel.VPEcOpMode.Config)
+                EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.CurrOpMode != EcViewModel.OperationMode.EConfig)
             {
                 return;
             }
@@ -427,7 +427,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
                 S7VariablesCollection = new VPS7VariableCollection<VPS7HardwareVariable>(),
                 IsEbusSlave =
                     ecSlave.Ports.Any(
-                        physic => physic.Type == EcSlave.SlavePort.PortType.Ebus && physic.Name == EcSlave.SlavePort.PortName.P),
+                        physic => physic.Type == EcSlave.SlavePort.PortType.EEbus && physic.Name == EcSlave.SlavePort.PortName.EPortA),
             };
 
             // The slave is added before its modules, so Slaves lists each slave followed by its

@@ -48,7 +48,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         {
             // Addresses are only recalculated in design mode; in any other mode the current
             // assignment stays untouched.
-            if (this.EthercatConfiguration?.EthercatModelInstance.EcMainDialogViewModel.VPCurrOpMode != VPCurrOpMode.Design)
+            if (this.EthercatConfiguration?.EthercatModelInstance.EcMainDialogViewModel.CurrOpMode != EcViewModel.OperationMode.EConfig)
             {
                 return;
             }
@@ -92,7 +92,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
                     Configuration = acontisSlave,
                     SlaveType = VPEcSlaveVm.EVPEcSlaveVmType.Slave,
                     S7VariablesCollection = new VPS7VariableCollection<VPS7HardwareVariable>(),
-                    IsEbusSlave = acontisSlave.Ports.Any(physic => physic.Type == global::EcCore.EcSlave.SlavePort.PortType.Ebus && physic.Name == global::EcCore.EcSlave.SlavePort.PortName.M),
+                    IsEbusSlave = acontisSlave.Ports.Any(physic => physic.Type == global::EcCore.EcSlave.SlavePort.PortType.EEbus && physic.Name == global::EcCore.EcSlave.SlavePort.PortName.EPortA),
                 };
 
                 this.Slaves.Add(slave);
@@ -446,7 +446,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         {
             // Copies controller addresses from the bus components into the slave properties,
             // without recomputing image sizes for slaves.
-            if (this.EthercatConfiguration?.EthercatModelInstance.EcMainDialogViewModel.VPCurrOpMode != VPCurrOpMode.Design)
+            if (this.EthercatConfiguration?.EthercatModelInstance.EcMainDialogViewModel.CurrOpMode != EcViewModel.OperationMode.EConfig)
             {
                 return;
             }

@@ -153,7 +153,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             // Notifications are handled only in standalone mode. EthercatModelInstance must be set
             // by Init before any event arrives, or the mode check throws.
             if (EthercatMasterElement == null) return;
-            if (EthercatModelInstance.EcMainDialogViewModel.VPCurrOpMode != OperationMode.Standalone) return;
+            if (EthercatModelInstance.EcMainDialogViewModel.CurrOpMode != OperationMode.EConfig) return;
 
             try
             {
@@ -161,14 +161,14 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                 switch (args.Code)
                 {
-                    case NotificationCode.BusscanStarted:
+                    case NotificationCode.EBusTopologyChanged:
                         {
                             // Only a scan this class saw starting clears the slave list when it
                             // finishes. A finish without a start is ignored.
                             _isBusScanPerformed = true;
                             break;
                         }
-                    case NotificationCode.BusscanFinished:
+                    case NotificationCode.EBusScanFinished:
                         {
                             if (_isBusScanPerformed)
                             {
@@ -178,7 +178,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             }
                             break;
                         }
-                    case NotificationCode.SettingsChanged:
+                    case NotificationCode.EOnUpdateTree:
                         {
                             if (args.Data != null)
                             {
@@ -188,19 +188,19 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                     {
                                         // Every one of these module edits changes the slot layout,
                                         // so the addresses must be recalculated.
-                                        case NotificationCode.SelectedModuleChanged: // new module for slot selected
+                                        case NotificationCode.EOnAssignSlot: // new module for slot selected
                                         case NotificationCode.SelectedModuleMinCntChanged: // min module cnt for slot validated
                                         case NotificationCode.SelectedModuleMaxCntChanged: // max module cnt for slot validated
-                                        case NotificationCode.StabilizeReading: // settings for module recalculated
-                                        case NotificationCode.SelectedModuleIndexChanged: // module in position changed or added
+                                        case NotificationCode.EOnMdpTabChanged: // settings for module recalculated
+                                        case NotificationCode.EOnAssignAndMoveSlot: // module in position changed or added
                                         case NotificationCode.SelectedModulesDeleted: // modules deleted from position
-                                        case NotificationCode.SelectedModulesRemoved: // modules deselected from position (in one edit line above new position)
-                                        case NotificationCode.GroupIndexChanged: // module moved on one edit line
+                                        case NotificationCode.EOnClearAndMoveSlot: // modules deselected from position (in one edit line above new position)
+                                        case NotificationCode.EOnMoveModule: // module moved on one edit line
                                             {
                                                 _isAdressRecalNecessaryForStandalone = true;
                                                 break;
                                             }
-                                        case NotificationCode.UpdateUIData: // configuration for module cleared (e.g. because of already existing or min/max cnt not reached)
+                                        case NotificationCode.EOnClearSlot: // configuration for module cleared (e.g. because of already existing or min/max cnt not reached)
                                             {
                                                 // The payload is expected to hold exactly one slot
                                                 // and one slave. Single throws otherwise, and the
@@ -220,7 +220,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 }
                                                 break;
                                             }
-                                        case NotificationCode.SelectedSlaveChanged: // slave selected
+                                        case NotificationCode.EOnXmlSlaveChanged: // slave selected
                                             {
                                                 // The flag is set before the cast, so the addresses
                                                 // are recalculated even when Data is null.
@@ -231,7 +231,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 // reset custom properties, as not equal to old slave
                                                 if (slave != null)
                                                 {
-                                                    if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.SafeConfig))
+                                                    if (slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdpSafetyParaMapping))
                                                     {
                                                         LogManager.GlobalLogger.LogWarn(string.Format(EcLanguageManager.Instance.GetText(29174), slave.Name));
                                                     }
@@ -251,7 +251,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 }
                                                 break;
                                             }
-                                        case NotificationCode.ConfigurationLoaded:
+                                        case NotificationCode.EOnAddDevice:
                                             {
                                                 if (EcAppInstance.GlobalIoManager is VPEthercatDataManager vpEthercatDataManager)
                                                 {
@@ -266,7 +266,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             }
                             break;
                         }
-                    case NotificationCode.SlaveAdded:
+                    case NotificationCode.EOnAddSlave:
                         {
                             if (args.Data is EcCore.EcSlave slave)
                             {

@@ -198,7 +198,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
             // expects EtherCAT slaves without P-Bus (e.g. EtherCAT slaves, that are directly connected to EtherCAT Master)
             // first search top slave
-            EcEniSlave.SlavePort portMaster = EthercatModelInstance.EthercatDevice.RootSlave.Ports.FirstOrDefault(p => p.IsOutput && p.Type == EcEniSlave.SlavePort.PortType.Ethernet);
+            EcEniSlave.SlavePort portMaster = EthercatModelInstance.EthercatDevice.RootSlave.Ports.FirstOrDefault(p => p.IsOutput && p.Type == EcEniSlave.SlavePort.PortType.EEthernet);
             if (portMaster == null || portMaster.ConnectedSlave == null) { return null; }
 
             EcSlave topSlave = EthercatModelInstance.EthercatDevice.Slaves.FirstOrDefault(s => s.IsRootSlave);
@@ -211,7 +211,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             while (i < index)
             {
                 topSlave = null;
-                EcSlave.SlavePort port = iterSlave.Ports.FirstOrDefault(p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.Ethernet);
+                EcSlave.SlavePort port = iterSlave.Ports.FirstOrDefault(p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEthernet);
                 if (port != null)
                 {
                     topSlave = iterSlave.GetConnectedSlave(port.Name);
@@ -285,7 +285,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             {
                 // Walks left along the E-Bus input ports until no input port remains or a root
                 // slave is reached.
-                EcSlave.SlavePort eBusLeftPort = retVal.Ports.FirstOrDefault(p => p.Type == EcSlave.SlavePort.PortType.IO && !p.IsOutput);
+                EcSlave.SlavePort eBusLeftPort = retVal.Ports.FirstOrDefault(p => p.Type == EcSlave.SlavePort.PortType.EEbus && !p.IsOutput);
 
                 if (eBusLeftPort == null)
                 {
@@ -323,8 +323,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                 // A slave qualifies only when it has exactly one Ethernet port B and nothing is
                 // connected to it.
-                if (1 == retVal.Ports.Count(port => port.Name == EcSlave.SlavePort.PortName.B && port.Type == EcSlave.SlavePort.PortType.Ethernet)
-                   && (retVal.GetConnectedSlave(EcSlave.SlavePort.PortName.B) == null)) // nicht belegt
+                if (1 == retVal.Ports.Count(port => port.Name == EcSlave.SlavePort.PortName.EPortB && port.Type == EcSlave.SlavePort.PortType.EEthernet)
+                   && (retVal.GetConnectedSlave(EcSlave.SlavePort.PortName.EPortB) == null)) // nicht belegt
                 {
                     break;
                 }

@@ -50,7 +50,7 @@ using EcResources.Logger;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 {
-    public class ZALNOVIO7SEthercatConfiguration : VPEthercatConfigurationBase, IVPS7SEthercatConfiguration
+    public class VPS7SEthercatConfiguration : VPEthercatConfigurationBase, IVPS7SEthercatConfiguration
     {
         private readonly IVPS7SEthercatMasterElement _studioEthercatMasterElement;
         private VPComponentCpu _cpuComponent;
@@ -94,7 +94,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
         private readonly List<IObserver<Tuple<object, EVPObjectAction, EventArgs>>> _observers = new List<IObserver<Tuple<object, EVPObjectAction, EventArgs>>>();
 
         /// <inheritdoc />
-        public ZALNOVIO7SEthercatConfiguration(
+        public VPS7SEthercatConfiguration(
             IVPS7SEthercatMasterElement masterElement)
             : base(masterElement)
         {
@@ -295,7 +295,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 return false;
             }
 
-            AdressManager = new ZALNOVIO7SEtherCatAdressManager(this);
+            AdressManager = new VPS7SEtherCatAdressManager(this);
             AdressManager.Init();
 
             // Slaves are synchronised only when a stored ECC file was given to the model.
@@ -329,7 +329,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 return;
             }
 
-            if (EthercatModelInstance.EcMainDialogViewModel.VPCurrOpMode != OperationMode.Online)
+            if (EthercatModelInstance.EcMainDialogViewModel.CurrOpMode != OperationMode.EConfig)
             {
                 return;
             }
@@ -376,11 +376,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             break;
                         }
 
-                    case EcCore.NotificationCode.SlaveAddressesChanged:
+                    case EcCore.NotificationCode.EOnSlaveAddressChanged:
                         flag = true;
                         break;
 
-                    case EcCore.NotificationCode.InitCmdsChanged:
+                    case EcCore.NotificationCode.EOnInitCmdTabChanged:
                         {
                             // Changed init commands invalidate the compiled system data even if
                             // the parameters can be read back.
@@ -443,11 +443,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             break;
                         }
 
-                    case EcCore.NotificationCode.ScanFinished:
+                    case EcCore.NotificationCode.EBusScanFinished:
                         _isBusScanPerformed = true;
                         break;
 
-                    case EcCore.NotificationCode.Disconnected:
+                    case EcCore.NotificationCode.EDisconnected:
                         /* when a live bus scan fails it seems like Disconnect notification gets fired first and
                          * then we get the BusScanGeneric or BusScanFinished Event : detectedSlaves can not get emptied */
                         if (_isBusScanPerformed && EthercatModelInstance.EthercatDevice.LastErrorCode == 0)
@@ -465,7 +465,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                         }
                         break;
 
-                    case EcCore.NotificationCode.SlaveImageSizeChanged:
+                    case EcCore.NotificationCode.EOnEditPdo:
                         {
                             var slaveModel = args.Data as EcSlave;
 
@@ -479,7 +479,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                         }
                         break;
                     
-                    case EcCore.NotificationCode.BusScanGeneric:
+                    case EcCore.NotificationCode.EOnUpdateTree:
                         {
                             if (null == args.Data)
                             {
@@ -489,18 +489,18 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             var notificationElements = (NotificationElem[])args.Data;
                             // If the batch holds a BusScanFinished element, every other element in
                             // it is skipped.
-                            bool hasBusScanFinished = notificationElements.Any(e => e.Code == NotificationCode.BusScanFinished);
+                            bool hasBusScanFinished = notificationElements.Any(e => e.Code == NotificationCode.EOnAddSlave);
                             foreach (EcCore.NotificationElem notificationElem in notificationElements)
                             {
-                                /* NotificationCode.BusScanGeneric gets fired way more then 2 times on a hot-connected device
+                                /* NotificationCode.EOnUpdateTree gets fired way more then 2 times on a hot-connected device
                                  * which kinda mixes up this notificationElements iteration
-                                 * So checking explicitly for BusScanFinished WHEN we know it is a NotificationCode.BusScanGeneric seems to fix this */
-                                if (hasBusScanFinished && notificationElem.Code != NotificationCode.BusScanFinished)
+                                 * So checking explicitly for BusScanFinished WHEN we know it is a NotificationCode.EOnUpdateTree seems to fix this */
+                                if (hasBusScanFinished && notificationElem.Code != NotificationCode.EOnAddSlave)
                                     continue;
 
                                 switch (notificationElem.Code)
                                 {
-                                    case EcCore.NotificationCode.BusScanFinished:
+                                    case EcCore.NotificationCode.EOnAddSlave:
                                         _operationPending = true;
                                         _isBusScanActive = false;
 
@@ -511,7 +511,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         if (null != scannedNewSlave)
                                         {
                                             OnNewSlavesAdded(new List<EcSlave> { scannedNewSlave });
-                                            if (scannedNewSlave.IsSupportedByEniSlave(EcEniSlave.EFeature.Complex_Slave))
+                                            if (scannedNewSlave.IsSupportedByEniSlave(EcEniSlave.EFeature.EMdpSafetyParaMapping))
                                             {
                                                 LogManager.GlobalLogger.LogWarn(string.Format(EcResources.Language.EcLanguageManager.Instance.GetText(29174), scannedNewSlave.Name));
                                             }
@@ -526,7 +526,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                             var childSlaves = ebusSlaves.ToList();
                                             if (childSlaves.Count > 0)
                                             {
-                                                if (scannedNewSlave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET))
+                                                if (scannedNewSlave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.EEthernet))
                                                 {
                                                     OnNewSlavesAdded(childSlaves);
                                                 }
@@ -541,7 +541,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         LogManager.GlobalLogger.LogWarn(EcResources.Language.EcLanguageManager.Instance.GetText(29165));
                                         continue;
 
-                                    case EcCore.NotificationCode.ModuleSlotChanged:
+                                    case EcCore.NotificationCode.EOnCopyModule:
                                         {
                                             _operationPending = true;
                                             List<EcSlaveCfgMdp.Slot> slotList = notificationElem.Data as List<EcSlaveCfgMdp.Slot>;
@@ -576,7 +576,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
 
-                                    case EcCore.NotificationCode.ModuleSlotMoved:
+                                    case EcCore.NotificationCode.EOnMoveModule:
                                         {
                                             List<EcSlaveCfgMdp.Slot> slotList = (notificationElem.Data as List<EcSlaveCfgMdp.Slot>);
                                             EcSlaveCfgMdp.Slot fromSlot = slotList[0];
@@ -592,8 +592,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
 
-                                    case EcCore.NotificationCode.ModuleReplaced:
-                                    case EcCore.NotificationCode.ModuleChanged:
+                                    case EcCore.NotificationCode.EOnAssignAndMoveSlot:
+                                    case EcCore.NotificationCode.EOnAssignSlot:
                                         {
                                             _operationPending = true;
                                             object[] data = notificationElem.Data as object[];
@@ -643,7 +643,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
 
-                                    case EcCore.NotificationCode.SlaveRemoved:
+                                    case EcCore.NotificationCode.EOnRemoveSlave:
                                         {
                                             _operationPending = true;
 
@@ -654,8 +654,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
                                  
-                                    case EcCore.NotificationCode.ModuleAdded:
-                                    case EcCore.NotificationCode.ModuleInserted:
+                                    case EcCore.NotificationCode.EOnClearSlot:
+                                    case EcCore.NotificationCode.EOnClearAndMoveSlot:
                                         {
                                             _operationPending = true;
 
@@ -711,7 +711,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 RemoveModule(
                                                     moduleSlot,
                                                     addedSlave,
-                                                    args.Code == EcCore.NotificationCode.ModuleInserted);
+                                                    args.Code == EcCore.NotificationCode.EOnClearAndMoveSlot);
 
                                                 VPEthercatSlaveElement vpSlaveElement = FindSlaveElement(addedSlave);
                                                 IVPDevice vpSlaveDevice = vpSlaveElement.OwnerDevice;
@@ -735,7 +735,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
 
-                                    case EcCore.NotificationCode.ReplaceSlave:
+                                    case EcCore.NotificationCode.EOnSlaveReplaced:
                                         {
                                             EcCore.VPReplaceSlaveParameter replaceParameter =
                                                 (EcCore.VPReplaceSlaveParameter)notificationElem.Data;
@@ -762,7 +762,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                         }
                                         continue;
 
-                                    case EcCore.NotificationCode.SlaveNameChanged:
+                                    case EcCore.NotificationCode.EOnSlaveNameChanged:
                                         {
                                             var slave = (EcSlave)notificationElem.Data;
 
@@ -774,7 +774,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                                             /* when the slice module was categorized as unknown - this fires another element ReplaceSlave
                                             and the suspected device would be named after its unknown module slice */
-                                            if (notificationElements.Any(ne => ne.Code == NotificationCode.ReplaceSlave))
+                                            if (notificationElements.Any(ne => ne.Code == NotificationCode.EOnSlaveReplaced))
                                                 continue;
 
                                             // A local bus component is renamed itself. Otherwise
@@ -947,9 +947,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 // input become modules of their E-bus root device.
                 EcSlave[] deviceList =
                     newItems.Where(
-                        slave => 1 == slave.Ports.Count(p => !p.IsOutput && p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET)).ToArray(); 
+                        slave => 1 == slave.Ports.Count(p => !p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEthernet)).ToArray(); 
                 EcSlave[] deviceCoupler =
-                    newItems.Where(slave => slave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_HYBRID && !p.IsOutput)).ToArray();
+                    newItems.Where(slave => slave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.EEbus && !p.IsOutput)).ToArray();
 
                 // Project tree notifications stay suspended while the batch is added. The same
                 // action shows the progress dialog and hides it again.
@@ -1238,7 +1238,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             }
             catch (InvalidOperationException e)
             {
-                VPLoggingFunctions.Info(this, "InvalidParameterException at ZALNOVIO7SEthercatConfiguration::AddModule. Reason: " + e.Message + ". Stack: " + e.StackTrace);
+                VPLoggingFunctions.Info(this, "InvalidParameterException at VPS7SEthercatConfiguration::AddModule. Reason: " + e.Message + ". Stack: " + e.StackTrace);
             }
             finally
             {
@@ -1321,7 +1321,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                 // A parent without a hybrid input starts a new branch: the
                                 // position follows the parent's entry in EthercatSlaves. A parent
                                 // with a hybrid input places the slave right after its tree index.
-                                if (!newSlaveParent.Ports.Any(p => !p.IsOutput && p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_HYBRID))
+                                if (!newSlaveParent.Ports.Any(p => !p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEbus))
                                 {
                                     //a new bus 
                                     if (!newSlaveParent.IsRootSlave)
@@ -1343,7 +1343,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                         // A device the project refuses to append is removed from this
                         // configuration again. Modules are still added afterward.
-                        if (!_studioEthercatMasterElement.OwnerProject.AppendDevice(newSlave, _studioEthercatMasterElement, slaveName, slotNumber))
+                        if (!_studioEthercatMasterElement.OwnerProject.AppendDevice(newSlave, (IVPElement)_studioEthercatMasterElement, slaveName, slotNumber))
                         {
                             this.RemoveSlave(slave);
                         }
@@ -1626,7 +1626,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                 }
                                 isAppend = baseSlave.AppendSlave3(
                                         slaveElem.EcSlave,
-                                        EcCore.EcSlave.SlavePort.PortName.ESC_PORT_NAME_UNDEFINED,
+                                        EcCore.EcSlave.SlavePort.PortName.EPortUndef,
                                         false);
                             }
                         }
@@ -1641,7 +1641,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             else
                             {
                                 var newSlave = slaveElem.EcSlave;
-                                var newSlaveInputPort = newSlave.Ports.FirstOrDefault(p => p.IsOutput == false && p.Name == EcSlave.SlavePort.PortName.ESC_PORT_NAME_A);
+                                var newSlaveInputPort = newSlave.Ports.FirstOrDefault(p => p.IsOutput == false && p.Name == EcSlave.SlavePort.PortName.EPortA);
                                 if (newSlaveInputPort == null)
                                 {
                                     throw new VPSystemException(
@@ -2195,7 +2195,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             // and the limitation of iteration would create a wrong slave
             var iOMasterPort = EthercatModelInstance.EthercatDevice.RootSlave.Ports.FirstOrDefault(
                                         p => p.IsOutput &&
-                                        p.Type == EcEniSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET);
+                                        p.Type == EcEniSlave.SlavePort.PortType.EEthernet);
 
             if ((null == iOMasterPort) || (null == iOMasterPort.ConnectedSlave))
             {
@@ -2212,7 +2212,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 slave = null;
                 var portObject = parentSlave.Ports.FirstOrDefault(
                                         p => p.IsOutput &&
-                                        p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET);
+                                        p.Type == EcSlave.SlavePort.PortType.EEthernet);
                 if (null != portObject)
                 {
                     slave = parentSlave.GetConnectedSlave(portObject.Name);
@@ -2281,7 +2281,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             // has no hybrid output port. -2 means the slave cannot be reached, for example an
             // unconnected module.
             var eBusMasterPort = coupler.Ports.FirstOrDefault(
-                p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_HYBRID);
+                p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEbus);
 
             if (null == eBusMasterPort)
             {
@@ -2299,7 +2299,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 }
 
                 var slavePort = slave.Ports.FirstOrDefault(
-                    p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_HYBRID);
+                    p => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEbus);
 
                 if (null == slavePort)
                 {
@@ -2335,7 +2335,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 var javaMasterPort =
                     rootSlave.Ports.FirstOrDefault(
                         p =>
-                            p.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_HYBRID &&
+                            p.Type == EcSlave.SlavePort.PortType.EEbus &&
                             p.IsOutput == false);
 
                 if (null == javaMasterPort)
@@ -2351,7 +2351,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 if (1 ==
                     rootSlave.Ports.Count(
                         port =>
-                            port.IsOutput == false && port.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET))
+                            port.IsOutput == false && port.Type == EcSlave.SlavePort.PortType.EEthernet))
                 {
                     break;
                 }
@@ -2387,9 +2387,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 if (1 ==
                     parentSlave.Ports.Count(
                         port =>
-                            port.Name == EcSlave.SlavePort.PortName.ESC_PORT_NAME_B && port.Type == EcSlave.SlavePort.PortType.ESC_PORT_TYPE_ETHERNET))
+                            port.Name == EcSlave.SlavePort.PortName.EPortB && port.Type == EcSlave.SlavePort.PortType.EEthernet))
                 {
-                    if(null == parentSlave.GetConnectedSlave(EcSlave.SlavePort.PortName.ESC_PORT_NAME_B))
+                    if(null == parentSlave.GetConnectedSlave(EcSlave.SlavePort.PortName.EPortB))
                         break;
                 }
             }
@@ -3029,8 +3029,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
         /// <returns>true when success.</returns>
         public bool UpdateComponentsVariables(IVPBusComponent component)
         {
-            return UpdateVariablesForAnalogIoComponents(component.InputStartAddress, EVPAccessType.Read, component) &&
-                UpdateVariablesForAnalogIoComponents(component.OutputStartAddress, EVPAccessType.Write, component);
+            return UpdateVariablesForAnalogIoComponents(component.InputStartAddress, EVPAccessType.Input, component) &&
+                UpdateVariablesForAnalogIoComponents(component.OutputStartAddress, EVPAccessType.Output, component);
         }
 
         private bool UpdateVariablesForAnalogIoComponents(int startAddress,EVPAccessType addressType, IVPBusComponent component)
@@ -3047,7 +3047,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             {
                 return false;
             }
-            var hwVars= configuration.Variables.Where(s => addressType == EVPAccessType.Read ? s.OperandType == VPOperandIdentifier.ProcessInputs : s.OperandType == VPOperandIdentifier.ProcessOutputs).ToList();
+            var hwVars= configuration.Variables.Where(s => addressType == EVPAccessType.Input ? s.OperandType == Pelnolia.S7System.Enumeration.EVPS7VariableOperandType.Input : s.OperandType == Pelnolia.S7System.Enumeration.EVPS7VariableOperandType.Output).ToList();
             if (hwVars.Any())
             {
                 // Variables get consecutive byte addresses from the start address. For example,
@@ -3055,7 +3055,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 for (int i = 0, byteOffset = 0; i < hwVars.Count; i++)
                 {
                     var variable = hwVars.ElementAt(i);
-                    var offsetInfo = new ZALNOVIO7AddressInfoBase(variable.AddressOffset) { ByteAddress = startAddress + byteOffset };
+                    var offsetInfo = new VPS7AddressInfoBase(variable.AddressOffset) { ByteAddress = startAddress + byteOffset };
                     variable.AddressOffset = offsetInfo.Offset;
                     byteOffset += (int)variable.DataType.TotalSizeInByte;
                 }

@@ -57,10 +57,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
                 return null;
             }
 
-            var processDataInputs = variableCfg.Variables.Where(@var => @var.OperandType == EVPS7VariableOperandType.E).ToList();
+            var processDataInputs = variableCfg.Variables.Where(@var => @var.OperandType == Pelnolia.S7System.Enumeration.EVPS7VariableOperandType.Input).ToList();
 
             // Match variables to mapping entries
-            var mappingDefinition = definition.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == (long)ecatComponent.SlotNumber && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Entries);
+            var mappingDefinition = definition.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == (long)ecatComponent.SlotNumber && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Input);
             if (mappingDefinition == null)
             {
                 return null;
@@ -113,8 +113,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
             }
 
             var motionMapping = axis.MotionControlMapping;
-            var deviceDefInput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Entries);
-            var deviceDefOutput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Values);
+            var deviceDefInput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Input);
+            var deviceDefOutput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Output);
 
             // With a null mapping, the lifted comparison counts as unequal, so this returns false.
             if (deviceDefInput != null
@@ -294,16 +294,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
                 return mapping;
             }
 
-            var input = variableConfiguration.Variables.Where(var => var.OperandType == EVPS7VariableOperandType.E).ToList();
-            var output = variableConfiguration.Variables.Where(var => var.OperandType == EVPS7VariableOperandType.A).ToList();
+            var input = variableConfiguration.Variables.Where(var => var.OperandType == Pelnolia.S7System.Enumeration.EVPS7VariableOperandType.Input).ToList();
+            var output = variableConfiguration.Variables.Where(var => var.OperandType == Pelnolia.S7System.Enumeration.EVPS7VariableOperandType.Output).ToList();
             if (input.Count == 0 && output.Count == 0)
             {
                 return mapping;
             }
 
-            mapping.BusType = EVPMotionBusType.Ecat;
+            mapping.BusType = EVPMotionBusType.EtherCAT;
             mapping.ProfileVersion = 1;
-            mapping.MotionMappingType = EVPMotionMappingType.Default;
+            mapping.MotionMappingType = EVPMotionMappingType.DefaultMotionMapping;
 
             if (!input.Any() && !output.Any())
             {
@@ -317,8 +317,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
                 mapping.LowerSlaveDataAddress = (uint)input[0].AddressOffset;
             }
 
-            var deviceDefInput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Entries);
-            var deviceDefOutput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Values);
+            var deviceDefInput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Input);
+            var deviceDefOutput = axis.DeviceDefinition?.MappingDefinitions.FirstOrDefault(mDef => mDef.SubSlot == axis.SubModuleSlot && mDef.MappingDefinitionType == EVPMcDeviceMappingDefinitionTypes.Output);
 
             if (deviceDefInput != null)
             {

@@ -87,7 +87,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                                     // only when it has none does an output EtherCAT port offer
                                     // EBus devices of the same vendor. A slave with both port
                                     // kinds only gets the module list.
-                                    if (EcSlave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.EBus && p.IsOutput))
+                                    if (EcSlave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.EEbus && p.IsOutput))
                                     {
                                         VPEsiSlave esiDefinitionSlave = VPEsiFileManager.Instance.GetEsiDefinition(EcSlave, true);
 
@@ -114,7 +114,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                                         }
                                         #endregion
                                     }
-                                    else if (EcSlave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.EtherCAT && p.IsOutput))
+                                    else if (EcSlave.Ports.Any(p => p.Type == EcSlave.SlavePort.PortType.EEthernet && p.IsOutput))
                                     {
                                         #region add XML Devices
                                         foreach (var vendorItem in EcEsiCache.Instance.Devices.Vendor)
@@ -138,7 +138,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                                                     {
                                                         EcEniPortInfo info = new EcEniPortInfo();
                                                         info.Parse(device.PortPhysics);
-                                                        return info.InPhysics == EcEniPortPhysics.EBUS;
+                                                        return info.InPhysics == EcEniPortPhysics.EEbus;
                                                     })).ForEach((group) =>
                                                     {
                                                         // Groups here become Allocation folders, whose
@@ -204,7 +204,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                                 {
                                     EcEniPortInfo info = new EcEniPortInfo();
                                     info.Parse(device.PortPhysics);
-                                    return info.InPhysics == EcEniPortPhysics.MII;
+                                    return info.InPhysics == EcEniPortPhysics.EEthernet;
                                 })).ForEach((group) =>
                                 {
                                     InternalSubItems.Add(new VPEsiCatalogItemFolder(VPBaseCatalogItem.EVPCatalogItemType.Group, group.Name
@@ -368,12 +368,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
         /// <summary>
         /// only show slaves with Ethernet Port
         /// </summary>
-        private static readonly EcEniPortPhysics[] EthernetPortFilter = new []{EcEniPortPhysics.MII};
+        private static readonly EcEniPortPhysics[] EthernetPortFilter = new []{EcEniPortPhysics.EEthernet};
 
         /// <summary>
         /// only show slaves with EBus Port
         /// </summary>
-        private static readonly EcEniPortPhysics[] EBusPortFilter = new []{EcEniPortPhysics.EBUS};
+        private static readonly EcEniPortPhysics[] EBusPortFilter = new []{EcEniPortPhysics.EEbus};
 
         #endregion
 

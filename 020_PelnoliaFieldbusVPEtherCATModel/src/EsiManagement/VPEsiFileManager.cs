@@ -69,7 +69,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
         {
             get
             {
-                return EVPExternalCatalogItemManagerType.Fieldbus;
+                return EVPExternalCatalogItemManagerType.ESI;
             }
         }
 
@@ -104,7 +104,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
 
             var esiCatalogRoot = new VPEsiCatalogItemFolder()
             {
-                ItemType = VPBaseCatalogItem.EVPCatalogItemType.FOLDER,
+                ItemType = VPBaseCatalogItem.EVPCatalogItemType.Folder,
                 CatalogType = VPEsiCatalogItem.EVPCatalogType.Device,
                 Templatename = EcLanguageManager.Instance.GetText(813),
                 ItemUI =
@@ -131,7 +131,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
             {
                 var esiCatalogFileRoot = new VPEsiCatalogItemFolder()
                 {
-                    ItemType = VPBaseCatalogItem.EVPCatalogItemType.FOLDER,
+                    ItemType = VPBaseCatalogItem.EVPCatalogItemType.Folder,
                     CatalogType = VPEsiCatalogItem.EVPCatalogType.Component,
                     Templatename = ecSlave.ToString(),
                     EcSlave = ecSlave,

@@ -33,7 +33,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
         /// </summary>
         /// <param name="inputFilter"></param>
         /// <param name="outputfilter"></param>
-        internal void BuildGroups(EcEniPortPhysics[] inputFilter, EcEniPortPhysics[] outputfilter)
+        internal void BuildGroups(EcEniPortPhysics[] inputFilter, EcEniPortPhysics[] outputfilter = null)
         {
             Groups = new List<VPEsiSlaveGroup>();
 

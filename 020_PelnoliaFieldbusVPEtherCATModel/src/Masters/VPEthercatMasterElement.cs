@@ -521,7 +521,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Masters
             // Created in the constructor so EthercatConfiguration is non-null for every member
             // used before Init.
             S7SEthercatConfiguration = new VPS7SEthercatConfiguration(this);
-            PduSize = EVPPduSize.Inactive;
+            PduSize = EVPPduSize.NotApplicable;
         }
 
         #region Protected Methods

@@ -187,7 +187,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
                 // Exceptions from the notification are swallowed, so a failing listener does not
                 // undo the block and init command already written above.
                 _ownerSlave.Device.SendGenericNotification(this,
-                    new GenericNotificationEventArgs {Code = NotificationCode.ConfigurationChanged});
+                    new GenericNotificationEventArgs {Code = NotificationCode.EOnInitCmdTabChanged});
             }
             catch
             {
@@ -364,7 +364,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
                     SubIndex = 1,
                     Transition = new List<EcSlaveCfgCoe.InitCmd.ETransition>
                     {
-                        EcSlaveCfgCoe.InitCmd.ETransition.Ip
+                        EcSlaveCfgCoe.InitCmd.ETransition.EIp
                     },
                     Data = parameterDataBlock,
                     Comment = "Parameters " + (_moduleParameter ? _module.Module.Name : _slave.Name),

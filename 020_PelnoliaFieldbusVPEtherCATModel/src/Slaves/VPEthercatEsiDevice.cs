@@ -323,7 +323,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 					if (lastEbusSlaveFromDevice != null)
 					{
 						EcSlave slaveDataFromClipboard = GetSlaveDataFromClipboard(lastEbusSlaveFromDevice.Device);
-						return lastEbusSlaveFromDevice.CanAppendSlave3(slaveDataFromClipboard, EcSlave.SlavePort.PortName.Unknown);
+						return lastEbusSlaveFromDevice.CanAppendSlave3(slaveDataFromClipboard, EcSlave.SlavePort.PortName.EPortUndef);
 					}
 				}
 				catch (Exception)
@@ -344,7 +344,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 					return;
 				}
 				EcSlave slaveDataFromClipboard = GetSlaveDataFromClipboard(lastEbusSlaveFromDevice.Device);
-				lastEbusSlaveFromDevice.AppendSlave3(slaveDataFromClipboard, EcSlave.SlavePort.PortName.Unknown, false);
+				lastEbusSlaveFromDevice.AppendSlave3(slaveDataFromClipboard, EcSlave.SlavePort.PortName.EPortUndef, false);
 				// AppendSlave3 is expected to create the matching component, and it is found again
 				// by the slave reference. Observers are told it moved to its slot.
 				IVPEthercatEbusComponent component = base.Components.OfType<IVPEthercatEbusComponent>().FirstOrDefault((IVPEthercatEbusComponent c) => c.EBusSlave == slaveDataFromClipboard);
@@ -369,11 +369,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 			// slave gets appended. A coupler with no E-bus ports is itself the end. One that has
 			// E-bus ports but no E-bus output yields null, and paste is then skipped.
 			EcSlave ecSlave = base.Components.OfType<VPEthercatSlaveExternalCouplerComponent>().Single().Slave;
-			if (!ecSlave.Ports.Any((EcSlave.SlavePort item) => object.Equals(EcSlave.SlavePort.PortType.Ebus, item.Type)))
+			if (!ecSlave.Ports.Any((EcSlave.SlavePort item) => object.Equals(EcSlave.SlavePort.PortType.EEbus, item.Type)))
 			{
 				return ecSlave;
 			}
-			EcSlave.SlavePort slavePort = ecSlave.Ports.FirstOrDefault((EcSlave.SlavePort p) => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.Ebus);
+			EcSlave.SlavePort slavePort = ecSlave.Ports.FirstOrDefault((EcSlave.SlavePort p) => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEbus);
 			if (slavePort == null)
 			{
 				return null;
@@ -383,7 +383,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 			// nothing is connected to it. A cycle in the connections would never end this loop.
 			while (ecSlave2 != null)
 			{
-				slavePort = ecSlave2.Ports.FirstOrDefault((EcSlave.SlavePort p) => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.Ebus);
+				slavePort = ecSlave2.Ports.FirstOrDefault((EcSlave.SlavePort p) => p.IsOutput && p.Type == EcSlave.SlavePort.PortType.EEbus);
 				if (slavePort == null)
 				{
 					break;

@@ -25,7 +25,7 @@ using Pelnolia.VPSystem.VPTypes.Interfaces;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 {
-    public class VPEthercatEsiModule : VPBusComponent, ICmpIo, IVPEthercatEbusComponent, IVPEthercatSlaveLocalBusComponent, IVPEthercatMdpComponent
+    public class VPEthercatEsiModule : VPBusComponent, ICmpIo, IVPEthercatEbusComponent, IVPEthercatSlaveLocalBusComponent, IVPEthercatMdpComponent, IVPPhysicalMotionControlAxis
     {
         private IVPCommands _commands;
 
@@ -416,7 +416,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                 switch (GetTypeAttribute())
                 {
                     case "componentIM":
-                        return EVPBusComponentType.SubModule;
+                        return EVPBusComponentType.VBusImComponent;
                     case "componentDI":
                         return EVPBusComponentType.DigitalInput;
                     case "componentDO":
@@ -430,9 +430,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                     case "componentAIO":
                         return EVPBusComponentType.AnalogInputOutput;
                     case "componentFM":
-                        return EVPBusComponentType.Technology;
+                        return EVPBusComponentType.FmTechProcessor;
                     case "componentMotion":
-                        return EVPBusComponentType.ControllerInterface;
+                        return EVPBusComponentType.FmMotionControl;
                     // Without a known type attribute the type follows the byte sizes, later checks
                     // overriding earlier ones; e.g. 2 input and 4 output bytes give
                     // DigitalInputOutput, both 0 give SubModule.
@@ -440,7 +440,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                         var retVal = EVPBusComponentType.Unknown;
                         if (ByteSizeInput == 0 && ByteSizeOutput == 0)
                         {
-                            retVal = EVPBusComponentType.SubModule;
+                            retVal = EVPBusComponentType.VBusImComponent;
                         }
                         if (ByteSizeInput > 0)
                         {

@@ -289,13 +289,13 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                             // new slave goes after the end of that chain. It can only be appended
                             // if that last slave itself has an output E-Bus port; otherwise
                             // isCARACK becomes false and message 29137 is used.
-                            foreach (var parentEbusPort in esiParentSlave.Ports.Where(p => p.IsOutput && p.Type == EcCore.EcSlave.SlavePort.PortType.Ebus))
+                            foreach (var parentEbusPort in esiParentSlave.Ports.Where(p => p.IsOutput && p.Type == EcCore.EcSlave.SlavePort.PortType.EEbus))
                             {
                                 var slaveConnectedWithEParentPort = esiParentSlave.GetConnectedSlave(parentEbusPort.Name);
                                 if (slaveConnectedWithEParentPort != null)
                                 {
                                     lastSlave = FindLastEbusSlaveOfCoupler(esiParentSlave);
-                                    isCARACK = lastSlave != null && lastSlave.Ports.Any(p => p.IsOutput && p.Type == EcCore.EcSlave.SlavePort.PortType.Ebus);
+                                    isCARACK = lastSlave != null && lastSlave.Ports.Any(p => p.IsOutput && p.Type == EcCore.EcSlave.SlavePort.PortType.EEbus);
                                     break;
                                 }
                             }
@@ -304,7 +304,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                             {
                                 s7Config.IsFromFramework = true;
                                 appendedSlave = hardware.CreateSlave(esiSlave.DeviceRow.VendorId, esiSlave.DeviceRow.ProductCode, esiSlave.DeviceRow.RevisionNo);
-                                lastSlave.AppendSlave3(appendedSlave, EcCore.EcSlave.SlavePort.PortName.Undefined, false);
+                                lastSlave.AppendSlave3(appendedSlave, EcCore.EcSlave.SlavePort.PortName.EPortUndef, false);
                             }
                         }
 
@@ -394,14 +394,14 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
             // chain until a slave has no such port or nothing is connected to it, and returns the
             // last slave reached. It returns rootSlave itself when rootSlave has no output E-Bus
             // port.
-            var connectedEbusPort = rootSlave.Ports.FirstOrDefault(port => port.IsOutput && port.Type == EcCore.EcSlave.SlavePort.PortType.Ebus);
+            var connectedEbusPort = rootSlave.Ports.FirstOrDefault(port => port.IsOutput && port.Type == EcCore.EcSlave.SlavePort.PortType.EEbus);
             var esiSlave = rootSlave;
             if (connectedEbusPort != null)
             {
                 esiSlave = esiSlave.GetConnectedSlave(connectedEbusPort.Name);
                 while (esiSlave != null)
                 {
-                    var nextEbusPort = esiSlave.Ports.FirstOrDefault(port => port.IsOutput && port.Type == EcCore.EcSlave.SlavePort.PortType.Ebus);
+                    var nextEbusPort = esiSlave.Ports.FirstOrDefault(port => port.IsOutput && port.Type == EcCore.EcSlave.SlavePort.PortType.EEbus);
                     if (nextEbusPort == null)
                     {
                         break;
@@ -473,7 +473,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                         // An owner slave with an output E-Bus port is an ESI coupler whose modules
                         // are separate E-Bus slaves, so removal drops the whole slave instead of a
                         // slot module.
-                        if (EcSlave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.Ebus && p.IsOutput))
+                        if (EcSlave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.EEbus && p.IsOutput))
                         {
                             // ESI-Slave
                             if (!(OwnerDevice is VPEthercatEsiDevice parentEsiSlave) || !(component is VPEthercatEsiModule esiModule) || esiModule.EBusSlave == null)

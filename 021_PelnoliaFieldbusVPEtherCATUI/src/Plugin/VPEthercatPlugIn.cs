@@ -156,8 +156,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
         _ethercatModelInstance.ViewMediator = new VPViewMediator<object>();
       }
 
-      _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.DialogActivationChanged, UpdateMainDialog);
-      _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.CursorStateChanged, UpdateCursorState);
+      _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.UpdateMainDialog, UpdateMainDialog);
+      _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.ShowWaitCursor, UpdateCursorState);
 
       if (_ethercatModelInstance.EthercatModelView == null)
       {
@@ -166,7 +166,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
           OwnerModel = _ethercatModelInstance
         };
 
-        _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.AddressChanged, ethercatModelView.OnAddressChanged);
+        _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.SlaveAddressChanged, ethercatModelView.OnAddressChanged);
         _ethercatModelInstance.EthercatModelView = ethercatModelView;
       }
 
@@ -174,7 +174,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
       if (_ethercatModelInstance.HardwareVariablesView == null)
       {
         var hwVariablesCatModelView = new VPHwVariablesViewModel(_ethercatModelInstance);
-        _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.AddressChanged, slave => hwVariablesCatModelView.OnAddressChanged());
+        _ethercatModelInstance.ViewMediator.RegisterHandler(EVPEventType.SlaveAddressChanged, slave => hwVariablesCatModelView.OnAddressChanged());
         _ethercatModelInstance.HardwareVariablesView = hwVariablesCatModelView;
       }
 

@@ -129,7 +129,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter.DataImport
                     localParam.Caption = parameter.Name;
                     if (parameter.SubIndex != null)
                         localParam.Identifier = Convert.ToInt32(parameter.SubIndex - 1);//because in our implementation subindex starts with 0 and not with 1
-                    localParam.Value = new VPS7ParameterValue(null, null)
+                    localParam.Value = new VPS7ParameterValue((System.Xml.Linq.XNode)null, null)
                     {
                         Owner = localParam,
                         ByteLenght = (int)parameter.ByteSize,

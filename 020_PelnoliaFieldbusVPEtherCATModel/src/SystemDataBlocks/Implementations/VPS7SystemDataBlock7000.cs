@@ -16,7 +16,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
 
     public IVPEthercatMasterElement MasterElement { get; set; }
 
-    public VPS7SdbExtensionComponentHeader ExtensionHeader { get; set; }
+    public VPS7SdbEthercatExtensionHeader ExtensionHeader { get; set; }
 
     internal VPS7Sdb7000SubBlock01 SubBlock01 { get; set; }
 

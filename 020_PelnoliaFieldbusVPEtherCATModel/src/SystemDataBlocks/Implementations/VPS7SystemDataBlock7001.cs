@@ -16,7 +16,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
 
     public IVPEthercatMasterElement MasterElement { get; set; }
 
-    public VPS7SdbExtensionComponentHeader ExtensionHeader { get; set; }
+    public VPS7SdbEthercatExtensionHeader ExtensionHeader { get; set; }
 
     internal VPS7Sdb7001SubBlock01 SubBlock01 { get; set; }
 
@@ -36,9 +36,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
     /// The EtherCAT blocks all belong to the on-board CP in rack 0, slot 2, sub slot 2, as the
     /// 7004 block sets it.
     /// </summary>
-    internal static VPS7SdbExtensionComponentHeader CreateExtensionHeader(int typeCode)
+    internal static VPS7SdbEthercatExtensionHeader CreateExtensionHeader(int typeCode)
     {
-      return new VPS7SdbExtensionComponentHeader
+      return new VPS7SdbEthercatExtensionHeader
       {
         CpTypeIdentifier = 0xA7C4,
         RackNumberCp = 0x00,

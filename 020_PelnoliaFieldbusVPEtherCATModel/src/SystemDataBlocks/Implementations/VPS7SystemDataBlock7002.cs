@@ -18,7 +18,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
 
     public IVPEthercatMasterElement MasterElement { get; set; }
 
-    public VPS7SdbExtensionComponentHeader ExtensionHeader { get; set; }
+    public VPS7SdbEthercatExtensionHeader ExtensionHeader { get; set; }
 
     internal VPS7Sdb7002SubBlock01 SubBlock01 { get; set; }
 

@@ -14,13 +14,13 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations
 
     public IVPEthercatMasterElement MasterElement { get; set; }
 
-    public VPS7SdbExtensionComponentHeader ExtensionHeader { get; set; }
+    public SubBlocks.VPS7SdbEthercatExtensionHeader ExtensionHeader { get; set; }
 
     public VPS7SystemDataBlock7004() : base(11, 4400, Sdb7004TypeIdentifier, Sdb7004TypeCode)
     {
       // The CP slot values are fixed here; SdbRawTypeIdentifier copies the type code set by the
       // base constructor.
-      ExtensionHeader = new VPS7SdbExtensionComponentHeader()
+      ExtensionHeader = new SubBlocks.VPS7SdbEthercatExtensionHeader()
         {
           CpTypeIdentifier = 0xA7C4,
           RackNumberCp = 0x00,

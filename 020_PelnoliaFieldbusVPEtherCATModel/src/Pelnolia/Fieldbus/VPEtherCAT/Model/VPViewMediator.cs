@@ -21,16 +21,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         {
             switch (eventType)
             {
-                case EVPEventType.NewAddressApplied:
+                case EVPEventType.SlaveAddressChanged:
                     this.NewAddressApplied += handler;
                     break;
                 case EVPEventType.UpdateMainDialog:
                     this.UpdateMainDialog += handler;
                     break;
-                case EVPEventType.UpdateCursor:
+                case EVPEventType.ShowWaitCursor:
                     this.UpdateCursor += handler;
                     break;
-                case EVPEventType.UpdateIpAddress:
+                case EVPEventType.UpdateIpAddresses:
                     this.UpdateIpAddress += handler;
                     break;
                 default:
@@ -45,16 +45,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         {
             switch (eventType)
             {
-                case EVPEventType.NewAddressApplied:
+                case EVPEventType.SlaveAddressChanged:
                     this.NewAddressApplied -= handler;
                     break;
                 case EVPEventType.UpdateMainDialog:
                     this.UpdateMainDialog -= handler;
                     break;
-                case EVPEventType.UpdateCursor:
+                case EVPEventType.ShowWaitCursor:
                     this.UpdateCursor -= handler;
                     break;
-                case EVPEventType.UpdateIpAddress:
+                case EVPEventType.UpdateIpAddresses:
                     this.UpdateIpAddress -= handler;
                     break;
                 default:
@@ -63,22 +63,22 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         }
 
         /// <summary>
-        /// Events with no subscribers are skipped. UpdateCursor handlers are accepted by
-        /// RegisterHandler but never run here, and an unknown type is ignored.
+        /// Events with no subscribers are skipped, and an unknown type is ignored.
         /// </summary>
         public void Invoke(EVPEventType eventType, T slave)
         {
             switch (eventType)
             {
-                case EVPEventType.NewAddressApplied:
+                case EVPEventType.SlaveAddressChanged:
                     this.NewAddressApplied?.Invoke(slave);
                     break;
                 case EVPEventType.UpdateMainDialog:
                     this.UpdateMainDialog?.Invoke(slave);
                     break;
-                case EVPEventType.UpdateCursor:
+                case EVPEventType.ShowWaitCursor:
+                    this.UpdateCursor?.Invoke(slave);
                     break;
-                case EVPEventType.UpdateIpAddress:
+                case EVPEventType.UpdateIpAddresses:
                     this.UpdateIpAddress?.Invoke(slave);
                     break;
             }

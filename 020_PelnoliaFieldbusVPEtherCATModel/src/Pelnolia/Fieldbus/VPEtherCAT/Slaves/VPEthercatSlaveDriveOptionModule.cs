@@ -120,7 +120,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Slaves
                     
                 // Anzahl der Lokalen Module, falls es einen EBUS-Anschluss gibt, ist die Anzahl
                 // der Lokalen Module=1 sonst gibt keine IO Module, diese wird auf 0 gesetzt.
-                ((VPDevice)eTherCatDevice).CountOfLocalModuls = Slave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.Ebus) ? 1 : 0;
+                ((VPDevice)eTherCatDevice).CountOfLocalModuls = Slave.Ports.Any(p => p.Type == EcCore.EcSlave.SlavePort.PortType.EEbus) ? 1 : 0;
             }
         }
         
