@@ -17,36 +17,16 @@ using Pelnolia.VPSystem.VPPlugins;
 using Pelnolia.VPSystem.VPManagement.CommandManagement;
 using EcView;
 using EcResources.Language;
-using Pelnolia.VPSystem.VPManagement.CommandManagement.BaseTypes;
 using EcViewModel.DialogService;
 using EcEniEngine;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBox = System.Windows.MessageBox;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
-using EcCore.EcErrorStates;
-using EcView.AddInterfaces;
+using static EcCore.EcErrorStates;
 using System.ComponentModel;
-using EcCore.Model.Topology;
-using EcView.Plugin;
-using VpFieldbusEtherCAT.Model.Configuration;
 using EcViewModel;
-using EcUtilities;
-using EcCore.EcErrorTypes;
-using EcCore.EcMainModel;
-using EcCore.EcMainModel.Topology.Network;
-using EcCore.EcMainModel.Devices.EtherCAT;
-using EcCore.EcErrorLogging;
-using EcViewModel.Model.Configuration.ConfigurationIO;
-using EcViewModel.Model.Configuration.ConfigurationIO.SubModules;
 using System.Security.Principal;
-using EcCore.EcMainModel.Informations;
-using EcViewModel.Model.Information;
-using EcCore.EcErrorLogging.ErrorTypes;
-using Pelnolia.Fieldbus.VPEtherCAT.Model.Menu;
-using EcViewModel.ModelInterfaces;
-using EcErrorLogging;
-using EcViewModel.DialogService.Dialog;
 
 namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager
 {

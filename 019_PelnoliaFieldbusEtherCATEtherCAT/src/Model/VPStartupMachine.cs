@@ -84,7 +84,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 {
                     // Answering No keeps the trial and starts. Yes falls through to the activation
                     // window.
-                    case VPTrialManagerBase.EVPTrialState.Allowed:
+                    case VPTrialManagerBase.EVPTrialState.Trial:
                         if (
                             MessageBox.Show(
                                 string.Format("{0}{1}{2}",
@@ -95,10 +95,10 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                             MessageBoxResult.No)
                             return true;
                         break;
-                    case VPTrialManagerBase.EVPTrialState.Extended:
-                    // With an extended or expired trial, No ends the start and Yes leads to
+                    case VPTrialManagerBase.EVPTrialState.Currupt:
+                    // With a corrupt or expired trial, No ends the start and Yes leads to
                     // activation.
-                    case VPTrialManagerBase.EVPTrialState.TimeExpired:
+                    case VPTrialManagerBase.EVPTrialState.Expired:
                         if (
                             MessageBox.Show(
                                 string.Format("{0}{1}{2}",
@@ -213,6 +213,8 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
         {
             global::Pelnolia.VPSystem.VPManagement.VPBindingManager.Instance.ConfigurationManager =
                 global::Pelnolia.VPSystem.VPConfiguration.VPConfigurationManager.Instance;
+            global::Pelnolia.VPSystem.VPManagement.VPBindingManager.Instance.LogManager =
+                global::Pelnolia.VPSystem.VPLogging.VPLogReportingManager.Instance;
 
             Model = new VPModelView();
             Model.Init();
