@@ -2022,10 +2022,7 @@ namespace EcEniEngine
                 }
                 else
                 {
-                    // The bounds check adds subItemOffset in bits, while the copy uses
-                    // subItemOffset/8 in bytes. The check is therefore stricter than the copy
-                    // needs.
-                    if (itemData.Length >= (itemOffset + subItemOffset + (length / 8)))
+                    if (itemData.Length >= (itemOffset + (subItemOffset / 8) + (length / 8)))
                     {
                         byte[] newData = new byte[(length / 8)];
                         for (UInt32 i = 0; i < (length / 8); i++)

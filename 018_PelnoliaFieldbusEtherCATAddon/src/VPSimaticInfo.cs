@@ -167,14 +167,14 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             if (IO.Directory.Exists(_etherCATProjectPath) && File.Exists(_idFile))
             {
                 var fileData = _simFilesystem.GetSDBInformation(_idFile);
-                // Index 1 holds the folder name and index 0 the list of SDB numbers. The database
-                // delete uses this stored folder name.
+                // Index 1 holds the folder name and index 0 the list of SDB numbers. Both deletes
+                // use this stored folder name.
                 string sdbFolderName = fileData[1].ToString();
                 _sdbIDs = (List<int>)fileData[0];
                 foreach (int item in _sdbIDs)
                 {
                     _simDatabase.DeleteSDBs(Data.ProjectPath, sdbFolderName, item);
-                    _simFilesystem.DeleteSDBFile(Data.ProjectPath, Data.SdbFolderName, item);
+                    _simFilesystem.DeleteSDBFile(Data.ProjectPath, sdbFolderName, item);
                 }
             }
             // Returns true only when no pending blocks remain. This check runs even when no ID

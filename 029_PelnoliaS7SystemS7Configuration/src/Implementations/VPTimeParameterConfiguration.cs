@@ -713,10 +713,8 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                 int start = this.Value.BytePosition + this.Owner.ParameterStartIndex;
                 int len = this.Value.ByteLenght;
                 byte[] stream = new byte[this.Value.ByteLenght];
-                // The array slice is taken from the incoming buffer at BytePosition alone but
-                // written back at BytePosition plus the owner's ParameterStartIndex; the two
-                // offsets match only when that start index is zero.
-                Array.Copy(binary, this.Value.BytePosition, stream, 0, this.Value.ByteLenght);
+                // The array slice is taken from and written back at the same offset.
+                Array.Copy(binary, start, stream, 0, len);
 
                 foreach (IVPS7Parameter param in this.SubParameters)
                 {

@@ -135,14 +135,13 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             var identical = false;
             try
             {
-                // Binary values are compared byte by byte instead of as strings. The check uses
-                // attributeIdentifier, but the stored bytes are always read from "value".
+                // Binary values are compared byte by byte instead of as strings.
                 if (valueType == EVPValueType.BINARY && data.Data.ContainsKey(attributeName))
                 {
                     VPItemDataContent content = data.Data[ attributeName];
                     if (content.Data.ContainsKey(attributeIdentifier))
                     {
-                        var valueA = (byte[])content.GetValueInstance("value").Value;
+                        var valueA = (byte[])content.GetValueInstance(attributeIdentifier).Value;
                         var valueB = (value as byte[]);
                         byte[] orgData = valueA;
                         // A result of -1 from CompareByteArrays counts as different; every other

@@ -523,8 +523,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
             this.ItemData.Definitions.SetValue("bitSizeOutput", "value", this.BitSizeOutput);
             this.ItemData.Definitions.SetValue("byteSizeOutput", "value", this.ByteSizeOutput);
             this.ItemData.Configurations.SetValue("outputStartAddress", "value", this.OutputStartAdress);
-            // Saved under "slotNo", while Load reads the same value from "childModulNo".
-            this.ItemData.Configurations.SetValue("slotNo", "value", this.ChildSlot);
+            this.ItemData.Configurations.SetValue("childModulNo", "value", this.ChildSlot);
             this.ItemData.Configurations.SetValue("diagnosticAddress", "value", this.DiagnosticAddress);
             this.ItemData.Configurations.SetValue("interfaceDesignation", "value", this.InterfaceDesignation);
 
