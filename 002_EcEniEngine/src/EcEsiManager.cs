@@ -806,6 +806,9 @@ namespace EcEniEngine
                 EInvalid,           // Not an ESI file (wrong xml)
                 EDuplicateDevice,   // Found devices which are already in cache
                 ERefInvalid,        // Found invalid referenced file (wrong ESI structure)
+                OldImageFile,       // Image of a device in an outdated format
+                ParameterSizeNotSpecified, // Parameter of a device without a size
+                NotAllImagesLoaded, // Image file of a device could not be loaded (fourth argument: its path)
             };
 
             public AddEsiResult(IEnumerable<string> files)

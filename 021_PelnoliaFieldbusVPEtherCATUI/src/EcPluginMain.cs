@@ -3,7 +3,9 @@ using System.ComponentModel;
 using System.Linq;
 using EcResources.Language;
 using EcViewModel;
+using EcViewModel.TreeTabVM.DeviceVM;
 using EcViewModel.TreeTabVM.RootVM;
+using EcViewModel.TreeTabVM.SlaveVM;
 using EcViewPlugin;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 
@@ -90,18 +92,18 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
             // Menu types other than these pass through unchanged.
             switch (type)
             {
-                case EMenuType.Menu:
+                case EMenuType.EMain:
                     {
                         RemoveMainMenuEntries(modifier, menu);
                         break;
                     }
-                case EMenuType.ContextMenuMasterDevice:
-                case EMenuType.ContextMenuMasterSystem:
+                case EMenuType.EConfigDevice:
+                case EMenuType.EDiagDevice:
                     {
                         RemoveMasterSystemContextMenuEntries(modifier, menu);
                         break;
                     }
-                case EMenuType.ContextMenuSlave:
+                case EMenuType.EConfigSlave:
                     {
                         RemoveSlaveContextMenuEntries(modifier, menu);
                         break;

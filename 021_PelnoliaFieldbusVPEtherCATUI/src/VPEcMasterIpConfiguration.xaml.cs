@@ -3,6 +3,7 @@ using EcResources.Language;
 using EcViewModel;
 using EcViewModel.TreeTabVM.RootVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
+using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.UI
@@ -43,9 +44,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
 
             // DataContext doubles as the already-initialized guard, so the handler below is
             // registered only once per view instance.
-            if (this.DataContext == null && this._ethercatModel != null)
+            if (this.DataContext == null && this._ethercatModel?.EcMasterElement is IVPS7SEthercatMasterElement masterElement)
             {
-                var viewModel = new VPEcMasterIpConfigurationViewModel(this._ethercatModel.EcMasterElement);
+                var viewModel = new VPEcMasterIpConfigurationViewModel(masterElement);
                 // Register handler for updating  the ip address value
                 this._ethercatModel.ViewMediator.RegisterHandler(EVPEventType.UpdateIpAddresses, (slave) =>
                 {

@@ -65,6 +65,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
             });
         }
 
+        /// <summary>
+        /// The newest cached device of the vendor with the given product code, or null when the
+        /// cache holds none.
+        /// </summary>
+        public VPEsiSlave GetFirstOrDefaultEsiSlaveForModule(uint vendorId, uint productCode)
+        {
+            var device = _esiManager.Devices?.Device.Where(d => d.VendorId == vendorId && d.ProductCode == productCode).OrderByDescending(d => d.RevisionNo).FirstOrDefault();
+            return device == null ? null : new VPEsiSlave(device, EcIconCache.Instance.ArrayToImage(_esiManager.Devices.GetImageData(device.ImageId)));
+        }
+
         public EcEsiCacheDb.VendorRow VendorRow { get; set; }
 
         public uint VendorId { get; set; }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using Pelnolia.Fieldbus.Base.Contracts;
 using Pelnolia.Fieldbus.Base.Contracts.Subnet;
+using Pelnolia.Fieldbus.Base.Subnet;
 using Pelnolia.Fieldbus.Base.Subnet.Ethernet;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
@@ -75,7 +76,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
       RaisePropertyChanged("NameOfBussystem");
     }
 
-    public string NameOfBussystem => _masterElement.S7SEthercatConfiguration.NameOfBussystem;
+    public string NameOfBussystem => ((IVPEthercatConfiguration)_masterElement.S7SEthercatConfiguration).NameOfBussystem;
 
     public string SubnetIdHiWord
     {

@@ -14,6 +14,7 @@ using Pelnolia.VPSystem.VPManagement;
 using System.Collections.ObjectModel;
 using System;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
+using DialogFactory = Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Pelnolia.VPSystem.VPTypes.Extension;
 using System.Xml;
@@ -171,7 +172,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
         }
         if (withWaitInformations)
         {
-          DialogFactory.VPDialogProviderFactory.ShowProgress(Constants.ProgressAnimationColor.DarkBlue, VPEtherCATLanguageManager.Instance.GetText(100040013), 16, null, null);
+          DialogFactory.VPDialogProviderFactory.ShowProgress(ProgressAnimationColor.DarkBlue, VPEtherCATLanguageManager.Instance.GetText(100040013), 16, null, null);
         }
         SearchEsiFiles(ActualDirectory, withSubDirectories);
         foreach (var esiImportFile in ImportEsiFiles)

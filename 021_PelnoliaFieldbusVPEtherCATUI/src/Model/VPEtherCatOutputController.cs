@@ -7,6 +7,7 @@ using System.Windows;
 using EcCore;
 using EcResources.Logger;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Languages;
+using Pelnolia.Fieldbus.VPEtherCAT.UI.UI;
 using Pelnolia.S7System;
 using Pelnolia.VPSystem.VPCommandImpl.Commands;
 using Pelnolia.VPSystem.VPManagement;

@@ -124,7 +124,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
                 if (OwnerModel.EcBusconfiguration.IsStandAlone)
                     return VPEthercatModel.ForceEnableProcessImageConfiguration;
 
-                VPComponentCpu cpu = OwnerModel.EcMasterElement.ItemOwner as VPComponentCpu;
+                VPComponentCpu cpu = (OwnerModel.EcMasterElement as IVPItemOwner)?.ItemOwner as VPComponentCpu;
                 // A master not owned by a CPU always allows configuration; under a CPU the OB6X
                 // setting decides.
                 return cpu == null || cpu.Ob61Settings.IsOb6XActive;

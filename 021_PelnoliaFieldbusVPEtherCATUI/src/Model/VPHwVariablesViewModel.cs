@@ -179,7 +179,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
             VisibleVariables = new ObservableCollection<IVPS7Variable>();
             foreach (VPEcSlaveModelView slaveModelView in Slaves)
             {
-                if (slaveModelView.ModelObject.SlaveType == VPEcSlaveVm.EVPEcSlaveVmType.Gateway &&
+                if (slaveModelView.ModelObject.SlaveType == VPEcSlaveVm.EVPEcSlaveVmType.Slave &&
                     !DeviceFilter.IsModuleFilterActive)
                 {
                     if (!DeviceFilter.SlaveMatchFilter(systemName, slaveModelView.ModelObject.NodeId))
@@ -216,7 +216,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
             VPEcSlaveModelView preSelectedItemForSelectedSlave = null;
             foreach (VPEcSlaveModelView slaveModelView in Slaves)
             {
-                if (slaveModelView.ModelObject.SlaveType == VPEcSlaveVm.EVPEcSlaveVmType.Gateway &&
+                if (slaveModelView.ModelObject.SlaveType == VPEcSlaveVm.EVPEcSlaveVmType.Slave &&
                     !DeviceFilter.IsModuleFilterActive)
                 {
                     if (!DeviceFilter.SlaveMatchFilter(systemName, slaveModelView.ModelObject.NodeId))
