@@ -4,6 +4,7 @@ namespace EtherCATManager.Tests
     using System.IO;
     using System.Linq;
 
+    using EcResources;
     using EcResources.Language;
     using EcResources.Logger;
 
@@ -148,6 +149,13 @@ namespace EtherCATManager.Tests
             {
                 languages.ActiveLanguageKey = active;
             }
+        }
+
+        [Fact]
+        public void OemDefaultsNameThePluginThatTheProgramLoads()
+        {
+            // PluginManager loads the files that match this mask from the program folder.
+            Assert.Equal("Pelnolia.Fieldbus.VPEtherCAT.UI.dll", EcOemDataManager.Instance.Get("PluginSearchMask"));
         }
     }
 }
