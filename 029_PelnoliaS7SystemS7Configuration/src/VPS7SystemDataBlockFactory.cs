@@ -20,7 +20,7 @@ namespace Pelnolia.S7System.S7Configuration
         {
             var tmpHeader = new S7BlockHeader(stream);
             var blockType = tmpHeader.BlockType;
-            if (blockType == EVPBlockTypes.SystemDataFormat)
+            if (blockType == EVPBlockTypes.SDB)
             {
                 switch (tmpHeader.BlockNumber)
                 {

@@ -48,7 +48,7 @@ namespace EtherCATManager.Tests
         [Fact]
         public void CacheContentNamesItsFileForTheDevice()
         {
-            Assert.Equal("DB3", new VPS7OnlineFileCacheEntryContent(EVPBlockTypes.INSTDB.ToIVPBlockType(), 3).ComFileType);
+            Assert.Equal("DB3", new VPS7OnlineFileCacheEntryContent(EVPBlockTypes.DI.ToIVPBlockType(), 3).ComFileType);
             Assert.Equal("FB12", new VPS7OnlineFileCacheEntryContent(EVPBlockTypes.FB.ToIVPBlockType(), 12).ComFileType);
         }
     }

@@ -139,7 +139,7 @@ namespace Pelnolia.S7System.Consistency
             {
                 // An internal "consistent" message is the placeholder that validators' messages
                 // replace or attach to; data blocks get no jump action.
-                MessageOutputEntryInternal = CreateConsistencyMessage(EVPErrorTypes.Internal, string.Format(VPS7SystemLanguageManager.Instance.GetText(20001027,"@The block {0} is consistent."), ConsistencySourceName), EVPConsistencyMessageType.Information, (OwnerAsBlock.Header.BlockType != EVPBlockTypes.Db));
+                MessageOutputEntryInternal = CreateConsistencyMessage(EVPErrorTypes.Internal, string.Format(VPS7SystemLanguageManager.Instance.GetText(20001027,"@The block {0} is consistent."), ConsistencySourceName), EVPConsistencyMessageType.Information, (OwnerAsBlock.Header.BlockType != EVPBlockTypes.DB));
                 var checkConsistency = base.CheckConsistency();
 
                 // Error and warning markers on the block are reset only when the finished message

@@ -83,13 +83,13 @@ namespace Pelnolia.S7System.Extension {
                           delegate(IVPCodeUnit blk) {
                             // Only UDT, DB, typed DB, SFB DB, OB, FB and FC blocks that are not of
                             // the IEC family go into the user buffer.
-                            return ((blk.Header.BlockType == EVPBlockTypes.VPSystem14_UDT) ||
-                                    (blk.Header.BlockType == EVPBlockTypes.VPSystem12_DB) ||
-                                    (blk.Header.BlockType == EVPBlockTypes.VPSystem15_TYPED_DB) ||
+                            return ((blk.Header.BlockType == EVPBlockTypes.UDT) ||
+                                    (blk.Header.BlockType == EVPBlockTypes.DB) ||
+                                    (blk.Header.BlockType == EVPBlockTypes.DI) ||
                                     (blk.Header.BlockType == EVPBlockTypes.VPSystem13_SFB_DB1) ||
-                                    (blk.Header.BlockType == EVPBlockTypes.VPSystem10_OB) ||
-                                    (blk.Header.BlockType == EVPBlockTypes.VPSystem254_FB) ||
-                                    (blk.Header.BlockType == EVPBlockTypes.VPSystem170_FC));
+                                    (blk.Header.BlockType == EVPBlockTypes.OB) ||
+                                    (blk.Header.BlockType == EVPBlockTypes.FB) ||
+                                    (blk.Header.BlockType == EVPBlockTypes.FC));
                           })
                       .Where(delegate(IVPCodeUnit block) { return !block.Family.Equals("IEC"); })) {
                 buffer.Append(string.Format("{0}\n", CreateInterfaceOutStream(context.CompilerOwner as IVPS7Project, block, isSystem)));

@@ -494,7 +494,7 @@ namespace Pelnolia.S7System.Extension
 
             // Non-UDT units emit IN, OUT, IN_OUT and STAT in that fixed order, which sets the
             // element order in the XML; UDTs only have the VAR group. Missing groups are skipped.
-            if (linkedCodeUnitReference.Header.BlockType != EVPBlockTypes.UDT21)
+            if (linkedCodeUnitReference.Header.BlockType != EVPBlockTypes.UDT)
             {
                 AddVariablesByGroup(xDataTypeSourceNode, linkedCodeUnitReference.SymbolTable.VariableGroups<S7Variable.S7Variable>().FirstOrDefault(group => group.GroupType == EVPS7VariableGroupType.IN));
                 AddVariablesByGroup(xDataTypeSourceNode, linkedCodeUnitReference.SymbolTable.VariableGroups<S7Variable.S7Variable>().FirstOrDefault(group => group.GroupType == EVPS7VariableGroupType.OUT));
@@ -513,7 +513,7 @@ namespace Pelnolia.S7System.Extension
         /// The specific variable is owned by an unknown type of block return the block type of the owning block.
         /// </summary>
         /// <param name="owner">The variables owner</param>
-        /// <returns>Return the block type of the owning block or if the owner is unknown in this context EVPBlockTypes.ObjectInvalid</returns>
+        /// <returns>Return the block type of the owning block or if the owner is unknown in this context EVPBlockTypes.UnKnown</returns>
         public static EVPBlockTypes GetBlockTypeByVariable(this IVPS7Variable owner)
         {
             // Only DT21, SDB21 and UDT21 owners are reported; every other block type, or a
@@ -522,15 +522,15 @@ namespace Pelnolia.S7System.Extension
             {
                 switch (ownerBlock.Header.BlockType)
                 {
-                    case EVPBlockTypes.DT21:
-                        return EVPBlockTypes.DT21;
-                    case EVPBlockTypes.SDB21:
-                        return EVPBlockTypes.SDB21;
-                    case EVPBlockTypes.UDT21:
-                        return EVPBlockTypes.UDT21;
+                    case EVPBlockTypes.DB:
+                        return EVPBlockTypes.DB;
+                    case EVPBlockTypes.SDB:
+                        return EVPBlockTypes.SDB;
+                    case EVPBlockTypes.UDT:
+                        return EVPBlockTypes.UDT;
                 }
             }
-            return EVPBlockTypes.ObjectInvalid;
+            return EVPBlockTypes.UnKnown;
         }
 
         /// <summary>
@@ -591,11 +591,11 @@ namespace Pelnolia.S7System.Extension
             {
                 switch (blockType)
                 {
-                    case EVPBlockTypes.DT21:
+                    case EVPBlockTypes.DB:
                         return variableDataType.DataTypeSpecification.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.FB;
-                    case EVPBlockTypes.SDB21:
+                    case EVPBlockTypes.SDB:
                         return variableDataType.DataTypeSpecification.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.SFB;
-                    case EVPBlockTypes.UDT21:
+                    case EVPBlockTypes.UDT:
                         return variableDataType.DataTypeSpecification.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.UDT;
                 }
             }

@@ -46,7 +46,7 @@ namespace Pelnolia.S7System.S7Block
 		/// Umwandeln <see cref="S7BlockTypes">S7 Bausteintypen</see> aus einen String
 		/// </summary>
 		/// <param name="blocktype">Bausteintyp</param>
-		/// <returns>Bausteintyp, ansonsten <see cref="EVPBlockTypes.UNKNOWN"/> als default-Wert</returns>
+		/// <returns>Bausteintyp, ansonsten <see cref="EVPBlockTypes.UnKnown"/> als default-Wert</returns>
 		public static EVPBlockTypes Parse(string blocktype)
 		{
 			if (blocktype != null)
@@ -75,7 +75,7 @@ namespace Pelnolia.S7System.S7Block
 						return EVPBlockTypes.DI;
 				}
 			}
-			return EVPBlockTypes.UNKNOWN;
+			return EVPBlockTypes.UnKnown;
 		}
 		/// <summary>
 		/// Umwandeln  <see cref="S7BlockTypes">S7 Bausteintypen</see> wie im S7 Format üblich (short)
@@ -91,12 +91,12 @@ namespace Pelnolia.S7System.S7Block
 		/// Umwandeln  <see cref="S7BlockTypes">S7 Bausteintypen</see> im S7 Format in einen EVPBlockTypes
 		/// </summary>
 		/// <param name="blocktype">Bausteintyp</param>
-		/// <returns>VP-Bausteintyp, ansonsten <see cref="EVPBlockTypes.UNKNOWN"/> als default-Wert</returns>
+		/// <returns>VP-Bausteintyp, ansonsten <see cref="EVPBlockTypes.UnKnown"/> als default-Wert</returns>
 		public static EVPBlockTypes Cast(byte blocktype)
 		{
 			// Enum.IsDefined needs a boxed value of the enum's underlying type; it throws when a
 			// byte is passed to an enum based on another type.
-			return CheckType(blocktype) ? (EVPBlockTypes)blocktype : EVPBlockTypes.UNKNOWN;
+			return CheckType(blocktype) ? (EVPBlockTypes)blocktype : EVPBlockTypes.UnKnown;
 		}
 		/// <summary>
 		/// Prüfen ob es einen korrekten Typen ensprechend <see cref="EVPBlockTypes"/> entspricht.
@@ -132,7 +132,7 @@ namespace Pelnolia.S7System.S7Block
 		/// </summary>
 		public VPS7BlockType()
 		{
-			BlockType = EVPBlockTypes.UNKNOWN;
+			BlockType = EVPBlockTypes.UnKnown;
 			BlockNumber = 0;
 		}
 		/// <summary>

@@ -129,7 +129,7 @@ namespace Pelnolia.S7System.S7Datatype
         /// </summary>
         private static readonly Dictionary<EVPBlockTypes, Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>> VariableTypeToViewTypeMapping = new Dictionary<EVPBlockTypes, Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>>
         {
-            { EVPBlockTypes.SCLDBLOCK, new Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>
+            { EVPBlockTypes.DB, new Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>
                 {
                     {VAR, GroupMappingWithAnyPointer},
                     {TEMP, GroupMappingWithAnyPointer},
@@ -139,7 +139,7 @@ namespace Pelnolia.S7System.S7Datatype
                     {STAT, GroupMappingWithoutAnyPointer },
                 }
             },
-            { EVPBlockTypes.SCLFB, new Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>
+            { EVPBlockTypes.FB, new Dictionary<EVPS7VariableGroupType, Dictionary<S7DataTypeBaseDefinition.EVPS7DataTypes, ISet<S7DataTypeBaseDefinition.EVPS7DataTypes>>>
                 {
                     {VAR, GroupMappingWithAnyPointer},
                     {TEMP, GroupMappingWithAnyPointer},

@@ -89,7 +89,7 @@ namespace Pelnolia.S7System.Types
             EVPItemStatus statusBackup = this._itemData.Status;
             EVPBlockTypes type = S7BlockTypes.Parse(((VPItemAttribute)this._itemData.ItemType)?.Value);
 
-            this.IsSystemBlock = EVPBlockTypes.VPBlockSDB == type || EVPBlockTypes.VPBlockSFC == type || EVPBlockTypes.VPBlockSFB == type;
+            this.IsSystemBlock = EVPBlockTypes.SDB == type || EVPBlockTypes.SFC == type || EVPBlockTypes.SFB == type;
             // Any non-zero know_how_protect byte marks the block protected.
             this.IsKnowHowProtected = this._itemData.Definitions.GetValue<byte>("know_how_protect", "value") > 0;
 

@@ -337,8 +337,8 @@ namespace Pelnolia.S7System.S7Compiler.Base
             // Data blocks, data type blocks and type 170 count as non-program blocks, so their
             // line positions are reported as 0.
             return sourceBlock != null &&
-                   sourceBlock.Header.BlockType != EVPBlockTypes.DataBlock &&
-                   (sourceBlock.Header.BlockType != EVPBlockTypes.DataTypeBlock) &&
+                   sourceBlock.Header.BlockType != EVPBlockTypes.DB &&
+                   (sourceBlock.Header.BlockType != EVPBlockTypes.UDT) &&
                    (sourceBlock.Header.BlockType != (EVPBlockTypes)(170));
         }
         #region Interface IDisposable

@@ -282,7 +282,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Cache
                 case EVPBlockTypes.DB:
                 // All data block variants share the "DB" prefix.
                 case EVPBlockTypes.NDB:
-                case EVPBlockTypes.INSTDB:
+                case EVPBlockTypes.DI:
                     return "DB";
                 case EVPBlockTypes.SDB:
                     return "SDB";

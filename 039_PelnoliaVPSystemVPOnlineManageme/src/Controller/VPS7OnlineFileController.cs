@@ -289,7 +289,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             }
             // An unrecognised prefix maps to UNDEFINED and does not throw, so cache entries for
             // unknown types fall under UNDEFINED.
-            return EVPBlockTypes.UNDEFINED.ToIVPBlockType();
+            return EVPBlockTypes.UnKnown.ToIVPBlockType();
         }
 
         private static IEnumerable<string> TranslateBlockTypeToFileType(IVPBlockType blockType)

@@ -12,7 +12,7 @@ namespace Pelnolia.S7System.CompilerManagement.Arguments
         /// Block type and number are kept in step with the name; the number starts at 1.
         /// </summary>
         String _blockName;
-        EVPBlockTypes _typ = EVPBlockTypes.None;
+        EVPBlockTypes _typ = EVPBlockTypes.UnKnown;
         int _nr = 1;
 
         /// <summary>
@@ -113,9 +113,9 @@ namespace Pelnolia.S7System.CompilerManagement.Arguments
         public static bool Parse(string blockName, out EVPBlockTypes typ, out int nr)
         {
             var match = Regex.Match(blockName?.Trim() ?? string.Empty, @"^([A-Za-z]+)\s*(\d+)$");
-            typ = match.Success ? S7BlockTypes.Parse(match.Groups[1].Value) : EVPBlockTypes.UNKNOWN;
+            typ = match.Success ? S7BlockTypes.Parse(match.Groups[1].Value) : EVPBlockTypes.UnKnown;
             nr = 0;
-            return typ != EVPBlockTypes.UNKNOWN && int.TryParse(match.Groups[2].Value, NumberStyles.None, CultureInfo.InvariantCulture, out nr);
+            return typ != EVPBlockTypes.UnKnown && int.TryParse(match.Groups[2].Value, NumberStyles.None, CultureInfo.InvariantCulture, out nr);
         }
 
         public override String ToString()

@@ -64,10 +64,10 @@ namespace Pelnolia.S7System.Consistency.Validators
                 // (97); instance blocks take 100 and everything else 101. A block type in the
                 // first group keeps 99 even when it is also an instance.
                 int compilerSequence = 101;
-                if (block.BlockType == EVPBlockTypes.PLC_FB ||
-                    block.BlockType == EVPBlockTypes.PLC_OB ||
-                    block.BlockType == EVPBlockTypes.PLC_SFB ||
-                    block.BlockType == EVPBlockTypes.PLC_SFC)
+                if (block.BlockType == EVPBlockTypes.FB ||
+                    block.BlockType == EVPBlockTypes.OB ||
+                    block.BlockType == EVPBlockTypes.SFB ||
+                    block.BlockType == EVPBlockTypes.SFC)
                 {
                     compilerSequence = 99;
                 }
@@ -75,12 +75,12 @@ namespace Pelnolia.S7System.Consistency.Validators
                 {
                     compilerSequence = 100;
                 }
-                else if (block.BlockType == EVPBlockTypes.PLC_DB ||
-                         block.BlockType == EVPBlockTypes.PLC_UDT)
+                else if (block.BlockType == EVPBlockTypes.DB ||
+                         block.BlockType == EVPBlockTypes.UDT)
                 {
                     compilerSequence = 98;
                 }
-                else if (block.BlockType == EVPBlockTypes.VP_FC)
+                else if (block.BlockType == EVPBlockTypes.FC)
                 {
                     compilerSequence = 97;
                 }

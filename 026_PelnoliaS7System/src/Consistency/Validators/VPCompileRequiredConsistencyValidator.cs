@@ -92,7 +92,7 @@ namespace Pelnolia.S7System.Consistency.Validators
                     // from local code unit
                     actionSequence = 98;
                 }
-                else if (((IVPConsistencyMemberBlock)codeUnit).BlockType == EVPBlockTypes.GlobalDataBlock)
+                else if (((IVPConsistencyMemberBlock)codeUnit).BlockType == EVPBlockTypes.DB)
                 {
                     // from user data type
                     actionSequence = 97;

@@ -546,7 +546,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
             if (!ushort.TryParse(dbParts[0].Replace("DB", String.Empty), out dbNr))
                 return false;
 
-            IVPCodeUnit codeUnit = s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DataBlock, dbNr);
+            IVPCodeUnit codeUnit = s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DB, dbNr);
             if (codeUnit == null)
                 return false;
 
@@ -600,7 +600,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
             if (!ushort.TryParse(dbParts[0].Replace("DB", String.Empty), out dbNr))
                 return false;
 
-            IVPCodeUnit codeUnit = s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DataBlock, dbNr);
+            IVPCodeUnit codeUnit = s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DB, dbNr);
             if (codeUnit == null)
                 return false;
 
@@ -699,7 +699,7 @@ namespace Pelnolia.S7System.S7Datatype.Validator
                 return null;
 
             if (s7Project == null) return null;
-            return s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DataBlock, dbNr);
+            return s7Project.GetBlock(Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes.DB, dbNr);
         }
 
         public bool IsGlobalSymbol(string address, double dataTypeSize, IVPS7Project s7Project)
