@@ -64,6 +64,7 @@ namespace EcViewModel
             ToolBar = new ToolBarViewModel(this);
             Menu = new MainMenuViewModel(this);
             DevicePropertiesTabViewModel = new DevicePropertiesTabViewModel();
+            Workspaces = new ObservableCollection<WorkspaceViewModel>();
             RecentFiles = new List<string>();
             SelectedTreeNodes = new List<TreeViewSubItemViewModel>();
             IsCaptureFileVisible = true;
@@ -91,6 +92,11 @@ namespace EcViewModel
         public MainMenuViewModel Menu { get; private set; }
 
         public DevicePropertiesTabViewModel DevicePropertiesTabViewModel { get; private set; }
+
+        /// <summary>
+        /// The plug-in tabs of the selected node for the current mode (PluginManager.UpdateWorkspaces).
+        /// </summary>
+        public ObservableCollection<WorkspaceViewModel> Workspaces { get; private set; }
 
         /// <summary>
         /// Root of the tree; its children (the devices) are TreeViewModelCollection.
@@ -376,6 +382,7 @@ namespace EcViewModel
             OnPropertyChanged("CurrOpMode");
             UpdateTreeView();
             Menu.Update("");
+            ForceRefresh(false);
             UpdateStatusBar();
             return true;
         }
@@ -592,8 +599,8 @@ namespace EcViewModel
         }
 
         /// <summary>
-        /// Shows again the first tab of the selected node for the current mode; with
-        /// readAgain the shown data is read again.
+        /// Shows again the first tab of the selected node for the current mode and rebuilds the
+        /// plug-in tabs (Workspaces); with readAgain the shown data is read again.
         /// </summary>
         public void ForceRefresh(bool readAgain)
         {
@@ -603,6 +610,9 @@ namespace EcViewModel
             else if (_selectedTreeNode is MdpSlotViewModel) viewModels = ((MdpSlotViewModel)_selectedTreeNode).ViewModels;
             ViewModelBase view;
             ActiveView = viewModels != null && viewModels.TryGetValue(_currOpMode == OperationMode.EConfig ? "General" : "GeneralDiag", out view) ? view : null;
+            Workspaces.Clear();
+            if (viewModels != null)
+                PluginManager.UpdateWorkspaces(Workspaces, _selectedTreeNode is DeviceViewModel ? 0 : _selectedTreeNode is SlaveViewModel ? 1 : 2, _currOpMode == OperationMode.EConfig, _isExpertModeOn);
             if (readAgain)
                 ForceGuiRefresh();
             UpdateShortInfoWindow();

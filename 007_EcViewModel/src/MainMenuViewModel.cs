@@ -1,11 +1,13 @@
 using System.IO;
 using System.Linq;
+using EcViewPlugin;
 
 namespace EcViewModel
 {
     /// <summary>
     /// Main menu of the main dialog: file entries with the recently used files, the operation
-    /// mode and the expert mode. Update rebuilds it for the current state.
+    /// mode and the expert mode. Update rebuilds it for the current state and lets the plug-ins
+    /// remove entries (PluginManager.UpdateMenu).
     /// </summary>
     public class MainMenuViewModel : MenuItemViewModel
     {
@@ -63,6 +65,7 @@ namespace EcViewModel
             MenuItems.Clear();
             MenuItems.Add(file);
             MenuItems.Add(mode);
+            _mainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EMain, this);
         }
     }
 }
