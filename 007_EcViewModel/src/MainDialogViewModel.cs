@@ -114,6 +114,7 @@ namespace EcViewModel
         public void Init()
         {
             PluginManager.LoadPlugins(this);
+            Menu.Update("");
             IoDevicesVm = IoDevicesViewModel.Create(this, AppInstance.Configuration);
             UpdateTreeView();
             PluginManager.OnGuiLoaded();
@@ -616,6 +617,7 @@ namespace EcViewModel
             if (readAgain)
                 ForceGuiRefresh();
             UpdateShortInfoWindow();
+            MessageWindow.OnRefresh();
         }
 
         public void ForceGuiRefresh()
@@ -634,8 +636,18 @@ namespace EcViewModel
                 Logger.LogWarn(FormatNotification(code.ToString(), args));
         }
 
+        /// <summary>
+        /// EStatOnVerifyDependencies (args[0]: the device) has the plug-ins update and then check
+        /// the dependencies of the device.
+        /// </summary>
         public void HandleCoreNotification(EcCoreCode code, params object[] args)
         {
+            var device = code == EcCoreCode.EStatOnVerifyDependencies && args != null && args.Length > 0 ? args[0] as EcDevice : null;
+            if (device != null)
+            {
+                PluginManager.OnUpdateDependencies(device);
+                PluginManager.OnVerifyDependencies(device);
+            }
             if (!ViewModelSettings.HiddenCoreCodes.Contains(code))
                 Logger.LogWarn(FormatNotification(code.ToString(), args));
         }

@@ -33,6 +33,11 @@ namespace EcResources.Logger
 
         public string Msg { get; set; }
 
+        /// <summary>
+        /// Msg under the name that the message window's column reads.
+        /// </summary>
+        public string Message => this.Msg;
+
         #endregion
 
         #region Public Methods

@@ -2,10 +2,27 @@
 // a plain WPF tree view whose ActiveNode is the node of the selected item.
 namespace Infragistics.Controls.Menus
 {
+    using System.Windows;
     using System.Windows.Controls;
 
     public class XamDataTree : TreeView
     {
+        public static readonly DependencyProperty ActiveDataItemProperty = DependencyProperty.Register("ActiveDataItem", typeof(object), typeof(XamDataTree),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        /// <summary>The data item of the selected node; it follows the selection.</summary>
+        public object ActiveDataItem
+        {
+            get { return GetValue(ActiveDataItemProperty); }
+            set { SetValue(ActiveDataItemProperty, value); }
+        }
+
+        protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
+        {
+            base.OnSelectedItemChanged(e);
+            SetCurrentValue(ActiveDataItemProperty, e.NewValue);
+        }
+
         /// <summary>The node of the selected item; null while nothing is selected.</summary>
         public XamDataTreeNode ActiveNode
         {
