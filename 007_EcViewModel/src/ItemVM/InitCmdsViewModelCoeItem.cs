@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using EcCore;
 using EcEniEngine;
 using EcViewModel.DialogService;
@@ -12,13 +10,8 @@ namespace EcViewModel.ItemVM
     /// <summary>
     /// ViewModel class for a CoE initialisation command item.
     /// </summary>
-    public class InitCmdsViewModelCoeItem : InitCmdsViewModelItem
+    public class InitCmdsViewModelCoeItem : InitCmdsViewModelTypedItem<EcSlaveCfgCoe.InitCmd>
     {
-        /// <summary>
-        /// All CoE initialisation commands of the slave.
-        /// </summary>
-        public ReadOnlyCollection<EcSlaveCfgCoe.InitCmd> InfoCommands { get; set; }
-
         /// <summary>
         /// Edit dialog view model that holds the typed value to write.
         /// </summary>
@@ -60,42 +53,20 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public void New(object itemToCopy)
         {
-            var source = itemToCopy as EcSlaveCfgCoe.InitCmd;
-            var cmd = new EcSlaveCfgCoe.InitCmd();
-            if (source != null)
-            {
-                cmd.Index = source.Index;
-                cmd.SubIndex = source.SubIndex;
-                cmd.Ccs = source.Ccs;
-                cmd.CompleteAccess = source.CompleteAccess;
-                cmd.Comment = source.Comment;
-                cmd.Data = source.Data;
-                cmd.Transition.AddRange(source.Transition);
-            }
-            if (ShowEditDialog(cmd, false))
-            {
-                Parent.Slave.CoeData.AddInitCmd(cmd);
-                Parent.Update();
-            }
-        }
-
-        protected override bool EditItem(object initCmdObject)
-        {
-            var cmd = initCmdObject as EcSlaveCfgCoe.InitCmd;
-            if (cmd == null || !ShowEditDialog(cmd, true))
-            {
-                return false;
-            }
-            Parent.Slave.CoeData.EditInitCmd(cmd);
-            Parent.ListSelectionHelper.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
-            Parent.Update();
-            return true;
+            AddNew(itemToCopy, (source, cmd) =>
+                {
+                    cmd.Index = source.Index;
+                    cmd.SubIndex = source.SubIndex;
+                    cmd.Ccs = source.Ccs;
+                    cmd.CompleteAccess = source.CompleteAccess;
+                },
+                cmd => Parent.Slave.CoeData.AddInitCmd(cmd));
         }
 
         /// <summary>
         /// Shows the edit dialog for cmd and copies the entered values back on OK.
         /// </summary>
-        private bool ShowEditDialog(EcSlaveCfgCoe.InitCmd cmd, bool editMode)
+        protected override bool ShowEditDialog(EcSlaveCfgCoe.InitCmd cmd, bool editMode)
         {
             var dlg = new InitCmdEditDialogViewModel(Parent, cmd, cmd.Ccs == 2)
             {
@@ -131,42 +102,9 @@ namespace EcViewModel.ItemVM
             return true;
         }
 
-        protected override bool DeleteItem(object initCmdObject)
-        {
-            var cmd = initCmdObject as EcSlaveCfgCoe.InitCmd;
-            return cmd != null && Parent.Slave.CoeData.RemoveInitCmd(cmd);
-        }
-
-        protected override bool CanMoveItem(object initCmdObject, int step)
-        {
-            var cmd = initCmdObject as EcSlaveCfgCoe.InitCmd;
-            return cmd != null && Parent.Slave.CoeData.CanMoveInitCmd(cmd, step);
-        }
-
-        protected override bool MoveItem(object initCmdObject, int step)
-        {
-            var cmd = initCmdObject as EcSlaveCfgCoe.InitCmd;
-            if (cmd == null || !Parent.Slave.CoeData.CanMoveInitCmd(cmd, step))
-            {
-                return false;
-            }
-            Parent.Slave.CoeData.MoveInitCmd2(cmd, step);
-            return true;
-        }
-
-        /// <summary>
-        /// Writes the value entered in the list into the command.
-        /// </summary>
-        protected override void Return()
-        {
-            var cmd = InitCmdObject as EcSlaveCfgCoe.InitCmd;
-            if (cmd == null)
-            {
-                return;
-            }
-            cmd.Data = EcTypeConverter.ConvertStringToByteArray(Data);
-            Parent.Slave.CoeData.EditInitCmd(cmd);
-            Parent.Update();
-        }
+        protected override bool RemoveCmd(EcSlaveCfgCoe.InitCmd cmd) => Parent.Slave.CoeData.RemoveInitCmd(cmd);
+        protected override bool CanMoveCmd(EcSlaveCfgCoe.InitCmd cmd, int step) => Parent.Slave.CoeData.CanMoveInitCmd(cmd, step);
+        protected override void MoveCmd(EcSlaveCfgCoe.InitCmd cmd, int step) => Parent.Slave.CoeData.MoveInitCmd2(cmd, step);
+        protected override void EditCmd(EcSlaveCfgCoe.InitCmd cmd) => Parent.Slave.CoeData.EditInitCmd(cmd);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.ObjectModel;
 using EcCore;
 using EcEniEngine;
 using EcViewModel.DialogService;
@@ -11,13 +10,8 @@ namespace EcViewModel.ItemVM
     /// <summary>
     /// ViewModel class for a SoE initialisation command item.
     /// </summary>
-    public class InitCmdsViewModelSoeItem : InitCmdsViewModelItem
+    public class InitCmdsViewModelSoeItem : InitCmdsViewModelTypedItem<EcSlaveCfgSoe.InitCmd>
     {
-        /// <summary>
-        /// All SoE initialisation commands of the slave.
-        /// </summary>
-        public ReadOnlyCollection<EcSlaveCfgSoe.InitCmd> InfoCommands { get; set; }
-
         /// <summary>
         /// Edit dialog view model that holds the typed value to write.
         /// </summary>
@@ -59,40 +53,18 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public void New(object itemToCopy)
         {
-            var source = itemToCopy as EcSlaveCfgSoe.InitCmd;
-            var cmd = new EcSlaveCfgSoe.InitCmd();
-            if (source != null)
-            {
-                cmd.Idn = source.Idn;
-                cmd.Chn = source.Chn;
-                cmd.Comment = source.Comment;
-                cmd.Data = source.Data;
-                cmd.Transition.AddRange(source.Transition);
-            }
-            if (ShowEditDialog(cmd, false))
-            {
-                Parent.Slave.SoeData.AddInitCmd(cmd);
-                Parent.Update();
-            }
-        }
-
-        protected override bool EditItem(object initCmdObject)
-        {
-            var cmd = initCmdObject as EcSlaveCfgSoe.InitCmd;
-            if (cmd == null || !ShowEditDialog(cmd, true))
-            {
-                return false;
-            }
-            Parent.Slave.SoeData.EditInitCmd(cmd);
-            Parent.ListSelectionHelper.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
-            Parent.Update();
-            return true;
+            AddNew(itemToCopy, (source, cmd) =>
+                {
+                    cmd.Idn = source.Idn;
+                    cmd.Chn = source.Chn;
+                },
+                cmd => Parent.Slave.SoeData.AddInitCmd(cmd));
         }
 
         /// <summary>
         /// Shows the edit dialog for cmd and copies the entered values back on OK.
         /// </summary>
-        private bool ShowEditDialog(EcSlaveCfgSoe.InitCmd cmd, bool editMode)
+        protected override bool ShowEditDialog(EcSlaveCfgSoe.InitCmd cmd, bool editMode)
         {
             var dlg = new SoEInitCmdEditDialogViewModel(Parent, cmd)
             {
@@ -121,42 +93,9 @@ namespace EcViewModel.ItemVM
             return true;
         }
 
-        protected override bool DeleteItem(object initCmdObject)
-        {
-            var cmd = initCmdObject as EcSlaveCfgSoe.InitCmd;
-            return cmd != null && Parent.Slave.SoeData.RemoveInitCmd(cmd);
-        }
-
-        protected override bool CanMoveItem(object initCmdObject, int step)
-        {
-            var cmd = initCmdObject as EcSlaveCfgSoe.InitCmd;
-            return cmd != null && Parent.Slave.SoeData.CanMoveInitCmd(cmd, step);
-        }
-
-        protected override bool MoveItem(object initCmdObject, int step)
-        {
-            var cmd = initCmdObject as EcSlaveCfgSoe.InitCmd;
-            if (cmd == null || !Parent.Slave.SoeData.CanMoveInitCmd(cmd, step))
-            {
-                return false;
-            }
-            Parent.Slave.SoeData.MoveInitCmd2(cmd, step);
-            return true;
-        }
-
-        /// <summary>
-        /// Writes the value entered in the list into the command.
-        /// </summary>
-        protected override void Return()
-        {
-            var cmd = InitCmdObject as EcSlaveCfgSoe.InitCmd;
-            if (cmd == null)
-            {
-                return;
-            }
-            cmd.Data = EcTypeConverter.ConvertStringToByteArray(Data);
-            Parent.Slave.SoeData.EditInitCmd(cmd);
-            Parent.Update();
-        }
+        protected override bool RemoveCmd(EcSlaveCfgSoe.InitCmd cmd) => Parent.Slave.SoeData.RemoveInitCmd(cmd);
+        protected override bool CanMoveCmd(EcSlaveCfgSoe.InitCmd cmd, int step) => Parent.Slave.SoeData.CanMoveInitCmd(cmd, step);
+        protected override void MoveCmd(EcSlaveCfgSoe.InitCmd cmd, int step) => Parent.Slave.SoeData.MoveInitCmd2(cmd, step);
+        protected override void EditCmd(EcSlaveCfgSoe.InitCmd cmd) => Parent.Slave.SoeData.EditInitCmd(cmd);
     }
 }

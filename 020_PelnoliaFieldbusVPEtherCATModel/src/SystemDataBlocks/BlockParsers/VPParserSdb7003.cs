@@ -1,41 +1,16 @@
 using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations;
-using Pelnolia.S7System.S7Configuration;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockParsers;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
 {
     /// <summary>
-    /// Reads a 7003 block back into a <see cref="VPS7SystemDataBlock7003"/>: header, parameter data,
-    /// component data and trail, as VPInformationSdb7003 shows them.
+    /// Reads a 7003 block back into a <see cref="VPS7SystemDataBlock7003"/>.
     /// </summary>
-    internal class VPParserSdb7003 : IVPSdbParser
+    internal class VPParserSdb7003 : VPParserSdb70xx<VPS7SystemDataBlock7003>
     {
         public static VPParserSdb7003 Instance = new VPParserSdb7003();
 
-        public bool CanParse(IVPS7SystemDataBlock sdb)
+        public VPParserSdb7003() : base(7003)
         {
-            return sdb.TypeIdentifier == 7003;
-        }
-
-        public IVPS7SystemDataBlock CreateInstance(IVPS7SystemDataBlock defaultSdb)
-        {
-            if (!CanParse(defaultSdb))
-            {
-                return null;
-            }
-
-            var sdb = new VPS7SystemDataBlock7003();
-            sdb.Header.BlockNumber = (ushort)defaultSdb.Identifier;
-            if (defaultSdb.Stream != null)
-            {
-                ExtractBinaryStream(defaultSdb.Stream, sdb);
-            }
-            return sdb;
-        }
-
-        public bool ExtractBinaryStream(byte[] stream, IVPS7SystemDataBlock sdb)
-        {
-            return VPBaseParserSdb.ExtractBinaryStream(stream, sdb);
         }
     }
 }
