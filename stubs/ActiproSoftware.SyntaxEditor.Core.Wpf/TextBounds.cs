@@ -1,7 +1,5 @@
 // Stand-in (ActiproSoftware SyntaxEditor), written from its callers in this project:
 // the box of some characters in a view; IsYValid is false where the line is hidden.
-using System.Windows;
-
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	public struct TextBounds {
 		public TextBounds(double x, double y, double width, double height) {
@@ -21,6 +19,5 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		public double Top => Y;
 		public double Right => X + Width;
 		public double Bottom => Y + Height;
-		public Rect ToRect() => new Rect(X, Y, Width, Height);
 	}
 }

@@ -15,14 +15,6 @@ namespace System.Windows.Interactivity
 
         DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
 
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
         public void Attach(DependencyObject dependencyObject)
         {
             if (ReferenceEquals(dependencyObject, AssociatedObject))
@@ -33,12 +25,10 @@ namespace System.Windows.Interactivity
                 throw new InvalidOperationException($"{GetType().Name} cannot be attached to {dependencyObject.GetType().Name}.");
 
             AssociatedObject = dependencyObject;
-            OnAttached();
         }
 
         public void Detach()
         {
-            OnDetaching();
             AssociatedObject = null;
         }
     }

@@ -1,12 +1,9 @@
 // Stand-in for System.Windows.Interactivity, written from its callers in this project:
-// an action that its trigger invokes while the action is enabled.
+// an action that attaches to its trigger's element.
 namespace System.Windows.Interactivity
 {
     public abstract class TriggerAction : DependencyObject, IAttachedObject
     {
-        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register(
-            "IsEnabled", typeof(bool), typeof(TriggerAction), new PropertyMetadata(true));
-
         private readonly Type _associatedType;
 
         internal TriggerAction(Type associatedType)
@@ -14,23 +11,11 @@ namespace System.Windows.Interactivity
             _associatedType = associatedType;
         }
 
-        public bool IsEnabled
-        {
-            get => (bool)GetValue(IsEnabledProperty);
-            set => SetValue(IsEnabledProperty, value);
-        }
-
         protected DependencyObject AssociatedObject { get; private set; }
 
         DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
 
         protected abstract void Invoke(object parameter);
-
-        internal void CallInvoke(object parameter)
-        {
-            if (IsEnabled)
-                Invoke(parameter);
-        }
 
         public void Attach(DependencyObject dependencyObject)
         {

@@ -1,6 +1,5 @@
 // Stand-in for System.Windows.Interactivity, written from its callers in this project:
-// a trigger holds actions and invokes them when a subclass fires it; its actions attach to the
-// trigger's element.
+// a trigger holds actions; its actions attach to the trigger's element.
 namespace System.Windows.Interactivity
 {
     public abstract class TriggerBase : DependencyObject, IAttachedObject
@@ -16,20 +15,6 @@ namespace System.Windows.Interactivity
 
         DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
 
-        protected void InvokeActions(object parameter)
-        {
-            foreach (TriggerAction action in Actions)
-                action.CallInvoke(parameter);
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
         public void Attach(DependencyObject dependencyObject)
         {
             if (ReferenceEquals(dependencyObject, AssociatedObject))
@@ -39,12 +24,10 @@ namespace System.Windows.Interactivity
 
             AssociatedObject = dependencyObject;
             Actions.Attach(dependencyObject);
-            OnAttached();
         }
 
         public void Detach()
         {
-            OnDetaching();
             Actions.Detach();
             AssociatedObject = null;
         }

@@ -2,7 +2,6 @@
 namespace ActiproSoftware.Text {
 	public interface ITextBufferReader {
 		int Offset { get; set; }
-		bool IsAtEnd { get; }
 		char Peek();
 		char Read();
 		/// <summary>Reads up to and including the character, stopping at endOffset at the latest.</summary>

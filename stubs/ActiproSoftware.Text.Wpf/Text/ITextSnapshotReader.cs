@@ -8,7 +8,6 @@ namespace ActiproSoftware.Text {
 		int Offset { get; set; }
 		ITextBufferReader BufferReader { get; }
 		IToken Token { get; }
-		bool IsAtSnapshotStart { get; }
 		bool IsAtSnapshotEnd { get; }
 		bool IsAtSnapshotLineStart { get; }
 		bool IsAtSnapshotLineEnd { get; }

@@ -20,7 +20,6 @@ namespace ActiproSoftware.Text {
 		public TextPosition LastPosition => TextPosition.Max(StartPosition, EndPosition);
 		public bool IsZeroLength => StartPosition == EndPosition;
 		public bool IsMultiLine => StartPosition.Line != EndPosition.Line;
-		public bool IsNormalized => StartPosition <= EndPosition;
 		/// <summary>The number of lines the range touches.</summary>
 		public int Lines => Math.Abs(EndPosition.Line - StartPosition.Line) + 1;
 		public TextPositionRange NormalizedTextPositionRange => new TextPositionRange(FirstPosition, LastPosition);

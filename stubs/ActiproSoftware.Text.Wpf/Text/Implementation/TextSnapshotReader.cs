@@ -20,9 +20,7 @@ namespace ActiproSoftware.Text.Implementation {
 
 		public ITextBufferReader BufferReader => this;
 		public IToken Token => null;
-		public bool IsAtSnapshotStart => offset == 0;
 		public bool IsAtSnapshotEnd => offset >= Snapshot.Length;
-		public bool IsAtEnd => IsAtSnapshotEnd;
 		public bool IsAtSnapshotLineStart => offset == 0 || Snapshot[offset - 1] == '\n';
 		public bool IsAtSnapshotLineEnd => IsAtSnapshotEnd || Snapshot[offset] == '\n';
 

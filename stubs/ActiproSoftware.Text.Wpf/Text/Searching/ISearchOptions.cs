@@ -4,7 +4,6 @@ namespace ActiproSoftware.Text.Searching {
 		string FindText { get; set; }
 		string ReplaceText { get; set; }
 		bool MatchCase { get; set; }
-		bool MatchWholeWord { get; set; }
 		bool SearchUp { get; set; }
 		int MaximumResultCount { get; set; }
 		ISearchPatternProvider PatternProvider { get; set; }

@@ -4,7 +4,6 @@ namespace ActiproSoftware.Text.Searching {
 		public string FindText { get; set; }
 		public string ReplaceText { get; set; }
 		public bool MatchCase { get; set; }
-		public bool MatchWholeWord { get; set; }
 		public bool SearchUp { get; set; }
 		public int MaximumResultCount { get; set; } = int.MaxValue;
 		public ISearchPatternProvider PatternProvider { get; set; } = SearchPatternProviders.Normal;

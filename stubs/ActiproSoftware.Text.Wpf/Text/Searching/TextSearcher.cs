@@ -23,7 +23,6 @@ namespace ActiproSoftware.Text.Searching {
 
 		private static IEnumerable<Match> Matches(ITextSnapshot snapshot, ISearchOptions options, TextRange range) {
 			string pattern = (options.PatternProvider ?? SearchPatternProviders.Normal).GetFindPattern(options.FindText);
-			if (options.MatchWholeWord) pattern = @"\b(?:" + pattern + @")\b";
 			var regex = new Regex(pattern, RegexOptions.Multiline | (options.MatchCase ? RegexOptions.None : RegexOptions.IgnoreCase));
 			range = range.NormalizedTextRange;
 			return regex.Matches(snapshot.Text.Substring(0, range.LastOffset), range.FirstOffset).Cast<Match>().Where(m => m.Length > 0);
