@@ -393,9 +393,9 @@ namespace EcCore
         /// Calls that failed are not recorded. During replay such a call then finds no entry and
         /// reports EC_E_NOTFOUND. Data that cannot be serialized is also dropped.
         /// </summary>
-        void AddFunction(string funcName, object funcData, ECError rc = ECError.EC_E_NOERROR)
+        void AddFunction(string funcName, object funcData, ECError rc = ECError.EC_NOERROR)
         {
-            if (rc != ECError.EC_E_NOERROR)
+            if (rc != ECError.EC_NOERROR)
             {
                 return;
             }
@@ -415,7 +415,7 @@ namespace EcCore
         /// snapshot. The lookup entry for an address must therefore be added before any call keyed
         /// by that address, or the call is silently not recorded.
         /// </summary>
-        void AddFunctionBySlaveAddress(bool bStationAddress, uint wFixedAddr, string funcName, object funcData, ECError rc = ECError.EC_E_NOERROR)
+        void AddFunctionBySlaveAddress(bool bStationAddress, uint wFixedAddr, string funcName, object funcData, ECError rc = ECError.EC_NOERROR)
         {
             object slaveId = 0u;
             if (bStationAddress)
@@ -435,7 +435,7 @@ namespace EcCore
             AddFunctionBySlaveId((uint)slaveId, funcName, funcData, rc);
         }
 
-        void AddFunctionBySlaveId(uint slaveId, string funcName, object funcData, ECError rc = ECError.EC_E_NOERROR)
+        void AddFunctionBySlaveId(uint slaveId, string funcName, object funcData, ECError rc = ECError.EC_NOERROR)
         {
             AddFunction(string.Format("{0}_{1}", funcName, slaveId), funcData, rc);
         }
@@ -762,7 +762,7 @@ namespace EcCore
                 return false;
             }
 
-            ECError rc = ECError.EC_E_NOMEMORY;
+            ECError rc = ECError.EC_NOMEMORY;
 
             EcCaptureFile captureFile = new EcCaptureFile(device.AppInstance, settings);
             // The cycle time is stored with a floor of 1000 µs. PatchTimeout doubles mailbox and
@@ -791,7 +791,7 @@ namespace EcCore
             captureFile.AddFunction("GetMasterState", eState1);
 
             SB_STATUS_NTFY_DESC oDesc4;
-            if (ecMaster.GetScanBusStatus(out oDesc4) == ECError.EC_E_NOERROR && oDesc4 != null)
+            if (ecMaster.GetScanBusStatus(out oDesc4) == ECError.EC_NOERROR && oDesc4 != null)
             {
                 captureFile.AddFunction("GetScanBusStatus", oDesc4);
             }
@@ -903,7 +903,7 @@ namespace EcCore
                             {
                                 DN_EC_T_GET_SLAVE_INFO slaveInfo;
                                 rc = ecMaster.GetSlaveInfo(false, slaveAutoIncAddr, out slaveInfo);
-                                if (rc == ECError.EC_E_NOERROR)
+                                if (rc == ECError.EC_NOERROR)
                                 {
                                     slaveFixedAddr = slaveInfo.wPhysAddress;
                                     currSlaveId = slaveInfo.dwSlaveId;
@@ -917,7 +917,7 @@ namespace EcCore
                                     captureFile.AddFunctionBySlaveAddress(false, slaveAutoIncAddr, "GetSlaveInfo", slaveInfo, rc);
                                     break;
                                 }
-                                else if (rc == ECError.EC_E_BUSY)
+                                else if (rc == ECError.EC_BUSY)
                                 {
                                     Thread.Sleep(300);
                                     continue;
@@ -928,7 +928,7 @@ namespace EcCore
                             {
                                 DN_EC_T_BUS_SLAVE_INFO slaveInfo;
                                 rc = ecMaster.GetBusSlaveInfo(false, slaveAutoIncAddr, out slaveInfo);
-                                if (rc == ECError.EC_E_NOERROR)
+                                if (rc == ECError.EC_NOERROR)
                                 {
                                     slaveFixedAddr = slaveInfo.wStationAddress;
                                     currSlaveId = slaveInfo.dwSlaveId;
@@ -939,7 +939,7 @@ namespace EcCore
                                     captureFile.AddFunctionBySlaveAddress(false, slaveAutoIncAddr, "GetBusSlaveInfo", slaveInfo, rc);
                                     break;
                                 }
-                                else if (rc == ECError.EC_E_BUSY)
+                                else if (rc == ECError.EC_BUSY)
                                 {
                                     Thread.Sleep(300);
                                     continue;
@@ -950,7 +950,7 @@ namespace EcCore
 
                         // Slaves without a fixed address are skipped, because the reads below are
                         // addressed by fixed address.
-                        if (rc == ECError.EC_E_NOERROR && slaveFixedAddr > 0)
+                        if (rc == ECError.EC_NOERROR && slaveFixedAddr > 0)
                         {
                             captureFile.GetProcessVariablesInt(device, slaveFixedAddr);
 
@@ -1023,7 +1023,7 @@ namespace EcCore
                         }
                         // A timeout on the last slave call aborts the whole capture, and nothing
                         // is written.
-                        if (rc == ECError.EC_E_TIMEOUT)
+                        if (rc == ECError.EC_TIMEOUT)
                         {
                             return false;
                         }
@@ -1054,13 +1054,13 @@ namespace EcCore
             ECError rc = odReader.CoeGetOdList(dwSlaveId, DN_EC_T_COE_ODLIST_TYPE.ALL, out pList, 1024 * 4, out pdwOutLen, captureFile.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
             captureFile.AddFunctionBySlaveId(dwSlaveId, string.Format("CoeGetOdList_0x{0:X4}_{1}", 1024 * 4, (uint)DN_EC_T_COE_ODLIST_TYPE.ALL), pList, rc);
 
-            if (rc != ECError.EC_E_NOERROR)
+            if (rc != ECError.EC_NOERROR)
             {
                 return true;
             }
 
             IntPtr pMbxTfer;
-            if (ecMaster.MbxTferCreate(256, out pMbxTfer) == ECError.EC_E_NOERROR)
+            if (ecMaster.MbxTferCreate(256, out pMbxTfer) == ECError.EC_NOERROR)
             {
                 // Index 0 entries in the list are ignored.
                 List<ushort> indicies = pList.Where(e => e > 0).ToList();
@@ -1072,7 +1072,7 @@ namespace EcCore
                         rc = odReader.CoeGetObjectDescReq(pMbxTfer, dwSlaveId, wIndex, out oObjDesc, captureFile.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
                         captureFile.AddFunctionBySlaveId(dwSlaveId, string.Format("CoeGetObjectDescReq_0x{0:X4}", wIndex), oObjDesc, rc);
 
-                        if (rc == ECError.EC_E_NOERROR)
+                        if (rc == ECError.EC_NOERROR)
                         {
                             using (System.IO.BinaryWriter writer = new System.IO.BinaryWriter(new MemoryStream()))
                             {
@@ -1085,7 +1085,7 @@ namespace EcCore
                                     rc = odReader.CoeGetEntryDescReq(pMbxTfer, dwSlaveId, wIndex, (byte)bySubIndex, 15, out oEntryDesc, captureFile.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
                                     captureFile.AddFunctionBySlaveId(dwSlaveId, string.Format("CoeGetEntryDescReq_0x{0:X4}_{1:D2}", wIndex, bySubIndex), oEntryDesc, rc);
 
-                                    if (rc != ECError.EC_E_NOERROR)
+                                    if (rc != ECError.EC_NOERROR)
                                     {
                                         allAttributesRead = false;
                                         break;
@@ -1099,7 +1099,7 @@ namespace EcCore
                                         rc = ecMaster.CoeSdoUpload(dwSlaveId, wIndex, (byte)bySubIndex, value, (uint)value.Length, out pdwOutDataLen, captureFile.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), 0x00000000);
                                         captureFile.AddFunctionBySlaveId(dwSlaveId, string.Format("CoeSdoUpload_0x{0:X4}_{1:D2}_{2}", wIndex, bySubIndex, 0), value, rc);
 
-                                        if (rc != ECError.EC_E_NOERROR)
+                                        if (rc != ECError.EC_NOERROR)
                                         {
                                             // A failed entry is written as zeros of the same
                                             // width, so the offsets of later subindices stay in
@@ -1164,12 +1164,12 @@ namespace EcCore
             byte[] pbyData = new byte[minSizeToRead];
             uint dwFlags = (uint)(completeAccess ? 0x1 : 0);
             ECError rc = ecMaster.CoeSdoUpload(slaveId, index, subidx, pbyData, (uint)pbyData.Length, out pdwOutDataLen1, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), dwFlags);
-            if (rc == ECError.EC_E_MBXDATAINVALID || rc == ECError.EC_E_MBXRCVINVALIDDATA)
+            if (rc == ECError.EC_MBXERR_INVALIDSIZE || rc == ECError.EC_MBXERR_SIZETOOSHORT)
             {
                 pbyData = new byte[512];
                 rc = ecMaster.CoeSdoUpload(slaveId, index, subidx, pbyData, (uint)pbyData.Length, out pdwOutDataLen1, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), dwFlags);
             }
-            if (rc != ECError.EC_E_NOERROR)
+            if (rc != ECError.EC_NOERROR)
             {
                 return null;
             }
@@ -1199,7 +1199,7 @@ namespace EcCore
             ushort wSlaveProcVarInfoNumOf;
             ECError rc = isInput ? ecMaster.GetSlaveInpVarInfoNumOf(true, slaveStationAddr, out wSlaveProcVarInfoNumOf) :
                                    ecMaster.GetSlaveOutpVarInfoNumOf(true, slaveStationAddr, out wSlaveProcVarInfoNumOf);
-            if (rc != ECError.EC_E_NOERROR)
+            if (rc != ECError.EC_NOERROR)
             {
                 return;
             }
@@ -1216,7 +1216,7 @@ namespace EcCore
                 DN_EC_T_PROCESS_VAR_INFO[] slaveProcVarInfoEntries;
                 rc = isInput ? ecMaster.GetSlaveInpVarInfo(true, slaveStationAddr, wSlaveProcVarInfoNumOf, out slaveProcVarInfoEntries, out pwReadEntries) :
                                ecMaster.GetSlaveOutpVarInfo(true, slaveStationAddr, wSlaveProcVarInfoNumOf, out slaveProcVarInfoEntries, out pwReadEntries);
-                if (rc != ECError.EC_E_NOERROR)
+                if (rc != ECError.EC_NOERROR)
                 {
                     return;
                 }
@@ -1227,7 +1227,7 @@ namespace EcCore
                 DN_EC_T_PROCESS_VAR_INFO_EX[] slaveProcVarInfoEntriesEx;
                 rc = isInput ? ecMaster.GetSlaveInpVarInfoEx(true, slaveStationAddr, wSlaveProcVarInfoNumOf, out slaveProcVarInfoEntriesEx, out pwReadEntries) :
                                ecMaster.GetSlaveOutpVarInfoEx(true, slaveStationAddr, wSlaveProcVarInfoNumOf, out slaveProcVarInfoEntriesEx, out pwReadEntries);
-                if (rc != ECError.EC_E_NOERROR)
+                if (rc != ECError.EC_NOERROR)
                 {
                     return;
                 }
@@ -1261,12 +1261,12 @@ namespace EcCore
             #region *** Master ***
             public ECError InitMaster(uint dwMasterInstanceId, DN_EC_T_INIT_MASTER_PARMS oInitMaster, DN_EC_T_INITRASPARAMS oRasParms, bool bUseAuxClock)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError DeinitMaster()
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public void SetCyclicTasks(EcMasterUnit.CyclicTask[] cyclicTasks)
@@ -1276,7 +1276,7 @@ namespace EcCore
             public ECError GetVersion(out uint pdwVersion)
             {
                 pdwVersion = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public string GetErrorText(ECError eErrorCode)
@@ -1293,7 +1293,7 @@ namespace EcCore
             {
                 pbyOutBuf = null;
                 pdwNumOutData = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public string ConvertMasterString(byte[] abyData, int dwOffset, int dwLen)
@@ -1312,7 +1312,7 @@ namespace EcCore
             public ECError SdoUploadMasterOd(ushort wObIndex, uint dwTimeout, out object pobjMasterOd)
             {
                 pobjMasterOd = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 string funcName = string.Format("SdoUploadMasterOd_0x{0:X4}", wObIndex);
                 // Each index range needs a template of its own object type. Other indices return
                 // NOTFOUND without a lookup.
@@ -1348,12 +1348,12 @@ namespace EcCore
                 {
                     if (_captureFile.GetFunction(funcName, ref pobjMasterOd))
                     {
-                        rc = ECError.EC_E_NOERROR;
+                        rc = ECError.EC_NOERROR;
                     }
                 }
                 else
                 {
-                    rc = ECError.EC_E_NOTFOUND;
+                    rc = ECError.EC_NOTFOUND;
                 }
                 return rc;
             }
@@ -1363,88 +1363,88 @@ namespace EcCore
             #region *** NoSupport ***
             public ECError SoeWrite(uint dwSlaveId, byte byDriveNo, byte[] pbyElementFlags, ushort wIdn, byte[] pbyData, uint dwDataLen, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError SoeRead(uint dwSlaveId, byte byDriveNo, byte[] pbyElementFlags, ushort wIdn, byte[] pbyData, uint dwDataLen, out uint pdwOutDataLen, uint dwTimeout)
             {
                 pdwOutDataLen = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError ConfigureMaster(DN_EC_T_CNF_TYPE tConfigType, Stream oConfigData)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError DcmConfigure(ref DN_EC_T_DCM_CONFIG pDcmConfig, uint dwInSyncTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError GetCyclicConfigInfo(out DN_EC_T_CYC_CONFIG_DESC[] oCyclicConfigInfo)
             {
                 oCyclicConfigInfo = null;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError RegisterClient(out REGISTERRESULTS pRegRes)
             {
                 pRegRes = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new REGISTERRESULTS();
                 if (_captureFile.GetFunction("RegisterClient", ref funcData))
                 {
                     pRegRes = funcData as REGISTERRESULTS;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
 
             public ECError UnregisterClient()
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError SetSlaveState(uint dwSlaveId, ushort wNewReqDevState, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError SetMasterState(uint dwTimeout, DN_EC_T_STATE eReqState)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError EoeInstallEndpoint(bool bCreateTxEvent, string strInterfaceName, string strInterfaceGuid)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError EoeUninstallEndpoint()
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError MbxTferCopy(IntPtr pMbxTfer, byte[] abyData, uint dwDataLen)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError MbxTferCopy2(IntPtr pMbxTfer, byte[] abyData, uint dwDataLen, out uint pdwOutDataLen)
             {
                 pdwOutDataLen = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError MbxTferWait(IntPtr pMbxTfer)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError MbxTferAbort(IntPtr pMbxTfer)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public void MbxTferDelete(IntPtr pMbxTfer)
@@ -1454,7 +1454,7 @@ namespace EcCore
             public ECError CoeSdoUpload(uint dwSlaveId, ushort wObIndex, byte byObSubIndex, byte[] pbyData, uint dwDataLen, out uint pdwOutDataLen, uint dwTimeout, uint dwFlags)
             {
                 pdwOutDataLen = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new byte[0];
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, string.Format("CoeSdoUpload_0x{0:X4}_{1:D2}_{2}", wObIndex, byObSubIndex, dwFlags), ref funcData))
                 {
@@ -1463,31 +1463,31 @@ namespace EcCore
                     // nothing is copied.
                     if (value.Length > pbyData.Length)
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     pdwOutDataLen = (uint)value.Length;
                     Array.Copy(value, pbyData, value.Length);
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
 
             public ECError CoeSdoDownload(uint dwSlaveId, ushort wObIndex, byte byObSubIndex, byte[] pbyData, uint dwDataLen, uint dwTimeout, uint dwFlags)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError CoeGetOdList(uint dwSlaveId, DN_EC_T_COE_ODLIST_TYPE eListType, out ushort[] pList, uint dwLen, out uint pdwOutLen, uint dwTimeout)
             {
                 pList = null;
                 pdwOutLen = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new ushort[0];
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, string.Format("CoeGetOdList_0x{0:X4}_{1}", dwLen, (uint)eListType), ref funcData))
                 {
                     pList = (ushort[])funcData;
                     pdwOutLen = (uint)pList.Length;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1495,12 +1495,12 @@ namespace EcCore
             public ECError CoeGetObjectDescReq(IntPtr pMbxTfer, uint dwSlaveId, ushort wIndex, out DN_EC_T_COE_OBDESC oObjDesc, uint dwTimeout)
             {
                 oObjDesc = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_EC_T_COE_OBDESC();
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, string.Format("CoeGetObjectDescReq_0x{0:X4}", wIndex), ref funcData))
                 {
                     oObjDesc = (DN_EC_T_COE_OBDESC)funcData;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1508,12 +1508,12 @@ namespace EcCore
             public ECError CoeGetEntryDescReq(IntPtr pMbxTfer, uint dwSlaveId, ushort wIndex, byte bySubIndex, byte byValueInfoType, out DN_EC_T_COE_ENTRYDESC oEntryDesc, uint dwTimeout)
             {
                 oEntryDesc = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_EC_T_COE_ENTRYDESC();
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, string.Format("CoeGetEntryDescReq_0x{0:X4}_{1:D2}", wIndex, bySubIndex), ref funcData))
                 {
                     oEntryDesc = (DN_EC_T_COE_ENTRYDESC)funcData;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1521,68 +1521,68 @@ namespace EcCore
             public ECError FoeFileUpload(uint dwSlaveId, string achFileName, uint dwFileNameLen, byte[] pbyData, uint dwDataLen, out uint pdwOutDataLen, uint dwPassWd, uint dwTimeout)
             {
                 pdwOutDataLen = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError FoeUploadReq(IntPtr pMbxTfer, uint dwSlaveId, string achFileName, uint dwFileNameLen, uint dwPassword, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError FoeFileDownload(uint dwSlaveId, string achFileName, uint dwFileNameLen, byte[] pbyData, uint dwDataLen, uint dwPassWd, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError FoeDownloadReq(IntPtr pMbxTfer, uint dwSlaveId, string achFileName, uint dwFileNameLen, uint dwPassword, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError TferSingleRawCmd(uint dwSlaveId, byte byCmd, uint dwMemoryAddress, byte[] pvData, ushort wLen, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError ForceSlvStatCollection()
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError ReadSlaveIdentification(bool bFixedAddress, ushort wSlaveAddress, ushort wAdo, ref ushort pwValue, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError WriteSlaveRegister(bool bFixedAddress, ushort wSlaveAddress, ushort wRegisterOffset, byte[] pvData, ushort wLen, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError WriteSlaveEeprom(bool bFixedAddressing, ushort wSlaveAddress, ushort wEepromStartOffset, byte[] pwWriteData, uint dwWriteLen, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError SetBusCnfReadProp(DN_EC_T_eEEPENTRY eEepromEntry, uint dwTimeout)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError ScanBus(uint dwTimeout)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError RescueScan(uint dwTimeout)
             {
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError AoeGetSlaveNetId(uint dwSlaveId, out DN_EC_T_AOE_NETID poAoeNetId)
             {
                 poAoeNetId = null;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError AoeRead(uint dwSlaveId, ref DN_EC_T_AOE_NETID poTargetNetId, ushort wTargetPort, uint dwIndexGroup, uint dwIndexOffset, uint dwDataLength, byte[] pbyData, out uint pdwDataOutLen, out uint pdwErrorCode, out uint pdwCmdResult, uint dwTimeout)
@@ -1590,14 +1590,14 @@ namespace EcCore
                 pdwDataOutLen = 0;
                 pdwErrorCode = 0;
                 pdwCmdResult = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError AoeWrite(uint dwSlaveId, DN_EC_T_AOE_NETID poTargetNetId, ushort wTargetPort, uint dwIndexGroup, uint dwIndexOffset, uint dwDataLength, byte[] pbyData, out uint pdwErrorCode, out uint pdwCmdResult, uint dwTimeout)
             {
                 pdwErrorCode = 0;
                 pdwCmdResult = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError AoeReadWrite(uint dwSlaveId, DN_EC_T_AOE_NETID poTargetNetId, ushort wTargetPort, uint dwIndexGroup, uint dwIndexOffset, uint dwReadDataLen, uint dwWriteDataLen, byte[] pbyData, out uint pdwDataOutLen, out uint pdwErrorCode, out uint pdwCmdResult, uint dwTimeout)
@@ -1605,19 +1605,19 @@ namespace EcCore
                 pdwDataOutLen = 0;
                 pdwErrorCode = 0;
                 pdwCmdResult = 0;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
             #endregion
             #region *** Available ***
             public ECError GetSrcMacAddress(out DN_ETHERNET_ADDRESS pMacSrc)
             {
                 pMacSrc = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_ETHERNET_ADDRESS();
                 if (_captureFile.GetFunction("GetSrcMacAddress", ref funcData))
                 {
                     pMacSrc = funcData as DN_ETHERNET_ADDRESS;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1626,7 +1626,7 @@ namespace EcCore
             {
                 pwCurrDevState = 0;
                 pwReqDevState = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new ushort[0];
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, "GetSlaveState", ref funcData))
                 {
@@ -1635,7 +1635,7 @@ namespace EcCore
                     // order recorded at capture.
                     pwCurrDevState = states[0];
                     pwReqDevState = states[1];
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1654,7 +1654,7 @@ namespace EcCore
 
             public ECError GetProcessData(bool bOutputData, uint dwOffset, byte[] pbyData, uint dwLength, uint dwTimeout)
             {
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new byte[0];
                 if (_captureFile.GetFunction(string.Format("GetProcessData_{0}_{1}_{2}", bOutputData, dwOffset, dwLength), ref funcData))
                 {
@@ -1663,44 +1663,44 @@ namespace EcCore
                     // dwLength already misses the key.
                     if (pbyData.Length != data.Length)
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     Array.Copy(data, pbyData, dwLength);
-                    return ECError.EC_E_NOERROR;
+                    return ECError.EC_NOERROR;
                 }
                 return rc;
             }
 
             public ECError SetProcessDataBits(bool bOutputData, uint dwBitOffsetPd, byte[] pbyDataSrc, uint dwBitLengthSrc, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError ForceProcessDataBits(uint dwClientId, bool bOutputData, uint dwBitOffsetPd, ushort wBitLength, byte[] abyData, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError ReleaseProcessDataBits(uint dwClientId, bool bOutputData, uint dwBitOffsetPd, ushort wBitLength, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError ReleaseAllProcessDataBits(uint dwClientId, uint dwTimeout)
             {
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
             #endregion
             #region *** Statistics ***
             public ECError GetSlvStatistics(uint dwSlaveId, out DN_EC_T_SLVSTATISTICS_DESC oStatistics)
             {
                 oStatistics = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_EC_T_SLVSTATISTICS_DESC();
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, "GetSlvStatistics", ref funcData))
                 {
                     oStatistics = funcData as DN_EC_T_SLVSTATISTICS_DESC;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1708,7 +1708,7 @@ namespace EcCore
             #region *** NVRAM ***
             public ECError ReadSlaveRegister(bool bFixedAddress, ushort wSlaveAddress, ushort wRegisterOffset, byte[] pvData, ushort wLen, uint dwTimeout)
             {
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new byte[0];
                 // The stored block always starts at offset 0. Ranges are served out of it, and
                 // reads past its end are refused. For example, 1024 + 16 = 1040 bytes, so offset
@@ -1718,18 +1718,18 @@ namespace EcCore
                     byte[] data = (byte[])funcData;
                     if (pvData.Length != wLen)
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     if (wRegisterOffset >= (_captureFile.CurrentSnapshot.CollectSettings.EscRegisterSize + EscRegLengthExtension))
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     if ((wRegisterOffset + wLen) > (_captureFile.CurrentSnapshot.CollectSettings.EscRegisterSize + EscRegLengthExtension))
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     Array.Copy(data, wRegisterOffset, pvData, 0, wLen);
-                    return ECError.EC_E_NOERROR;
+                    return ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1738,27 +1738,27 @@ namespace EcCore
             public ECError ReadSlaveEeprom(bool bFixedAddressing, ushort wSlaveAddress, ushort wEepromStartOffset, byte[] pwReadData, uint dwReadLen, out uint pdwNumOutData, uint dwTimeout)
             {
                 pdwNumOutData = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new byte[0];
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddressing, wSlaveAddress, string.Format("ReadSlaveEeprom_{0}_{1}", 0, _captureFile.CurrentSnapshot.CollectSettings.EepromSize + EepromLengthExtension), ref funcData))
                 {
                     byte[] data = (byte[])funcData;
                     if (pwReadData.Length != dwReadLen)
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     // Same window rule as the register read, with a total size of EepromSize + 4.
                     if (wEepromStartOffset >= (_captureFile.CurrentSnapshot.CollectSettings.EepromSize + EepromLengthExtension))
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     if ((wEepromStartOffset + dwReadLen) > (_captureFile.CurrentSnapshot.CollectSettings.EepromSize + EepromLengthExtension))
                     {
-                        return ECError.EC_E_NOMEMORY;
+                        return ECError.EC_NOMEMORY;
                     }
                     pdwNumOutData = dwReadLen;
                     Array.Copy(data, wEepromStartOffset, pwReadData, 0, dwReadLen);
-                    return ECError.EC_E_NOERROR;
+                    return ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1767,24 +1767,24 @@ namespace EcCore
             public ECError GetSlaveFixedAddr(uint dwSlaveId, out ushort pwFixedAddr)
             {
                 pwFixedAddr = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = (uint)0;
                 if (_captureFile.GetFunctionBySlaveId(dwSlaveId, "GetSlaveFixedAddr", ref funcData))
                 {
                     pwFixedAddr = Convert.ToUInt16(funcData);
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
             public ECError GetSlaveInfo(bool bFixedAddress, ushort wSlaveAddress, out DN_EC_T_GET_SLAVE_INFO pGetSlaveInfo)
             {
                 pGetSlaveInfo = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_EC_T_GET_SLAVE_INFO();
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveInfo", ref funcData))
                 {
                     pGetSlaveInfo = funcData as DN_EC_T_GET_SLAVE_INFO;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1792,18 +1792,18 @@ namespace EcCore
             public ECError GetCfgSlaveInfo(bool bStationAddress, ushort wSlaveAddress, out DN_EC_T_CFG_SLAVE_INFO pSlaveInfo)
             {
                 pSlaveInfo = null;
-                return ECError.EC_E_NOTFOUND;
+                return ECError.EC_NOTFOUND;
             }
 
             public ECError GetBusSlaveInfo(bool bStationAddress, ushort wSlaveAddress, out DN_EC_T_BUS_SLAVE_INFO pSlaveInfo)
             {
                 pSlaveInfo = null;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = new DN_EC_T_BUS_SLAVE_INFO();
                 if (_captureFile.GetFunctionBySlaveAddress(bStationAddress, wSlaveAddress, "GetBusSlaveInfo", ref funcData))
                 {
                     pSlaveInfo = funcData as DN_EC_T_BUS_SLAVE_INFO;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1837,12 +1837,12 @@ namespace EcCore
             public ECError GetSlaveInpVarInfoNumOf(bool bFixedAddress, ushort wSlaveAddress, out ushort pwSlaveInpVarInfoNumOf)
             {
                 pwSlaveInpVarInfoNumOf = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = (ushort)0;
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveInpVarInfoNumOf", ref funcData))
                 {
                     pwSlaveInpVarInfoNumOf = (ushort)funcData;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1850,12 +1850,12 @@ namespace EcCore
             public ECError GetSlaveOutpVarInfoNumOf(bool bFixedAddress, ushort wSlaveAddress, out ushort pwSlaveOutpVarInfoNumOf)
             {
                 pwSlaveOutpVarInfoNumOf = 0;
-                ECError rc = ECError.EC_E_NOTFOUND;
+                ECError rc = ECError.EC_NOTFOUND;
                 object funcData = (ushort)0;
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveOutpVarInfoNumOf", ref funcData))
                 {
                     pwSlaveOutpVarInfoNumOf = (ushort)funcData;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                 return rc;
             }
@@ -1866,7 +1866,7 @@ namespace EcCore
                 pwReadEntries = 0;
                 // Returns success even when nothing is stored. The array stays null and the count
                 // stays 0.
-                ECError rc = ECError.EC_E_NOERROR;
+                ECError rc = ECError.EC_NOERROR;
                 object funcData = new DN_EC_T_PROCESS_VAR_INFO_EX[0];
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveInpVarInfoEx", ref funcData))
                 {
@@ -1879,7 +1879,7 @@ namespace EcCore
             {
                 pSlaveProcVarInfoEntries = null;
                 pwReadEntries = 0;
-                ECError rc = ECError.EC_E_NOERROR;
+                ECError rc = ECError.EC_NOERROR;
                 object funcData = new DN_EC_T_PROCESS_VAR_INFO_EX[0];
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveOutpVarInfoEx", ref funcData))
                 {
@@ -1892,7 +1892,7 @@ namespace EcCore
             {
                 pSlaveProcVarInfoEntries = null;
                 pwReadEntries = 0;
-                ECError rc = ECError.EC_E_NOERROR;
+                ECError rc = ECError.EC_NOERROR;
                 object funcData = new DN_EC_T_PROCESS_VAR_INFO[0];
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveInpVarInfo", ref funcData))
                 {
@@ -1906,7 +1906,7 @@ namespace EcCore
             {
                 pSlaveProcVarInfoEntries = null;
                 pwReadEntries = 0;
-                ECError rc = ECError.EC_E_NOERROR;
+                ECError rc = ECError.EC_NOERROR;
                 object funcData = new DN_EC_T_PROCESS_VAR_INFO[0];
                 if (_captureFile.GetFunctionBySlaveAddress(bFixedAddress, wSlaveAddress, "GetSlaveOutpVarInfo", ref funcData))
                 {
@@ -1922,7 +1922,7 @@ namespace EcCore
             {
                 // No real transfer object is needed, because replay never reads pMbxTfer.
                 pMbxTfer = IntPtr.Zero;
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
             #endregion
 
@@ -1934,12 +1934,12 @@ namespace EcCore
                 oSbStatus.dwSlaveCount = 1;
                 oSbStatus.eResultCode = ECScanBus.SUCCESS;
 
-                ECError rc = ECError.EC_E_NOERROR;
+                ECError rc = ECError.EC_NOERROR;
                 object funcData = new SB_STATUS_NTFY_DESC();
                 if (_captureFile.GetFunction("GetScanBusStatus", ref funcData))
                 {
                     oSbStatus = funcData as SB_STATUS_NTFY_DESC;
-                    rc = ECError.EC_E_NOERROR;
+                    rc = ECError.EC_NOERROR;
                 }
                  return rc;
             }
@@ -2001,7 +2001,7 @@ namespace EcCore
                 pdwOutLen = 0;
                 if (_coeOd == null)
                 {
-                    return ECError.EC_E_NOTFOUND;
+                    return ECError.EC_NOTFOUND;
                 }
 
                 List<ushort> list = new List<ushort>();
@@ -2012,7 +2012,7 @@ namespace EcCore
                 pList = list.ToArray();
                 pdwOutLen = (uint)list.Count;
 
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError CoeGetObjectDescReq(IntPtr pMbxTfer, uint dwSlaveId, ushort wIndex, out DN_EC_T_COE_OBDESC oObjDesc, uint dwTimeout)
@@ -2020,7 +2020,7 @@ namespace EcCore
                 oObjDesc = null;
                 if (_coeOd == null || !_coeOd.Objects.ContainsKey(wIndex))
                 {
-                    return ECError.EC_E_NOTFOUND;
+                    return ECError.EC_NOTFOUND;
                 }
 
                 var obj = _coeOd.Objects[(uint)wIndex];
@@ -2035,7 +2035,7 @@ namespace EcCore
                 oObjDesc.wDataType = 0;
                 oObjDesc.wObIndex = (ushort)obj.Index;
 
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
 
             public ECError CoeGetEntryDescReq(IntPtr pMbxTfer, uint dwSlaveId, ushort wIndex, byte bySubIndex, byte byValueInfoType, out DN_EC_T_COE_ENTRYDESC oEntryDesc, uint dwTimeout)
@@ -2043,12 +2043,12 @@ namespace EcCore
                 oEntryDesc = null;
                 if (_coeOd == null || !_coeOd.Objects.ContainsKey(wIndex))
                 {
-                    return ECError.EC_E_NOTFOUND;
+                    return ECError.EC_NOTFOUND;
                 }
 
                 if (!_coeOd.Objects[wIndex].Entries.ContainsKey(bySubIndex))
                 {
-                    return ECError.EC_E_NOTFOUND;
+                    return ECError.EC_NOTFOUND;
                 }
 
                 var entry = _coeOd.Objects[wIndex].Entries[bySubIndex];
@@ -2067,7 +2067,7 @@ namespace EcCore
                 oEntryDesc.wDataType = (ushort)EcMasterUnit.EcMasterTypeConverter.ConvertDataType(entry.Value.Type);
                 oEntryDesc.wObIndex = wIndex;
 
-                return ECError.EC_E_NOERROR;
+                return ECError.EC_NOERROR;
             }
         }
 

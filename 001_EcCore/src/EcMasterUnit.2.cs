@@ -88,7 +88,7 @@ namespace EcCore
 
             ECError result = EcMaster.SoeRead(_cache.GetSlaveId(slaveStationAddr), driveNo, bElementFlags, idn, bMasterDrv, (uint)bMasterDrv.Length, out reslen,
                 PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -109,7 +109,7 @@ namespace EcCore
             byte[] bElementFlags = { 0x40 };
             ECError result = EcMaster.SoeWrite(_cache.GetSlaveId(slaveStationAddr), driveNo, bElementFlags, idn, data, (uint)data.Length,
                 PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -145,7 +145,7 @@ namespace EcCore
             UnregisterClient();
 
             ECError result = EcMaster.ConfigureMaster(eCnfType, eniStream);
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
             {
                 // read CycleTime from cyclic tasks, as the device.CycleTimeUs might be wrong (e.g. multiple tasks)
                 // we need to know the master copy completion for loading/saving the blockrams
@@ -154,7 +154,7 @@ namespace EcCore
                     DN_EC_T_CYC_CONFIG_DESC[] cycTaskDesc;
                     // The cyclic task setup is only rebuilt for more than one task; with a single
                     // task the cycle time stays as it was.
-                    if (EcMaster.GetCyclicConfigInfo(out cycTaskDesc) == ECError.EcNoError &&
+                    if (EcMaster.GetCyclicConfigInfo(out cycTaskDesc) == ECError.EC_NOERROR &&
                         cycTaskDesc != null && cycTaskDesc.Length > 1 /* only relevant for multiple tasks */)
                     {
                         uint minCycleTimeUs = 0;
@@ -204,7 +204,7 @@ namespace EcCore
                                 eMode = DN_EC_T_DCM_MODE.eDcmMode_Off
                             };
                             result = EcMaster.DcmConfigure(ref dcmConfigData, 0);
-                            if (result != ECError.EcNoError)
+                            if (result != ECError.EC_NOERROR)
                             {
                                 SetLastError(result);
                                 return false;
@@ -220,7 +220,7 @@ namespace EcCore
                 // and the backend window must be available
 
                 result = RegisterClient();
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -289,11 +289,11 @@ namespace EcCore
 
             REGISTERRESULTS results;
             ECError changeResult = EcMaster.RegisterClient(out results); // always register, so the Job task runs
-            if (changeResult != ECError.EcNoError)
+            if (changeResult != ECError.EC_NOERROR)
                 return changeResult;
 
             RegisterResults = results;
-            return ECError.EcNoError;
+            return ECError.EC_NOERROR;
         }
 
         protected void UnregisterClient()
@@ -344,7 +344,7 @@ namespace EcCore
 
             ushort ecCurState, ecReqState;
 
-            if (EcMaster.GetSlaveState(slaveId, out ecCurState, out ecReqState) != ECError.EcNoError)
+            if (EcMaster.GetSlaveState(slaveId, out ecCurState, out ecReqState) != ECError.EC_NOERROR)
                 return false;
             // NEC-11725: workaround, the EC_MasterApi still returns bit flags of the state... :-(
             if (ecCurState > 8)
@@ -370,7 +370,7 @@ namespace EcCore
 
             ECError result = EcMaster.SetSlaveState(slaveId, (ushort)EcMasterTypeConverter.ConvertState(state),
                 PatchTimeout(EcDefaultSettings.MasterUnitStateChangeTimeout));
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
             {
                 // After a successful switch the cache copy is refreshed, and written back only if
                 // some slave state changed.
@@ -449,7 +449,7 @@ namespace EcCore
                 ECError result = EcMaster.SetMasterState(PatchTimeout(timeout), state);
                 // The first failing step stops the sequence, leaving the master in the last state
                 // reached.
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -468,7 +468,7 @@ namespace EcCore
             byte[] cmdData = new byte[19];
             ECError result = EcMaster.TferSingleRawCmd(_cache.MasterSlaveId, 8, 0x0300, cmdData,
                 (ushort)cmdData.Length, 2000);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -488,7 +488,7 @@ namespace EcCore
             // Only the first byte is set; the other three stay zero.
             counterClear[0] = 0xff;
             ECError ret = EcMaster.CoeSdoDownload(_cache.MasterSlaveId, 0x2002, 0x0e, counterClear, 4, 5000, 0);
-            if (ret != ECError.EcNoError)
+            if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 return false;
@@ -543,7 +543,7 @@ namespace EcCore
                     myOffset += (newOffset - myOffset);
                     continue;
                 }
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -562,7 +562,7 @@ namespace EcCore
             ClearLastError();
 
             var result = ReadSlaveRegisterInt(slaveStationAddr, offset, blockSize, out data);
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
                 return true;
             SetLastError(result);
             return false;
@@ -602,7 +602,7 @@ namespace EcCore
                 }
                 break;
             }
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
             {
                 data = newBytes;
             }
@@ -616,7 +616,7 @@ namespace EcCore
             ClearLastError();
 
             ECError result = EcMaster.ReadSlaveIdentification(true, slaveStationAddr, ado, ref value, PatchTimeout(EcDefaultSettings.MasterUnitRegisterTimeout));
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
             {
                 return true;
             }
@@ -630,7 +630,7 @@ namespace EcCore
                 return false;
             ClearLastError();
             ECError result = EcMaster.WriteSlaveRegister(true, slaveStationAddr, wRegisterOffset, data, (ushort)data.Length, PatchTimeout(EcDefaultSettings.MasterUnitRegisterTimeout));
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
                 return true;
             SetLastError(result);
             return false;
@@ -661,7 +661,7 @@ namespace EcCore
             uint outActData;
             // The size is cast to ushort, so sizes above 65535 are truncated.
             ECError result = EcMaster.ReadSlaveEeprom(true, (ushort)slaveStationAddr, wEepromStartOffset, readData, (ushort)dataSize, out outActData, timeout);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -683,7 +683,7 @@ namespace EcCore
                 return false;
             ClearLastError();
             ECError result = EcMaster.WriteSlaveEeprom(true, (ushort)slaveStationAddr, wEepromStartOffset, data, (ushort)data.Length, timeout);
-            if (result == ECError.EcNoError)
+            if (result == ECError.EC_NOERROR)
                 return true;
             SetLastError(result);
             return false;
@@ -769,7 +769,7 @@ namespace EcCore
 
             // The name length passed is the character count of the string.
             ECError result = EcMaster.FoeFileUpload(_cache.GetSlaveId(slaveAddress), fileName, (uint)fileName.Length, uploadBytes, dataLen, out reslen, password, timeout);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -786,7 +786,7 @@ namespace EcCore
                 return false;
 
             ECError result = EcMaster.FoeFileDownload(_cache.GetSlaveId(slaveAddress), fileName, (uint)fileName.Length, data, (uint)data.Length, password, timeout);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -805,7 +805,7 @@ namespace EcCore
 
             uint slaveId = _cache.GetSlaveId(slaveAddress);
             ECError result = EcMaster.FoeFileUpload(slaveId, fileNameSlave, (uint)fileNameSlave.Length, uploadBytes, size, out reslen, password, timeout);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -845,7 +845,7 @@ namespace EcCore
 
                 IntPtr mbx;
                 var result = EcMaster.MbxTferCreate((uint)uploadBytes.Length, out mbx);
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -855,10 +855,10 @@ namespace EcCore
                 _curProgressBar = progressBar;
                 _curMbx = mbx;
                 result = EcMaster.FoeUploadReq(mbx, slaveId, fileNameSlave, (uint)fileNameSlave.Length, password, timeout);
-                if (result == ECError.EcNoError)
+                if (result == ECError.EC_NOERROR)
                 {
                     result = EcMaster.MbxTferWait(mbx);
-                    if (result == ECError.EcNoError)
+                    if (result == ECError.EC_NOERROR)
                     {
                         result = EcMaster.MbxTferCopy2(mbx, uploadBytes, (uint)uploadBytes.Length, out reslen);
                     }
@@ -871,7 +871,7 @@ namespace EcCore
                 // checked.
                 EcMaster.MbxTferDelete(mbx);
 
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -915,7 +915,7 @@ namespace EcCore
             }
 
             ECError result = EcMaster.FoeFileDownload(slaveId, fileNameSlave, (uint)fileNameSlave.Length, uploadFileBytes, (uint)uploadFileBytes.Length, password, timeout);
-            if (result != ECError.EcNoError)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -948,7 +948,7 @@ namespace EcCore
 
                 IntPtr mbx;
                 var result = EcMaster.MbxTferCreate((uint)uploadFileBytes.Length, out mbx);
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -956,12 +956,12 @@ namespace EcCore
                 // The file data is copied into the transfer before the request; if the copy fails,
                 // the fields are never set.
                 result = EcMaster.MbxTferCopy(mbx, uploadFileBytes, (uint)uploadFileBytes.Length);
-                if (result == ECError.EcNoError)
+                if (result == ECError.EC_NOERROR)
                 {
                     _curProgressBar = progressBar;
                     _curMbx = mbx;
                     result = EcMaster.FoeDownloadReq(mbx, slaveId, fileNameSlave, (uint)fileNameSlave.Length, password, timeout);
-                    if (result == ECError.EcNoError)
+                    if (result == ECError.EC_NOERROR)
                     {
                         result = EcMaster.MbxTferWait(mbx);
                     }
@@ -969,7 +969,7 @@ namespace EcCore
                     _curProgressBar = null;
                 }
                 EcMaster.MbxTferDelete(mbx);
-                if (result != ECError.EcNoError)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;

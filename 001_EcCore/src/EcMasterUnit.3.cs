@@ -122,7 +122,7 @@ namespace EcCore
             if (_eoeState == 0 && Properties.EoeUseEndPointDriver)
             {
                 var ret = EcMaster.EoeInstallEndpoint(true, null, Properties.EoeConnectionName);
-                if (ret == ECError.SUCCESS)
+                if (ret == ECError.EC_NOERROR)
                 {
                     _eoeState = 1;
                 }
@@ -230,19 +230,19 @@ namespace EcCore
                                                     // NOTE: Sometimes, SYS is stopped, too => this cannot be avoided
 
                             // Try to register client
-                            var ret = ECError.SUCCESS;
+                            var ret = ECError.EC_NOERROR;
                             // Up to 20 attempts 300 ms apart, plus the first 500 ms wait, can
                             // block the timer thread for about 6.5 seconds.
                             for (var i = 0; i < 20; ++i)
                             {
                                 ret = RegisterClient();
-                                if (ret == ECError.SUCCESS)
+                                if (ret == ECError.EC_NOERROR)
                                 {
                                     break;
                                 }
                                 Thread.Sleep(300);  // Give the driver again some time
                             }
-                            if (ret != ECError.SUCCESS)
+                            if (ret != ECError.EC_NOERROR)
                             {
                                 AppInstance.Notify(EcCoreCode.EDebug,
                                     $"RegisterClient() failed: {EcMaster.GetErrorText(ret)} (ErrCode: 0x{ret:X})");
@@ -325,10 +325,10 @@ namespace EcCore
                 var result = (ECError)((DN_ATEMRAS_T_CONNOTIFYDESC)data).dwCause;
                 // These four RAS causes are treated as a lost server connection; every other cause
                 // goes out as a normal generic notification.
-                if (result == ECError.RAS_SRVCMDTRANSMITERROR ||
-                    result == ECError.RAS_SRVNOTSUPPORTED ||
-                    result == ECError.RAS_PENDING_FRAMES_MISSING ||
-                    result == ECError.RAS_CONTEXT_DATA_MISSING)
+                if (result == ECError.EMRAS_SERVERSTOPPED ||
+                    result == ECError.EMRAS_INVALIDVERSION ||
+                    result == ECError.EMRAS_WDEXPIRED ||
+                    result == ECError.EMRAS_INVALIDDATARECEIVED)
                 {
                     // A connection is marked as lost only once per session; ReportedConnectionLost
                     // suppresses repeats until Connect resets it.
@@ -355,7 +355,7 @@ namespace EcCore
         {
             // A wrong OEM code or licence on the RAS connection is handled like a lost connection
             // instead of a generic master error.
-            if (error == ECError.RAS_WRONG_OEM_CODE_OR_LICENSE)
+            if (error == ECError.EC_OEM_KEY_MISMATCH)
             {
                 if (State != EcMasterUnitState.EDisconnecting && State != EcMasterUnitState.EDisconnected)
                 {
@@ -432,11 +432,11 @@ namespace EcCore
                 DN_EC_T_eEEPENTRY.EC_T_EEPENTRY_REVISION,
                 PatchTimeout(EcDefaultSettings.MasterUnitScanBusTimeout));
 
-            if (ret == ECError.ECAT_RESULT_BUSCFG_NO_REVNO)
+            if (ret == ECError.EC_EEPROMREADERROR)
             {
                 IsScanWithoutRevision = true;
             }
-            else if (ret != ECError.SUCCESS)
+            else if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 return false;
@@ -446,15 +446,15 @@ namespace EcCore
             // The short pause gives the notifications raised by the scan time to arrive before the
             // result is published.
             Thread.Sleep(100);
-            var success = ret == ECError.SUCCESS;
+            var success = ret == ECError.EC_NOERROR;
             // A topology change or a changed mismatch still counts as a successful scan; only the
             // corresponding flag is set.
-            if (ret == ECError.ECAT_RESULT_CHANGE_OF_TOPOLOGY)
+            if (ret == ECError.EC_LINE_CROSSED)
             {
                 IsLineCrossed = true;
                 success = true;
             }
-            else if (ret == ECError.ECAT_RESULT_CHANGED_MISMATCH)
+            else if (ret == ECError.EC_BUSCONFIG_MISMATCH)
             {
                 IsBusMisMatch = true;
                 success = true;
@@ -588,7 +588,7 @@ namespace EcCore
 
                 if (Properties == null || EcMaster == null)
                 {
-                    SetLastError(ECError.ECAT_RESULT_MEMORY);
+                    SetLastError(ECError.EC_NOMEMORY);
                     return false;
                 }
                 return true;
@@ -597,7 +597,7 @@ namespace EcCore
             EcMaster = new MasterWithLogging(AppInstance, this, new Master(this));
             if (EcMaster == null || Properties == null)
             {
-                SetLastError(ECError.ECAT_RESULT_MEMORY);
+                SetLastError(ECError.EC_NOMEMORY);
                 return false;
             }
             if (!Properties.UseRemoteMaster)
@@ -724,7 +724,7 @@ namespace EcCore
             _masterId = (uint) mappedIdx;
 
             var ret = EcMaster.InitMaster(_masterId, initParms, rasParms);
-            if (ret != ECError.SUCCESS)
+            if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 return false;
@@ -746,7 +746,7 @@ namespace EcCore
                     0,
                     out _);
 
-                if (ret != ECError.SUCCESS)
+                if (ret != ECError.EC_NOERROR)
                 {
                     SetLastError(ret);
                     return false;
@@ -756,7 +756,7 @@ namespace EcCore
             Directory.SetCurrentDirectory(currentDirectory);
 
             ret = RegisterClient();
-            if (ret != ECError.SUCCESS)
+            if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 // A failed registration deinitialises the master again, but the instance slot
@@ -787,7 +787,7 @@ namespace EcCore
         {
             if (EcMaster == null)
             {
-                SetLastError(ECError.ECAT_RESULT_INVALIDPARM);
+                SetLastError(ECError.EC_INVALIDPARM);
                 return false;
             }
             var rasParms = new DN_EC_T_INITRASPARAMS { abyIpAddr = ipAddress, wPort = port };
@@ -817,14 +817,14 @@ namespace EcCore
             // The RAS master has no local init parameters; everything is taken from the RAS
             // parameters.
             var ret = EcMaster.InitMaster(masterInstance, null, rasParms);
-            if (ret != ECError.SUCCESS)
+            if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 ReleaseMaster();
                 return false;
             }
             ret = RegisterClient();
-            if (ret != ECError.SUCCESS)
+            if (ret != ECError.EC_NOERROR)
             {
                 SetLastError(ret);
                 EcMaster.DeinitMaster();
@@ -834,7 +834,7 @@ namespace EcCore
             ret = EcMaster.GetVersion(out var dwMasterVersion);
             // Only the upper 16 bits of the version numbers are compared, so a server that differs
             // only in its lower 16 bits is not reported as newer.
-            if (ret == ECError.SUCCESS &&
+            if (ret == ECError.EC_NOERROR &&
                 dwMasterVersion >> 16 > CEcMasterDotNet.s_ATECAT_VERSION >> 16)
             {
                 AppInstance.Notify(EcCoreCode.EDebug,

@@ -221,7 +221,7 @@ namespace EcCore
                     // the check after the retry loop.
                     ushort slaveStationAddress = 0;
 
-                    var result = ECError.EcatERROR_INVALIDPARM;
+                    var result = ECError.EC_INVALIDPARM;
                     // Only BUSY is retried, up to 10 times with 300 ms pauses, so about 3 seconds
                     // at most. Any other error ends the retries at once.
                     for (var retries = 0; retries < 10; retries++)
@@ -232,12 +232,12 @@ namespace EcCore
                             // = 1 gives 65535, i = 2 gives 65534, which selects slaves by bus
                             // position.
                             result = EcMaster.GetSlaveInfo(false, (ushort)(0 - i), out var slaveInfo);
-                            if (result == ECError.EcatERROR_SUCCESS)
+                            if (result == ECError.EC_NOERROR)
                             {
                                 slaveStationAddress = slaveInfo.wPhysAddress;
                                 break;
                             }
-                            if (result != ECError.EcatERROR_BUSY)
+                            if (result != ECError.EC_BUSY)
                             {
                                 break;
                             }
@@ -248,12 +248,12 @@ namespace EcCore
                         else
                         {
                             result = EcMaster.GetBusSlaveInfo(false, (ushort)(0 - i), out var slaveInfo);
-                            if (result == ECError.EcatERROR_SUCCESS)
+                            if (result == ECError.EC_NOERROR)
                             {
                                 slaveStationAddress = slaveInfo.wStationAddress;
                                 break;
                             }
-                            if (result != ECError.EcatERROR_BUSY)
+                            if (result != ECError.EC_BUSY)
                             {
                                 break;
                             }
@@ -264,7 +264,7 @@ namespace EcCore
                     }
 
                     // An address of zero is never added, even on success.
-                    if (result == ECError.EcatERROR_SUCCESS && slaveStationAddress > 0)
+                    if (result == ECError.EC_NOERROR && slaveStationAddress > 0)
                     {
                         var slaveId = EcMaster.GetSlaveId(slaveStationAddress);
 
@@ -284,7 +284,7 @@ namespace EcCore
                     }
 
                     // An invalid state aborts the whole build, and nothing is published.
-                    if (result == ECError.EcatERROR_INVALIDSTATE)
+                    if (result == ECError.EC_INVALIDSTATE)
                     {
                         return;
                     }
@@ -377,10 +377,10 @@ namespace EcCore
             var result = EcMaster.GetScanBusStatus(out var statusDescriptor);
             // Polls while the scan reports busy, pending or an invalid state: 30 polls at 300 ms,
             // so about 9 seconds. After that the last status is judged below.
-            while (result == ECError.EcatERROR_SUCCESS && retries++ < 30
-                && ((ECError)statusDescriptor.eResultCode == ECError.EcatERROR_BUSY
-                    || (ECError)statusDescriptor.eResultCode == ECError.EcatERROR_PENDING
-                    || (ECError)statusDescriptor.eResultCode == ECError.EcatERROR_INVALIDSTATE))
+            while (result == ECError.EC_NOERROR && retries++ < 30
+                && ((ECError)statusDescriptor.eResultCode == ECError.EC_BUSY
+                    || (ECError)statusDescriptor.eResultCode == ECError.EC_NOTREADY
+                    || (ECError)statusDescriptor.eResultCode == ECError.EC_INVALIDSTATE))
             {
                 Thread.Sleep(300);
 
@@ -392,7 +392,7 @@ namespace EcCore
                 result = EcMaster.GetScanBusStatus(out statusDescriptor);
             }
 
-            if (result != ECError.EcatERROR_SUCCESS)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -401,14 +401,14 @@ namespace EcCore
             // A changed configuration or a bus mismatch still counts as a usable scan. Every other
             // non-success result fails with that code.
             if (statusDescriptor.eResultCode != ECScanBus.SUCCESS
-                && (ECError)statusDescriptor.eResultCode != ECError.EcatERROR_CFG_CHANGED
-                && (ECError)statusDescriptor.eResultCode != ECError.EcatERROR_BUSCFG_MISMATCH)
+                && (ECError)statusDescriptor.eResultCode != ECError.EC_BUSCONFIG_TOPOCHANGE
+                && (ECError)statusDescriptor.eResultCode != ECError.EC_BUSCONFIG_MISMATCH)
             {
                 SetLastError((ECError)statusDescriptor.eResultCode);
                 return false;
             }
 
-            if ((ECError)statusDescriptor.eResultCode == ECError.EcatERROR_CFG_CHANGED)
+            if ((ECError)statusDescriptor.eResultCode == ECError.EC_BUSCONFIG_TOPOCHANGE)
             {
                 // The warning is sent only on the first change, until IsBusMisMatch is reset
                 // elsewhere.
@@ -442,7 +442,7 @@ namespace EcCore
                 result = EcMaster.RescueScan(slaveCnt * PatchTimeout(EcDefaultSettings.MasterUnitScanBusTimeout));
                 // Only this warning result leads to a second read. Any other result falls through
                 // to false.
-                if (result == ECError.EcatWARNING_NOTIFICATION_VALUE_CHANGED)
+                if (result == ECError.EC_DLSTATUS_IRQ_TOPOCHANGED)
                 {
                     if (ReadSlaveState(slaves))
                     {
@@ -478,7 +478,7 @@ namespace EcCore
             // A bus without slaves is reported as a missing configuration.
             if (slaveCount == 0)
             {
-                SetLastError(ECError.EcatERROR_CFG_NOFOUND);
+                SetLastError(ECError.EC_CFGFILENOTFOUND);
                 return false;
             }
 
@@ -645,7 +645,7 @@ namespace EcCore
                 for (var slidx = 1; slidx < junctionSlaves.Count; slidx++)
                 {
                     /* Find the destination port using station address */
-                    if (EcMaster.GetCfgSlaveInfo(true, (ushort)junctionSlaves[slidx].StationAddress, out var slaveInfo) == ECError.EcatERROR_SUCCESS)
+                    if (EcMaster.GetCfgSlaveInfo(true, (ushort)junctionSlaves[slidx].StationAddress, out var slaveInfo) == ECError.EC_NOERROR)
                     {
                         var busSlave = slaves.FirstOrDefault(s => s.StationAddress == slaveInfo.wParentPhysAddr);
                         if (busSlave != null)
@@ -669,7 +669,7 @@ namespace EcCore
         {
             ClearLastError();
             var result = EcMaster.GetSrcMacAddress(out var srcMacAddress);
-            if (result != ECError.EcatERROR_SUCCESS)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return null;
@@ -924,7 +924,7 @@ namespace EcCore
             var result = isInput
                 ? EcMaster.GetSlaveInpVarInfoNumOf(true, slaveStationAddr, out ushort numEntries)
                 : EcMaster.GetSlaveOutpVarInfoNumOf(true, slaveStationAddr, out numEntries);
-            if (result != ECError.EcatERROR_SUCCESS)
+            if (result != ECError.EC_NOERROR)
             {
                 SetLastError(result);
                 return false;
@@ -941,7 +941,7 @@ namespace EcCore
                 result = isInput
                     ? EcMaster.GetSlaveInpVarInfo(true, slaveStationAddr, numEntries, out DN_EC_T_PROCESS_VAR_INFO[] variables, out ushort outEntries)
                     : EcMaster.GetSlaveOutpVarInfo(true, slaveStationAddr, numEntries, out variables, out outEntries);
-                if (result != ECError.EcatERROR_SUCCESS)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -966,7 +966,7 @@ namespace EcCore
                 result = isInput
                     ? EcMaster.GetSlaveInpVarInfoEx(true, slaveStationAddr, numEntries, out DN_EC_T_PROCESS_VAR_INFO_EX[] variablesEx, out ushort outEntries)
                     : EcMaster.GetSlaveOutpVarInfoEx(true, slaveStationAddr, numEntries, out variablesEx, out outEntries);
-                if (result != ECError.EcatERROR_SUCCESS)
+                if (result != ECError.EC_NOERROR)
                 {
                     SetLastError(result);
                     return false;
@@ -1007,7 +1007,7 @@ namespace EcCore
             ClearLastError();
 
             var result = EcMaster.SetProcessDataBits(bOutputData, dwBitOffsetPd, pbyDataSrc, dwBitLengthSrc, PatchTimeout(EcDefaultSettings.MasterUnitProcessDataTimeout));
-            if (result == ECError.EcatERROR_SUCCESS)
+            if (result == ECError.EC_NOERROR)
             {
                 // The cache is refreshed right after a write so that following reads show the new
                 // value.
@@ -1032,7 +1032,7 @@ namespace EcCore
             if (!IsMasterVersionSmaller("02.07.03.00", true))
             {
                 var result = EcMaster.ForceProcessDataBits(RegisterResults.dwClntId, bOutputData, dwBitOffsetPd, dwBitLengthSrc, pbyDataSrc, PatchTimeout(EcDefaultSettings.MasterUnitProcessDataTimeout));
-                if (result == ECError.EcatERROR_SUCCESS)
+                if (result == ECError.EC_NOERROR)
                 {
                     // The force flag is recorded in the cache only after the master accepted the
                     // force.
@@ -1064,7 +1064,7 @@ namespace EcCore
             if (!IsMasterVersionSmaller("02.07.03.00", true))
             {
                 var result = EcMaster.ReleaseProcessDataBits(RegisterResults.dwClntId, bOutputData, dwBitOffsetPd, dwBitLengthSrc, PatchTimeout(EcDefaultSettings.MasterUnitProcessDataTimeout));
-                if (result == ECError.EcatERROR_SUCCESS)
+                if (result == ECError.EC_NOERROR)
                 {
                     _cache.Update(this, SyncCache.ESetType.EReleaseForceFlag, slaveStationAddr, bOutputData,
                         dwBitOffsetPd);

@@ -25,7 +25,7 @@ namespace EcCore
 			if (!IsMasterVersionSmaller("02.07.03.00", true))
             {
 				var result = EcMaster.ReleaseAllProcessDataBits(RegisterResults.dwClntId, PatchTimeout(EcDefaultSettings.MasterUnitProcessDataTimeout));
-				if (result == ECError.EC_E_NOERROR)
+				if (result == ECError.EC_NOERROR)
 				{
 					// The cache drops its force flags only after the master confirms the release.
 					// It is updated before UpdateProcessData so the refreshed view no longer shows
@@ -99,7 +99,7 @@ namespace EcCore
 
 			DN_EC_T_AOE_NETID deviceAmsAddr;
 			var result = EcMaster.AoeGetSlaveNetId((ushort)GetSlaveId(slaveStationAddr), out deviceAmsAddr);
-			if (result == ECError.EC_E_NOERROR)
+			if (result == ECError.EC_NOERROR)
 			{
 				netId = AoeNetIdToString(deviceAmsAddr);
 				return true;
@@ -122,7 +122,7 @@ namespace EcCore
 			// last error.
 			var targetAmsAddr = AoeStringtoNetId(targetNetId);
 			var result = EcMaster.AoeRead((ushort)GetSlaveId(slaveStationAddr), ref targetAmsAddr, targetPort, indexGroup, indexOffset, dataLength, data, out dataOutLen, out errorCode, out cmdResult, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-			if (result == ECError.EC_E_NOERROR)
+			if (result == ECError.EC_NOERROR)
 				return true;
 
 			SetLastError(result);
@@ -138,7 +138,7 @@ namespace EcCore
 			ClearLastError();
 			var targetAmsAddr = AoeStringtoNetId(targetNetId);
 			var result = EcMaster.AoeWrite((ushort)GetSlaveId(slaveStationAddr), targetAmsAddr, targetPort, indexGroup, indexOffset, dataLength, data, out errorCode, out cmdResult, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-			if (result == ECError.EC_E_NOERROR)
+			if (result == ECError.EC_NOERROR)
 				return true;
 
 			SetLastError(result);
@@ -154,7 +154,7 @@ namespace EcCore
 			ClearLastError();
 			var targetAmsAddr = AoeStringtoNetId(targetNetId);
 			var result = EcMaster.AoeReadWrite((ushort)GetSlaveId(slaveStationAddr), targetAmsAddr, targetPort, indexGroup, indexOffset, readDataLength, writeDataLen, data, out dataOutLen, out errorCode, out cmdResult, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-			if (result == ECError.EC_E_NOERROR)
+			if (result == ECError.EC_NOERROR)
 				return true;
 
 			SetLastError(result);

@@ -87,7 +87,7 @@ namespace EcCore
                     if (masterUnit.GetSlaveStateByAddress((ushort)GetSlaveId(slaveStationAddr), out curState, out reqState))
                     {
                         DN_EC_T_SLVSTATISTICS_DESC statistics;
-                        if (masterUnit.GetSlvStatistics(GetSlaveId(slaveStationAddr), out statistics) == ECError.SUCCESS)
+                        if (masterUnit.GetSlvStatistics(GetSlaveId(slaveStationAddr), out statistics) == ECError.EC_NOERROR)
                         {
                             slaveErr = new SlaveErr()
                             {
@@ -507,14 +507,14 @@ namespace EcCore
                 // true result does not mean both are current.
                 if (_processImageOutputBuffer != null && _processImageOutputBuffer.Length > 0 &&
                     master.GetProcessData(true, 0, _processImageOutputBuffer, _processImageOutputSize, timeout) ==
-                    ECError.SUCCESS)
+                    ECError.EC_NOERROR)
                 {
                     retVal = true;
                 }
 
                 if (_processImageInputBuffer != null && _processImageInputBuffer.Length > 0 &&
                     master.GetProcessData(false, 0, _processImageInputBuffer, _processImageInputSize, timeout) ==
-                    ECError.SUCCESS)
+                    ECError.EC_NOERROR)
                 {
                     retVal = true;
                 }
@@ -897,7 +897,7 @@ namespace EcCore
             {
                 if (_ecMasterUnit.EcMaster.CoeGetObjectDescReq(pMbxTfer, slaveId, (ushort)pdo.Index,
                     out DN_EC_T_COE_OBDESC coeObject,
-                    _ecMasterUnit.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout)) != ECError.SUCCESS)
+                    _ecMasterUnit.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout)) != ECError.EC_NOERROR)
                 {
                     // On a failed request the PDO keeps its previous name.
                     return;
@@ -911,7 +911,7 @@ namespace EcCore
                 if (_ecMasterUnit.EcMaster.CoeGetEntryDescReq(pMbxTfer, slaveId, (ushort)pdoEntry.Index,
                     (byte)pdoEntry.Subindex, 0x0F, out
                         DN_EC_T_COE_ENTRYDESC coeEntry,
-                    _ecMasterUnit.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout)) != ECError.SUCCESS)
+                    _ecMasterUnit.PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout)) != ECError.EC_NOERROR)
                 {
                     return;
                 }

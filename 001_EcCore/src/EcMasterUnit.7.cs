@@ -258,13 +258,13 @@ namespace EcCore
                 }
                 else if (LogLevel == ELogLevel.EError)
                 {
-                    if (ecError != ECError.Ok)
+                    if (ecError != ECError.EC_NOERROR)
                     {
                         Log(id, string.Format(msg, args) + ecError);
                     }
                 }
 
-                if (ecError != ECError.Ok)
+                if (ecError != ECError.EC_NOERROR)
                 {
                     // The text up to the first '(' is the method name, so the notifier gets e.g.
                     // "InitMaster" rather than the whole format string.
@@ -352,7 +352,7 @@ namespace EcCore
                 // Below full level a failed GetVersion is passed to Leave as Ok, so it is neither
                 // logged nor reported to the user; the real result is still dropped from the
                 // return value here.
-                return Leave(id, LogLevel == ELogLevel.EFull ? result: ECError.Ok, "GetVersion() ret=");
+                return Leave(id, LogLevel == ELogLevel.EFull ? result: ECError.EC_NOERROR, "GetVersion() ret=");
             }
 
             public string GetErrorText(ECError eErrorCode)

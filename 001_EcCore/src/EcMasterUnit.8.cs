@@ -422,7 +422,7 @@ public partial class EcMasterUnit: IDisposable, IMasterNotifier
         private void ExecJob(DN_EC_T_USER_JOB eUserJob)
         {
             var error = EcMasterDotNet.ExecJob(eUserJob);
-            if (error == ECError.EC_E_EVAL_EXPIRED)
+            if (error == ECError.EC_EVAL_EXPIRED)
             {
                 _notifier.OnErrNotification(error, "ExecJob");
             }
@@ -567,7 +567,7 @@ public partial class EcMasterUnit: IDisposable, IMasterNotifier
         public ECError EoeInstallEndpoint(bool bCreateTxEvent, string strInterfaceName, string strInterfaceGuid)
         {
             var error = EcMasterDotNet.EoeInstallEndpoint(bCreateTxEvent, strInterfaceName, strInterfaceGuid);
-            if (error == ECError.EC_E_NOERROR)
+            if (error == ECError.EC_NOERROR)
                 _eoeInstalled = true;
             return error;
         }
@@ -579,7 +579,7 @@ public partial class EcMasterUnit: IDisposable, IMasterNotifier
         public ECError EoeUninstallEndpoint()
         {
             var error = EcMasterDotNet.EoeUninstallEndpoint();
-            if (error == ECError.EC_E_NOERROR)
+            if (error == ECError.EC_NOERROR)
                 _eoeInstalled = false;
             return error;
         }

@@ -402,7 +402,7 @@ namespace EcCore
         foreach (var b in busSlaves)
         {
         DN_EC_T_BUS_SLAVE_INFO o;
-        if (EcMaster.GetBusSlaveInfo(true, (ushort)b.StationAddress, out o) != ECError.EC_E_NOERROR)
+        if (EcMaster.GetBusSlaveInfo(true, (ushort)b.StationAddress, out o) != ECError.EC_NOERROR)
           {
           // The method returns on the first failed query, leaving _busSlaves holding only the
           // slaves processed so far.
@@ -476,7 +476,7 @@ namespace EcCore
       if (useConfigSlave)
       {
         DN_EC_T_CFG_SLAVE_INFO cfgSlvInfo;
-        if (EcMaster.GetCfgSlaveInfo(true, (ushort)slaveAddress, out cfgSlvInfo) == ECError.EC_E_NOERROR)
+        if (EcMaster.GetCfgSlaveInfo(true, (ushort)slaveAddress, out cfgSlvInfo) == ECError.EC_NOERROR)
         {
           return cfgSlvInfo.wIdentifyData;
         }
@@ -486,14 +486,14 @@ namespace EcCore
         DN_EC_T_BUS_SLAVE_INFO busSlvInfo;
         if (IsMasterVersionSmaller("02.07.02.04", true))
         {
-          if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) == ECError.EC_E_NOERROR)
+          if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) == ECError.EC_NOERROR)
         {
           return busSlvInfo.wAliasAddress;
         }
       }
         else
       {
-          if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) == ECError.EC_E_NOERROR)
+          if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) == ECError.EC_NOERROR)
         {
             // Get station alias from the slave register 0x10 if present, else take fixed station alias wAliasAddress from master
             if (busSlvInfo.wIdentifyData == 0) return busSlvInfo.wAliasAddress;
@@ -563,7 +563,7 @@ namespace EcCore
     {
       slaveBusInfo = null;
       DN_EC_T_BUS_SLAVE_INFO busSlvInfo;
-      if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) != ECError.EC_E_NOERROR)
+      if (EcMaster.GetBusSlaveInfo(true, (ushort)slaveAddress, out busSlvInfo) != ECError.EC_NOERROR)
       {
         return false;
       }
@@ -705,7 +705,7 @@ namespace EcCore
     public object SdoUploadMasterOd(ushort wObIndex)
     {
       object data;
-      if (EcMaster.SdoUploadMasterOd(wObIndex, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), out data) != ECError.EC_E_NOERROR)
+      if (EcMaster.SdoUploadMasterOd(wObIndex, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), out data) != ECError.EC_NOERROR)
       {
         return null;
       }
@@ -734,12 +734,12 @@ namespace EcCore
       ECError eRetVal = EcMaster.CoeSdoUpload(slaveId, index, subidx, rdBuf, (uint)rdBuf.Length, out abortCode, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), (uint)(completeAccess ? 1 : 0));
       // A size error is retried once with a fixed 512-byte buffer. A reply larger than that still
       // fails and yields null.
-      if ((eRetVal == ECError.EC_E_INVALIDSIZE) || (eRetVal == ECError.EC_E_INVALIDSIZE_MBXSND))
+      if ((eRetVal == ECError.EC_INVALIDSIZE) || (eRetVal == ECError.EC_MBXERR_INVALIDSIZE))
       {
         rdBuf = new byte[512];
         eRetVal = EcMaster.CoeSdoUpload(slaveId, index, subidx, rdBuf, (uint)rdBuf.Length, out abortCode, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), (uint)(completeAccess ? 1 : 0));
       }
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         return null;
       }
@@ -807,7 +807,7 @@ namespace EcCore
 
       byte[] rdBuf = new byte[minSizeToRead];
       ECError eRetVal = EcMaster.CoeSdoUpload(_cache.GetSlaveId(slaveStationAddr), index, subidx, rdBuf, (uint)rdBuf.Length, out abortCode, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), (uint)(completeAccess ? 1 : 0));
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         SetLastError(eRetVal);
         return false;
@@ -834,7 +834,7 @@ namespace EcCore
 
       // Get device data
       ECError eRetVal = EcMaster.CoeSdoDownload(_cache.GetSlaveId(slaveStationAddr), index, subidx, buf, (uint)buf.Length, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout), (uint)(completeAccess ? 1 : 0));
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         SetLastError(eRetVal);
         return false;
@@ -860,7 +860,7 @@ namespace EcCore
       uint dwEntryCount;
 
       ECError eRetVal = EcMaster.CoeGetOdList(slaveId, DN_EC_T_COE_ODLIST_TYPE.eALL_OBJ, out arrayStartIndices, 4096, out dwEntryCount, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         AppInstance.Notify(EcCoreCode.EDebug, string.Format("CoeGetODList2() failed: {0} (ErrCode: 0x{1:X})", EcMaster.GetErrorText(eRetVal), eRetVal));
         return null;
@@ -888,13 +888,13 @@ namespace EcCore
       // Only the success of a list-size request is checked. Its data is ignored and serves just as
       // a probe for SDO information support.
       ECError eRetVal = EcMaster.CoeGetOdList(_cache.GetSlaveId(slaveStationAddr), DN_EC_T_COE_ODLIST_TYPE.eLIST_SIZE, out arrayStartIndices, 4096, out dwEntryCount, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-      return eRetVal == ECError.EC_E_NOERROR;
+      return eRetVal == ECError.EC_NOERROR;
     }
 
     public bool MbxTferCreate(uint bufferSize, out IntPtr mbxTfer)
     {
       ECError eRetVal = EcMaster.MbxTferCreate(bufferSize, out mbxTfer);
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         AppInstance.Notify(EcCoreCode.EErrCreateMailboxTransferBufferFailed, GetErrorText(eRetVal), eRetVal);
         return false;
@@ -921,7 +921,7 @@ namespace EcCore
 
       DN_EC_T_COE_OBDESC objDesc;
       ECError eRetVal = EcMaster.CoeGetObjectDescReq(pMbxTfer, slaveId, index, out objDesc, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         AppInstance.Notify(EcCoreCode.EDebug, string.Format("CoeGetObjectDescReq() failed: {0} (ErrCode: 0x{1:X})", EcMaster.GetErrorText(eRetVal), eRetVal));
         return null;
@@ -952,7 +952,7 @@ namespace EcCore
 
       DN_EC_T_COE_ENTRYDESC entryDesc;
       ECError eRetVal = EcMaster.CoeGetEntryDescReq(pMbxTfer, slaveId, index, subIndex, 0xF, out entryDesc, PatchTimeout(EcDefaultSettings.MasterUnitMailboxTimeout));
-      if (eRetVal != ECError.EC_E_NOERROR)
+      if (eRetVal != ECError.EC_NOERROR)
       {
         return null;
       }

@@ -51,7 +51,7 @@ namespace Pelnolia.S7System.S7Connections
         public IReadOnlyList<IVPConnectionNode> Connections => _connections;
         
         /// <inheritdoc />
-        public IReadOnlyList<IVPConnectionNode> S7Connections => Connections.Where(c => c.Type == EVPConnectionType.S7Connection).ToList();
+        public IReadOnlyList<IVPConnectionNode> S7Connections => Connections.Where(c => c.Type == EVPConnectionType.S7).ToList();
 
         /// <inheritdoc />
         public IReadOnlyList<IVPConnectionNode> OnboardS7Connections => S7Connections.Where(c => c.CpSlotNumber == 2).ToList();

@@ -64,15 +64,15 @@ namespace Pelnolia.S7System.S7Connections
 
             // Each type reads only its own extra element: ResourceId for S7, Tsap for ISO-on-TCP,
             // Port for TCP.
-            if (Type == EVPConnectionType.VPS7ConnectionNode)
+            if (Type == EVPConnectionType.S7)
             {
                 ParseResourceId(xConnectionNode);
             }
-            if (Type == EVPConnectionType.VPIsoOnTcpConnectionNode)
+            if (Type == EVPConnectionType.IsoOnTcp)
             {
                 ParseTsap(xConnectionNode);
             }
-            if (Type == EVPConnectionType.VPTcpConnectionNode)
+            if (Type == EVPConnectionType.Tcp)
             {
                 ParsePort(xConnectionNode);
             }
@@ -90,7 +90,7 @@ namespace Pelnolia.S7System.S7Connections
             IVPConnectionNode connectionNode;
             switch (Type)
             {
-                case EVPConnectionType.VPS7ConnectionNode:
+                case EVPConnectionType.S7:
                 {
                     VPConnectionNodeBuilder connectionNodeBuilder;
                     if (!IsUndefined)
@@ -116,7 +116,7 @@ namespace Pelnolia.S7System.S7Connections
                     break;
                 }
 
-                case EVPConnectionType.VPIsoOnTcpConnectionNode:
+                case EVPConnectionType.IsoOnTcp:
                 {
                     VPConnectionNodeBuilder connectionNodeBuilder;
                     if (!IsUndefined)
@@ -141,7 +141,7 @@ namespace Pelnolia.S7System.S7Connections
                     break;
                 }
         
-                case EVPConnectionType.VPTcpConnectionNode:
+                case EVPConnectionType.Tcp:
                 {
                     VPConnectionNodeBuilder connectionNodeBuilder;
                     if (!IsUndefined)
@@ -199,15 +199,15 @@ namespace Pelnolia.S7System.S7Connections
             {
                 if (typeAttribute.Value == "VPS7ConnectionNode")
                 {
-                    Type = EVPConnectionType.VPS7ConnectionNode;
+                    Type = EVPConnectionType.S7;
                 }
                 else if (typeAttribute.Value == "VPIsoOnTcpConnectionNode")
                 {
-                    Type = EVPConnectionType.VPIsoOnTcpConnectionNode;
+                    Type = EVPConnectionType.IsoOnTcp;
                 }
                 else if (typeAttribute.Value == "VPTcpConnectionNode")
                 {
-                    Type = EVPConnectionType.VPTcpConnectionNode;
+                    Type = EVPConnectionType.Tcp;
                 }
             }
         }

@@ -134,7 +134,7 @@ namespace Pelnolia.VPSystem.VPLogging
                     VPSystemLoggingLanguageManager.Instance.GetText(12000003),
                     null,
                     EVPMessageButtons.OK | EVPMessageButtons.NOTOK,
-                    "/Pelnolia.Icons;component/Basic/CriticalError_128.png") == EVPDialogButtonTypes.Ok)
+                    "/Pelnolia.Icons;component/Basic/CriticalError_128.png") == EVPDialogButtonTypes.OkButton)
                 {
                     // Only one level of inner exception is included; deeper ones are dropped.
                     var text = $"\nException type: {ex.GetType()}\nException message: {ex.Message}\nStack trace: {ex.StackTrace}\n";

@@ -2544,7 +2544,7 @@ namespace EcViewModel.TreeVM
                                                                      showCancelMessage: false);
          if (!success)
          {
-            Logger.LogMsg(LogLevel.EWarning, string.Format(LangMan[1061].Text, Device.Device.LastErrorText, Device.Device.LastErrorCode, newState));
+            Logger.LogMsg(LogLevel.EWarn, string.Format(LangMan[1061].Text, Device.Device.LastErrorText, Device.Device.LastErrorCode, newState));
          }
          return success;
       }

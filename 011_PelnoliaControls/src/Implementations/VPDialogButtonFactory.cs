@@ -98,8 +98,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsDefault = true,
                     TabIndex = 1,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OK), (o) => { commandExecuted(EVPDialogButtonTypes.OK); }),
-                    DialogButtonType = EVPDialogButtonTypes.OK
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OkButton), (o) => { commandExecuted(EVPDialogButtonTypes.OkButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.OkButton
                 },
                 new CVPDialogButton
                 {
@@ -111,8 +111,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsCancel = true,
                     TabIndex = 2,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
-                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.CancelButton), (o) => { commandExecuted(EVPDialogButtonTypes.CancelButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.CancelButton
                 }
             };
         }
@@ -139,8 +139,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsDefault = true,
                     TabIndex = 1,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Yes), (o) => { commandExecuted(EVPDialogButtonTypes.Yes); }),
-                    DialogButtonType = EVPDialogButtonTypes.Yes
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.YesButton), (o) => { commandExecuted(EVPDialogButtonTypes.YesButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.YesButton
                 },
                 new CVPDialogButton
                 {
@@ -152,8 +152,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsCancel = true,
                     TabIndex = 2,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.No), (o) => { commandExecuted(EVPDialogButtonTypes.No); }),
-                    DialogButtonType = EVPDialogButtonTypes.No
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.NoButton), (o) => { commandExecuted(EVPDialogButtonTypes.NoButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.NoButton
                 },
                 new CVPDialogButton
                 {
@@ -165,8 +165,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsCancel = true,
                     TabIndex = 3,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
-                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.CancelButton), (o) => { commandExecuted(EVPDialogButtonTypes.CancelButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.CancelButton
                 }
             };
         }
@@ -177,7 +177,7 @@ namespace Pelnolia.Controls.Implementations
         /// <returns></returns>
         public List<IVPDialogButton> CreateDefaultLoginButtons(Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
         {
-            // The login button reports EVPDialogButtonTypes.OK and not a login type, so handlers
+            // The login button reports EVPDialogButtonTypes.OkButton and not a login type, so handlers
             // written for OK also handle login, and removing OK by type also removes it.
             return new List<IVPDialogButton>
             {
@@ -192,8 +192,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsDefault = true,
                     TabIndex = 1,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OK), (o) => { commandExecuted(EVPDialogButtonTypes.OK); }),
-                    DialogButtonType = EVPDialogButtonTypes.OK
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.OkButton), (o) => { commandExecuted(EVPDialogButtonTypes.OkButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.OkButton
                 },
                 new CVPDialogButton
                 {
@@ -205,8 +205,8 @@ namespace Pelnolia.Controls.Implementations
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     IsCancel = true,
                     TabIndex = 2,
-                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }),
-                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                    Command = new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.CancelButton), (o) => { commandExecuted(EVPDialogButtonTypes.CancelButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.CancelButton
                 }
             };
         }
@@ -253,9 +253,9 @@ namespace Pelnolia.Controls.Implementations
                     IsDefault = true,
                     TabIndex = 1,
                     Command = commandExecutedAsync == null ? 
-                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Prev), (o) => { commandExecuted(EVPDialogButtonTypes.Prev); }) : 
-                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Prev), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Prev); }),
-                    DialogButtonType = EVPDialogButtonTypes.Prev
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.PreviousButton), (o) => { commandExecuted(EVPDialogButtonTypes.PreviousButton); }) : 
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.PreviousButton), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.PreviousButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.PreviousButton
                 },
                 new CVPDialogButton
                 {
@@ -268,9 +268,9 @@ namespace Pelnolia.Controls.Implementations
                     IsCancel = true,
                     TabIndex = 2,
                     Command = commandExecutedAsync == null ?
-                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Next), (o) => { commandExecuted(EVPDialogButtonTypes.Next); }) :
-                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Next), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Next); }),
-                    DialogButtonType = EVPDialogButtonTypes.Next
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.NextButton), (o) => { commandExecuted(EVPDialogButtonTypes.NextButton); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.NextButton), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.NextButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.NextButton
                 },
                 new CVPDialogButton
                 {
@@ -283,9 +283,9 @@ namespace Pelnolia.Controls.Implementations
                     IsCancel = true,
                     TabIndex = 3,
                     Command = commandExecutedAsync == null ?
-                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Apply), (o) => { commandExecuted(EVPDialogButtonTypes.Apply); }) :
-                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Apply), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Apply); }),
-                    DialogButtonType = EVPDialogButtonTypes.Apply
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.DoneButton), (o) => { commandExecuted(EVPDialogButtonTypes.DoneButton); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.DoneButton), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.DoneButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.DoneButton
                 },
                 new CVPDialogButton
                 {
@@ -298,9 +298,9 @@ namespace Pelnolia.Controls.Implementations
                     IsCancel = true,
                     TabIndex = 4,
                     Command = commandExecutedAsync == null ?
-                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), (o) => { commandExecuted(EVPDialogButtonTypes.Cancel); }) :
-                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.Cancel), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.Cancel); }),
-                    DialogButtonType = EVPDialogButtonTypes.Cancel
+                        new VPDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.CancelButton), (o) => { commandExecuted(EVPDialogButtonTypes.CancelButton); }) :
+                        (ICommand)new VPAsyncDelegateCommand((o) => commandExecuting(EVPDialogButtonTypes.CancelButton), async (o) => { await commandExecutedAsync(EVPDialogButtonTypes.CancelButton); }),
+                    DialogButtonType = EVPDialogButtonTypes.CancelButton
                 }
             };
         }
@@ -356,19 +356,19 @@ namespace Pelnolia.Controls.Implementations
             // button is removed.
             if ((buttons & EVPMessageButtons.Ok) == 0)
             {
-                RemoveButton(result, EVPDialogButtonTypes.OK);
+                RemoveButton(result, EVPDialogButtonTypes.OkButton);
             }
             if ((buttons & EVPMessageButtons.Cancel) == 0)
             {
-                RemoveButton(result, EVPDialogButtonTypes.Cancel);
+                RemoveButton(result, EVPDialogButtonTypes.CancelButton);
             }
             if ((buttons & EVPMessageButtons.No) == 0)
             {
-                RemoveButton(result, EVPDialogButtonTypes.No);
+                RemoveButton(result, EVPDialogButtonTypes.NoButton);
             }
             if ((buttons & EVPMessageButtons.Yes) == 0)
             {
-                RemoveButton(result, EVPDialogButtonTypes.Yes);
+                RemoveButton(result, EVPDialogButtonTypes.YesButton);
             }
             // The list can be empty, either from the default case or when every button in the
             // group was removed.

@@ -109,7 +109,7 @@ namespace Pelnolia.Controls.WindowFrames
             // On timeout any result set earlier is replaced by Cancel.
             if (waitedMilliseconds >= MaxWaitMilliseconds)
             {
-                DialogResult = EVPDialogButtonTypes.Cancel;
+                DialogResult = EVPDialogButtonTypes.CancelButton;
             }
 
             return DialogResult;

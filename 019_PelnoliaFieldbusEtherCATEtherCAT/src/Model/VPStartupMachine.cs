@@ -68,10 +68,10 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
             if (licenceManager.CheckLicenceEtherCat(ref levelKey))
             {
                 if (levelKey == int.MaxValue)
-                    LogManager.GlobalLogger.LogMsg(LogLevel.Info,
+                    LogManager.GlobalLogger.LogMsg(LogLevel.EInfo,
                         string.Format("Welcome {0} - Developer ...", EcDefaultSettings.ProductName));
                 else
-                    LogManager.GlobalLogger.LogMsg(LogLevel.Info,
+                    LogManager.GlobalLogger.LogMsg(LogLevel.EInfo,
                         string.Format(EcLanguageManager.Instance.GetText(29100), EcDefaultSettings.ProductName));
                 return true;
             }
@@ -308,7 +308,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
         {
             Model.InitializeEtherCatConfiguration();
             Model.EthercatConfiguration.CurrentLanguage = _simaticManagerLanguage;
-            Model.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.CurrentLogLevel = LogLevel.Info;
+            Model.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.CurrentLogLevel = LogLevel.EInfo;
         }
 
         /// <summary>

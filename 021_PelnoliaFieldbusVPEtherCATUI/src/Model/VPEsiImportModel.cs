@@ -219,10 +219,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
 
             switch (type)
             {
-                case EVPDialogButtonTypes.Ok:
+                case EVPDialogButtonTypes.OkButton:
                     DialogWindow.Close();
                     break;
-                case EVPDialogButtonTypes.Cancel:
+                case EVPDialogButtonTypes.CancelButton:
                     DialogWindow.Close();
                     break;
                 default:

@@ -519,12 +519,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
     {
       if (context == null || !DialogFactory.VPDialogProviderFactory.ListOfDialogContexts.ContainsKey(context) || DialogFactory.VPDialogProviderFactory.ListOfDialogContexts.ContainsKey(context) && !DialogFactory.VPDialogProviderFactory.ListOfDialogContexts[context].DontShowAnymore) 
       {
-        if (DialogFactory.VPDialogProviderFactory.ShowUserRequestDialog(header, text, null, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png", context, 61500040) == EVPDialogButtonTypes.Yes)
+        if (DialogFactory.VPDialogProviderFactory.ShowUserRequestDialog(header, text, null, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png", context, 61500040) == EVPDialogButtonTypes.YesButton)
           return true;
 
         return false;
       }
-      if (DialogFactory.VPDialogProviderFactory.ListOfDialogContexts.ContainsKey(context) && DialogFactory.VPDialogProviderFactory.ListOfDialogContexts[context].DontShowAnymore && DialogFactory.VPDialogProviderFactory.ListOfDialogContexts[context].DialogResult == EVPDialogButtonTypes.Yes)
+      if (DialogFactory.VPDialogProviderFactory.ListOfDialogContexts.ContainsKey(context) && DialogFactory.VPDialogProviderFactory.ListOfDialogContexts[context].DontShowAnymore && DialogFactory.VPDialogProviderFactory.ListOfDialogContexts[context].DialogResult == EVPDialogButtonTypes.YesButton)
       {
         return true;
       }

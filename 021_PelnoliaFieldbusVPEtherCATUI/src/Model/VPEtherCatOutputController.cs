@@ -175,10 +175,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
             vpEthercatLogEntry.Message = msg;
             switch (logLevel)
             {
-                case LogLevel.Error:
+                case LogLevel.EError:
                     vpEthercatLogEntry.ErrorType = VPBindingManager.Instance.OutputManager.CreateErrorType(EVPErrorTypes.Error);
                     break;
-                case LogLevel.Warning:
+                case LogLevel.EWarn:
                     vpEthercatLogEntry.ErrorType = VPBindingManager.Instance.OutputManager.CreateErrorType(EVPErrorTypes.Warning);
                     break;
                 // Every level other than Error, including informational ones, is shown as a

@@ -58,7 +58,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
         {
             if (_activeParameterModel != null)
             {
-                if ((EVPDialogButtonTypes.OK != VPDialogProviderFactory.ShowUserRequestDialog(
+                if ((EVPDialogButtonTypes.OkButton != VPDialogProviderFactory.ShowUserRequestDialog(
                         VPEtherCATLanguageManager.Instance.GetText(61500035), VPEtherCATLanguageManager.Instance.GetText(61500036), null, null, EVPMessageButtons.OkCancel, "/Pelnolia.Icons;component/Basic/Help_128.png", null)))
                 {
                     return;

@@ -286,8 +286,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
             var memoryLogger = master.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.MemoryLogger;
             // Both the memory logger and the shared output controller get the same Vpc level, so
             // both receive the same messages.
-            memoryLogger.SetLogLevel(EcResources.Logger.LogLevel.Vpc);
-            _ethercatOuputController.SetLogLevel(EcResources.Logger.LogLevel.Vpc);
+            memoryLogger.SetLogLevel(EcResources.Logger.LogLevel.EInfo);
+            _ethercatOuputController.SetLogLevel(EcResources.Logger.LogLevel.EInfo);
             master.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.Logger.RegisterLogger(_ethercatOuputController);
 
             _ethercatOuputController.LogMessageReceived += (logLevel, logMessage) =>
@@ -326,7 +326,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
       {
         // Any failure while applying the dialog flags is only logged, so the dialog still opens
         // with its defaults.
-        EcResources.Logger.LogManager.GlobalLogger.LogMsg(EcResources.Logger.LogLevel.Error, ex.Message);
+        EcResources.Logger.LogManager.GlobalLogger.LogMsg(EcResources.Logger.LogLevel.EError, ex.Message);
       }
     }
 

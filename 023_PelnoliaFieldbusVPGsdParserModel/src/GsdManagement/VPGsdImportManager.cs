@@ -494,7 +494,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdManagement
                 if (VPDialogProviderFactory.ShowUserRequestDialog(header, text, null, null,
                     EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png", context,
                     60500021) ==
-                    EVPDialogButtonTypes.Yes)
+                    EVPDialogButtonTypes.YesButton)
                 {
                     return true;
                 }
@@ -506,7 +506,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdManagement
                                     VPDialogProviderFactory.ListOfDialogContexts.ContainsKey(context) &&
                                     VPDialogProviderFactory.ListOfDialogContexts[context].DontShowAnymore &&
                                     VPDialogProviderFactory.ListOfDialogContexts[context].DialogResult ==
-                                    EVPDialogButtonTypes.Yes;
+                                    EVPDialogButtonTypes.YesButton;
             }
         }
 

@@ -359,7 +359,7 @@ namespace Pelnolia.S7System.Consistency
             if (string.IsNullOrWhiteSpace(projectInfo))
                 projectInfo = "???";
 
-            var mdle = new VPConsistencyMessageOutput(this, consistencySrc, EVPConsistencyMessageCodes.Undefined)
+            var mdle = new VPConsistencyMessageOutput(this, consistencySrc, EVPConsistencyMessageCodes.None)
             {
                 ConsistencyMemberAsIdentifier = OwnerAsSymbol,
                 ConsistencyEngineAsMessageContext = ConsistencyEngineContext,

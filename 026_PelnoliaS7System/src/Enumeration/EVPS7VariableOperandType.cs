@@ -34,11 +34,5 @@ namespace Pelnolia.S7System.Enumeration
 
         // not addressable
         SymbolTable = 0x010f,
-
-        // other names of the members above
-        Unknown = UnKnown,
-        Undefined = UnKnown,
-        PeripherySource = PInput,
-        PeriheryTarget = POutput
     }
 }

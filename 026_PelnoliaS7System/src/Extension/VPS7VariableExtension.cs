@@ -638,7 +638,7 @@ namespace Pelnolia.S7System.Extension
                 return false;
             }
 
-            if (s7Variable.DataType.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.NONE)
+            if (s7Variable.DataType.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.None)
             {
                 return false;
             }

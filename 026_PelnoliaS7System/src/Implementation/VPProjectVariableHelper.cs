@@ -36,10 +36,10 @@ namespace Pelnolia.S7System.Implementation
           EVPS7VariableOperandType operandType = info.OperandType;
           switch( operandType )
           {
-            case EVPS7VariableOperandType.PeripherySource:
+            case EVPS7VariableOperandType.PInput:
             // For periphery operands the tag is replaced only when the base type differs, whatever
             // the size.
-            case EVPS7VariableOperandType.PeriheryTarget:
+            case EVPS7VariableOperandType.POutput:
               {
                 if( info.DataTypeBase.Type != owner.DataType.DataTypeSpecification.Type )
                   owner.DataTypeTag = info.DataTypeBase.Tag;

@@ -107,7 +107,7 @@ namespace Pelnolia.S7System.OnlineManagement
       {
         if (_wcfFunctionList[owner].CommunicationObject != null)
         {
-          _wcfFunctionList[owner].CommunicationObject.GetCommand(EVPJobTypes.JOB_TYPE_ONLINE_DISCONNECT).Execute();
+          _wcfFunctionList[owner].CommunicationObject.GetCommand(EVPJobTypes.Logout).Execute();
         }
         VPBindingManager.Instance.CommunicationConnector.Disconnect(owner);
         _wcfFunctionList.Remove(owner);
@@ -124,7 +124,7 @@ namespace Pelnolia.S7System.OnlineManagement
       {
         if (_wcfFunctionList[item].CommunicationObject != null)
         {
-          _wcfFunctionList[item].CommunicationObject.GetCommand(EVPJobTypes.JOB_TYPE_ONLINE_DISCONNECT).Execute();
+          _wcfFunctionList[item].CommunicationObject.GetCommand(EVPJobTypes.Logout).Execute();
         }
         VPBindingManager.Instance.CommunicationConnector.Disconnect(item);
         _wcfFunctionList.Remove(item);

@@ -247,7 +247,7 @@ namespace Pelnolia.S7System.S7Variable
 
         // As with visualization, a data type that cannot be synchronized forces OPC UA
         // availability to NotAvailable when the visibility is read.
-        AvailabilityOpcUa = EVPOpcUaOpcUaAvailability.NotAvailable;
+        AvailabilityOpcUa = EVPOpcUaOpcUaAvailability.None;
         return Visibility.Collapsed;
       }
     }

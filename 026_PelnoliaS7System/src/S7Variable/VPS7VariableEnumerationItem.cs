@@ -516,7 +516,7 @@ namespace Pelnolia.S7System.S7Variable
         {
             get
             {
-                return EVPOpcUaOpcUaAvailability.NONE;
+                return EVPOpcUaOpcUaAvailability.None;
             }
             set
             {

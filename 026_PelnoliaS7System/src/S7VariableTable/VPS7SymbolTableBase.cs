@@ -419,7 +419,7 @@ namespace Pelnolia.S7System.S7VariableTable
 
         public EVPElementContentType GetTypeOfElement()
         {
-            return EVPElementContentType.PROGRAM;
+            return EVPElementContentType.ProgramBlocksContent;
         }
         #endregion
 

@@ -980,7 +980,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 				// always exists in this branch.
 				strMessage = strMessage.Substring(0, strMessage.Length - 2);
 				return VPDialogProviderFactory.ShowUserRequestDialog(string.Empty, $"{VPS7SystemConfigurationLanguageManager.Instance.GetText(22006161, "@Ein übersetzen von mindestens einer WLD Quelle ist erforderlich!")} {VPS7SystemConfigurationLanguageManager.Instance.GetText(22006162, "@Wenn Sie fortfahren, dann wird der letzte kompilierte Zustand exportiert.")}\n{VPS7SystemConfigurationLanguageManager.Instance.GetText(22006163, "@Möchten Sie mit dem Export der WLD Quellen fortfahren?")}", strMessage,
-					null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.Yes;
+					null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.YesButton;
 			}
 			return true;
 		}

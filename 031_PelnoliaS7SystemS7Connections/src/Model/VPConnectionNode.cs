@@ -395,7 +395,7 @@ namespace Pelnolia.S7System.S7Connections.Model
 
             // Returns true only when the user answers No, so a true result means the deletion was
             // declined.
-            return VPDialogProviderFactory.ShowUserRequestDialog(title, text1, text2, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.No;
+            return VPDialogProviderFactory.ShowUserRequestDialog(title, text1, text2, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.NoButton;
         }
 
         /// <summary>

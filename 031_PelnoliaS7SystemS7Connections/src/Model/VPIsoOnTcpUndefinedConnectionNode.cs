@@ -18,7 +18,7 @@ namespace Pelnolia.S7System.S7Connections.Model
 
         public override EVPConnectionType Type
         {
-            get { return EVPConnectionType.IsoOnTcpUndefined; }
+            get { return EVPConnectionType.UndefinedIsoOnTcp; }
         }
 
         #endregion

@@ -80,7 +80,7 @@ namespace Pelnolia.S7System.S7Connections.Model
 
         public override EVPConnectionType Type
         {
-            get { return EVPConnectionType.S7OneSidedRemote; }
+            get { return EVPConnectionType.OneSidedS7; }
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Pelnolia.S7System.S7Connections.Model
 
         public override EVPConnectionType Type
         {
-            get { return EVPConnectionType.S7Undefined; }
+            get { return EVPConnectionType.UndefinedS7; }
         }
         #endregion
         #region Constructor

@@ -19,7 +19,7 @@ namespace Pelnolia.S7System.S7Connections.Model
 
         public override EVPConnectionType Type
         {
-            get { return EVPConnectionType.TcpUndefined; }
+            get { return EVPConnectionType.UndefinedTcp; }
         }
 
         #endregion

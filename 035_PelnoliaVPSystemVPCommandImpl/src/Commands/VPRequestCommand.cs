@@ -51,19 +51,19 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Commands {
             // Name and Parameter are set to the same string; any other identifier leaves both at
             // what the base constructor gave.
             switch (what) {
-                case EVPSystemCommandIdentifier.Pelnolia3LoadUserAccountDialog:
+                case EVPSystemCommandIdentifier.HiddenCommandShowLoginDialog:
                     Identifier.Name = "showUserLoginDialog";
                     Parameter = "showUserLoginDialog";
                     break;
-                case EVPSystemCommandIdentifier.Pelnolia3LoadRequestDialog:
+                case EVPSystemCommandIdentifier.HiddenCommandShowUserDefined:
                     Identifier.Name = "showUserDefinedDialog";
                     Parameter = "showUserDefinedDialog";
                     break;
-                case EVPSystemCommandIdentifier.Pelnolia3LoadUserRequestDialog:
+                case EVPSystemCommandIdentifier.HiddenCommandShowUserRequest:
                     Identifier.Name = "showUserRequestDialog";
                     Parameter = "showUserRequestDialog";
                     break;
-                case EVPSystemCommandIdentifier.Pelnolia3LoadErrorDialog:
+                case EVPSystemCommandIdentifier.HiddenCommandShowError:
                     Identifier.Name = "showErrorDialog";
                     Parameter = "showErrorDialog";
                     break;

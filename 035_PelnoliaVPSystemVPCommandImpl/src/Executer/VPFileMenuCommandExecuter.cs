@@ -44,13 +44,13 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 throw new System.NullReferenceException("The creation of command context instance is failed!");
 
             CommandGroup.Title.CaptionId = 100000002;
-            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.File;
-            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.File.ToString();
+            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.FILE;
+            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.FILE.ToString();
 
             //use this executer as command executer to execute commands automatically
             var newProjectCommand = new VPCommand(this)
             {
-                Identifier = { Name = "newProject", Id = (int)EVPSystemCommandIdentifier.NewProject },
+                Identifier = { Name = "newProject", Id = (int)EVPSystemCommandIdentifier.New },
                 Title = { ImageId = 3211, CaptionId = 100000003 },
                 UiPlacement = { IsMainQuickCommand = true, IsMainMenu = true },
                 BusinessObject = item
@@ -63,7 +63,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
             var openProjectCommand = new VPCommand(this)
             {
-                Identifier = { Name = "openProject", Id = (int)EVPSystemCommandIdentifier.OpenProject },
+                Identifier = { Name = "openProject", Id = (int)EVPSystemCommandIdentifier.Open },
                 Title = { ImageId = 3207, CaptionId = 100000004 },
                 UiPlacement = { IsMainQuickCommand = true, IsMainMenu = true },
                 BusinessObject = item
@@ -85,7 +85,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
             var saveProjectCommand = new VPCommand(this)
             {
-                Identifier = { Name = "saveProject", Id = (int)EVPSystemCommandIdentifier.SaveProject },
+                Identifier = { Name = "saveProject", Id = (int)EVPSystemCommandIdentifier.Save },
                 Title = { ImageId = 3230, CaptionId = 100000005 },
                 UiPlacement = { IsMainMenu = true, IsMainQuickCommand = true },
                 BusinessObject = item
@@ -95,7 +95,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
             var saveAsProjectCommand = new VPCommand(this)
             {
-                Identifier = { Name = "saveAsProject", Id = (int)EVPSystemCommandIdentifier.SaveAsProject },
+                Identifier = { Name = "saveAsProject", Id = (int)EVPSystemCommandIdentifier.SaveAs },
                 Title = { ImageId = 3232, CaptionId = 100000007 },
                 UiPlacement = { IsMainMenu = true, IsMainQuickCommand = false },
                 BusinessObject = item
@@ -181,19 +181,19 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 switch (commandType)
                 {
                     // These are always available, with or without an open project.
-                    case EVPSystemCommandIdentifier.NewProject:
-                    case EVPSystemCommandIdentifier.OpenProject:
+                    case EVPSystemCommandIdentifier.New:
+                    case EVPSystemCommandIdentifier.Open:
                     case EVPSystemCommandIdentifier.DeleteProject:
                     case EVPSystemCommandIdentifier.ImportProject:
                         return true;
                     case EVPSystemCommandIdentifier.CloseProject:
-                    case EVPSystemCommandIdentifier.SaveProject:
+                    case EVPSystemCommandIdentifier.Save:
                         // Close and save need an open project solution.
                         return CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
                     case EVPSystemCommandIdentifier.Close:
                         // Exit is offered only when this is the last real window still visible.
                         return CanCloseApplication();
-                    case EVPSystemCommandIdentifier.SaveAsProject:
+                    case EVPSystemCommandIdentifier.SaveAs:
                     case EVPSystemCommandIdentifier.ExportProject:
                         return CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
                 }
@@ -222,9 +222,9 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 {
                     case EVPSystemCommandIdentifier.CreateProject:
                     case EVPSystemCommandIdentifier.ExportProject:
-                    case EVPSystemCommandIdentifier.NewProject:
-                    case EVPSystemCommandIdentifier.OpenProject:
-                    case EVPSystemCommandIdentifier.SaveAsProject:
+                    case EVPSystemCommandIdentifier.New:
+                    case EVPSystemCommandIdentifier.Open:
+                    case EVPSystemCommandIdentifier.SaveAs:
                     case EVPSystemCommandIdentifier.DeleteProject:
                     case EVPSystemCommandIdentifier.ImportProject:
                     {
@@ -233,7 +233,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                         CommandManager.ModelViewManager?.ApplicationManager.OnItemAction(command.BusinessObject, command);
                         break;
                     }
-                    case EVPSystemCommandIdentifier.SaveProject:
+                    case EVPSystemCommandIdentifier.Save:
                     {
                         // Save writes straight through the project manager, without going to
                         // OnItemAction.

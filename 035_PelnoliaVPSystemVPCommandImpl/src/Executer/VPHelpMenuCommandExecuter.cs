@@ -48,13 +48,13 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             // Every command below depends on a context item, so a missing one stops construction.
             if (CommandContext == null) throw new NullReferenceException("The creation of command context instance is failed!");
             CommandGroup.Title.CaptionId = 100000019;
-            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.HelpMenu;
-            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.HelpMenu.ToString();
+            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.HELP;
+            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.HELP.ToString();
             VPCommand c1;
             // main commands
             c1 = new VPCommand(childExecuter)
                     {
-                        Identifier = {Id = (int)EVPSystemCommandIdentifier.HelpMenu},
+                        Identifier = {Id = (int)EVPSystemCommandIdentifier.Help},
                         Title = {CaptionId = (int)EVPSystemCommandIdentifier.CaptionHelpMenu, ImageId = 3115},
                         UiPlacement = { IsMainMenu = true }
                     };
@@ -64,7 +64,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             Commands.Add(new VPCommandSeparator { UiPlacement = { IsMainMenu = true } });
             Commands.Add(new VPCommand(childExecuter)
                              {
-                                 Identifier = {Id = (int)EVPSystemCommandIdentifier.MainAboutVpadm},
+                                 Identifier = {Id = (int)EVPSystemCommandIdentifier.About},
                                  Title = {CaptionId = 100000023, ImageId = 3121},
                                  UiPlacement = { IsMainMenu = true }
                              });

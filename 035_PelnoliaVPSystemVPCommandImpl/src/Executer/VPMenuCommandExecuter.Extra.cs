@@ -43,15 +43,15 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 				throw new NullReferenceException("The creation of command context instance is failed!");
 
 			this.CommandGroup.Title.CaptionId = VPLanguageID.ToolsMenuTitle;
-            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.ExtraViewCommands;
-            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.ExtraViewCommands.ToString();
+            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.EXTRA;
+            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.EXTRA.ToString();
             
 			// Common actions
 			VPCommand cmd = new VPCommand(this)
 			{
 				Identifier =
 						{   Name = "installNewGsdFile",
-                            Id = (int)EVPSystemCommandIdentifier.GsdFileInstall },
+                            Id = (int)EVPSystemCommandIdentifier.InstallNewGsdFile },
 				Title =
 						{   CaptionId = VPLanguageID.GsdFileInstall,
 							ImageId = VPImageID.CommandInstall },
@@ -66,7 +66,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			{
 				Identifier =
 						{   Name = "installNewGsdmlFile",
-                            Id = (int)EVPSystemCommandIdentifier.GsdFileInstall },
+                            Id = (int)EVPSystemCommandIdentifier.InstallNewGsdFile },
 				Title =
 						{   CaptionId = VPLanguageID.GsdmlFileInstall,
 							ImageId = VPImageID.CommandInstall2 },
@@ -79,7 +79,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			{
 				Identifier =
 						{   Name = "installNewEsiFile",
-                            Id = (int)EVPSystemCommandIdentifier.EtherCATDeviceFileInstall },
+                            Id = (int)EVPSystemCommandIdentifier.InstallNewEsiFile },
 				Title =
 						{   CaptionId = VPLanguageID.EtherCATDeviceFileInstall,
 							ImageId = VPImageID.XmlFile },
@@ -111,7 +111,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			{
 				Identifier = 
 						{   Name = "editEthernetDevices",
-							Id = (int)EVPSystemCommandIdentifier.EditEthernetDevices },
+							Id = (int)EVPSystemCommandIdentifier.ShowEditEhernetDevices },
 				Title = 
 						{   CaptionId = VPLanguageID.EditEthernetDevices,
 							ImageId = VPImageID.DeviceProperties },
@@ -128,7 +128,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			{
 				Identifier = 
 						{   Name = "openConsistencyRepairDialog",
-							Id = (int)EVPSystemCommandIdentifier.ConsistencyCheckRepair },
+							Id = (int)EVPSystemCommandIdentifier.ConsistencyCheck },
 				Title = 
 						{   CaptionId = VPLanguageID.ConsistencyCheckRepair,
 							ImageId = VPImageID.Consistency },
@@ -146,7 +146,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			{
 				Identifier = 
 						{   Name = "applicationSettings",
-							Id = (int)EVPSystemCommandIdentifier.ApplicationSettings },
+							Id = (int)EVPSystemCommandIdentifier.Settings },
 				Title = 
 						{   CaptionId = VPLanguageID.ApplicationSettings,
 							ImageId = VPImageID.Settings },
@@ -165,7 +165,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                     Identifier = 
 						    {   
                                 Name = "multiProjectExport",
-							    Id = (int)EVPSystemCommandIdentifier.MultiProjectExport 
+							    Id = (int)EVPSystemCommandIdentifier.MultiExportProject 
                             },
 				    Title = 
 						    {   
@@ -195,13 +195,13 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 				{
                     case EVPSystemCommandIdentifier.VpwzFileInstall:
                         return true;
-                    case EVPSystemCommandIdentifier.GsdFileInstall:
+                    case EVPSystemCommandIdentifier.InstallNewGsdFile:
                     case EVPSystemCommandIdentifier.GsdmlFileInstall:
-                    case EVPSystemCommandIdentifier.EtherCATDeviceFileInstall:
+                    case EVPSystemCommandIdentifier.InstallNewEsiFile:
                         return true;
-                    case EVPSystemCommandIdentifier.EditEthernetDevices:
+                    case EVPSystemCommandIdentifier.ShowEditEhernetDevices:
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
-                    case EVPSystemCommandIdentifier.ConsistencyCheckRepair:
+                    case EVPSystemCommandIdentifier.ConsistencyCheck:
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
                     // Matches the id just below GlobalLanguageLibrariesInstall and always disables
                     // it.
@@ -213,7 +213,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
                     case EVPSystemCommandIdentifier.DeleteLanguageDependentObject:
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
-                    case EVPSystemCommandIdentifier.MultiProjectExport:
+                    case EVPSystemCommandIdentifier.MultiExportProject:
                         return true;
                     default:
                         break;
@@ -234,16 +234,16 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 				switch (cmdId)
 				{
                     case EVPSystemCommandIdentifier.VpwzFileInstall:
-                    case EVPSystemCommandIdentifier.GsdFileInstall:
+                    case EVPSystemCommandIdentifier.InstallNewGsdFile:
                     case EVPSystemCommandIdentifier.GsdmlFileInstall:
-                    case EVPSystemCommandIdentifier.EtherCATDeviceFileInstall:
-                    case EVPSystemCommandIdentifier.EditEthernetDevices:
+                    case EVPSystemCommandIdentifier.InstallNewEsiFile:
+                    case EVPSystemCommandIdentifier.ShowEditEhernetDevices:
                     case (EVPSystemCommandIdentifier)(EVPSystemCommandIdentifier.GlobalLanguageLibrariesInstall - 1): // HACK - removed enum in product version
                     case EVPSystemCommandIdentifier.AddLanguageDependentObject:
                     case EVPSystemCommandIdentifier.RenameLanguageDependentObject:
                     case EVPSystemCommandIdentifier.DeleteLanguageDependentObject:
-                    case EVPSystemCommandIdentifier.ConsistencyCheckRepair:
-                    case EVPSystemCommandIdentifier.MultiProjectExport:
+                    case EVPSystemCommandIdentifier.ConsistencyCheck:
+                    case EVPSystemCommandIdentifier.MultiExportProject:
                         // Every handled id shares one path: the application manager decides the
                         // action from the command itself. Other ids are ignored silently.
                         this.CommandManager.ModelViewManager?.ApplicationManager.OnItemAction(command.BusinessObject, command);

@@ -45,8 +45,8 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 				throw new NullReferenceException("The creation of command context instance is failed!");
 
 			this.CommandGroup.Title.CaptionId = VPLanguageID.SimulationMenuTitle;
-            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.SimulationCommands;
-            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.SimulationCommands.ToString();
+            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.SIMULATION;
+            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.SIMULATION.ToString();
 
             this.Commands.Add(new VPCommand(ExecuteCommand, CanExecuteCommand)
             {

@@ -38,8 +38,8 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 				throw new NullReferenceException("The creation of command context instance is failed!");
 
 			this.CommandGroup.Title.CaptionId = VPLanguageID.ThemeMenuTitle;
-            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.ThemeCommands;
-            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.ThemeCommands.ToString();
+            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.THEME;
+            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.THEME.ToString();
 
 			foreach (var themeInfo in VPBindingManager.Instance.ThemeManager.Themes)
 			{
@@ -50,7 +50,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 					Identifier =
 							{
                                 Name = themeInfo.XamlUri,
-								Id = (int)EVPSystemCommandIdentifier.ThemeActivateCommand
+								Id = (int)EVPSystemCommandIdentifier.ThemeItem
 							},
 					Title =
 							{   CaptionId = themeInfo.DisplayValue,
@@ -103,8 +103,8 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 throw new NullReferenceException("The creation of command context instance is failed!");
 
             this.CommandGroup.Title.CaptionId = VPLanguageID.LanguageMenuTitle;
-            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.LanguageCommands;
-            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.LanguageCommands.ToString();
+            this.CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.LANGUAGE;
+            this.CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.LANGUAGE.ToString();
 
             foreach (var langInfo in VPLanguageManager.Instance.Languages)
             {

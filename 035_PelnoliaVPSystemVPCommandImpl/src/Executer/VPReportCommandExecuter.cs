@@ -68,8 +68,8 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             CommandContext = item;
             if (CommandContext == null) throw new NullReferenceException("The creation of command context instance is failed!");
 
-            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.ReportingMenu;
-            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.ReportingMenu.ToString();
+            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.REPORTING;
+            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.REPORTING.ToString();
             CommandGroup.Title.Caption = "REPORTING";
             // The group opens with a separator, so the report entries sit apart from the preceding
             // menu items.
@@ -79,7 +79,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 new VPCommand(this)
                     {
                         // Print (Single or Multiple)
-                        Identifier = { Name = "printReport", Id = (int) EVPSystemCommandIdentifier.ReportingPrint1},
+                        Identifier = { Name = "printReport", Id = (int) EVPSystemCommandIdentifier.PrintReport},
                         Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionMenuPrintExecute, ImageId = 3192 },
                         UiPlacement = { IsMainQuickCommand = true, IsMainMenu = true },
                         Parameter = "printReport",
@@ -89,7 +89,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 new VPCommand(this)
                     {
                         // Create & preview
-                        Identifier = { Name = "createReport", Id = (int)EVPSystemCommandIdentifier.ReportingCreate1 },
+                        Identifier = { Name = "createReport", Id = (int)EVPSystemCommandIdentifier.CreateReport },
                         Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionMenuReportingVersionCreate, ImageId = 3194 },
                         UiPlacement = { IsMainQuickCommand = true, IsMainMenu = true },
                         Parameter = "createReport",
@@ -101,7 +101,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 new VPCommand(this)
                     {
                         // Preview
-                        Identifier = { Name = "previewReport", Id = (int)EVPSystemCommandIdentifier.ReportingPreview, IsMainCommand = true },
+                        Identifier = { Name = "previewReport", Id = (int)EVPSystemCommandIdentifier.PreviewReport, IsMainCommand = true },
                         Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionMenuReportingVersionCreate, ImageId = 12024 },
                         UiPlacement = { IsMainQuickCommand = false, IsMainMenu = false },
                         Parameter = "previewReport",
@@ -111,7 +111,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             Commands.Add(
                 new VPCommand(this)
                     {
-                        Identifier = { Name = "printSingle", Id = (int)EVPSystemCommandIdentifier.ReportingPrint2 },
+                        Identifier = { Name = "printSingle", Id = (int)EVPSystemCommandIdentifier.PrintSingleReport },
                         Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionMenuPrintExecute, ImageId = 3192 },
                         UiPlacement = { IsMainQuickCommand = false, IsMainMenu = false },
                         Parameter = "printSingle",
@@ -132,13 +132,13 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             // only when a project has been loaded, we allow normal exector to check for execute capbility
             switch ((EVPSystemCommandIdentifier) command.Identifier.Id)
             {
-                case EVPSystemCommandIdentifier.ReportingPrint1:
-                case EVPSystemCommandIdentifier.ReportingCreate1:
-                case EVPSystemCommandIdentifier.ReportingPrint2:
+                case EVPSystemCommandIdentifier.PrintReport:
+                case EVPSystemCommandIdentifier.CreateReport:
+                case EVPSystemCommandIdentifier.PrintSingleReport:
                     // Print, create and single print need an open project solution; they stay
                     // disabled when none is loaded.
                     return CommandManager?.ModelViewManager?.ProjectManager?.ProjectSolution != null;
-                case EVPSystemCommandIdentifier.ReportingPreview:
+                case EVPSystemCommandIdentifier.PreviewReport:
                     // Preview is always allowed, even without a project.
                     return true;
             }
@@ -150,10 +150,10 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             if (command == null) return;
             switch ((EVPSystemCommandIdentifier)command.Identifier.Id)
             {
-                case EVPSystemCommandIdentifier.ReportingPrint1:
-                case EVPSystemCommandIdentifier.ReportingCreate1:
-                case EVPSystemCommandIdentifier.ReportingPrint2:
-                case EVPSystemCommandIdentifier.ReportingPreview:
+                case EVPSystemCommandIdentifier.PrintReport:
+                case EVPSystemCommandIdentifier.CreateReport:
+                case EVPSystemCommandIdentifier.PrintSingleReport:
+                case EVPSystemCommandIdentifier.PreviewReport:
 
                     #region InitializeActivParameters
 
@@ -172,7 +172,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                         //1 Check if need to save project first
                         //2a if yes save
                         //2b report not automaticly saved (print, createReport) user must do it before (first time always)
-                        if (c.Identifier.Id != (int) EVPSystemCommandIdentifier.ReportingPreview &&
+                        if (c.Identifier.Id != (int) EVPSystemCommandIdentifier.PreviewReport &&
                             CommandManager?.ModelViewManager?.ProjectManager?.ProjectSolution?.ActiveProject?.HasChanges == true)
                         {
                             // first make a save

@@ -48,14 +48,14 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                 throw new System.NullReferenceException("The creation of command context instance is failed!");
 
             CommandGroup.Title.CaptionId = 100000014;
-            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.View;
-            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.View.ToString();
+            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.VIEW;
+            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.VIEW.ToString();
 
             // Checked at start means the project panel is shown; the check state is the visibility
             // toggle.
             VPCheckableCommand showProject = new VPCheckableCommand(childExecuter)
             {
-                Identifier = { Name = EVPSystemCommandIdentifier.ShowProjectSolution.ToString(),  Id = (int)EVPSystemCommandIdentifier.ShowProjectSolution },
+                Identifier = { Name = EVPSystemCommandIdentifier.ProjectSolution.ToString(),  Id = (int)EVPSystemCommandIdentifier.ProjectSolution },
                 Title = { ImageId = 3093, CaptionId = 100001004 },
                 UiPlacement = { IsMainMenu = true, IsMainQuickCommand = true },
                 IsChecked = true
@@ -67,7 +67,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
             VPCheckableCommand showMainCatalog = new VPCheckableCommand(childExecuter)
             {
-                Identifier = { Name = EVPSystemCommandIdentifier.ShowMainCatalog.ToString(), Id = (int)EVPSystemCommandIdentifier.ShowMainCatalog },
+                Identifier = { Name = EVPSystemCommandIdentifier.MainCatalog.ToString(), Id = (int)EVPSystemCommandIdentifier.MainCatalog },
                 Title = { ImageId = 3253, CaptionId = 100001005 },
                 UiPlacement = { IsMainMenu = true, IsMainQuickCommand = true },
                 IsChecked = true
@@ -81,7 +81,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
             VPCheckableCommand showSearch = new VPCheckableCommand(childExecuter)
             {
-                Identifier = { Name = EVPSystemCommandIdentifier.ShowSearchInBlock.ToString(), Id = (int)EVPSystemCommandIdentifier.ShowSearchInBlock },
+                Identifier = { Name = EVPSystemCommandIdentifier.SearchAndReplace.ToString(), Id = (int)EVPSystemCommandIdentifier.SearchAndReplace },
                 Title = { ImageId = 10048, CaptionId = 100001007 },
                 UiPlacement = { IsMainMenu = true },
                 IsChecked = true
@@ -107,7 +107,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             // apart.
             VPCheckableCommand showHmiTypedRepresentation = new VPCheckableCommand(childExecuter)
             {
-                Identifier = { Name = EVPSystemCommandIdentifier.ShowHmiTypedRepresentation.ToString(), Id = (int)EVPSystemCommandIdentifier.ShowHmiTypedRepresentation },
+                Identifier = { Name = EVPSystemCommandIdentifier.HmiTypedRepresentation.ToString(), Id = (int)EVPSystemCommandIdentifier.HmiTypedRepresentation },
                 Title = { ImageId = 3250, CaptionId = 100300000 },
                 UiPlacement = { IsMainMenu = true },
                 IsChecked = true

@@ -52,13 +52,13 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             CommandContext = item;
             if (CommandContext == null) throw new NullReferenceException("The creation of command context instance is failed!");
             CommandGroup.Title.CaptionId = (int)EVPSystemCommandIdentifier.CaptionWindowMenu;
-            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.WindowMenu;
-            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.WindowMenu.ToString();
+            CommandGroup.Identifier.Id = (int)EVPCommandGroupIdentifier.WINDOW;
+            CommandGroup.Identifier.Name = EVPCommandGroupIdentifier.WINDOW.ToString();
             // main commands
             Commands.Add(
                     new VPCommand(childExecuter)
                     {
-                        Identifier = {Name = "LoadDefaultLayout", Id = (int)EVPSystemCommandIdentifier.WindowLoadDefaultView},
+                        Identifier = {Name = "LoadDefaultLayout", Id = (int)EVPSystemCommandIdentifier.LoadStandardLayout},
                         Title = {CaptionId = (int)EVPSystemCommandIdentifier.CaptionWindowsLayoutNormal, ImageId = 3267},
                         UiPlacement = { IsMainMenu = true, IsMainQuickCommand = false },
                         CommandExecuter = childExecuter
@@ -67,7 +67,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             Commands.Add(
                 new VPCommand(childExecuter) 
                     {
-                        Identifier = { Name = "SwitchAllToolWindows", Id = (int)EVPSystemCommandIdentifier.WindowToggleTollwindows },
+                        Identifier = { Name = "SwitchAllToolWindows", Id = (int)EVPSystemCommandIdentifier.SwitchAllToolWindows },
                         Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionWindowsToolwindowSwitch, ImageId = 3267 },
                         UiPlacement = { IsMainMenu = true, IsMainQuickCommand = false },
                         CommandExecuter = childExecuter
@@ -76,7 +76,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
             Commands.Add(
                 new VPCommand(childExecuter)
                 {
-                    Identifier = { Name = "CloseAllDocuments", Id = (int)EVPSystemCommandIdentifier.WindowCloseAll },
+                    Identifier = { Name = "CloseAllDocuments", Id = (int)EVPSystemCommandIdentifier.CloseAllDocuments },
                     Title = { CaptionId = (int)EVPSystemCommandIdentifier.CaptionWindowsHideAll, ImageId = 3268 },
                     UiPlacement = { IsMainMenu = true, IsMainQuickCommand = false },
                     CommandExecuter = childExecuter

@@ -438,14 +438,14 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
             // These return codes count as success. SetPlcNotStarted is accepted so that it raises
             // no error, but the inner check below skips all handling for it.
-            if (e.ReturnCode == EVPCommunicationReturnCodes.NoError ||
-                e.ReturnCode == EVPCommunicationReturnCodes.ConnectIsAlreadyConnected ||
-                e.ReturnCode == EVPCommunicationReturnCodes.DisConnectIsAlreadyDisConnected ||
-                e.ReturnCode == EVPCommunicationReturnCodes.Vp200NotSupported || // Added for opcua
-                e.ReturnCode == EVPCommunicationReturnCodes.SetPduNotPermitted || // Added for Gateway 
-                e.ReturnCode == EVPCommunicationReturnCodes.SetPlcNotStarted) // Added for Gateway 
+            if (e.ReturnCode == EVPCommunicationReturnCodes.RCNoError ||
+                e.ReturnCode == EVPCommunicationReturnCodes.RCCommunicationAllreadyEstablished ||
+                e.ReturnCode == EVPCommunicationReturnCodes.RCCommunicationNotEstablished ||
+                e.ReturnCode == EVPCommunicationReturnCodes.RCServiceNotAvailableForThisCpu || // Added for opcua
+                e.ReturnCode == EVPCommunicationReturnCodes.RCCmdNotAllowed || // Added for Gateway 
+                e.ReturnCode == EVPCommunicationReturnCodes.RCCouldNotRestartPlc) // Added for Gateway 
             {
-                if (e.ReturnCode != EVPCommunicationReturnCodes.SetPlcNotStarted) //Issue with Gateway login after changing discovery
+                if (e.ReturnCode != EVPCommunicationReturnCodes.RCCouldNotRestartPlc) //Issue with Gateway login after changing discovery
                 {
                     switch (e.JobType)
                     {
@@ -453,7 +453,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                             _loginProcessing = false;
                             // An already-connected answer only clears the login flag. State, PDU
                             // size and IsConnected stay as they are, and no answer handler runs.
-                            if (e.ReturnCode == EVPCommunicationReturnCodes.ConnectIsAlreadyConnected)
+                            if (e.ReturnCode == EVPCommunicationReturnCodes.RCCommunicationAllreadyEstablished)
                             {
                                 break;
                             }
@@ -507,7 +507,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                             InvokeError((EVPCommunicationReturnCodes)code, e.JobType);
                             success = ReceiveTelegram(e.JobType, e.JobId, e.Answer);
                             break;
-                        case EVPJobTypes.ReadState:
+                        case EVPJobTypes.GetDeviceState:
                             // The DeviceState byte is cast directly to both EVPDeviceStates and
                             // EVPComStatus, so the two enums must share numeric values for these
                             // codes.
@@ -928,7 +928,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             // The backing field is set so that the worker is neither suspended nor status raised.
             // CommunicationObject must be set beforehand.
             _isConnected = false;
-            LastCommunicationReturnCode = EVPCommunicationReturnCodes.NoError;
+            LastCommunicationReturnCode = EVPCommunicationReturnCodes.RCNoError;
             LastTelegramType = EVPJobTypes.Login;
             var login = CommunicationObject.CreateLogin(PcCommunicationInterface, ItemOwner as IVPDevice);
             return CreateLoginAsyncInternal(login);
@@ -978,8 +978,8 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
             try
             {
-                var call = new VPOnlineFunctionCall(EVPJobTypes.ReadState);
-                call.SetFunctionCall(CommunicationObject?.GetCommand(EVPJobTypes.ReadState));
+                var call = new VPOnlineFunctionCall(EVPJobTypes.GetDeviceState);
+                call.SetFunctionCall(CommunicationObject?.GetCommand(EVPJobTypes.GetDeviceState));
                 AddFunctionCall(call);
             }
             catch (System.Exception e)
@@ -1170,7 +1170,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 var cpu = GetCpuDeviceOwner();
                 // NotConnectedNotOData is a warning with Info_NotOD status. Every other code is an
                 // error with Timeout status.
-                var warningState = (rc == EVPCommunicationReturnCodes.NotConnectedNotOData);
+                var warningState = (rc == EVPCommunicationReturnCodes.RCTargetDeviceNotReachable);
                 var caption = Langloader.GetText(11000001);
                 var message = Langloader.GetText(11000004);
                 LastError =
@@ -1199,8 +1199,8 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             }
 
             // Abort or denial forces a logout, except on ConnectPhysical jobs.
-            if (rc == EVPCommunicationReturnCodes.NotConnectedByOtherAbrort ||
-                rc == EVPCommunicationReturnCodes.NotConnectedConnectDenied)
+            if (rc == EVPCommunicationReturnCodes.RCConnectionInterrupted ||
+                rc == EVPCommunicationReturnCodes.RCPartnerDenyCommunication)
             {
                 if (jobType != EVPJobTypes.ConnectPhysical)
                 {
@@ -1260,7 +1260,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             {
                 case EVPJobTypes.Login:
                 case EVPJobTypes.Logout:
-                case EVPJobTypes.ReadState:
+                case EVPJobTypes.GetDeviceState:
                     command.Invoke();
                     break;
                 default:
@@ -1339,7 +1339,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                 IsConnected = false;
                 _loginProcessing = false;
-                LastCommunicationReturnCode = EVPCommunicationReturnCodes.NoError;
+                LastCommunicationReturnCode = EVPCommunicationReturnCodes.RCNoError;
                 InvokeComStatusChanged(EVPComStatus.Disconnected);
 
                 TraceInfo("VPS7OnlineControllerBase::CleanUpConnection", "Notify logout from communication and deregister events"

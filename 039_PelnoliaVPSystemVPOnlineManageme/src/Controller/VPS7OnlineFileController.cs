@@ -44,7 +44,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
         public void SendPasswordAuthentification(string password)
         {
-            IVPCommand cmd = this.CommunicationObject.GetCommand(EVPJobTypes.FUNC_ACCESS_CHECK_PWD);
+            IVPCommand cmd = this.CommunicationObject.GetCommand(EVPJobTypes.SendPassword);
             this.AccessCheck.Password = password;
             // AccessCheck keeps the last password sent. The reply arrives later as
             // FUNC_ACCESS_CHECK_PWD in ReceiveTelegram.
@@ -83,7 +83,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             bool wasHandled = false;
              switch ((EVPJobTypes)telegramType)
             {
-                case EVPJobTypes.FUNC_ACCESS_CHECK:
+                case EVPJobTypes.PasswordRequired:
                     // The device reports the need for a password as the integer 1; any other value
                     // means no password is required.
                     bool signInRequired = (Convert.ToInt32(data.Parameters[nameof(VPS7InteractionEnum.PasswordRequired)].GetValue()) == 1);
@@ -105,7 +105,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     }
                     break;
 
-                case EVPJobTypes.FUNC_ACCESS_CHECK_PWD:
+                case EVPJobTypes.SendPassword:
                     // The answer decides both the AccessCheck flag and the status raised: a wrong
                     // password is reported as ACTION_CANCELED, not as its own status.
                     bool pwdIsCorrect = Convert.ToBoolean(data.Parameters[nameof(VPS7InteractionEnum.PasswordCorrect)].GetValue());
@@ -115,7 +115,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     this.InvokeComStatusChanged(new VPOnlineControllerStatusChangedEventArgs(pwdIsCorrect ? EVPComStatus.CONNECTION_PASSWORD_SET : EVPComStatus.ACTION_CANCELED));
                     break;
                            
-                case EVPJobTypes.FUNC_READ_FILE_DATA:
+                case EVPJobTypes.ReadFile:
                     string fileType;
                     ushort num;
                     // The returned file name is split into a type prefix and a block number. If it
@@ -131,7 +131,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     wasHandled = true;
                     break;
 
-                case EVPJobTypes.FUNC_READ_EXISTING_FILES:
+                case EVPJobTypes.GetFileList:
                     // The FileName parameter here holds the type prefix that was sent, such as
                     // "VDB", and not a single file name.
                     string fileTypeNum = data.Parameters[nameof(VPS7InteractionEnum.FileName)].GetValueAsString();
@@ -151,12 +151,12 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 return;
             switch (item.FunctionCallType)
             {
-                case EVPJobTypes.FUNC_READ_EXISTING_FILES:
-                case EVPJobTypes.FUNC_READ_FILE_DATA:              
+                case EVPJobTypes.GetFileList:
+                case EVPJobTypes.ReadFile:              
                     item.Invoke();
                     break;
 
-                case EVPJobTypes.FUNC_ACCESS_CHECK:
+                case EVPJobTypes.PasswordRequired:
                     // The telegram worker is held before the access check is sent. It is resumed
                     // only when the FUNC_ACCESS_CHECK or FUNC_ACCESS_CHECK_PWD answer arrives in
                     // ReceiveTelegram, so queued reads wait for the password outcome.
@@ -178,11 +178,11 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 {
                     switch (reg.JobType)
                     {
-                        case EVPJobTypes.FUNC_READ_EXISTING_FILES : return 1;
-                        case EVPJobTypes.FUNC_READ_FILE_DATA : return 2;
+                        case EVPJobTypes.GetFileList : return 1;
+                        case EVPJobTypes.ReadFile : return 2;
                     }
 
-                    if (reg.JobType == EVPJobTypes.FUNC_ACCESS_CHECK)
+                    if (reg.JobType == EVPJobTypes.PasswordRequired)
                         return 0;
                     
                     return 4;
@@ -203,12 +203,12 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             // Data reads are never merged with an earlier request, so two reads for different
             // blocks both reach the device. Any other job type that already has a pending request
             // is dropped, except file listing, which is merged below.
-            if (extisRequest == null || extisRequest.JobType == EVPJobTypes.FUNC_READ_FILE_DATA) // we have to read data all time from online devices
+            if (extisRequest == null || extisRequest.JobType == EVPJobTypes.ReadFile) // we have to read data all time from online devices
             {
                 requests.Add(newRequest);
                 return;
             }
-            else if (extisRequest.JobType == EVPJobTypes.FUNC_READ_EXISTING_FILES)
+            else if (extisRequest.JobType == EVPJobTypes.GetFileList)
             {
                 var existBlockTypes = extisRequest.GetContent<IVPBlockType>();
                 if (existBlockTypes != null)
@@ -244,17 +244,17 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 return;
             switch (requestItem.JobType)
             {
-                case EVPJobTypes.FUNC_READ_EXISTING_FILES : 
+                case EVPJobTypes.GetFileList : 
                     this.ReadExistingFilesInternal(requestItem);
                     break;
 
-                case EVPJobTypes.FUNC_READ_FILE_DATA :
+                case EVPJobTypes.ReadFile :
                     this.ReadFileDataInternal(requestItem);
                     break;
 
-                case EVPJobTypes.FUNC_ACCESS_CHECK:
-                    VPOnlineFunctionCall onlineFunctionCall = new VPOnlineFunctionCall(EVPJobTypes.FUNC_ACCESS_CHECK);
-                    IVPCommand cmd = this.CommunicationObject.GetCommand(EVPJobTypes.FUNC_ACCESS_CHECK);
+                case EVPJobTypes.PasswordRequired:
+                    VPOnlineFunctionCall onlineFunctionCall = new VPOnlineFunctionCall(EVPJobTypes.PasswordRequired);
+                    IVPCommand cmd = this.CommunicationObject.GetCommand(EVPJobTypes.PasswordRequired);
                     // "R" is sent as the Modus of the access check, so it is the mode that
                     // ReceiveTelegram's password flag answers for.
                     this.CommunicationObject.SetParameter(cmd, nameof(VPS7InteractionEnum.Modus), "R");
@@ -413,7 +413,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             {
                 this.LastError = null;
                 this.DoLogIn();
-                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.FUNC_READ_EXISTING_FILES);
+                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.GetFileList);
                 requestItem.SetContent(new IVPBlockType[] { type }); 
                 requestItem.ForceTelegramSend = true;
                 this.AddProcessCommand(requestItem);
@@ -433,7 +433,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             {
                 this.LastError = null;
                 this.DoLogIn();
-                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.FUNC_READ_FILE_DATA);
+                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.ReadFile);
                 requestItem.SetContent(new Tuple<IVPBlockType, ushort>[] { new Tuple<IVPBlockType, ushort>(type, number) });
                 requestItem.ForceTelegramSend = true;
                 this.AddProcessCommand(requestItem);
@@ -456,7 +456,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 WithLogin = withLogin;
                 this.LastError = null;
                 this.DoLogIn();
-                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.FUNC_ACCESS_CHECK);
+                VPCommandRequestItem requestItem = new VPCommandRequestItem(EVPJobTypes.PasswordRequired);
                 requestItem.ForceTelegramSend = true;
                 this.AddProcessCommand(requestItem);
                 return true;

@@ -64,8 +64,8 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             CancelObservables();
             ClearInvokationData();
 
-            var command = new VPOnlineFunctionCall(EVPJobTypes.LogoutCommand);
-            command.SetFunctionCall(CommunicationObject.GetCommand(EVPJobTypes.LogoutCommand));
+            var command = new VPOnlineFunctionCall(EVPJobTypes.Logout);
+            command.SetFunctionCall(CommunicationObject.GetCommand(EVPJobTypes.Logout));
             // The logout is queued as a function call. DeviceState becomes Offline only once the
             // logout answer comes back.
             AddFunctionCall(command);
@@ -97,12 +97,12 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         {
             switch (telegramType)
             {
-                case EVPJobTypes.LogoutCommand:
+                case EVPJobTypes.Logout:
 
                     DeviceState = EVPDeviceStates.Offline;
                     break;
 
-                case EVPJobTypes.LoginCommand:
+                case EVPJobTypes.Login:
 
                     // The login answer can still carry a not-logged-in code, so it is checked
                     // before the login counts as a success.
@@ -114,7 +114,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                     break;
 
-                case EVPJobTypes.ReadSzl:
+                case EVPJobTypes.GetSzlData:
                     var szlData = (byte[])data.Parameters["Data"].GetValue();
                     var dataLength = (ushort)data.Parameters["DataLength"].GetValue();
                     // ToList takes a snapshot so entries can be removed from the list inside the
@@ -146,7 +146,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                         _recordInvokationData.Remove(invokationData);
                     }
                     return true;
-                case EVPJobTypes.GetDeviceStates:
+                case EVPJobTypes.GetDeviceState:
                     // An answer can arrive with no pending state request, for example one sent by
                     // other code; it is ignored then.
                     if (_deviceStateTaskCompletionSource == null) break;
@@ -186,7 +186,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                         }
                     }
                     return true;
-                case EVPJobTypes.DeleteValues:
+                case EVPJobTypes.DeleteValuesFromList:
                     foreach (var invokationData in _deleteValuesInvokationData.Where(iData => iData.JobId == telegramId).ToList())
                     {
                         invokationData.SetResult(true);
@@ -195,7 +195,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     return true;
                 // An error telegram notifies the optional handler and then tears down the
                 // connection. That also clears every pending entry without completing it.
-                case EVPJobTypes.Error:
+                case EVPJobTypes.ServerError:
                     CustomError?.OnError();
                     CleanUpConnection();
                     break;
@@ -231,10 +231,10 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             //Login is called async, so we need to find the correct invokation data to set it to ended
             switch (args.JobType)
             {
-                case EVPJobTypes.LoginCommand:
+                case EVPJobTypes.Login:
                     _loginTaskCompletionSource.TrySetException(onlineException);
                     break;
-                case EVPJobTypes.ReadSzl:
+                case EVPJobTypes.GetSzlData:
                     foreach (var invokationData in _szlInvokationData.Where(iData => iData.JobId == args.JobId).ToList())
                     {
                         invokationData.SetException(onlineException);
@@ -255,20 +255,20 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                         _readValuesInvokationData.Remove(invokationData);
                     }
                     break;
-                case EVPJobTypes.DeleteValues:
+                case EVPJobTypes.DeleteValuesFromList:
                     foreach (var invokationData in _deleteValuesInvokationData.Where(iData => iData.JobId == args.JobId).ToList())
                     {
                         invokationData.SetException(onlineException);
                         _deleteValuesInvokationData.Remove(invokationData);
                     }
                     break;
-                case EVPJobTypes.LogoutCommand:
+                case EVPJobTypes.Logout:
                     // A failed logout or an unknown job fails every pending request, then clears
                     // the lists so no late answer finds them.
                     FailObservables(onlineException);
                     ClearInvokationData();
                     break;
-                case EVPJobTypes.GetDeviceStates:
+                case EVPJobTypes.GetDeviceState:
                     _deviceStateTaskCompletionSource.TrySetException(onlineException);
                     break;
                 default:
@@ -299,7 +299,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             }
             else
             {
-                CommunicationObject.GetCommand(EVPJobTypes.GetDeviceStates).Execute();
+                CommunicationObject.GetCommand(EVPJobTypes.GetDeviceState).Execute();
             }
 
             return _deviceStateTaskCompletionSource.Task;
@@ -472,7 +472,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
         protected IVPCommand CreateGetSzlCommand(ushort szlId, ushort szlIdx)
         {
-            var innerCommand = CommunicationObject.GetCommand(EVPJobTypes.ReadSzl);
+            var innerCommand = CommunicationObject.GetCommand(EVPJobTypes.GetSzlData);
             CommunicationObject.SetParameter(innerCommand, "SzlId", szlId);
             CommunicationObject.SetParameter(innerCommand, "SzlIndex", szlIdx);
 

@@ -471,16 +471,5 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// </summary>
         RcWrongPassword = 0x0000D602,
         RCNoMoreVarListEntry = 0x0000D805,
-
-        // Names under which the online controllers use the codes above.
-        NoError = RCNoError,
-        ConnectIsAlreadyConnected = RCCommunicationAllreadyEstablished,
-        DisConnectIsAlreadyDisConnected = RCCommunicationNotEstablished,
-        NotConnectedByOtherAbrort = RCConnectionInterrupted,
-        NotConnectedConnectDenied = RCPartnerDenyCommunication,
-        NotConnectedNotOData = RCTargetDeviceNotReachable,
-        SetPduNotPermitted = RCCmdNotAllowed,
-        SetPlcNotStarted = RCCouldNotRestartPlc,
-        Vp200NotSupported = RCServiceNotAvailableForThisCpu
     }
 }

@@ -47,15 +47,5 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// Numbering continues in hex; UserButton16 is 0x10.
         /// </summary>
         UserButton19 = unchecked((uint)0xF0000013),
-
-        // Names under which the callers use the buttons above.
-        OK = OkButton,
-        Ok = OkButton,
-        Cancel = CancelButton,
-        No = NoButton,
-        Yes = YesButton,
-        Prev = PreviousButton,
-        Next = NextButton,
-        Apply = DoneButton
     }
 }

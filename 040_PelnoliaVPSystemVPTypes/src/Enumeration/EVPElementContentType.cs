@@ -10,8 +10,5 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         SymbolTablesContent = 2,
         WatchTablesContent = 3,
         CodeUnitInterfaceContent = 4,
-
-        PROGRAM = ProgramBlocksContent,
-        PLCProgram = ProgramBlocksContent
     }
 }

@@ -153,20 +153,6 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         RequestUniqueComm,
         GetRecordData,
 
-        // Names under which the online controllers use the jobs above.
-        LoginCommand = Login,
-        LogoutCommand = Logout,
-        JOB_TYPE_ONLINE_DISCONNECT = Logout,
-        GetDeviceStates = GetDeviceState,
-        ReadState = GetDeviceState,
-        DeleteValues = DeleteValuesFromList,
-        ReadSzl = GetSzlData,
-        Error = ServerError,
-        FUNC_READ_EXISTING_FILES = GetFileList,
-        FUNC_READ_FILE_DATA = ReadFile,
-        FUNC_ACCESS_CHECK = PasswordRequired,
-        FUNC_ACCESS_CHECK_PWD = SendPassword,
-
         ConnectPhysical = 0x3010,
         ConnectionRecovered = 0x3011,
         ReadError = 0x3012,

@@ -13,8 +13,5 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// Both (3) equals Config1 | Config2, so bit tests on 1 and 2 work.
         /// </summary>
         Both = 3,
-
-        NONE = None,
-        NotAvailable = None
     }
 }

@@ -254,7 +254,7 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
                         // its text as the absolute address, but only when its type can be
                         // recognised.
                         var type = AnalyseOperandWhichHasNoSymbolicCorrespondence(value);
-                        if (type != EVPS7VariableOperandType.Undefined)
+                        if (type != EVPS7VariableOperandType.UnKnown)
                         {
                             yield return new VPUsageGraphical { Operand = value, Network = S7Code.Network.Number, SymbolId = System.Guid.Empty, Symbol = string.Empty, AbsoluteAddress = value, Operandtype = type };
                         }

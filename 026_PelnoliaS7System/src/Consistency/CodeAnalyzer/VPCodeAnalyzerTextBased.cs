@@ -70,7 +70,7 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
                                 continue;
                             }
                             var operandtype = AnalyseOperandWhichHasNoSymbolicCorrespondence(analyzedCodeLine.Operand);
-                            if (operandtype == EVPS7VariableOperandType.Unknown)
+                            if (operandtype == EVPS7VariableOperandType.UnKnown)
                             {
                                 continue;
                             }

@@ -71,8 +71,6 @@ namespace Pelnolia.S7System.S7Datatype.Base
             VARIANT = 69,
 
             None = 255,
-            NONE = None,
-            Empty = None
         }
 
         /// <summary>

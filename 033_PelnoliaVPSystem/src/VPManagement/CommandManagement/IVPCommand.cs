@@ -151,34 +151,6 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
         #endregion
 
         #region Names the command executers use for the commands above
-        NewProject = New,
-        OpenProject = Open,
-        SaveProject = Save,
-        SaveAsProject = SaveAs,
-        MultiProjectExport = MultiExportProject,
-        ConsistencyCheckRepair = ConsistencyCheck,
-        ShowProjectSolution = ProjectSolution,
-        ShowMainCatalog = MainCatalog,
-        ShowSearchInBlock = SearchAndReplace,
-        ShowHmiTypedRepresentation = HmiTypedRepresentation,
-        GsdFileInstall = InstallNewGsdFile,
-        EtherCATDeviceFileInstall = InstallNewEsiFile,
-        ThemeActivateCommand = ThemeItem,
-        WindowLoadDefaultView = LoadStandardLayout,
-        WindowToggleTollwindows = SwitchAllToolWindows,
-        WindowCloseAll = CloseAllDocuments,
-        HelpMenu = Help,
-        MainAboutVpadm = About,
-        ApplicationSettings = Settings,
-        EditEthernetDevices = ShowEditEhernetDevices,
-        ReportingPrint1 = PrintReport,
-        ReportingCreate1 = CreateReport,
-        ReportingPreview = PreviewReport,
-        ReportingPrint2 = PrintSingleReport,
-        Pelnolia3LoadErrorDialog = HiddenCommandShowError,
-        Pelnolia3LoadUserRequestDialog = HiddenCommandShowUserRequest,
-        Pelnolia3LoadRequestDialog = HiddenCommandShowUserDefined,
-        Pelnolia3LoadUserAccountDialog = HiddenCommandShowLoginDialog,
         #endregion
 
         #region Further basic commands of the command executers (ID range: -1029 to -1049)
@@ -229,14 +201,6 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
         REPORTING = 8,
         /// <summary>                    (ID: 15) </summary>
         MNEMONIC = 15,
-        File = FILE,
-        View = VIEW,
-        LanguageCommands = LANGUAGE,
-        WindowMenu = WINDOW,
-        HelpMenu = HELP,
-        ThemeCommands = THEME,
-        ExtraViewCommands = EXTRA,
-        ReportingMenu = REPORTING,
         #endregion
 
         #region Sub Command Groups (ID range: 100 to 199)          
@@ -260,7 +224,6 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
 
         /// <summary>                    (ID: 109) </summary>
         RECENT_PROJECTS = 109,
-        SimulationCommands = SIMULATION,
         #endregion
 
         #region Fictive Command Groups (ID range: above 200)   

@@ -6,6 +6,5 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
         /// This is the only member, and with an int backing None has the value 0.
         /// </summary>
         None,
-        Undefined = None
     }
 }

@@ -171,7 +171,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
         deleteEverythingWhichIsNotUsed = ShouldDeleteEveryThingWhichIsNotUsed(selectedTreeItems);
       }
 
-      if (userRequestDialogResult == EVPDialogButtonTypes.Yes)
+      if (userRequestDialogResult == EVPDialogButtonTypes.YesButton)
       {
         foreach (var treeItem in selectedTreeItems)
         {
@@ -196,7 +196,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
       if (firstSelectedTreeItem != null)
       {
         var treeItemContent = firstSelectedTreeItem.ItemUI?.ItemUIOwner as IVPTreeItemContent;
-        if (treeItemContent != null && treeItemContent.GetTypeOfElement() == EVPElementContentType.PLCProgram)
+        if (treeItemContent != null && treeItemContent.GetTypeOfElement() == EVPElementContentType.ProgramBlocksContent)
         {
           var userButtonType = VPGlobalLanguageManager.Instance.GetText(20500316);
           var beschreibungWarning = VPGlobalLanguageManager.Instance.GetText(20501124);
@@ -204,7 +204,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
 
           var dialogTypeResult = VPDialogProviderFactory.ShowUserRequestDialog(userButtonType, beschreibungWarning, beschreibungInfo);
 
-          return dialogTypeResult == EVPDialogButtonTypes.Yes;
+          return dialogTypeResult == EVPDialogButtonTypes.YesButton;
         }
       }
 

@@ -277,7 +277,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
             string.Format(LanguageManager.GetText(5000023, "@Möchten Sie den Dokumentenordner {0} löschen?"), TreeCaption),
             LanguageManager.GetText(5000024, "@Achtung! - Wenn Sie mit Ja bestätigen wird der Dokumentenordner mit allen Unterordner und Dokumenten persistent aus dem Projekt entfernt."),
             null,
-            EVPMessageButtons.YES_NO, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.Yes)
+            EVPMessageButtons.YES_NO, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.YesButton)
           {
             DeleteFolder();
           }

@@ -451,7 +451,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
 							LanguageManager.GetText(5000035),
 							null,
 							EVPMessageButtons.YesNo,
-							@"/Pelnolia.Icons;component/Basic/Help_128.png") != EVPDialogButtonTypes.Yes)
+							@"/Pelnolia.Icons;component/Basic/Help_128.png") != EVPDialogButtonTypes.YesButton)
 						{
 							break;
 						}

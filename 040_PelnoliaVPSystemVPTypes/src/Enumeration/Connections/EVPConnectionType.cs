@@ -14,17 +14,6 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration.Connections
         UndefinedIsoOnTcp,
         UndefinedTcp,
 
-        // Names under which the callers use the types above.
-        S7Connection = S7,
-        VPS7ConnectionNode = S7,
-        VPIsoOnTcpConnectionNode = IsoOnTcp,
-        TcpConnection = Tcp,
-        VPTcpConnectionNode = Tcp,
-        S7Undefined = UndefinedS7,
-        S7OneSidedRemote = OneSidedS7,
-        IsoOnTcpUndefined = UndefinedIsoOnTcp,
-        TcpUndefined = UndefinedTcp,
-
         SendReceive = 8,
         ModBusTcpMasterClient = 9,
         ModBusTcpClientSlave = 10,

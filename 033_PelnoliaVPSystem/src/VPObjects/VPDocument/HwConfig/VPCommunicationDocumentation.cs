@@ -59,7 +59,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument.HwConfig
 					var localPort = string.Empty;
 					var remotePort = string.Empty;
 
-					if (deviceConnection.Type == EVPConnectionType.TcpConnection)
+					if (deviceConnection.Type == EVPConnectionType.Tcp)
 					{
 						localPort = ((IVPTcpConnectionNode)deviceConnection).Port.ToString();
 						remotePort =
