@@ -78,13 +78,13 @@ namespace Pelnolia.VPSystem.VPManagement
             BaseTemplate = ElementTemplate,
             Instance = Component,
             // The PROFINET model reads its component and element templates, the system database
-            // templates and project clones under these names.
+            // element templates and project clones of elements under these names.
             ProfinetComponents = ComponentTemplate,
             IoElements = ElementTemplate,
             DefaultModifiable = ElementTemplate,
             Container = ElementTemplate,
-            SystemDataBase = Template,
-            Project = ItemProject,
+            SystemDataBase = ElementTemplate,
+            Project = Element,
             // Special access flags of the template readers (combined with |).
             DataSourceSubset = 0x01000000U,
             DataSourceDocumented = 0x02000000U,

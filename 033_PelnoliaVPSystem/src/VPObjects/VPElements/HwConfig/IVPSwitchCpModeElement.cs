@@ -14,8 +14,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements.HwConfig
         None,
         BusMaster,
         BusSlave,
-        // A PROFINET controller that is also an I-Device of another controller.
-        ControllerIDeviceMode,
+        // A PROFINET controller that is also an I-Device (bus slave) of another controller.
+        ControllerIDeviceMode = BusSlave,
         // A PROFINET controller only: the bus master mode.
         ControllerMode = BusMaster,
         NormalMode = BusMaster
