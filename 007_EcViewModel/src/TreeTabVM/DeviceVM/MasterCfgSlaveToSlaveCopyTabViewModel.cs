@@ -3,10 +3,10 @@ namespace EcViewModel.TreeTabVM.DeviceVM
     /// <summary>
     /// The tab of the master's slave-to-slave copy configuration.
     /// </summary>
-    public class MasterCfgSlaveToSlaveCopyTabViewModel : WorkspaceViewModel
+    public class MasterCfgSlaveToSlaveCopyTabViewModel : NodeTabViewModel
     {
-        public MasterCfgSlaveToSlaveCopyTabViewModel(MainDialogViewModel mainViewModel)
-            : base(mainViewModel)
+        public MasterCfgSlaveToSlaveCopyTabViewModel(MainDialogViewModel mainViewModel, string key, ViewModelBase item, string displayName)
+            : base(mainViewModel, key, item, displayName)
         {
         }
     }

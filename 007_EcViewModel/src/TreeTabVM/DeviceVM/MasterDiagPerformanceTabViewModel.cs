@@ -3,10 +3,10 @@ namespace EcViewModel.TreeTabVM.DeviceVM
     /// <summary>
     /// The tab of the master's performance diagnosis.
     /// </summary>
-    public class MasterDiagPerformanceTabViewModel : WorkspaceViewModel
+    public class MasterDiagPerformanceTabViewModel : NodeTabViewModel
     {
-        public MasterDiagPerformanceTabViewModel(MainDialogViewModel mainViewModel)
-            : base(mainViewModel)
+        public MasterDiagPerformanceTabViewModel(MainDialogViewModel mainViewModel, string key, ViewModelBase item, string displayName)
+            : base(mainViewModel, key, item, displayName)
         {
         }
     }

@@ -3,10 +3,10 @@ namespace EcViewModel.TreeTabVM.DeviceVM
     /// <summary>
     /// The tab of the master's watch list diagnosis.
     /// </summary>
-    public class MasterDiagWatchlistTabViewModel : WorkspaceViewModel
+    public class MasterDiagWatchlistTabViewModel : NodeTabViewModel
     {
-        public MasterDiagWatchlistTabViewModel(MainDialogViewModel mainViewModel)
-            : base(mainViewModel)
+        public MasterDiagWatchlistTabViewModel(MainDialogViewModel mainViewModel, string key, ViewModelBase item, string displayName)
+            : base(mainViewModel, key, item, displayName)
         {
         }
     }
