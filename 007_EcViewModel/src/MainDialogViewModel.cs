@@ -8,6 +8,9 @@ using EcEniEngine;
 using EcResources.Language;
 using EcResources.Logger;
 using EcViewModel.DialogsVM;
+using EcViewModel.TreeTabVM;
+using EcViewModel.TreeTabVM.DeviceVM;
+using EcViewModel.TreeTabVM.SlaveVM;
 using EcViewModel.TreeVM;
 using EcViewResources;
 
@@ -94,7 +97,8 @@ namespace EcViewModel
         public DevicePropertiesTabViewModel DevicePropertiesTabViewModel { get; private set; }
 
         /// <summary>
-        /// The plug-in tabs of the selected node for the current mode (PluginManager.UpdateWorkspaces).
+        /// The tabs of the selected node for the current mode: its entries, then the plug-in tabs
+        /// (PluginManager.UpdateWorkspaces).
         /// </summary>
         public ObservableCollection<WorkspaceViewModel> Workspaces { get; private set; }
 
@@ -138,7 +142,7 @@ namespace EcViewModel
 
         public void RemoveSlave(EcSlave slave)
         {
-            slave.Device.RemoveSlave(slave);
+            slave.Device.RemoveSlave3(slave);
         }
 
         /// <summary>
@@ -439,9 +443,10 @@ namespace EcViewModel
                 if (value != null) value.IsSelected = true;
                 SelectedTreeNodes = value == null ? new List<TreeViewSubItemViewModel>() : new List<TreeViewSubItemViewModel> { value };
                 OnPropertyChanged("SelectedTreeNode");
-                OnPropertyChanged("SelectedDeviceTreeNode");
-                OnPropertyChanged("SelectedSlaveTreeNode");
-                OnPropertyChanged("SelectedMdpSlotTreeNode");
+                // Raised only for the kind of the new node: the handlers subscribe to it.
+                if (value is DeviceViewModel) OnPropertyChanged("SelectedDeviceTreeNode");
+                else if (value is SlaveViewModel) OnPropertyChanged("SelectedSlaveTreeNode");
+                else if (value is MdpSlotViewModel) OnPropertyChanged("SelectedMdpSlotTreeNode");
                 ForceRefresh(false);
             }
         }
@@ -574,9 +579,13 @@ namespace EcViewModel
             }
         }
 
+        /// <summary>
+        /// True for the active tab and for the node's view model that the active tab shows.
+        /// </summary>
         public bool IsActiveView(ViewModelBase viewModel)
         {
-            return viewModel != null && viewModel == _activeView;
+            var nodeTab = _activeView as NodeTabViewModel;
+            return viewModel != null && (viewModel == _activeView || (nodeTab != null && viewModel == nodeTab.Item));
         }
 
         /// <summary>
@@ -600,8 +609,18 @@ namespace EcViewModel
         }
 
         /// <summary>
-        /// Shows again the first tab of the selected node for the current mode and rebuilds the
-        /// plug-in tabs (Workspaces); with readAgain the shown data is read again.
+        /// Keys of the nodes' diagnosis entries; the other entries are configuration tabs.
+        /// </summary>
+        private static readonly HashSet<string> DiagnosisKeys = new HashSet<string>
+        {
+            "GeneralDiag", "Extended", "EscReg", "Eeprom", "EepromHex", "CoeDiag", "CoeSdoInfoDiag", "SoeDiag",
+            "Aoe", "Foe", "History", "DcDiag", "Watchlist", "Performance"
+        };
+
+        /// <summary>
+        /// Rebuilds the tabs of the selected node for the current mode (one per non-null entry of
+        /// its ViewModels, then the plug-in tabs) and shows again its first tab; with readAgain
+        /// the shown data is read again.
         /// </summary>
         public void ForceRefresh(bool readAgain)
         {
@@ -609,15 +628,41 @@ namespace EcViewModel
             if (_selectedTreeNode is DeviceViewModel) viewModels = ((DeviceViewModel)_selectedTreeNode).ViewModels;
             else if (_selectedTreeNode is SlaveViewModel) viewModels = ((SlaveViewModel)_selectedTreeNode).ViewModels;
             else if (_selectedTreeNode is MdpSlotViewModel) viewModels = ((MdpSlotViewModel)_selectedTreeNode).ViewModels;
-            ViewModelBase view;
-            ActiveView = viewModels != null && viewModels.TryGetValue(_currOpMode == OperationMode.EConfig ? "General" : "GeneralDiag", out view) ? view : null;
+            bool configMode = _currOpMode == OperationMode.EConfig;
             Workspaces.Clear();
             if (viewModels != null)
-                PluginManager.UpdateWorkspaces(Workspaces, _selectedTreeNode is DeviceViewModel ? 0 : _selectedTreeNode is SlaveViewModel ? 1 : 2, _currOpMode == OperationMode.EConfig, _isExpertModeOn);
+            {
+                foreach (var entry in viewModels.Where(e => e.Value != null && DiagnosisKeys.Contains(e.Key) != configMode))
+                    Workspaces.Add(CreateNodeTab(entry.Key, entry.Value));
+                PluginManager.UpdateWorkspaces(Workspaces, _selectedTreeNode is DeviceViewModel ? 0 : _selectedTreeNode is SlaveViewModel ? 1 : 2, configMode, _isExpertModeOn);
+            }
+            string firstKey = configMode ? "General" : "GeneralDiag";
+            ActiveView = Workspaces.OfType<NodeTabViewModel>().FirstOrDefault(t => t.Key == firstKey) ?? Workspaces.FirstOrDefault();
             if (readAgain)
                 ForceGuiRefresh();
             UpdateShortInfoWindow();
             MessageWindow.OnRefresh();
+        }
+
+        /// <summary>
+        /// The tab of one entry; the entries that the plug-in looks for get their own tab type.
+        /// </summary>
+        private NodeTabViewModel CreateNodeTab(string key, ViewModelBase item)
+        {
+            if (_selectedTreeNode is DeviceViewModel)
+            {
+                switch (key)
+                {
+                    case "CyclicTasks": return new MasterCfgCyclicTasksTabViewModel(this, key, item, key);
+                    case "TraceData": return new MasterCfgTraceDataTabViewModel(this, key, item, key);
+                    case "SlaveToSlave": return new MasterCfgSlaveToSlaveCopyTabViewModel(this, key, item, key);
+                    case "Performance": return new MasterDiagPerformanceTabViewModel(this, key, item, key);
+                    case "Watchlist": return new MasterDiagWatchlistTabViewModel(this, key, item, key);
+                }
+            }
+            else if (_selectedTreeNode is SlaveViewModel && key == "CyclicTasks")
+                return new SlaveCfgCyclicTasksTabViewModel(this, key, item, key);
+            return new NodeTabViewModel(this, key, item, key);
         }
 
         public void ForceGuiRefresh()

@@ -23,5 +23,18 @@ namespace EcViewModel.TreeTabVM
         /// The node's view model that the tab shows (its view comes from a DataTemplate).
         /// </summary>
         public ViewModelBase Item { get; private set; }
+
+        /// <summary>
+        /// The tab becomes the active view: its item is activated.
+        /// </summary>
+        public override void OnActivation()
+        {
+            Item.OnActivation();
+        }
+
+        public override void OnRefresh()
+        {
+            Item.OnRefresh();
+        }
     }
 }
