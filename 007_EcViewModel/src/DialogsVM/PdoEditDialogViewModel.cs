@@ -9,7 +9,7 @@ namespace EcViewModel.DialogsVM
 {
     /// <summary>
     /// Edits a process data object of a slave: name, index, flags, the objects it excludes and
-    /// its sync manager. The caller fills the fields, calls Init and takes them back after OK.
+    /// its sync manager, and its entries (added, edited in the entry dialog, removed, moved). The caller fills the fields, calls Init and takes them back after OK.
     /// </summary>
     public class PdoEditDialogViewModel : ViewModelBase
     {
@@ -26,6 +26,7 @@ namespace EcViewModel.DialogsVM
         private readonly MainDialogViewModel _mainDialogVm;
         private readonly EcSlave _slave;
         private RelayCommand _okCommand, _cancelCommand;
+        private RelayCommand _addEntryCommand, _editEntryCommand, _removeEntryCommand, _moveEntryUpCommand, _moveEntryDownCommand;
 
         public PdoEditDialogViewModel(MainDialogViewModel mainDialogVm, EcSlave slave)
         {
@@ -53,9 +54,15 @@ namespace EcViewModel.DialogsVM
         public List<Exclude> Excludes { get; private set; }
 
         /// <summary>
-        /// The entries of the edited object (a copy, written back by the caller).
+        /// The entries of the edited object (a copy, written back by the caller); replaced by a
+        /// new list on each change so that the entry grid shows it.
         /// </summary>
         public List<EcSlaveCfgPdo.PdoEntry> PdoEntries2 { get; private set; }
+
+        /// <summary>
+        /// The entry that edit, remove and move act on.
+        /// </summary>
+        public EcSlaveCfgPdo.PdoEntry SelectedPdoEntry { get; set; }
 
         /// <summary>
         /// Sync managers of the object's direction; "" stands for none.
@@ -78,6 +85,83 @@ namespace EcViewModel.DialogsVM
             SyncManagers = new List<string> { "" };
             SyncManagers.AddRange(_slave.PdosData.GetSyncManagers(IsOutput).Select(sm => sm.ToString()));
             SelectedSyncManager = Pdo == null || Pdo.Sm == null ? "" : Pdo.Sm.ToString();
+        }
+
+        public ICommand AddEntryCommand
+        {
+            get { return _addEntryCommand ?? (_addEntryCommand = new RelayCommand(param => AddEntry())); }
+        }
+
+        public ICommand EditEntryCommand
+        {
+            get { return _editEntryCommand ?? (_editEntryCommand = new RelayCommand(param => EditEntry(SelectedPdoEntry), param => SelectedPdoEntry != null)); }
+        }
+
+        public ICommand RemoveEntryCommand
+        {
+            get { return _removeEntryCommand ?? (_removeEntryCommand = new RelayCommand(param => RemoveEntry(SelectedPdoEntry), param => SelectedPdoEntry != null)); }
+        }
+
+        public ICommand MoveEntryUpCommand
+        {
+            get { return _moveEntryUpCommand ?? (_moveEntryUpCommand = new RelayCommand(param => MoveEntry(SelectedPdoEntry, -1), param => CanMoveEntry(SelectedPdoEntry, -1))); }
+        }
+
+        public ICommand MoveEntryDownCommand
+        {
+            get { return _moveEntryDownCommand ?? (_moveEntryDownCommand = new RelayCommand(param => MoveEntry(SelectedPdoEntry, +1), param => CanMoveEntry(SelectedPdoEntry, +1))); }
+        }
+
+        /// <summary>
+        /// A new entry, edited in the entry dialog, is appended after OK.
+        /// </summary>
+        public void AddEntry()
+        {
+            var entry = new EcSlaveCfgPdo.PdoEntry();
+            if (ShowEntryDialog(entry))
+                UpdateEntries(PdoEntries2.Concat(new[] { entry }), entry);
+        }
+
+        /// <summary>
+        /// The entry dialog writes the fields back into the entry after OK.
+        /// </summary>
+        public void EditEntry(EcSlaveCfgPdo.PdoEntry entry)
+        {
+            if (entry != null && ShowEntryDialog(entry))
+                UpdateEntries(PdoEntries2, entry);
+        }
+
+        public void RemoveEntry(EcSlaveCfgPdo.PdoEntry entry)
+        {
+            if (entry != null)
+                UpdateEntries(PdoEntries2.Where(e => e != entry), null);
+        }
+
+        private bool CanMoveEntry(EcSlaveCfgPdo.PdoEntry entry, int step)
+        {
+            return entry != null && _slave.PdosData.MovePdoEntry(PdoEntries2, entry, step, true);
+        }
+
+        private void MoveEntry(EcSlaveCfgPdo.PdoEntry entry, int step)
+        {
+            var entries = PdoEntries2.ToList();
+            if (entry != null && _slave.PdosData.MovePdoEntry(entries, entry, step))
+                UpdateEntries(entries, entry);
+        }
+
+        private bool ShowEntryDialog(EcSlaveCfgPdo.PdoEntry entry)
+        {
+            var entryDialogVm = new PdoEntryEditDialogViewModel(entry);
+            ServiceLocator.Resolve<IDialogService>().ShowDialog(this, entryDialogVm);
+            return entryDialogVm.DialogResult == DialogResult.EOk;
+        }
+
+        private void UpdateEntries(IEnumerable<EcSlaveCfgPdo.PdoEntry> entries, EcSlaveCfgPdo.PdoEntry selected)
+        {
+            PdoEntries2 = entries.ToList();
+            SelectedPdoEntry = selected;
+            OnPropertyChanged("PdoEntries2");
+            OnPropertyChanged("SelectedPdoEntry");
         }
 
         public ICommand OkCommand
