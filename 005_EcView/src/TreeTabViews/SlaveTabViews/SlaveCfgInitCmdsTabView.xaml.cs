@@ -1,0 +1,13 @@
+namespace EcView.TreeTabViews.SlaveTabViews
+{
+    /// <summary>
+    /// The slave's init commands (InitCmdsViewModel).
+    /// </summary>
+    public partial class SlaveCfgInitCmdsTabView : System.Windows.Controls.UserControl
+    {
+        public SlaveCfgInitCmdsTabView()
+        {
+            InitializeComponent();
+        }
+    }
+}
