@@ -354,6 +354,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 // Each activation calls OnStartEnd, but only the first call counts, so the
                 // measured startup time ends at the first activation.
                 mainDialog.Activated += OnActivated;
+                // CheckIfProjectIsOpen of a second start finds this window by its title.
+                mainDialog.Title = string.Format(EcOemDataManager.Instance["WindowTitle-EtherCATManager"],
+                    Model.SimInfo.Data.StationName);
 
                 // Nur bei Produkt Test Version in Toolbar anzeigen
                 Model.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.ToolBar.ExportEniBtn.Show =
