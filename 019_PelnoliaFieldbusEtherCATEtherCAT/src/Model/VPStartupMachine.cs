@@ -402,6 +402,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                     else
                         args.Cancel = true;
                 };
+                // Once the window is closed, the model instances and dialog services are released
+                // and the application ends.
+                mainDialog.Closed += (sender, args) => Model.OnClose();
 
                 mainDialog.Show();
             }
