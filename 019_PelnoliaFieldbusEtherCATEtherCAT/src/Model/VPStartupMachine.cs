@@ -19,6 +19,7 @@ using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
 using Pelnolia.Fieldbus.VPEtherCAT.UI;
 using Pelnolia.Framework.LicenceManagement.BusinessLogic;
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPManagement.Language;
 using MessageBox = System.Windows.MessageBox;
 
@@ -215,6 +216,8 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 global::Pelnolia.VPSystem.VPConfiguration.VPConfigurationManager.Instance;
             global::Pelnolia.VPSystem.VPManagement.VPBindingManager.Instance.LogManager =
                 global::Pelnolia.VPSystem.VPLogging.VPLogReportingManager.Instance;
+            // The framework's questions and system messages are answered in message boxes.
+            new VPMessageBoxDialogProvider().RegisterHandler();
 
             Model = new VPModelView();
             Model.Init();
