@@ -157,6 +157,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 var fn = Path.GetFileName(args[0].ToLower());
                 if (!string.IsNullOrEmpty(fn) && Regex.Match(fn, @"tpf\w+\.xml").Success)
                 {
+                    var startupArguments = new VPStartupArgumentManager();
+                    startupArguments.EvaluateStartupArguments(args);
+                    VPBindingManager.Instance.StartupArgumentManager = startupArguments;
                     return true;
                 }
             }
