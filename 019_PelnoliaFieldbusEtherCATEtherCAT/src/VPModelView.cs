@@ -250,7 +250,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager
 
             BusImage = new VPBusImageVM
             {
-                ParentVm = this
+                ParentVm = this,
+                InputImageSize = SimInfo.Data.InputProcessImageSize,
+                OutputImageSize = SimInfo.Data.OutputProcessImageSize
             };
 
             // Passes the PLC's address ranges and image sizes before the manager is initialised
