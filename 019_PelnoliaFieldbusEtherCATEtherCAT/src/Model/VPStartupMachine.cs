@@ -19,6 +19,7 @@ using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
 using Pelnolia.Fieldbus.VPEtherCAT.UI;
 using Pelnolia.Framework.LicenceManagement.BusinessLogic;
 using Pelnolia.VPSystem.VPManagement;
+using Pelnolia.VPSystem.VPManagement.DialogFactory;
 using Pelnolia.VPSystem.VPManagement.Language;
 using MessageBox = System.Windows.MessageBox;
 
@@ -156,6 +157,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 var fn = Path.GetFileName(args[0].ToLower());
                 if (!string.IsNullOrEmpty(fn) && Regex.Match(fn, @"tpf\w+\.xml").Success)
                 {
+                    var startupArguments = new VPStartupArgumentManager();
+                    startupArguments.EvaluateStartupArguments(args);
+                    VPBindingManager.Instance.StartupArgumentManager = startupArguments;
                     return true;
                 }
             }
@@ -215,6 +219,8 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 global::Pelnolia.VPSystem.VPConfiguration.VPConfigurationManager.Instance;
             global::Pelnolia.VPSystem.VPManagement.VPBindingManager.Instance.LogManager =
                 global::Pelnolia.VPSystem.VPLogging.VPLogReportingManager.Instance;
+            // The framework's questions and system messages are answered in message boxes.
+            new VPMessageBoxDialogProvider().RegisterHandler();
 
             Model = new VPModelView();
             Model.Init();
@@ -354,6 +360,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                 // Each activation calls OnStartEnd, but only the first call counts, so the
                 // measured startup time ends at the first activation.
                 mainDialog.Activated += OnActivated;
+                // CheckIfProjectIsOpen of a second start finds this window by its title.
+                mainDialog.Title = string.Format(EcOemDataManager.Instance["WindowTitle-EtherCATManager"],
+                    Model.SimInfo.Data.StationName);
 
                 // Nur bei Produkt Test Version in Toolbar anzeigen
                 Model.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.ToolBar.ExportEniBtn.Show =
@@ -399,6 +408,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
                     else
                         args.Cancel = true;
                 };
+                // Once the window is closed, the model instances and dialog services are released
+                // and the application ends.
+                mainDialog.Closed += (sender, args) => Model.OnClose();
 
                 mainDialog.Show();
             }
