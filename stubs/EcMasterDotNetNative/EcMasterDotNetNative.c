@@ -1142,26 +1142,26 @@ static uint32_t regAccess(SimSlave *s, uint16_t offs, uint8_t *data, uint16_t le
     return EC_NOERROR;
 }
 
-EXPORT uint32_t ecReadSlaveRegister(uint32_t i, BOOL32 fixed, uint16_t addr, uint16_t offs, uint8_t *data, uint16_t len, uint32_t t)
+static uint32_t slaveRegister(BOOL32 fixed, uint16_t addr, uint16_t offs, uint8_t *data, uint16_t len, int write)
 {
-    (void)i; (void)t;
     LOCK();
     SimSlave *s = g_masterInit ? busByAddress(fixed, addr) : NULL;
-    uint32_t res = s ? regAccess(s, offs, data, len, 0) : EC_NOTFOUND;
+    uint32_t res = s ? regAccess(s, offs, data, len, write) : EC_NOTFOUND;
     g_acyclicFrames++;
     UNLOCK();
     return res;
 }
 
+EXPORT uint32_t ecReadSlaveRegister(uint32_t i, BOOL32 fixed, uint16_t addr, uint16_t offs, uint8_t *data, uint16_t len, uint32_t t)
+{
+    (void)i; (void)t;
+    return slaveRegister(fixed, addr, offs, data, len, 0);
+}
+
 EXPORT uint32_t ecWriteSlaveRegister(uint32_t i, BOOL32 fixed, uint16_t addr, uint16_t offs, uint8_t *data, uint16_t len, uint32_t t)
 {
     (void)i; (void)t;
-    LOCK();
-    SimSlave *s = g_masterInit ? busByAddress(fixed, addr) : NULL;
-    uint32_t res = s ? regAccess(s, offs, data, len, 1) : EC_NOTFOUND;
-    g_acyclicFrames++;
-    UNLOCK();
-    return res;
+    return slaveRegister(fixed, addr, offs, data, len, 1);
 }
 
 /* commands of EtherCAT: 4 FPRD, 5 FPWR, 7 BRD, 8 BWR */
