@@ -3067,7 +3067,12 @@ namespace EcEniEngine
 
             EBrdAlStatusLastCmd = 0x0020,
 
-            EDisableCommandSplitting = 0x0040
+            EDisableCommandSplitting = 0x0040,
+
+            /// <summary>
+            /// Master sync units take no fixed process image offsets.
+            /// </summary>
+            WithoutFixedOffsets = 0x0080
         }
 
         #endregion

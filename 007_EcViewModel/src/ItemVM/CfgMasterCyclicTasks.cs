@@ -400,7 +400,7 @@ namespace EcViewModel.ItemVM
         {
             if (!CanEditSyncUnit) return;
 
-            bool withoutFixedOffsets = _device.IsProcessImageLayoutFeatureSet(EcEniEngine.EcEniDevice.SettingsProcessImageLayout.ENoFrameAlignment);
+            bool withoutFixedOffsets = _device.IsProcessImageLayoutFeatureSet(EcEniEngine.EcEniDevice.SettingsProcessImageLayout.WithoutFixedOffsets);
             var syncUnit = SelectedSyncUnit;
             var dialogVm = new MasterSyncUnitEditDialogViewModel
             {
