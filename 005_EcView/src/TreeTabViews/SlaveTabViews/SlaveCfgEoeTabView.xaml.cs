@@ -1,0 +1,11 @@
+namespace EcView.TreeTabViews.SlaveTabViews
+{
+    public partial class SlaveCfgEoeTabView
+    {
+        public SlaveCfgEoeTabView()
+        {
+            // Creates the IP settings declared in the XAML.
+            InitializeComponent();
+        }
+    }
+}
