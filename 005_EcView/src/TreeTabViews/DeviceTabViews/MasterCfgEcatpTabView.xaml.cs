@@ -1,0 +1,11 @@
+namespace EcView.TreeTabViews.DeviceTabViews
+{
+    public partial class MasterCfgEcatpTabView
+    {
+        public MasterCfgEcatpTabView()
+        {
+            // Creates the slave grid declared in the XAML.
+            InitializeComponent();
+        }
+    }
+}
