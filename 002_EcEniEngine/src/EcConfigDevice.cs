@@ -80,7 +80,7 @@ namespace EcEniEngine
                     {
                         foreach (var task in image.CyclicTasks)
                             task.GenerateXml(writer);
-                        image.GenerateXml(writer, Slaves);
+                        image.GenerateXml(writer, Slaves, Dependency.TraceVariables);
                     }
                     writer.WriteEndElement();
                     writer.WriteEndElement();

@@ -15,6 +15,7 @@ namespace EcEniEngine
         /// </summary>
         public uint BitOffset { get; set; }
         public uint BitSize { get; set; }
+        public string DataType { get; set; }
         public bool IsOutput { get; set; }
         public bool IsRelativeOffset { get; set; }
     }

@@ -404,15 +404,20 @@ namespace EcEniEngine
             return command;
         }
 
-        internal void GenerateXml(XmlWriter writer, List<EcConfigSlave> slaves)
+        internal void GenerateXml(XmlWriter writer, List<EcConfigSlave> slaves, List<EcDependencyTraceVariable> traceVariables)
         {
             writer.WriteStartElement("ProcessImage");
-            WriteVariables(writer, "Inputs", ImageInByteSize, slaves, false);
-            WriteVariables(writer, "Outputs", ImageOutByteSize, slaves, true);
+            WriteVariables(writer, "Inputs", ImageInByteSize, slaves, false, traceVariables);
+            WriteVariables(writer, "Outputs", ImageOutByteSize, slaves, true, new List<EcDependencyTraceVariable>());
             writer.WriteEndElement();
         }
 
-        static void WriteVariables(XmlWriter writer, string name, uint byteSize, List<EcConfigSlave> slaves, bool outputs)
+        /// <summary>
+        /// The variables of one image: each slave's PDO entries and aliases, then the trace
+        /// variables (inputs only) behind the cyclic data.
+        /// </summary>
+        static void WriteVariables(XmlWriter writer, string name, uint byteSize, List<EcConfigSlave> slaves, bool outputs,
+            List<EcDependencyTraceVariable> traceVariables)
         {
             writer.WriteStartElement(name);
             EcXmlUtility.WriteElement(writer, "ByteSize", byteSize);
@@ -421,16 +426,24 @@ namespace EcEniEngine
                 foreach (var pdo in slave.Dependency.ProcessData.PdoList.Where(p => p.Information.Sm.HasValue && (p.Information.Type == EcPdoType.EOutput) == outputs))
                 {
                     foreach (var entry in pdo.PdoEntries.Where(e => e.Information.Datatype != null))
-                    {
-                        writer.WriteStartElement("Variable");
-                        writer.WriteElementString("Name", string.Format("{0}.{1}.{2}", slave.Settings.CustomName, pdo.Information.Name, entry.Information.Name));
-                        writer.WriteElementString("DataType", entry.Information.Datatype);
-                        EcXmlUtility.WriteElement(writer, "BitSize", entry.Information.BitLen);
-                        EcXmlUtility.WriteElement(writer, "BitOffs", entry.BitOffs);
-                        writer.WriteEndElement();
-                    }
+                        WriteVariable(writer, string.Format("{0}.{1}.{2}", slave.Settings.CustomName, pdo.Information.Name, entry.Information.Name),
+                            entry.Information.Datatype, entry.Information.BitLen, entry.BitOffs);
                 }
+                foreach (var alias in slave.Dependency.AliasList.Where(a => a.Information.IsOutput == outputs))
+                    WriteVariable(writer, alias.Name, alias.Information.DataType, alias.Information.BitSize, alias.Offset);
             }
+            foreach (var variable in traceVariables)
+                WriteVariable(writer, variable.Settings.Name, variable.Settings.DataType, variable.Settings.BitSize, variable.BitOffset);
+            writer.WriteEndElement();
+        }
+
+        static void WriteVariable(XmlWriter writer, string name, string dataType, uint bitSize, uint bitOffs)
+        {
+            writer.WriteStartElement("Variable");
+            writer.WriteElementString("Name", name ?? "");
+            EcXmlUtility.WriteElement(writer, "DataType", dataType);
+            EcXmlUtility.WriteElement(writer, "BitSize", bitSize);
+            EcXmlUtility.WriteElement(writer, "BitOffs", bitOffs);
             writer.WriteEndElement();
         }
     }

@@ -123,6 +123,7 @@ namespace EcEniEngine
                     Name = alias.Information.Name,
                     AbsoluteOffset = alias.Information.IsRelativeOffset ? alias.Information.BitOffset : alias.Offset,
                     Size = alias.Information.BitSize,
+                    DataTypeName = alias.Information.DataType,
                     IsOutput = alias.Information.IsOutput,
                     IsRelativeOffset = alias.Information.IsRelativeOffset
                 };
@@ -339,6 +340,7 @@ namespace EcEniEngine
                 Name = name,
                 BitOffset = offset,
                 BitSize = dataTypeBitLen,
+                DataType = dataTypeName,
                 IsOutput = isOutput
             };
 
@@ -372,6 +374,7 @@ namespace EcEniEngine
                 Name = name,
                 BitOffset = offset,
                 BitSize = dataTypeBitLen,
+                DataType = dataTypeName,
                 IsOutput = isOutput,
                 IsRelativeOffset = true
             };

@@ -100,6 +100,7 @@ namespace EcEniEngine
                 EcXmlUtility.WriteAttr(writer, "Name", alias.Name);
                 EcXmlUtility.WriteAttr(writer, "BitOffset", alias.BitOffset);
                 EcXmlUtility.WriteAttr(writer, "BitSize", alias.BitSize);
+                EcXmlUtility.WriteAttr(writer, "DataType", alias.DataType);
                 EcXmlUtility.WriteAttr(writer, "IsOutput", alias.IsOutput);
                 EcXmlUtility.WriteAttr(writer, "IsRelativeOffset", alias.IsRelativeOffset);
                 writer.WriteEndElement();
@@ -170,6 +171,7 @@ namespace EcEniEngine
                         Name = EcXmlUtility.GetText(it.Current, "@Name"),
                         BitOffset = EcXmlUtility.GetUint(it.Current, "@BitOffset") ?? 0,
                         BitSize = EcXmlUtility.GetUint(it.Current, "@BitSize") ?? 0,
+                        DataType = EcXmlUtility.GetText(it.Current, "@DataType"),
                         IsOutput = EcXmlUtility.GetBool(it.Current, "@IsOutput") ?? false,
                         IsRelativeOffset = EcXmlUtility.GetBool(it.Current, "@IsRelativeOffset") ?? false
                     });
