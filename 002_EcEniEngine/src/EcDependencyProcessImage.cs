@@ -425,8 +425,11 @@ namespace EcEniEngine
             {
                 foreach (var pdo in slave.Dependency.ProcessData.PdoList.Where(p => p.Information.Sm.HasValue && (p.Information.Type == EcPdoType.EOutput) == outputs))
                 {
+                    // A complete variable name set by the user replaces the slave, PDO and entry names.
                     foreach (var entry in pdo.PdoEntries.Where(e => e.Information.Datatype != null))
-                        WriteVariable(writer, string.Format("{0}.{1}.{2}", slave.Settings.CustomName, pdo.Information.Name, entry.Information.Name),
+                        WriteVariable(writer, string.IsNullOrEmpty(entry.Information.CustomProcessVariableName)
+                                ? string.Format("{0}.{1}.{2}", slave.Settings.CustomName, pdo.Information.Name, entry.Information.Name)
+                                : entry.Information.CustomProcessVariableName,
                             entry.Information.Datatype, entry.Information.BitLen, entry.BitOffs);
                 }
                 foreach (var alias in slave.Dependency.AliasList.Where(a => a.Information.IsOutput == outputs))

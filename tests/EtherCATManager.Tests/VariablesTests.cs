@@ -49,5 +49,24 @@ namespace EtherCATManager.Tests
                 Assert.Equal((uint)entry.Element("BitOffs") + 3, (uint)alias.Element("BitOffs"));
             }
         }
+
+        [Fact]
+        public void RenameOnTheVariablesTab_NamesTheEntry_OrWithCompleteNamesReplacesTheWholeName()
+        {
+            using (var app = new EcAppInstance())
+            {
+                var slave = OneSlave(app);
+                var variables = slave.VariablesData;
+                variables.WriteName(variables.Variables.Single(v => v.Name == "In0"), "Level", false);
+                variables.WriteName(variables.Variables.Single(v => v.Name == "Out0"), "Line.Valve", true);
+
+                var names = Inputs(slave.Device).Parent.Descendants("Variable").Select(v => v.Element("Name").Value).ToList();
+                Assert.Contains(names, n => n.EndsWith(".In.Level"));
+                Assert.Contains("Line.Valve", names);
+                Assert.DoesNotContain(names, n => n.EndsWith(".In0") || n.EndsWith(".Out0"));
+                // The complete name leaves the entry's own name as it was.
+                Assert.Equal("Out0", variables.Variables.Single(v => v.PdoEntryIndex == 0x7000 && v.PdoEntrySubIndex == 1).Name);
+            }
+        }
     }
 }
