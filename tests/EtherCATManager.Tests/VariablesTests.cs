@@ -30,7 +30,7 @@ namespace EtherCATManager.Tests
         }
 
         [Fact]
-        public void AliasAddedOnTheVariablesTab_IsAVariableOfTheEni()
+        public void AliasAddedOnTheVariablesTab_AndTraceVariables_AreVariablesOfTheEni()
         {
             using (var app = new EcAppInstance())
             {
@@ -40,6 +40,8 @@ namespace EtherCATManager.Tests
 
                 // The alias dialog's values: bit 3 of the input word.
                 Assert.True(slave.VariablesData.AddAlias(variable.Pdo, variable.PdoEntry, 3, "Ready", boolType));
+                // The trace tab's variables sit behind the cyclic inputs.
+                Assert.True(slave.Device.TraceData.AddVariable(new EcDeviceCfgTraceData.Variable { Name = "Cycle", BitSize = 16, DataType = "UINT" }));
 
                 var inputs = Inputs(slave.Device);
                 var entry = inputs.Elements("Variable").Single(v => v.Element("Name").Value.EndsWith(".In0"));
@@ -47,6 +49,9 @@ namespace EtherCATManager.Tests
                 Assert.Equal(boolType.Name, alias.Element("DataType").Value);
                 Assert.Equal("1", alias.Element("BitSize").Value);
                 Assert.Equal((uint)entry.Element("BitOffs") + 3, (uint)alias.Element("BitOffs"));
+                var trace = inputs.Elements("Variable").Single(v => v.Element("Name").Value == "Cycle");
+                Assert.True((uint)trace.Element("BitOffs") >= (uint)entry.Element("BitOffs") + 16);
+                Assert.True((uint)trace.Element("BitOffs") + 16 <= 8 * (uint)inputs.Element("ByteSize"));
             }
         }
 
