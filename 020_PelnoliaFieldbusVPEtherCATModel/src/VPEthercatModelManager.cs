@@ -154,6 +154,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
                 instance.EcMainDialogViewModel.Init();
 
+                // The ESI cache (built when missing or outdated) in the active language: slaves are
+                // created from it, from the saved configuration below on.
+                instance.EcMainDialogViewModel.AppInstance.EsiManager.LoadCache(
+                    VPFieldbusEtherCATLanguageManager.Instance.ActiveLanguageKey.Key.ToString(System.Globalization.CultureInfo.InvariantCulture));
+
                 // A saved configuration is loaded only when both the bytes and a configuration are
                 // given and the array is not empty.
                 if (eccFile != null && configuration != null && eccFile.Length != 0)
