@@ -154,6 +154,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
           CacheEntries.Add(item);
         }
       }
+      // The cache list page shows the new entries after an installation.
+      RaisePropertyChanged("CacheEntries");
     }
 
     internal void ParseDirectory(string path, bool withSubDirectories, bool withWaitInformations = false)
