@@ -25,11 +25,11 @@ namespace EcView
         /// </summary>
         private void XamContextMenuClicked(object sender, ItemClickedEventArgs e)
         {
-            // Only menu items whose DataContext is a MenuItemViewModel with a command do anything;
-            // the command receives the click event args as its parameter.
+            // Only menu items whose DataContext is a MenuItemViewModel with a command that can run
+            // now do anything; the command receives the click event args as its parameter.
             var frameworkElement = e.Item as FrameworkElement;
             var menuItemViewModel = frameworkElement?.DataContext as MenuItemViewModel;
-            if (menuItemViewModel?.Command != null)
+            if (menuItemViewModel?.Command != null && menuItemViewModel.Command.CanExecute(e))
                 menuItemViewModel.Command.Execute(e);
         }
 

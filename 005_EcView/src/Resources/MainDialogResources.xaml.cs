@@ -51,7 +51,8 @@ namespace EcView.Resources
 
         /// <summary>
         /// The clicked item's DataContext gives its view model. The item's Command receives the
-        /// click args, and items without a view model or command do nothing.
+        /// click args, and items without a view model or command, or whose command cannot run
+        /// now, do nothing.
         /// </summary>
         private void XamContextMenuClicked( object sender, ItemClickedEventArgs e )
         {
@@ -59,7 +60,7 @@ namespace EcView.Resources
 
             if( null != viewModel )
             {
-                if( null != viewModel.Command )
+                if( null != viewModel.Command && viewModel.Command.CanExecute( e ) )
                 {
                     viewModel.Command.Execute( e );
                 }
