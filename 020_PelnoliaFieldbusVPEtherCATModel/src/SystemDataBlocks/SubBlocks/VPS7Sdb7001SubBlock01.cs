@@ -5,7 +5,7 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// ENI file block of the 7001 block: block id 1, block length, file count, then the file entry
+    /// ENI file block of the 7001 block: block id 1, block length (without the id), file count, then the file entry
     /// (entry length, ENI length, name length, ASCII name padded with zeros to four bytes).
     /// </summary>
     internal class VPS7Sdb7001SubBlock01 : VPS7SystemDataSubBlock
@@ -30,7 +30,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
             Binary.AppendBytes(name);
             Binary.AppendZeroBytes((4 - name.Length % 4) % 4);
             Binary.InsertTwoBytes(entryStart, Binary.Length - entryStart);
-            Binary.InsertTwoBytes(2, Binary.Length);
+            Binary.InsertTwoBytes(2, Binary.Length - 2);
             return Binary.Bytes;
         }
     }

@@ -5,7 +5,7 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// EtherCAT stack block of the 7001 block: block id 2, block length, bus cycle time and the
+    /// EtherCAT stack block of the 7001 block: block id 2, block length (without the id), bus cycle time and the
     /// distributed clock settings, four bytes each.
     /// </summary>
     internal class VPS7Sdb7001SubBlock02 : VPS7SystemDataSubBlock
@@ -37,7 +37,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
             {
                 Binary.AppendFourBytes(value);
             }
-            Binary.InsertTwoBytes(2, Binary.Length);
+            Binary.InsertTwoBytes(2, Binary.Length - 2);
             return Binary.Bytes;
         }
     }

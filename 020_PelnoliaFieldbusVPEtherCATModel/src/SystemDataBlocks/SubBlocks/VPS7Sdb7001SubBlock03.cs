@@ -5,7 +5,7 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// EtherCAT application block of the 7001 block: block id 3, block length, then bus cycle
+    /// EtherCAT application block of the 7001 block: block id 3, block length (without the id), then bus cycle
     /// time, slave counts, process image sizes and state change timeout (four bytes each) and the
     /// switches (two bytes each).
     /// </summary>
@@ -46,7 +46,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
             Binary.AppendTwoBytes(DistributedClockes);
             Binary.AppendTwoBytes(AutoPolling);
             Binary.AppendTwoBytes(ReInitAfterSlaveErrors);
-            Binary.InsertTwoBytes(2, Binary.Length);
+            Binary.InsertTwoBytes(2, Binary.Length - 2);
             return Binary.Bytes;
         }
     }

@@ -1,5 +1,4 @@
 using Pelnolia.S7System.S7Configuration;
-using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
 using Pelnolia.VPSystem.VPFunctions;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
@@ -34,7 +33,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
             Binary.AppendFourBytes(UncompressedEniDataLength);
             // The packed data follows the extension header, this block and the id, length and
             // data length of the ENI block.
-            Binary.AppendFourBytes(VPS7SdbExtensionComponentHeader.HEADERLENGHT + InfoLength + 6);
+            Binary.AppendFourBytes(VPS7SdbEthercatExtensionHeader.EthercatHeaderLength + InfoLength + 6);
             Binary.AppendFourBytes(PackerVersion);
             Binary.AppendFourBytes(PackerTypeXz);
             Binary.AppendTwoBytes(10);
