@@ -5,8 +5,9 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// ENI file block of the 7001 block: block id 1, block length (without the id), file count, then the file entry
-    /// (entry length, ENI length, name length, ASCII name padded with zeros to four bytes).
+    /// ENI file block of the 7001 block: block id 1, block length (without the id), file count,
+    /// then the file entry (entry length, ENI length, name length, ASCII name padded with zeros to
+    /// four bytes).
     /// </summary>
     internal class VPS7Sdb7001SubBlock01 : VPS7SystemDataSubBlock
     {

@@ -5,8 +5,8 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// EtherCAT stack block of the 7001 block: block id 2, block length (without the id), bus cycle time and the
-    /// distributed clock settings, four bytes each.
+    /// EtherCAT stack block of the 7001 block: block id 2, block length (without the id), bus cycle
+    /// time and the distributed clock settings, four bytes each.
     /// </summary>
     internal class VPS7Sdb7001SubBlock02 : VPS7SystemDataSubBlock
     {

@@ -5,9 +5,9 @@ using Pelnolia.VPSystem.VPFunctions;
 namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks
 {
     /// <summary>
-    /// EtherCAT application block of the 7001 block: block id 3, block length (without the id), then bus cycle
-    /// time, slave counts, process image sizes and state change timeout (four bytes each) and the
-    /// switches (two bytes each).
+    /// EtherCAT application block of the 7001 block: block id 3, block length (without the id),
+    /// then bus cycle time, slave counts, process image sizes and state change timeout (four bytes
+    /// each) and the switches (two bytes each).
     /// </summary>
     internal class VPS7Sdb7001SubBlock03 : VPS7SystemDataSubBlock
     {
