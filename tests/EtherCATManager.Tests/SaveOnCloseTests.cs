@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.SubBlocks;
 using Pelnolia.S7System.S7Configuration;
+using Pelnolia.S7System.S7Configuration.Data;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
 using Xunit;
 
@@ -69,6 +70,17 @@ namespace EtherCATManager.Tests
             Assert.Contains("Offset Nutzdaten: 54", lines);
             Assert.Contains("Enidaten Länge: 3", lines);
             Assert.Equal(packed, stream.Skip(54).ToArray());
+        }
+    
+        [Fact]
+        public void BlockReadFindsTheStandardDefinitionOfItsNumberInTheShippedTemplates()
+        {
+            // Every SDB read (VPBaseParserSdb) asks for the definition of its block number; the
+            // start reads SDB 1 for the CPU type. A block the templates do not define gets none.
+            var sdb1 = (System.Xml.Linq.XElement)VPCpuParameterFactory.LoadCpuStandardParameterDefinition(null, 1);
+
+            Assert.Equal("1", sdb1.Element("definition").Attribute("number").Value);
+            Assert.Null(VPCpuParameterFactory.LoadCpuStandardParameterDefinition(null, 3100));
         }
     }
 }
