@@ -399,7 +399,9 @@ namespace EcViewModel
                 if (menuItem == null)
                     return null;
 
-                return menuItem.Text;
+                // The plug-in matches entries with the language text of their id, which the shown
+                // text replaces by its fallback where the language data has none.
+                return menuItem.LanguageId > 0 ? menuItem.LangMan[menuItem.LanguageId].Text : menuItem.Text;
             }
 
             public bool Remove(object menu /* MenuItemViewModel */, object menuToRemove /* MenuItemViewModel */)
