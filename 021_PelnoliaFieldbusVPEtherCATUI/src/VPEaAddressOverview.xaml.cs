@@ -1,8 +1,11 @@
+using System.Linq;
+using System.Windows.Controls;
 using EcViewModel;
 using EcViewModel.TreeTabVM.RootVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Languages;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
+using Pelnolia.S7System.S7Variable;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.UI
 {
@@ -44,6 +47,27 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
             }
 
             (this.DataContext as VPHwVariablesViewModel)?.UpdateVariablesView();
+        }
+
+        /// <summary>
+        ///  A committed name or comment is stored through the view model in the custom properties
+        ///  of the slave or module that owns the variable, under the variable's index there.
+        /// </summary>
+        private void OnCellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            var viewModel = this.DataContext as VPHwVariablesViewModel;
+            var variable = e.Row.Item as VPS7HardwareVariable;
+            var textBox = e.EditingElement as TextBox;
+            if (viewModel == null || variable == null || textBox == null || e.EditAction != DataGridEditAction.Commit)
+                return;
+
+            var owner = viewModel.Slaves.FirstOrDefault(s => s.ModelObject.S7VariablesCollection.Contains(variable));
+            if (owner == null)
+                return;
+
+            viewModel.SelectedSlave = owner;
+            viewModel.ChangeIoAddressProperty(owner.ModelObject.S7VariablesCollection.IndexOf(variable),
+                e.Column == this._commentColumn ? "DeviceEaAddressComment" : "DeviceEaAddress", textBox.Text);
         }
     }
 }

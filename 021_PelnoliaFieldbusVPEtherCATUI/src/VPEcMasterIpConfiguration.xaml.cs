@@ -3,7 +3,6 @@ using EcResources.Language;
 using EcViewModel;
 using EcViewModel.TreeTabVM.RootVM;
 using Pelnolia.Fieldbus.VPEtherCAT.Model;
-using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
 using Pelnolia.Fieldbus.VPEtherCAT.UI.Model;
 
 namespace Pelnolia.Fieldbus.VPEtherCAT.UI
@@ -41,12 +40,26 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
 
             // The model is looked up only once. A null result is retried on the next load.
             this._ethercatModel = this._ethercatModel ?? FindEtherCatModel(this.PluginDataContext as WorkspaceViewModel);
+            this.CreateViewModel();
+        }
 
+        /// <summary>
+        ///  Called whenever the user is selecting this plugin view. The model may be registered only
+        ///  after this tab was loaded, so each selection change looks for it until the view model exists.
+        /// </summary>
+        public void OnUserSelectionChanged(PluginTabViewModel viewModel)
+        {
+            this._ethercatModel = this._ethercatModel ?? VPEthercatModelManager.Instance.FindModel(viewModel?.MainViewModel);
+            this.CreateViewModel();
+        }
+
+        private void CreateViewModel()
+        {
             // DataContext doubles as the already-initialized guard, so the handler below is
             // registered only once per view instance.
-            if (this.DataContext == null && this._ethercatModel?.EcMasterElement is IVPS7SEthercatMasterElement masterElement)
+            if (this.DataContext == null && this._ethercatModel != null)
             {
-                var viewModel = new VPEcMasterIpConfigurationViewModel(masterElement);
+                var viewModel = new VPEcMasterIpConfigurationViewModel(this._ethercatModel.EcMasterElement);
                 // Register handler for updating  the ip address value
                 this._ethercatModel.ViewMediator.RegisterHandler(EVPEventType.UpdateIpAddresses, (slave) =>
                 {
@@ -57,13 +70,6 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
 
                 this.DataContext = viewModel;
             }
-        }
-
-        /// <summary>
-        ///  Called whenever the user is selecting this plugin view. No changes for the IP-Configuration, updates for the other plugin views
-        /// </summary>
-        public void OnUserSelectionChanged(PluginTabViewModel viewModel)
-        {
         }
 
         /// <summary>

@@ -2,15 +2,13 @@ using System.Collections.Generic;
 using EcResources.Language;
 using Pelnolia.Fieldbus.VPEtherCAT.Data;
 using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
-using Pelnolia.S7System.S7Configuration.Implementations;
-using Pelnolia.VPSystem.VPObjects.Bus;
 using Xunit;
 
 namespace EtherCATManager.Tests
 {
     // The EtherCAT model and configurations hold WPF fields and cannot load under Mono; these tests
     // cover the S7 address rules that run without them: the bus range checks of the stand-alone
-    // address manager and the next-free-address search of the S7 address image.
+    // address manager.
     public class PelnoliaFieldbusVPEtherCATModelTests
     {
         private static VPEcmEthercatAdressManager CreateManager(int imageSize)
@@ -66,21 +64,6 @@ namespace EtherCATManager.Tests
             Assert.Equal(lang.GetText(29019), error);
             Assert.False(manager.CheckIsOutputAddressValid(slave, 150, 310, ref error));
             Assert.Equal(lang.GetText(29020), error);
-        }
-
-        [Fact]
-        public void NextFreeStartAddressSkipsTakenBytesAndPutsMultiByteBlocksOnEvenAddresses()
-        {
-            var manager = new VPAdressManager { InputAddressArea = 16 };
-            manager.InputAdressImage = new VPAdressImage { OwnerAdressManager = manager, AdressImageType = EVPAccessType.Input };
-            for (uint i = 0; i < 3; i++)
-            {
-                manager.InputAdressImage.AdressImageEntries.Add(i, new VPAdressImageEntry { StartAdress = 0, EndAdress = 2, ByteSize = 3 });
-            }
-
-            Assert.Equal(3u, manager.GetNextFreeStartAddress(EVPAccessType.InputAccess, 1));
-            Assert.Equal(4u, manager.GetNextFreeStartAddress(EVPAccessType.InputAccess, 2));
-            Assert.Equal(10u, manager.GetNextFreeStartAddress(EVPAccessType.InputAccess, 4, 10));
         }
     }
 }

@@ -25,16 +25,20 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
   /// </summary>
   class VPEcMasterIpConfigurationViewModel : VPViewModelBase, IDataErrorInfo, IObserver<string>
   {
-    private readonly IVPS7SEthercatMasterElement _masterElement;
+    private readonly IVPEthercatMasterElement _masterElement;
     private IVPDeviceEthernetInterface _correspondingEthernetInterface;
 
-    public VPEcMasterIpConfigurationViewModel(IVPS7SEthercatMasterElement masterElement)
+    /// <summary>
+    /// The master of the hardware configuration and the stand-alone program's master both serve;
+    /// only a master that is an item of a device has a virtual Ethernet interface beside it.
+    /// </summary>
+    public VPEcMasterIpConfigurationViewModel(IVPEthercatMasterElement masterElement)
     {
       _masterElement = masterElement;
       _masterElement.Subscribe(this);
       // Picks the single virtual Ethernet interface of the owning device; SingleOrDefault throws
       // if there is more than one.
-      _correspondingEthernetInterface = ((IVPItem)masterElement).ItemOwner.SubItems.OfType<IVPDeviceEthernetInterface>().SingleOrDefault(p => p.IsVirtual);
+      _correspondingEthernetInterface = (masterElement as IVPItem)?.ItemOwner?.SubItems.OfType<IVPDeviceEthernetInterface>().SingleOrDefault(p => p.IsVirtual);
     }
 
     #region Properties
@@ -76,7 +80,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
       RaisePropertyChanged("NameOfBussystem");
     }
 
-    public string NameOfBussystem => ((IVPEthercatConfiguration)_masterElement.S7SEthercatConfiguration).NameOfBussystem;
+    public string NameOfBussystem => _masterElement.EthercatConfiguration.NameOfBussystem;
 
     public string SubnetIdHiWord
     {
@@ -88,7 +92,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
           // subnet ID takes precedence over the configuration's subnet.
           return string.Format("{0:X4}", _correspondingEthernetInterface.S7SubnetIdHiWord);
         }
-        return string.Format("{0:X4}", _masterElement.S7SEthercatConfiguration.Subnet.S7SubnetIdHiWord);
+        if (_masterElement is IVPS7SEthercatMasterElement s7Master)
+        {
+          return string.Format("{0:X4}", s7Master.S7SEthercatConfiguration.Subnet.S7SubnetIdHiWord);
+        }
+        return string.Format("{0:X4}", ((IVPEcmEthercatMasterElement)_masterElement).EcmEthercatConfiguration.S7SubnetIdHiWord);
       }
     }
 
@@ -100,7 +108,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
         {
           return string.Format("{0:X4}", _correspondingEthernetInterface.S7SubnetIdLoWord);
         }
-        return string.Format("{0:X4}", _masterElement.S7SEthercatConfiguration.Subnet.S7SubnetIdLoWord);
+        if (_masterElement is IVPS7SEthercatMasterElement s7Master)
+        {
+          return string.Format("{0:X4}", s7Master.S7SEthercatConfiguration.Subnet.S7SubnetIdLoWord);
+        }
+        return string.Format("{0:X4}", ((IVPEcmEthercatMasterElement)_masterElement).EcmEthercatConfiguration.S7SubnetIdLoWord);
       }
     }
 
@@ -124,14 +136,15 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
           {
             // The duplicate search runs only when the subnet ID cannot be assigned to a new
             // subnet. It skips the master itself and its virtual interface, which share the
-            // address.
-            if (!VPSubnetToolbox.SubnetFactoryManagerInstance.CanAssignSubnetIdToSubnet(SubnetIdHiWord.ToString(), SubnetIdLoWord.ToString()))
+            // address. Only a master of the hardware configuration is in such a subnet.
+            if (_masterElement is IVPS7SEthercatMasterElement s7Master &&
+                !VPSubnetToolbox.SubnetFactoryManagerInstance.CanAssignSubnetIdToSubnet(SubnetIdLoWord, SubnetIdHiWord))
             {
               var usingIEthernetInterface =
                 VPSubnetToolbox.SubnetFactoryManagerInstance.GetSubnet<IVPEthernetIpSubnet>(
-                  (IVPS7SEthercatConfiguration)_masterElement.FieldbusConfiguration)
+                  (IVPS7SEthercatConfiguration)s7Master.FieldbusConfiguration)
                   .Interfaces.OfType<IVPEthernetIpInterface>()
-                  .Where(i => (i != _masterElement) && !ReferenceEquals(i, _correspondingEthernetInterface))
+                  .Where(i => (i != s7Master) && !ReferenceEquals(i, _correspondingEthernetInterface))
                   .FirstOrDefault(p => p.IpAddress.Equals(newIpAddress));
 
 

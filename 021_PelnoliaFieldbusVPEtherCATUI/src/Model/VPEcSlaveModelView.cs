@@ -596,9 +596,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
                             }
                             else
                             {
-                                // After a rejected output address the edit is reset from
-                                // StartAdressOutput, not S7StartAdressOutput.
-                                this.OutputStartAddressValue = this.ModelObject.StartAdressOutput;
+                                // A rejected address resets the edit to the model's start, and
+                                // the error text is still returned.
+                                this.OutputStartAddressValue = this.ModelObject.S7StartAdressOutput;
                             }
                         }
                         break;

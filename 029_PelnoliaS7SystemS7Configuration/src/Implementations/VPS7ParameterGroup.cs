@@ -90,7 +90,10 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 
         public IEnumerable<IVPS7ParameterMaskDefinition> ParameterMaskDefinitions { get { return _parameterMaskDefintions; } }
 
-        public IEnumerable<IVPS7Parameter> ConfigurableParameters { get { return Parameters.Where(param => param.Value.IsEditable); } }
+        /// <summary>
+        /// A list, not a query, so that a grid bound to it can edit its items.
+        /// </summary>
+        public IEnumerable<IVPS7Parameter> ConfigurableParameters { get { return Parameters.Where(param => param.Value.IsEditable).ToList(); } }
 
         public string Caption
         {

@@ -63,13 +63,17 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         }
 
         /// <summary>
-        /// Events with no subscribers are skipped, and an unknown type is ignored.
+        /// Events with no subscribers are skipped, and an unknown type is ignored. A slave's new
+        /// start address (AddressSpaceModelChanged) and a recalculation of all addresses
+        /// (EtherCatMasterAddressesUpdated) reach the handlers of SlaveAddressChanged.
         /// </summary>
         public void Invoke(EVPEventType eventType, T slave)
         {
             switch (eventType)
             {
                 case EVPEventType.SlaveAddressChanged:
+                case EVPEventType.AddressSpaceModelChanged:
+                case EVPEventType.EtherCatMasterAddressesUpdated:
                     this.NewAddressApplied?.Invoke(slave);
                     break;
                 case EVPEventType.UpdateMainDialog:
