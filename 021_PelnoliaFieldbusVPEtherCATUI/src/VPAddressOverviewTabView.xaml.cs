@@ -108,10 +108,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
 
         private void UpdateView()
         {
-            // Selection changes that arrive before OnLoaded has set DataContext are dropped
-            // instead of refreshed.
-            if (this.EthercatModel == null || this.DataContext == null)
+            // The model may be registered only after OnLoaded ran, so a selection change sets the
+            // DataContext once the model is found.
+            if (this.EthercatModel == null)
                 return;
+            if (this.DataContext == null)
+                this.DataContext = this.EthercatModel.EthercatModelView;
 
             var viewModel = this.DataContext as VPEthercatModelView;
             viewModel?.UpdateFilterAndContent();
