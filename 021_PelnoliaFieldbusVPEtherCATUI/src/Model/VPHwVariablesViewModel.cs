@@ -280,9 +280,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
                 return true;
             }
 
-            if (SelectedSlave.ModelObject.Configuration is EcEniEngine.EcConfigSlave)
+            // The address managers give a slave row its EcSlave as configuration; the slave of the
+            // device that holds its configuration entry gets the property.
+            if (SelectedSlave.ModelObject.Configuration is EcCore.EcSlave configuredSlave)
             {
-                EcEniEngine.EcConfigSlave slaveEntry = SelectedSlave.ModelObject.Configuration as EcEniEngine.EcConfigSlave;
+                EcEniEngine.EcConfigSlave slaveEntry = configuredSlave.EniSlave.SlaveConfig;
                 EcCore.EcSlave slave =
                     _etherCatModel.EthercatDevice.Slaves.FirstOrDefault(s => slaveEntry == s.EniSlave.SlaveConfig);
 
