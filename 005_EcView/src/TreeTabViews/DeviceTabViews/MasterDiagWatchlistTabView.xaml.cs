@@ -17,6 +17,8 @@ namespace EcView.TreeTabViews.DeviceTabViews
         public MasterDiagWatchlistTabView()
         {
             InitializeComponent();
+            // Value, forcing and the watch list are edited in the grid's cells.
+            xdgVariables.EditingSettings.AllowEditing = Infragistics.Controls.Grids.EditingType.Cell;
         }
 
         /// <summary>
