@@ -253,7 +253,7 @@ namespace EcCore
         /// </summary>
         public void Save()
         {
-            // Failures are logged and swallowed, so the caller cannot tell from the return whether
+            // Failures are logged and swallowed; FileName is set to the written file only when
             // the file was written.
             try
             {
@@ -261,6 +261,7 @@ namespace EcCore
                 using (Stream stream = EcAppInstance.GlobalIoManager.CreateEmi(Name))
                 {
                     Save(stream);
+                    FileName = (stream as FileStream)?.Name;
                 }
             }
             catch (Exception e)

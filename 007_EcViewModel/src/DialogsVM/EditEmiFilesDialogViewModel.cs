@@ -44,12 +44,15 @@ namespace EcViewModel.DialogsVM
         /// </summary>
         private void Add()
         {
-            var dialog = new OpenFileDialogViewModel { Filter = "EMI files (*.xml)|*.xml" };
+            var dialog = new OpenFileDialogViewModel { Filter = "EMI files (*.emi)|*.emi" };
             if (!ServiceLocator.Resolve<IDialogService>().ShowOpenFileDialog(this, dialog))
                 return;
-            var emi = new EcEmi { FileName = dialog.FileName };
+            var emi = new EcEmi();
             emi.Load(dialog.FileName);
             if (!_emiManager.CanLoadEmi(emi))
+                return;
+            emi.Save();
+            if (emi.FileName == null)
                 return;
             _emiManager.Emis.Add(emi);
             Files.Add(emi.FileName);
@@ -57,6 +60,7 @@ namespace EcViewModel.DialogsVM
 
         private void Delete()
         {
+            EcAppInstance.GlobalIoManager.DeleteEmi(SelectedFile);
             _emiManager.Emis.RemoveAll(emi => emi.FileName == SelectedFile);
             Files.Remove(SelectedFile);
             SelectedFile = null;
