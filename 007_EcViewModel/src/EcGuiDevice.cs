@@ -194,7 +194,7 @@ namespace EcViewModel
             if (!disposing)
                 return;
 
-            // Timers are stopped first so no further tick processes a queued SlaveListChanged and
+            // Timers are stopped first so no further tick processes a queued EOnUpdateTree and
             // recreates the trees after they are disposed.
             OnRemoveFromDevice();
 
@@ -358,9 +358,9 @@ namespace EcViewModel
             var sender = paramList[0];
             var e = (GenericNotificationEventArgs)paramList[1];
 
-            if (e.Code == NotificationCode.EBusTopologyChanged)
+            if (e.Code == NotificationCode.EOnUpdateTree)
             {
-                // Both views are replaced before subscribers are notified, so SlaveListChanged
+                // Both views are replaced before subscribers are notified, so EOnUpdateTree
                 // handlers already see the new trees.
                 SlavesAsClassicView = SlaveTreeNode.CreateClassicView(Device);
                 SlavesAsFlatView = SlaveTreeNode.CreateFlatView(Device);

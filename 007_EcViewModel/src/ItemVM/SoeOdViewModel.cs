@@ -243,15 +243,9 @@ namespace EcViewModel.ItemVM
             switch ( code )
             {
                 case NotificationCode.EMasterStateChanged:
-                    State = EcEtherCatState.EUnknown;
-                    if (_deviceVm != null)
+                    if (_device != null)
                     {
-                        // data carries a bool; the master state is queried only when it is true,
-                        // otherwise State stays Unknown.
-                        if ((bool)data)
-                        {
-                            State = _deviceVm.Device.GetMasterState();
-                        }
+                        State = (EcEtherCatState)data;
                     }
                     break;
 
@@ -260,10 +254,10 @@ namespace EcViewModel.ItemVM
                     break;
 
                 case NotificationCode.ESlaveStateChanged:
-                    if (_device != null)
+                    if (_slave != null)
                     {
-                        State = (EcEtherCatState)data;
-                    } 
+                        State = _slave.GetSlaveStateByAddressFromCache();
+                    }
                     break;
 
                 case NotificationCode.EBusTopologyChanged:

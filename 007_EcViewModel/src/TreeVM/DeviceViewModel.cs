@@ -2149,6 +2149,7 @@ namespace EcViewModel.TreeVM
             IsExpanded = true;
             Children.Add(svm);
          }
+         MainDialogVm.UpdateDeviceContextMenu();
 
          if (!onChangeTreeStyle)
          {
