@@ -164,5 +164,13 @@ namespace EcEniEngine
                 }
             }
         }
+
+        /// <summary>
+        /// The text of Value: a number in decimal, the raw data as its type name.
+        /// </summary>
+        public override string ToString()
+        {
+            return Convert.ToString(Value);
+        }
     }
 }

@@ -2153,7 +2153,7 @@ namespace EcEniEngine
                 else
                 {
                     //check if byte array has enough fields
-                    if (itemData.Length >= (itemOffset + subItemOffset + length))
+                    if (itemData.Length >= (itemOffset + (subItemOffset / 8) + (length / 8)))
                     {
                         // The starting bytes are the text parsed as hex. That is null for decimal
                         // input, so SetUint or SetInt decides the result for a known type name.

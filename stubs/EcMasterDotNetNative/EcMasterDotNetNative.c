@@ -270,9 +270,9 @@ typedef struct {
     uint8_t esc[0x1000];                /* ESC registers */
     uint16_t eeprom[EEP_WORDS];
     uint8_t out[PD_BYTES], in[PD_BYTES]; /* application side of the process data */
-    uint8_t devType[4], identity[4 * 4], sub0[8], pdoMap[3 * 4], smType[4], smAssign[2 * 2];
+    uint8_t devType[4], identity[4 * 4], sub0[10], pdoMap[3 * 4], smType[4], smAssign[2 * 2];
     char devName[16], hwVersion[8], swVersion[8];
-    CoeEntry od[24];
+    CoeEntry od[28];
     int odCount;
     FoeFile files[FOE_FILES];
 } SimSlave;
@@ -380,7 +380,7 @@ static void buildBus(void)
         copyStr(s->hwVersion, sizeof(s->hwVersion), "1.0");
         copyStr(s->swVersion, sizeof(s->swVersion), "1.0");
         s->sub0[0] = 4; s->sub0[1] = 2; s->sub0[2] = 1; s->sub0[3] = 4; s->sub0[4] = 1; s->sub0[5] = 1;
-        s->sub0[6] = 1; s->sub0[7] = 2;
+        s->sub0[6] = 1; s->sub0[7] = 2; s->sub0[8] = 1; s->sub0[9] = 2;
         wr32(&s->pdoMap[0], 0x70000108); wr32(&s->pdoMap[4], 0x70000208); wr32(&s->pdoMap[8], 0x60000110);
         s->smType[0] = 1; s->smType[1] = 2; s->smType[2] = 3; s->smType[3] = 4;
         wr16(&s->smAssign[0], 0x1600); wr16(&s->smAssign[2], 0x1A00);
@@ -408,7 +408,9 @@ static void buildBus(void)
         addEntry(s, 0x1C12, 1, R, 6, 16, "SubIndex 001", &s->smAssign[0]);
         addEntry(s, 0x1C13, 0, R, 5, 8, "TxPDO assign", &s->sub0[5]);
         addEntry(s, 0x1C13, 1, R, 6, 16, "SubIndex 001", &s->smAssign[2]);
+        addEntry(s, 0x6000, 0, R, 5, 8, "Inputs", &s->sub0[8]);
         addEntry(s, 0x6000, 1, R, 6, 16, "In0", s->in);
+        addEntry(s, 0x7000, 0, R, 5, 8, "Outputs", &s->sub0[9]);
         addEntry(s, 0x7000, 1, RW, 5, 8, "Out0", &s->out[0]);
         addEntry(s, 0x7000, 2, RW, 5, 8, "Out1", &s->out[1]);
     }

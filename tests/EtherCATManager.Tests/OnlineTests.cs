@@ -15,7 +15,7 @@ namespace EtherCATManager.Tests
     /// </summary>
     public class OnlineTests : IClassFixture<EcEniEngineEsiFolder>
     {
-        static EcDevice ConnectAndScan(EcAppInstance app)
+        internal static EcDevice ConnectAndScan(EcAppInstance app)
         {
             // The runner shadow-copies assemblies; the native library must lie beside the copy of
             // EcMasterDotNet.dll, as it lies beside the built one.
