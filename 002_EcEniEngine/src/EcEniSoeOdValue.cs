@@ -45,5 +45,13 @@ namespace EcEniEngine
         {
             get { return _value.Value; }
         }
+
+        /// <summary>
+        /// The text of Value, as the CoE value gives it; the SoE tab's converter parses it.
+        /// </summary>
+        public override string ToString()
+        {
+            return _value.ToString();
+        }
     }
 }
