@@ -85,5 +85,25 @@ namespace EtherCATManager.Tests
                 }
             }
         }
+
+        [Fact]
+        public void LineCrossedAnalyzer_ListsBothBusSlaves_NoneCrossed()
+        {
+            using (var app = new EcAppInstance(null, null))
+            {
+                var device = ConnectAndScan(app);
+                try
+                {
+                    var items = EcLineCrossedAnalyzer.Create(device);
+                    Assert.Equal(new[] { "0", "65535" }, items.Select(i => i.AutoIncAddress));
+                    Assert.All(items, i => Assert.False(i.LineCrossed));
+                    Assert.All(items, i => Assert.Equal(device.Slaves[0].EniSlave.Type, i.BusSlaveType));
+                }
+                finally
+                {
+                    device.Disconnect();
+                }
+            }
+        }
     }
 }

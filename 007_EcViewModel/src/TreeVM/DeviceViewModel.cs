@@ -233,6 +233,16 @@ namespace EcViewModel.TreeVM
          }
       }
 
+      private RelayCommand _showLineCrossedAnalyzerCommand;
+      public ICommand ShowLineCrossedAnalyzerCommand
+      {
+         get
+         {
+            return _showLineCrossedAnalyzerCommand ?? (_showLineCrossedAnalyzerCommand = new RelayCommand(param => ShowLineCrossedAnalyzer(),
+                  param => CanShowMasterDiff));
+         }
+      }
+
       private RelayCommand _showEoeEndpointCommand;
       public ICommand ShowEoeEndpointCommand
       {
@@ -1967,6 +1977,7 @@ namespace EcViewModel.TreeVM
 
          contextItems.Clear();
          contextItems.Add(new MenuItemViewModel { FallbackText = "Network-Mismatch-Analyzer", LanguageId = 51, Command = ShowMasterDiffCommand });
+         contextItems.Add(new MenuItemViewModel { FallbackText = "Line Crossed Analyzer", Command = ShowLineCrossedAnalyzerCommand });
          contextItems.Add(new MenuItemViewModel { FallbackText = "Clear Error Counters", LanguageId = 52, Command = ClearErrorCountersCommand });
          
          if (MainDialogVm.IsCaptureFileVisible)
@@ -2091,6 +2102,7 @@ namespace EcViewModel.TreeVM
          contextItems.Add(MenuItemViewModel.Separator);
          contextItems.Add(new MenuItemViewModel { FallbackText = "Change Master Unit", LanguageId = 243, MenuIconFromRessources = "edit.png", Command = ChangeMasterUnitCommand });
          contextItems.Add(new MenuItemViewModel { FallbackText = "Edit Topology", LanguageId = 251, MenuIconFromRessources = "edit.png", Command = EditTopologyCommand });
+         contextItems.Add(new MenuItemViewModel { FallbackText = "EoE Endpoint", Command = ShowEoeEndpointCommand });
 
          MainDialogVm.PluginManager.UpdateMenu(EcViewPluginBase.EMenuType.EConfigDevice, _cfgContextMenu);
       }
