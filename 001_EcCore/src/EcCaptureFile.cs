@@ -689,7 +689,7 @@ namespace EcCore
                 if (dictionary1.ContainsKey(property1.Name) && property1.PropertyType != typeof(IntPtr))
                 {
                     PropertyInfo property2 = type1.GetProperty(property1.Name);
-                    if (property2 != null)
+                    if (property2 != null && property2.CanWrite)
                     {
                         object val1 = property2.GetValue(obj1, null);
                         // A null array member gets an empty array of the right element type,
