@@ -86,9 +86,14 @@ namespace EcCore
 			CoEDataTypeIdx = templateOdEntry.CoEDataTypeIdx;
 			CoeOdEnumDescription = templateOdEntry.CoeOdEnumDescription;
 			BitSize = templateOdEntry.BitSize;
-			// Value and Flags are assigned from the template, so the entry refers to the
-			// template's value and flags objects.
-			Value = templateOdEntry.Value;
+			// Value gets its own object holding the template's type and raw value; Flags are
+			// assigned from the template, so the entry refers to the template's flags object.
+			Value = new EcEniCoeOdValue();
+			if (templateOdEntry.Value != null)
+			{
+				Value.Type = templateOdEntry.Value.Type;
+				Value.RawValue = templateOdEntry.Value.RawValue;
+			}
 			Flags = templateOdEntry.Flags;
 		}
 
