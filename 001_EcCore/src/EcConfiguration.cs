@@ -684,11 +684,12 @@ namespace EcCore
                     if (devices == null)
                         devices = ToEcDevices(configuration, cfg);
                     HideErrors(devices, true);
-                    // The map is shared by all devices but is cleared whenever a device has no
-                    // duplicate task ids, so only devices after the last such device stay mapped.
-                    var taskIndexMap = new Dictionary<uint, uint>();
+                    // Each device gets its own map, which is kept only when that device has
+                    // duplicate task ids.
+                    var taskIndexMaps = new Dictionary<EcDevice, Dictionary<uint, uint>>();
                     foreach (EcDevice device in devices)
                     {
+                        var taskIndexMap = new Dictionary<uint, uint>();
                         var tasks = new List<EcDeviceCfgSettings.CyclicTask>();
                         foreach (var task in device.SettingsData.Settings.CyclicTasks)
                         {
@@ -706,6 +707,7 @@ namespace EcCore
                             device.SettingsData.Settings.CyclicTasks.Clear();
                             device.SettingsData.Settings.CyclicTasks.AddRange(tasks);
                             device.SettingsData.Write(device.SettingsData.Settings, false);
+                            taskIndexMaps[device] = taskIndexMap;
                         }
                         else
                         {
@@ -715,6 +717,9 @@ namespace EcCore
 
                     foreach (EcDevice device in devices)
                     {
+                        Dictionary<uint, uint> taskIndexMap;
+                        if (!taskIndexMaps.TryGetValue(device, out taskIndexMap))
+                            taskIndexMap = new Dictionary<uint, uint>();
                         foreach (EcSlave slave in device.Slaves)
                         {
                             List<EcSlaveCfgPdo.SyncUnit> msus = slave.PdosData.SyncUnits;
