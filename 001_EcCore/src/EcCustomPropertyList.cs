@@ -301,12 +301,12 @@ namespace EcCore
             }
 
             /// <summary>
-            /// Calls the parent's Clear, so it removes the parent's top-level keys, not this
-            /// group's entries.
+            /// Removes this group's entries only; the parent's top-level keys and other groups
+            /// are kept.
             /// </summary>
             public void ClearAll()
             {
-                _customPropertyList.Clear();
+                Clear();
             }
 
             private string GetCustomPropertiesKey(string key)
