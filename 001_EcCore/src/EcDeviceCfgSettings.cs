@@ -196,9 +196,12 @@ namespace EcCore
             EcEniDevice eniDevice = _device.EniDevice;
             // The engine's own settings object is changed in place and then passed back through
             // SettingsUpdate.
-            EcEniDevice.Settings info = eniDevice.SettingsData;
-            ConvertSettings(settings, info);
-            eniDevice.SettingsUpdate(info);
+            if (eniDevice != null)
+            {
+                EcEniDevice.Settings info = eniDevice.SettingsData;
+                ConvertSettings(settings, info);
+                eniDevice.SettingsUpdate(info);
+            }
 
             _device.Notifier.Add(NotificationCode.EOnSettingsTabChanged);
             _device.Notifier.Add(NotificationCode.EOnDcTabChanged);
