@@ -101,8 +101,8 @@ namespace EcCore
         {
             byte[] buffer;
 
-            // MasterUnit is dereferenced without a null check here, unlike in Read.
-            if (this._device.MasterUnit.GetProcessDataBits(!variable.IsInput, variable.BitOffset, out buffer, variable.BitSize))
+            // MasterUnit is checked for null here, as in Read.
+            if (this._device.MasterUnit != null && this._device.MasterUnit.GetProcessDataBits(!variable.IsInput, variable.BitOffset, out buffer, variable.BitSize))
             {
                 return EcTypeConverter.ReadItemValue(buffer, 0, 0, variable.BitSize, variable.DataType, true);
             }
@@ -120,7 +120,7 @@ namespace EcCore
             // Booleans are sent as "1" or "0" rather than the "True" or "False" from ToString.
             if (newObject is bool) stringValue = (bool)newObject ? "1" : "0";
             byte[] buffer;
-            if (this._device.MasterUnit.GetProcessDataBits(!variable.IsInput, variable.BitOffset, out buffer, variable.BitSize))
+            if (this._device.MasterUnit != null && this._device.MasterUnit.GetProcessDataBits(!variable.IsInput, variable.BitOffset, out buffer, variable.BitSize))
             {
                 byte[] Buf = EcTypeConverter.WriteItemValue(buffer, 0, 0, variable.BitSize, variable.DataType, stringValue);
                 if (Buf != null && this._device.MasterUnit != null && this._device.MasterUnit.SetProcessDataBits(!variable.IsInput, variable.BitOffset, Buf, variable.BitSize))
