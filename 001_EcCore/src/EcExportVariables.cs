@@ -365,13 +365,13 @@ namespace EcCore
                                 if (para.Length > 1)
                                 {
                                     var bits = uint.Parse(para[1]);
-                                    if (bits > 8)
+                                    if (bits > 8 && (bits % 8) != 0)
                                     {
                                         var resBytes = bits / 8;
                                         bits = bits % 8;
                                         AddReserveds((resBytes*8), ref res);
                                     }
-                                    vn += " : " + bits + ";";
+                                    vn += (bits > 8) ? "[" + (bits / 8) + "];" : " : " + bits + ";";
                                 }
                                 else
                                     vn += " : 1;";
@@ -559,7 +559,7 @@ namespace EcCore
                     if (name.Equals("DINT"))
                         return "EC_T_SDWORD";
                     if (name.Equals("LINT"))
-                        return "EC_T_UINT64";
+                        return "EC_T_INT64";
                     if (name.Equals("USINT"))
                         return "EC_T_BYTE";
                     if (name.Equals("UINT"))
