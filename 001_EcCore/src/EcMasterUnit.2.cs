@@ -317,9 +317,9 @@ namespace EcCore
             return (EcEtherCatState)_cache.Get(SyncCache.EGetType.ECurSlaveState, slaveStationAddr);
         }
 
-        public bool GetSlaveStateByAddress(ushort slaveId, out EcEtherCatState curState, out EcEtherCatState reqState)
+        public bool GetSlaveStateByAddress(ushort slaveStationAddr, out EcEtherCatState curState, out EcEtherCatState reqState)
         {
-            return GetSlaveState(slaveId, out curState, out reqState);
+            return GetSlaveState(_cache.GetSlaveId(slaveStationAddr), out curState, out reqState);
         }
 
         public EcEtherCatState GetSlaveStateByAddress(ushort slaveStationAddr)
