@@ -84,7 +84,7 @@ namespace EcCore
                 {
                     // On newer masters the state query must succeed before statistics are read; a
                     // failed state query leaves slaveErr null.
-                    if (masterUnit.GetSlaveStateByAddress((ushort)GetSlaveId(slaveStationAddr), out curState, out reqState))
+                    if (masterUnit.GetSlaveState(GetSlaveId(slaveStationAddr), out curState, out reqState))
                     {
                         DN_EC_T_SLVSTATISTICS_DESC statistics;
                         if (masterUnit.GetSlvStatistics(GetSlaveId(slaveStationAddr), out statistics) == ECError.EC_NOERROR)
