@@ -550,6 +550,7 @@ namespace EcCore
                 {
                   s.PortSlaveIds[j] = b.SlaveId;
                   b.PortSlaveIds[0] = s.SlaveId;
+                  i = 0;
                   break;
                 }
               }
