@@ -101,6 +101,7 @@ namespace EcCore
         {
             readonly EcDevice _device;
             readonly EcConfiguration _configuration;
+            bool _slaveListsRead;
 
             /// <summary>
             /// Analyzer
@@ -131,6 +132,8 @@ namespace EcCore
                 var diffSlaveListCfg = new List<SlaveGroup>();
                 var diffSlaveListBus = new List<SlaveGroup>();
                 analyzer.ReadSlaveLists(diffSlaveListCfg, diffSlaveListBus);
+                if (!analyzer._slaveListsRead)
+                    return null;
 
                 List<Item> diffList = analyzer.CreateDiffList(diffSlaveListCfg, diffSlaveListBus);
 
@@ -206,6 +209,7 @@ namespace EcCore
 
                             // Create group list with actual bus config
                             CreateGroupList(device, busSlaveList, info, slaveListBus, false);
+                            _slaveListsRead = !EcProgressBar.WasCancelPressed();
                         }
                     }
                 }
