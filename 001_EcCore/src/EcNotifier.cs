@@ -72,7 +72,8 @@ namespace EcCore {
                 NotificationCode.EOnInitCmdTabChanged
             });
             AddSymbolicNotification(NotificationCode.EOnHcTabChanged, new[] {
-                NotificationCode.EOnEditGroup, NotificationCode.EOnRemoveGroup
+                NotificationCode.EOnAddGroup, NotificationCode.EOnEditGroup,
+                NotificationCode.EOnRemoveGroup
             });
             AddSymbolicNotification(NotificationCode.EOnVariablesTabChanged, new[] {
                 NotificationCode.EOnPdoTabChanged, NotificationCode.EOnHcTabChanged
