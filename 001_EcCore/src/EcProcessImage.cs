@@ -832,12 +832,13 @@ namespace EcCore
             }
             catch (Exception ex)
             {
-                // On failure the previous description and mapping stay in place, but the dirty
-                // flag is cleared, so AutoRebuild does not retry until a slave is marked dirty
-                // again.
+                // On failure the previous description and mapping stay in place, and every slave
+                // is marked dirty, so AutoRebuild retries with freshly generated slaves.
                 _device.AppInstance.Notify(EcCoreCode.EErrInternal, ex.Message);
                 EcResources.Logger.LogManager.GlobalLogger.LogException("EcProcessImage.Rebuild()", ex);
-                IsDirty = false;
+                foreach (EcSlave dirtySlave in _device.Slaves)
+                    MarkPiSlaveAsDirty(dirtySlave);
+                IsDirty = true;
                 return false;
             }
 
