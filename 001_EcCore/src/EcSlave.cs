@@ -1196,7 +1196,7 @@ namespace EcCore {
 
             var slaveHideErrors = parentDevice.EniFile.HideErrors;
             // Errors are hidden during the copy and restored at the end. The early returns below
-            // skip that restore, and they also leave caching on.
+            // restore them too and switch caching off.
             parentDevice.EniFile.HideErrors = true;
 
             var mapping = new Dictionary<EcTreeDevice, EcTreeDevice>();
@@ -1252,16 +1252,22 @@ namespace EcCore {
                         var eniSlave1 = parentDevice.ProcessImage.GetSlave(parentSlave);
                         if (eniSlave1 == null) {
                             Logger.InternalError.ShowAssertion(null);
+                            parentDevice.EniFile.HideErrors = slaveHideErrors;
+                            this.Device.SetCaching(EcDevice.ECaching.EOff);
                             return false;
                         }
                         var eniSlave2 = child.Device.ProcessImage.GetSlave(child);
                         if (eniSlave2 == null) {
                             Logger.InternalError.ShowAssertion(null);
+                            parentDevice.EniFile.HideErrors = slaveHideErrors;
+                            this.Device.SetCaching(EcDevice.ECaching.EOff);
                             return false;
                         }
                         var parentSlavePort = EcEniDevice.GetFirstCompatiblePort(eniSlave1, eniSlave2);
                         if (parentSlavePort == null) {
                             Logger.InternalError.ShowAssertion(null);
+                            parentDevice.EniFile.HideErrors = slaveHideErrors;
+                            this.Device.SetCaching(EcDevice.ECaching.EOff);
                             return false;
                         }
                         // clone slave
@@ -1273,6 +1279,8 @@ namespace EcCore {
                         parentSlave.InsertAfterSlaveInt(newSlave, (EcSlave.SlavePort.PortName)parentSlavePort.Name, false);
                     } else {
                         Logger.InternalError.ShowAssertion(null);
+                        parentDevice.EniFile.HideErrors = slaveHideErrors;
+                        this.Device.SetCaching(EcDevice.ECaching.EOff);
                         return false;
                     }
                 } else {
@@ -1280,11 +1288,15 @@ namespace EcCore {
                     var eniSlave1 = parentDevice.ProcessImage.GetSlave(parentSlave);
                     if (eniSlave1 == null) {
                         Logger.InternalError.ShowAssertion(null);
+                        parentDevice.EniFile.HideErrors = slaveHideErrors;
+                        this.Device.SetCaching(EcDevice.ECaching.EOff);
                         return false;
                     }
                     var piSlave = child.Device.ProcessImage.GetSlave(child);
                     if (piSlave == null) {
                         Logger.InternalError.ShowAssertion(null);
+                        parentDevice.EniFile.HideErrors = slaveHideErrors;
+                        this.Device.SetCaching(EcDevice.ECaching.EOff);
                         return false;
                     }
                     var oldParentPortName = parentPort;
@@ -1325,6 +1337,8 @@ namespace EcCore {
             foreach (var child in children) {
                 var piSlave = mapping[child] as EcSlave;
                 if (piSlave == null) {
+                    parentDevice.EniFile.HideErrors = slaveHideErrors;
+                    this.Device.SetCaching(EcDevice.ECaching.EOff);
                     return false;
                 }
                 Device.ProcessImage.MarkPiSlaveAsDirty(piSlave);
@@ -1756,7 +1770,8 @@ namespace EcCore {
                     for (int i = 0; i < childEniSlaves.Count; i++) {
                         var newSlave = CreateSlave(Device, childEniSlaves[i].VendorId, childEniSlaves[i].ProductCode, childEniSlaves[i].RevisionNo);
                         if (!lastParent.AppendSubSlave(newSlave, childTreePorts[i])) {
-                            // This early return leaves caching set to ENoNotifications.
+                            // This early return switches caching off first.
+                            Device.SetCaching(EcDevice.ECaching.EOff);
                             return false;
                         }
                         newUniqueIds.Add(newSlave.UniqueId); // backup child
@@ -1975,6 +1990,7 @@ namespace EcCore {
                     for (int j = 0; j < childEniSlaves.Count; j++) {
                         var newSlave = CreateSlave(Device, childEniSlaves[j].VendorId, childEniSlaves[j].ProductCode, childEniSlaves[j].RevisionNo);
                         if (!parentSlave2.AppendSubSlave(newSlave, childTreePorts[j])) {
+                            Device.SetCaching(EcDevice.ECaching.EOff);
                             return false;
                         }
                         newUniqueIds.Add(newSlave.UniqueId); // backup child
