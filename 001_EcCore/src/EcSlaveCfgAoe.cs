@@ -28,9 +28,9 @@ namespace EcCore
         private EcSlaveCfgAoe(EcSlave slave)
         {
             _slave = slave;
-            // The modifier is bound to the EniSlave present at construction. Any later sync writes
-            // to that same instance.
-            _modifier = new Modifier(slave, _slave.EniSlave);
+            // The modifier is bound to the EniSlave present at construction, if any. Any later sync
+            // writes to that same instance.
+            _modifier = _slave.EniSlave != null ? new Modifier(slave, _slave.EniSlave) : null;
             InitCmds = new List<InitCmd>();
             Settings = new AoeSettings();
         }
@@ -79,7 +79,7 @@ namespace EcCore
 
             // The network description is the source and the freshly built local list is the
             // target, so the local list is brought in step with the description.
-            EcListHelper.Update(_modifier,
+            EcListHelper.Update(_modifier ?? new Modifier(_slave, _slave.EniSlave),
                 new EcEniSlaveAoe.ItemListInitCmd(_slave.EniSlave.AoeData.InitCmds),
                 new ItemListInitCmd(InitCmds));
 
@@ -115,7 +115,7 @@ namespace EcCore
             // The local list is the source and the network description is the target here, which
             // is the reverse of Read. A failed sync returns false before any notification is
             // raised.
-            if (EcListHelper.Update(_modifier,
+            if (EcListHelper.Update(_modifier ?? new Modifier(_slave, _slave.EniSlave),
                 new ItemListInitCmd(InitCmds),
                 new EcEniSlaveAoe.ItemListInitCmd(_slave.EniSlave.AoeData.InitCmds),
                 out valuesChanged) == false) return false;
