@@ -302,7 +302,7 @@ namespace EcCore
                 return null;
             // If an entry has a matching description, its register values are first copied into
             // the UserDefined entry as a base. The sync unit fields below then override them.
-            OpModeEntry2 opModeEntry3 = OpModes2.FirstOrDefault((OpModeEntry2 o) => o.Description.Equals(ecOpMode.Description));
+            OpModeEntry2 opModeEntry3 = OpModes2.FirstOrDefault((OpModeEntry2 o) => o.Description != null && o.Description.Equals(ecOpMode.Description));
             if (opModeEntry3 != null)
                 UpdateUserDefinedOpMode(opModeEntry3, opModeEntry2);
             OpModeEntry ecOpModeCopy = ecOpMode;
