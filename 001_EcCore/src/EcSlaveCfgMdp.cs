@@ -199,7 +199,7 @@ namespace EcCore
         private EcSlaveCfgMdp(EcSlave slave)
         {
             _slave = slave;
-            _modifier = new Modifier(slave, _slave.EniSlave);
+            _modifier = (_slave.EniSlave != null ? new Modifier(slave, _slave.EniSlave) : null);
             Slots = new List<Slot>().AsReadOnly();
             Modules = new List<Module>().AsReadOnly();
             SlotModulePairs = new List<SlotModule>();
@@ -393,6 +393,7 @@ namespace EcCore
             if (eniSlot == null || eniModuleEntry == null) return false;
             if (movedAssignments == null) movedAssignments = new Dictionary<uint, uint>();
             if (!_slave.EniSlave.MdpData.ApplySlotAndMoveSubsequentAssignments(eniSlot, eniModuleEntry, movedAssignments)) return false;
+            if (name != null) _slave.EniSlave.MdpData.SetCustomModuleName(eniSlot, name);
             // After changing the configuration using the MDP class, the update dependencies hasn't been called yet.
             //                 So call it here.
             _slave.EniSlave.Device.UpdateDependencyMode = EcEniDevice.EUpdateDependencyMode.ManualVerify;
