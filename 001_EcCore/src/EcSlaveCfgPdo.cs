@@ -640,8 +640,11 @@ namespace EcCore
         private EcSlaveCfgPdo(EcSlave slave)
         {
             _slave = slave;
-            _modifier = new Modifier(slave, _slave.EniSlave);
-            _modifierSu = new ModifierSu(slave, _slave.EniSlave);
+            if (_slave.EniSlave != null)
+            {
+                _modifier = new Modifier(slave, _slave.EniSlave);
+                _modifierSu = new ModifierSu(slave, _slave.EniSlave);
+            }
 
             Pdos = new List<Pdo>();
             SyncManagers = new List<SyncManager>().AsReadOnly();
@@ -712,6 +715,12 @@ namespace EcCore
             pdoList.AddRange(outputPdoList);
 
             Pdos = pdoList;
+
+            if (_slave.EniSlave == null)
+            {
+                SyncUnits = new List<SyncUnit>();
+                return;
+            }
 
             List<SyncUnit> syncUnits = new List<SyncUnit>();
             foreach (EcEniSlavePdo.SyncUnit eniSu in _slave.EniSlave.PdosData.SyncUnits)
