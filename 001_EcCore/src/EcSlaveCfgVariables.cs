@@ -242,7 +242,7 @@ namespace EcCore
 		public bool DeleteVariable(EcSlaveCfgPdo.Pdo pdo, EcSlaveCfgPdo.PdoEntry pdoEntry)
 		{
 			// find variable in list
-			var variable = ConfigVariables.FirstOrDefault(s => s.Pdo.Equals(pdo.ToListItem()) && s.PdoEntry.Equals(pdoEntry.ToListItem()));
+			var variable = ConfigVariables.FirstOrDefault(s => s.Pdo.Equals(pdo.ToListItem()) && string.Equals(s.PdoEntry, pdoEntry.ToListItem()));
 
 			// not found
 			if (variable == null)
@@ -266,7 +266,7 @@ namespace EcCore
 		public bool AddAlias(EcSlaveCfgPdo.Pdo pdo, EcSlaveCfgPdo.PdoEntry pdoEntry, uint offset, string name, EcEniSlaveCoe.OdDataType dataType, bool skipUpdateDependencies = false)
 		{
 			// find variable in list
-			var variable = ConfigVariables.FirstOrDefault(s => s.Pdo.Equals(pdo.ToListItem()) && s.PdoEntry.Equals(pdoEntry.ToListItem()));
+			var variable = ConfigVariables.FirstOrDefault(s => s.Pdo.Equals(pdo.ToListItem()) && string.Equals(s.PdoEntry, pdoEntry.ToListItem()));
 
 			// not found
 			if (variable == null)
@@ -306,7 +306,7 @@ namespace EcCore
 			var aliasVariable = ConfigAliasList.FirstOrDefault(s =>
 				s.PdoIndex.Equals(pdo.Index) &&
 				s.PdoEntryIndex.Equals(pdoEntry.Index) &&
-				s.PdoEntrySubIndex.Equals(pdoEntry.Subindex) &&
+				s.PdoEntrySubIndex.Equals(pdoEntry.Subindex ?? 0) &&
 				s.IsOutput.Equals(pdo.IsOutput) &&
 				s.AbsoluteOffset.Equals(offset)
 			);
@@ -333,7 +333,7 @@ namespace EcCore
 		{
 			// find variable in list
 			var aliasVariable = ConfigAliasList.FirstOrDefault(
-				p => p.PdoIndex.Equals(pdo.Index) && p.PdoEntryIndex.Equals(pdoEntry.Index) && p.PdoEntrySubIndex.Equals(pdoEntry.Subindex) && p.IsOutput.Equals(pdo.IsOutput) && p.AbsoluteOffset.Equals(offset)
+				p => p.PdoIndex.Equals(pdo.Index) && p.PdoEntryIndex.Equals(pdoEntry.Index) && p.PdoEntrySubIndex.Equals(pdoEntry.Subindex ?? 0) && p.IsOutput.Equals(pdo.IsOutput) && p.AbsoluteOffset.Equals(offset)
 			);
 
 			// not found
