@@ -133,8 +133,8 @@ namespace EcCore
 			var isrList = new List<Entry>();
 
 			// data.Length is always greater than length, so the bound is offset + length. The
-			// ushort counter wraps if offset + length exceeds 65535.
-			for (ushort i = offset; i < (offset + Math.Min(length, data.Length)); i++)
+			// counter is wider than ushort, so it does not wrap at the top of the register space.
+			for (uint i = offset; i < (offset + Math.Min(length, data.Length)); i++)
 			{
 				bool found = false;
 				// CreateItems may return null if the resource is missing, which would make this
