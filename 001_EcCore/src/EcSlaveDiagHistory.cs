@@ -192,7 +192,7 @@ namespace EcCore
                 while ((flags = mailboxData.ReadUshort()) != 0)
 				{
 					// Data type
-			        uint paramType = EcByteArrayReader.ReadBits(flags, 0, 12);
+			        uint paramType = EcByteArrayReader.ReadBits(flags, 0, 11);
 			        uint valueType = EcByteArrayReader.ReadBits(flags, 12, 15);
 
 			        if (valueType == 0) // Value types
@@ -335,10 +335,13 @@ namespace EcCore
 	    {
             string formatStr = "";
 	        int count = 0;
+            bool isFirstPart = true;
             // Splitting on '%' drops literal '%' signs and numbers each placeholder in order, so
             // "A %d of %X" becomes "A {0} of {1:X}".
             foreach (string part in win32FormatStr.Split('%'))
 	        {
+                bool afterPercent = !isFirstPart;
+                isFirstPart = false;
                 if (part.Length <= 0)
 		        {
 			        continue;
@@ -346,10 +349,10 @@ namespace EcCore
 
                 // Only the first character after '%' is treated as the conversion; flags or widths
                 // such as "%4d" are kept as plain text.
-                if (part[0] == 'c'
+                if (afterPercent && (part[0] == 'c'
                    || part[0] == 'd' || part[0] == 'u'
                    || part[0] == 's'
-                   || part[0] == 'x' || part[0] == 'X')
+                   || part[0] == 'x' || part[0] == 'X'))
                 {
                     string replaceWith = "";
 			        //hex with capital letters
