@@ -302,15 +302,17 @@ namespace EcCore
           var device = appInstance.Configuration.Devices[0];
           var groups = device.GroupsData;
           var devSlaveList = device.Slaves.Where(s => slaveAddressList.Any(s2 => s2 == s.Address)).ToList();
-          var parentSlave = device.Slaves.FirstOrDefault(s => s.Address == parentSlaveAddress);
-          if (parentSlave == null) return false;
+          // MASTER with a port is the device itself; MASTER with port Undef was recorded without a
+          // parent, so the group is attached without being connected.
+          var parentSlave = (parentSlaveAddress != 0) ? device.Slaves.FirstOrDefault(s => s.Address == parentSlaveAddress) : (portA.Equals("Undef") ? null : (EcTreeDevice)device);
+          if (parentSlave == null && parentSlaveAddress != 0) return false;
           EcDeviceCfgGroups.Group group = groups.GetGroupBySlaves(devSlaveList);
           if(group == null) return false;
 
           // check attach
           if (!groups.CanAttachHcGroup(@group)) return false;
 
-          var parentDevice = (parentSlaveAddress != 0) ? device.Slaves.FirstOrDefault(s => s.Address == parentSlaveAddress2) : (EcTreeDevice)device;
+          var parentDevice = device.Slaves.FirstOrDefault(s => s.Address == parentSlaveAddress2);
 
           var portToCutFrom = EcSlave.SlavePort.ParsePortShortName(portA);
           var portToPasteAfter = EcSlave.SlavePort.ParsePortShortName(portB1);
