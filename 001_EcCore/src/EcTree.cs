@@ -404,6 +404,7 @@ namespace EcCore
                     return;
                 }
                 connection.Dst = device;
+                connection.Type = IsDevice(device) ? EntryType.EMaster : EntryType.ESlave;
             }
         }
         public void Add(Entry entry)
@@ -451,11 +452,11 @@ namespace EcCore
             {
                 if (processedEntries.Any(c => c == entry.Src))
                 {
-                    // A slave with two parents has no defined position, so the whole pass stops
-                    // and leaves every position at 0.
+                    // A slave with two parents has no defined position. It is reported, and its
+                    // extra link is numbered in the leftover pass at the end.
                     string p = Entries.Where(e => e.Src == entry.Src).Aggregate("", (current, connection) => current + connection.Dst.ToTreeName() + ",");
                     Logger.InternalError.ShowAssertion(String.Format("EcTree: Slave '{0}' has multiple parents: {1}", entry.Src.ToTreeName(), p.TrimEnd(',')));
-                    return;
+                    continue;
                 }
                 processedEntries.Add(entry.Src);
             }
@@ -816,13 +817,6 @@ namespace EcCore
             {
                 return null;
             }
-            // The head entry of the sub-tree is reused as the group marker. Its Dst becomes the
-            // owning device and its TypeData becomes "groupId;parentUniqueId;port", which
-            // GetPreviousParent reads back later.
-            hcConn.Dst = firstSlave.Device;
-            hcConn.Type = EntryType.EDisconnected;
-            hcConn.TypeDataAsUintArray = newTypeData;
-            hcConn.SortPosition = 0;
             // These are links that leave the group from inside: a group member is the parent while
             // the child lies outside the sub-tree. More than one such link cannot be rerouted to a
             // single old parent, so the detach is refused.
@@ -840,12 +834,21 @@ namespace EcCore
             // group is removed, that child is re-attached to the group's old parent so the chain
             // stays closed.
             List<Entry> firstAndLastConnections = Entries.Where(e => (e.Dst == lastSlave || e.Dst == firstSlave) && slaves.All(s => s != e.Src)).ToList();
+            if (firstAndLastConnections.Count > 1)
+            {
+                return null;
+            }
+            EntryType oldType = hcConn.Type;
+            string oldTypeData = hcConn.TypeData;
+            // The head entry of the sub-tree is reused as the group marker. Its Dst becomes the
+            // owning device and its TypeData becomes "groupId;parentUniqueId;port", which
+            // GetPreviousParent reads back later.
+            hcConn.Dst = firstSlave.Device;
+            hcConn.Type = EntryType.EDisconnected;
+            hcConn.TypeDataAsUintArray = newTypeData;
+            hcConn.SortPosition = 0;
             if (firstAndLastConnections.Count > 0)
             {
-                if (firstAndLastConnections.Count > 1)
-                {
-                    return null;
-                }
                 // The outside child is moved onto the group's old parent. When no port is given,
                 // only a free port on that parent is accepted.
                 EcTreeDevice dstSlave = oldParent;
@@ -854,6 +857,9 @@ namespace EcCore
                     parentPort2 = FindCompatiblePort(firstAndLastConnections[0].Src, dstSlave, true);
                     if (parentPort2 == EcSlave.SlavePort.PortName.EPortUndef)
                     {
+                        hcConn.Dst = oldParent;
+                        hcConn.Type = oldType;
+                        hcConn.TypeData = oldTypeData;
                         return null;
                     }
                 }
