@@ -129,14 +129,15 @@ namespace EcCore
             {
                 return serializers.XmlSerializer;
             }
-            // An instance is created only to get its runtime Type. The type therefore needs a
-            // public parameterless constructor.
+            // An instance is created to get its runtime Type. When that yields nothing, the
+            // name is resolved directly as a type name.
             var newType = CreateInstanceByName(name);
-            if (newType == null)
+            var resolvedType = newType?.GetType() ?? Type.GetType(name);
+            if (resolvedType == null)
             {
                 return null;
             }
-            var newSerializer = EcDefaultSettings.UseSgenXmlSerializers ? new XmlSerializer(newType.GetType()) : XmlSerializer.FromTypes(new[] { newType.GetType() })[0];
+            var newSerializer = EcDefaultSettings.UseSgenXmlSerializers ? new XmlSerializer(resolvedType) : XmlSerializer.FromTypes(new[] { resolvedType })[0];
             _types.Add(new Elem { Name = name, XmlSerializer = newSerializer });
             return newSerializer;
         }
