@@ -152,7 +152,7 @@ namespace EcCore.UpgradeV15
                 return;
             }
             // Dictionary.Add throws on a duplicate key, so use the indexer to overwrite.
-            _customPropertyList.Add(key, value);
+            _customPropertyList[key] = value;
         }
 
         /// <summary>
@@ -294,9 +294,9 @@ namespace EcCore.UpgradeV15
             /// </summary>
             public void ClearAll()
             {
-                // Calls the parent's Clear, which removes the parent's unprefixed entries and none
-                // of this group's entries.
-                _customPropertyList.Clear();
+                // Removes this group's entries only; the parent's top-level keys and other groups
+                // are kept.
+                Clear();
             }
 
             private string GetCustomPropertiesKey(string key)
