@@ -1838,11 +1838,11 @@ namespace EcCore
 
                 networkAdapters.Add(netif);
             }
-            // When the adapter list is unchanged, compared in order by ToString, the existing list
+            // When the adapter list is unchanged, compared in order by Id, the existing list
             // instances are kept and false is returned, so callers can skip refreshing.
             if (NetworkAdapters != null &&
                 NetworkAdapters.Count == networkAdapters.Count &&
-                NetworkAdapters.Count == NetworkAdapters.Where((t, i) => t.ToString().Equals(networkAdapters[i].ToString())).Count())
+                NetworkAdapters.Count == NetworkAdapters.Where((t, i) => t.Id.Equals(networkAdapters[i].Id)).Count())
                 return false;
             NetworkAdapters = networkAdapters;
             TapNetworkAdapters = tapAdapters;

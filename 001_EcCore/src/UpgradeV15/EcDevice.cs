@@ -659,9 +659,9 @@ namespace EcCore.UpgradeV15
             //All these new unique ids should never clash with any unique id contained in eniSlaveIds!!
             if (slaveId != null)
             {
-                // A given id moves the counter only when it is above it. For example, with the
+                // A given id moves the counter only when it is not below it. For example, with the
                 // counter at 5 and an id of 9, the next id issued is 10.
-                if (slaveId.Value > _uniqueSlaveId)
+                if (slaveId.Value >= _uniqueSlaveId)
                     _uniqueSlaveId = slaveId.Value + 1;
                 return;                
             }
@@ -869,7 +869,7 @@ namespace EcCore.UpgradeV15
             // Compared position by position. When the main list is unchanged, the TAP list is not
             // replaced either.
             if (NetworkAdapters != null && NetworkAdapters.Count == networkAdapters.Count &&
-                NetworkAdapters.Count == NetworkAdapters.Where((t, i) => t.ToString().Equals(networkAdapters[i].ToString())).Count())
+                NetworkAdapters.Count == NetworkAdapters.Where((t, i) => t.Id.Equals(networkAdapters[i].Id)).Count())
             {
                 return false;
             }
