@@ -253,6 +253,9 @@ namespace EcCore.UpgradeV15
             if (EcResources.Logger.InternalError.AssertArgument(slave2 != null, "EcDeviceGroups.IsSlaveConnectedWithMii(): slave2 is null!"))
                 return false;
 
+            if (slave1.EniSlave == null || slave2.EniSlave == null)
+                return false;
+
             return slave1.EniSlave.IsSlaveConnectedWithMii(slave2.EniSlave);
         }
 
@@ -264,6 +267,9 @@ namespace EcCore.UpgradeV15
         public static bool IsMemberOfGroup(EcSlave slave)
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.IsMemberOfGroup(): slave is null!"))
+                return false;
+
+            if (slave.EniSlave == null)
                 return false;
 
             return slave.EniSlave.IsMemberOfGroup();
@@ -278,6 +284,8 @@ namespace EcCore.UpgradeV15
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.IsHeadOfGroup(): slave is null!"))
                 return false;
+            if (slave.EniSlave == null)
+                return false;
 
             return slave.EniSlave.IsHeadOfGroup();
         }
@@ -291,6 +299,8 @@ namespace EcCore.UpgradeV15
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.IsHeadOfHcGroup(): slave is null!"))
                 return false;
+            if (slave.EniSlave == null)
+                return false;
 
             return slave.EniSlave.IsHeadOfHcGroup();
         }
@@ -303,6 +313,8 @@ namespace EcCore.UpgradeV15
         public static bool IsHeadOfSingleGroup(EcSlave slave)
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.IsHeadOfSingleGroup(): slave is null!"))
+                return false;
+            if (slave.EniSlave == null)
                 return false;
 
             return slave.EniSlave.IsHeadOfSingleGroup();
@@ -318,6 +330,8 @@ namespace EcCore.UpgradeV15
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.IsLastOfGroup(): slave is null!"))
                 return false;
+            if (slave.EniSlave == null)
+                return false;
 
             return slave.EniSlave.IsLastOfGroup();
         }
@@ -330,6 +344,8 @@ namespace EcCore.UpgradeV15
         public static EcSlave GetHeadOfGroup(EcSlave slave)
         {
             if (EcResources.Logger.InternalError.AssertArgument(slave != null, "EcDeviceGroups.GetHeadOfGroup(): slave is null!"))
+                return null;
+            if (slave.EniSlave == null)
                 return null;
 
             EcEniSlave eniSlave = slave.EniSlave.GetHeadOfGroup();
