@@ -1119,7 +1119,7 @@ namespace EcCore.UpgradeV15
                     {
                         DisabledSlaves.Remove(item);
                         if (item.Group != null)
-                            _device.EniDevice.GroupAdd(item.Group, false);
+                            eniDevice.GroupAdd(item.Group, false);
                     }
                 }
             }
