@@ -526,7 +526,12 @@ namespace EcCore.UpgradeV15
                 if (newMode)
                 {
                     if (!AddCopySlave(dstDevice, parentId, child.UniqueSlaveId, slaveId, insertChild, deviceNr, configFileId))
+                    {
+                        dstDevice.EniFile.HideErrors = hideErrors;
+                        EcDevice.EccFileCache.Cleanup(dstDevice);
+                        EcConfigurationUpgrade.CleanupEccCache(dstDevice);
                         return false;
+                    }
 
                     CopySlaveTasks(child, dstDevice, slaveId, true);
                 }
