@@ -117,7 +117,7 @@ namespace EcCore.UpgradeV15
             // A switch into or out of the user-defined mode passes needReload to
             // UpdateDependencies. This must be computed before the task is queued, since the
             // comparison is against the current ENI settings.
-            bool needReload = _slave.EniSlave.DcData.Settings.OpMode.IsUserDefined != settings.OpMode.IsUserDefined;
+            bool needReload = (_slave.EniSlave?.DcData.Settings.OpMode?.IsUserDefined ?? false) != (settings.OpMode?.IsUserDefined ?? false);
             _slave.Device.TaskList.Add(EcTaskList.EType.EEditDc, new object[] { _slave.UniqueSlaveId, settings });
             _slave.Device.UpdateDependencies(needReload); 
             return true;
