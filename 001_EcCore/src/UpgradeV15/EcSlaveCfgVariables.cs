@@ -92,7 +92,7 @@ namespace EcCore.UpgradeV15
                 // An alias belongs to this variable when the PDO index, entry index, subindex and
                 // direction all match. Direction is compared as IsOutput against the negation of
                 // IsInput.
-                foreach (var cfgAlias in _slave.EniSlave.VariablesData.AliasList.Where(a => a.PdoIndex == cfgVariable.Pdo.Index && a.PdoEntryIndex == cfgVariable.PdoEntry.Index && a.PdoEntrySubIndex == cfgVariable.PdoEntry.Subindex && a.IsOutput == !cfgVariable.IsInput))
+                foreach (var cfgAlias in _slave.EniSlave.VariablesData.AliasList.Where(a => cfgVariable.PdoEntry != null && a.PdoIndex == cfgVariable.Pdo.Index && a.PdoEntryIndex == cfgVariable.PdoEntry.Index && a.PdoEntrySubIndex == cfgVariable.PdoEntry.Subindex && a.IsOutput == !cfgVariable.IsInput))
                 {
                     var alias      = new EcSlaveCfgVariables.AliasVariable();
                     alias.FullName = cfgAlias.FullName;
