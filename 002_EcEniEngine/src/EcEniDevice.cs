@@ -1843,7 +1843,7 @@ namespace EcEniEngine
                 return ret;
             }
 
-            for (int i = startIdx; i < startIdx + group.GroupMemberCnt; i++)
+            for (int i = startIdx; i < startIdx + group.GroupMemberCnt && i < slavesInBusOrder.Count; i++)
             {
                 ret.Add(slavesInBusOrder[i]);
             }
