@@ -890,16 +890,22 @@ namespace EcEniEngine
         private EcEniSlave CopyInternal()
         {
             // Errors are hidden during the round trip through XML and the old setting is restored
-            // afterwards. If an exception is thrown, the restore is skipped.
+            // afterwards, also if an exception is thrown.
             var disableErrors = Device.AppInstance.HideErrors;
             Device.AppInstance.HideErrors = true;
+            try
+            {
             byte[] bytes = ToBytes();
             var ecSlave = FromBytes(Device, bytes);
 	        if (EcEniEngineDefaults.EnableXmlSlaveSupport)
 		        ecSlave.XmlSlaveData.Copy(XmlSlaveData);
            
-            Device.AppInstance.HideErrors = disableErrors;
             return ecSlave;
+            }
+            finally
+            {
+            Device.AppInstance.HideErrors = disableErrors;
+            }
         }
 
         internal byte[] ToBytes()
@@ -1136,6 +1142,7 @@ namespace EcEniEngine
                 return;
             }
             _parentLinks.Clear();
+            _selectedParentLink = null;
 
             // A detached Hot Connect head gets an empty link list.
             if (PhysicalSlaveNode.IsDetachedHcNode())
@@ -1156,8 +1163,8 @@ namespace EcEniEngine
             {
                 if (pl.Slave.Address == address && pl.PortName == portName)
                 {
-                    // If the target port is already used, the slave on it is moved to the same
-                    // port index on this slave's current parent before this slave is relinked.
+                    // If the target port is already used, the slave on it is moved to this
+                    // slave's slot on its current parent before this slave is relinked.
                     int iOutput = (int)EcEniPortHelper.ToIdx(SlavePort.ToEcEniPort(portName));
 
                     // fix in case one of the output ports has a link
@@ -1169,7 +1176,7 @@ namespace EcEniEngine
                             {
                                 if (Parent.PhysicalSlaveNode.Children[i] != null && Parent.PhysicalSlaveNode.Children[i].Value == this)
                                 {
-                                    Parent.PhysicalSlaveNode.Children[iOutput] = pl.Slave.PhysicalSlaveNode.Children[iOutput];
+                                    Parent.PhysicalSlaveNode.Children[i] = pl.Slave.PhysicalSlaveNode.Children[iOutput];
                                         break;
                                 }
                             }
@@ -1194,10 +1201,11 @@ namespace EcEniEngine
         public void ReloadEsiDefaults()
         {
             EcEniSlave slave = this;
-            // The match uses only product code and revision, and the vendor id is not compared.
+            // The match uses vendor id, product code and revision.
             // The first matching row wins.
             var deviceRow = EcEsiManager.Create(Device.ConfigDevice.EniEngine).Devices.Device.Cast<EcEsiCacheDb.DeviceRow>().Where(
-                deviceRow1 => deviceRow1.ProductCode == slave.SlaveConfig.Information.ProductCode &&
+                deviceRow1 => deviceRow1.VendorId == slave.SlaveConfig.Id.VendorId &&
+                deviceRow1.ProductCode == slave.SlaveConfig.Information.ProductCode &&
                 deviceRow1.RevisionNo == slave.SlaveConfig.Information.RevisionNo).FirstOrDefault();
             if (deviceRow != null)
             {
