@@ -403,7 +403,8 @@ namespace EcEniEngine
 
         // get the CoE init command from the dependencies
         EcDependencyCoEInitCommand depInitItem =
-          Slave.SlaveConfig.Dependency.Mailbox.CoE.CoEInitCommands.FirstOrDefault (c => c.Information.Index == initCmd.Index &&
+          Slave.SlaveConfig.Dependency.Mailbox.CoE.CoEInitCommands.FirstOrDefault (c => c.Information != null &&
+                                                                                        c.Information.Index == initCmd.Index &&
                                                                                         c.Information.SubIndex == initCmd.SubIndex);
         // A command with no dependency entry is never reported as generated.
         if (depInitItem == null) return false;
