@@ -236,7 +236,7 @@ namespace EcEniEngine
             // first copied into the user-defined entry. Only the fields that follow then override
             // that copy.
             EcInfoDcOpMode foundExisting = _slave.SlaveConfig.Information.Dc.OpModes.FirstOrDefault(o => o.Desc.Equals(ecOpMode.Description));
-            if (foundExisting != null) UpdateUserDefinedOpMode(foundExisting, found);
+            if (foundExisting != null && !ReferenceEquals(foundExisting, found)) UpdateUserDefinedOpMode(foundExisting, found);
             found.Desc = ecOpMode.Description;
             found.RegLatch = ecOpMode.RegLatch;
             found.RegSyncControl = ecOpMode.RegSyncControl;
@@ -361,6 +361,8 @@ namespace EcEniEngine
             OpModeEntry o1 = ecOpMode;
             found2.Description = o1.Description;
             found2.RegHelper.SyncOutEnabled = ecOpMode.UseSyncUnits;
+            found2.RegHelper.Latch0Enabled = ecOpMode.Latch0Enabled;
+            found2.RegHelper.Latch1Enabled = ecOpMode.Latch1Enabled;
  
             if (o1.SyncUnit0.Mode != ECylceTime.EOff)
             {
