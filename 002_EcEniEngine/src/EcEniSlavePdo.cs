@@ -1178,11 +1178,10 @@ namespace EcEniEngine
             // Delete all Pdos which are about to be added again or which are not in the list
             foreach (var pdo in (isOutput ? this.OutputPdos : this.InputPdos))
             {
-                // Both sides must be outputs for an index to match, so in an input call no PDO
-                // ever matches and every existing input PDO is deleted. For outputs, a PDO is
+                // Both sides must have the same direction for an index to match. A PDO is
                 // deleted when it will be re-added or when its index is no longer in pdoList.
-                if (emptyPdos.Any(p => p.Index == pdo.Index && p.IsOutput && pdo.IsOutput) ||
-                    pdoList.Any(p => p.Index == pdo.Index && p.IsOutput && pdo.IsOutput) == false)
+                if (emptyPdos.Any(p => p.Index == pdo.Index && p.IsOutput == pdo.IsOutput) ||
+                    pdoList.Any(p => p.Index == pdo.Index && p.IsOutput == pdo.IsOutput) == false)
                 {
                     // Deleting stops at the first failure, leaving earlier deletions applied; no
                     // rollback happens.
