@@ -80,9 +80,9 @@ namespace EcEniEngine
                 // entry on its first free matching port.
                 if ((matchSubDev == null) || matchSubDev.IsPreviousDeviceNull() || matchSubDev.IsPreviousPortNoNull()) {
                     parent = slaveList[i - 1];
-                    // Assumes the sub-device has at least one physics character; an empty string
-                    // throws here.
-                    portIdx = parent.GetFirstCompatiblePortIdx(subdevice.Value.Device.Physics[0], true);
+                    // A sub-device with an empty physics string has no input to match and stays
+                    // unlinked.
+                    portIdx = (subdevice.Value.Device.Physics.Length > 0) ? parent.GetFirstCompatiblePortIdx(subdevice.Value.Device.Physics[0], true) : -1;
                     if (portIdx < 0)
                         continue;
                 } else {
@@ -140,8 +140,9 @@ namespace EcEniEngine
                     continue;
                 
                 // With unusedOnly set, ports that already have a child are passed over.
-                if (!unusedOnly || Children[i] == null) {
-                    return EcEniPortUtility.MapPortIdxEsi2Node(i + 1);
+                var nodeIdx = EcEniPortUtility.MapPortIdxEsi2Node(i + 1);
+                if (!unusedOnly || Children[nodeIdx] == null) {
+                    return nodeIdx;
                 }
             }
             return -1;
