@@ -1109,7 +1109,7 @@ namespace EcEniEngine
                     using (BinaryReader reader = new BinaryReader(new MemoryStream(data)))
                     {
                         Fmmus.Clear();
-                        while (reader.BaseStream.Position + 1 < reader.BaseStream.Length)
+                        while (reader.BaseStream.Position < reader.BaseStream.Length)
                         {
                             byte type = reader.ReadByte();
                             if (type == 1) Fmmus.Add(EFmmu.EOutputs);
@@ -1244,11 +1244,13 @@ namespace EcEniEngine
                     using (BinaryReader reader = new BinaryReader(new MemoryStream(data)))
                     {
                         SyncUnits.Clear();
-                        while (reader.BaseStream.Position + 1 < reader.BaseStream.Length)
+                        while (reader.BaseStream.Position < reader.BaseStream.Length)
                         {
                             var su = new SyncUnit();
 
                             byte readData = reader.ReadByte();
+                            // The 0xFF fill byte after an odd number of units is not a unit.
+                            if (readData == 0xFF) continue;
                             if (EcByteArrayReader.GetBits(readData, 0)) su.SeparateSu = true;
                             if (EcByteArrayReader.GetBits(readData, 1)) su.SeparateFrame = true;
 
