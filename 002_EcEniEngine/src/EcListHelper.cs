@@ -570,8 +570,9 @@ namespace EcEniEngine
             var type = obj1.GetType();
             var props = type.GetProperties();
 
-            // Check if no properties exist
-            if (props.Length == 0)
+            // Check if no properties exist; a string's only plain property is its length, so
+            // strings are compared the same way
+            if (props.Length == 0 || obj1 is string)
             {
                 // Compare by hash codes
                 return obj1.GetHashCode() == obj2.GetHashCode();
@@ -591,7 +592,8 @@ namespace EcEniEngine
                 // Determine values from both property
                 var prop1 = type.GetProperty(property.Name);
                 var prop2 = obj2.GetType().GetProperty(property.Name);
-                if (prop1 == null || prop2 == null)
+                if (prop1 == null || prop2 == null ||
+                    prop1.GetIndexParameters().Length > 0 || prop2.GetIndexParameters().Length > 0)
                 {
                     continue;
                 }
