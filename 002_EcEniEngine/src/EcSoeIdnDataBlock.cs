@@ -68,10 +68,12 @@ namespace EcEniEngine
             var len = reader.ReadUInt16();
             // Max length attribute.
             reader.ReadUInt16();
-            // Returns null before reading the characters, leaving the reader positioned at the
-            // text bytes.
-            if (len > maxLen)
+            // Returns null after skipping the characters, leaving the reader positioned at the
+            // next element.
+            if (len > maxLen) {
+                reader.ReadBytes(len);
                 return null;
+            }
             return ReadAsciiString(reader, len);
         }
 
