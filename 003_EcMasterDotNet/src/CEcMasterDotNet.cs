@@ -83,6 +83,7 @@ namespace EcMasterDotNet
         NativePerfNotif m_pfNativPerfEvent;
         NativeTranslateNotif m_pfNativTranslateEvent;
         NativeDbgMsgNotif m_pfNativDbgMsgEvent;
+        static NativeTranslateNotif s_pfNativTranslateEvent;
 
         public event EcNotification OnEcNotification;
         public event AppNotification OnAppNotification;
@@ -170,6 +171,7 @@ namespace EcMasterDotNet
             ** The translation callback can only wrapped until here. It may be used anytime
             ** even when no C# class instance is alive.
             */
+            s_pfNativTranslateEvent = m_pfNativTranslateEvent;
             IntPtr pfNativTranslateEvent = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(m_pfNativTranslateEvent);
             // call unmanaged code
             CEcWrapper.ecEnableTranslation(pfNativTranslateEvent);
@@ -205,7 +207,7 @@ namespace EcMasterDotNet
                 {
                     byte[] pByte = new byte[dwNativDataSize];
                     IntPtr tmpByteBuffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(pByte.Length);
-                    System.Runtime.InteropServices.Marshal.Copy(tmpByteBuffer, pByte, 0, pByte.Length);
+                    System.Runtime.InteropServices.Marshal.Copy(pNativData, pByte, 0, pByte.Length);
                     byte[] pByteOut;
                     // The handler may return data in pByteOut. A null value means nothing is
                     // written back.
@@ -216,8 +218,8 @@ namespace EcMasterDotNet
                         IntPtr mybufptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(pByteOut.Length);
                         System.Runtime.InteropServices.Marshal.Copy(pByteOut, 0, mybufptr, pByteOut.Length);
                         // The size of the reply is passed back to the native side together with
-                        // the native data pointer.
-                        CEcWrapper.ecSetNotificationData(unmParms, pNativData, (UInt32)pByteOut.Length);
+                        // the reply buffer pointer.
+                        CEcWrapper.ecSetNotificationData(unmParms, mybufptr, (UInt32)pByteOut.Length);
                         System.Runtime.InteropServices.Marshal.FreeHGlobal(mybufptr);
                     }
                 }
@@ -575,6 +577,8 @@ namespace EcMasterDotNet
         public void EnableTranslation(bool bEnable)
         {
             IntPtr pfNativTranslateEvent = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(m_pfNativTranslateEvent);
+            if (bEnable)
+                s_pfNativTranslateEvent = m_pfNativTranslateEvent;
             CEcWrapper.ecEnableTranslation(bEnable ? pfNativTranslateEvent : IntPtr.Zero);
         }
 
@@ -1319,9 +1323,11 @@ namespace EcMasterDotNet
             {
                 return ECError.EC_INVALIDPARM;
             }
-            // The array is pinned so the native side can write through a fixed address. The handle
+            // A buffer of whole words is pinned so the native side can write through a fixed
+            // address; the bytes read are copied back afterwards. The handle
             // must be freed on every path that reaches the native call.
-            System.Runtime.InteropServices.GCHandle pinnedArray = System.Runtime.InteropServices.GCHandle.Alloc(pwReadData, System.Runtime.InteropServices.GCHandleType.Pinned);
+            byte[] abyWordData = new byte[((dwReadLen + 1) / 2) * 2];
+            System.Runtime.InteropServices.GCHandle pinnedArray = System.Runtime.InteropServices.GCHandle.Alloc(abyWordData, System.Runtime.InteropServices.GCHandleType.Pinned);
             IntPtr pArray = pinnedArray.AddrOfPinnedObject();
             ECError eRes;
             UInt32 dwCopiedOutData = 0;
@@ -1333,20 +1339,23 @@ namespace EcMasterDotNet
             // reported. If only 2 words came back, 4 is reported.
             pdwNumOutData = (dwCopiedOutData * 2) < dwReadLen ? (dwCopiedOutData * 2) : (dwReadLen);
             pinnedArray.Free();
+            Array.Copy(abyWordData, pwReadData, (int)pdwNumOutData);
             return eRes;
         }
 
         public ECError WriteSlaveEEPRom(bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, byte[] pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout)
         {
-            if (pwWriteData == null || pwWriteData.Length == 0)
+            if (pwWriteData == null || pwWriteData.Length == 0 || pwWriteData.Length < dwWriteLen)
             {
                 return ECError.EC_INVALIDPARM;
             }
-            System.Runtime.InteropServices.GCHandle pinnedArray = System.Runtime.InteropServices.GCHandle.Alloc(pwWriteData, System.Runtime.InteropServices.GCHandleType.Pinned);
+            byte[] abyWordData = new byte[((dwWriteLen + 1) / 2) * 2];
+            Array.Copy(pwWriteData, abyWordData, (int)dwWriteLen);
+            System.Runtime.InteropServices.GCHandle pinnedArray = System.Runtime.InteropServices.GCHandle.Alloc(abyWordData, System.Runtime.InteropServices.GCHandleType.Pinned);
             IntPtr pArray = pinnedArray.AddrOfPinnedObject();
             // The write length is rounded up to whole 16-bit words just as on read. For example,
-            // dwWriteLen = 3 sends 2 words. The buffer length is not checked against dwWriteLen
-            // here.
+            // dwWriteLen = 3 sends 2 words. An odd last byte is padded with zero in the word
+            // buffer.
             ECError eRes = (ECError)CEcWrapper.ecWriteSlaveEEPRom(m_dwMasterInstanceId, bFixedAddressing, wSlaveAddress, wEEPRomStartOffset, pArray, (dwWriteLen + 1) / 2, dwTimeout);
             pinnedArray.Free();
             return eRes;
@@ -2664,7 +2673,9 @@ namespace EcMasterDotNet
             UInt32 pNativdwGroupIndex = (UInt32)CEcWrapperTypes.Conv(dwGroupIndex);
             UInt32 pNativadwSlaveId = (UInt32)CEcWrapperTypes.Conv(adwSlaveId);
             UInt32 pNativdwMaxNumSlaveIds = (UInt32)CEcWrapperTypes.Conv(dwMaxNumSlaveIds);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecHCGetSlaveIdsOfGroup(m_dwMasterInstanceId, pNativdwGroupIndex, ref pNativadwSlaveId, pNativdwMaxNumSlaveIds)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecHCGetSlaveIdsOfGroup(m_dwMasterInstanceId, pNativdwGroupIndex, ref pNativadwSlaveId, pNativdwMaxNumSlaveIds));
+            adwSlaveId = (UInt32)pNativadwSlaveId;
+            return (eRes);
         }
 
         public ECError SetSlavePortState(UInt32 dwSlaveId, UInt16 wPort, bool bClose, bool bForce, UInt32 dwTimeout)
