@@ -2881,11 +2881,14 @@ namespace EcMasterDotNet
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindOutpVarByNameEx(m_dwMasterInstanceId, pNativszVariableName, pNativpProcessVarInfoEntry)); return (eRes);
         }
 
-        public ECError FindInpVarByName(string szVariableName, DN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry)
+        public ECError FindInpVarByName(string szVariableName, out DN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry)
         {
             string pNativszVariableName = (string)CEcWrapperTypes.Conv(szVariableName);
+            pProcessVarInfoEntry = new DN_EC_T_PROCESS_VAR_INFO();
             SDN_EC_T_PROCESS_VAR_INFO pNativpProcessVarInfoEntry = (SDN_EC_T_PROCESS_VAR_INFO)CEcWrapperTypes.Conv(pProcessVarInfoEntry);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindInpVarByName(m_dwMasterInstanceId, pNativszVariableName, pNativpProcessVarInfoEntry)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindInpVarByName(m_dwMasterInstanceId, pNativszVariableName, ref pNativpProcessVarInfoEntry));
+            pProcessVarInfoEntry = (DN_EC_T_PROCESS_VAR_INFO)CEcWrapperTypes.Conv(pNativpProcessVarInfoEntry);
+            return (eRes);
         }
 
         public ECError FindInpVarByNameEx(string szVariableName, DN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry)
@@ -3118,11 +3121,14 @@ namespace EcMasterDotNet
             return (eRes);
         }
 
-        public ECError GetSlaveStatistics(UInt32 dwSlaveId, DN_EC_T_SLVSTATISTICS_DESC pSlaveStatisticsDesc)
+        public ECError GetSlaveStatistics(UInt32 dwSlaveId, out DN_EC_T_SLVSTATISTICS_DESC pSlaveStatisticsDesc)
         {
             UInt32 pNativdwSlaveId = (UInt32)CEcWrapperTypes.Conv(dwSlaveId);
+            pSlaveStatisticsDesc = new DN_EC_T_SLVSTATISTICS_DESC();
             SDN_EC_T_SLVSTATISTICS_DESC pNativpSlaveStatisticsDesc = (SDN_EC_T_SLVSTATISTICS_DESC)CEcWrapperTypes.Conv(pSlaveStatisticsDesc);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveStatistics(m_dwMasterInstanceId, pNativdwSlaveId, pNativpSlaveStatisticsDesc)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveStatistics(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpSlaveStatisticsDesc));
+            pSlaveStatisticsDesc = (DN_EC_T_SLVSTATISTICS_DESC)CEcWrapperTypes.Conv(pNativpSlaveStatisticsDesc);
+            return (eRes);
         }
 
         public ECError ClearSlaveStatistics(UInt32 dwSlaveId)

@@ -154,13 +154,13 @@ namespace EcMasterDotNet
         public static extern UInt32 ecSetBusCnfReadProp(UInt32 dwInstanceID, DN_EC_T_eEEPENTRY eEEPROMEntry, UInt32 dwTimeout);
 
         /// <summary>
-        /// Each buffer is declared as ref byte[], so the marshaller passes a pointer to an array
-        /// reference, not a pointer to the array data. The size arguments still describe byte
+        /// Each buffer is declared as byte[], so the marshaller passes a pointer to the array
+        /// data, pinned for the duration of the call. The size arguments still describe byte
         /// counts, and pdwNumOutData receives the number of bytes the native side produced.
         /// ecIoControl3 is the raw-pointer variant of this call.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecIoControl2(UInt32 dwInstanceID, UInt32 dwCode, ref byte[] pbyInBuf, UInt32 dwInBufSize, ref byte[] pbyOutBuf, UInt32 dwOutBufSize, ref UInt32 pdwNumOutData);
+        public static extern UInt32 ecIoControl2(UInt32 dwInstanceID, UInt32 dwCode, byte[] pbyInBuf, UInt32 dwInBufSize, byte[] pbyOutBuf, UInt32 dwOutBufSize, ref UInt32 pdwNumOutData);
 
         /// <summary>
         /// wAutoIncAddr is signed, matching position addressing, where devices along the line get
@@ -960,8 +960,8 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetSlaveOutpVarInfoNumOf(UInt32 dwInstanceID, bool bFixedAddressing, UInt16 wSlaveAddress, ref UInt16 pwSlaveOutpVarInfoNumOf);
 
         /// <summary>
-        /// The name is marshalled as a native string. Only this call passes the info struct by ref,
-        /// while the other Find calls pass it by value.
+        /// The name is marshalled as a native string. This call and ecFindInpVarByName pass the info
+        /// struct by ref, while the Ex calls pass it by value.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecFindOutpVarByName(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO pSlaveOutpVarInfo);
@@ -970,7 +970,7 @@ namespace EcMasterDotNet
         public static extern UInt32 ecFindOutpVarByNameEx(UInt32 dwInstanceID, string szVariableName, SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecFindInpVarByName(UInt32 dwInstanceID, string szVariableName, SDN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry);
+        public static extern UInt32 ecFindInpVarByName(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecFindInpVarByNameEx(UInt32 dwInstanceID, string szVariableName, SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
@@ -1074,7 +1074,7 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetMemoryUsage(UInt32 dwInstanceID, ref UInt32 pdwCurrentUsage, ref UInt32 pdwMaxUsage);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecGetSlaveStatistics(UInt32 dwInstanceID, UInt32 dwSlaveId, SDN_EC_T_SLVSTATISTICS_DESC pSlaveStatisticsDesc);
+        public static extern UInt32 ecGetSlaveStatistics(UInt32 dwInstanceID, UInt32 dwSlaveId, ref SDN_EC_T_SLVSTATISTICS_DESC pSlaveStatisticsDesc);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecClearSlaveStatistics(UInt32 dwInstanceID, UInt32 dwSlaveId);
