@@ -94,6 +94,7 @@ namespace EcResources
                 }
                 catch (Exception)
                 {
+                    this._items = new Dictionary<string, string>();
                 }
                 finally
                 {
