@@ -186,7 +186,7 @@ namespace EcResources.Logger
                 foreach (ILogger observer in this._observers)
                 {
                     var subLogger = observer as LogManager;
-                    if (subLogger != null && subLogger._observers.Count != 0)
+                    if (subLogger == null || subLogger._observers.Count != 0)
                         continue;
                     this._observers.Remove(observer);
                     removedManager = true;
