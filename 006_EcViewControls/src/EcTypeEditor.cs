@@ -157,8 +157,8 @@ namespace EcViewControls
         {
             base.OnPropertyChanged(e);
             if (e.Property == ReturnCommandProperty)
-                // set HasFocus to false if the return key is clicked.
-                // so the "+value" box will be shown instead of the editable one
+                // set HasFocus to false when the command is assigned; the return key clears it
+                // in EcTypeEditorPreviewKeyUp, so the "+value" box is shown instead of the editable one
                 HasFocus = false;
             // we have two values for value and type
             // if updated, copy them into VirtualValue
@@ -264,6 +264,8 @@ namespace EcViewControls
                 // The command always gets a null parameter.
                 if (ReturnCommand != null && ReturnCommand.CanExecute(null))
                     ReturnCommand.Execute(null);
+                HasFocus = false;
+                NotifyPropertyChanged("HasFocus");
             }
         }
 
