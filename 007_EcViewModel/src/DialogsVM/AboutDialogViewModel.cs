@@ -47,7 +47,7 @@ namespace EcViewModel.DialogsVM
 
             string customerName = String.Empty;
             DateTime? evaluationTime = null;
-            String companyDetails = LangMan[LangId.AboutVersion].Text;
+            String companyDetails = LangMan[LangId.AboutCompanyName].Text;
             String toolDetail = LangMan[LangId.AboutCompanyName].Text;
 
             object _restrictionData = new object();
