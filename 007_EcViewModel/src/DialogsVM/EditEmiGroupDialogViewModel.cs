@@ -179,8 +179,8 @@ namespace EcViewModel.DialogsVM
                 if (string.IsNullOrEmpty(Description))
                     return false;
                 // Name must differ from every existing name, and the comparison is case-sensitive.
-                if (Names != null)
-                    return Names.All(name => !Name.Equals(name));
+                if (Names != null && !Names.All(name => !Name.Equals(name)))
+                    return false;
                 if (Descriptions != null)
                     return Descriptions.All(desc => !Description.Equals(desc));
 
