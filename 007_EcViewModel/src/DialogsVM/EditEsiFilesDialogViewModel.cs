@@ -611,10 +611,13 @@ namespace EcViewModel.DialogsVM
 
         public void RebuildList()
         {
-            // When no devices are available, the previous vendor list and counts are left
-            // unchanged.
+            // When no devices are available, the vendor list is emptied and the counts show
+            // zero.
             if(!_esiManager.IsAnyDeviceAvailable)
             {
+                Vendors = new List<EditEsiFilesDialogVendor>();
+                FileCount = string.Format(LangMan[816].Text, 0);
+                DeviceCount = string.Format(LangMan[817].Text, 0);
                 return;
             }
 
