@@ -265,7 +265,7 @@ namespace EcViewModel.DialogsVM
             {
                 // Writes are ignored while hot connect is off, because the value is what marks the
                 // group as hot connect.
-                if( IsDisposing || !GroupSettings.HcIdentificationValue.HasValue )
+                if( IsDisposing || GroupSettings is null || !GroupSettings.HcIdentificationValue.HasValue )
                     return;
 
                 if( value == GroupSettings.HcIdentificationValue.Value )
@@ -291,7 +291,7 @@ namespace EcViewModel.DialogsVM
 
             set
             {
-                if( IsDisposing )
+                if( IsDisposing || GroupSettings is null )
                     return;
 
                 if( value == GroupSettings.Name )
@@ -315,7 +315,7 @@ namespace EcViewModel.DialogsVM
 
             set
             {
-                if( IsDisposing )
+                if( IsDisposing || GroupSettings is null )
                     return;
 
                 if( value == GroupSettings.MsuId )
