@@ -83,7 +83,7 @@ namespace EcViewModel.DialogsVM
             /// </summary>
             private static bool IsSafetyGroup(EcEsiManager.Device deviceRow, EcEsiManager.DeviceGroup groupRow)
             {
-                return deviceRow.Id == 2 && groupRow.Id.Equals("Safety");
+                return deviceRow.VendorId == 2 && groupRow.Id.Equals("Safety");
             }
 
             public SlaveSelectDialogVendor()
