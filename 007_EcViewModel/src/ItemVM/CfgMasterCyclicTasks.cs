@@ -431,9 +431,9 @@ namespace EcViewModel.ItemVM
             syncUnit.SyncUnit.InputOffset = dialogVm.InputOffset;
             syncUnit.SyncUnit.OutputOffset = dialogVm.OutputOffset;
             syncUnit.SyncUnit.TaskId = dialogVm.TaskId;
-            if (!_device.CyclicTasksData.SyncUnitPairs.Any(s => s.SyncUnit != syncUnit.SyncUnitId && s.SyncUnit == syncUnit.SyncUnitId))
+            if (!_device.CyclicTasksData.SyncUnitPairs.Any(s => s.SyncUnit == syncUnit.SyncUnitId))
                 syncUnit.SyncUnit.SyncUnitId = dialogVm.Id;
-            _device.SettingsData.Write(_device.SettingsData.Settings);
+            _device.CyclicTasksData.Write(_device.CyclicTasksData.MasterSyncUnits, _device.CyclicTasksData.SyncUnitPairs);
         }
 
         public void DeleteSyncUnit()
@@ -453,7 +453,7 @@ namespace EcViewModel.ItemVM
                 }
                 TreeSelectionHelper.LastAction = ListSelectionHelper.ELastAction.EDeletedItem;
                 _device.CyclicTasksData.MasterSyncUnits.Remove(syncUnit);
-                _device.SettingsData.Write(_device.SettingsData.Settings);
+                _device.CyclicTasksData.Write(_device.CyclicTasksData.MasterSyncUnits, _device.CyclicTasksData.SyncUnitPairs);
             }
         }
 
