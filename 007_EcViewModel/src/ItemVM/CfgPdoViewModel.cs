@@ -488,12 +488,12 @@ namespace EcViewModel.ItemVM
             else
             {
                 // Each delete passes true; the shared dependency update runs only once after the
-                // loop. The first failed delete stops the loop and skips that update.
+                // loop. The first failed delete stops the loop, but that update still runs.
                 foreach (CfgPdoViewModelPdoVm pdo in SelectedPdos)
                 {
                     if (!_slave.PdosData.Delete(pdo.Pdo, true))
                     {
-                        return;
+                        break;
                     }
                 }
                 _slave.Device.UpdateDependencies();
@@ -694,16 +694,16 @@ namespace EcViewModel.ItemVM
         /// <returns>True if change operation was successful, otherwise false (user canceled or error in EcSlaveCfgPdo.ChangeAssignment())</returns>
         public bool ChangePdoSelection(EcSlaveCfgPdo.Pdo pdo, bool isSelected)
         {
-            // Marks both lists as updated before the change, so the refresh after the assignment
-            // change keeps the selection in place.
-            SelectionHelperInputPdos.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
-            SelectionHelperOutputPdos.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
             // Nothing changes when the requested state equals the current one; returns true so the
             // checkbox keeps its value.
             if (isSelected == (pdo.Sm != null))
             {
                 return true;
             }
+            // Marks both lists as updated before the change, so the refresh after the assignment
+            // change keeps the selection in place.
+            SelectionHelperInputPdos.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
+            SelectionHelperOutputPdos.LastAction = ListSelectionHelper.ELastAction.EUpdatedItem;
             return _slave.PdosData.ChangeAssignment(pdo, isSelected);
         }
 
@@ -781,8 +781,11 @@ namespace EcViewModel.ItemVM
                 {
                     _isSelected = value;
                     // Each change goes straight to the slave configuration. If that change fails
-                    // or is cancelled, this flag keeps the new value.
-                    Parent.ChangePdoSelection(Pdo, _isSelected);
+                    // or is cancelled, this flag returns to its previous value.
+                    if (!Parent.ChangePdoSelection(Pdo, _isSelected))
+                    {
+                        _isSelected = !value;
+                    }
                     OnPropertyChanged("IsSelected");
                 }
             }
