@@ -197,7 +197,7 @@ namespace EcViewModel.ItemVM
           _selectedLink = value;
           OnPropertyChanged("SelectedLink");
 
-          if (SelectedLink != null)
+          if (SelectedLink != null && SelectedLink.SelectedItemIn != null)
           {
             OnSelectLink(SelectedLink.SelectedItemIn.Link);
           }
@@ -657,7 +657,7 @@ namespace EcViewModel.ItemVM
     {
       // Links are matched by the copy link behind their input-side item, so a selection on either
       // tree finds its row only when that row's input item was resolved when the list was built.
-      var link = Links.FirstOrDefault(l => l.SelectedItemIn.Link == selectedLink);
+      var link = Links.FirstOrDefault(l => l.SelectedItemIn != null && l.SelectedItemIn.Link == selectedLink);
       if (link == null)   return;
 
       // Setting SelectedLink re-enters OnSelectLink through its setter; the selected-item checks
