@@ -234,9 +234,14 @@ namespace EcViewModel.ItemVM
         /// </summary>
         private void Update()
         {
-            // Only ModuleName is raised, so other bound properties keep their previous values in
-            // the view until they are read again.
+            // Raises every slot- and module-dependent property so the view rereads them.
+            OnPropertyChanged("SlotName");
             OnPropertyChanged("ModuleName");
+            OnPropertyChanged("ModuleType");
+            OnPropertyChanged("ModuleClass");
+            OnPropertyChanged("ModuleIdent");
+            OnPropertyChanged("IsCustomModuleNameEnabled");
+            OnPropertyChanged("CustomModuleName");
         }
     }
 }
