@@ -538,7 +538,7 @@ namespace EcViewModel.ItemVM
                 WriteItemValue(subEntry, _globalId);
             }
 
-            // _indexOfFirstItem is not range checked. After removing the first module it is -1,
+            // _indexOfFirstItem is not range checked. After removing the first module it is 0,
             // and after adding it points one past the old selection, so the lookup relies on the
             // rebuilt collection having that position.
             SelectedFirstItem = FilterCollection[_indexOfFirstItem];
@@ -738,8 +738,7 @@ namespace EcViewModel.ItemVM
                 }
             }
 
-            // i moves on for read-only SDOs too, so the target keeps the source position. This
-            // matches only while the read-only SDOs come after the writable ones in the copy.
+            // i moves on only for writable SDOs, because only those exist in the copy.
             i = 0;
             foreach (Filter SDO in FilterCollection[filterIndex].FilterChildrenCollection[3].FilterChildrenCollection)
             {
@@ -758,9 +757,9 @@ namespace EcViewModel.ItemVM
 
                         Update();
                     }
-                }
 
-                i = i + 1;
+                    i = i + 1;
+                }
             }
 
             Update();
@@ -896,9 +895,8 @@ namespace EcViewModel.ItemVM
             if (_slave.XmlSlaveData == null)
                 return;
 
-            // The selection goes back one position. Removing the first module gives -1, which
-            // Update does not guard against.
-            _indexOfFirstItem = FilterCollection.IndexOf(SelectedFirstItem) - 1;
+            // The selection goes back one position. Removing the first module keeps position 0.
+            _indexOfFirstItem = Math.Max(FilterCollection.IndexOf(SelectedFirstItem) - 1, 0);
             _indexOfSecondItem = null;
             _indexOfThirdItem = null;
             _indexOfFourthItem = null;
