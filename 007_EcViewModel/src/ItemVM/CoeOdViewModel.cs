@@ -646,12 +646,20 @@ namespace EcViewModel.ItemVM
                 if (IsFiltered)
                 {
                     if (!od.ReadOdEnties(!SdoInfo, false))
+                    {
+                        if (updateJobMon)
+                            _deviceVm.Device.JobMon.Stop(_job);
                         return;
+                    }
                 }
                 else
                 {
                     if (!od.ReadOdEnties(!SdoInfo, true))
+                    {
+                        if (updateJobMon)
+                            _deviceVm.Device.JobMon.Stop(_job);
                         return;
+                    }
                 }
 
                 var items = ReadItemsDiag(this, od);
@@ -1040,7 +1048,8 @@ namespace EcViewModel.ItemVM
         /// <summary>
         /// Reads the dictionary directly from the slave into the chosen file. It relies on _slave
         /// being set, which IsExportOdVisible requires before the command is offered. Returns false
-        /// only when the progress dialog reports failure or cancellation.
+        /// when the dictionary cannot be created, the progress dialog reports failure or
+        /// cancellation, or the export fails.
         /// </summary>
         private bool ExportToXml()
         {
@@ -1052,6 +1061,8 @@ namespace EcViewModel.ItemVM
             if (dialogService.ShowSaveFileDialog(_mainVm, dialog) && !String.IsNullOrEmpty(dialog.FileName))
             {
                 var ecOd = EcSlaveDiagCoe.Create(_slave);
+                if (ecOd == null)
+                    return false;
                 var result = false;
                 if(!ProgressDialogViewModelHelper.Show(_mainVm, LangMan[ELangPart.DATA_TREE_COEOD_EXPORT_IN_PROGRESS].Text,
                     () =>
@@ -1061,6 +1072,8 @@ namespace EcViewModel.ItemVM
                 {
                     return false;
                 }
+                if (!result)
+                    return false;
             }
             return true;
         }
