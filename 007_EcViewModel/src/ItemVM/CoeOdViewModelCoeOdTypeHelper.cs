@@ -31,11 +31,10 @@ namespace EcViewModel.ItemVM
 
         public static string ConvertCoeOdEntryToString(EcSlaveCfgCoe.OdSubEntry coeEntry, InitCmdsViewModelCoeItem initCmd)
         {
-            // When an init value is pending, coeEntry must not be null, because it is used to
-            // format that value.
+            // When an init value is pending, coeEntry formats that value if present.
             if (initCmd?.ValueToWrite != null)
             {
-                return coeEntry.ValueToFormattedString(initCmd.ValueToWrite);
+                return coeEntry != null ? coeEntry.ValueToFormattedString(initCmd.ValueToWrite) : initCmd.ValueToWrite.ToString();
             }
             else
             {
@@ -54,9 +53,8 @@ namespace EcViewModel.ItemVM
         /// </summary>
         public static bool ConvertCoeOdEntryToModified(EcSlaveCfgCoe.OdSubEntry coeEntry, InitCmdsViewModelCoeItem initCmd)
         {
-            // This checks InitCmdToWrite but formats ValueToWrite, and coeEntry must be non-null
-            // on this path.
-            if (initCmd?.InitCmdToWrite != null)
+            // This checks InitCmdToWrite but formats ValueToWrite, and only when coeEntry is present.
+            if (initCmd?.InitCmdToWrite != null && coeEntry != null)
             {
                 string oldValueString = coeEntry.ValueAsString;
                 string newValueString = coeEntry.ValueToFormattedString(initCmd.ValueToWrite);
