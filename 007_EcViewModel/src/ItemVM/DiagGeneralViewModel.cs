@@ -391,7 +391,9 @@ namespace EcViewModel.ItemVM
                 _errorState = 0;
                 if ((bool)data)
                 {
-                    _currentState = _deviceVm.Device.GetMasterState();
+                    _currentState = IsMasterMode()
+                        ? _deviceVm.Device.GetMasterState()
+                        : _slave.GetSlaveStateByAddressFromCache();
                     _requestedState = _currentState;
                 }
                 OnPropertyChanged("CurrentState");
