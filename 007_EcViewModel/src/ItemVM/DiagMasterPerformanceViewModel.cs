@@ -48,6 +48,7 @@ namespace EcViewModel.ItemVM
                     _cycleTime = value;
                     this.OnPropertyChanged("CycleTime");
                     this.OnPropertyChanged("BusloadMaxForCycle");
+                    this.OnPropertyChanged("CycleTimeScale");
                 }
             }
         }
