@@ -313,8 +313,8 @@ namespace EcViewModel.ItemVM
                     };
                 }
 
-                // First successful read stores the object without change notifications, since
-                // nothing was bound to earlier values yet.
+                // First read stores the object and notifies every counter, since the view may
+                // already be bound to the "0" defaults.
                 if (_errorData != null)
                 {
                     if (_errorData.ProcUnitErrCntr != errorData.ProcUnitErrCntr)
@@ -378,6 +378,24 @@ namespace EcViewModel.ItemVM
                 else
                 {
                     _errorData = errorData;
+                    OnPropertyChanged("ProcUnitErrCntr");
+                    OnPropertyChanged("PdiErrorCntr");
+                    OnPropertyChanged("InvalidFrameCntr0");
+                    OnPropertyChanged("InvalidFrameCntr1");
+                    OnPropertyChanged("InvalidFrameCntr2");
+                    OnPropertyChanged("InvalidFrameCntr3");
+                    OnPropertyChanged("LostLinkCntr0");
+                    OnPropertyChanged("LostLinkCntr1");
+                    OnPropertyChanged("LostLinkCntr2");
+                    OnPropertyChanged("LostLinkCntr3");
+                    OnPropertyChanged("FwdRxErrCntr0");
+                    OnPropertyChanged("FwdRxErrCntr1");
+                    OnPropertyChanged("FwdRxErrCntr2");
+                    OnPropertyChanged("FwdRxErrCntr3");
+                    OnPropertyChanged("RxErrCntr0");
+                    OnPropertyChanged("RxErrCntr1");
+                    OnPropertyChanged("RxErrCntr2");
+                    OnPropertyChanged("RxErrCntr3");
                 }
             }
         }
