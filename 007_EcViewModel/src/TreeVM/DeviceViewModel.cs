@@ -2474,6 +2474,8 @@ namespace EcViewModel.TreeVM
                      ShowMasterError(5609);// Generation of slave configuration failed: {0} (ErrCode: 0x{1:X}) -> Config does not fit to connected topology. The topology has been imported.
                      return true;
                   }
+                  ShowMasterError(5608); // "Could not transmit EtherCAT-Configuration to EtherCAT Master."
+                  return false;
                }
                else
                {
