@@ -91,11 +91,12 @@ namespace Pelnolia.Communication.Types.ParameterTypes
                 return false;
             }
 
-            // ErrorCode is never reset on success, so an earlier failure still shows after a later
+            // ErrorCode is reset on success, so an earlier failure does not show after a later
             // successful set.
             try
             {
                 Value = TryCast(value);
+                ErrorCode = 0;
                 return true;
             }
             catch (FormatException)
