@@ -55,13 +55,12 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
         }
 
         /// <summary>
-        /// The bytes are appended to the existing list, not replacing it. Calling this twice with
-        /// {1,2} gives {1,2,1,2}.
+        /// The bytes replace the existing list. Calling this twice with {1,2} gives {1,2}.
         /// </summary>
         public void ValueFromByteArray(byte[] arr)
         {
             if (arr == null) return;
-            if (Value == null) Value = new List<byte>();
+            Value = new List<byte>();
             foreach (var b in arr)
                 Value.Add(b);
         }

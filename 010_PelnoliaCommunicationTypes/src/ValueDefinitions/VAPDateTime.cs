@@ -52,14 +52,14 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
         }
 
         /// <summary>
-        /// Bytes are appended to the existing ones. Only the first 8 bytes of arr are used, so 10
-        /// input bytes add 8.
+        /// The bytes replace the existing ones. Only the first 8 bytes of arr are used, so 10
+        /// input bytes give 8.
         /// </summary>
         public void ValueFromByteArray(byte[] arr)
         {
             if (arr == null) return;
             var len = arr.Length > 8 ? 8 : arr.Length;
-            if (Value == null) Value = new List<byte>();
+            Value = new List<byte>();
             // The cast to List assumes Value holds a List. That is true after the constructor and
             // after TryCast, which both produce a List.
             for (var i = 0; i < len; i++)
