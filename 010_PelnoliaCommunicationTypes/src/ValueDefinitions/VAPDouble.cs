@@ -79,9 +79,9 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
             ByteHelper.Instance.Byte2 = arr[5];
             ByteHelper.Instance.Byte1 = arr[6];
             ByteHelper.Instance.Byte0 = arr[7];
-            // The bytes are read back as an unsigned integer. A value that was negative when
-            // written, such as -1, comes back as 18446744073709551615.
-            Value = ByteHelper.Instance.ULong0;
+            // The bytes are read back as a signed integer, matching the long written by
+            // ValueAsByteArray, so -1 comes back as -1.
+            Value = unchecked((long) ByteHelper.Instance.ULong0);
         }
 
         #region IVPValueBase Member
