@@ -140,18 +140,19 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
             {
                 if (value != null)
                 {
-                    // The input is converted to an unsigned byte (0..255) first and mapped to the
-                    // signed range below. Values outside 0..255 throw OverflowException.
+                    // The input is converted to a 16-bit value first. Values in -128..127 are kept
+                    // and values in 128..255 are mapped to the signed range below. Values outside
+                    // -128..255 throw OverflowException.
                     var convValue = Convert.ChangeType(
                         value, 
-                        TypeCode.Byte);
+                        TypeCode.Int16);
 
                     if (convValue != null)
                     {
-                        byte x = (byte)convValue;
+                        short x = (short)convValue;
                         // Values above 127 wrap around. For example, 200 becomes -(256-200) = -56,
                         // and 255 becomes -1.
-                        return x > 127 ? Convert.ToSByte(-(256 - x)) : Convert.ToSByte(x);
+                        return x > 127 ? Convert.ToSByte(Convert.ToByte(x) - 256) : Convert.ToSByte(x);
                     }
                 }
             }
