@@ -148,11 +148,12 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
             {
                 if (value != null)
                 {
-                    // Strings are parsed using the current culture. This differs from
+                    // Strings are parsed using the invariant culture, matching
                     // ValueAsString, which formats with the invariant culture.
                     var convValue = Convert.ChangeType(
                         value, 
-                        TypeCode.Single);
+                        TypeCode.Single,
+                        CultureInfo.InvariantCulture);
 
                     if (convValue != null)
                     {
