@@ -153,9 +153,9 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
         /// </param>
         public void ValueFromByteArray(byte[] arr)
         {
-            // An input needs at least the two header bytes plus one more byte. Shorter input is
+            // An input needs at least the two header bytes. Shorter input is
             // ignored and leaves the value unchanged.
-            if ((arr == null) || (arr.Length < 3))
+            if ((arr == null) || (arr.Length < 2))
             {
                 return;
             }
