@@ -39,8 +39,8 @@ namespace Pelnolia.Controls.Behaviors
         }
 
         /// <summary>
-        /// For the old list, stop listening and detach the grid it was paired with, unless that
-        /// grid is this one. For the new list, select the matching rows, listen both ways, then
+        /// For the old list, stop listening and detach this grid's handlers. For the new list,
+        /// select the matching rows, listen both ways, then
         /// record the pair.
         /// </summary>
         private static void SelectedItemsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -53,11 +53,7 @@ namespace Pelnolia.Controls.Behaviors
             if (oldSelectedItems != null)
             {
                 UnsubscribeFromSelectedItemsEvents(oldSelectedItems);
-                SelectedItemsGridMap.TryGetValue(oldSelectedItems, out CVPGrid oldGrid);
-                if (oldGrid != grid)
-                {
-                    UnsubscribeFromGridEvents(oldGrid);
-                }
+                UnsubscribeFromGridEvents(grid);
             }
 
             if (!(e.NewValue is INotifyCollectionChanged newSelectedItems))
@@ -104,7 +100,7 @@ namespace Pelnolia.Controls.Behaviors
         private static void StoreSelectedItemsGridPair(INotifyCollectionChanged newSelectedItems,
                                      INotifyCollectionChanged oldSelectedItems, CVPGrid grid)
         {
-            if (oldSelectedItems != null)
+            if (oldSelectedItems != null && GetGrid(oldSelectedItems) == grid)
             {
                 SelectedItemsGridMap.Remove(oldSelectedItems);
             }
