@@ -111,6 +111,10 @@ namespace Pelnolia.Controls.Behaviors
                         return;
                     }
                     ScrollViewer scrollViewer = GetVisualChild<ScrollViewer>(itemsControl);
+                    if (scrollViewer == null)
+                    {
+                        return;
+                    }
 
                     // Both flags are read when a change arrives, not when the handler was hooked,
                     // so toggling one applies from the next change. When both are true, top runs
