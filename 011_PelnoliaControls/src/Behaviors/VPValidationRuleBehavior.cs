@@ -29,6 +29,14 @@ namespace Pelnolia.Controls.Behaviors
             // Removing first stops repeated coercion from stacking change handlers.
             dpd.RemoveValueChanged(d, OnIsValidChanged);
             dpd.AddValueChanged(d, OnIsValidChanged);
+            if (d is FrameworkElement element)
+            {
+                // The change handler is dropped while unloaded and restored when loaded again.
+                element.Unloaded -= OnElementUnloaded;
+                element.Unloaded += OnElementUnloaded;
+                element.Loaded -= OnElementLoaded;
+                element.Loaded += OnElementLoaded;
+            }
             // The bound value always mirrors validation, e.g. HasError true gives IsValid false,
             // whatever the source pushed.
             return !Validation.GetHasError(d);
@@ -41,5 +49,17 @@ namespace Pelnolia.Controls.Behaviors
             }
             dependencyObject.SetValue(IsValidProperty, !(bool)dependencyObject.GetValue(Validation.HasErrorProperty));
         }       
+        private static void OnElementUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (!(sender is DependencyObject d)) return;
+            DependencyPropertyDescriptor.FromProperty(Validation.HasErrorProperty, d.GetType())
+                .RemoveValueChanged(d, OnIsValidChanged);
+        }
+        private static void OnElementLoaded(object sender, RoutedEventArgs e)
+        {
+            if (!(sender is DependencyObject d)) return;
+            // Coercion re-adds the change handler when still bound and refreshes the value.
+            d.CoerceValue(IsValidProperty);
+        }
     }
 }
