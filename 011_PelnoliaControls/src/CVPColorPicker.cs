@@ -40,17 +40,10 @@ namespace Pelnolia.Controls {
       }
 
       set {
-        // The comparison is taken before SetValue, since after it the getter would already return
-        // the new colour.
-        bool isNotEqual = this.SelectedColor != value;
-
         this.SetValue(SelectedColorProperty, value);
 
-        // SelectedColorChanged fires only on a real change, so setting the same colour again
-        // raises nothing.
-        if (isNotEqual) {
-          this.SelectedColorChanged?.Invoke(this, null);
-        }
+        // SelectedColorChanged is raised by the property changed callback, which runs only on a
+        // real change, so setting the same colour again raises nothing.
       }
     }
 
@@ -123,9 +116,9 @@ namespace Pelnolia.Controls {
         return;
       }
 
-      // This writes the same value back through the setter so that SelectedColorChanged is raised
-      // when the property is changed by binding or SetValue rather than by the CLR setter.
-      cvpColorPicker.SelectedColor = (Color)eventArgs.NewValue;
+      // This raises SelectedColorChanged whether the property is changed by binding, SetValue or
+      // the CLR setter.
+      cvpColorPicker.SelectedColorChanged?.Invoke(cvpColorPicker, null);
     }
 
     /// <summary>
