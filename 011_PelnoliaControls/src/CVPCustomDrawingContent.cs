@@ -37,13 +37,12 @@ namespace Pelnolia.Controls
         public static readonly DependencyProperty AlternationColorProperty       = DependencyProperty.Register("AlternationColor", typeof(Brush), typeof(CVPCustomDrawingContent), new UIPropertyMetadata(Brushes.LightGray));
         public static readonly DependencyProperty AlternationColor2Property      = DependencyProperty.Register("AlternationColor2", typeof(Brush), typeof(CVPCustomDrawingContent), new UIPropertyMetadata(Brushes.WhiteSmoke));
         /// <summary>
-        /// The default list is made once in the metadata, so every instance that never sets
-        /// SelectedRows shares that same list.
+        /// The default list made once in the metadata is replaced by a list of its own in each
+        /// instance's constructor.
         /// </summary>
         public static readonly DependencyProperty SelectedRowsProperty           = DependencyProperty.Register("SelectedRows", typeof(System.Collections.Generic.List<int>), typeof(CVPCustomDrawingContent), new UIPropertyMetadata(new System.Collections.Generic.List<int>()));
         /// <summary>
-        /// A value of 0 or less lets the drawing code derive the count from the rendered height and
-        /// store it.
+        /// A value of 0 or less lets the drawing code derive the count from the rendered height.
         /// </summary>
         public static readonly DependencyProperty RowCountProperty               = DependencyProperty.Register("RowCount", typeof(int), typeof(CVPCustomDrawingContent), new UIPropertyMetadata(0));
 
@@ -131,6 +130,7 @@ namespace Pelnolia.Controls
             HoverBackgroundBrush = Application.Current.TryFindResource(HoverBackgroundBrushLinear) as LinearGradientBrush;
             SelectedBorderBrush = Application.Current.TryFindResource(SelectedBorderBrushSolid) as SolidColorBrush;
             SelectedBackgroundBrush = Application.Current.TryFindResource(SelectedBackgroundBrushLinear) as LinearGradientBrush;
+            SetCurrentValue(SelectedRowsProperty, new System.Collections.Generic.List<int>());
             ToolTipInternal = new System.Windows.Controls.ToolTip() { Placement = System.Windows.Controls.Primitives.PlacementMode.Top, PlacementTarget = this };
 
             // Closes the tooltip and stops the timer three seconds after it is started.
@@ -182,13 +182,18 @@ namespace Pelnolia.Controls
         {
             double x = 0;
             // A line goes after every column but the last, so n columns give n-1 dividers, each as
-            // tall as RowCount rows.
+            // tall as the row count.
             for (int i = 0; i < ColumnRaster.Count - 1; i++)
             {
                 x += ColumnRaster[i].Width;
                 Pen pen = new Pen(SelectedBorderBrush, 1.0) { DashStyle = DashStyles.Solid };
-                drawingContext.DrawLine(pen, new Point(x, 0), new Point(x, RowCount * RasterHeight));
+                drawingContext.DrawLine(pen, new Point(x, 0), new Point(x, EffectiveRowCount() * RasterHeight));
             }
+        }
+
+        private int EffectiveRowCount()
+        {
+            return RowCount > 0 ? RowCount : (int)(RenderSize.Height / RasterHeight);
         }
 
         /// <summary>
@@ -200,13 +205,12 @@ namespace Pelnolia.Controls
             double y = RasterHeight;
             bool row = true;
 
-            // With no row count, it is set from the height, for example 120 / 12 gives 10; the
-            // value is then kept for later renders.
-            if (RowCount <= 0)
-                RowCount = (int)(RenderSize.Height / RasterHeight);
+            // With no row count, it is taken from the height, for example 120 / 12 gives 10; the
+            // value is derived again on every render.
+            int rowCount = EffectiveRowCount();
 
             // Draws rows 1 to RowCount-1; each row index is y / RasterHeight.
-            while (RowCount > (int)(y / RasterHeight))
+            while (rowCount > (int)(y / RasterHeight))
             {
                 // Selection wins over alternation; hover is drawn on top of either.
                 if (SelectedRows.Contains((int)(y / RasterHeight)))
