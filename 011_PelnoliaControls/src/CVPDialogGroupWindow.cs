@@ -188,8 +188,7 @@ namespace Pelnolia.Controls
                 return;
             }
 
-            // The first item flagged IsSelected wins. With none flagged, index 0 is chosen, which
-            // raises nothing if the index is already 0.
+            // The first item flagged IsSelected wins. With none flagged, index 0 is chosen.
             IVPDialogGroupItem[] selectedItems = GroupItemSource.Where(groupItem => groupItem.IsSelected).ToArray();
 
             if (selectedItems.Length>0)
@@ -198,7 +197,7 @@ namespace Pelnolia.Controls
             }
             else
             {
-                SelectedGroupItemIndex = 0;
+                OnGroupSelectionChanged(0);
             }
         }
 
