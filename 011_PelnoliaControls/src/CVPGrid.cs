@@ -184,15 +184,15 @@ namespace Pelnolia.Controls
         {
             if (!(target is CVPGrid vpGrid)) return;
 
-            // The changed-image resource is removed if it exists and added only if it did not
-            // exist. Each change therefore alternates between removing and adding the resource. A
-            // null new value throws when the resource is being added.
+            // The changed-image resource is removed if it exists, and the new image is then added.
+            // Each change therefore replaces the resource. A null new value leaves the resource
+            // removed.
             var tmpObj = vpGrid.TryFindResource(ChangedImgSource) as BitmapImage;
             if (tmpObj != null)
             {
                 vpGrid.Resources.Remove(ChangedImgSource);
             }
-            if (tmpObj == null)
+            if (e.NewValue != null)
                 vpGrid.Resources.Add(ChangedImgSource, new BitmapImage(new Uri(e.NewValue.ToString())));
         }
 
