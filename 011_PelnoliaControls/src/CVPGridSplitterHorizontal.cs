@@ -84,7 +84,7 @@ namespace Pelnolia.Controls
             }
 
             // Below 0.05 runs the up-button toggle, and 100 or more runs the down-button toggle.
-            // Because these toggle, a ratio near 0 reopens a bottom row that is already collapsed.
+            // The opposite row is given a height first, so the toggle collapses the requested row.
             var temp = (double) e.NewValue;
             if (temp >= 0)
             {
@@ -95,6 +95,10 @@ namespace Pelnolia.Controls
                     var button = VPWpfHelpers.GetChildOfType<Button>(grid);
                     if (button != null)
                     {
+                        if (splitGrid.RowDefinitions[2].Height.Value <= 0)
+                        {
+                            splitGrid.RowDefinitions[2].Height = new GridLength(2, GridUnitType.Star);
+                        }
                         grid.OnUpBtnMouseDown(button);
                     }
                 }
@@ -103,6 +107,10 @@ namespace Pelnolia.Controls
                     var button = VPWpfHelpers.GetChildOfType<Button>(grid);
                     if (button != null)
                     {
+                        if (splitGrid.RowDefinitions[0].Height.Value <= 0)
+                        {
+                            splitGrid.RowDefinitions[0].Height = new GridLength(2, GridUnitType.Star);
+                        }
                         grid.OnDownBtnMouseDown(button);
                     }
                 }
@@ -174,7 +182,7 @@ namespace Pelnolia.Controls
                 var grid = GetNextGridOrParent((sender as FrameworkElement)) ?? sender as Grid;
                 if (grid != null)
                 {
-                    if (Math.Abs(grid.RowDefinitions[2].ActualHeight) <= 0)
+                    if (Math.Abs(grid.RowDefinitions[2].ActualHeight) <= 0 || grid.RowDefinitions[2].Height.Value <= 0)
                     {
                         SplitterState = EVPSplitterState.Bottom;
                         value1 = double.NaN;
