@@ -145,10 +145,10 @@ namespace Pelnolia.Controls
 
                 if (_displayTextBlock != null)
                 {
-                    // Empty or null Text returns before clearing, so the text block keeps whatever
-                    // it already shows.
+                    // Empty or null Text clears the text block and returns.
                     if (string.IsNullOrEmpty(Text))
                     {
+                        _displayTextBlock.Text = string.Empty;
                         return;
                     }
 
@@ -165,7 +165,7 @@ namespace Pelnolia.Controls
                     // Matches are found in upper-cased copies, but their positions are cut from
                     // the original Text. This relies on ToUpper keeping the length unchanged, so
                     // that indexes line up.
-                    string searchText = IsMatchCase ? SearchText : SearchText.ToUpper();
+                    string searchText = IsMatchCase ? SearchText : SearchText?.ToUpper();
                     string text = IsMatchCase ? Text : Text.ToUpper();
                     string actualText = Text;
 
