@@ -108,7 +108,7 @@ namespace Pelnolia.Controls
         /// Identifiziert das <see cref="P:ExpanderBorderThickness"/>Dependency Property.
         /// </summary>
         /// <returns>Das <see cref="P:ExpanderBorderThickness"/> Dependency Property.</returns>
-        public static readonly DependencyProperty ExpanderBorderThicknessProperty = DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(CVPHoverContainer), new UIPropertyMetadata(new Thickness(0)));
+        public static readonly DependencyProperty ExpanderBorderThicknessProperty = DependencyProperty.Register("ExpanderBorderThickness", typeof(Thickness), typeof(CVPHoverContainer), new UIPropertyMetadata(new Thickness(0)));
 
         /// <summary>
         /// Identifiziert das <see cref="P:ExpanderBorderBrush"/>Dependency Property.
