@@ -86,6 +86,11 @@ namespace Pelnolia.Controls {
           cvpIpAddressTextBox.ThirdBox.Text = parts[2];
           cvpIpAddressTextBox.FourthBox.Text = parts[3];
         }
+      } else if (string.IsNullOrEmpty(cvpIpAddressTextBox.Address)) {
+        cvpIpAddressTextBox.FirstBox.Text = string.Empty;
+        cvpIpAddressTextBox.SecondBox.Text = string.Empty;
+        cvpIpAddressTextBox.ThirdBox.Text = string.Empty;
+        cvpIpAddressTextBox.FourthBox.Text = string.Empty;
       }
 
       cvpIpAddressTextBox._initalTextChange = false;
@@ -461,7 +466,7 @@ namespace Pelnolia.Controls {
     /// <param name="e">the Key Event Args.</param>
     private void HandleTextInput(TextBox currentBox, TextBox rightNeighborBox, TextCompositionEventArgs e) {
       // Check if it is a number
-      if (!char.IsDigit(Convert.ToChar(e.Text))) {
+      if (e.Text.Length != 1 || !char.IsDigit(e.Text[0])) {
         e.Handled = true;
         return;
       }
