@@ -25,11 +25,11 @@ namespace Pelnolia.Controls
         }
 
         /// <summary>
-        /// The metadata default of null does not fit a bool property.
+        /// The metadata default is false, which fits a bool property.
         /// </summary>
         public static readonly DependencyProperty AllowsColumnReorderProperty =
             DependencyProperty.Register("AllowsColumnReorder", typeof(bool),
-                                        typeof(CVPTreeListView), new UIPropertyMetadata(null));
+                                        typeof(CVPTreeListView), new UIPropertyMetadata(false));
 
         public static readonly DependencyProperty ColumnsProperty =
             DependencyProperty.Register("Columns", typeof(GridViewColumnCollection),
