@@ -112,7 +112,7 @@ namespace Pelnolia.Controls.Extensions
                 {
                     return workingElement;
                 }
-                FrameworkElement element = workingElement.FindNamedChild(childName);
+                FrameworkElement element = workingElement != null ? workingElement.FindNamedChild(childName) : null;
                 if (element != null)
                 {
                     return element;
