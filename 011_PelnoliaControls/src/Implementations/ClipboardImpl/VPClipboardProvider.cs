@@ -24,7 +24,9 @@ using static Pelnolia.VPSystem.VPManagement.VPAccessorDataContext;
 using Pelnolia.VPSystem.VPManagement.Datamanagement.Interface;
 using System.Collections.Generic;
 using Pelnolia.Controls.Properties;
+using System.IO;
 using System.IO.Compression;
+using System.Windows.Media.Imaging;
 using Pelnolia.VPSystem.VPObjects.VPProjectManagement;
 
 
@@ -412,7 +414,10 @@ namespace Pelnolia.Controls.Implementations.ClipboardImpl
                         break;
                     case EVPClipboardFormat.Image:
                         if (data.GetDataPresent(DataFormats.Bitmap))
-                            return data.GetData(DataFormats.Bitmap) as Bitmap;
+                        {
+                            var image = data.GetData(DataFormats.Bitmap);
+                            return image as Bitmap ?? ToBitmap(image as BitmapSource);
+                        }
                         break;
                     case EVPClipboardFormat.HTML:
                         if (data.GetDataPresent(DataFormats.Html))
@@ -434,6 +439,23 @@ namespace Pelnolia.Controls.Implementations.ClipboardImpl
             }
 
             return null;
+        }
+
+        private static Bitmap ToBitmap(BitmapSource source)
+        {
+            if (source == null)
+                return null;
+
+            using (var stream = new MemoryStream())
+            {
+                var encoder = new BmpBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(source));
+                encoder.Save(stream);
+                stream.Position = 0;
+
+                using (var image = new Bitmap(stream))
+                    return new Bitmap(image);
+            }
         }
 
         /// <summary>
