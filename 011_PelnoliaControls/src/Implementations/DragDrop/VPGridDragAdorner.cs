@@ -163,7 +163,17 @@ namespace Pelnolia.Controls.Implementations.DragDrop
         /// </summary>
         private static BitmapSource BrushFromVisual(Visual visual)
         {
+            if (visual == null)
+            {
+                return null;
+            }
+
             Rect bounds = VisualTreeHelper.GetDescendantBounds(visual);
+            if (bounds.IsEmpty || bounds.Width <= 0 || bounds.Height <= 0)
+            {
+                return null;
+            }
+
             RenderTargetBitmap bitmap = new RenderTargetBitmap(
                 (int)System.Math.Ceiling(bounds.Width),
                 (int)System.Math.Ceiling(bounds.Height),
