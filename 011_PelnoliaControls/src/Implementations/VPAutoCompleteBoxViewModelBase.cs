@@ -217,8 +217,8 @@ namespace Pelnolia.Controls.Implementations
         /// </summary>
         protected virtual bool OnFilterItem(object item)
         {
-            if (string.IsNullOrWhiteSpace(SearchString) && ShowCollectionByEmptySearchString)
-                return true;
+            if (string.IsNullOrWhiteSpace(SearchString))
+                return ShowCollectionByEmptySearchString;
             return FilterCallback.Invoke((T)item)?.StartsWith(SearchString, StringComparison.OrdinalIgnoreCase) ?? false;
         }
 
