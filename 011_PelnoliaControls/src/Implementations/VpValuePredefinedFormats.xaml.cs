@@ -112,7 +112,7 @@ namespace Pelnolia.Controls.Implementations {
             new VPValuePredefinedFormats("Standard", "Long date pattern", "D", EVPValuePredefinedFormatType.DateTimeLongDate),
             new VPValuePredefinedFormats("Standard", "Full date/time pattern (short time)", "f", 
                 EVPValuePredefinedFormatType.DateTimeFullDateShortTime),
-            new VPValuePredefinedFormats("Standard", "Full date/time pattern (long time)", "F'.'FFF", 
+            new VPValuePredefinedFormats("Standard", "Full date/time pattern (long time)", "F", 
                 EVPValuePredefinedFormatType.DateTimeFullDateLongTime),
             new VPValuePredefinedFormats("Standard", "General date/time pattern (short time)", "g", 
                 EVPValuePredefinedFormatType.DateTimeGeneralDateShortTime),
