@@ -342,10 +342,13 @@ namespace Pelnolia.Controls.SpecialControls
             if (_textBuffer != null && cell == ActiveCell)
             {
                 bool isAutocomplete = editor is CVPAutoCompleteComboBox;
-                // The syntax editor returns before the dispatcher call, so the buffer is left set
-                // until the next text input overwrites it.
+                // The syntax editor returns before the dispatcher call, after the buffer is
+                // cleared.
                 if (editor is CVPEmbeddedSyntaxEditor)
+                {
+                    _textBuffer = null;
                     return;
+                }
                 // Use the dispatcher to make sure we do it after the editor has been initialized.
                 editor.Dispatcher.Invoke(() =>
                 {
@@ -827,8 +830,7 @@ namespace Pelnolia.Controls.SpecialControls
             bool updateDragState = false;
             Row newDropOverRow = DragDropInfo.DropOverRow;
             EVPRelativeInsertPosition newDropPosition = dropInfo.InsertPosition;
-            // The target is updated only when the insert position changes, so moving onto a new
-            // row with the same position keeps the old target row.
+            // The target is updated when the row or the insert position changes.
             if (newDropOverRow == DragDropInfo.DropTargetRow)
             {
                 if (DragDropInfo.DropPosition != newDropPosition)
@@ -836,7 +838,7 @@ namespace Pelnolia.Controls.SpecialControls
                     updateDragState = true;
                 }
             }
-            else if (DragDropInfo.DropPosition != newDropPosition)
+            else
             {
                 updateDragState = true;
             }
