@@ -437,6 +437,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Automation.Peers
 				throw new ArgumentNullException("value");
 
 			var editor = (SyntaxEditor)this.Owner;
+			if (editor.IsDocumentReadOnly)
+				throw new InvalidOperationException();
 			// With a document, the text is replaced through the document as a Typing change.
 			// Without one, it falls back to the Text property.
 			if (editor.Document != null)
