@@ -85,7 +85,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.EditActions {
 
 			// If the deleted span would end in the middle of a surrogate pair, one more char is
 			// taken, so the pair is never split.
-			if (CompatibilityHelper.IsLowSurrogate(view.CurrentSnapshot[normalTextRange.EndOffset + undoLength]))
+			if ((normalTextRange.EndOffset + undoLength < view.CurrentSnapshot.Length) && CompatibilityHelper.IsLowSurrogate(view.CurrentSnapshot[normalTextRange.EndOffset + undoLength]))
 				undoLength++;
 			view.SyntaxEditor.Document.ReplaceText(TextChangeTypes.Delete, normalTextRange.EndOffset, undoLength, virtualCharacterFillString, new EditorViewTextChangeOptions(view) {
 				CheckReadOnly = true
