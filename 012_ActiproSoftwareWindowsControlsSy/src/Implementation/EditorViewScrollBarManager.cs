@@ -95,9 +95,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation {
 		/// Translates the ScrollBarVisibility to the real Visibility setting
 		/// </summary>
 		private static Visibility GetResolvedVisibility(ScrollBarVisibility scrollBarVisibility) {
-			// Auto and Hidden both collapse the bar here, so only Visible shows it; Auto never
-			// reveals the bar on demand.
-			if (scrollBarVisibility == ScrollBarVisibility.Auto || scrollBarVisibility == ScrollBarVisibility.Hidden) {
+			// Disabled and Hidden both collapse the bar here, so Visible and Auto show it.
+			if (scrollBarVisibility == ScrollBarVisibility.Disabled || scrollBarVisibility == ScrollBarVisibility.Hidden) {
 				return Visibility.Collapsed;
 			}
 			return Visibility.Visible;
