@@ -126,6 +126,12 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation {
 					}
 				}
 
+				// Handlers may have started slots already passed above, so include every pending slot
+				for (int i = 0; i < handlers.Length; i++) {
+					if (handlers[i].Interval > 0)
+						minInterval = Math.Min(minInterval, Math.Max(50, handlers[i].Interval - (int)DateTime.Now.Subtract(handlers[i].StartTime).TotalMilliseconds));
+				}
+
 				// Automatically restart the timer at the correct interval (if it is
 				// enabled and there are handlers to execute)
 				if ((minInterval > 0) && (minInterval != int.MaxValue))
