@@ -47,10 +47,10 @@ namespace Pelnolia.Diagnostic.Server.Adapter {
                 // The finalizer path (disposing false) touches no managed objects and only sets
                 // the flag.
                 if (disposing) {
-                    // The handler is detached and the adapter disconnected only while it reports
-                    // connected. The reference is dropped either way, so later calls become no-ops
+                    // The handler is detached and the adapter disconnected whenever an adapter
+                    // exists. The reference is dropped either way, so later calls become no-ops
                     // and IsConnected returns false.
-                    if (_diagClientAdapter != null && _diagClientAdapter.IsConnected) {
+                    if (_diagClientAdapter != null) {
                         _diagClientAdapter.AdapterError -= _adapterErrorDelegate;
                         _diagClientAdapter.DisConnect();
                     }

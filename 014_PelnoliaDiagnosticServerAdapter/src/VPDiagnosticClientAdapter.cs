@@ -134,7 +134,7 @@ namespace Pelnolia.Diagnostic.Server.Adapter
                 // Set for the whole teardown so that aborting the proxy does not restart the
                 // reconnect timer.
                 _isDisConnecting = true;
-                _reconnectTimer.Stop();
+                _reconnectTimer?.Stop();
                 IsConnected = false;
                 if (_diagServerProxy == null)
                 { 
