@@ -336,7 +336,7 @@ namespace Pelnolia.Diagnostic.Server.Adapter
                 case Contract.Types.Enumeration.EVPDiagnosticServerStateEnum.Failure_Ping_SCL:
                 case Contract.Types.Enumeration.EVPDiagnosticServerStateEnum.Failure_No_TraceConnection:
                     IsConnected = false;
-                    _reconnectTimer.Start();
+                    AbortProxy(true);
                     _adapterClientContext.OnReceiveInfoFromServer(serverInfo);
                     break;
                 default:
