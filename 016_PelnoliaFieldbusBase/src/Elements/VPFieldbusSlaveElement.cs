@@ -77,9 +77,9 @@ namespace Pelnolia.Fieldbus.Base.Elements
 				ConsistencyProvider?.ConsistencyEngine.QueueConsistencyCheck(this);
 
 			// Observers are called in subscription order on the caller's thread, after any
-			// consistency check has been queued; an observer that unsubscribes during OnNext
-			// changes the list while it is being iterated.
-			_observers.ForEach(item =>
+			// consistency check has been queued; a copy of the list is iterated, so an observer
+			// may unsubscribe during OnNext.
+			new List<IObserver<Tuple<object, EVPObjectAction>>>(_observers).ForEach(item =>
 				item.OnNext(new Tuple<object, EVPObjectAction>(affectedItem, itemStatus)));
 		}
 
