@@ -83,6 +83,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             try
             {
                 // Fresh lists per call, so results from a previous project do not accumulate.
+                EaAddressesList = new Collection<VPEaAddresses>();
                 S7InputAddressRanges = new List<VPAddressRange>();
                 S7OutputAddressRanges = new List<VPAddressRange>();
                 S7DiagnosticAddressRanges = new List<VPAddressRange>();
@@ -104,20 +105,27 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
                 {
                     string filenameString = projectPath + @"sdb\" + sdbFolderName + @"\" + pgFile + ".PG";
 
-                    // The stream is left open when the block is not a matching coupler or when
-                    // reading fails; only ReadInformationBlock closes the reader.
+                    // The reader and stream are closed after each file, whether or not the block
+                    // matched and whether or not reading fails.
                     _fs = File.Open(filenameString, FileMode.Open, FileAccess.Read);
                     _br = new BinaryReader(_fs);
 
-                    // Ranges from every matching file are merged, and the network number and
-                    // system family hold the last match's values.
-                    if (IsSlioEthercatPnCoupler())
+                    try
                     {
-                        GetNetworkId();
-                        GetSystemFamily();
+                        // Ranges from every matching file are merged, and the network number and
+                        // system family hold the last match's values.
+                        if (IsSlioEthercatPnCoupler())
+                        {
+                            GetNetworkId();
+                            GetSystemFamily();
 
-                        var informationBlockOffset = ReadSuperBlock();
-                        ReadInformationBlock(informationBlockOffset);
+                            var informationBlockOffset = ReadSuperBlock();
+                            ReadInformationBlock(informationBlockOffset);
+                        }
+                    }
+                    finally
+                    {
+                        _br.Close();
                     }
                 }
 
@@ -257,8 +265,6 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
 
         private void AnalyseInformationBlocks(IEnumerable<InformationBlock> infoBlocks)
         {
-            EaAddressesList = new Collection<VPEaAddresses>();
-
             foreach (var infoBlock in infoBlocks)
             {
                 var eaAddresse = new VPEaAddresses
