@@ -283,9 +283,8 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             catch (Exception)
             {
                 CloseConnection();
-                // On failure the computed ID is still returned, even though no row may have been
-                // written.
-                return id;
+                // On failure 0 is returned, which is never a valid ID.
+                return 0;
             }
             finally
             {
@@ -375,10 +374,8 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
                 _command = new OleDbCommand(_strSql, _connection);
                 _command.Parameters.AddWithValue("@ID", 0);
 
-                _dr = _command.ExecuteReader();
-
-                // HasRows on a DELETE reader reports returned rows, not deleted ones.
-                var returnValue = _dr.HasRows;
+                // True when at least one row was deleted.
+                var returnValue = _command.ExecuteNonQuery() > 0;
 
                 CloseConnection();
                 return returnValue;
