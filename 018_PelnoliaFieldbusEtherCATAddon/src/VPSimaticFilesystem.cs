@@ -151,8 +151,9 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             }
             catch (Exception)
             {
-                // Failures are swallowed, so the caller cannot tell whether the block was written.
+                // The stream is released and the failure is passed on to the caller.
                 Dispose();
+                throw;
             }
         }
 

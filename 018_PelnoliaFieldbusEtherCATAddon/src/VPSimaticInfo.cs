@@ -145,16 +145,22 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             // With no SDBs nothing is inserted and the ID file is not written.
             if (Data.Sdbs.Count() != 0)
             {
-                foreach (IVPS7SystemDataBlock sdb in Data.Sdbs)
+                try
                 {
-                    int sdbNumber = _simDatabase.InsertSDB(Data.ProjectPath, Data.SdbFolderName, sdb);
-                    _simFilesystem.InsertSDBFile(Data.ProjectPath, Data.SdbFolderName, sdb, sdbNumber);
-                    // Invariant culture keeps the stored numbers locale independent.
-                    idEntries.Add(sdbNumber.ToString(CultureInfo.InvariantCulture));
+                    foreach (IVPS7SystemDataBlock sdb in Data.Sdbs)
+                    {
+                        int sdbNumber = _simDatabase.InsertSDB(Data.ProjectPath, Data.SdbFolderName, sdb);
+                        // Invariant culture keeps the stored numbers locale independent.
+                        idEntries.Add(sdbNumber.ToString(CultureInfo.InvariantCulture));
+                        _simFilesystem.InsertSDBFile(Data.ProjectPath, Data.SdbFolderName, sdb, sdbNumber);
+                    }
                 }
-                // The ID file stores the inserted numbers together with the folder name, so
-                // DeleteSdBs can remove exactly these blocks later.
-                _simFilesystem.SaveSDBInformation(_etherCATProjectPath, idEntries, _idFile, Data.SdbFolderName);
+                finally
+                {
+                    // The ID file stores the inserted numbers together with the folder name, so
+                    // DeleteSdBs can remove exactly these blocks later, also when a block file fails.
+                    _simFilesystem.SaveSDBInformation(_etherCATProjectPath, idEntries, _idFile, Data.SdbFolderName);
+                }
                 StatusString = "Konfiguration erfolgreich";
                 return;
             }
