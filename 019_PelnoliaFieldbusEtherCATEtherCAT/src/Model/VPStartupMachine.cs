@@ -453,11 +453,11 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager.Model
             }
             catch
             {
-                // An exception shows an error, but the method still returns true, so the
-                // application closes without the configuration saved.
+                // An exception shows an error and returns false, so the window stays open.
                 MessageBox.Show(EcLanguageManager.Instance.GetText(29035),
                     EcLanguageManager.Instance.GetText(3201), MessageBoxButton.OK,
                     MessageBoxImage.Error);
+                return false;
             }
 
             return true;
