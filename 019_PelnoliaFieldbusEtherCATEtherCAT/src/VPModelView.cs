@@ -376,12 +376,26 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager
         public void SaveConfig()
         {
             string filePath = SimInfo.Data.ConfigFile;
-            // An existing file is deleted before saving, so if the save fails the old file is
-            // already gone.
+            // An existing file is copied aside and deleted before saving; if the save fails the
+            // copy is put back.
             if (File.Exists(filePath))
             {
-                File.Delete(filePath);
-                EthercatConfiguration.SaveConfiguratorProjectAs(filePath);
+                string backupPath = Path.GetTempFileName();
+                File.Copy(filePath, backupPath, true);
+                try
+                {
+                    File.Delete(filePath);
+                    EthercatConfiguration.SaveConfiguratorProjectAs(filePath);
+                }
+                catch
+                {
+                    File.Copy(backupPath, filePath, true);
+                    throw;
+                }
+                finally
+                {
+                    File.Delete(backupPath);
+                }
             }
             else
             {
