@@ -1238,11 +1238,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
                 }
             }
 
-            if (slave1.IsDiagnosticAddress && slave2.IsDiagnosticAddress)
+            if (slave1.IsDiagnosticAddress && slave2.InputImageSize != 0)
             {
-                // A diagnostic address may not fall inside another device's input or output block.
-                if (IsInRange((int)slave1.S7DiagnosticAdress, slave2.S7StartAdressInput, slave2.S7EndAdressInput)
-                    || IsInRange((int)slave1.S7DiagnosticAdress, slave2.S7StartAdressOutput, slave2.S7EndAdressOutput))
+                // A separate diagnostic address counts as an input byte, so it may not fall inside
+                // another device's input block.
+                if (IsInRange((int)slave1.S7DiagnosticAdress, slave2.S7StartAdressInput, slave2.S7EndAdressInput))
                 {
                     Logger.LogError(string.Format("{0}: {1} - {2}", LangMan[29024].Text, slaveLocationInfo[0], slaveLocationInfo[1]));
                     s7AddressConfigurationIsValid = false;
