@@ -336,12 +336,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         /// <returns></returns>
         protected int GetEtherCatStartAdressOuputs(VPEcSlaveVm device)
         {
-            // Same lookup as the input variant. Note that the output PDO filter does not require
-            // PDO entries.
+            // Same lookup as the input variant. The output PDO filter also requires PDO entries.
             var slaveDevice = (EcSlave)(device.OwnerSlave?.Configuration ?? device.Configuration);
             if (0 < device.CountOfOutputPdo)
             {
-                var firstPdoIndex = device.OutputPdos.First(p => p.Sm != null).Index;
+                var firstPdoIndex = device.OutputPdos.First(p => p.Sm != null && p.PdoEntries.Any()).Index;
                 var variable = slaveDevice.VariablesData.Variables.First(v => v.PdoIndex == firstPdoIndex);
                 return (int)EcSlaveCfgVariables.CalcAbsoluteBitOffsetOfVariable(variable);
             }
