@@ -458,6 +458,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
                 return;
             }
 
+            this.InputImageSize = this.OutputImageSize = 0;
+
             foreach (var acontisSlave in ethercatConfiguration.Slaves)
             {
                 // First throws if CalcAddress has not produced an entry for this slave, so
