@@ -244,8 +244,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                     if (slave.CustomProperties.Keys.Any())
                                                     {
                                                         // Child slaves have their properties cleared too.
-                                                        // Both calls pass the flag on through the recursion,
-                                                        // but the flag does not change what gets deleted.
+                                                        // The flag is passed on through the recursion.
                                                         DeleteSlavesCustomProperties(slave, true);
                                                     }
                                                 }

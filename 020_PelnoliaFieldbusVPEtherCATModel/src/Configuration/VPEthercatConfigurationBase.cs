@@ -269,6 +269,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
             slave.CustomProperties.ClearAll();
 
+            if (!includingChildSlaves) { return; }
+
             // Recursion over the children collected for the slave. The slave itself is excluded to
             // avoid endless self-recursion.
             foreach (EcSlave qaNode in EcSlave.CollectChildren(slave.Device, slave.EniSlave).Where(v => v != slave))
@@ -293,10 +295,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 }
 
                 // When nothing is connected to the port, GetConnectedSlave can return null, and
-                // the IsRootSlave check on the next line would then throw.
+                // the walk then ends.
                 retVal = retVal.GetConnectedSlave(eBusLeftPort.Name);
 
-                if (retVal.IsRootSlave)
+                if (retVal == null || retVal.IsRootSlave)
                 {
                     break;
                 }

@@ -2344,7 +2344,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 }
 
                 rootSlave = rootSlave.GetConnectedSlave(javaMasterPort.Name);
-                if (rootSlave.IsRootSlave)
+                if (rootSlave == null || rootSlave.IsRootSlave)
                 {
                     break;
                 }
