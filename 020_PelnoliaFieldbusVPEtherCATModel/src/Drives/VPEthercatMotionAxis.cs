@@ -124,14 +124,14 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
             }
 
             if (deviceDefOutput != null
-                && motionMapping.OutputMapping.Count != deviceDefOutput.MappingDefinitionEntries.Count)
+                && motionMapping?.OutputMapping.Count != deviceDefOutput.MappingDefinitionEntries.Count)
             {
                 return false;
             }
 
             // Blank addresses come from AppendMappingVariable when it gets a null variable, so
             // those entries make the mapping incomplete.
-            if (motionMapping.InputMapping.Count(entry => string.IsNullOrEmpty(entry.MappingS7Address)) > 0)
+            if (motionMapping == null || motionMapping.InputMapping.Count(entry => string.IsNullOrEmpty(entry.MappingS7Address)) > 0)
             {
                 return false;
             }
