@@ -43,7 +43,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                 var devicesOfVendor = _esiManager.FilterDevices(vendor.VendorId, true, inputFilter, outputfilter, string.Empty).ToList();
 
                 //extract slave groups from devices
-                var slaveGroups = devicesOfVendor.Select(deviceRow => deviceRow.GroupRow).Distinct(new GroupRowComparer());
+                var slaveGroups = devicesOfVendor.Select(deviceRow => deviceRow.GroupRow).Where(groupRow => groupRow != null).Distinct(new GroupRowComparer());
                 slaveGroups.ForEach(delegate (EcEsiCacheDb.GroupRow slaveGroup)
                 {
 
