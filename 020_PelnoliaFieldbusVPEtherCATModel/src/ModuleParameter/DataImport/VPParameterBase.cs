@@ -149,7 +149,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter.DataImport
         return true;
       }
       // initCommand.CompleteAccess == false
-      LoadParameter(initCommand.Data, _parameterMapping.First(m => m.Value.All(p => p.SubIndex == initCommand.SubIndex)), initCommand.CompleteAccess);
+      foreach (var mapping in _parameterMapping.Where(m => m.Value.All(p => p.SubIndex == initCommand.SubIndex)))
+      {
+        LoadParameter(initCommand.Data, mapping, initCommand.CompleteAccess);
+      }
       return true;
     }
 
