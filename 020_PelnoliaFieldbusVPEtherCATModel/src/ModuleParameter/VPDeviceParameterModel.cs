@@ -103,7 +103,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
             var returnState = false;
             try
             {
-                _blockHandleParameterUpdateEvent = false;
+                _blockHandleParameterUpdateEvent = true;
                 if (_deviceParameter.Load())
                 {
                     returnState = _deviceParameter.LoadDefaultParameter();
@@ -170,6 +170,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
 
         private void OnParameterValueChanged(IVPS7ParameterValue changedValue)
         {
+            if (_blockHandleParameterUpdateEvent)
+                return;
+
             var ownerParameter = changedValue.Owner as IVPS7Parameter;
             if (ownerParameter == null)
                 return;
@@ -344,11 +347,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
             if (parameterDataBlock == null)
                 throw new ArgumentNullException("parameterDataBlock");
 
-            // More than one command at this index clears every init command of the slave, not just
-            // the duplicates, and a new one is created below.
+            // More than one command at this index removes those commands, and a new one is
+            // created below.
             if (_slave.CoeData.InitCmds.Count(c => c.Index == _devicesOdIndex) > 1)
             {
-                _slave.CoeData.InitCmds.Clear();
+                foreach (var cmd in _slave.CoeData.InitCmds.Where(c => c.Index == _devicesOdIndex).ToList())
+                    _slave.CoeData.RemoveInitCmd(cmd);
             }
 
             // if no Parameter sector in InitCmds
