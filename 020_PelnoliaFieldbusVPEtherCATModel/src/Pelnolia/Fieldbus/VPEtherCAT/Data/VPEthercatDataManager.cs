@@ -534,7 +534,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Data
         private void BackupEsiFile(string file, string reference)
         {
             // Nothing to back up when the target does not exist yet.
-            if (!File.Exists(file))
+            var source = string.IsNullOrEmpty(reference) ? file : Path.Combine(EsiPath, reference);
+            if (!File.Exists(source))
                 return;
 
             try
@@ -550,7 +551,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Data
                     directoryName = Path.GetFileName(reference);
                 }
                 Directory.CreateDirectory(esiFileDirectory);
-                File.Copy(file, esiFileDirectory + "\\" + directoryName, true);
+                File.Copy(source, esiFileDirectory + "\\" + directoryName, true);
             }
             catch (Exception)
             {
