@@ -112,6 +112,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Packer
 
                 VPLoggingFunctions.Debug(null, string.Format("Eni File wurde nach {0} kopiert.", tempEniFile));
 
+                File.Delete(tempEniFile + CompressedExtension);
                 Compress(tempEniFile);
 
                 // The packer appends ".xz" to the input name, for example "eniTemp.eni" becomes
