@@ -157,10 +157,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Slaves
             }
 
             BitSizeInput = bitCount;
-            // An input image of 1 to 8 bits that truncates to 0 bytes still gets 1 byte, for
-            // example a single 1-bit PDO. Between 9 and 15 bits it can stay at 0 bytes.
-            if (ByteSizeInput == 0 && bitCount > 0 && bitCount <= 8)
-                ByteSizeInput = 1;
+            // An input image with bits that truncates to 0 bytes still gets the bytes its bits
+            // need, for example 1 byte for a single 1-bit PDO.
+            if (ByteSizeInput == 0 && bitCount > 0)
+                ByteSizeInput = (bitCount + 7) / 8;
         }
 
         /// <summary>
@@ -192,9 +192,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Slaves
             }
 
             BitSizeOutput = bitCount;
-            // An output image of 1 to 8 bits that truncates to 0 bytes still gets 1 byte.
-            if (ByteSizeOutput == 0 && bitCount > 0 && bitCount <= 8)
-                ByteSizeOutput = 1;
+            // An output image with bits that truncates to 0 bytes still gets the bytes its bits need.
+            if (ByteSizeOutput == 0 && bitCount > 0)
+                ByteSizeOutput = (bitCount + 7) / 8;
         }
 
         #endregion
