@@ -395,7 +395,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 				}
 				ecSlave2 = connectedSlave;
 			}
-			return ecSlave2;
+			return ecSlave2 ?? ecSlave;
 		}
 
 		private EcSlave GetSlaveDataFromClipboard(EcDevice device)
