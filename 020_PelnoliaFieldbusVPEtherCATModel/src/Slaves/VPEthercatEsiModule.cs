@@ -384,8 +384,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                     return base.CanExecuteCommand(command, parameter);
             }
             // Reached only for "deleteComponent" on a module that is not an MDP module; removal is
-            // then decided by the device for the E-Bus slave.
-            return Slave.Device.CanRemoveSlaves3(new List<EcSlave> {EBusSlave});
+            // then decided by the device for the E-Bus slave, or by the base rules without one.
+            return EBusSlave == null ? base.CanExecuteCommand(command, parameter) : Slave.Device.CanRemoveSlaves3(new List<EcSlave> {EBusSlave});
         }
 
         public override void ExecuteCommand(IVPCommand command, object parameter)
