@@ -529,13 +529,13 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
                         }
 
                         var s7Config = FieldbusConfiguration as IVPS7SEthercatConfiguration;
-                        if (s7Config == null || s7Config.IsFromSync)
+                        if (s7Config == null || s7Config.IsFromSync || EcSlave == null)
                         {
                             break;
                         }
                         // Only MDP slaves have movable slot-module pairs; for other slaves a move
-                        // only queues the consistency check. EcSlave is not null-checked here,
-                        // unlike the removal path.
+                        // only queues the consistency check. A move is skipped when no EcSlave is
+                        // attached, as in the removal path.
                         if (EcSlave.EniSlave.SlaveConfig.Information.MdpSupported)
                         {
                             try
