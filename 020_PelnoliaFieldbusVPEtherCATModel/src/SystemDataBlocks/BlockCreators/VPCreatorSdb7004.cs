@@ -120,39 +120,49 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 
             var len = sdb7004.MasterElement.MaxInputAddressArea;
 
-            // Without an input mapping this returns null instead of a block.
+            block.AppendFourBytes((int)len);
+            // Without an input mapping the whole input area is written as zero bytes.
             if (sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping == null)
             {
-                return null;
+                block.AppendZeroBytes((int)len);
             }
-
-            block.AppendFourBytes((int)len);
-            foreach (var inMap in
-                sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping)
+            else
             {
-                block.AppendByte(inMap.Value);
-            }
-            if ((sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping.Count <
-                 len))
-            {
-                // Padding applies only when the mapping is shorter than the area; a longer mapping
-                // is written in full and exceeds the declared size.
-                block.AppendZeroBytes(
-                    (int)(len - sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping.Count));
+                foreach (var inMap in
+                    sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping)
+                {
+                    block.AppendByte(inMap.Value);
+                }
+                if ((sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping.Count <
+                     len))
+                {
+                    // Padding applies only when the mapping is shorter than the area; a longer mapping
+                    // is written in full and exceeds the declared size.
+                    block.AppendZeroBytes(
+                        (int)(len - sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.InputMapping.Count));
+                }
             }
             len = sdb7004.MasterElement.MaxOutputAddressArea;
 
             block.AppendFourBytes((int)len);
-            foreach (var outMap in
-                sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping)
+            // Likewise, without an output mapping the whole output area is written as zero bytes.
+            if (sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping == null)
             {
-                block.AppendByte(outMap.Value);
+                block.AppendZeroBytes((int)len);
             }
-            if ((sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping.Count <
-                 len))
+            else
             {
-                block.AppendZeroBytes(
-                    (int)(len - sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping.Count));
+                foreach (var outMap in
+                    sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping)
+                {
+                    block.AppendByte(outMap.Value);
+                }
+                if ((sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping.Count <
+                     len))
+                {
+                    block.AppendZeroBytes(
+                        (int)(len - sdb7004.MasterElement.EthercatConfiguration.AdressManager.IoMapping.OutputMapping.Count));
+                }
             }
 
             block.InsertTwoBytes(2, block.Length);
