@@ -80,9 +80,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
                currentAddress += _lastSlavePdoSize/8;
             }
 
-            // Only the slave is compared here, not the direction, so the bit position carries over
-            // between input and output PDOs of the same slave.
-            int currentBitPosition = (_lastSlave == slaveVm) ? _lastSlaveBitPosition : 0;
+            // Both the slave and the direction are compared here, so the bit position carries over
+            // only between PDOs of the same slave and direction; a full byte is already in the size.
+            int currentBitPosition = (_lastSlave == slaveVm && _lastSlaveOperandType == operandType) ? _lastSlaveBitPosition % 8 : 0;
 
             foreach (EcInfoPdoEntry currentEntry in pdo.PdoEntries)
             {
