@@ -53,9 +53,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 				// both mean 0x1000.
 				ushort indexValue = UInt16.Parse(index.StartsWith("0x") ? index.Substring(2) : index, NumberStyles.AllowHexSpecifier);
 				string subIndex = command.GetAttribute("subIndex");
-				// The subindex is parsed as decimal, so a hex digit in it throws even when it has
-				// the 0x prefix.
-				byte subIndexValue = Byte.Parse(subIndex.StartsWith("0x") ? subIndex.Substring(2) : subIndex);
+				// The subindex is parsed as hex when it has the 0x prefix and as decimal otherwise.
+				byte subIndexValue = subIndex.StartsWith("0x") ? Byte.Parse(subIndex.Substring(2), NumberStyles.AllowHexSpecifier) : Byte.Parse(subIndex);
 
 				// completeAccess must be present on every command, because bool.Parse throws on a
 				// missing attribute.
@@ -74,12 +73,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 								byteValues[i] = Byte.Parse(values[i].StartsWith("0x") ? values[i].Substring(2) : values[i], NumberStyles.AllowHexSpecifier);
 							}
 							// Tries the download up to three times and stops at the first success;
-							// a failure after all three attempts is not reported.
+							// a failure after all three attempts ends the sequence with false.
 							for (int i = 3; i > 0; i--)
 							{
 								if (CoeDownload(slave, indexValue, subIndexValue, completeAccess, byteValues))
 								{
 									break;
+								}
+								if (i == 1)
+								{
+									return false;
 								}
 							}
 						}
@@ -139,9 +142,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 			{
 				throw new VPSystemException(this, MethodBase.GetCurrentMethod().Name, "sub index must be 0 if complete access flag is set");
 			}
-			// The completeAccess argument is checked above but is not passed on to the upload
-			// call.
-			return _targetInterface.MasterUnit.SdoUploadByAddress(slave.Address, index, subIndex, minDataSizeToRead, false);
+			// The completeAccess argument is checked above and passed on to the upload call.
+			return _targetInterface.MasterUnit.SdoUploadByAddress(slave.Address, index, subIndex, minDataSizeToRead, completeAccess);
 		}
 		#endregion Methods
 	}
