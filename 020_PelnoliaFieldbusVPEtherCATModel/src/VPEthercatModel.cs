@@ -252,8 +252,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
                 // subscribe current node to property changes
                 _selectedDeviceVm = _ecMainDialogModel.SelectedDeviceTreeNode;
-                // If SelectedDeviceTreeNode becomes null, this line throws on null.
-                _selectedDeviceVm.PropertyChanged += OnChangeSelectedDeviceModel;
+                // A null SelectedDeviceTreeNode leaves no node subscribed.
+                if (_selectedDeviceVm != null)
+                {
+                    _selectedDeviceVm.PropertyChanged += OnChangeSelectedDeviceModel;
+                }
             }
 
             if (e.PropertyName == "SelectedSlaveTreeNode" && _ecMainDialogModel.SelectedSlaveTreeNode != _selectedSlaveVm)
@@ -266,8 +269,11 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
                 // subscribe current node to property changes
                 _selectedSlaveVm = _ecMainDialogModel.SelectedSlaveTreeNode;
-                // As with the device node, a null SelectedSlaveTreeNode throws here.
-                _selectedSlaveVm.PropertyChanged += OnChangeSelectedSlaveModel;
+                // As with the device node, a null SelectedSlaveTreeNode leaves no node subscribed.
+                if (_selectedSlaveVm != null)
+                {
+                    _selectedSlaveVm.PropertyChanged += OnChangeSelectedSlaveModel;
+                }
             }
         }
 
@@ -296,9 +302,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
             {
                 if (EcBusconfiguration != null)
                 {
-                    // This cast assumes the non-stand-alone S7 configuration; other configuration
-                    // types throw here.
-                    var component = ((IVPS7SEthercatConfiguration)this.EcBusconfiguration).FindSlavesComponent(_selectedSlaveVm.Slave);
+                    // Only the S7 configuration can look up the slave component; other configuration
+                    // types yield no component here.
+                    var s7Configuration = this.EcBusconfiguration as IVPS7SEthercatConfiguration;
+                    var component = s7Configuration?.FindSlavesComponent(_selectedSlaveVm.Slave);
                     if (component != null)
                     {
                         // A local bus slave carries its own name; for any other slave the name is
