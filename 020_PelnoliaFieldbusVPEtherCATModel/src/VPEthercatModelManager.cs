@@ -392,8 +392,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
             instance.CancelArgument = false;
             instance.EcMainDialogViewModel.OnExit(false);
 
-            // Throws when the instance has no bus configuration.
-            instance.EcBusconfiguration.AdressManager.Dispose();
+            // Skipped when the instance has no bus configuration.
+            instance.EcBusconfiguration?.AdressManager.Dispose();
 
             // Closing goes through the dialog's own dispatcher, because the dialog may belong to
             // another thread than the caller.
@@ -483,7 +483,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
             {
                 // Returns the slave from the first running model whose address manager knows the
                 // process variable.
-                var ecSlaveVm = ecModel.EcBusconfiguration.AdressManager.FindSlaveFromProcessVariable(variableModel.ProcessVariable);
+                var ecSlaveVm = ecModel.EcBusconfiguration?.AdressManager.FindSlaveFromProcessVariable(variableModel.ProcessVariable);
                 if (ecSlaveVm != null)
                 {
                     return ecSlaveVm;
