@@ -140,8 +140,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
 
         if (parentDevice == null)
         {
-          // With a project but no owner SDB manager, this call throws a null reference.
-          _ownerSdbManager.CreateVirtualPnConfiguration(s7MasterElement);
+          // With a project but no owner SDB manager, no virtual PN configuration is created.
+          _ownerSdbManager?.CreateVirtualPnConfiguration(s7MasterElement);
         }
         else
         {
@@ -152,7 +152,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
           bool pnMissing = cpCollectio.All(p => p.ItemData.ItemType.Value != "cpElementPN");
           if (pnMissing)
           {
-            _ownerSdbManager.CreateVirtualPnConfiguration(s7MasterElement);
+            _ownerSdbManager?.CreateVirtualPnConfiguration(s7MasterElement);
           }
         }
       }
