@@ -163,6 +163,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                     break;
             }
 
+            // Outside config mode no plugin view is notified, so the selection is not kept as seen.
+            if (!configMode)
+                this._lastSelectedDevice = null;
+
             // Collects the tabs to remove, because removing them from workspaces while it is being
             // enumerated would throw.
             var eaMaster = new List<object>(GetTabPlugins().Length);
