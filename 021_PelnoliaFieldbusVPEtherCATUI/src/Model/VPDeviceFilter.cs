@@ -46,10 +46,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
     /// </value>
     public bool IsMasterSystemFilterActive
     {
-      // Returns true when the name is empty, which is when the master filter allows any system.
+      // Returns true when the name is set; an empty name means the master filter allows any system.
       get
       {
-        return string.IsNullOrEmpty(MasterSystemName);
+        return !string.IsNullOrEmpty(MasterSystemName);
       }
     }
 
