@@ -352,7 +352,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
 
         /// <summary>
         /// The text must be the localized "Process Image" text, a space, then the id, because
-        /// ChangeProcessImageId takes the id back out as the second word.
+        /// ChangeProcessImageId takes the id back out as the last word.
         /// </summary>
         public string SelectedProcessImageInputString
         {
@@ -390,7 +390,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
         }
 
         /// <summary>
-        /// Takes the id as the second whitespace-separated word; "---" has only one word, so the id
+        /// Takes the id as the last whitespace-separated word; "---" has only one word, so the id
         /// stays empty. On rejection the message goes to Error and the model keeps its old id.
         /// </summary>
         private void ChangeProcessImageId(string value, bool isInput)
@@ -400,7 +400,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
             var errorMessage = string.Empty;
             if(1 < split.Length)
             {
-                processImageId = split[1];
+                processImageId = split[split.Length - 1];
             }
             if(!AddressManager.CheckIsApplyProcessImageIdValid(ModelObject, processImageId, ref errorMessage))
             {
