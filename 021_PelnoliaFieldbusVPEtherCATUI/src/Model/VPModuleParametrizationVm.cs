@@ -86,6 +86,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
         {
             EcSlave slave = null;
             MdpSlotViewModel mdpSlot = null;
+            _activeParameterModel = null;
             try
             {
                 if (OwnerModel.EcMainDialogViewModel.SelectedSlaveTreeNode != null)
