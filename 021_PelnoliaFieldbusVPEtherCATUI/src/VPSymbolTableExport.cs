@@ -63,7 +63,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                             // Line breaks and tabs are replaced by spaces because each symbol is
                             // one tab-separated line, and a raw tab or newline in a comment would
                             // shift or split fields.
-                            var comment = s7Variable.Comment.Replace('\n', ' ');
+                            var comment = (s7Variable.Comment ?? string.Empty).Replace('\n', ' ');
                             comment = comment.Replace('\r', ' ');
                             comment = comment.Replace('\t', ' ');
                             comment = comment.Substring(0, Math.Min(comment.Length, 80)); // limit the export to 80 character, S7 limitation
@@ -80,7 +80,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                 }
                 catch (Exception exception)
                 {
-                    // Any exception, including a null comment, is shown to the user and ends the
+                    // Any exception is shown to the user and ends the
                     // export. Records already written stay in the file.
                     MessageBox.Show(exception.Message, @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
