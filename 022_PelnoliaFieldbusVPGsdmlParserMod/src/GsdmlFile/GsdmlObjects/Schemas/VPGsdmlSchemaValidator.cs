@@ -153,11 +153,13 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects.Schemas
                 settings.Schemas = set;
                 settings.ValidationEventHandler += ValidationCallBack;
 
-                var reader1 = XmlReader.Create(path, settings);
-                // Reading to the end makes the validating reader raise every schema event through
-                // ValidationCallBack.
-                while (reader1.Read())
+                using (var reader1 = XmlReader.Create(path, settings))
                 {
+                    // Reading to the end makes the validating reader raise every schema event through
+                    // ValidationCallBack.
+                    while (reader1.Read())
+                    {
+                    }
                 }
             }
             else
