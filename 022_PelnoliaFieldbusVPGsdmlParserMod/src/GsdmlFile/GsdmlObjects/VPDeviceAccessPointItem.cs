@@ -321,7 +321,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 		/// </summary>
 		public double? ReturnSubslotValue(int slotnumber, int subslotnumber)
         {
-            for (int divisor = 10; divisor < int.MaxValue; divisor *= 10)
+            for (long divisor = 10; divisor < int.MaxValue; divisor *= 10)
             {
                 if (divisor < subslotnumber)
                 {
