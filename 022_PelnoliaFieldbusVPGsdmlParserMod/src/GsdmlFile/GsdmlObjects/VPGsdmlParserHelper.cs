@@ -32,6 +32,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
                             // flags set here and below apply to all its entries, not to one
                             // subslot.
                             item.SubModuleReference.UsedInSubslot = true;
+                            item.SubModuleReference.FixedInSubslot = true;
                             fixedInsubSlots.Add(i);
                             // The ulong subslot number is cast to int. A value above int.MaxValue
                             // wraps to a negative number in an unchecked context.
