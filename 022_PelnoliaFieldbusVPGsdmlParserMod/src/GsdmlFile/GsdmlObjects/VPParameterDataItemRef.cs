@@ -113,9 +113,9 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 
             ValueItemTarget = GetAttribute(RootObject, "ValueItemTarget");
             ByteOffset = GetAttributeAsUint32(RootObject, "ByteOffset");
-            // A missing BitOffset defaults to 1, not 0. The value is cut to a byte, so offsets
+            // A missing BitOffset defaults to 0. The value is cut to a byte, so offsets
             // above 255 wrap.
-            BitPosition = string.IsNullOrEmpty(GetAttribute(RootObject, "BitOffset")) ? (byte)1 : (byte)GetAttributeAsUint16(RootObject, "BitOffset");
+            BitPosition = string.IsNullOrEmpty(GetAttribute(RootObject, "BitOffset")) ? (byte)0 : (byte)GetAttributeAsUint16(RootObject, "BitOffset");
             // A missing BitLength defaults to 1. The value is cut to a byte, even though the
             // property is a ushort.
             BitLength = string.IsNullOrEmpty(GetAttribute(RootObject, "BitLength")) ? (byte)1 : (byte)GetAttributeAsUint16(RootObject, "BitLength");
@@ -194,8 +194,8 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
         /// <returns></returns>
         private Tuple<double, double> GetRangeFromDatatype(string dataType)
         {
-            // Most data types are mapped to the 16-bit integer range. Only "Integer64" and
-            // "Unsigned64" get their own full ranges.
+            // Several data types are mapped to the 16-bit integer range. The 32-bit, 64-bit and
+            // unsigned integer types get their own full ranges.
             if (S7DataTypeBaseDefinition.DT_GSD_BIT.Tag.Equals(dataType))
             {
                 return new Tuple<double, double>(S7DataTypeBaseDefinition.DT_INTEGER16.MinValue, S7DataTypeBaseDefinition.DT_INTEGER16.MaxValue);
@@ -214,7 +214,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
             }
             if (S7DataTypeBaseDefinition.DT_INTEGER32.Tag.Equals(dataType))
             {
-                return new Tuple<double, double>(S7DataTypeBaseDefinition.DT_INTEGER16.MinValue, S7DataTypeBaseDefinition.DT_INTEGER16.MaxValue);
+                return new Tuple<double, double>(Int32.MinValue, Int32.MaxValue);
             }
             if ("Integer64".Equals(dataType))
             {
@@ -223,15 +223,15 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 
             if (S7DataTypeBaseDefinition.DT_GSD_UNSIGNED8.Tag.Equals(dataType))
             {
-                return new Tuple<double, double>(S7DataTypeBaseDefinition.DT_INTEGER16.MinValue, S7DataTypeBaseDefinition.DT_INTEGER16.MaxValue);
+                return new Tuple<double, double>(Byte.MinValue, Byte.MaxValue);
             }
             if (S7DataTypeBaseDefinition.DT_Unsigned16.Tag.Equals(dataType))
             {
-                return new Tuple<double, double>(S7DataTypeBaseDefinition.DT_INTEGER16.MinValue, S7DataTypeBaseDefinition.DT_INTEGER16.MaxValue);
+                return new Tuple<double, double>(UInt16.MinValue, UInt16.MaxValue);
             }
             if (S7DataTypeBaseDefinition.DT_Unsigned32.Tag.Equals(dataType))
             {
-                return new Tuple<double, double>(S7DataTypeBaseDefinition.DT_INTEGER16.MinValue, S7DataTypeBaseDefinition.DT_INTEGER16.MaxValue);
+                return new Tuple<double, double>(UInt32.MinValue, UInt32.MaxValue);
             }
             if ("Unsigned64".Equals(dataType))
             {
