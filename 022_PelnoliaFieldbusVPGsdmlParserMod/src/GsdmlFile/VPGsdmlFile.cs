@@ -353,8 +353,8 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile
         ParseBaseInformation();
       }
 
-      // GsdmlDocument can still be null here if loading failed, which makes this access throw.
-      if (GsdmlDocument.Root == null)
+      // GsdmlDocument can still be null here if loading failed; parsing stops then.
+      if (GsdmlDocument?.Root == null)
       {
         return;
       }
