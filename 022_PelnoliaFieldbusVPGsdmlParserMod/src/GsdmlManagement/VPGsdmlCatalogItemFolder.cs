@@ -559,10 +559,9 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement
                     case EVPCatalogItemType.SLOT:
                         {
                             String templateName = Templatename;
-                            // FirstOrDefault throws when ItemSource is null. This happens for
-                            // folders built with the parameterless constructor, such as
-                            // placeholders.
-                            var tmpItem = ItemSource.FirstOrDefault() as VPGsdmlCacheItem;
+                            // ItemSource is null for folders built with the parameterless
+                            // constructor, such as placeholders.
+                            var tmpItem = ItemSource?.FirstOrDefault() as VPGsdmlCacheItem;
                             var cacheItem = tmpItem;
 
                             if (cacheItem?.GsdmlCacheEntry != null)
