@@ -82,7 +82,8 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement
       // Matches case-insensitively when the requested order number contains the access point's
       // order number, so a longer variant number still finds its base entry.
       return gsFile.Devices.FirstOrDefault(accPointItem =>
-        orderNumberOfDevice.ToLower().Contains(accPointItem.ModulInfo.OrderNumber.ToLower())
+        accPointItem.ModulInfo.OrderNumber != null
+        && orderNumberOfDevice.ToLower().Contains(accPointItem.ModulInfo.OrderNumber.ToLower())
         && accPointItem.Id == dapId);
     }
 
