@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Pelnolia.S7System.S7Configuration.ExternalDefinitions;
 using Pelnolia.VPSystem.VPFunctions;
 
@@ -55,7 +56,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.Entries
                     posOfEqualSign = line.IndexOf('=');
                     // The key is taken left of the '=' (the -1 drops the char before it), e.g.
                     // "Text(2) =" gives 2.
-                    var dataValue = VPStringHelper.StringToLong(line.Substring(0, posOfEqualSign - 1).Replace(" ", string.Empty).Replace("Text(", string.Empty).Replace(")", string.Empty));
+                    var dataValue = VPStringHelper.StringToLong(Regex.Replace(line.Substring(0, posOfEqualSign - 1).Replace(" ", string.Empty), @"Text\(", string.Empty, RegexOptions.IgnoreCase).Replace(")", string.Empty));
                     var firstMarkOfQuote = line.IndexOf('"');
                     var secondMarkOfQuote = line.IndexOf('"', firstMarkOfQuote + 1);
 
