@@ -38,7 +38,9 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdFile
                     var alternativeModules = match.Groups["optionalSlots"].Value;
                         
                     //range1,2,3,4,range2-5
-                    var ranges = alternativeModules.Split('-');
+                    foreach (var alternative in alternativeModules.Split(','))
+                    {
+                    var ranges = alternative.Split('-');
 
                     if (1 < ranges.Length)
                     {
@@ -58,7 +60,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdFile
                     {
                         // Pieces that do not parse, such as empty ones, are skipped, so "0"
                         // followed by spaces gives an empty list of alternatives.
-                        var slotsInRange = alternativeModules.Split(',');
+                        var slotsInRange = alternative.Split(',');
 
                         foreach (var slotInRange in slotsInRange)
                         {
@@ -66,6 +68,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdFile
                             if(Int32.TryParse(slotInRange, out slot))
                                 entry.AlternativeModules.Add(slot);
                         }
+                    }
                     }
 
                     SlotDefinitionEntries.Add(entry);
