@@ -55,7 +55,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdFile
 
             foreach (PropertyInfo info in propInfos)
             {
-                if (info.CanRead)
+                if (info.CanRead && info.GetIndexParameters().Length == 0)
                 {
                     Object propertyValue = info.GetValue(this, null);
 
