@@ -389,8 +389,8 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdManagement
                 // never receive null after expansion.
                 if (this._subItems == null)
                 {
-                    this._subItems = new ObservableCollection<IVPCatalogItem>();
                     this.IsCompleteLoaded = false;
+                    return new ObservableCollection<IVPCatalogItem>();
                 }
 
                 return this._subItems;
