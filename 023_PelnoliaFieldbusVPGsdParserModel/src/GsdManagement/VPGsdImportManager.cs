@@ -378,6 +378,12 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdManagement
                                     continue;
                                 }
                             }
+                            if (!overwriteReadOnly && !string.IsNullOrEmpty(item.GsdStation.ImageSource) &&
+                                File.Exists(targetImage) &&
+                                File.GetAttributes(targetImage).HasFlag(FileAttributes.ReadOnly))
+                            {
+                                continue;
+                            }
                             File.Delete(targetFile);
                             item.IsInstalled = false;
 
