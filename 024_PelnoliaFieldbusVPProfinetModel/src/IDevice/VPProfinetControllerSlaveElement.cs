@@ -43,7 +43,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
 
 
         private Pelnolia.VPSystem.VPObjects.Bus.IVPAddressManager ControllerPlcAddressManager
-            => ((IVPCpuDevice)FieldbusConfiguration?.MasterElement.ItemOwner.ItemOwner)?.AddressManager;
+            => ((IVPCpuDevice)FieldbusConfiguration?.MasterElement?.ItemOwner.ItemOwner)?.AddressManager;
 
         public IVPPnController IDevicePnController => ItemOwner.SubItems.OfType<IVPPnController>().Single();
 
@@ -246,7 +246,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
             if ((uint)VPEventType.COMM_SUBNET_CHANGED == messageId)
             {
                 InitializePortConfiguration();
-                if (_diagnosticAddressIoElement != null)
+                if (_diagnosticAddressIoElement != null && ControllerPlcAddressManager != null)
                 {
                     // On a subnet change the diagnostic address is always reallocated from the new
                     // controller's free input range, even if one was already set.
@@ -256,7 +256,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                 // is skipped when there is no controller.
                 ControllerPlcAddressManager?.AppendNewItem((IVPBusComponent)ItemOwner, _diagnosticAddressIoElement);
               
-                _profinetMasterElementSubscription = _profinetMasterElementSubscription ?? ((IVPProfinetMasterElement)IDeviceSlaveElement.FieldbusConfiguration.MasterElement).Subscribe(this);
+                _profinetMasterElementSubscription = _profinetMasterElementSubscription ?? ((IVPProfinetMasterElement)IDeviceSlaveElement.FieldbusConfiguration?.MasterElement)?.Subscribe(this);
             }
             else
             {
