@@ -113,11 +113,11 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
                     return null;
                 }
 
-                // The group is upper-cased before it is compared with a mixed-case literal, so
-                // this condition can only match when the two strings are equal after upper-casing.
+                // The group is compared with the literal without regard to case, so this
+                // condition matches when the two strings are equal after ignoring case.
                 if (data.ItemType.Value == "ProfinetIDeviceMasterModule" &&
                     data.ItemBaseType.Value == "ProfinetIDeviceMasterModule" &&
-                    data.ItemGroup.Value.ToUpper() == "ProfinetIDeviceMasterModule")
+                    string.Equals(data.ItemGroup.Value, "ProfinetIDeviceMasterModule", StringComparison.OrdinalIgnoreCase))
                 {
                     return new VPProfinetIdeviceSlaveElement(owner, data, ownerProject);
                 }
