@@ -241,7 +241,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.IDevice
 
                 // functionResult is overwritten on each pass, so only the last component's
                 // RemoveComponent result reaches the return value.
-                foreach (var component in _ownerCpuDevice.Components.OfType<VPProfinetIdeviceComponent>())
+                foreach (var component in _ownerCpuDevice.Components.OfType<VPProfinetIdeviceComponent>().ToList())
                 {
                     functionResult = _ownerCpuDevice.RemoveComponent(component, true);
 
