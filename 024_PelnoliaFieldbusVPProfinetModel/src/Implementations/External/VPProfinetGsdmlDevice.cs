@@ -123,7 +123,11 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                                 AccessPointItem = accessPointItem;
 
                                 // accessPointItem can be null here, and the constructor reads
-                                // AccessPointItem.OwnerGsdmlFile without checking it.
+                                // AccessPointItem.OwnerGsdmlFile without checking it, so no
+                                // device is built without an access point.
+                                if (accessPointItem == null)
+                                    return null;
+
                                 return new VPProfinetGsdmlDevice(owner, data, ownerProject, accessPointItem)
                                     { ItemUI = { BitmapImage = VPGsdmlFileManager.Instance.GetGsdmlDeviceImage(gsdmlFile) } };
 
