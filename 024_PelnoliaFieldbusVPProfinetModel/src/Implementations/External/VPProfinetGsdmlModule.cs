@@ -90,8 +90,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                 // older projects may have the moduleId not correctly set
                 if (moduleItemRef == null)
                 {
-                    // Returns null when neither match succeeds. Callers such as TestAddItem and
-                    // AddItem dereference the result without a check.
+                    // Returns null when neither match succeeds.
                     return gsdmlDevice.AccessPointItem?.ModuleItemReferences?.FirstOrDefault(
                         moduleRef => moduleRef.ModuleReference.ModulInfo.Name == Caption && moduleRef.ModuleReference.ModulInfo.OrderNumber == ModulOrderInfo);
                 }
@@ -273,11 +272,11 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
             ItemUI.ImageSource = ItemUI.ExpandedImageSource = "/Pelnolia.Icons;component/Basic/GSDML16.png";
 
             _owner = owner;
-            // Addresses are read before Initialize, so on first construction MainSubModule may not
-            // exist yet and the read is skipped. SendMessageToAllSubItems repeats both steps in
-            // the opposite order once the submodules exist.
-            ReadStartAndDiagnosticAddressFromDb();
+            // Addresses are read after Initialize, so the submodules created there receive the
+            // stored addresses. SendMessageToAllSubItems repeats both steps in the same order
+            // once the submodules exist.
             Initialize();
+            ReadStartAndDiagnosticAddressFromDb();
         }
 
 
@@ -515,7 +514,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                     }
 
                     // get gsdml module (note: there should only be one module of one type, but it is also possible that there are more than one !!)
-                    var module = GsdmlModuleRef.OwnerGsdmlFile.Modules.FirstOrDefault(m =>
+                    var module = GsdmlModuleRef?.OwnerGsdmlFile.Modules.FirstOrDefault(m =>
                         m.ModuleIdentNumber == GsdmlModuleItem.ModuleIdentNumber);
 
                     if (module != null)
@@ -558,7 +557,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                 }
             }
 
-            var item2 = GsdmlModuleRef.ModuleReference.SubModuleItems.FirstOrDefault(sm =>
+            var item2 = GsdmlModuleRef?.ModuleReference.SubModuleItems.FirstOrDefault(sm =>
                 sm.Item2.SubmoduleIdentNumber == moduleId);
             if (item2 != null)
             {
