@@ -615,6 +615,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
             ItemData.Configurations.SetValue("subNetLoWord", "value", S7SubnetIdLoWord);
             ItemData.Configurations.SetValue("useIpProtocoll", "value", UseIpProtocoll);
             ItemData.Configurations.SetValue("useRouter", "value", UseRouter);
+            ItemData.Configurations.SetValue("forPgOpOnly", "value", ForPgOpOnly);
+            ItemData.Configurations.SetValue("netWithPgOp", "value", NetWithPgOp);
             ItemData.Configurations.SetValue("pduSize", "value", PduSize);
             ItemData.Configurations.SetValue("isActive", "value", IsActiv);
             ItemData.Configurations.SetValue("user", "value", User);
