@@ -89,7 +89,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
                     // The entry length is not known until the whole entry is written, so the start
                     // is remembered and the length is inserted in front of it afterwards.
                     int startPosInfo = Binary.Length;
-                    Binary.AppendTwoBytes(0x0000); //Long of Info
                     Binary.AppendTwoBytes(moduleInformation.IoAddress);
                     Binary.AppendTwoBytes(moduleInformation.SlotNumber);
                     Binary.AppendTwoBytes(moduleInformation.SubSlotNumber);
@@ -134,10 +133,10 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
                     Binary.AppendTwoBytes(moduleInformation.IoType02);
                     Binary.AppendZeroBytes(4); //Reserved
                                                             
-                    // Because the length is inserted after the entry is built, it counts the entry
-                    // body without the two length bytes. For example, a 44 byte body is given a
-                    // length of 44 and then grows to 46 bytes.
-                    Binary.InsertTwoBytes(startPosInfo, Binary.Length - startPosInfo);
+                    // The length is inserted after the entry is built and counts the entry body
+                    // plus the two length bytes. For example, a 42 byte body is given a length of
+                    // 44 and then grows to 44 bytes.
+                    Binary.InsertTwoBytes(startPosInfo, Binary.Length - startPosInfo + 2); //Long of Info
                 }
 
                 // Padding is applied here and then checked again below, and the result depends on
