@@ -59,8 +59,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
         #region CreateXmlDocument
 
         /// <summary>
-        /// Adds every DataSetConstsList entry into the caller's dictionary, so a constant whose
-        /// name already exists as a parameter makes Add throw.
+        /// Adds every DataSetConstsList entry into the caller's dictionary, so a constant replaces
+        /// any entry of the same name.
         /// </summary>
         private void Initialize(Dictionary<string, object> parameters)
         {
@@ -90,7 +90,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                             // Add entry to parameterlist
                             if (constEntry.Attributes != null && constEntry.Attributes["Name"] != null && constEntry.Attributes["Value"] != null)
                             {
-                                this._parameters.Add(constEntry.Attributes["Name"].InnerText, constEntry.Attributes["Value"].InnerText);
+                                this._parameters[constEntry.Attributes["Name"].InnerText] = constEntry.Attributes["Value"].InnerText;
                             }
                         }
                     }
@@ -495,7 +495,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         // Member values are hex strings; a value wider than its range is not cut,
                         // and the total length check then fails.
                         string value = Convert.ToString(Convert.ToInt64((string)this._parameters[name], 16), 2);
-                        binaryOutput += value.PadLeft(numberBits, '0');
+                        binaryOutput += new string(value.PadLeft(numberBits, '0').Reverse().ToArray());
                     }
                 }
             }
@@ -587,8 +587,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         result = this.ConvertStringToByte((string)parameterValue, (ushort)length);
                         break;
                     case "Signed8":
-                        // Signed8 is widened to short, so it writes two bytes.
-                        result = this.SetCorrectEndian(BitConverter.GetBytes((short)Convert.ToSByte(parameterValue)));
+                        // Signed8 is written as one two's-complement byte.
+                        result = new[] { unchecked((byte)Convert.ToSByte(parameterValue)) };
                         break;
                     case "Unsigned8":
                     case "NormalPadding8":
@@ -599,15 +599,15 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         break;
                     case "Unsigned16":
                     case "NormalPadding16":
-                        // Unboxing casts need the exact boxed type; for example an int passed as
-                        // Unsigned16 throws.
-                        result = this.SetCorrectEndian(BitConverter.GetBytes((ushort)parameterValue));
+                        // The value is converted, so for example an int within range is accepted
+                        // as Unsigned16.
+                        result = this.SetCorrectEndian(BitConverter.GetBytes(Convert.ToUInt16(parameterValue)));
                         break;
                     case "Signed32":
                         result = this.SetCorrectEndian(BitConverter.GetBytes(Convert.ToInt32(parameterValue)));
                         break;
                     case "Unsigned32":
-                        result = this.SetCorrectEndian(BitConverter.GetBytes((uint)parameterValue));
+                        result = this.SetCorrectEndian(BitConverter.GetBytes(Convert.ToUInt32(parameterValue)));
                         break;
                     case "Signed64":
                         result = this.SetCorrectEndian(BitConverter.GetBytes(Convert.ToInt64(parameterValue)));
