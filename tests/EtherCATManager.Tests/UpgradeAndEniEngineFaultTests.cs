@@ -1,0 +1,55 @@
+namespace EtherCATManager.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using EcEniEngine;
+
+    using Xunit;
+
+    using EcCustomPropertyListV1 = EcCore.UpgradeV15.EcCustomPropertyList;
+
+    public class UpgradeAndEniEngineFaultTests : IClassFixture<EcEniEngineEsiFolder>
+    {
+        [Fact]
+        public void UpgradeCustomProperties_AddOverwritesARead_AndAGroupClearsOnlyItself()
+        {
+            var list = new EcCustomPropertyListV1();
+            Assert.Equal("", list["Name"]);
+            list.Add("Name", "Drive");
+            Assert.Equal("Drive", list["Name"]);
+
+            var group = EcCustomPropertyListV1.CreateMdpSlavesHelper(list, 7);
+            group["Slot"] = "3";
+            group.ClearAll();
+            Assert.False(group.ContainsKey("Slot"));
+            Assert.Equal(new[] { "Name" }, list.Keys);
+        }
+
+        [Fact]
+        public void PropertiesEquals_ComparesTheStringsOfANestedList()
+        {
+            var names = new { Names = new List<string> { "In0", "In1" } };
+
+            Assert.True(EcListHelper.PropertiesEquals(names, new { Names = new List<string> { "In0", "In1" } }));
+            Assert.False(EcListHelper.PropertiesEquals(names, new { Names = new List<string> { "In0", "Out" } }));
+        }
+
+        [Fact]
+        public void GroupAdd_MoreMembersThanSlavesBehindTheHead_PairsTheSlavesThereAre()
+        {
+            var device = new EcEniFile().Device;
+            var first = device.CreateSlave(EcEniEngineEsiFolder.VendorId, EcEniEngineEsiFolder.ProductCode, EcEniEngineEsiFolder.RevisionNo);
+            var second = device.CreateSlave(EcEniEngineEsiFolder.VendorId, EcEniEngineEsiFolder.ProductCode, EcEniEngineEsiFolder.RevisionNo);
+            Assert.True(device.AddSlave(first));
+            Assert.True(device.AddSlave(first, null, second));
+
+            var group = new EcEniDevice.GroupMember { HeadSlave = first, GroupMemberCnt = 3 };
+            Assert.True(device.GroupAdd(group));
+
+            Assert.NotEqual(0, group.MsuId);
+            var paired = device.CyclicTasksData.SyncUnitPairs.Where(p => p.SyncUnit == group.MsuId).Select(p => p.SlaveAddress).Distinct();
+            Assert.Equal(new[] { first.Address, second.Address }, paired.OrderBy(a => a));
+        }
+    }
+}
