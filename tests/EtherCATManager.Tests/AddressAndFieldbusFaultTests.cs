@@ -8,8 +8,6 @@ namespace EtherCATManager.Tests
 
     using EcCore;
     using EcEniEngine;
-    using EcResources.Language;
-    using EcResources.Logger;
     using Pelnolia.Fieldbus.Base.Elements;
     using Pelnolia.Fieldbus.VPEtherCAT.Data;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
@@ -19,7 +17,7 @@ namespace EtherCATManager.Tests
 
     /// <summary>
     /// Model calls under the fieldbus element notifications and the address tab: observers that
-    /// leave while notified, the diagnostic address check and the output start address.
+    /// leave while notified and the output start address.
     /// </summary>
     public class AddressAndFieldbusFaultTests : IClassFixture<EcEniEngineEsiFolder>
     {
@@ -71,34 +69,6 @@ namespace EtherCATManager.Tests
             Assert.Equal(2, staying.Calls);
         }
 
-        [Fact]
-        public void SeparateDiagnosticAddressInsideAnotherSlavesInputBlockIsRefused()
-        {
-            var ranges = new List<VPAddressRange> { new VPAddressRange(0, 256) };
-            var manager = new VPEcmEthercatAdressManager(null)
-            {
-                S7BussystemInputAddressRanges = ranges,
-                S7BussystemOutputAddressRanges = ranges,
-                InputProcessImageSize = 256,
-                OutputProcessImageSize = 256
-            };
-            manager.Slaves.Add(new VPEcSlaveVm { Name = "Inputs", InputImageSize = 8, S7StartAdressInput = 0, S7EndAdressInput = 7 });
-            manager.Slaves.Add(new VPEcSlaveVm { Name = "No data", S7DiagnosticAdressType = 1, S7DiagnosticAdress = 4 });
-            var log = new MemoryLogger();
-            LogManager.GlobalLogger.RegisterLogger(log);
-            try
-            {
-                typeof(VPEcmEthercatAdressManager).GetMethod("CheckS7AddressConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
-
-                Assert.False(manager.IsAdressConfigurationValid);
-                Assert.Contains(log.GetEntries(), e => e.Msg.StartsWith(EcLanguageManager.Instance[29024].Text + ": "));
-            }
-            finally
-            {
-                LogManager.GlobalLogger.UnregisterLogger(log);
-            }
-        }
-    
         [Fact]
         public void OutputStartAddressSkipsAnAssignedOutputPdoWithoutEntries()
         {

@@ -58,5 +58,32 @@ namespace EtherCATManager.Tests
                 LogManager.GlobalLogger.UnregisterLogger(log);
             }
         }
+
+        [Fact]
+        public void SeparateDiagnosticAddressInsideAnotherSlavesInputBlockIsRefused()
+        {
+            var ranges = new List<VPAddressRange> { new VPAddressRange(0, 256) };
+            var manager = new VPEcmEthercatAdressManager(null)
+            {
+                S7BussystemInputAddressRanges = ranges,
+                S7BussystemOutputAddressRanges = ranges,
+                InputProcessImageSize = 256,
+                OutputProcessImageSize = 256
+            };
+            manager.Slaves.Add(InputSlave("Inputs", 0, 8));
+            manager.Slaves.Add(new VPEcSlaveVm { Name = "No data", S7DiagnosticAdressType = 1, S7DiagnosticAdress = 4 });
+            var log = new MemoryLogger();
+            LogManager.GlobalLogger.RegisterLogger(log);
+            try
+            {
+                CheckS7AddressConfiguration(manager);
+                Assert.False(manager.IsAdressConfigurationValid);
+                Assert.Contains(log.GetEntries(), e => e.Msg.StartsWith(EcLanguageManager.Instance[29024].Text + ": "));
+            }
+            finally
+            {
+                LogManager.GlobalLogger.UnregisterLogger(log);
+            }
+        }
     }
 }
