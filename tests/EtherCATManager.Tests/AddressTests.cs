@@ -28,17 +28,23 @@ namespace EtherCATManager.Tests
             typeof(VPEcmEthercatAdressManager).GetMethod("CheckS7AddressConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
         }
 
-        [Fact]
-        public void SlavesAtFreeAddressesPass_AnOverlappingOneIsRefused()
+        /// <summary>A manager with one 256-byte input and output range.</summary>
+        private static VPEcmEthercatAdressManager Manager()
         {
             var ranges = new List<VPAddressRange> { new VPAddressRange(0, 256) };
-            var manager = new VPEcmEthercatAdressManager(null)
+            return new VPEcmEthercatAdressManager(null)
             {
                 S7BussystemInputAddressRanges = ranges,
                 S7BussystemOutputAddressRanges = ranges,
                 InputProcessImageSize = 256,
                 OutputProcessImageSize = 256
             };
+        }
+
+        [Fact]
+        public void SlavesAtFreeAddressesPass_AnOverlappingOneIsRefused()
+        {
+            var manager = Manager();
             manager.Slaves.Add(InputSlave("Slave 1", 0, 8));
             manager.Slaves.Add(InputSlave("Slave 2", 8, 8));
             var log = new MemoryLogger();
@@ -62,14 +68,7 @@ namespace EtherCATManager.Tests
         [Fact]
         public void SeparateDiagnosticAddressInsideAnotherSlavesInputBlockIsRefused()
         {
-            var ranges = new List<VPAddressRange> { new VPAddressRange(0, 256) };
-            var manager = new VPEcmEthercatAdressManager(null)
-            {
-                S7BussystemInputAddressRanges = ranges,
-                S7BussystemOutputAddressRanges = ranges,
-                InputProcessImageSize = 256,
-                OutputProcessImageSize = 256
-            };
+            var manager = Manager();
             manager.Slaves.Add(InputSlave("Inputs", 0, 8));
             manager.Slaves.Add(new VPEcSlaveVm { Name = "No data", S7DiagnosticAdressType = 1, S7DiagnosticAdress = 4 });
             var log = new MemoryLogger();
