@@ -382,7 +382,38 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         /// <param name="component">Indicates the <see cref="IVPBusComponent"/></param>
         public static void UpdateVariablesForComponents(IVPBusComponent component)
         {
-            UpdateVariablesForElement(((IVPProfinetGsdmlModule)component).MainSubModule);
+            var mainSubModule = ((IVPProfinetGsdmlModule)component).MainSubModule;
+            if (mainSubModule != null)
+            {
+                UpdateVariablesForElement(mainSubModule);
+            }
+
+            // Module-level variables sit on the component itself and follow its start addresses.
+            var cmpIo = component as ICmpIo;
+            var group = ((S7VariablesConfiguration)cmpIo?.ElemVariables?.VariablesConfiguration)?.VariableGroups?.FirstOrDefault();
+            if (group == null)
+            {
+                return;
+            }
+
+            var inputOffset = cmpIo.InputStartAddress;
+            var outputOffset = cmpIo.OutputStartAddress;
+            var variables = group.Variables.Where(s => s.OperandType == VPS7HardwareOperandTypes.InputAddresses || s.OperandType == VPS7HardwareOperandTypes.OutputAddresses).ToList();
+            foreach (var variable in variables)
+            {
+                var actualOffset = variable.OperandType == VPS7HardwareOperandTypes.InputAddresses ? inputOffset : outputOffset;
+                var opPrefix = VPHardwareVariablesManager.GetOperandTypeAddressPrefix(variable.OperandType);
+                var s7HardwareString = VPHardwareVariablesManager.GetSimaticManagerDataTypeString((uint)(variable.TotalSizeInByte * 8));
+                variable.Address = $"{opPrefix}{s7HardwareString} {actualOffset}";
+                if (variable.OperandType == VPS7HardwareOperandTypes.InputAddresses)
+                {
+                    inputOffset += (int)variable.TotalSizeInByte;
+                }
+                else
+                {
+                    outputOffset += (int)variable.TotalSizeInByte;
+                }
+            }
         }
 
         /// <summary>
