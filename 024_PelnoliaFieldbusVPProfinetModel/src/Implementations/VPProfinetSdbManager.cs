@@ -79,8 +79,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
             _masterElement = masterElement as IVPItem;
             if (_masterElement != null)
             {
-                // Registration with the owner happens only once per instance. Later calls still
-                // replace PnController and the master element.
+                // Registration with the owner happens only once until Deregister is called. Later
+                // calls still replace PnController and the master element.
                 if (!_isRegistred)
                 {
                     var vpHwConfigInstance = _masterElement.OwnerProject.GetHWConfigProjectInstance(_masterElement.ItemOwner as VPComponent) as VPS7HardwareConfiguration;
@@ -100,6 +100,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         public void Deregister()
         {
             _ownerSdbManager?.SdbManagerFactory.DeregisterSdbManager(this);
+            _isRegistred = false;
         }
 
         public void Clear()
