@@ -838,7 +838,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
       /// </param>
       protected void RemoveElement(VPComponent removeCmp, VPProfinetSlaveModule removeModule)
       {
-         foreach (var elementIo in removeCmp.SubItems.OfType<IVPElementIo>())
+         foreach (var elementIo in removeCmp.SubItems.OfType<IVPElementIo>().ToList())
          {
             // Elements of type IVPElementIoPnExt keep their addresses and stay in the component's
             // SubItems. Like every other element, they are still marked for removal.
@@ -1030,9 +1030,14 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                // The cast assumes every Swap notification carries VPComponentMovedEventArgs as its
                // third item. Any other argument type throws here.
                var componentMovedArgs = (VPComponentMovedEventArgs)value.Item3;
-               // Single throws if no module, or more than one module, sits at the old slot. The
-               // swap event must refer to exactly one module this element already tracks.
-               var newModule = this.Modules.Single(m => m.Slot == componentMovedArgs.OldSlotNumber);
+               // SingleOrDefault throws if more than one module sits at the old slot. A swap with
+               // no tracked module at the old slot is ignored.
+               var newModule = this.Modules.SingleOrDefault(m => m.Slot == componentMovedArgs.OldSlotNumber);
+               if (newModule == null)
+               {
+                  break;
+               }
+
                newModule.Slot = componentMovedArgs.NewSlotNumber;
 
                this.SortModulesBySlotNumber();
