@@ -73,9 +73,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         internal VPProfinetSlaveElementGsdml(IVPItemOwner owner, IVPItemDataObject data, IVPProject ownerProject, VPDeviceAccessPointItem accessPointDevice) : base(owner, data, ownerProject)
         {
             AccessPointItem = accessPointDevice;
-            // OwnerGsdmlFile is read before the null check below, so a null accessPointDevice
-            // fails here rather than skipping the block.
-            GsdmlFile = AccessPointItem.OwnerGsdmlFile;
+            // OwnerGsdmlFile is read before the null check below and stays null when
+            // accessPointDevice is null.
+            GsdmlFile = AccessPointItem?.OwnerGsdmlFile;
             if (AccessPointItem != null)
             {
                 VendorId = GsdmlFile.DeviceIdentity.VendorIdAsValue;
