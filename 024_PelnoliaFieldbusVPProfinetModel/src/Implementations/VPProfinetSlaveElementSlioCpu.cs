@@ -128,13 +128,17 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                     AccessPointItem = VPGsdmlFileManager.Instance.GetAccessPointItem("GsdmlSlioCpu.xml", modulIdLine, true);
                 }
             }
-            // If every lookup failed, AccessPointItem is null here and this line throws.
-            GsdmlFile = ((VPGsdmlObject)AccessPointItem).OwnerGsdmlFile;
+            // If every lookup failed, AccessPointItem is null here and, as for the coupler, port
+            // and parameter setup is skipped.
+            GsdmlFile = ((VPGsdmlObject)AccessPointItem)?.OwnerGsdmlFile;
 
             // Port and parameter configuration run before base.Init, and they need GsdmlFile and
             // AccessPointItem to be set first.
-            InitPortConfiguration();
-            InitParameterConfiguration();
+            if (AccessPointItem != null)
+            {
+                InitPortConfiguration();
+                InitParameterConfiguration();
+            }
 
             base.Init();
         }
