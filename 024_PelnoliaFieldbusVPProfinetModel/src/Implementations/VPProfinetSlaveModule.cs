@@ -283,10 +283,33 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 
         internal void Initialize()
         {
+            // This check comes before the image settings loop, which reads Component through
+            // IoType.
+            if (Component == null)
+            {
+                return;
+            }
+
+            if (SubmodulesSet == false)
+            {
+                // A component that is not a VPBusComponent gives null, so the check below
+                // bails out.
+                VPBusComponent component = Component as VPBusComponent;
+                IVPDevice ownerDevice = Component.ItemOwner as IVPDevice;
+                if (component == null || ownerDevice?.AddressManager == null)
+                {
+                    return;
+                }
+                // Default submodules are created only when none exist yet, so calling this again
+                // does not add duplicates.
+                VPProfinetHelper.CreateDefaultSubModules(component, ModuleItem,
+                    ownerDevice.AddressManager);
+            }
+
             foreach (var submodule in ModuleItem.DefaultSubModuleItems)
             {
-                // IoType is read before submodules may be created below, so on a first
-                // initialization it can still be NoDataModule and the list is not built.
+                // IoType is read after submodules may have been created above, so a first
+                // initialization sees the final main submodule.
                 if (IoType == EVPPnDeviceModuleIoTypes.InOutputModule)
                 {
                     // The list is recreated for each default submodule, so only the last one's
@@ -307,29 +330,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                     }
                 }
 
-            }
-
-            // This check comes after the loop, which does not use Component directly but does read
-            // it through IoType.
-            if (Component == null)
-            {
-                return;
-            }
-
-            if (SubmodulesSet == false)
-            {
-                // The direct cast throws for a component that is not a VPBusComponent, so the null
-                // check below only catches a null Component.
-                VPBusComponent component = (VPBusComponent)Component;
-                IVPDevice ownerDevice = Component.ItemOwner as IVPDevice;
-                if (component == null || ownerDevice?.AddressManager == null)
-                {
-                    return;
-                }
-                // Default submodules are created only when none exist yet, so calling this again
-                // does not add duplicates.
-                VPProfinetHelper.CreateDefaultSubModules(component, ModuleItem,
-                    ownerDevice.AddressManager);
             }
 
             // This runs after submodule creation so the variable config sees the final submodule
