@@ -170,9 +170,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 
             var gsdmlFile = VPGsdmlFileManager.Instance.ReadGsdmlFile(subCacheEntry);
             
-            // An empty module id means matching by order number alone; a null one still takes the
-            // first branch.
-            var moduleList = moduleId != string.Empty ? gsdmlFile.Modules.Where(m => m.ModuleId == moduleId && orderNo.ToLower().Contains(m.ModulInfo.OrderNumber.ToLower())).ToList()
+            // An empty or missing module id means matching by order number alone.
+            var moduleList = !string.IsNullOrEmpty(moduleId) ? gsdmlFile.Modules.Where(m => m.ModuleId == moduleId && orderNo.ToLower().Contains(m.ModulInfo.OrderNumber.ToLower())).ToList()
                                                     : gsdmlFile.Modules.Where(m => orderNo.ToLower().Contains(m.ModulInfo.OrderNumber.ToLower())).ToList();
 
             // With no matching module GsdmlModuleItem keeps its earlier value and no submodules
