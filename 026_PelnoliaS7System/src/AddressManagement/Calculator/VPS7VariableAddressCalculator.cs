@@ -105,7 +105,7 @@ namespace Pelnolia.S7System.AddressManagement.Calculator
             if (source.Any(item => item.GroupName == "RETURN"))
             {
                 var retItem = source.FirstOrDefault(item => item.GroupName == "RETURN");
-                if (retItem != null)
+                if (retItem != null && source.Remove(retItem))
                 {
                     var inIndex = source.FindLastIndex(item =>
                         "IN".Equals(item.Variable.GroupName)
@@ -113,7 +113,7 @@ namespace Pelnolia.S7System.AddressManagement.Calculator
                     // Kept as a guard; FindLastIndex never returns below -1, so after the +1 the
                     // index is already at least 0.
                     if (inIndex < 0) inIndex = 0;
-                    if (source.Remove(retItem)) source.Insert(inIndex, retItem);
+                    source.Insert(inIndex, retItem);
                 }
             }
 
