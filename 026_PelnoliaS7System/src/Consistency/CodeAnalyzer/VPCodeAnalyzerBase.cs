@@ -363,11 +363,11 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
             {
                 return EVPS7VariableOperandType.Output;
             }
-            else if (operand.StartsWith("M"))
+            else if (Regex.IsMatch(operand, @"^M[BWD]?\s*[0-9\[]"))
             {
                 return EVPS7VariableOperandType.Memory;
             }
-            else if (operand.StartsWith("T"))
+            else if (Regex.IsMatch(operand, @"^T\s*[0-9\[]"))
             {
                 return EVPS7VariableOperandType.Timer;
             }
