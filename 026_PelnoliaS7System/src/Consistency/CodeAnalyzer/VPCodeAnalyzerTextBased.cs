@@ -93,13 +93,13 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
                             GetValueAccessTypeForCodeUnitInterfaceVariable(analyzedCodeLine);
                             yield return new VPUsage
                             {
-                                Operand = usageOperand,
+                                Operand = analyzedCodeLine.Operand,
                                 Network = S7Code.Network.Number,
                                 Line = analyzedCodeLine.LineNumber,
                                 SymbolId = Guid.Empty,
                                 Symbol = symbolName,
                                 ValueAccessType = analyzedCodeLine.ValueAccessType,
-                                AbsoluteAddress = analyzedCodeLine.Operand,
+                                AbsoluteAddress = usageOperand,
                                 LineContent = analyzedCodeLine.CodeLine,
                                 Operandtype = operandtype
                             };
