@@ -56,9 +56,8 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
                 return false;
             }
 
-            // Anchored at the start and case-insensitive; the trailing number part may be empty,
-            // so "PIW" alone also matches.
-            if (Regex.Match(absoluteAddress, $"^({searchPattern})\\s*[0-9]*", RegexOptions.IgnoreCase).Success)
+            // Anchored at both ends and case-insensitive; a number must follow the mnemonic.
+            if (Regex.Match(absoluteAddress, $"^({searchPattern})\\s*[0-9]+\\s*$", RegexOptions.IgnoreCase).Success)
             {
                 return true;
             }
