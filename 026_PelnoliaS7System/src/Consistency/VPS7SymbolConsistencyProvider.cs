@@ -86,7 +86,7 @@ namespace Pelnolia.S7System.Consistency
                     var warningInSymbolTableGroups = relatedSymbolMembers.Where(ConsistencySymbolInfo => ConsistencySymbolInfo.HasWarning).GroupBy(grp => grp.TargetTableId).ToList();
 
                     // Remove tables, which have errors (may the same symbol has an warning, but error has higher prio)
-                    warningInSymbolTableGroups = warningInSymbolTableGroups.Except(errorInSymbolTableGroups).ToList();
+                    warningInSymbolTableGroups = warningInSymbolTableGroups.Where(grp => !errorInSymbolTableGroups.Any(errGrp => Equals(errGrp.Key, grp.Key))).ToList();
 
                     // Set or remove table state symbols for tables, which has errors (or not).
                     // Projectvariablestable
