@@ -66,8 +66,7 @@ namespace Pelnolia.S7System.Consistency.Validators
                 IVPS7AddressInfo address = symbolVariable.AddressInfo;
 
                 // Names are compared upper-cased, so "Motor" and "MOTOR" conflict. A null name
-                // becomes empty here, but the other symbol's Name is upper-cased without a null
-                // check.
+                // becomes empty here, and a null name on the other symbol never matches.
                 string symbolName = symbolVariable.Name?.ToUpper() ?? string.Empty;
 
                 // Excludes the symbol itself by Id and skips deleted symbols, so removed entries
@@ -85,9 +84,9 @@ namespace Pelnolia.S7System.Consistency.Validators
                     // Symbols in the "Catalog" group never count as name duplicates.
                     if (string.IsNullOrWhiteSpace((symbol as IVPS7VariableProperties).GroupName))
                     {
-                        isNameError |= symbol.Name.ToUpper().Equals(symbolName);
+                        isNameError |= symbolName.Equals(symbol.Name?.ToUpper());
                     }
-                    else if (!(symbol as IVPS7VariableProperties).GroupName.Equals("Catalog") && symbol.Name.ToUpper().Equals(symbolName))
+                    else if (!(symbol as IVPS7VariableProperties).GroupName.Equals("Catalog") && symbolName.Equals(symbol.Name?.ToUpper()))
                     {
                         isNameError = true;
                         if (!symbol.IsNameError)
