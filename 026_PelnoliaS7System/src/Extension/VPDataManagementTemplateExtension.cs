@@ -497,8 +497,12 @@ namespace Pelnolia.S7System.Extension
             // changed.
             var template = VPDataManagementTemplateExtension.GetMotionControlCodeUnitFolderTemplate(VPBindingManager.Instance.DataManagement, "mcSystemFolder");
 
-            // If no "mcSystemFolder" template is found, the lookup returns null and this line
-            // throws inside the Lazy factory. Lazy then rethrows that exception on every access.
+            // If no "mcSystemFolder" template is found, the lookup returns null and the factory
+            // returns null, which the Lazy then caches.
+            if (template == null)
+            {
+                return null;
+            }
             template.Data.SetValue("basetype", "mcUserFolder");
             template.Data.SetValue("group", "userLib");
             // Called after the base type and group change so the attributes follow the new values.
