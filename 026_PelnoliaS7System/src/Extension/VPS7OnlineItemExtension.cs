@@ -51,7 +51,7 @@ namespace Pelnolia.S7System.Extension {
       // Writing takes its data from WriteValue and reading from OnlineValue;
       // SubstituateVapDataType makes the same choice, so type and data come from one source.
       IVPS7VariableValue val = isWriting ? onlineItem.WriteValue : onlineItem.OnlineValue;
-      var data = val.ValueDisplayFormat == EVPS7VariableValueDisplayFormat.RealFormat ? val.ValueAsRealFormat : val.Value;
+      var data = val?.ValueDisplayFormat == EVPS7VariableValueDisplayFormat.RealFormat ? val.ValueAsRealFormat : val?.Value;
 
       // Only data block and instance data block operands get a block number; other operand areas
       // leave DBNumber unset.
@@ -70,7 +70,7 @@ namespace Pelnolia.S7System.Extension {
           value.Operant != EVPValueOperants.V_UNDEFINED) {
         value.Content = commObject.CreateContent(value.DataType, data);
       }
-      else if (isWriting) {
+      else if (isWriting && val != null) {
         // A TIMER write is encoded with the S5 time definition; any other write uses its own
         // type's encoding of the value string.
         value.Content = commObject.CreateContent(value.DataType,
@@ -78,9 +78,10 @@ namespace Pelnolia.S7System.Extension {
             ? S7DataTypeBaseDefinition.DT_S5_TIME.RawToByteStream(onlineItem.WriteValue.ValueAsString)
             : onlineItem.WriteValue.Owner.DataType.DataTypeSpecification.RawToByteStream(onlineItem.WriteValue.ValueAsString));
       }
-      else if (value.Operant == EVPValueOperants.V_UNDEFINED) {
+      else if (value.Operant == EVPValueOperants.V_UNDEFINED && val != null) {
         // A read with an undefined operand and an Object or DateTime type is always encoded as S5
-        // time. A read with a defined operand and such a type gets no Content at all.
+        // time. A read with a defined operand and such a type, or an item without its value, gets
+        // no Content at all.
         value.Content = commObject.CreateContent(value.DataType,
             S7DataTypeBaseDefinition.DT_S5_TIME.RawToByteStream(onlineItem.OnlineValue.ValueAsString));
       }
