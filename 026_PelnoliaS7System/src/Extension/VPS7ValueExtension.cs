@@ -821,6 +821,8 @@ namespace Pelnolia.S7System.Extension
                             {
                                 sbyte sbyteValue;
                                 success = sbyte.TryParse(strValue, out sbyteValue);
+                                if (success)
+                                    strValue = (sbyteValue != 0).ToString();
                             }
                             break;
                         case TypeCode.SByte:
@@ -1280,11 +1282,13 @@ namespace Pelnolia.S7System.Extension
                         }
                         else
                         {
-                            // A plain value that is not the last token is stored at the token
-                            // position i, not at the running index.
-                            resultList[i] = valueString;
+                            // A plain value that is not the last token is stored at the running
+                            // index.
+                            resultList[index] = valueString;
+                            if (indexOfParanthesis)
+                                index++;
                         }
-                        // Once any repeat group has been seen the running index stops advancing
+                        // Before any repeat group has been seen the running index advances here
                         // for plain tokens, and the flag is never reset to false afterwards.
                         if (!indexOfParanthesis)
                         {
