@@ -94,7 +94,7 @@ namespace Pelnolia.S7System.Extension
                 {
                     // Indices count up from the predecessor. For example, with factor 0 and parent
                     // index 3, three siblings get 4, 5 and 6.
-                    enumItem.Index = indexFactor + predeccessorItem.Index + 1;
+                    enumItem.Index = (predeccessorItem == parent ? indexFactor : 0) + predeccessorItem.Index + 1;
                 }
                 
                 predeccessorItem = enumItem;
@@ -317,7 +317,7 @@ namespace Pelnolia.S7System.Extension
                         // three elements give 1 to 6 when nothing is nested.
                         enumItem.Index = ++count;
                         
-                        if (!subItem.DataType.DataTypeSpecification.IsStructure && !subItem.DataType.DataTypeSpecification.IsArray)
+                        if (subItem.DataType != null && !subItem.DataType.DataTypeSpecification.IsStructure && !subItem.DataType.DataTypeSpecification.IsArray)
                         {
                             yield return enumItem;
                         }
