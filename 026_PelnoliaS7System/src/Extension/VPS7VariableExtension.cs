@@ -369,9 +369,12 @@ namespace Pelnolia.S7System.Extension
                                                        typedValue, isInSclBlock);
 
                                             // always the actual values are saved
-                                            if (!Equals(startUpValue, formattedTypedValue) && (isActualValue || retVal.Length < 900))
+                                            if (!Equals(startUpValue, formattedTypedValue))
                                             {
-                                                retVal = variableAoTValueStream + ",1(" + formattedTypedValue + ")";
+                                                if (isActualValue || retVal.Length < 900)
+                                                {
+                                                    retVal = variableAoTValueStream + ",1(" + formattedTypedValue + ")";
+                                                }
                                             }
                                             else if (int.TryParse(aoTCountReferenceString, out int iRef))
                                             {
