@@ -102,7 +102,7 @@ namespace Pelnolia.S7System.Implementation
         {
             IList<IVPS7AliasVariableTable> tables = new List<IVPS7AliasVariableTable>();
             List<VPSystem.VPPlugins.VPApplication> applications =
-                VPBindingManager.Instance?.ModelViewManager?.ApplicationManager.Applications?.Where(x => x.Item is IVPS7AliasVariableTable).ToList();
+                VPBindingManager.Instance?.ModelViewManager?.ApplicationManager?.Applications?.Where(x => x.Item is IVPS7AliasVariableTable).ToList();
             if (applications != null)
             {
                 foreach (VPSystem.VPPlugins.VPApplication application in applications)
