@@ -385,11 +385,14 @@ namespace Pelnolia.S7System.S7Block.Search
       if (CanSearchReset?.Invoke(this, block) == false)
         return;
 
-      // Waits up to 30 seconds for a running search to end. If it has not finished and
-      // cancellation was not already requested, the token is cancelled directly before the state
-      // is replaced.
-      if (!CancelSearchAsync().Wait(TimeSpan.FromSeconds(30)) && CancellationTokenSource?.IsCancellationRequested != true)
-        CancellationTokenSource?.Cancel();
+      // A running search is cancelled without blocking the calling thread. The state is replaced
+      // once the search has ended.
+      var cancelTask = CancelSearchAsync();
+      if (!cancelTask.IsCompleted)
+      {
+        ResetSearchStateAfterCancelAsync(cancelTask, block, currentSearchAndReplaceSettings);
+        return;
+      }
 
       TargetBlock = block;
       if (currentSearchAndReplaceSettings != null)
@@ -398,6 +401,11 @@ namespace Pelnolia.S7System.S7Block.Search
       _searchStartingEditorPosition = null;
       ResetLastSearchInfo();
       SearchReseted?.Invoke(this, EventArgs.Empty);
+    }
+    private async void ResetSearchStateAfterCancelAsync(Task cancelTask, IVPSearchableBlock block, IVPBlockSearchAndReplaceSettings currentSearchAndReplaceSettings)
+    {
+      await cancelTask.ConfigureAwait(true);
+      ResetSearchState(block, currentSearchAndReplaceSettings);
     }
     /// <inheritdoc />
     bool IVPBlockSearch.AreSearchSettingsValid(IVPBlockSearchAndReplaceSettings searchAndReplaceSettings)
