@@ -217,11 +217,15 @@ namespace Pelnolia.S7System.S7Block.Search
 
                 ISearchResult result = results.Results.First();
                 TextRange textRange = result.Captures.First().TextRange;
+                if (textRange.FirstOffset >= internalStartOffset)
+                {
+                    break;
+                }
+
                 internalStartOffset = textRange.FirstOffset;
 
-                // The condition rejects a match that reaches past the walk's start. It also
-                // rejects one found again at the same position, since that would have FirstOffset
-                // equal to startOffset only on the first pass.
+                // The condition rejects a match that reaches past the walk's start. A match found
+                // again at the same position, or behind it, ends the walk above.
                 if (snapshot.TextRange.Contains(textRange) && textRange.FirstOffset < startOffset.Value && textRange.LastOffset <= startOffset.Value)
                 {
                     yield return result;
