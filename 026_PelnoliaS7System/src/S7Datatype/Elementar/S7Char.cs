@@ -64,7 +64,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
 
     public override byte[] RawToByteStream(string value)
     {
-      return BitConverter.GetBytes((char)(ushort)RawToDouble(value));
+      return new byte[] { (byte)RawToDouble(value) };
     }
 
     public override string ByteToValueString(byte[] arr)
