@@ -39,14 +39,14 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
         public override string ByteToValueString(byte[] arr)
         {
             TimeSpan tOfD = TimeSpan.Zero;
-            // A buffer of any other length is shown as 0:0:0.0 instead of failing.
+            // A buffer of any other length is shown as 0:0:0.000 instead of failing.
             if (arr.Length == SizeInByte)
             {
                 // One millisecond is 10000 ticks, so 3723004 ms becomes 1:02:03.004.
                 tOfD = new TimeSpan(BitConverter.ToInt32(arr, 0) * 10000L);
             }
-            // Fields are not zero-padded, so 01:02:03.004 shows as 1:2:3.4.
-            return string.Format("{0}:{1}:{2}.{3}", tOfD.Hours,tOfD.Minutes,tOfD.Seconds,tOfD.Milliseconds);
+            // Hours, minutes and seconds are not zero-padded, milliseconds are, so 01:02:03.004 shows as 1:2:3.004.
+            return string.Format("{0}:{1}:{2}.{3:D3}", tOfD.Hours,tOfD.Minutes,tOfD.Seconds,tOfD.Milliseconds);
         }
 
         public override string TryParse(string valueAsString)
