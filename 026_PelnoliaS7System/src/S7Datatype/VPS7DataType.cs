@@ -544,6 +544,10 @@ namespace Pelnolia.S7System.S7Datatype
                 {
                     _countofranks = 6;
                 }
+                if (DataTypeSpecification?.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.ARRAY_OF_TYPE)
+                {
+                    RecalcCapacity();
+                }
                 // Each RankNVisibility depends on RankCount, so this list must name every rank
                 // visibility property.
                 this.RaisePropertyChanged(nameof(Rank2Visibility));
