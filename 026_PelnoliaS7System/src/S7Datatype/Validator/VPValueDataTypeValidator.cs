@@ -159,9 +159,11 @@ namespace Pelnolia.S7System.S7Datatype.Validator
                 {
                     // Walks the dotted member path. Array indices are stripped from each part by
                     // GetVariableName, so "a[3].b" resolves through member a. A missing member
-                    // sets variable to null, and the next iteration would throw on it.
+                    // sets variable to null and ends the walk.
                     for (int i = 1; i < variableParts.Length; i++)
                     {
+                        if (variable == null)
+                            break;
                         variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, GetVariableName(variableParts[i]), StringComparison.InvariantCultureIgnoreCase));
                     }
                     // For arrays other than STRING, the element size is compared; otherwise the
@@ -749,8 +751,9 @@ namespace Pelnolia.S7System.S7Datatype.Validator
 
             for (int i = 2; i < vectorParts.Length; i++)
             {
-                // A missing intermediate member makes variable null, and the next iteration would
-                // then throw.
+                // A missing intermediate member makes variable null, and the walk stops there.
+                if (variable == null)
+                    return null;
                 variable = variable.SubItems<S7Variable.S7Variable>().FirstOrDefault(x => String.Equals(x.Name, vectorParts[i].Trim(), StringComparison.InvariantCultureIgnoreCase));
             }
 
