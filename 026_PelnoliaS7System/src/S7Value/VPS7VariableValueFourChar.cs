@@ -121,6 +121,14 @@ namespace Pelnolia.S7System.S7Value
                 return this.CastTo<uint>(value);
         }
 
+        /// <summary>
+        /// The four packed characters exceed the range of the owner's CHAR type, so no range check is done.
+        /// </summary>
+        public override uint VerifyValue()
+        {
+            return InternalValue;
+        }
+
         TypeCode IVPValueBase.ValueTypeCode => base.ValueTypeCode;
 
         EVPValueBaseSubTypes IVPValueBase.ValueSubTypeCode { get => base.ValueSubTypeCode; set => base.ValueSubTypeCode = value; }

@@ -249,14 +249,14 @@ namespace Pelnolia.S7System.S7Value.Base
 
     /// <summary>
     /// Verify the value. If the owner's data type specification has minimum and maximum
-    /// near zero and the value is numeric, the value is limited to that range.
+    /// not both near zero and the value is numeric, the value is limited to that range.
     /// </summary>
     public override T VerifyValue()
       {
       Double val;
       if (this.Owner != null)
         {
-        Boolean verifySpecMinMax = (Math.Abs(this.Owner.DataType.DataTypeSpecification.MinValue) < Epsilon) && (Math.Abs(this.Owner.DataType.DataTypeSpecification.MaxValue) < Epsilon);
+        Boolean verifySpecMinMax = !((Math.Abs(this.Owner.DataType.DataTypeSpecification.MinValue) < Epsilon) && (Math.Abs(this.Owner.DataType.DataTypeSpecification.MaxValue) < Epsilon));
         // Parsing uses the current culture and only numeric text succeeds; non-numeric values fall
         // through unchanged.
         if (verifySpecMinMax && Double.TryParse(this.InternalValue.ToString(), out val))
