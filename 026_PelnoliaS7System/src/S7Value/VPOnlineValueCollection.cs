@@ -91,9 +91,10 @@ namespace Pelnolia.S7System.S7Value
 
         if (this.Count > this.Limit)
         {
-          // Dropping the oldest entry shifts positions by one. The trend below then reads index -
-          // 2 against the shifted list.
+          // Dropping the oldest entry shifts positions by one. The index moves back with it, so the
+          // trend below compares against the same neighbour.
           this.RemoveAt(0);
+          index--;
         }
 
         this.CalculateTrend(index, item);
