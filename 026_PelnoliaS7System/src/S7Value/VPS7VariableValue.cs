@@ -618,11 +618,14 @@ namespace Pelnolia.S7System.S7Value
 					((input = value as string) != null)))
 				{
 					// Up to four characters are packed one byte each into Byte0..Byte3. Characters
-					// above 255 make Convert.ToByte throw. Bytes not set here keep whatever the
-					// shared ByteHelper instance already held.
+					// above 255 make Convert.ToByte throw. Bytes not set here are cleared to zero.
 					char[] charArray = input.ToCharArray();
 
 					ByteHelper byteHelper = ByteHelper.Instance;
+					byteHelper.Byte0 = 0;
+					byteHelper.Byte1 = 0;
+					byteHelper.Byte2 = 0;
+					byteHelper.Byte3 = 0;
 
 					if (charArray.Length > 0)
 					{
@@ -894,10 +897,12 @@ namespace Pelnolia.S7System.S7Value
 				(value is string))
 			{
 				// Up to two characters are packed into Byte0 and Byte1. Extra characters are
-				// ignored, and bytes not set keep the shared instance's previous contents.
+				// ignored, and bytes not set are cleared to zero.
 				char[] charArray = value.ToString().ToCharArray();
 
 				ByteHelper byteHelper = ByteHelper.Instance;
+				byteHelper.Byte0 = 0;
+				byteHelper.Byte1 = 0;
 
 				if (charArray.Length > 0)
 				{
