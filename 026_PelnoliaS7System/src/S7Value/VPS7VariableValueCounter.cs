@@ -125,7 +125,7 @@ namespace Pelnolia.S7System.S7Value
         internal static string MakeS7FormatStream(ushort counterValue)
         {
             // The counter is rendered from its BCD form, so 0x0123 gives "C#123".
-            return string.Format("C#{0}", MakeBcdStruct(counterValue)).ToString(CultureInfo.CurrentCulture);
+            return string.Format("C#{0:X}", MakeBcdStruct(counterValue)).ToString(CultureInfo.CurrentCulture);
         }
 
         internal static ushort MakeBcdStruct(ushort counterValue)
