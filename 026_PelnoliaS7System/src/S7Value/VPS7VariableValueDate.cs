@@ -154,9 +154,9 @@ namespace Pelnolia.S7System.S7Value
       {
         if (ValueDisplayFormat == EVPS7VariableValueDisplayFormat.BinaryFormat)
         {
-          // The binary result is assigned to value, but the checks below still read the original
-          // dateValue string.
+          // The binary result is assigned to value and cast directly, skipping the text checks below.
           value = this.FormatBinaryToValue(dateValue);
+          return this.CastToDateTime(value);
         }
 
         ushort result;
