@@ -36,7 +36,7 @@ namespace Pelnolia.S7System.S7Value
 
       return string.Format(
         CultureInfo.InvariantCulture,
-        "DT#{0:00}-{1:#0}-{2:#0}-{3:#0}:{4:#0}:{5:#0}.{6:##0}",
+        "DT#{0:00}-{1:#0}-{2:#0}-{3:#0}:{4:#0}:{5:#0}.{6:000}",
         current.Year - century,
         current.Month,
         current.Day,
