@@ -81,12 +81,12 @@ namespace Pelnolia.S7System.S7Value
                     case EVPS7VariableValueDisplayFormat.CounterFormat:
                         var bCounterBytes = BitConverter.GetBytes(Value).Reverse().ToArray();
                         // The high byte's low nibble and both nibbles of the low byte must be BCD
-                        // digits; e.g. 0x0123 gives C#132, because the digits are printed in the
-                        // order the code reads them.
+                        // digits; e.g. 0x0123 gives C#123, with the digits printed from the
+                        // highest to the lowest nibble.
                         if ((bCounterBytes[0] & 0xF) < 10 && (bCounterBytes[1] & 0xF) < 10 && (bCounterBytes[1] >> 4 & 0xF) < 10)
                         {
                             // Only the checked nibbles are printed; the top nibble is ignored.
-                            return $"C#{bCounterBytes[0] & 0xF}{bCounterBytes[1] & 0xF}{bCounterBytes[1] >> 4 & 0xF}";
+                            return $"C#{bCounterBytes[0] & 0xF}{bCounterBytes[1] >> 4 & 0xF}{bCounterBytes[1] & 0xF}";
                         }
 
                         return string.Format("16#{0:X4}", Value);
@@ -145,13 +145,10 @@ namespace Pelnolia.S7System.S7Value
             if ((ValueDisplayFormat == EVPS7VariableValueDisplayFormat.CharFormat) && (value is string))
             {
                 // Up to two characters fill the low two bytes of the shared ByteHelper. A
-                // character above 255 throws. If only one character is given, the second byte
-                // keeps what the helper held before.
+                // character above 255 throws. Bytes for missing characters are zero.
                 var cBytes = ((string)value).ToCharArray();
-                if (cBytes.Length > 0)
-                    ByteHelper.Instance.Byte0 = Convert.ToByte(cBytes[0]);
-                if (cBytes.Length > 1)
-                    ByteHelper.Instance.Byte1 = Convert.ToByte(cBytes[1]);
+                ByteHelper.Instance.Byte0 = cBytes.Length > 0 ? Convert.ToByte(cBytes[0]) : (byte)0;
+                ByteHelper.Instance.Byte1 = cBytes.Length > 1 ? Convert.ToByte(cBytes[1]) : (byte)0;
                 return ByteHelper.Instance.Short0;
             }
 
