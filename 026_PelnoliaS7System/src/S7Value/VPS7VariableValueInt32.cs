@@ -170,27 +170,24 @@ namespace Pelnolia.S7System.S7Value
             }
 
             // Up to four characters fill the bytes in order. Convert.ToByte throws for a character
-            // above 255. Bytes not written keep what the shared ByteHelper held before, so input
-            // shorter than four characters mixes with earlier content.
+            // above 255. Bytes without a character are set to zero.
             if ((ValueDisplayFormat == EVPS7VariableValueDisplayFormat.CharFormat) && (value is string))
             {
                 var cBytes = value.ToString().ToCharArray();
-                if (cBytes.Length > 0)
-                    ByteHelper.Instance.Byte0 = Convert.ToByte(cBytes[0]);
-                if (cBytes.Length > 1)
-                    ByteHelper.Instance.Byte1 = Convert.ToByte(cBytes[1]);
-                if (cBytes.Length > 2)
-                    ByteHelper.Instance.Byte2 = Convert.ToByte(cBytes[2]);
-                if (cBytes.Length > 3)
-                    ByteHelper.Instance.Byte3 = Convert.ToByte(cBytes[3]);
+                ByteHelper.Instance.Byte0 = cBytes.Length > 0 ? Convert.ToByte(cBytes[0]) : (byte)0;
+                ByteHelper.Instance.Byte1 = cBytes.Length > 1 ? Convert.ToByte(cBytes[1]) : (byte)0;
+                ByteHelper.Instance.Byte2 = cBytes.Length > 2 ? Convert.ToByte(cBytes[2]) : (byte)0;
+                ByteHelper.Instance.Byte3 = cBytes.Length > 3 ? Convert.ToByte(cBytes[3]) : (byte)0;
 
                 // Integer0 reads the four helper bytes back as one Int32.
                 return ByteHelper.Instance.Integer0;
             }
 
             // Text with an exponent such as "1.5E3" is parsed as a float first so the cast below
-            // can take it; this parse uses the current culture.
-            if (value is string tmp && tmp.ToUpper().Contains("E") && float.TryParse(tmp, out var fNumber))
+            // can take it; this parse tries the en-US culture used for display, then the current culture.
+            if (value is string tmp && tmp.ToUpper().Contains("E")
+                && (float.TryParse(tmp, NumberStyles.Float, CultureInfo.GetCultureInfoByIetfLanguageTag("en-US"), out var fNumber)
+                    || float.TryParse(tmp, out fNumber)))
                 value = fNumber;
 
             // Null gives 0. Any other value goes to CastTo, whose second argument is passed as
