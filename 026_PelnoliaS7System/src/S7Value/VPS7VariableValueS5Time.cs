@@ -372,11 +372,11 @@ namespace Pelnolia.S7System.S7Value
                     case EVPS7VariableValueDisplayFormat.BinaryFormat:
                         return this.FormatValueToBinary(Convert.ToInt64(Value.TotalMilliseconds));
                     case EVPS7VariableValueDisplayFormat.DecimalFormat:
-                        // The millisecond count must fit an unsigned 32-bit value; a negative
-                        // duration makes Convert.ToUInt32 throw.
-                        return string.Format("L#{0:d}", Convert.ToUInt32(Value.TotalMilliseconds));
+                        // The millisecond count is shown as a signed value, so a negative
+                        // duration keeps its sign.
+                        return string.Format("L#{0:d}", Convert.ToInt64(Value.TotalMilliseconds));
                     case EVPS7VariableValueDisplayFormat.HexFormat:
-                        return string.Format("DW#16#{0:X8}", Convert.ToUInt32(Value.TotalMilliseconds));
+                        return string.Format("DW#16#{0:X8}", unchecked((uint)Convert.ToInt64(Value.TotalMilliseconds)));
                     case EVPS7VariableValueDisplayFormat.TimeOfDayFormat:
                         return VPS7VariableValueTimeOfDay.MakeS7FormatStream(Value);
                     case EVPS7VariableValueDisplayFormat.RealFormat:
@@ -386,17 +386,17 @@ namespace Pelnolia.S7System.S7Value
                         {
                             return string.Format(CultureInfo.GetCultureInfoByIetfLanguageTag("en-US"), "{0:e}", ValueAsRealFormat);
                         }
-                        if (VPBindingManager.Instance.S7ComDriverHelper.GetS7RealFromUint(Convert.ToUInt32(Value.TotalMilliseconds), out float floatRetVal))
+                        if (VPBindingManager.Instance.S7ComDriverHelper.GetS7RealFromUint(unchecked((uint)Convert.ToInt64(Value.TotalMilliseconds)), out float floatRetVal))
                         {
                             return string.Format(CultureInfo.GetCultureInfoByIetfLanguageTag("en-US"), "{0:e}", floatRetVal);
                         }
-                        var btmp = BitConverter.GetBytes(Convert.ToUInt32(Value.TotalMilliseconds));
+                        var btmp = BitConverter.GetBytes(unchecked((uint)Convert.ToInt64(Value.TotalMilliseconds)));
                         // If the helper cannot read it as a real, the same bits are shown as a
                         // signed 32-bit integer in exponent notation.
                         return string.Format(CultureInfo.GetCultureInfoByIetfLanguageTag("en-US"), "{0:e}", BitConverter.ToInt32(btmp, 0));
                     case EVPS7VariableValueDisplayFormat.PointerFormat:
                         // Remark: only for DWord and Word as input - otherwise nothing happend !
-                        if (VPS7PointerHelper.PointerToString(Convert.ToUInt32(Value.TotalMilliseconds), out string sPointer, VPMnemonicManager.ActiveMnemonicId == 1033))
+                        if (VPS7PointerHelper.PointerToString(unchecked((uint)Convert.ToInt64(Value.TotalMilliseconds)), out string sPointer, VPMnemonicManager.ActiveMnemonicId == 1033))
                         {
                             return "P#" + sPointer;
                         }
@@ -502,6 +502,10 @@ namespace Pelnolia.S7System.S7Value
             if (s7TimeValue.Days != 0)
             {
                 retVal += string.Format("{0:#0}D", s7TimeValue.Days);
+            }
+            else if (s7TimeValue.TotalMilliseconds <= -1d)
+            {
+                retVal += "-";
             }
             if (s7TimeValue.Hours != 0)
             {
