@@ -110,9 +110,9 @@ namespace Pelnolia.S7System.S7Value
                           ?? ((IVPAddressOwner)Owner).DataType.Capacity) + this.GetControlSequenceOffsetOfString(sValue);
                 if (len < sValue.Length && len <= sValue.Length)
                 {
-                    // The cut is taken from the original Value, not from the escaped sValue, so
-                    // the escaping and newline handling above are lost when the text is shortened.
-                    sValue = Value.Substring(0, len);
+                    // The cut is taken from the escaped sValue, so the escaping and newline
+                    // handling above are kept when the text is shortened.
+                    sValue = sValue.Substring(0, len);
                 }
 
                 return sValue;
