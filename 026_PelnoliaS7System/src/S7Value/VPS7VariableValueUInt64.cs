@@ -72,8 +72,8 @@ namespace Pelnolia.S7System.S7Value
         switch (format)
         {
           case EVPS7VariableValueDisplayFormat.BinaryFormat:
-            // Convert.ToInt64 throws OverflowException for values above long.MaxValue.
-            return this.FormatValueToBinary(Convert.ToInt64(Value));
+            // The unchecked cast keeps all 64 bits for values above long.MaxValue.
+            return this.FormatValueToBinary(unchecked((long)Value));
           case EVPS7VariableValueDisplayFormat.DecimalFormat:
             return string.Format(CultureInfo.InvariantCulture, "{0:d}", Value);
           case EVPS7VariableValueDisplayFormat.CharFormat:
