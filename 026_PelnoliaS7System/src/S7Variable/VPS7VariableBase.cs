@@ -129,7 +129,7 @@ namespace Pelnolia.S7System.S7Variable
 
           break;
         case EVPStatusChangeType.ClassicChanged:
-          if (Status == EVPItemStatus.New)
+          if (Status != EVPItemStatus.New)
             Status = EVPItemStatus.ClassicChanged;
           break;
       }
