@@ -214,13 +214,13 @@ namespace Pelnolia.S7System.S7Variable
                                               ? Variable.DataType as VPS7DataType
                                               : null;
         /// <summary>
-        /// For arrays the element type name is shown. This reads OfType without a null check,
-        /// unlike the DataType property above.
+        /// For arrays the element type name is shown. Like the DataType property above, the
+        /// array type name is used when OfType is not set.
         /// </summary>
         public string DataTypeName => !Equals(Variable, default(TVariableSource))
                                               ? Variable?.DataType == null
                                                     ? null
-                                                    : Variable.DataType.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.ARRAY_OF_TYPE
+                                                    : Variable.DataType.Type == S7DataTypeBaseDefinition.EVPS7DataTypes.ARRAY_OF_TYPE && Variable.DataType.OfType != null
                                                               ? Variable.DataType.OfType.ToString()
                                                               : Variable.DataType.ToString()
                                               : null;
@@ -764,7 +764,9 @@ namespace Pelnolia.S7System.S7Variable
             {
                 // The cached online value is kept only while its data type substitution matches
                 // the actual value. A change of type forces a new value.
-                if (_onlineValue != null && _onlineValue.S7DataTypeSubstituation != ActualValue.S7DataTypeSubstituation)
+                var actualValue = ActualValue;
+                if (actualValue == null) return null;
+                if (_onlineValue != null && _onlineValue.S7DataTypeSubstituation != actualValue.S7DataTypeSubstituation)
                 {
                     _onlineValue.Dispose();
                     _onlineValue = null;
@@ -774,7 +776,7 @@ namespace Pelnolia.S7System.S7Variable
                 {
                     // The online value is a copy of the actual value. Its own change notification
                     // is suspended, and each copy adds one entry to ValueHistory.
-                    _onlineValue = VPS7VariableValueFactory.Instance.CreateS7Value(Variable as VPS7VariableBase, ActualValue.S7DataTypeSubstituation, ActualValue.Value, null, true);
+                    _onlineValue = VPS7VariableValueFactory.Instance.CreateS7Value(Variable as VPS7VariableBase, actualValue.S7DataTypeSubstituation, actualValue.Value, null, true);
                     _onlineValue.SuspendChangedNotification = true;
                     // Adding to the history raises CollectionChanged.
                     // OnValueHistoryCollectionChanged then writes this same content back into
