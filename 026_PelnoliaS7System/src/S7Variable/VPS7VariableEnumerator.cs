@@ -273,10 +273,10 @@ namespace Pelnolia.S7System.S7Variable
          {
             for (int i = 0; i < TargetCollection.Count; i++)
             {
-               var oldValue = oldList[i].ActualValue;
+               var oldValue = oldList[i]?.ActualValue;
                // Only the Value is copied into the existing ActualValue object, so bindings to
                // that object stay valid.
-               if (oldValue != null && TargetCollection[i].ActualValue != null && TargetCollection[i].AddressPath == oldList[i].AddressPath)
+               if (oldValue != null && TargetCollection[i]?.ActualValue != null && TargetCollection[i].AddressPath == oldList[i].AddressPath)
                {
                   // keep always the original value instance only get an new value
                   TargetCollection[i].ActualValue.Value = oldValue.Value;
