@@ -331,8 +331,8 @@ namespace Pelnolia.S7System.S7VariableTable
 
         public void RegisterToS7Project(IVPComponent cmpIo, VPElement elemIo = null)
         {
-            // Registration happens at most once. A null project is still stored, so a later call
-            // will not retry while the field stays null.
+            // Registration happens at most once until RemoveFromS7Project clears it. A null
+            // project is still stored, so a later call will not retry while the field stays null.
             if (_s7ProjectregisteredTo == null)
             {
                 IElemS7Project s7Project;
@@ -366,6 +366,7 @@ namespace Pelnolia.S7System.S7VariableTable
                 // them.
                 Variables.ForEach(v => v.IsRemoveable = true);
                 VPDynamicEventManager.Instance.InvokeHandler(this.OwnerElement.OwnerProject, _s7ProjectregisteredTo.EventKeyS7VariableListRemove, this);
+                _s7ProjectregisteredTo = null;
             }
         }
 
