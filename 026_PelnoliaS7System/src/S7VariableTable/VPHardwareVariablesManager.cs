@@ -107,19 +107,19 @@ namespace Pelnolia.S7System.S7VariableTable
         /// Matches generated comments such as "E 12.3 - Group". The type group also admits an empty
         /// type, which then counts as output.
         /// </summary>
-        internal static readonly Regex DefaultVariablesCommentCheck = new Regex(@"(?<type>E||A) (?<address>\d+)\.(?<bitPos>\d+) - (?<varGroup>[\W\w]+)");
+        internal static readonly Regex DefaultVariablesCommentCheck = new Regex(@"(?<type>E|I||A|Q) (?<address>\d+)\.(?<bitPos>\d+) - (?<varGroup>[\W\w]+)");
         /// <summary>
         /// Same as above for byte addresses, e.g. "A 20 - Group". It has no bitPos group, so the
         /// bit check below never parses for these comments.
         /// </summary>
-        internal static readonly Regex DefaultVariablesCommentCheckWithoutBit = new Regex(@"(?<type>E||A) (?<address>\d+) - (?<varGroup>[\W\w]+)");
+        internal static readonly Regex DefaultVariablesCommentCheckWithoutBit = new Regex(@"(?<type>E|I||A|Q) (?<address>\d+) - (?<varGroup>[\W\w]+)");
         
         /// <summary>
         /// Walks the variables in list order and rewrites the byte address in each matching
-        /// comment. It advances the input or output byte after bit 7 and after every byte-address
-        /// comment, because bitPos does not parse there. Example: with input start 4, comments "E
-        /// 0.0" to "E 0.7" become "E 4.0" to "E 4.7", and the next input comment gets byte 5. The
-        /// list order must therefore match the generation order.
+        /// comment. It advances the input or output byte after bit 7, and by the variable's size
+        /// after every byte-address comment, because bitPos does not parse there. Example: with
+        /// input start 4, comments "E 0.0" to "E 0.7" become "E 4.0" to "E 4.7", and the next
+        /// input comment gets byte 5. The list order must therefore match the generation order.
         /// </summary>
         private static bool UpdateVariablesComment(int inputStartAddress, int outputStartAddress, S7VariablesConfiguration variablesConfiguration)
         {
@@ -128,7 +128,7 @@ namespace Pelnolia.S7System.S7VariableTable
                 var matchResult = variable.AddressInfo.IsBitAddress ? DefaultVariablesCommentCheck.Match(variable.Comment) : DefaultVariablesCommentCheckWithoutBit.Match(variable.Comment);
                 if (matchResult.Success)
                 {
-                    var startAddress = matchResult.Groups["type"].Value == "E" ? inputStartAddress : outputStartAddress;
+                    var startAddress = matchResult.Groups["type"].Value == "E" || matchResult.Groups["type"].Value == "I" ? inputStartAddress : outputStartAddress;
 
                     // set new comment
                     variable.Comment = variable.AddressInfo.IsBitAddress
@@ -142,13 +142,14 @@ namespace Pelnolia.S7System.S7VariableTable
                     if (!int.TryParse(matchResult.Groups["bitPos"].Value, out bitAddress) || bitAddress == 7)
                     {
                         var operandType = matchResult.Groups["type"].Value;
-                        if (operandType == "E")
+                        var byteStep = variable.AddressInfo.IsBitAddress ? 1 : (int)variable.TotalSizeInByte;
+                        if (operandType == "E" || operandType == "I")
                         {
-                            ++inputStartAddress;
+                            inputStartAddress += byteStep;
                         }
                         else
                         {
-                            ++outputStartAddress;
+                            outputStartAddress += byteStep;
                         }
                     }
 
