@@ -100,7 +100,7 @@ namespace Pelnolia.S7System
             // Accepts either a P# pointer with optional "DB n." prefix, area and byte.bit (digits
             // may be grouped with single underscores) or a quoted symbol; no anchors, so a match
             // anywhere in the string counts.
-            if(Regex.IsMatch(pointerVal, @"(P\#(\s*(DB\s*(\d(_?\d)*)\s*\.)?\s*(" + pointerPart + "|M|DBX|DIX|L|P|V)?\\s*((\\d(_?\\d)*))\\.((\\d(_?\\d)*))|\\#?\\&quot;([^\\&quot;])*(\\&quot;|$|\\n)))", RegexOptions.IgnoreCase)) 
+            if(Regex.IsMatch(pointerVal, @"(P\#(\s*(DB\s*(\d(_?\d)*)\s*\.)?\s*(" + pointerPart + "|M|DBX|DIX|L|P|V)?\\s*((\\d(_?\\d)*))\\.((\\d(_?\\d)*))|\\#?\\\"([^\\\"])*(\\\"|$|\\n)))", RegexOptions.IgnoreCase)) 
             {
                 return true;
             }
@@ -148,7 +148,7 @@ namespace Pelnolia.S7System
 
             
             // Returns only the first matching pointer text, dropping anything around it.
-            Match m = Regex.Match(pointerVal, @"(P\#(\s*(DB\s*(\d(_?\d)*)\s*\.)?\s*(" + pointerPart + "|M|DBX|DIX|L|P|V)?\\s*((\\d(_?\\d)*))\\.((\\d(_?\\d)*))|\\#?\\&quot;([^\\&quot;])*(\\&quot;|$|\\n)))", RegexOptions.IgnoreCase);
+            Match m = Regex.Match(pointerVal, @"(P\#(\s*(DB\s*(\d(_?\d)*)\s*\.)?\s*(" + pointerPart + "|M|DBX|DIX|L|P|V)?\\s*((\\d(_?\\d)*))\\.((\\d(_?\\d)*))|\\#?\\\"([^\\\"])*(\\\"|$|\\n)))", RegexOptions.IgnoreCase);
 
             if (m.Success)
             {
