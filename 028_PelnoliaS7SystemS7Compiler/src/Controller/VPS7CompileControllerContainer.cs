@@ -249,13 +249,29 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 
                             // select the compiler type
                             EVPS7CompilerType codeLanguage;
-                            // A type that does not parse as EVPS7CompilerType drops the created
-                            // compiler unregistered, yet result stays true.
+                            // A type that does not parse as EVPS7CompilerType disposes the created
+                            // compiler and reports an error.
                             if (Enum.TryParse(type,true, out codeLanguage))
                             {
                                 // The created compiler is not disposed if registration replaces an
                                 // existing one.
                                 result &= Add(codeLanguage, cc);
+                            }
+                            else
+                            {
+                                var disposable = cc as IDisposable;
+                                if (disposable != null) disposable.Dispose();
+
+                                var error = new VPS7CompilerException(this, "::Add",
+                                    EVPS7CompilerExceptionCode.RegisterCompilerLibraryFailed);
+                                error.MessageDetail = String.Format("Name: {0} \n" +
+                                                                    "Assembly: {1} \n" +
+                                                                    "Interface: {2} \n" +
+                                                                    "Type: {3}", name, assembly, interfaceCc, type);
+
+                                InvokeError(this, error);
+
+                                result = false;
                             }
                         }
                         else // free a corrupt compile controller
