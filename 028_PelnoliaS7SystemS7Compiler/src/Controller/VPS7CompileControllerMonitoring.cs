@@ -250,7 +250,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 					for (int index = 0; index < arg.StatusLines.Count; index++)
 					{
 						if (index + 1 < arg.StatusLines.Count &&
-							arg.StatusLines[index].Line + 1 != arg.StatusLines[index + 1].Line)
+							arg.StatusLines[index].Line + 1 < arg.StatusLines[index + 1].Line)
 						{
 							// A gap before the last entry is filled only when it spans at most
 							// 1500 lines, so one far-off final line does not add thousands of
