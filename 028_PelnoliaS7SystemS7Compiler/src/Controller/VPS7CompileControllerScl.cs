@@ -167,22 +167,20 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 		}
 
 		/// <summary>
-		/// This path connects but never disconnects, so the context handle stays open after return.
+		/// This path connects and exits the context handle after the action returns.
 		/// </summary>
 		private bool CreateStlAscii(VPCompilerStlAsciiArguments arg)
 		{
-			if (!Connect(arg))
+			return RunCompilerAction(arg, (handle) =>
 			{
-				return false;
-			}
+				EVPS7CompilerExceptionCode errorCode;
+				if (!CompileToAwl(arg, out errorCode))
+				{
+					return false;
+				}
 
-			EVPS7CompilerExceptionCode errorCode;
-			if (!CompileToAwl(arg, out errorCode))
-			{
-				return false;
-			}
-
-			return true;
+				return true;
+			});
 		}
 
 		/// <summary>
@@ -331,11 +329,11 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 				if (errorCode == EVPS7CompilerExceptionCode.SclTranslateException)
 				{
 					var exc = (VPS7CompilerException)arg.Error;
-					// The column and network come from the inner exception. The line is mapped
-					// back to the user's source only when it is positive.
+					// The column and network come from the inner exception. The line, already
+					// mapped to the user's source, is taken only when it is positive.
 					if (innerExceptions.Line > 0)
 					{
-						exc.Line = GetUserCodeLineFromGeneratedLine(arg.Source as IVPCodeUnit, innerExceptions.Line);
+						exc.Line = innerExceptions.Line;
 					}
 					exc.Column = innerExceptions.Column;
 					exc.Network = innerExceptions.Network;
