@@ -262,7 +262,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                 if (arg.CompilerErrors.Count > 0)
                 {
                     innerException = CreateInnerErrorDetail(arg.CompilerErrors[arg.CompilerErrors.Count - 1], null);
-                    for (int i = arg.CompilerErrors.Count - 1; i == 0; i--)
+                    for (int i = arg.CompilerErrors.Count - 2; i >= 0; i--)
                     {
                         innerException = CreateInnerErrorDetail(arg.CompilerErrors[i], innerException);
                     }
