@@ -275,14 +275,10 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
         {
             if (AdressImageType == EVPAccessType.Input || AdressImageType == EVPAccessType.Diagnostic)
             {
-                // This test is stricter than AddressInsideBounds (start + size < area). Input that
-                // fails here still falls through to the output-area test below.
-                if (startAdress + byteSize < OwnerAdressManager.InputAddressArea)
-                {
-                    return true;
-                }
+                // The block may end at the last byte of the input area.
+                return startAdress + byteSize <= OwnerAdressManager.InputAddressArea;
             }
-            if (startAdress + byteSize < OwnerAdressManager.OutputAddressArea)
+            if (startAdress + byteSize <= OwnerAdressManager.OutputAddressArea)
             {
                 return true;
             }
@@ -456,12 +452,13 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             switch (AdressImageType)
             {
                 // FIL components take the calculated path. Their diagnostic address is set to the
-                // calculated input start.
+                // calculated input start, or to the calculated diagnostic address without input bytes.
                 case EVPAccessType.Input:
                     if (component != null && component.BusComponentType == EVPBusComponentType.FIL)
                     {
+                        var wasEmpty = AdressImageEntries.Count == 0;
                         AppendNewComponentAndCalcAdress(inputStartAdress, component);
-                        diagnosticAddress = component.InputStartAddress;
+                        diagnosticAddress = component.ByteSizeInput == 0 && !wasEmpty ? component.DiagnosticAddress : component.InputStartAddress;
                         return;
                     }
 
@@ -539,7 +536,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 
                             // A byte already held by the same component or the same element is not
                             // reported as a duplicate.
-                            if (val.Component != component && val.Element != ioElement)
+                            if (val.Component != component && (ioElement == null || val.Element != ioElement))
                             {
                                 VPLoggingFunctions.Error(this, $"Input Adresse {newKey} ist doppelt vergeben!");
                             }
