@@ -78,7 +78,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             DefaultValue = int.Parse(_valueAsString);
 
             // Get the default parameters from the mask definition and add them
-            Parameters = GetParametersOfMaskDefinition(DefaultValue);
+            Parameters = GetParametersOfMaskDefinition(DefaultValue).ToList();
         }
 
         /// <summary>
