@@ -962,12 +962,11 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         {
                             if (double.TryParse(validValue.ValueAsString, out double crtValueAsDouble))
                             {
-                                // Because of the else, a value that is the first one found and the
-                                // largest is not taken as maximum. For example 5 then 3 gives min
-                                // 3 and max double.MinValue.
+                                // Each value is checked against both the minimum and the maximum.
+                                // For example 5 then 3 gives min 3 and max 5.
                                 if (crtValueAsDouble < minValue)
                                     minValue = crtValueAsDouble;
-                                else if (crtValueAsDouble > maxValue)
+                                if (crtValueAsDouble > maxValue)
                                     maxValue = crtValueAsDouble;
                             }
                             else
@@ -1380,11 +1379,11 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                     }
                     // The mask is declared once per dependency, not once per sub-dependency.
                     IVPS7ParameterMask parameterMask = null;
-                    // Reset before each sub-dependency is reached only when a mask is found; once
-                    // a mask is found it stays set, so every later sub-dependency of the same
-                    // dependency goes to that mask and never reaches the parameter branch.
+                    // Reset before each sub-dependency, so only a sub-dependency that names a
+                    // mask goes to that mask; the others reach the parameter branch.
                     foreach (var subDependency in dependency.Dependencies)
                     {
+                        parameterMask = null;
                         owner = Owner as VPS7Parameter;
                         if (owner?.Owner is VPS7Parameter)
                         {
