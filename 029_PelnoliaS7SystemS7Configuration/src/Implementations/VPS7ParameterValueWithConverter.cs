@@ -37,10 +37,10 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
             {
                 // The setter runs while Converter is already set, so it pushes the parameter and
                 // raises a change notification. The next line then assigns the same value again,
-                // which also covers the case where the attribute is absent.
+                // when a parameter is present.
                 ConverterParameter = defElement.Attribute(VPS7ParameterValueConsts.ConverterParameter)?.Value;
             }
-            Converter.ConverterParameter = _converterParameter;
+            if (_converterParameter != null) { Converter.ConverterParameter = _converterParameter; }
         }
 
         /// <summary>
