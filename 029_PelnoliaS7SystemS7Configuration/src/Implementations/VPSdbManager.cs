@@ -257,6 +257,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                     {
                         // The cast throws if another block type already holds this number.
                         targetSdb = (VPS7SystemDataBlock010X)this[sdbNumber];
+                        targetSdb.Components.Clear();
                     }
 
                     iomodulesOnSameRack.ForEach(targetSdb.Components.Add);
