@@ -133,9 +133,9 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             if (startIndex < 0)
                 return false;
 
-            // A record needs at least 11 bytes from startIndex; the child slot is read only when
-            // more than 12 bytes remain, otherwise it keeps its previous value.
-            if ((stream == null) || (stream.Length < 10 + startIndex + 1))
+            // A record needs at least 10 bytes from startIndex; the child slot is read only when
+            // at least 12 bytes remain, otherwise it keeps its previous value.
+            if ((stream == null) || (stream.Length < 10 + startIndex))
                 return false;
 
             if (startIndex < 0)
@@ -161,7 +161,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             _typeCode = ByteHelper.Instance.MakeUShortRev(stream[++x], stream[++x]);
 
             if (_withChildSlot)
-                if ((stream.Length > 12 + startIndex) && (x <= stream.Length + 2))
+                if ((stream.Length >= 12 + startIndex) && (x <= stream.Length + 2))
                     _childSlotNumber = ByteHelper.Instance.MakeUShortRev(stream[++x], stream[++x]);
 
             return true;
