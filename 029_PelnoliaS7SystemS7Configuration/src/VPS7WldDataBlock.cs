@@ -118,10 +118,11 @@ namespace Pelnolia.S7System.S7Configuration
                 var buffer = new Byte[length];
                 Array.Copy(currentStream, 0, buffer, 0, length);
                 position += length;
-                // CreateBlock returns null for non-system-data types, and that null is added to
+                // CreateBlock returns null for non-system-data types, and those are not added to
                 // the list.
                 var block = VPS7SystemDataBlockFactory.CreateBlock(buffer);
-                S7Blocks.Add(block);
+                if (block != null)
+                    S7Blocks.Add(block);
                 currentStream = new byte[Stream.Length - position];
                 Array.Copy(Stream, position, currentStream, 0, currentStream.Length);
             }
