@@ -87,9 +87,9 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
             {
                 _name = description.Name, _mode = (EVPCpMode) Enum.Parse(typeof (EVPCpMode), description.Mode)
             };
-            // When no ownerComponentSlotNumber parameter is given, the owner slot stays 0. An
-            // empty parameter list throws when iterated.
-            foreach (var parameter in feature.Parameters)
+            // When no ownerComponentSlotNumber parameter is given, the owner slot stays 0. A
+            // missing parameter list leaves the default slot and sub-slot.
+            foreach (var parameter in feature.Parameters ?? new ParametersTypeParameter[0])
             {
                 if (parameter.Name == "ownerComponentSlotNumber")
                 {
