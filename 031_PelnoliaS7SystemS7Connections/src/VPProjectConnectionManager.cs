@@ -110,7 +110,7 @@ namespace Pelnolia.S7System.S7Connections
                     {
                         IEnumerable<int> reachableDevicesIndices =
                             device.ConnectionManager.VisualisableConnections.Select(conn =>
-                                devices.IndexOf(devices.FirstOrDefault(d => d.ConnectionManager != null && d.ConnectionManager.VisualisableConnections.Any(remoteConn => remoteConn.SerializationGuid == conn.RemoteNodeSerializationGuid))));
+                                devices.IndexOf(devices.FirstOrDefault(d => d.ConnectionManager != null && d.ConnectionManager.VisualisableConnections.Any(remoteConn => remoteConn.SerializationGuid == conn.RemoteNodeSerializationGuid)))).Where(idx => idx >= 0);
 
                         yield return Tuple.Create(deviceIdx, reachableDevicesIndices);
                     }
@@ -167,7 +167,7 @@ namespace Pelnolia.S7System.S7Connections
         {
             IList<IEnumerable<int>> ccs = connectedComponents as IList<IEnumerable<int>> ?? connectedComponents.ToList();
 
-            List<IEnumerable<int>> overlappingCcs = GetOverlappingConnectedComponents(ccs).Distinct().ToList();
+            List<IEnumerable<int>> overlappingCcs = GetOverlappingConnectedComponents(ccs).GroupBy(c => string.Join(",", c)).Select(g => g.First()).ToList();
 
             if (overlappingCcs.Any())
             {
