@@ -41,7 +41,7 @@ namespace Pelnolia.ToolJunction.DataProvider.Tci
         {
             XmlSerializer tciSerializer = new XmlSerializer(typeof(InvocationInterface));
 
-            using (FileStream fileStream = new FileStream(tciXmlFile, FileMode.Open))
+            using (FileStream fileStream = new FileStream(tciXmlFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 try
                 {
