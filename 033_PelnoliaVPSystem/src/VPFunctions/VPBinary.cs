@@ -122,9 +122,8 @@ namespace Pelnolia.VPSystem.VPFunctions
         {
             foreach (byte b in bytes)
             {
-                // The pre-increment writes the first byte at position + 1, not at position, and
-                // there is no bounds check.
-                Bytes[++position] = b;
+                // The first byte is written at position; there is no bounds check.
+                Bytes[position++] = b;
             }
         }
        
