@@ -61,10 +61,10 @@ namespace Pelnolia.VPSystem.VPFunctions
 			{
 				(item as VPComponent)?.OnChangeComponent();
 
-				SetObjectAsSubChanged((IVPItemUIOwner) item.ItemOwner);
+				SetObjectAsSubChanged(item as IVPItemUIOwner);
 			}
 
-			SetOwnerSubChangedStatus(item.ItemOwner as IVPItemUIOwner);
+			SetOwnerSubChangedStatus(item as IVPItemUIOwner);
 		}
 
 		/// <summary>
