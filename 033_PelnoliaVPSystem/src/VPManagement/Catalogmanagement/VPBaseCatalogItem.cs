@@ -123,7 +123,7 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 
         #region members
 
-        private VPItemDataObject _dataObject;
+        private volatile VPItemDataObject _dataObject;
         private uint _translationId;
         private bool _isInEditMode;
 
@@ -458,28 +458,29 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
 
                 try
                 {
-                    _dataObject = VPItemDataObjectFactory.Instance.CreateDataObject(DataAccessor, TreeChildDataElement.Id);
-                    _dataObject.DataLink = TreeChildDataElement.Link;
-                    _dataObject.DataTemplateGuid = TreeChildDataElement.DataTemplateGuid;
-                    _dataObject.DataTemplateLink = TreeChildDataElement.DataTemplateLink;
-                    _dataObject.Name = TreeChildDataElement.Name;
+                    var dataObject = VPItemDataObjectFactory.Instance.CreateDataObject(DataAccessor, TreeChildDataElement.Id);
+                    dataObject.DataLink = TreeChildDataElement.Link;
+                    dataObject.DataTemplateGuid = TreeChildDataElement.DataTemplateGuid;
+                    dataObject.DataTemplateLink = TreeChildDataElement.DataTemplateLink;
+                    dataObject.Name = TreeChildDataElement.Name;
                     // Icon must be non-null; otherwise the exception is caught below and the data
                     // object stays unset.
-                    _dataObject.Image = VPDataConvertFunction.ConvertToString(TreeChildDataElement.Icon.ToArray());
-                    _dataObject.ItemBaseType.Value = TreeChildDataElement.BaseType;
-                    _dataObject.ItemType.Value = TreeChildDataElement.Type;
-                    _dataObject.ItemCategory.Value = TreeChildDataElement.Category;
-                    _dataObject.ItemGroup.Value = TreeChildDataElement.Group;
+                    dataObject.Image = VPDataConvertFunction.ConvertToString(TreeChildDataElement.Icon.ToArray());
+                    dataObject.ItemBaseType.Value = TreeChildDataElement.BaseType;
+                    dataObject.ItemType.Value = TreeChildDataElement.Type;
+                    dataObject.ItemCategory.Value = TreeChildDataElement.Category;
+                    dataObject.ItemGroup.Value = TreeChildDataElement.Group;
                     // A freshly loaded object is marked OLD, so IsChanged reports false until it
                     // is edited.
-                    _dataObject.Status = EVPItemStatus.OLD;
+                    dataObject.Status = EVPItemStatus.OLD;
 
-                    _dataObject.Init(1);
+                    dataObject.Init(1);
+                    _dataObject = dataObject;
                 }
                 catch (Exception ex)
                 {
-                    // A failure is only reported. _dataObject may be left partly initialized if
-                    // the exception came after creation.
+                    // A failure is only reported. _dataObject stays unset, so a later read tries
+                    // again.
                     VPDebugProvider.Fail(ex.Message);
                 }
             }
