@@ -73,6 +73,7 @@ namespace Pelnolia.VPSystem.VPManagement.Catalogmanagement
             // The new folder holds a new collection containing the same child items. Adding or
             // removing children in one folder does not affect the other.
             _subItems = new ObservableCollection<IVPCatalogItem>(catalogItemFolder.SubItems);
+            ItemType = catalogItemFolder.ItemType;
             CatalogItemFolderType = catalogItemFolder.CatalogItemFolderType;
             IsFromUserCatalog = catalogItemFolder.IsFromUserCatalog;
         }
