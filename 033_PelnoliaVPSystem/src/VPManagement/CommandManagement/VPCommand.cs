@@ -250,7 +250,9 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
         {
             var thisProps = this.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty | BindingFlags.SetProperty);
             // The clone is always the base type, even when cloning a group or header.
-            var newCommand = new VPCommand(CommandExecuter);
+            var newCommand = _simpleMethodToExecute != null ? new VPCommand(_simpleMethodToExecute) : new VPCommand(CommandExecuter);
+            newCommand._methodToExecute = _methodToExecute;
+            newCommand._canExecuteEvaluator = _canExecuteEvaluator;
             var newCommandProperties = newCommand.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty | BindingFlags.SetProperty);
             foreach (var writeablePropertyInfo in thisProps.Where(p => p.CanWrite))
             {
