@@ -17,8 +17,7 @@ namespace Pelnolia.VPSystem.VPManagement.ConfigurationsManagement
 
         /// <summary>
         /// "class" must be present and equal to the item class. "type", "category" and "group"
-        /// narrow the match only when they are non-empty. Those three keys are indexed directly, so
-        /// each must exist in the attribute dictionary.
+        /// narrow the match only when they are present and non-empty.
         /// </summary>
         private static bool IsEqualItemCommandAttribute(IVPItem source, IVPConfigurationNode cmdConfig)
         {
@@ -30,13 +29,13 @@ namespace Pelnolia.VPSystem.VPManagement.ConfigurationsManagement
             if (!cmdConfig.Attributes.ContainsKey("class")) return false;
             if (source.ItemData.ItemClass.Value != cmdConfig.Attributes["class"].ToString()) return false;
 
-            if (!string.IsNullOrEmpty(cmdConfig.Attributes["type"].ToString()) && source.ItemData.ItemType.Value != cmdConfig.Attributes["type"].ToString())
+            if (cmdConfig.Attributes.ContainsKey("type") && !string.IsNullOrEmpty(cmdConfig.Attributes["type"].ToString()) && source.ItemData.ItemType.Value != cmdConfig.Attributes["type"].ToString())
                 return false;
 
-            if(!string.IsNullOrEmpty(cmdConfig.Attributes["category"].ToString()) && source.ItemData.ItemCategory.Value != cmdConfig.Attributes["category"].ToString())
+            if(cmdConfig.Attributes.ContainsKey("category") && !string.IsNullOrEmpty(cmdConfig.Attributes["category"].ToString()) && source.ItemData.ItemCategory.Value != cmdConfig.Attributes["category"].ToString())
                 return false;
 
-            if(!string.IsNullOrEmpty(cmdConfig.Attributes["group"].ToString()) && source.ItemData.ItemGroup.Value != cmdConfig.Attributes["group"].ToString())
+            if(cmdConfig.Attributes.ContainsKey("group") && !string.IsNullOrEmpty(cmdConfig.Attributes["group"].ToString()) && source.ItemData.ItemGroup.Value != cmdConfig.Attributes["group"].ToString())
                 return false;
 
             return true;
