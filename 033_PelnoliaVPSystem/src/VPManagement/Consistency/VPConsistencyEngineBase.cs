@@ -169,6 +169,8 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
 				}
 				catch (OperationCanceledException)
 				{
+					_activeConsistencyMembers.TryRemove(nextConsistencyMember, out _);
+					_consistencyMembersToQueue.TryRemove(nextConsistencyMember, out _);
 					return;
 				}
 				finally
@@ -222,10 +224,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
 					semaphore.Release();
 					_activeConsistencyMembers.TryRemove(consistencyMember, out _);
 
-					if (!ct.IsCancellationRequested)
-					{
-						CheckMembersToQueue(consistencyMember, ct);
-					}
+					CheckMembersToQueue(consistencyMember, ct);
 				}
 
 				return false;
