@@ -34,6 +34,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
 				if (!Engines.Contains(engine))
 				{
 					Engines.Add(engine);
+					return true;
 				}
 			}
 			finally
