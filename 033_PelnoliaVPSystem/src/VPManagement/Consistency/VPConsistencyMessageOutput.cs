@@ -209,7 +209,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
                 {
                     // Ordered by Sequence, and actions with equal Sequence keep their insertion
                     // order.
-                    return _actions.OrderBy(act => act.Sequence);
+                    return _actions.OrderBy(act => act.Sequence).ToList();
                 }
             }
         }
@@ -222,7 +222,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
                 {
                     // Ordered by Sequence, and sub-messages with equal Sequence keep their
                     // insertion order.
-                    return _subMessages.OrderBy(msg => msg.Sequence);
+                    return _subMessages.OrderBy(msg => msg.Sequence).ToList();
                 }
             }
         }
