@@ -85,7 +85,10 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize
         public void WriteToFile()
         {
             if (this.CheckDirectory())
+            {
+                Directory.CreateDirectory(this.FileFullName);
                 this.XmlData.Save(this.FileFullName + $"\\{this.FileName}");
+            }
         }
 
         /// <summary>
