@@ -57,7 +57,7 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize
 
         /// <summary>
         /// Returns false when the object is null, the directory is missing, or writing fails; a
-        /// missing file is created first so that File.Open with FileMode.Open succeeds.
+        /// missing file is created first so that File.Open with FileMode.Truncate succeeds.
         /// </summary>
         public static bool Save<T>(this T obj, string path)
             where T : XNode
@@ -71,9 +71,9 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize
                 if (!File.Exists(path))
                     File.Create(path).Dispose();
 
-                // FileMode.Open does not truncate, so if the new compressed output is shorter than
-                // the old file, the old trailing bytes stay in the file.
-                using (var stream = File.Open(path, FileMode.Open))
+                // FileMode.Truncate empties the existing file, so no old trailing bytes remain
+                // after the new compressed output.
+                using (var stream = File.Open(path, FileMode.Truncate))
                     using (var dataStream = new GZipStream(stream, CompressionMode.Compress))
                     {
                         var serializer = new XmlSerializer(typeof(T));
