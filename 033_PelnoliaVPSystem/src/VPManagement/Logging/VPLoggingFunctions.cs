@@ -205,9 +205,9 @@ namespace Pelnolia.VPSystem.VPManagement.Logging
                 if (VPBindingManager.Instance.LogManager != null)
                 {
                     string logmessage = "Fehler beim Laden des Error Output Controllers - " + ex;
-                    // Write with Info calls back into WriteToOutputWindow, so a repeatedly failing
-                    // output manager logs through the same path again.
-                    Write(sender, logmessage, VPLogCategory.Info);
+                    // The failure is written to the LogManager only, so it does not pass through
+                    // WriteToOutputWindow again.
+                    VPBindingManager.Instance.LogManager.Write(sender, logmessage, VPLogCategory.Info);
                 }
             }
         }
