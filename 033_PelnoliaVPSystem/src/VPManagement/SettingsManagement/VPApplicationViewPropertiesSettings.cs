@@ -83,7 +83,7 @@ namespace Pelnolia.VPSystem.VPManagement.SettingsManagement
         /// <param name="setting">Identifier of the setting to add.</param>
         public void SetByIdentifier(VPViewContainerSettings setting)
         {
-            var storageIndex = Settings.OfType<VPViewContainerSettings>().ToList().FindIndex(set => set.ViewContainerIdentifier.Equals(setting.ViewContainerIdentifier));
+            var storageIndex = Settings.FindIndex(set => set is VPViewContainerSettings container && container.ViewContainerIdentifier.Equals(setting.ViewContainerIdentifier));
             if (storageIndex != -1)
             {
                 Settings[storageIndex] = setting;
