@@ -142,7 +142,7 @@ namespace Pelnolia.VPSystem.VPManagement.SettingsManagement
                 // tasks can run in parallel otherwise.
                 lock (SyncLook)
                 {
-                    using (FileStream output = File.Open(path, FileMode.OpenOrCreate))
+                    using (FileStream output = File.Open(path, FileMode.Create))
                     {
                         using (var writer = new GZipStream(output, CompressionMode.Compress))
                         {
@@ -233,7 +233,8 @@ namespace Pelnolia.VPSystem.VPManagement.SettingsManagement
                 VPLoggingFunctions.Write(this, ex.Message, logCategory: VPLogCategory.Warn);
             }
 
-            return _projectViewSettings[settingsOwner.SettingId];
+            VPApplicationViewPropertiesSettings cachedSetting;
+            return _projectViewSettings.TryGetValue(settingsOwner.SettingId, out cachedSetting) ? cachedSetting : CreateViewPropertySettings(settingsOwner);
         }
 
         /// <summary>
