@@ -156,8 +156,15 @@ namespace Pelnolia.VPSystem.VPManagement.SettingsManagement
                     string settingsXml = File.ReadAllText(SettingsPath);
                     if (!string.IsNullOrWhiteSpace(settingsXml))
                     {
-                        Deserialize(settingsXml);
-                        return;
+                        try
+                        {
+                            Deserialize(settingsXml);
+                            return;
+                        }
+                        catch (InvalidOperationException ex)
+                        {
+                            VPLoggingFunctions.Error(this, "Settings file could not be read, default settings are used. " + ex);
+                        }
                     }
                 }
                 CreateandSaveDefaultSettings();
