@@ -117,10 +117,9 @@ namespace Pelnolia.VPSystem.VPManagement
 
                     case EVPValueType.INT8:
                         {
-                            // The sbyte is widened to short, so this case yields two bytes in
-                            // BitConverter order without reversing, unlike the one-byte UINT8
-                            // path.
-                            data = BitConverter.GetBytes((short)value.GetValueAsType<sbyte>());
+                            // The sbyte is stored as a single two's-complement byte, like the
+                            // one-byte UINT8 path.
+                            data = new byte[] { unchecked((byte)value.GetValueAsType<sbyte>()) };
                             break;
                         }
 
@@ -294,11 +293,11 @@ namespace Pelnolia.VPSystem.VPManagement
                     case EVPValueType.FLOAT:
                         float vfloat;
                         // The "en-GB" culture fixes '.' as the decimal point and ',' as the
-                        // thousands separator, whatever the current culture. No sign or exponent
-                        // is allowed, so "-1.5" or "1e3" fail and produce four zero bytes.
+                        // thousands separator, whatever the current culture. A leading sign is
+                        // allowed but no exponent, so "1e3" fails and produces four zero bytes.
                         CultureInfo cultureFloat = CultureInfo.CreateSpecificCulture("en-GB");
 
-                        if (float.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, cultureFloat, out vfloat))
+                        if (float.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, cultureFloat, out vfloat))
                             binary = BitConverter.GetBytes(vfloat).Reverse().ToArray();
                         else
                             binary = new byte[4];
@@ -310,7 +309,7 @@ namespace Pelnolia.VPSystem.VPManagement
 
                         // Uses the same parse rules as FLOAT, but the fallback is eight zero
                         // bytes.
-                        if (double.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, cultureDouble, out vdouble))
+                        if (double.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, cultureDouble, out vdouble))
                             binary = BitConverter.GetBytes(vdouble).Reverse().ToArray();
                         else
                             binary = new byte[8];
@@ -529,6 +528,14 @@ namespace Pelnolia.VPSystem.VPManagement
                     {
                         binary[0] = 0x0;
                         binary[2] = 0x0;
+                    }
+
+                    // UTF-16 text "0" or "false" written by ConvertStringToBinary reads as false.
+                    if (binary.Length >= 2 && binary.Length % 2 == 0)
+                    {
+                        string bitText = new UnicodeEncoding().GetString(binary);
+                        if (bitText == "0" || bitText == "false")
+                            binary = new byte[1];
                     }
 
                     // Only the first byte is examined: any nonzero value is true. An empty input
