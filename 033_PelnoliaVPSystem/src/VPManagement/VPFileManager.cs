@@ -766,7 +766,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <returns></returns>
         public XmlDocument LoadXmlDocument(string path, Assembly asm)
         {
-            object res = FindResource(path, typeof(XmlDocument));
+            object res = FindResource(path, typeof(XmlDocument), asm);
             if (res is XmlDocument)
             {
                 return res as XmlDocument;
@@ -787,7 +787,7 @@ namespace Pelnolia.VPSystem.VPManagement
                 XmlDocument doc = new XmlDocument();
                 doc.Load(stream);
                 this.Debug("Load XmlDocument [" + asm.GetName().Name + "/" + path + "].");
-                AppendNewResource(doc, path);
+                AppendNewResource(doc, path, asm);
                 return doc;
             }
         }
@@ -897,7 +897,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <returns></returns>
         public string LoadTextDocument(string path, Assembly asm)
         {
-            object res = FindResource(path, typeof(string));
+            object res = FindResource(path, typeof(string), asm);
             if (res is string)
             {
                 return res as string;
@@ -917,7 +917,7 @@ namespace Pelnolia.VPSystem.VPManagement
                 string txt = sr.ReadToEnd();
                 sr.Close();
                 this.Debug("Load TextDocument [" + asm.GetName().Name + "/" + path + "].");
-                AppendNewResource(txt, path);
+                AppendNewResource(txt, path, asm);
                 return txt;
             }
         }
@@ -930,7 +930,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// <returns></returns>
         public string[] LoadAllLinesOfTextDocument(string path, Assembly asm)
         {
-            object res = FindResource(path, typeof(string[]));
+            object res = FindResource(path, typeof(string[]), asm);
             if (res is string[])
             {
                 return res as string[];
@@ -954,7 +954,7 @@ namespace Pelnolia.VPSystem.VPManagement
                 string[] txt = lines.ToArray();
                 sr.Close();
                 this.Debug("Load TextDocument [" + asm.GetName().Name + "/" + path + "].");
-                AppendNewResource(txt, path);
+                AppendNewResource(txt, path, asm);
                 return txt;
             }
         }
