@@ -859,9 +859,8 @@ namespace Pelnolia.VPSystem.VPObjects.Bus
                 if (result)
                 {
                     IVPIElemFieldbusMaster elem = this.Elements.OfType<IVPIElemFieldbusMaster>().FirstOrDefault();
-                    // If the element has no fieldbus configuration, this line throws a
-                    // NullReferenceException.
-                    elem?.FieldbusConfiguration.DeregisterSdbManager();
+                    // If the element has no fieldbus configuration, nothing is deregistered.
+                    elem?.FieldbusConfiguration?.DeregisterSdbManager();
                     UpdateObservers(EVPObjectAction.Delete);
                 }
             }
