@@ -74,16 +74,17 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
                     _bitmapImage = value;
 
                     // Freezing must run on the thread that owns the bitmap; otherwise it is queued
-                    // on the current thread's dispatcher.
+                    // on the owner's dispatcher.
                     if (_bitmapImage.Dispatcher?.CheckAccess() == true)
                     {
                         _bitmapImage.Freeze();
                         return;
                     }
 
-                    var executeAction = new Action(() => _bitmapImage.Freeze());
+                    var bitmapToFreeze = _bitmapImage;
+                    var executeAction = new Action(() => bitmapToFreeze.Freeze());
 
-                    Dispatcher.CurrentDispatcher.BeginInvoke(executeAction);
+                    (bitmapToFreeze.Dispatcher ?? Dispatcher.CurrentDispatcher).BeginInvoke(executeAction);
                 }
             }
         }
