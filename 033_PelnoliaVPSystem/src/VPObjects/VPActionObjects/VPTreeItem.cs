@@ -48,8 +48,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
 
         protected override void OnDispose()
         {
-            if (ItemUI?.ItemUIOwner is IVPItem)
-                ((IVPItem) ItemUI.ItemUIOwner).SubItems.CollectionChanged -= OwnerSubItemsCollectionChanged;
+            var subItems = (ItemUI?.ItemUIOwner as IVPItem)?.SubItems;
+            if (subItems != null)
+                subItems.CollectionChanged -= OwnerSubItemsCollectionChanged;
             ItemUI = null;
             base.OnDispose();
         }
@@ -215,7 +216,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPActionObjects
                     IVPTreeItemExtension extension;
                     if ((extension = ItemUI.ItemUIOwner as IVPTreeItemExtension) != null)
                         _caption = extension.TreeCaption;
-                    else if (ItemUI.ItemUIOwner is IVPItem)
+                    else if ((ItemUI.ItemUIOwner as IVPItem)?.ItemData != null)
                         _caption = ((IVPItem) ItemUI.ItemUIOwner).ItemData.Configurations.Name;
                 }
                 return _caption;
