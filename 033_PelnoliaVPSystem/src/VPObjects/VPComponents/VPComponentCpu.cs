@@ -227,14 +227,13 @@ namespace Pelnolia.VPSystem.VPObjects.VPComponents
             {
                 var vpElementCp = ((IVPElementCp)element);
                 var vbusChildSlot = vpElementCp.OnBoardValues.VBusChildSlot;
-                // Takes the first CP with a higher VBus child slot and inserts at the index equal
-                // to that slot value, so slot numbers are used directly as SubItems positions.
+                // Takes the first CP with a higher VBus child slot and inserts at its position in
+                // SubItems, in front of it.
                 var firstEntryWithHigherVBusSet = SubItems.OfType<IVPElementCp>().FirstOrDefault(e => e.OnBoardValues.VBusChildSlot > vbusChildSlot);
-                // With no higher CP, the insert goes to Count - 1, in front of the last item; an
-                // empty SubItems gives -1, and Insert throws.
+                // With no higher CP, the element is appended at the end.
                 var insertIndex = firstEntryWithHigherVBusSet != null
-                    ? firstEntryWithHigherVBusSet.OnBoardValues.VBusChildSlot
-                    : SubItems.Count - 1;
+                    ? SubItems.IndexOf((VPItem)firstEntryWithHigherVBusSet)
+                    : SubItems.Count;
 
                 SubItems.Insert(insertIndex, (VPElement)element);
             }
@@ -245,9 +244,11 @@ namespace Pelnolia.VPSystem.VPObjects.VPComponents
                 var nextLowerSlotEntry =
                     SubItems.OfType<IVPElementIo>().LastOrDefault(e => e.ChildSlot < childSlot);
 
-                // The position is taken from the ChildSlot of the nearest lower IO, used as a list
-                // index, with the same Count - 1 fallback as for CPs.
-                var insertIndex = nextLowerSlotEntry != null ? nextLowerSlotEntry.ChildSlot : SubItems.Count - 1;
+                // The element goes right after the nearest lower IO; with none, in front of the
+                // first IO, or at the end if there is no IO.
+                var firstIo = SubItems.OfType<IVPElementIo>().FirstOrDefault();
+                var insertIndex = nextLowerSlotEntry != null ? SubItems.IndexOf((VPItem)nextLowerSlotEntry) + 1
+                    : firstIo != null ? SubItems.IndexOf((VPItem)firstIo) : SubItems.Count;
                 SubItems.Insert(insertIndex, (VPElement)element);
             }
             else
