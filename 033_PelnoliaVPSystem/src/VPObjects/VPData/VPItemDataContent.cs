@@ -493,10 +493,14 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             }
             if (!Data.ContainsKey(attributeName))
             {
-                // The entry is created with the requested type only if the key is missing; the
-                // SetValue call that follows then only updates the value and, since the key now
-                // exists, may set the status to changed.
+                // The entry is created with the requested type only if the key is missing; a new
+                // key counts as a change unless the owner is Loading or New, as in SetValue.
                 Data.Add(attributeName, valueType != EVPValueType.UnKnown ? VPContentValueFactory.Instance.CreateContentValue(newValue, valueType) : VPContentValueFactory.Instance.CreateContentValue(newValue));
+                if (Owner.Status != EVPItemStatus.Loading && Owner.Status != EVPItemStatus.New)
+                {
+                    Status = Owner.Status == EVPItemStatus.Created || Status == EVPItemStatus.Created ? EVPItemStatus.Created : EVPItemStatus.Changed;
+                }
+                return;
             }
             SetValue(attributeName, newValue);
         }
