@@ -962,6 +962,11 @@ namespace Pelnolia.VPSystem.VPObjects.VPData {
             // Nothing happens on this level if the object already uses the requested binding. The
             // sub-objects are still checked below.
             if (Accessor.DataSource.TypeOfBinding != newDataSource) {
+                // An object that was never loaded is loaded from its current backend first.
+                if (Status == EVPItemStatus.Initial) {
+                    Init();
+                }
+
                 var oldContext = Accessor.Context;
                 Accessor = DataManager.GetAccessor(connectorId, newDataSource);
                 Accessor.Context = oldContext;
