@@ -133,6 +133,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
         {
             // Clears the children first, so a reload does not add duplicates.
             this.SubObjects.Clear();
+            this.LastParent = null;
 
             //Initialize defaults
             var nextAccessorLevel = this.Accessor.DataSource.CreateAccessor(VPAccessorDataContext.EVPDataSourceBaseContext.Element);
