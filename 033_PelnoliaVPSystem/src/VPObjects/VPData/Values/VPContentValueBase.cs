@@ -54,8 +54,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPData.Values
         public bool EqualsPelnoliaType(object value)
         {
             // The value is first cast to this wrapper's type, so the type found is that of the
-            // converted value.
-            var targetType = VPDataConvertFunction.GetValueType(TryCast(value));
+            // converted value. A value of an unrelated type that cannot be converted keeps its own
+            // type.
+            var targetType = VPDataConvertFunction.GetValueType(value == null || value is TType || value is IConvertible ? TryCast(value) : value);
             var returnValue = ValueType == targetType;
             if (returnValue) 
                 return true;
