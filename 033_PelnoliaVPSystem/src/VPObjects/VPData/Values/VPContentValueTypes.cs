@@ -334,9 +334,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPData.Values
         public TValue GetValueAsType<TValue>()
         {
             Type targetType = typeof (TValue);
-            // Enum targets are converted through Double. ChangeType to an enum type would throw.
+            // Enum targets are converted through their underlying type. ChangeType to an enum type would throw.
             if (typeof (TValue).IsEnum)
-                targetType = typeof (Double);
+                return (TValue) Enum.ToObject(typeof (TValue), Convert.ChangeType(Value, Enum.GetUnderlyingType(typeof (TValue))));
             // Throws on overflow or when there is no conversion, for example uint 300 asked for as
             // byte.
             return (TValue) Convert.ChangeType(Value, targetType);
@@ -382,8 +382,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPData.Values
         /// </summary>
         public IVPContentValue Clone()
         {
-            // The same XElement instance is shared with the copy, unlike the byte[] clone.
-            return new VPContentValueXml(Value, ValueType);
+            // The copy gets its own XElement instance, like the byte[] clone.
+            return new VPContentValueXml(Value == null ? null : new XElement(Value), ValueType);
         }
 
         object IVPContentValue.Value
