@@ -20,6 +20,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument.HwConfig
         private readonly VPFieldBusXml _fieldbusDescription;
         private readonly VPTopologyXml _printData = new VPTopologyXml();
         private readonly List<VPInterfaceXml> _masterDescriptions = new List<VPInterfaceXml>();
+        private readonly List<VPInterfaceXml> _slaveDescriptions = new List<VPInterfaceXml>();
 
         private readonly IVPFieldbusConfiguration _fieldbusConfiguration;
 
@@ -56,8 +57,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument.HwConfig
             });
 
             masterDescription.Type = "master";
-            // Only interfaces created here are registered. AddSlave looks callers' interfaces up
-            // in this list.
+            // Master interfaces are registered here and slave interfaces in AddSlave. AddSlave looks
+            // callers' interfaces up in these lists.
             _masterDescriptions.Add(masterDescription);
         }
 
@@ -82,13 +83,14 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument.HwConfig
                 Description = string.Empty
             };
 
-            // Matches by reference, so only an object obtained from MasterDescription is accepted.
-            // Any other object makes First throw InvalidOperationException.
-            VPInterfaceXml vpMasterDescription = _masterDescriptions.First(e => e == masterDescription);
+            // Matches by reference, so only an object obtained from MasterDescription or an earlier
+            // AddSlave is accepted. Any other object makes First throw InvalidOperationException.
+            VPInterfaceXml vpMasterDescription = _masterDescriptions.Concat(_slaveDescriptions).First(e => e == masterDescription);
 
             VPInterfaceXml slaveDescription = new VPInterfaceXml();
             device.Interfaces.Add(slaveDescription);
             slaveDescription.Type = "slave";
+            _slaveDescriptions.Add(slaveDescription);
 
             vpMasterDescription.Devices.Add(device);
 
