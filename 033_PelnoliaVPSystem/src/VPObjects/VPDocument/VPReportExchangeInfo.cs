@@ -104,6 +104,13 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
           {
             var key = element.Attribute("key");
             var value = element.Attribute("value");
+            if ((key != null) && (value == null) && (element.Elements().FirstOrDefault() != null))
+            {
+              // XElement content such as "FILTER" is stored as a nested child element.
+              _reportConfigurationData.Add(key.Value, new VPReportConfigurationDataContent<XElement>(new XElement(element.Elements().First())));
+              continue;
+            }
+
             if ((key != null) && (value != null))
             {
               switch (key.Value)
@@ -152,9 +159,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
                   _reportConfigurationData.Add(key.Value, new VPReportConfigurationDataContent<float>(scaleFactor));
                   break;
                 default:
-                  // Any key not handled above is kept as a string, including "FILTER". On save it
-                  // is written as a child element with no value attribute, so it is skipped on
-                  // reload.
+                  // Any key not handled above is kept as a string.
                   _reportConfigurationData.Add(key.Value, new VPReportConfigurationDataContent<string>(value.Value));
                   break;
               }
