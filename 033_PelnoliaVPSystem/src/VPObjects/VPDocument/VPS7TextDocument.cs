@@ -106,7 +106,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
 			if (xContent != null)
 			{
 				string xamlSource = this.MakeValidXamlSource(xContent);
-				if (string.IsNullOrEmpty(xamlSource) == false && xamlSource.StartsWith("<NONE") == false)
+				if (string.IsNullOrEmpty(xamlSource) == false && xamlSource.StartsWith("<NONE") == false
+					&& xContent.DescendantsAndSelf().All(VPS7TextDocument.IsAllowedXamlElement))
 				{
 					object doc = XamlReader.Parse(xamlSource);
 					return doc as FlowDocument;
@@ -129,6 +130,31 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
 			this.CheckNodes(xSrc.Elements());
 
 			return xSrc.ToString();
+		}
+
+		/// <summary>
+		/// Determines whether the element describes flow document content which may be passed to the <see cref="XamlReader"/>.
+		/// </summary>
+		/// <param name="x">The element to check.</param>
+		/// <returns><c>true</c> if the element is allowed; otherwise, <c>false</c>.</returns>
+		private static bool IsAllowedXamlElement(XElement x)
+		{
+			XNamespace presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+			if (x.Name.Namespace != presentation)
+				return false;
+
+			if (x.Attributes().Any(a => !a.IsNamespaceDeclaration && a.Name.Namespace != XNamespace.None && a.Name.Namespace != XNamespace.Xml))
+				return false;
+
+			string typeName = x.Name.LocalName.Split('.')[0];
+			if (typeName == "Image" || typeName == "TextDecoration" || typeName == "TextDecorationCollection")
+				return true;
+
+			Type docType = typeof(FlowDocument).Assembly.GetType("System.Windows.Documents." + typeName);
+			if (docType != null)
+				return docType == typeof(FlowDocument) || docType == typeof(TableColumn) || typeof(TextElement).IsAssignableFrom(docType);
+
+			return typeof(TextDecoration).Assembly.GetType("System.Windows.Media." + typeName) != null;
 		}
 
 		/// <summary>
