@@ -16,7 +16,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
         /// </summary>
         public VPElemS7MotionControlMapping()
         {
-
+            InputMapping = new Collection<IVPElemS7MotionControlMappingEntry>();
+            OutputMapping = new Collection<IVPElemS7MotionControlMappingEntry>();
         }
 
         /// <summary>
