@@ -410,13 +410,17 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
                 this._diagnosticAddress = 0;
             }
 
-            // Input bytes are rounded down for 8 or more bits. For example, 12 bits gives 1 byte,
-            // while 1 to 7 bits gives 1 byte.
+            // Input bytes are rounded up. For example, 12 bits gives 2 bytes, while 1 to 7 bits
+            // gives 1 byte.
             if (this.BitSizeInput > 0)
             {
                 if (this.BitSizeInput >= 8)
                 {
                     this.ByteSizeInput = this.BitSizeInput/8;
+                    if (this.BitSizeInput > (this.ByteSizeInput*8))
+                    {
+                        this.ByteSizeInput += 1;
+                    }
                 }
 
                 if (this.BitSizeInput > 0 && this.BitSizeInput < 8)
