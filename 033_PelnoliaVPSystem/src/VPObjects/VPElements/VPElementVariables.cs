@@ -109,8 +109,10 @@ namespace Pelnolia.VPSystem.VPObjects.VPElements
     /// <param name="component"></param>
     internal static void AppendToComponent(IVPComponent component)
     {
-      // CreateTemplateItem may return null. The Clone call here does not check for that.
+      // CreateTemplateItem may return null. In that case no element is appended.
       var templateVariablesItem = CreateTemplateItem(component.ItemData);
+      if (templateVariablesItem == null)
+        return;
       // The clone uses the Element context, so the new item is separate from the catalog template.
       var variablesItemData = templateVariablesItem.Clone(VPAccessorDataContext.EVPDataSourceBaseContext.Element, true);
 
