@@ -249,7 +249,7 @@ namespace Pelnolia.VPSystem.VPObjects
             {
                 // Commands are unregistered before children close, so parents go first here;
                 // RemoveCommandBindings does children first.
-                VPBindingManager.Instance.ModelViewManager.CommandManager.UnregisterCommands(this as IVPCommandExecuter);
+                VPBindingManager.Instance.ModelViewManager?.CommandManager.UnregisterCommands(this as IVPCommandExecuter);
             }
             foreach (VPItem child in SubItems)
             {
@@ -268,7 +268,7 @@ namespace Pelnolia.VPSystem.VPObjects
                 }
                 if (this is IVPCommandExecuter)
                 {
-                    VPBindingManager.Instance.ModelViewManager.CommandManager.UnregisterCommands(this as IVPCommandExecuter);
+                    VPBindingManager.Instance.ModelViewManager?.CommandManager.UnregisterCommands(this as IVPCommandExecuter);
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace Pelnolia.VPSystem.VPObjects
                 if (IsObjectNotificationForce) return false;
                 // Notifications count as suspended when either this item or its owning project
                 // suspends them.
-                return (OwnerProject == null) ? base.IsObjectChangeNotificationSuspended : (base.IsObjectChangeNotificationSuspended || ((IVPItem)OwnerProject).IsObjectChangeNotificationSuspended);
+                return (OwnerProject == null || ReferenceEquals(OwnerProject, this)) ? base.IsObjectChangeNotificationSuspended : (base.IsObjectChangeNotificationSuspended || ((IVPItem)OwnerProject).IsObjectChangeNotificationSuspended);
             }
             protected set { base.IsObjectChangeNotificationSuspended = value; }
         }
