@@ -31,11 +31,11 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools.WithRegistryEntry.I
             get
             {
                 // The .dwp file association wins; the Industrial entry is read only when that key
-                // is missing. Both have quotes and " %1" stripped to leave the executable path.
-                return DriveWizardPlusInstallInfo?.GetValue(string.Empty).ToString()
+                // or its default value is missing. Both have quotes and " %1" stripped to leave the executable path.
+                return DriveWizardPlusInstallInfo?.GetValue(string.Empty)?.ToString()
                                 .Replace(@"""", string.Empty)
                                 .Replace(@" %1", string.Empty)
-                       ?? DriveWizardIndustrialInstallInfo?.GetValue(string.Empty).ToString()
+                       ?? DriveWizardIndustrialInstallInfo?.GetValue(string.Empty)?.ToString()
                                 .Replace(@"""", string.Empty)
                                 .Replace(@" %1", string.Empty);
             }
