@@ -969,7 +969,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 
       // Addresses for the duplicate are recalculated only when the address manager is tied to a
       // CPU device.
-      if (AddressManager.CpuDevice != null)
+      if (AddressManager?.CpuDevice != null)
       {
         newSlave.SubItems.OfType<ICmpIo>()
           .Where(item => !(item is ICmpFieldbusSlave))
