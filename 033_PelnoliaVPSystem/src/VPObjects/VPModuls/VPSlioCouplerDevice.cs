@@ -134,9 +134,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
     protected override bool CheckIfMaxParameterBytesExceeded(VPComponent newCmp)
     {
       // Only I/O components carry parameter bytes, so any other component is reported as
-      // exceeding, i.e. true is returned for it too.
+      // not exceeding, i.e. false is returned for it.
       if (!(newCmp is VPComponentIo))
-        return true;
+        return false;
 
       var coupleCom = Components.OfType<VPComponentSlioCoupler>().FirstOrDefault();
 
