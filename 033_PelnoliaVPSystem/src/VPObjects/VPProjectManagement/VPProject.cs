@@ -1454,7 +1454,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
                                        // totalSteps is the size of this area's list, and the step
                                        // counter is shown only for the Programming area.
                                        int totalSteps = collection.ContainsKey(contextArea.Key) ? collection[contextArea.Key].Count : 0;
-                                       _isCompileSuccess &= contextArea.Value.Aggregate(true,
+                                       var areaSuccess = contextArea.Value.Aggregate(true,
                                             (current, compileable) =>
                                             {
                                                 currentStep++;
@@ -1484,6 +1484,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
                                                }
                                                return current & compileable.Compile(false);
                                            });
+
+                                       if (!areaSuccess)
+                                           _isCompileSuccess = false;
 
                                        return _isCompileSuccess;
                                    }, area)).ToArray());
@@ -1558,7 +1561,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
                         Task.WaitAll(collection.Select(area =>
                             this.StartAttachedTask(list =>
                             {
-                                isPreCompileSuccess &= list.Aggregate(true,
+                                var listSuccess = list.Aggregate(true,
                                 (current, compileable) =>
                                 {
                                     IVPItem item;
@@ -1571,6 +1574,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
 
                                     return current & compileable.OnBeforeCompile(recompile);
                                 });
+
+                                if (!listSuccess)
+                                    isPreCompileSuccess = false;
 
                                 return isPreCompileSuccess;
                             }, area.Value)).ToArray());
@@ -1628,7 +1634,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
                         Task.WaitAll(collection.Select(area =>
                             this.StartAttachedTask(list =>
                             {
-                                isPostCompileSuccess &= list.Aggregate(true,
+                                var listSuccess = list.Aggregate(true,
                                         (current, compileable) =>
                                         {
                                             IVPItem item;
@@ -1641,6 +1647,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
 
                                             return current & compileable.OnAfterCompile(recompile);
                                         });
+
+                                if (!listSuccess)
+                                    isPostCompileSuccess = false;
 
                                 return isPostCompileSuccess;
                             }, area.Value)).ToArray());
