@@ -151,9 +151,8 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
 
     public bool TestName(IVPProject source, string newProjectName)
     {
-        // Case-insensitive check that no other project shares the source project's current name;
-        // newProjectName is not compared.
-        return Projects.FirstOrDefault(prj => !Equals(prj, source) && (prj.ItemData.Configurations.Name.ToUpper() == source.ItemData.Configurations.Name.ToUpper())) == null;
+        // Case-insensitive check that no other project already uses newProjectName.
+        return Projects.FirstOrDefault(prj => !Equals(prj, source) && (prj.ItemData.Configurations.Name.ToUpper() == newProjectName.ToUpper())) == null;
     }
 
     public void CreateNewProject(string projectName)
