@@ -105,7 +105,7 @@ public class hardwarCompatibilityDescriptionVersionCompatibilityItem {
     }
     
     /// <remarks/>
-    [System.Xml.Serialization.XmlAttributeAttribute()]
+    [System.Xml.Serialization.XmlAttributeAttribute("name")]
     public string templateName {
         get {
             return this.nameField;
