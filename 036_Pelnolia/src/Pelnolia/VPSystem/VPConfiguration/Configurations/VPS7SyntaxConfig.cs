@@ -121,11 +121,12 @@ namespace Pelnolia.VPSystem.VPConfiguration.Configurations
         private void ReadData()
         {
             _syntaxConfiguration.Clear();
+            Content.Clear();
 
             if (Source == null) return;
 
-            // Only VPSyntaxFeature elements under VPSyntaxFeatures are read, and they are appended
-            // to Content without clearing it.
+            // Only VPSyntaxFeature elements under VPSyntaxFeatures are read, and they replace
+            // whatever Content held before.
             foreach (var element in Source.XPathSelectElements(@"VPConfiguration/VPSyntaxFeatures/VPSyntaxFeature"))
             {
                 Content.Add(RecursiveReading(element));
