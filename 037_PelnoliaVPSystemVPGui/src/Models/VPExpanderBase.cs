@@ -75,7 +75,7 @@ namespace Pelnolia.VPSystem.VPGui.Models
                 "HoverColor",
                 typeof(Color),
                 typeof(VPExpanderBase),
-                new UIPropertyMetadata(null));
+                new UIPropertyMetadata(default(Color)));
         public Color HoverColor
         {
             get { return (Color) GetValue(HoverColorProperty); }
@@ -87,7 +87,7 @@ namespace Pelnolia.VPSystem.VPGui.Models
                 "NormalColor",
                 typeof(Color),
                 typeof(VPExpanderBase),
-                new UIPropertyMetadata(null));
+                new UIPropertyMetadata(default(Color)));
         public Color NormalColor
         {
             get { return (Color)GetValue(NormalColorProperty); }
@@ -99,7 +99,7 @@ namespace Pelnolia.VPSystem.VPGui.Models
                 "SelectedColor",
                 typeof(Color),
                 typeof(VPExpanderBase),
-                new UIPropertyMetadata(null));
+                new UIPropertyMetadata(default(Color)));
         public Color SelectedColor
         {
             get { return (Color)GetValue(SelectedColorProperty); }
@@ -278,9 +278,9 @@ namespace Pelnolia.VPSystem.VPGui.Models
             // While an image source is set, OnToggleCaptionChanged never changes ToggleCaption, so
             // it stays at its "+" default on every toggle.
             ToggleImageSource = @"/Pelnolia.Icons;component/Basic/Down_16.png";
-            HoverColor = new Color { R = 186, G = 186, B = 41 };
-            NormalColor = new Color { R = 245, G = 245, B = 63 };
-            SelectedColor = new Color { R = 209, G = 235, B = 100 };
+            HoverColor = new Color { A = 255, R = 186, G = 186, B = 41 };
+            NormalColor = new Color { A = 255, R = 245, G = 245, B = 63 };
+            SelectedColor = new Color { A = 255, R = 209, G = 235, B = 100 };
         }
 
         #endregion
