@@ -132,7 +132,7 @@ namespace Pelnolia.VPSystem.VPGui.Models
 
         /// <summary>
         /// Both commands stay enabled at the ends of the list. This bound check turns a step past
-        /// the last level into a no-op, as the one below does at index 0.
+        /// the last level into a no-op, as the one below does at the lowest non-zero level.
         /// </summary>
         public void ExecuteZoomIn(object parameter)
         {
@@ -152,7 +152,7 @@ namespace Pelnolia.VPSystem.VPGui.Models
 
         public void ExecuteZoomOut(object parameter)
         {
-            if (ActualZoomIndex > 0)
+            if (ActualZoomIndex > 0 && ZoomLevels[ActualZoomIndex - 1] > 0)
                 ActualZoomIndex--;
         }
 
