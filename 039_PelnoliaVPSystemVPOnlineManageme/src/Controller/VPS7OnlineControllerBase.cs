@@ -898,12 +898,14 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 VPLoggingFunctions.Write(this, Langloader.GetText(11000020, "Die Verbindung wurde erfolgreich hergestellt"), VPLogCategory.Info);
 
                 // A token cancelled by an earlier cleanup is replaced. The loop started in
-                // InitializeRuntimeEnvironment keeps the old source, so only a newly started loop
-                // sees this one.
+                // InitializeRuntimeEnvironment keeps the old source, so a new loop is started
+                // with this one.
                 if (CancellationCommandWorker == null ||
                     CancellationCommandWorker.IsCancellationRequested)
                 {
                     CancellationCommandWorker = new CancellationTokenSource();
+                    VPThreadProvider.Instance.StartRepetitiveTaskAsync(ProcessCommandRequest, TimeSpan.FromMilliseconds(100),
+                        CancellationCommandWorker, TimeSpan.FromMilliseconds(50), false);
                 }
 
                 ReadDeviceStateAsync();
