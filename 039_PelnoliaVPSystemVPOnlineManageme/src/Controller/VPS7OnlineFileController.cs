@@ -54,9 +54,10 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
         public void CancelAuthentification()
         {
-            // Cancel does not resume the telegram worker. Only the status is reported, and
-            // AccessCheck records that the prompt was cancelled.
+            // Cancel resumes the telegram worker, reports the status, and AccessCheck
+            // records that the prompt was cancelled.
             this.AccessCheck.IsCanceled = true;
+            this.TelegramWorkerResume(true);
             this.InvokeComStatusChanged(new VPOnlineControllerStatusChangedEventArgs(EVPComStatus.ACTION_CANCELED));
         }
 
@@ -158,8 +159,9 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
 
                 case EVPJobTypes.PasswordRequired:
                     // The telegram worker is held before the access check is sent. It is resumed
-                    // only when the FUNC_ACCESS_CHECK or FUNC_ACCESS_CHECK_PWD answer arrives in
-                    // ReceiveTelegram, so queued reads wait for the password outcome.
+                    // when the FUNC_ACCESS_CHECK or FUNC_ACCESS_CHECK_PWD answer arrives in
+                    // ReceiveTelegram, or when the password prompt is cancelled, so queued reads
+                    // wait for the password outcome.
                     this.TelegramWorkerSuspend();
                     item.Invoke();
                     break;
