@@ -19,7 +19,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         /// <summary>
         /// Wird gestartet sobald sich die Klasse vom S7 abmelden möchte.
         /// </summary>
-        private readonly CancellationTokenSource _cancellationSource;
+        private CancellationTokenSource _cancellationSource;
 
         /// <summary>
         /// Holt den Wert der Verzögerung vor dem Senden der nächsten Anfrage bzw. bestimmt diesen.
@@ -35,8 +35,8 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         /// <param name="throttleInMs">Wartezeit in Millisekunden vor dem Senden der nächsten Anfrage. <c>DEFAULTWERT = 250</c></param>
         public VPS7OnlineReactiveThrottleController(IVPPcCommunicationInterface pcCommunicationInterface, int throttleInMs = 250) : base(pcCommunicationInterface)
         {
-            // One token source per instance, shared by every pending delay; after LogOut cancels
-            // it, no further cyclic request of this instance is rescheduled.
+            // One token source per login, shared by every pending delay; after LogOut cancels
+            // it, no further cyclic request is rescheduled until LogIn replaces it.
             _cancellationSource = new CancellationTokenSource();
             ThrottleInMs = throttleInMs;
         }
@@ -81,7 +81,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                         // the existing subject keeps receiving the results.
                         invokationData.JobId = CreateReadValuesCommand(invokationData.InvokeParams, false).Execute();
                     }
-                }, CancellationToken.None, TaskContinuationOptions.NotOnFaulted,
+                }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion,
                 TaskScheduler.FromCurrentSynchronizationContext());
         }
 
@@ -101,8 +101,17 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                         invokationData.JobId = CreateGetSzlCommand(invokationData.InvokeParams.Item1,
                             invokationData.InvokeParams.Item2).Execute();
                     }
-                }, CancellationToken.None, TaskContinuationOptions.NotOnFaulted,
+                }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion,
                 TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
+        public override bool LogIn()
+        {
+            // A source cancelled by an earlier LogOut is replaced, so cyclic requests are
+            // throttled and rescheduled again after a new login.
+            if (_cancellationSource.IsCancellationRequested)
+                _cancellationSource = new CancellationTokenSource();
+            return base.LogIn();
         }
 
         /// <inheritdoc/>
