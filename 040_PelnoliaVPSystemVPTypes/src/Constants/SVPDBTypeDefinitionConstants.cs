@@ -20,7 +20,7 @@ namespace Pelnolia.VPSystem.VPTypes.Constants
         public const string DB_TEXT = "NText";
         public const string DB_BINARY = "VarBinary(MAX)";
         public const string DB_XML = "XML";
-        public const string DB_VARIANT = "Variant";
+        public const string DB_VARIANT = "sql_variant";
         /// <summary>
         /// Whole identity column definition; it already carries NOT NULL and so has no separate NOT
         /// NULL variant.
