@@ -89,10 +89,14 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                 var modulOrderInfo = ownerComponent.ModulOrderInfo;
                 AccessPointItem = VPGsdmlFileManager.Instance.GetAccessPointItem("GsdmlMicroCpu.xml", modulOrderInfo);
             }
-            GsdmlFile = AccessPointItem.OwnerGsdmlFile;
+            // Without a matching access point, port and parameter setup is skipped, as for the coupler.
+            GsdmlFile = AccessPointItem?.OwnerGsdmlFile;
 
-            InitPortConfiguration();
-            InitParameterConfiguration();
+            if (AccessPointItem != null)
+            {
+                InitPortConfiguration();
+                InitParameterConfiguration();
+            }
             base.Init();
         }
 
