@@ -51,7 +51,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
       _masterElement = masterElement;
 
       // The master element is replaced on every call, but owner lookup and factory registration
-      // happen only once per instance.
+      // happen only once until Deregister is called.
       if (this._isRegistred) return;
 
       // A standalone configuration has no S7 hardware configuration, so it stays without an owner
@@ -74,8 +74,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
     }
 
     /// <summary>
-    /// This does not reset the registered flag, so a later Register call will not register with the
-    /// factory again.
+    /// This resets the registered flag, so a later Register call registers with the factory again.
     /// </summary>
     internal void Deregister()
     {
@@ -83,6 +82,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
       {
         _ownerSdbManager.SdbManagerFactory.DeregisterSdbManager(this);
       }
+      this._isRegistred = false;
     }
 
     /// <summary>
