@@ -660,7 +660,9 @@ namespace Pelnolia.S7System.S7Value
 						// A string containing "E" is parsed as a float and one containing ":" as a
 						// TimeSpan in milliseconds. The result is then passed through ToString
 						// into CastHexTo.
-						if ((input1.ToUpper().Contains("E")) && (Single.TryParse(input1, out floatValue)))
+						if ((input1.ToUpper().Contains("E")) &&
+							(Single.TryParse(input1, NumberStyles.Float, CultureInfo.GetCultureInfoByIetfLanguageTag("en-US"), out floatValue) ||
+							 Single.TryParse(input1, out floatValue)))
 						{
 							value = floatValue;
 						}
