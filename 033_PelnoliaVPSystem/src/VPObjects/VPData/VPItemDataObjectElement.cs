@@ -306,6 +306,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             // Clears the children first, so calling this again rebuilds the list instead of adding
             // duplicates.
             this.SubObjects.Clear();
+            this.LastParent = null;
 
             //Set next level
             subObjectLevel -= 1;
