@@ -20,7 +20,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls.ExternalTools.WithRegistryEntry.I
         /// "\"…\\Tool.exe\" %1" becomes …\Tool.exe.
         /// </summary>
         public override string ExternalToolProgramPath =>
-            DriveWizardTrendInstallInfo?.GetValue(string.Empty).ToString()
+            DriveWizardTrendInstallInfo?.GetValue(string.Empty)?.ToString()
                                        .Replace(@"""", string.Empty)
                                        .Replace(@" %1", string.Empty);
 
