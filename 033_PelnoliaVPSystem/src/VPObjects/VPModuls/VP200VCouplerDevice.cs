@@ -91,11 +91,10 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 
         protected override bool CheckIfMaxParameterBytesExceeded(VPComponents.VPComponent newCmp)
         {
-            // Only I/O components carry parameter bytes; anything else returns true here, the same
-            // value an exceeded limit returns.
+            // Only I/O components carry parameter bytes; anything else does not exceed the limit.
             if (!(newCmp is VPComponentIo))
             {
-                return true;
+                return false;
             }
 
             // Without a coupler component there is no parameter limit to check, so the method
