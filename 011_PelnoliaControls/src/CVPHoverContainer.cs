@@ -573,7 +573,7 @@ namespace Pelnolia.Controls
 
             // This differs from the Transparent default, so OnDpNormalColorChanged runs here and
             // the gradient resource exists from construction on.
-            NormalColor = new Color() { R = 245, G = 245, B = 63 };
+            NormalColor = new Color() { A = 255, R = 245, G = 245, B = 63 };
 
             ActivityContainer = new CVPHoverButtonTray() { MinHeight = 25.0 };
             // Replaces the registered default of 20 for every instance. ClearValue would bring
