@@ -3,6 +3,7 @@ namespace EtherCATManager.Tests
     using System.Linq;
     using System.Reflection;
 
+    using Pelnolia.S7System;
     using Pelnolia.S7System.Consistency.CodeAnalyzer;
     using Pelnolia.S7System.Enumeration;
     using Pelnolia.S7System.Extension;
@@ -13,8 +14,8 @@ namespace EtherCATManager.Tests
     using Xunit;
 
     /// <summary>
-    /// S7 values as the variable tables enter them, and operands as the cross-reference analysis
-    /// types them.
+    /// S7 values as the variable tables enter them, operands as the cross-reference analysis types
+    /// them, and the pointer check that a pointer variable's start value goes through.
     /// </summary>
     public class S7SystemFaultTests
     {
@@ -48,6 +49,13 @@ namespace EtherCATManager.Tests
             Assert.Equal(EVPS7VariableOperandType.Timer, typeOf.Invoke(analyzer, new object[] { "T 5" }));
             Assert.Equal(EVPS7VariableOperandType.UnKnown, typeOf.Invoke(analyzer, new object[] { "Motor" }));
             Assert.Equal(EVPS7VariableOperandType.UnKnown, typeOf.Invoke(analyzer, new object[] { "T#5S" }));
+        }
+
+        [Fact]
+        public void PointerToAQuotedSymbol_IsAValidPointer_AndIsExtractedFromTheText()
+        {
+            Assert.True(VPS7PointerHelper.IsValidPointerStream("P#\"Motor\"", false));
+            Assert.Equal("P#\"Motor\"", VPS7PointerHelper.GetValidPointerStream("P#\"Motor\" X", false));
         }
     }
 }
