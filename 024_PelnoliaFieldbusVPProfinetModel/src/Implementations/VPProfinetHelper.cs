@@ -351,6 +351,14 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                 return;
             }
 
+            UpdateVariableAddresses(group, inputOffset, outputOffset);
+        }
+
+        /// <summary>
+        /// Readdresses the input and output variables of a group from the given start addresses.
+        /// </summary>
+        private static void UpdateVariableAddresses(S7VariableGroup<VPS7HardwareVariable> group, int inputOffset, int outputOffset)
+        {
             // Only input and output variables are readdressed, in their stored order, which must
             // match the order of the data items they were made from.
             var variables = group.Variables.Where(s => s.OperandType == VPS7HardwareOperandTypes.InputAddresses || s.OperandType == VPS7HardwareOperandTypes.OutputAddresses).ToList();
@@ -396,24 +404,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                 return;
             }
 
-            var inputOffset = cmpIo.InputStartAddress;
-            var outputOffset = cmpIo.OutputStartAddress;
-            var variables = group.Variables.Where(s => s.OperandType == VPS7HardwareOperandTypes.InputAddresses || s.OperandType == VPS7HardwareOperandTypes.OutputAddresses).ToList();
-            foreach (var variable in variables)
-            {
-                var actualOffset = variable.OperandType == VPS7HardwareOperandTypes.InputAddresses ? inputOffset : outputOffset;
-                var opPrefix = VPHardwareVariablesManager.GetOperandTypeAddressPrefix(variable.OperandType);
-                var s7HardwareString = VPHardwareVariablesManager.GetSimaticManagerDataTypeString((uint)(variable.TotalSizeInByte * 8));
-                variable.Address = $"{opPrefix}{s7HardwareString} {actualOffset}";
-                if (variable.OperandType == VPS7HardwareOperandTypes.InputAddresses)
-                {
-                    inputOffset += (int)variable.TotalSizeInByte;
-                }
-                else
-                {
-                    outputOffset += (int)variable.TotalSizeInByte;
-                }
-            }
+            UpdateVariableAddresses(group, cmpIo.InputStartAddress, cmpIo.OutputStartAddress);
         }
 
         /// <summary>
