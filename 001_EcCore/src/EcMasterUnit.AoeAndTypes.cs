@@ -648,16 +648,16 @@ namespace EcCore
 
 				// The slave list is new, but the SlaveElem objects are shared with the source.
 				// Later state updates on either cache are therefore visible in both.
-				foreach (var step in _slaves)
-					result._slaves.Add(step);
+				foreach (var slave in _slaves)
+					result._slaves.Add(slave);
 
 				// The dictionary is rebuilt, but its Od0X3000 values are the same instances as in
 				// the source.
 				if (Device.Od0X3000Indices != null)
 				{
 					result.Device.Od0X3000Indices = new Dictionary<uint, Od0X3000>();
-					foreach (var step in Device.Od0X3000Indices)
-						result.Device.Od0X3000Indices.Add(step.Key, step.Value);
+					foreach (var entry in Device.Od0X3000Indices)
+						result.Device.Od0X3000Indices.Add(entry.Key, entry.Value);
 				}
 
 				result.CloneTime = DateTime.Now;
@@ -696,11 +696,11 @@ namespace EcCore
 			public bool GetSlaveErrorInfo(uint slaveStationAddr, out SlaveErr slaveErr)
 			{
 				slaveErr = null;
-				foreach (var step in _slaves)
+				foreach (var slave in _slaves)
 				{
-					if (step.StationAddress == slaveStationAddr)
+					if (slave.StationAddress == slaveStationAddr)
 					{
-						slaveErr = step.SlaveErr;
+						slaveErr = slave.SlaveErr;
 						return slaveErr != null;
 					}
 				}
@@ -713,12 +713,12 @@ namespace EcCore
 				curState = EcEtherCatState.EUnknown;
 				reqState = EcEtherCatState.EUnknown;
 
-				foreach (var step in _slaves)
+				foreach (var slave in _slaves)
 				{
-					if (step.StationAddress == slaveStationAddr)
+					if (slave.StationAddress == slaveStationAddr)
 					{
-						curState = step.SlaveCurState;
-						reqState = step.SlaveReqState;
+						curState = slave.SlaveCurState;
+						reqState = slave.SlaveReqState;
 						return true;
 					}
 				}
@@ -810,36 +810,36 @@ namespace EcCore
 			public bool UpdateSlaveErrDataAndState(EcMasterUnit masterUnit)
 			{
 				var result = false;
-				foreach (var step in _slaves)
+				foreach (var slave in _slaves)
 				{
-					if (step.SlaveReqState != 0)
+					if (slave.SlaveReqState != 0)
 					{
 						SlaveErr slaveErr;
 						EcEtherCatState currentState;
 						EcEtherCatState requestedState;
 						if (GetSlaveErrorInfoInt(
 							masterUnit,
-							step.StationAddress,
+							slave.StationAddress,
 							out slaveErr,
 							out currentState,
 							out requestedState))
 						{
-							step.SlaveErr = slaveErr;
-							if (step.SlaveCurState != currentState)
+							slave.SlaveErr = slaveErr;
+							if (slave.SlaveCurState != currentState)
 							{
-								step.SlaveCurState = currentState;
+								slave.SlaveCurState = currentState;
 								result = true;
 							}
 
-							if (step.SlaveReqState != requestedState)
+							if (slave.SlaveReqState != requestedState)
 							{
-								step.SlaveReqState = requestedState;
+								slave.SlaveReqState = requestedState;
 								result = true;
 							}
 						}
 						else
 						{
-							step.SlaveErr = null;
+							slave.SlaveErr = null;
 						}
 
 						// Cancelling returns false even when states already changed, and it skips
@@ -863,20 +863,20 @@ namespace EcCore
 			public bool UpdateSlaveState(EcMasterUnit masterUnit)
 			{
 				var result = false;
-				foreach (var step in _slaves)
+				foreach (var slave in _slaves)
 				{
 					EcEtherCatState currentState, reqState;
-					if (masterUnit.GetSlaveState(step.SlaveId, out currentState, out reqState))
+					if (masterUnit.GetSlaveState(slave.SlaveId, out currentState, out reqState))
 					{
-						if (step.SlaveCurState != currentState)
+						if (slave.SlaveCurState != currentState)
 						{
-							step.SlaveCurState = currentState;
+							slave.SlaveCurState = currentState;
 							result = true;
 						}
 
-						if (step.SlaveReqState != reqState)
+						if (slave.SlaveReqState != reqState)
 						{
-							step.SlaveReqState = reqState;
+							slave.SlaveReqState = reqState;
 							result = true;
 						}
 					}
