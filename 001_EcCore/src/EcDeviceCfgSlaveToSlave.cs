@@ -66,8 +66,7 @@ namespace EcCore
         public static EcDeviceCfgSlaveToSlave Create(EcDevice device)
         {
             if (InternalError.AssertArgument(device != null, "EcDeviceSlaveToSlave: device is null!")) return null;
-            var tmp = new EcDeviceCfgSlaveToSlave(device);
-            return tmp;
+            return new EcDeviceCfgSlaveToSlave(device);
         }
 
         /// <summary>

@@ -2089,8 +2089,7 @@ namespace EcCore {
         /// </summary>
         public EcSlave CutUntilCompatibleOwnChild() {
             var slave = EniSlave.CutUntilCompatibleOwnChild();
-            var slave4 = Device.Slaves.FirstOrDefault(s => s.EniSlave == slave);
-            return slave4;
+            return Device.Slaves.FirstOrDefault(s => s.EniSlave == slave);
         }
 
         public bool IsCopyEbusAllowed() {

@@ -95,8 +95,7 @@ namespace EcCore
 
 		private static string ReadValueAsString(uint offset, byte[] escRegisters, uint itemOffset, uint subItemOffset, uint length, string type)
 		{
-			string retVal = EcTypeConverter.ReadItemValueAsString(escRegisters, itemOffset - offset, subItemOffset, length, type);
-			return retVal;
+			return EcTypeConverter.ReadItemValueAsString(escRegisters, itemOffset - offset, subItemOffset, length, type);
 		}
 
 		#endregion

@@ -105,8 +105,7 @@ namespace EcEniEngine
         {
             // Vendor and product print as hex with at least four digits; address and revision
             // print in decimal.
-            string str = PhysAddr + ": " + VendorId.ToString("X4") + "/" + ProductCode.ToString("X4") + "/" + RevisionNo + " (" + Name + ")";
-            return str;
+            return PhysAddr + ": " + VendorId.ToString("X4") + "/" + ProductCode.ToString("X4") + "/" + RevisionNo + " (" + Name + ")";
         }
 
         #region SlavenCopyInfo...
