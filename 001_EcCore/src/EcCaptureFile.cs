@@ -776,8 +776,8 @@ namespace EcCore
                 REGISTERRESULTS regResults = device.MasterUnit.RegisterResults;
                 // Negative or zero sizes become 0 so that the byte arrays can be allocated. The
                 // length goes into the function name, so replay must ask for the same length.
-                uint inDataCount = (uint)(regResults != null && regResults.dwPDInSize > 0 ? regResults.dwPDInSize : 0);
-                uint outDataCount = (uint)(regResults != null && regResults.dwPDOutSize > 0 ? regResults.dwPDOutSize : 0);
+                uint inDataCount = regResults != null && regResults.dwPDInSize > 0 ? regResults.dwPDInSize : 0;
+                uint outDataCount = regResults != null && regResults.dwPDOutSize > 0 ? regResults.dwPDOutSize : 0;
 
                 byte[] inData = new byte[inDataCount];
                 byte[] outData = new byte[outDataCount];

@@ -46,8 +46,8 @@ namespace EcCore
 			}
 
 			// query byte size
-			var subIdxByteCnt = (uint)(coObj.Entries.Count > SubIndex ?
-				coObj.Entries[SubIndex].BitSize / 8 : 0);
+			var subIdxByteCnt = coObj.Entries.Count > SubIndex ?
+				coObj.Entries[SubIndex].BitSize / 8 : 0;
 
 			// don't upload entries larger than 128 bytes
 			if (subIdxByteCnt > 128)

@@ -352,8 +352,8 @@ namespace EcCore
             if (ecReqState > 8)
                 ecReqState = 0;
 
-            curState = (EcEtherCatState)EcMasterTypeConverter.ConvertState((DN_EC_T_STATE)ecCurState);
-            reqState = (EcEtherCatState)EcMasterTypeConverter.ConvertState((DN_EC_T_STATE)ecReqState);
+            curState = EcMasterTypeConverter.ConvertState((DN_EC_T_STATE)ecCurState);
+            reqState = EcMasterTypeConverter.ConvertState((DN_EC_T_STATE)ecReqState);
 
             return true;
         }

@@ -402,7 +402,7 @@ namespace EcCore
         foreach (var b in busSlaves)
         {
         DN_EC_T_BUS_SLAVE_INFO o;
-        if (EcMaster.GetBusSlaveInfo(true, (ushort)b.StationAddress, out o) != ECError.EC_NOERROR)
+        if (EcMaster.GetBusSlaveInfo(true, b.StationAddress, out o) != ECError.EC_NOERROR)
           {
           // The method returns on the first failed query, leaving _busSlaves holding only the
           // slaves processed so far.
@@ -417,7 +417,7 @@ namespace EcCore
           b.PortSlaveIds = o.adwPortSlaveIds;
         if (o.byPortDescriptor > 0)
         {
-          b.PortPhysics = EcEniEngine.EcEniSlave.BuildPortPhysicsString((byte)o.byPortDescriptor);
+          b.PortPhysics = EcEniEngine.EcEniSlave.BuildPortPhysicsString(o.byPortDescriptor);
         }
           b.WrongConnected = o.bLineCrossed;
           b.AutoIncAddress = o.wAutoIncAddress.ToString();
@@ -569,7 +569,7 @@ namespace EcCore
         return false;
       }
 
-      slaveBusInfo = new SlaveBusInfo() { SystemTimeDifference = (UInt32)busSlvInfo.dwSystemTimeDifference };
+      slaveBusInfo = new SlaveBusInfo() { SystemTimeDifference = busSlvInfo.dwSystemTimeDifference };
       return true;
     }
 

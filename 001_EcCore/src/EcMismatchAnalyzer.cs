@@ -434,7 +434,7 @@ namespace EcCore
                 var relevantModuleList = moduleListDic.Where(m => m.Value != 0).ToList();
                 // Only non-zero entries set the length, so trailing empty slots never appear. When
                 // no slot holds a module, the length is 0 and the list stays empty.
-                uint maxModuleNoWithContent = (uint)(relevantModuleList.Count > 0 ? relevantModuleList.Max(m => m.Key) : 0);
+                uint maxModuleNoWithContent = relevantModuleList.Count > 0 ? relevantModuleList.Max(m => m.Key) : 0;
 
                 var moduleList = new List<uint>();
 
@@ -471,7 +471,7 @@ namespace EcCore
                 // Stops the ENI slot list at the highest slot number that has an assigned module.
                 // When nothing is assigned this is 0, and the loop only stops early if a slot
                 // carries Nr 0.
-                uint maxModuleNoWithContentFromCfg = (uint)(assignedModuleList.Count > 0 ? assignedModuleList.Max(m => m.Nr) : 0);
+                uint maxModuleNoWithContentFromCfg = assignedModuleList.Count > 0 ? assignedModuleList.Max(m => m.Nr) : 0;
 
                 var modulesFromCfg = new List<uint>();     // list that will be returned
 

@@ -82,7 +82,7 @@ namespace EcCore
             Data = cmd.Data,
             Comment = cmd.Comment,
             Idn = cmd.Idn,
-            Chn = (uint)cmd.Chn,
+            Chn = cmd.Chn,
             Fixed = cmd.Fixed,
           };
           foreach (var transition in cmd.Transition)
@@ -161,7 +161,7 @@ namespace EcCore
       }
       var cmd = new InitCmd
       {
-        Chn = (uint)initCmd.Chn,
+        Chn = initCmd.Chn,
         Idn = initCmd.Idn,
         Data = initCmd.Data,
         Comment = initCmd.Comment,
@@ -319,7 +319,7 @@ namespace EcCore
             Data = eniInitCmd.Data,
             Comment = eniInitCmd.Comment,
             Idn = eniInitCmd.Idn,
-            Chn = (uint)eniInitCmd.Chn,
+            Chn = eniInitCmd.Chn,
             Fixed = eniInitCmd.Fixed,
           };
           foreach (var transition in eniInitCmd.Transition)
@@ -359,7 +359,7 @@ namespace EcCore
           initCmd.Data = eniInitCmd.Data;
           initCmd.Comment = eniInitCmd.Comment;
           initCmd.Idn = eniInitCmd.Idn;
-          initCmd.Chn = (uint)eniInitCmd.Chn;
+          initCmd.Chn = eniInitCmd.Chn;
           initCmd.Fixed = eniInitCmd.Fixed;
           initCmd.Transition.Clear();
           foreach (var transition in eniInitCmd.Transition)

@@ -793,7 +793,7 @@ namespace EcCore
             {
                 // A parent UniqueId of 0 is read by GetPreviousParent as "attach to the master
                 // device", so a null parent falls back to that.
-                uint parentSortPos = (uint)(hcConn.Dst != null ? hcConn.Dst.UniqueId : 0);
+                uint parentSortPos = hcConn.Dst != null ? hcConn.Dst.UniqueId : 0;
                 uint port = hcConn.TypeDataAsUint;
                 uint memberIndex = this.GenNextGroupId(EntryType.EDisabled);
                 // create group for hc-slave

@@ -166,7 +166,7 @@ namespace EcCore
             }
             else if (name.Equals("System.Int32"))
             {
-                newType = (int)0;
+                newType = 0;
             }
             else if (name.Equals("System.Boolean"))
             {

@@ -73,7 +73,7 @@ namespace EcEniEngine
         public static byte[] WriteBit(byte[] data, int bit, bool set)
         {
             var result = (byte[])data.Clone();
-            result[bit / 8] = (byte)SetBits(result[bit / 8], bit % 8, set);
+            result[bit / 8] = SetBits(result[bit / 8], bit % 8, set);
             return result;
         }
 

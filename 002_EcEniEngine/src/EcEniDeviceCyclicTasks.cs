@@ -269,7 +269,7 @@ namespace EcEniEngine
                 return 0;
             }
             
-            var newMsuId = msus.Count > 0 ? (int)(msus.Max(s => s.SyncUnitId) + 1) : GeneratedSyncUnitId;
+            var newMsuId = msus.Count > 0 ? msus.Max(s => s.SyncUnitId) + 1 : GeneratedSyncUnitId;
             // IDs up to 999 are generated, so the result stays below UserDefinedSyncUnitId unless
             // 999 is taken.
             return (ushort)(newMsuId < GeneratedSyncUnitId ? GeneratedSyncUnitId : newMsuId);

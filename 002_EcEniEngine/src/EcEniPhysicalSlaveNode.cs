@@ -276,7 +276,7 @@ namespace EcEniEngine
             copy.SlaveConfig.Settings.PhysAddr = original.Device.NextStationAddress;
             copy.SlaveConfig.Settings.CustomName = original.Name + " (Copy)";
             var copyNode = copy.PhysicalTreeNode;
-            ((EcSlaveNode)copyNode).EnsurePortSlots();
+            copyNode.EnsurePortSlots();
             for (var i = 0; i < PortCount && i < node.Children.Count; i++)
             {
                 var child = node.Children[i];

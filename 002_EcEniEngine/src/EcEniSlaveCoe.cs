@@ -674,7 +674,7 @@ namespace EcEniEngine
         // objects overwrite these values below.
         obj.Info.DefaultData = entry.Entries.Count > 0 ? entry.Entries[0].Value.RawValue : null;
         obj.TypeName = entry.Entries.Count > 0 ? EcEniCoeOdDataTypeHelper.GetName(entry.Entries[0].Value.Type, (int)entry.Entries[0].BitSize / 8) : null;
-        obj.BitSize = (uint)(entry.Entries.Count > 0 ? entry.Entries[0].BitSize : 0);
+        obj.BitSize = entry.Entries.Count > 0 ? entry.Entries[0].BitSize : 0;
         // Entries[0] is read without a count check, so each exported object needs at least one sub
         // entry.
         obj.Flags = EcEniCoeOdCreator.MapAccessRestrictions(entry.Entries[0].Flags);
@@ -1072,7 +1072,7 @@ namespace EcEniEngine
         {
           EcInfoOdDataTypeSimple dataType = new EcInfoOdDataTypeSimple (od);
           dataType.Name = odEntry.Entries.Count > 0 ? EcEniCoeOdDataTypeHelper.GetName (odEntry.Entries[0].Value.Type, (int)odEntry.Entries[0].BitSize / 8) : null;
-          dataType.BitSize = (uint)(odEntry.Entries.Count > 0 ? odEntry.Entries[0].BitSize : 0);
+          dataType.BitSize = odEntry.Entries.Count > 0 ? odEntry.Entries[0].BitSize : 0;
 
           // skip if it is already added
           if (!od.DataTypes.Keys.Contains (dataType.Name))
@@ -1094,11 +1094,11 @@ namespace EcEniEngine
       if (entry.Value.Type == EcEniCoeOdDataType.EOctetString)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 8);
+        arrayType.Elements = entry.BitSize / 8;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "BYTE";
-        arArray.BitSize = (uint)entry.BitSize;
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 8);
         arArray.Dim[0] = arrayType;
         return arArray;
@@ -1106,11 +1106,11 @@ namespace EcEniEngine
       else if (entry.Value.Type == EcEniCoeOdDataType.EUnicodeString)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 16);
+        arrayType.Elements = entry.BitSize / 16;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "UINT";
-        arArray.BitSize = (uint)entry.BitSize;
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 16);
         arArray.Dim[0] = arrayType;
         return arArray;
@@ -1118,11 +1118,11 @@ namespace EcEniEngine
       else if (entry.Value.Type == EcEniCoeOdDataType.EArrayOfInteger8)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 8);
+        arrayType.Elements = entry.BitSize / 8;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "SINT";
-        arArray.BitSize = (uint)(entry.BitSize);
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 8);
         arArray.Dim[0] = arrayType;
         return arArray;
@@ -1130,11 +1130,11 @@ namespace EcEniEngine
       else if (entry.Value.Type == EcEniCoeOdDataType.EArrayOfInteger16)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 16);
+        arrayType.Elements = entry.BitSize / 16;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "INT";
-        arArray.BitSize = (uint)(entry.BitSize);
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 16);
         arArray.Dim[0] = arrayType;
         return arArray;
@@ -1142,11 +1142,11 @@ namespace EcEniEngine
       else if (entry.Value.Type == EcEniCoeOdDataType.EArrayOfInteger32)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 32);
+        arrayType.Elements = entry.BitSize / 32;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "DINT";
-        arArray.BitSize = (uint)(entry.BitSize);
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 32);
         arArray.Dim[0] = arrayType;
         return arArray;
@@ -1154,11 +1154,11 @@ namespace EcEniEngine
       else if (entry.Value.Type == EcEniCoeOdDataType.EArrayOfUnsigned32)
       {
         EcInfoOdDataTypeArrayInfo arrayType = new EcInfoOdDataTypeArrayInfo ();
-        arrayType.Elements = (uint)(entry.BitSize / 32);
+        arrayType.Elements = entry.BitSize / 32;
         arrayType.LBound = 0;
         EcInfoOdDataTypeArray arArray = new EcInfoOdDataTypeArray (od);
         arArray.BaseTypeName = "UDINT";
-        arArray.BitSize = (uint)(entry.BitSize);
+        arArray.BitSize = entry.BitSize;
         arArray.Name = EcEniCoeOdDataTypeHelper.GetName (entry.Value.Type, (int)entry.BitSize / 32);
         arArray.Dim[0] = arrayType;
         return arArray;

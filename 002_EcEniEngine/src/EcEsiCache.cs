@@ -76,8 +76,8 @@ namespace EcEniEngine
                     // with Equals.
                     unchecked
                     {
-                        const int prime1 = (int) 1374496523;
-                        const int prime2 = (int) -1521134295;
+                        const int prime1 = 1374496523;
+                        const int prime2 = -1521134295;
                         var hash = prime1;
                         hash = hash*prime2 + (x._fileName != null ? x._fileName.GetHashCode() : 0);
                         hash = hash*prime2 + x._deviceIdx.GetHashCode();
@@ -122,8 +122,8 @@ namespace EcEniEngine
             {
                 unchecked
                 {
-                    const int prime1 = (int) 1374496523;
-                    const int prime2 = (int) -1521134295;
+                    const int prime1 = 1374496523;
+                    const int prime2 = -1521134295;
                     var hash = prime1;
                     hash = hash*prime2 + _vendorId.GetHashCode();
                     hash = hash*prime2 + _productCode.GetHashCode();

@@ -223,7 +223,7 @@ namespace EcEniEngine
 
             // Group ids compare with ordinal string equality. Groups of other vendors with the
             // same id are not matched.
-            var group = (EcEsiCacheDb.GroupRow)Devices.Group.FirstOrDefault((r) =>(r.VendorId == vendorId) && (r.GroupId.Equals(groupId)));
+            var group = Devices.Group.FirstOrDefault((r) =>(r.VendorId == vendorId) && (r.GroupId.Equals(groupId)));
             if (group == null)
             {
                 return null;
@@ -361,8 +361,8 @@ namespace EcEniEngine
                 return null;
             }
 
-            var fileRow = (EcEsiCacheDb.FileRow)(Devices.File.Cast<EcEsiCacheDb.FileRow>().
-                Where((f) => f.FileName.Equals(file)).FirstOrDefault());
+            var fileRow = Devices.File.Cast<EcEsiCacheDb.FileRow>().
+                Where((f) => f.FileName.Equals(file)).FirstOrDefault();
             if (fileRow == null)
             {
                 return new string[0];
@@ -1222,7 +1222,7 @@ namespace EcEniEngine
                         GroupBy(a => new {
                             vid = a.device.VendorId,
                             pc = a.device.ProductCode,
-                            rn = (uint)(showHiddenDevices ? a.device.RevisionNo : 1),
+                            rn = showHiddenDevices ? a.device.RevisionNo : 1,
                             desc = a.device.Description
                         }, a => a.device).Select(g => g.OrderByDescending(d => d.RevisionNo).FirstOrDefault());
         }

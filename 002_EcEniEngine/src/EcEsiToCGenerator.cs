@@ -311,7 +311,7 @@ namespace EcEniEngine
             int hasDcSupport = slave.SlaveConfig.Information.DcSupported ? 1 : 0;
             int isRefClock = slave.Device.SettingsData.ReferenceClock == slave ? 1 : 0;
 
-            uint cycleTime0 = (uint)(slave.SlaveConfig.Information.DcSupported ? slave.SlaveConfig.Dependency.Dc.CycleTime0 : 0);
+            uint cycleTime0 = slave.SlaveConfig.Information.DcSupported ? slave.SlaveConfig.Dependency.Dc.CycleTime0 : 0;
             int cycleTime1 = slave.SlaveConfig.Information.DcSupported ? slave.SlaveConfig.Dependency.Dc.CycleTime1 : 0;
             int shiftTime = slave.SlaveConfig.Information.DcSupported ? slave.SlaveConfig.Dependency.Dc.ShiftTime : 0;
             int assignActivate = slave.SlaveConfig.Information.DcSupported ?

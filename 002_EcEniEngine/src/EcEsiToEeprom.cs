@@ -68,7 +68,7 @@ namespace EcEniEngine
 
             // The identity comes from the file's header, so the description for that vendor,
             // product and revision must be known to the device.
-            EcEniSlave slave = device.CreateSlave((UInt32)eepromData_File.VendorId, (UInt32)eepromData_File.ProductCode, (UInt32)eepromData_File.RevisionNo, false);
+            EcEniSlave slave = device.CreateSlave(eepromData_File.VendorId, eepromData_File.ProductCode, eepromData_File.RevisionNo, false);
 
             EsiToEepromHelper eepromData_FromEsi = EsiToEepromHelper.ReadFromSlave(slave);
             EsiToEepromHelper.WriteToFile(eepromData_FromEsi, binFile + ".fromEsi");
@@ -840,7 +840,7 @@ namespace EcEniEngine
                 }
 
                 //PhyMemAddr
-                General.PhysMemAddr = (slave.SlaveConfig.Information.IdentificationAdo != 18) ? (UInt16)slave.SlaveConfig.Information.IdentificationAdo : (UInt16)0;
+                General.PhysMemAddr = (slave.SlaveConfig.Information.IdentificationAdo != 18) ? slave.SlaveConfig.Information.IdentificationAdo : (UInt16)0;
             }
             /// <summary>
             /// forInput selects the input PDOs, stored in TxPdos (type 50); otherwise the output

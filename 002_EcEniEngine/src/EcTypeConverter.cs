@@ -277,7 +277,7 @@ namespace EcEniEngine
                 // that constant's numeric value, not its name, and "?" is shown when the position
                 // is past the end of the list.
                 int value = (int)ConvertCoeOdEntry(coeEntry);
-                return value >= coeEntry.CoeOdEnumDescription.Constants.Count ? "?" : ((int)coeEntry.CoeOdEnumDescription.Constants[value].Value).ToString();
+                return value >= coeEntry.CoeOdEnumDescription.Constants.Count ? "?" : coeEntry.CoeOdEnumDescription.Constants[value].Value.ToString();
             }
             if (coeEntry.Value.Type == EcEniCoeOdDataType.EInteger8 ||
                 coeEntry.Value.Type == EcEniCoeOdDataType.EInteger16 ||
@@ -358,7 +358,7 @@ namespace EcEniEngine
             {
                 // Boolean and bit types up to Bit8 are read as one unsigned byte. EBit falls in
                 // this range only if the enum order puts it there.
-                return ConvertNumberToString((byte) coeEntry.Value.Uint8Value);
+                return ConvertNumberToString(coeEntry.Value.Uint8Value);
             }
             if (coeEntry.Value.Type == EcEniCoeOdDataType.EOctetString ||
                      coeEntry.Value.Type == EcEniCoeOdDataType.EArrayOfInteger16 ||
@@ -390,7 +390,7 @@ namespace EcEniEngine
                 int value = (int)ConvertSoeOdEntry(soeEntry);
                 // The text shown is the constant's numeric value at the list position, or "?" when
                 // the position is out of range.
-                return value >= soeEntry.SoeOdEnumDescription.Constants.Count ? "?" : ((int)soeEntry.SoeOdEnumDescription.Constants[value].Value).ToString();
+                return value >= soeEntry.SoeOdEnumDescription.Constants.Count ? "?" : soeEntry.SoeOdEnumDescription.Constants[value].Value.ToString();
             }
             if (soeEntry.Value.Type == EcEniSoeOdDataType.EInteger8 ||
                 soeEntry.Value.Type == EcEniSoeOdDataType.EInteger16 ||
@@ -477,7 +477,7 @@ namespace EcEniEngine
             // shows its bytes as hex.
             if (soeEntry.Value.ToString().StartsWith("System.Byte"))
             {
-                var bytes = (Byte[])soeEntry.Value.RawValue;
+                var bytes = soeEntry.Value.RawValue;
                 string strValue = bytes.Aggregate("", (current, num) => current + num.ToString("X2") + " ");
                 return strValue.Trim();
             }

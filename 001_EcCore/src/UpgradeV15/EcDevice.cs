@@ -1175,7 +1175,7 @@ namespace EcCore.UpgradeV15
 
             foreach (var slave in list)
             {
-                var parentId = (uint)(slave.Parent != null ? slave.Parent.UniqueSlaveId : 0);
+                var parentId = slave.Parent != null ? slave.Parent.UniqueSlaveId : 0;
                 TaskList.Add(EcTaskList.EType.ERemoveSlave, slave.UniqueSlaveId, parentId);
             }
 

@@ -111,7 +111,7 @@ namespace EcCore.UpgradeV15
             settings.InitCmdsRetries = _device.EniDevice.SettingsData.InitCmdsRetries;
             settings.LocalEniFile = _device.EniDevice.SettingsData.LocalEniFile;
             // With no reference clock set, the address is stored as 0.
-            settings.ReferenceClock = (uint)(_device.EniDevice.SettingsData.ReferenceClock != null ? _device.EniDevice.SettingsData.ReferenceClock.Address : 0);
+            settings.ReferenceClock = _device.EniDevice.SettingsData.ReferenceClock != null ? _device.EniDevice.SettingsData.ReferenceClock.Address : 0;
             settings.DcMode = (EcDeviceCfgSettings.SettingsDcMode)_device.EniDevice.SettingsData.DcMode;
             settings.ContinuousRunTimeMeasuring = _device.EniDevice.SettingsData.ContinuousRunTimeMeasuring;
             settings.SyncWindowMonitoring = _device.EniDevice.SettingsData.SyncWindowMonitoring;

@@ -2342,7 +2342,7 @@ namespace EcCore.UpgradeV15
                     InitCmdsRetries = eniDevice.SettingsData.InitCmdsRetries,
                     LocalEniFile = eniDevice.SettingsData.LocalEniFile,
 
-                    ReferenceClock = (uint)(eniDevice.SettingsData.ReferenceClock != null ? eniDevice.SettingsData.ReferenceClock.Address : 0),
+                    ReferenceClock = eniDevice.SettingsData.ReferenceClock != null ? eniDevice.SettingsData.ReferenceClock.Address : 0,
 
                     DcMode = (EcDeviceCfgSettings.SettingsDcMode)eniDevice.SettingsData.DcMode,
                     ContinuousRunTimeMeasuring = eniDevice.SettingsData.ContinuousRunTimeMeasuring,
@@ -2427,7 +2427,7 @@ namespace EcCore.UpgradeV15
                 foreach (var slave in eniDevice.Slaves)
                 {
                     // Get esi id if esi cache is computed (fromV19)
-                    var esiSlaveId = (uint)(esiSlaveIds.ContainsKey(slave) ? esiSlaveIds[slave] : 0);
+                    var esiSlaveId = esiSlaveIds.ContainsKey(slave) ? esiSlaveIds[slave] : 0;
                     // Slaves directly under the root are appended to port 11 of the root (parent
                     // id 0).
                     if (slave.Parent != null && slave.Parent.IsRootSlave)

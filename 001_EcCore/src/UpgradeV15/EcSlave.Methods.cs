@@ -379,7 +379,7 @@ namespace EcCore.UpgradeV15
                 return false;
             }
 
-            uint parentSlaveId = (uint)(this.Parent != null ? this.Parent.UniqueSlaveId : 0);
+            uint parentSlaveId = this.Parent != null ? this.Parent.UniqueSlaveId : 0;
 
             Device.TaskList.Add(EcTaskList.EType.EDisableSlave, new object[] { this.UniqueSlaveId, parentSlaveId });
             Device.UpdateDependencies();

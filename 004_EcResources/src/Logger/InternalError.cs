@@ -116,7 +116,7 @@ namespace EcResources.Logger
             }
             if (data is IEnumerable)
             {
-                foreach (object item in (IEnumerable)data)
+                foreach (object item in data)
                 {
                     if (AssertArgument(item != null, message))
                     {
