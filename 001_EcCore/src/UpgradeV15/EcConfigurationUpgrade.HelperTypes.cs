@@ -111,7 +111,7 @@ namespace EcCore.UpgradeV15
         /// <summary>
         /// Class to compare slave from  new configuration
         /// </summary>
-        public class SlaveData2
+        public class NewConfigSlaveData
         {
             public EcCore.EcSlave Slave { get; set; }
 
@@ -132,9 +132,9 @@ namespace EcCore.UpgradeV15
             /// The unique id is passed in rather than read from the slave, so it can be matched
             /// against the old configuration's ids.
             /// </summary>
-            public static SlaveData2 Create(EcCore.EcSlave s,uint uniqueSlaveId)
+            public static NewConfigSlaveData Create(EcCore.EcSlave s,uint uniqueSlaveId)
             {
-                return new SlaveData2()
+                return new NewConfigSlaveData()
                 {
                     Slave = s,
                     Address = s.Address,
@@ -155,14 +155,14 @@ namespace EcCore.UpgradeV15
             }
 
 
-            public bool Equals(SlaveData2 d)
+            public bool Equals(NewConfigSlaveData d)
             {
                 return UniqueSlaveId == d.UniqueSlaveId;
             }
 
 
 
-            public static int Comparison(SlaveData2 s1, SlaveData2 s2)
+            public static int Comparison(NewConfigSlaveData s1, NewConfigSlaveData s2)
             {
                 if (s1.UniqueSlaveId > s2.UniqueSlaveId)
                 {

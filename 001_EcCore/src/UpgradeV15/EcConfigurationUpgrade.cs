@@ -1693,14 +1693,14 @@ namespace EcCore.UpgradeV15
         }
 
         // Restores addresses, names, sync managers and pdo entry data of the old slaves in the new slaves
-        public static bool CheckSlavesForMissingConfigChanges(List<SlaveData> oldSlaveDataList, List<SlaveData2> slaveDataList)
+        public static bool CheckSlavesForMissingConfigChanges(List<SlaveData> oldSlaveDataList, List<NewConfigSlaveData> slaveDataList)
         {
             bool modified = false;
             if (oldSlaveDataList.Count != slaveDataList.Count)
                 return false;
 
             oldSlaveDataList.Sort(SlaveData.Comparison);
-            slaveDataList.Sort(SlaveData2.Comparison);
+            slaveDataList.Sort(NewConfigSlaveData.Comparison);
 
             if (oldSlaveDataList.Where((t, i) => slaveDataList[i].Equals(t)).Count() != slaveDataList.Count)
                 return false;
