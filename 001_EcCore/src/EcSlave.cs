@@ -1158,8 +1158,8 @@ namespace EcCore {
                     Device.Tree.Add(copiedCompatibleSlave, connectedSlave, EcTree.PortNameToPort(compatiblePort));
                 } else {
                     // opposite port is free
-                    var parent2SlaveTmp = Device.ProcessImage.GetSlave(parentSlave); // parentSlave is never null since AppendSlaveInt() can be executed before
-                    Device.Tree.Add(parent2SlaveTmp, mapping[child], EcTree.PortNameToPort(oldParentPortName));
+                    var parentDeviceSlave = Device.ProcessImage.GetSlave(parentSlave); // parentSlave is never null since AppendSlaveInt() can be executed before
+                    Device.Tree.Add(parentDeviceSlave, mapping[child], EcTree.PortNameToPort(oldParentPortName));
                 }
             }
 

@@ -64,14 +64,14 @@ namespace EcEniEngine
                  Send = new ProcessDataInfo();
                  Send.Parse(serInfo, node);
              }
-             XPathNodeIterator iter2 = slaveNode.Select("Mailbox/CoE/InitCmds/InitCmd");
+             XPathNodeIterator coeInitCmdIter = slaveNode.Select("Mailbox/CoE/InitCmds/InitCmd");
              // The command lists are always created, even when the file has no CoE or SoE
              // commands, so they are empty rather than null.
              CoEInitCommands = new List <EcInfoCoEInitCommand>();
-             EcInfoCoEInitCommand.DeserializeXml(serInfo, CoEInitCommands, iter2);
-             XPathNodeIterator iter3 = slaveNode.Select("Mailbox/SoE/InitCmds/InitCmd");
+             EcInfoCoEInitCommand.DeserializeXml(serInfo, CoEInitCommands, coeInitCmdIter);
+             XPathNodeIterator soeInitCmdIter = slaveNode.Select("Mailbox/SoE/InitCmds/InitCmd");
              SoEInitCommands = new List<EcInfoSoEInitCommand>();
-             EcInfoSoEInitCommand.DeserializeXml(serInfo, SoEInitCommands, iter3);
+             EcInfoSoEInitCommand.DeserializeXml(serInfo, SoEInitCommands, soeInitCmdIter);
              node = slaveNode.SelectSingleNode("PreviousPort/Port");
              if (node != null)
              {
