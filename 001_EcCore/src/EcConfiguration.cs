@@ -765,12 +765,12 @@ namespace EcCore
                             // id, but never below 1000, and pairs that pointed to the old id are
                             // pointed to the new one; with ids 2 and 5, id 2 becomes 1000 because
                             // 6 is below 1000, and id 5 becomes 1001.
-                            if (msu.SyncUnitId < 1000)
+                            if (msu.SyncUnitId < EcEniDeviceCyclicTasks.UserDefinedSyncUnitId)
                             {
                                 ushort old = msu.SyncUnitId;
                                 msu.SyncUnitId = (ushort)(device.CyclicTasksData.MasterSyncUnits.Max(s => s.SyncUnitId) + 1);
-                                if (msu.SyncUnitId < 1000)
-                                    msu.SyncUnitId = 1000;
+                                if (msu.SyncUnitId < EcEniDeviceCyclicTasks.UserDefinedSyncUnitId)
+                                    msu.SyncUnitId = EcEniDeviceCyclicTasks.UserDefinedSyncUnitId;
 
                                 foreach (var p in device.CyclicTasksData.SyncUnitPairs)
                                 {

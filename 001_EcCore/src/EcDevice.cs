@@ -1523,7 +1523,7 @@ namespace EcCore
                         {
                             Name = "Slave",
                             StationAddress = 0x10000,
-                            VendorId = 2,
+                            VendorId = EcEniSlave.VendorIdBeckhoff,
                             ProductCode = 78654546,
                             RevisionNo = 5000,
                             Physics = "YK"

@@ -1048,7 +1048,7 @@ namespace EcEniEngine
                 EcConfigSlaveSettings configSlaveSettings = slave.SlaveConfig.Settings;
                 EcInfoSlave infoSlave = slave.SlaveConfig.Information;
 
-                bool isEl6AddonModule = slave.VendorId == 2 && slave.Type.StartsWith("EL6");
+                bool isEl6AddonModule = slave.VendorId == EcEniSlave.VendorIdBeckhoff && slave.Type.StartsWith("EL6");
 
                 // PDOs are merged only for imported safety slaves, for EL6 types of vendor id 2,
                 // or when MDP is disabled. Other slaves keep their ESI defaults and raise a
