@@ -489,88 +489,88 @@ namespace EcCore
         /// one per nesting step, and anything deeper than MaxSerializeLevel (50) fails. This also
         /// stops self-referencing objects from recursing forever.
         /// </summary>
-        static bool SerializeObject(int level, object obj1, out string str1)
+        static bool SerializeObject(int level, object value, out string text)
         {
-            str1 = null;
+            text = null;
 
             if (++level > MaxSerializeLevel)
             {
                 return false;
             }
 
-            string str2;
-            if (SerializeCollectionToStr(level, obj1, out str2))
+            string collectionText;
+            if (SerializeCollectionToStr(level, value, out collectionText))
             {
-                str1 = str2;
+                text = collectionText;
                 return true;
             }
 
-            string str3;
-            if (SerializeObjectToStr(obj1, out str3))
+            string valueText;
+            if (SerializeObjectToStr(value, out valueText))
             {
-                str1 = str3;
+                text = valueText;
                 return true;
             }
 
-            string str4;
-            if (SerializeComplexToStr(level, obj1, out str4))
+            string complexText;
+            if (SerializeComplexToStr(level, value, out complexText))
             {
-                str1 = str4;
+                text = complexText;
                 return true;
             }
             return false;
         }
 
-        static bool SerializeObjectToStr(object val1, out string str1)
+        static bool SerializeObjectToStr(object value, out string text)
         {
-            str1 = null;
-            Type val1Type = val1.GetType();
+            text = null;
+            Type valueType = value.GetType();
             // Enums are stored as their uint value and come back on replay as a number, not as the
             // enum type.
-            if (val1Type.IsEnum)
+            if (valueType.IsEnum)
             {
-                uint val1_2 = (uint)val1;
-                str1 = EcTypeSerializer.Instance.Serialize(val1_2);
+                uint enumValue = (uint)value;
+                text = EcTypeSerializer.Instance.Serialize(enumValue);
                 return true;
             }
-            else if (val1Type == typeof(IntPtr))
+            else if (valueType == typeof(IntPtr))
             {
                 return false;
             }
-            else if (!val1Type.IsPrimitive && val1Type != typeof(string))
+            else if (!valueType.IsPrimitive && valueType != typeof(string))
             {
                 return false;
             }
 
-            str1 = EcTypeSerializer.Instance.Serialize(val1);
+            text = EcTypeSerializer.Instance.Serialize(value);
             return true;
         }
 
-        static bool SerializeCollectionToStr(int level, object val1, out string str1)
+        static bool SerializeCollectionToStr(int level, object value, out string text)
         {
-            str1 = null;
-            System.Collections.IList list1 = val1 as System.Collections.IList;
+            text = null;
+            System.Collections.IList list = value as System.Collections.IList;
             // An empty or null list is not handled here and falls through to the other
             // serializers.
-            if (list1 == null || list1.Count == 0)
+            if (list == null || list.Count == 0)
             {
                 return false;
             }
 
             // The element type name is taken from the first element. On replay it must equal the
             // element type of the template array, or the collection is rejected.
-            StringCollection stringCollection = new StringCollection() { Name = list1[0].GetType().FullName, Data = new List<string>() };
-            foreach (object val1_2 in list1)
+            StringCollection stringCollection = new StringCollection() { Name = list[0].GetType().FullName, Data = new List<string>() };
+            foreach (object element in list)
             {
-                string str1_2;
-                if (!SerializeObject(level, val1_2, out str1_2))
+                string elementText;
+                if (!SerializeObject(level, element, out elementText))
                 {
                     // One element that cannot be serialized drops the whole collection.
                     return false;
                 }
-                stringCollection.Data.Add(str1_2);
+                stringCollection.Data.Add(elementText);
             }
-            str1 = EcTypeSerializer.Instance.Serialize(stringCollection);
+            text = EcTypeSerializer.Instance.Serialize(stringCollection);
             return true;
         }
 
@@ -579,35 +579,35 @@ namespace EcCore
         /// members that fail to serialize are left out, so they keep their default value on replay.
         /// This method always succeeds, even when nothing was stored.
         /// </summary>
-        static bool SerializeComplexToStr(int level, object obj1, out string str)
+        static bool SerializeComplexToStr(int level, object value, out string str)
         {
-            ComplexType complexType = new ComplexType() { Name = obj1.GetType().FullName, Data = new List<EcConfiguration.KeyValue<string, string>>() };
-            Type type1 = obj1.GetType();
+            ComplexType complexType = new ComplexType() { Name = value.GetType().FullName, Data = new List<EcConfiguration.KeyValue<string, string>>() };
+            Type type = value.GetType();
 
-            foreach (PropertyInfo property1 in type1.GetProperties())
+            foreach (PropertyInfo property in type.GetProperties())
             {
-                PropertyInfo property2 = type1.GetProperty(property1.Name);
-                if (property2 != null)
+                PropertyInfo namedProperty = type.GetProperty(property.Name);
+                if (namedProperty != null)
                 {
-                    object val1 = property2.GetValue(obj1, null);
-                    string str2;
-                    if (val1 != null && SerializeObject(level, val1, out str2))
+                    object memberValue = namedProperty.GetValue(value, null);
+                    string memberText;
+                    if (memberValue != null && SerializeObject(level, memberValue, out memberText))
                     {
-                        complexType.Data.Add(new EcConfiguration.KeyValue<string, string>() { Key = property1.Name, Value = str2 });
+                        complexType.Data.Add(new EcConfiguration.KeyValue<string, string>() { Key = property.Name, Value = memberText });
                     }
                 }
             }
 
-            foreach (FieldInfo field1 in type1.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public))
             {
-                FieldInfo field2 = type1.GetField(field1.Name);
-                if (field2 != null)
+                FieldInfo namedField = type.GetField(field.Name);
+                if (namedField != null)
                 {
-                    object val1 = field2.GetValue(obj1);
-                    string str2;
-                    if (val1 != null && SerializeObject(level, val1, out str2))
+                    object memberValue = namedField.GetValue(value);
+                    string memberText;
+                    if (memberValue != null && SerializeObject(level, memberValue, out memberText))
                     {
-                        complexType.Data.Add(new EcConfiguration.KeyValue<string, string>() { Key = field1.Name, Value = str2 });
+                        complexType.Data.Add(new EcConfiguration.KeyValue<string, string>() { Key = field.Name, Value = memberText });
                     }
                 }
             }
@@ -622,25 +622,25 @@ namespace EcCore
         /// </summary>
         static bool DeserializeObject(string str, ref object val)
         {
-            object obj1 = EcTypeSerializer.Instance.Deserialize(str);
-            if (obj1 == null)
+            object deserialized = EcTypeSerializer.Instance.Deserialize(str);
+            if (deserialized == null)
             {
                 return false;
             }
 
-            StringCollection stringCollection = obj1 as StringCollection;
+            StringCollection stringCollection = deserialized as StringCollection;
             if (stringCollection != null)
             {
                 return DeserializeStringCollectionObject(stringCollection, ref val);
             }
 
-            ComplexType complexType = obj1 as ComplexType;
+            ComplexType complexType = deserialized as ComplexType;
             if (complexType != null)
             {
                 return DeserializeComplexObject(complexType, ref val);
             }
 
-            val = obj1;
+            val = deserialized;
             return true;
         }
 
@@ -649,9 +649,9 @@ namespace EcCore
         /// element is created by type name and filled recursively. Any element failure fails the
         /// whole array.
         /// </summary>
-        static bool DeserializeStringCollectionObject(StringCollection stringCollection, ref object obj1)
+        static bool DeserializeStringCollectionObject(StringCollection stringCollection, ref object value)
         {
-            Array expected = obj1 as Array;
+            Array expected = value as Array;
             if (expected == null || stringCollection.Data == null)
             {
                 return false;
@@ -661,18 +661,18 @@ namespace EcCore
             {
                 return false;
             }
-            System.Collections.IList array1 = Array.CreateInstance(elementType, stringCollection.Data.Count);
+            System.Collections.IList array = Array.CreateInstance(elementType, stringCollection.Data.Count);
             int count = 0;
             foreach (string str in stringCollection.Data)
             {
-                object obj2 = EcTypeSerializer.CreateInstanceByName(elementType.FullName);
-                if (!DeserializeObject(str, ref obj2))
+                object element = EcTypeSerializer.CreateInstanceByName(elementType.FullName);
+                if (!DeserializeObject(str, ref element))
                 {
                     return false;
                 }
-                array1[count++] = obj2;
+                array[count++] = element;
             }
-            obj1 = array1;
+            value = array;
             return true;
         }
 
@@ -680,48 +680,48 @@ namespace EcCore
         /// Fills the existing object in place from matching names. Members without a stored value
         /// keep whatever the template held. IntPtr members are skipped to mirror the serializer.
         /// </summary>
-        static bool DeserializeComplexObject(ComplexType complexType, ref object obj1)
+        static bool DeserializeComplexObject(ComplexType complexType, ref object value)
         {
-            Dictionary<string, string> dictionary1 = complexType.Data.ToDictionary(key => key.Key, key => key.Value);
-            Type type1 = obj1.GetType();
-            foreach (PropertyInfo property1 in type1.GetProperties())
+            Dictionary<string, string> storedValues = complexType.Data.ToDictionary(key => key.Key, key => key.Value);
+            Type type = value.GetType();
+            foreach (PropertyInfo property in type.GetProperties())
             {
-                if (dictionary1.ContainsKey(property1.Name) && property1.PropertyType != typeof(IntPtr))
+                if (storedValues.ContainsKey(property.Name) && property.PropertyType != typeof(IntPtr))
                 {
-                    PropertyInfo property2 = type1.GetProperty(property1.Name);
-                    if (property2 != null && property2.CanWrite)
+                    PropertyInfo namedProperty = type.GetProperty(property.Name);
+                    if (namedProperty != null && namedProperty.CanWrite)
                     {
-                        object val1 = property2.GetValue(obj1, null);
+                        object memberValue = namedProperty.GetValue(value, null);
                         // A null array member gets an empty array of the right element type,
                         // because the collection deserializer needs an array template to learn the
                         // element type.
-                        if (val1 == null && property2.PropertyType.IsArray)
+                        if (memberValue == null && namedProperty.PropertyType.IsArray)
                         {
-                            val1 = Array.CreateInstance(property2.PropertyType.GetElementType(), 0);
+                            memberValue = Array.CreateInstance(namedProperty.PropertyType.GetElementType(), 0);
                         }
-                        if (DeserializeObject(dictionary1[property1.Name], ref val1))
+                        if (DeserializeObject(storedValues[property.Name], ref memberValue))
                         {
-                            property2.SetValue(obj1, val1, null);
+                            namedProperty.SetValue(value, memberValue, null);
                         }
                     }
                 }
             }
 
-            foreach (FieldInfo fi in type1.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public))
+            foreach (FieldInfo fi in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public))
             {
-                if (dictionary1.ContainsKey(fi.Name) && fi.FieldType != typeof(IntPtr))
+                if (storedValues.ContainsKey(fi.Name) && fi.FieldType != typeof(IntPtr))
                 {
-                    FieldInfo fieldInfo = type1.GetField(fi.Name);
+                    FieldInfo fieldInfo = type.GetField(fi.Name);
                     if (fieldInfo != null)
                     {
-                        object val1 = fieldInfo.GetValue(obj1);
-                        if (val1 == null && fieldInfo.FieldType.IsArray)
+                        object memberValue = fieldInfo.GetValue(value);
+                        if (memberValue == null && fieldInfo.FieldType.IsArray)
                         {
-                            val1 = Array.CreateInstance(fieldInfo.FieldType.GetElementType(), 0);
+                            memberValue = Array.CreateInstance(fieldInfo.FieldType.GetElementType(), 0);
                         }
-                        if (DeserializeObject(dictionary1[fi.Name], ref val1))
+                        if (DeserializeObject(storedValues[fi.Name], ref memberValue))
                         {
-                            fieldInfo.SetValue(obj1, val1);
+                            fieldInfo.SetValue(value, memberValue);
                         }
                     }
                 }
@@ -1203,8 +1203,8 @@ namespace EcCore
             {
                 return;
             }
-            string str1 = isInput ? "Inp" : "Outp";
-            AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + str1 + "VarInfoNumOf", wSlaveProcVarInfoNumOf);
+            string direction = isInput ? "Inp" : "Outp";
+            AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + direction + "VarInfoNumOf", wSlaveProcVarInfoNumOf);
 
             if (wSlaveProcVarInfoNumOf == 0)
             {
@@ -1220,7 +1220,7 @@ namespace EcCore
                 {
                     return;
                 }
-                AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + str1 + "VarInfo", slaveProcVarInfoEntries);
+                AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + direction + "VarInfo", slaveProcVarInfoEntries);
             }
             else
             {
@@ -1231,7 +1231,7 @@ namespace EcCore
                 {
                     return;
                 }
-                AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + str1 + "VarInfoEx", slaveProcVarInfoEntriesEx);
+                AddFunctionBySlaveAddress(true, slaveStationAddr, "GetSlave" + direction + "VarInfoEx", slaveProcVarInfoEntriesEx);
             }
         }
         #endregion
