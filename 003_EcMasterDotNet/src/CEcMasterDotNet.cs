@@ -229,7 +229,7 @@ namespace EcMasterDotNet
             /*
              * Convert native EcMaster-API notifications to DN_NotifyCode, which acts as a typed DTO. 
              */
-            object data = CEcWrapperTypes.ConvNotificationData((DN_NotifyCode)code, pNativData);
+            object data = CEcWrapperTypes.ConvNotificationData(code, pNativData);
 
             List<String> pEcMsg = new List<string>();
             IntPtr pHandle = IntPtr.Zero;
@@ -273,7 +273,7 @@ namespace EcMasterDotNet
                 return 0;
 
             DN_RasNotifyCode code = (DN_RasNotifyCode)dwCode;
-            data = CEcWrapperTypes.ConvRasNotificationData((DN_RasNotifyCode)code, pNativData);
+            data = CEcWrapperTypes.ConvRasNotificationData(code, pNativData);
 
             IntPtr pHandle = IntPtr.Zero;
             // The texts are parsed against the current master instance ID. That ID is the one
@@ -1819,7 +1819,7 @@ namespace EcMasterDotNet
         {
             bool pNativpbActive = (bool)CEcWrapperTypes.Conv(pbActive);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterRedState(m_dwMasterInstanceId, ref pNativpbActive));
-            pbActive = (bool)pNativpbActive;
+            pbActive = pNativpbActive;
             return (eRes);
         }
 
@@ -1953,7 +1953,7 @@ namespace EcMasterDotNet
             pwFixedAddr = 0;
             UInt16 pNativpwFixedAddr = (UInt16)CEcWrapperTypes.Conv(pwFixedAddr);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveFixedAddr(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpwFixedAddr));
-            pwFixedAddr = (UInt16)pNativpwFixedAddr;
+            pwFixedAddr = pNativpwFixedAddr;
             return (eRes);
         }
 
@@ -1982,7 +1982,7 @@ namespace EcMasterDotNet
             UInt32 pNativdwSlaveId = (UInt32)CEcWrapperTypes.Conv(dwSlaveId);
             UInt16 pNativpwPortState = (UInt16)CEcWrapperTypes.Conv(pwPortState);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlavePortState(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpwPortState));
-            pwPortState = (UInt16)pNativpwPortState;
+            pwPortState = pNativpwPortState;
             return (eRes);
         }
 
@@ -1994,8 +1994,8 @@ namespace EcMasterDotNet
             pwReqDevState = 0;
             UInt16 pNativpwReqDevState = (UInt16)CEcWrapperTypes.Conv(pwReqDevState);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveState(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpwCurrDevState, ref pNativpwReqDevState));
-            pwReqDevState = (UInt16)pNativpwReqDevState;
-            pwCurrDevState = (UInt16)pNativpwCurrDevState;
+            pwReqDevState = pNativpwReqDevState;
+            pwCurrDevState = pNativpwCurrDevState;
             return (eRes);
         }
 
@@ -2161,7 +2161,7 @@ namespace EcMasterDotNet
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             UInt32 pNativdwFlags = (UInt32)CEcWrapperTypes.Conv(dwFlags);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecCoeSdoUpload(m_dwMasterInstanceId, pNativdwSlaveId, pNativwObIndex, pNativbyObSubIndex, pNativpbyData, pNativdwDataLen, ref pNativpdwOutDataLen, pNativdwTimeout, pNativdwFlags));
-            pdwOutDataLen = (UInt32)pNativpdwOutDataLen;
+            pdwOutDataLen = pNativpdwOutDataLen;
             return (eRes);
         }
 
@@ -2215,7 +2215,7 @@ namespace EcMasterDotNet
             UInt32 pNativdwPassword = (UInt32)CEcWrapperTypes.Conv(dwPassword);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFoeFileUpload(m_dwMasterInstanceId, pNativdwSlaveId, pNativachFileName, pNativdwFileNameLen, pNativpbyData, pNativdwDataLen, ref pNativpdwOutDataLen, pNativdwPassword, pNativdwTimeout));
-            pdwOutDataLen = (UInt32)pNativpdwOutDataLen;
+            pdwOutDataLen = pNativpdwOutDataLen;
             return (eRes);
         }
 
@@ -2301,7 +2301,7 @@ namespace EcMasterDotNet
             UInt32 pNativpdwOutDataLen = (UInt32)CEcWrapperTypes.Conv(pdwOutDataLen);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecSoeRead(m_dwMasterInstanceId, pNativdwSlaveId, pNativbyDriveNo, pNativpbyElementFlags, pNativwIDN, pNativpbyData, pNativdwDataLen, ref pNativpdwOutDataLen, pNativdwTimeout));
-            pdwOutDataLen = (UInt32)pNativpdwOutDataLen;
+            pdwOutDataLen = pNativpdwOutDataLen;
             return (eRes);
         }
 
@@ -2364,9 +2364,9 @@ namespace EcMasterDotNet
             UInt32 pNativpdwCmdResult = (UInt32)CEcWrapperTypes.Conv(pdwCmdResult);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecAoeRead(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpoTargetNetId, pNativwTargetPort, pNativdwIndexGroup, pNativdwIndexOffset, pNativdwDataLen, pNativpbyData, ref pNativpdwDataOutLen, ref pNativpdwErrorCode, ref pNativpdwCmdResult, pNativdwTimeout));
-            pdwCmdResult = (UInt32)pNativpdwCmdResult;
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
-            pdwDataOutLen = (UInt32)pNativpdwDataOutLen;
+            pdwCmdResult = pNativpdwCmdResult;
+            pdwErrorCode = pNativpdwErrorCode;
+            pdwDataOutLen = pNativpdwDataOutLen;
             return (eRes);
         }
 
@@ -2397,8 +2397,8 @@ namespace EcMasterDotNet
             UInt32 pNativpdwCmdResult = (UInt32)CEcWrapperTypes.Conv(pdwCmdResult);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecAoeWrite(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpoTargetNetId, pNativwTargetPort, pNativdwIndexGroup, pNativdwIndexOffset, pNativdwDataLen, pNativpbyData, ref pNativpdwErrorCode, ref pNativpdwCmdResult, pNativdwTimeout));
-            pdwCmdResult = (UInt32)pNativpdwCmdResult;
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
+            pdwCmdResult = pNativpdwCmdResult;
+            pdwErrorCode = pNativpdwErrorCode;
             return (eRes);
         }
 
@@ -2432,9 +2432,9 @@ namespace EcMasterDotNet
             UInt32 pNativpdwCmdResult = (UInt32)CEcWrapperTypes.Conv(pdwCmdResult);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecAoeReadWrite(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpoTargetNetId, pNativwTargetPort, pNativdwIndexGroup, pNativdwIndexOffset, pNativdwReadDataLen, pNativdwWriteDataLen, pNativpbyData, ref pNativpdwDataOutLen, ref pNativpdwErrorCode, ref pNativpdwCmdResult, pNativdwTimeout));
-            pdwCmdResult = (UInt32)pNativpdwCmdResult;
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
-            pdwDataOutLen = (UInt32)pNativpdwDataOutLen;
+            pdwCmdResult = pNativpdwCmdResult;
+            pdwErrorCode = pNativpdwErrorCode;
+            pdwDataOutLen = pNativpdwDataOutLen;
             return (eRes);
         }
 
@@ -2451,8 +2451,8 @@ namespace EcMasterDotNet
             UInt32 pNativpdwCmdResult = (UInt32)CEcWrapperTypes.Conv(pdwCmdResult);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecAoeWriteControl(m_dwMasterInstanceId, pNativdwSlaveId, pNativpoTargetNetId, pNativwTargetPort, pNativwAoEState, pNativwDeviceState, pNativdwDataLen, pNativpbyData, ref pNativpdwErrorCode, ref pNativpdwCmdResult, pNativdwTimeout));
-            pdwCmdResult = (UInt32)pNativpdwCmdResult;
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
+            pdwCmdResult = pNativpdwCmdResult;
+            pdwErrorCode = pNativpdwErrorCode;
             return (eRes);
         }
 
@@ -2465,7 +2465,7 @@ namespace EcMasterDotNet
             UInt32 pNativpdwOutDataLen = (UInt32)CEcWrapperTypes.Conv(pdwOutDataLen);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecVoeRead(m_dwMasterInstanceId, pNativdwSlaveId, pNativpbyData, pNativdwDataLen, ref pNativpdwOutDataLen, pNativdwTimeout));
-            pdwOutDataLen = (UInt32)pNativpdwOutDataLen;
+            pdwOutDataLen = pNativpdwOutDataLen;
             return (eRes);
         }
 
@@ -2642,7 +2642,7 @@ namespace EcMasterDotNet
             bool pNativpbSlavePDIAccessActive = (bool)CEcWrapperTypes.Conv(pbSlavePDIAccessActive);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecActiveSlaveEEPRom(m_dwMasterInstanceId, pNativbFixedAddressing, pNativwSlaveAddress, ref pNativpbSlavePDIAccessActive, pNativdwTimeout));
-            pbSlavePDIAccessActive = (bool)pNativpbSlavePDIAccessActive;
+            pbSlavePDIAccessActive = pNativpbSlavePDIAccessActive;
             return (eRes);
         }
 
@@ -2674,7 +2674,7 @@ namespace EcMasterDotNet
             UInt32 pNativadwSlaveId = (UInt32)CEcWrapperTypes.Conv(adwSlaveId);
             UInt32 pNativdwMaxNumSlaveIds = (UInt32)CEcWrapperTypes.Conv(dwMaxNumSlaveIds);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecHCGetSlaveIdsOfGroup(m_dwMasterInstanceId, pNativdwGroupIndex, ref pNativadwSlaveId, pNativdwMaxNumSlaveIds));
-            adwSlaveId = (UInt32)pNativadwSlaveId;
+            adwSlaveId = pNativadwSlaveId;
             return (eRes);
         }
 
@@ -2726,7 +2726,7 @@ namespace EcMasterDotNet
         {
             Boolean pNativpbDcIsEnabled = (Boolean)CEcWrapperTypes.Conv(pbDcIsEnabled);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecDcIsEnabled(m_dwMasterInstanceId, ref pNativpbDcIsEnabled));
-            pbDcIsEnabled = (Boolean)pNativpbDcIsEnabled;
+            pbDcIsEnabled = pNativpbDcIsEnabled;
             return (eRes);
         }
 
@@ -2760,10 +2760,10 @@ namespace EcMasterDotNet
             int pNativpnDiffAvg = (int)CEcWrapperTypes.Conv(pnDiffAvg);
             int pNativpnDiffMax = (int)CEcWrapperTypes.Conv(pnDiffMax);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecDcmGetStatus(m_dwMasterInstanceId, ref pNativpdwErrorCode, ref pNativpnDiffCur, ref pNativpnDiffAvg, ref pNativpnDiffMax));
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
-            pnDiffCur = (int)pNativpnDiffCur;
-            pnDiffAvg = (int)pNativpnDiffAvg;
-            pnDiffMax = (int)pNativpnDiffMax;
+            pdwErrorCode = pNativpdwErrorCode;
+            pnDiffCur = pNativpnDiffCur;
+            pnDiffAvg = pNativpnDiffAvg;
+            pnDiffMax = pNativpnDiffMax;
             return (eRes);
         }
 
@@ -2775,11 +2775,11 @@ namespace EcMasterDotNet
             int pNativpnDiffMax = (int)CEcWrapperTypes.Conv(pnDiffMax);
             Int64 pNativpnTimeStampDiff = (Int64)CEcWrapperTypes.Conv(pnTimeStampDiff);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecDcxGetStatus(m_dwMasterInstanceId, ref pNativpdwErrorCode, ref pNativpnDiffCur, ref pNativpnDiffAvg, ref pNativpnDiffMax, ref pNativpnTimeStampDiff));
-            pdwErrorCode = (UInt32)pNativpdwErrorCode;
-            pnDiffCur = (int)pNativpnDiffCur;
-            pnDiffAvg = (int)pNativpnDiffAvg;
-            pnDiffMax = (int)pNativpnDiffMax;
-            pnTimeStampDiff = (Int64)pNativpnTimeStampDiff;
+            pdwErrorCode = pNativpdwErrorCode;
+            pnDiffCur = pNativpnDiffCur;
+            pnDiffAvg = pNativpnDiffAvg;
+            pnDiffMax = pNativpnDiffMax;
+            pnTimeStampDiff = pNativpnTimeStampDiff;
             return (eRes);
         }
 
@@ -2792,7 +2792,7 @@ namespace EcMasterDotNet
         {
             bool pNativpbBusShiftConfigured = (bool)CEcWrapperTypes.Conv(pbBusShiftConfigured);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecDcmGetBusShiftConfigured(m_dwMasterInstanceId, ref pNativpbBusShiftConfigured));
-            pbBusShiftConfigured = (bool)pNativpbBusShiftConfigured;
+            pbBusShiftConfigured = pNativpbBusShiftConfigured;
             return (eRes);
         }
 
@@ -2805,7 +2805,7 @@ namespace EcMasterDotNet
         {
             int pNativpnAdjustPermil = (int)CEcWrapperTypes.Conv(pnAdjustPermil);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecDcmGetAdjust(m_dwMasterInstanceId, ref pNativpnAdjustPermil));
-            pnAdjustPermil = (int)pNativpnAdjustPermil;
+            pnAdjustPermil = pNativpnAdjustPermil;
             return (eRes);
         }
 
@@ -2849,7 +2849,7 @@ namespace EcMasterDotNet
             pwSlaveInpVarInfoNumOf = 0;
             UInt16 pNativpwSlaveInpVarInfoNumOf = (UInt16)CEcWrapperTypes.Conv(pwSlaveInpVarInfoNumOf);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveInpVarInfoNumOf(m_dwMasterInstanceId, pNativbFixedAddressing, pNativwSlaveAddress, ref pNativpwSlaveInpVarInfoNumOf));
-            pwSlaveInpVarInfoNumOf = (UInt16)pNativpwSlaveInpVarInfoNumOf;
+            pwSlaveInpVarInfoNumOf = pNativpwSlaveInpVarInfoNumOf;
             return (eRes);
         }
 
@@ -2860,7 +2860,7 @@ namespace EcMasterDotNet
             pwSlaveOutpVarInfoNumOf = 0;
             UInt16 pNativpwSlaveOutpVarInfoNumOf = (UInt16)CEcWrapperTypes.Conv(pwSlaveOutpVarInfoNumOf);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetSlaveOutpVarInfoNumOf(m_dwMasterInstanceId, pNativbFixedAddressing, pNativwSlaveAddress, ref pNativpwSlaveOutpVarInfoNumOf));
-            pwSlaveOutpVarInfoNumOf = (UInt16)pNativpwSlaveOutpVarInfoNumOf;
+            pwSlaveOutpVarInfoNumOf = pNativpwSlaveOutpVarInfoNumOf;
             return (eRes);
         }
 
@@ -2928,7 +2928,7 @@ namespace EcMasterDotNet
         {
             bool pNativpbTopologyChangeDetected = (bool)CEcWrapperTypes.Conv(pbTopologyChangeDetected);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecIsTopologyChangeDetected(m_dwMasterInstanceId, ref pNativpbTopologyChangeDetected));
-            pbTopologyChangeDetected = (bool)pNativpbTopologyChangeDetected;
+            pbTopologyChangeDetected = pNativpbTopologyChangeDetected;
             return (eRes);
         }
 
@@ -2941,7 +2941,7 @@ namespace EcMasterDotNet
 
             bool pNativpbTopologyKnown = (bool)CEcWrapperTypes.Conv(pbTopologyKnown);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecIsTopologyKnown(m_dwMasterInstanceId, ref pNativpbTopologyKnown));
-            pbTopologyKnown = (bool)pNativpbTopologyKnown;
+            pbTopologyKnown = pNativpbTopologyKnown;
             return (eRes);
         }
 
@@ -2951,7 +2951,7 @@ namespace EcMasterDotNet
             pbPresence = false;
             bool pNativpbPresence = (bool)CEcWrapperTypes.Conv(pbPresence);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecIsSlavePresent(m_dwMasterInstanceId, pNativdwSlaveId, ref pNativpbPresence));
-            pbPresence = (bool)pNativpbPresence;
+            pbPresence = pNativpbPresence;
             return (eRes);
         }
 
@@ -3019,7 +3019,7 @@ namespace EcMasterDotNet
             pdwVersion = 0;
             UInt32 pNativpdwVersion = (UInt32)CEcWrapperTypes.Conv(pdwVersion);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetVersion(m_dwMasterInstanceId, ref pNativpdwVersion));
-            pdwVersion = (UInt32)pNativpdwVersion;
+            pdwVersion = pNativpdwVersion;
             return (eRes);
         }
 
@@ -3049,7 +3049,7 @@ namespace EcMasterDotNet
         {
             Boolean pNativpbAreAllCycFramesProcessed = (Boolean)CEcWrapperTypes.Conv(pbAreAllCycFramesProcessed);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFastProcessAllRxFrames(m_dwMasterInstanceId, ref pNativpbAreAllCycFramesProcessed));
-            pbAreAllCycFramesProcessed = (Boolean)pNativpbAreAllCycFramesProcessed;
+            pbAreAllCycFramesProcessed = pNativpbAreAllCycFramesProcessed;
             return (eRes);
         }
 
@@ -3061,7 +3061,7 @@ namespace EcMasterDotNet
             UInt16 pNativpwValue = (UInt16)CEcWrapperTypes.Conv(pwValue);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveIdentification(m_dwMasterInstanceId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwAdo, ref pNativpwValue, pNativdwTimeout));
-            pwValue = (UInt16)pNativpwValue;
+            pwValue = pNativpwValue;
             return (eRes);
         }
 
@@ -3116,8 +3116,8 @@ namespace EcMasterDotNet
             UInt32 pNativpdwCurrentUsage = (UInt32)CEcWrapperTypes.Conv(pdwCurrentUsage);
             UInt32 pNativpdwMaxUsage = (UInt32)CEcWrapperTypes.Conv(pdwMaxUsage);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMemoryUsage(m_dwMasterInstanceId, ref pNativpdwCurrentUsage, ref pNativpdwMaxUsage));
-            pdwCurrentUsage = (UInt32)pNativpdwCurrentUsage;
-            pdwMaxUsage = (UInt32)pNativpdwMaxUsage;
+            pdwCurrentUsage = pNativpdwCurrentUsage;
+            pdwMaxUsage = pNativpdwMaxUsage;
             return (eRes);
         }
 
