@@ -20,7 +20,7 @@ namespace EcViewControls
 
             if (value.GetType() == typeof(EcTypeEditorItemValue))
             {
-                string type = (string)parameter as string;
+                string type = (string)parameter;
                 var ecvalue = value as EcTypeEditorItemValue;
                 if (ecvalue != null)
                     return ecvalue.IsControlVisible(type);
@@ -51,7 +51,7 @@ namespace EcViewControls
             var ecvalue = value as EcTypeEditorItemValue;
             if (ecvalue != null && ecvalue.Type != null)
             {
-                string type = (string)parameter as string;
+                string type = (string)parameter;
                 if (type != null)
                 {
                     if (ecvalue.Type.Equals(type))

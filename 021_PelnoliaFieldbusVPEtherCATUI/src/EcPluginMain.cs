@@ -183,7 +183,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                     if (IsStandAloneVersion)
                     {
                         // The standalone UI does not show the master IP configuration tab
-                        var plugInTabVm = modeTabVm as PluginTabViewModel;
+                        var plugInTabVm = modeTabVm;
                         var tabVm = plugInTabVm as WorkspaceViewModel;
                         if (plugInTabVm != null && tabVm.DisplayName == langText)
                         {
@@ -400,7 +400,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                     // The File menu entry is kept so UpdateExpertMenu can add or remove entries
                     // from it later.
                     _fileMenuItem = menuEntry;
-                    var entries = (object[])modifier.GetItems(menuEntry);
+                    var entries = modifier.GetItems(menuEntry);
                     foreach (object menuTerm in entries)
                     {
                         string xName = modifier.GetName(menuTerm);
@@ -452,7 +452,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                 }
                 else if (name == languageManager.GetText(50))
                 {
-                    var entries = (object[])modifier.GetItems(menuEntry);
+                    var entries = modifier.GetItems(menuEntry);
                     foreach (object menuTerm in entries)
                     {
                         string xName = modifier.GetName(menuTerm);
@@ -488,7 +488,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                 }
                 else if (name == languageManager.GetText(30))
                 {
-                    var entries = (object[])modifier.GetItems(menuEntry);
+                    var entries = modifier.GetItems(menuEntry);
                     foreach (object menuTerm in entries)
                     {
                         string xName = modifier.GetName(menuTerm);
@@ -513,7 +513,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI
                 else if (name == languageManager.GetText(40))
                 {
                     bool isSeparator = false;
-                    var entries = (object[])modifier.GetItems(menuEntry);
+                    var entries = modifier.GetItems(menuEntry);
                     foreach (object menuTerm in entries)
                     {
                         string xName = modifier.GetName(menuTerm);

@@ -226,7 +226,7 @@ namespace EcViewModel.DialogsVM
             dlg.Title = LangMan[LangId.ProjectTemplateSelectOpenFileDialog].Text;
             // The localized filter text is a format string that takes the configuration file
             // extension as its only argument.
-            dlg.Filter = String.Format((string)LangMan[LangId.FileOpenDialogFilter].Text, EcDefaultSettings.CfgFileExtension);
+            dlg.Filter = String.Format(LangMan[LangId.FileOpenDialogFilter].Text, EcDefaultSettings.CfgFileExtension);
             dlg.Multiselect = false;
 
             IDialogService dialogService = ServiceLocator.Resolve<IDialogService>();

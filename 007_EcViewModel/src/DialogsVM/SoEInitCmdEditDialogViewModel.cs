@@ -102,9 +102,9 @@ namespace EcViewModel.DialogsVM
             {
                 if (!this.EditMode)
                 {
-                    return (String)LangMan[LangId.DialogSoEInitCmdAddTitle].Text;
+                    return LangMan[LangId.DialogSoEInitCmdAddTitle].Text;
                 }
-                return (String)LangMan[LangId.DialogSoEInitCmdEditTitle].Text;
+                return LangMan[LangId.DialogSoEInitCmdEditTitle].Text;
             }
         }
         

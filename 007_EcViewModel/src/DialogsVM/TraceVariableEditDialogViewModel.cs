@@ -61,13 +61,13 @@ namespace EcViewModel.DialogsVM
             {
                 if (Filter)
                 {
-                    return (String)LangMan[LangId.FilterVariableTitle].Text;
+                    return LangMan[LangId.FilterVariableTitle].Text;
                 }
                 if (!this.EditMode)
                 {
-                    return (String)LangMan[LangId.TraceVariableAddTitle].Text;
+                    return LangMan[LangId.TraceVariableAddTitle].Text;
                 }
-                return (String)LangMan[LangId.TraceVariableEditTitle].Text;
+                return LangMan[LangId.TraceVariableEditTitle].Text;
             }
         }
        

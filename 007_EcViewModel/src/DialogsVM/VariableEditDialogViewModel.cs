@@ -71,9 +71,9 @@ namespace EcViewModel.DialogsVM
             {
                 if (!this.EditMode)
                 {
-                    return (String)LangMan[LangId.VariableAddTitle].Text;
+                    return LangMan[LangId.VariableAddTitle].Text;
                 }
-                return (String)LangMan[LangId.VariableEditTitle].Text;
+                return LangMan[LangId.VariableEditTitle].Text;
             }
         }
        

@@ -1137,8 +1137,8 @@ namespace EcViewModel.ItemVM
 
             // A missing limit counts as 0, so a sync manager with no limits or equal limits is not
             // changeable.
-            var minSize = (int) ((uint?) sm.MinSize ?? 0);
-            var maxSize = (uint) ((uint?) sm.MaxSize ?? 0);
+            var minSize = (int) (sm.MinSize ?? 0);
+            var maxSize = sm.MaxSize ?? 0;
            
             return minSize != maxSize;
         }

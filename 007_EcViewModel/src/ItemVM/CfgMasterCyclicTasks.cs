@@ -258,8 +258,8 @@ namespace EcViewModel.ItemVM
                             UseFixedOffsets = masterSyncUnit.UseFixedOffsets,
                             InputOffset = masterSyncUnit.InputOffset,
                             OutputOffset = masterSyncUnit.OutputOffset,
-                            InputSize = (uint?)syncUnitInfo?.InputSize ?? 0,
-                            OutputSize = (uint?)syncUnitInfo?.OutputSize ?? 0,
+                            InputSize = syncUnitInfo?.InputSize ?? 0,
+                            OutputSize = syncUnitInfo?.OutputSize ?? 0,
                             CmdOffset = syncUnitInfo?.CmdOffset ?? 0
                         };
 

@@ -661,7 +661,7 @@ namespace EcViewModel.ItemVM
                         Parent = pdoVm,
                         PdoEntry = pdoEntry,
                         Name = (pdoEntry.Datatype != null) ? pdoEntry.Name : "---",
-                        HexIndex = $"0x{pdoEntry.Index:X4}:{(uint) (pdoEntry.Subindex ?? 0):00}",
+                        HexIndex = $"0x{pdoEntry.Index:X4}:{(pdoEntry.Subindex ?? 0):00}",
                         BitLen = pdoEntry.BitLen.ToString()
                     };
                     if (_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.EShortNotationPdoIndex) && !_slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ENoShortNotationPdoIndex))

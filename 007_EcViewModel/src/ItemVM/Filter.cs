@@ -79,7 +79,7 @@ namespace EcViewModel.ItemVM
         /// Compares by reference, so a boxed value equal to the current one still counts as a
         /// change.
         /// </summary>
-        public object ValueToWrite { get { return SubEntry.Value; } set { if ((object)SubEntry.Value != value) { SubEntry.Value = value; OnPropertyChanged("ValueToWrite"); } } }
+        public object ValueToWrite { get { return SubEntry.Value; } set { if (SubEntry.Value != value) { SubEntry.Value = value; OnPropertyChanged("ValueToWrite"); } } }
 
         public bool Visible { get { return SubEntry.Visible; } }
         public System.Collections.Generic.List<EcEniSlaveXml.EnumEntry> EnumValues { get { return SubEntry.EnumValues; } set { if (SubEntry.EnumValues != value) { SubEntry.EnumValues = value; OnPropertyChanged("EnumValues"); } } }

@@ -193,8 +193,8 @@ namespace EcViewModel.ItemVM
 
             // Index 0 is the "false" text and index 1 the "true" text, so a boolean value maps
             // directly to its position.
-            BoolEnumValues = new List<string> { LangMan[(int)EcLanguageManager.Instance.LangParIndex.ParBooleanFalse].Text,
-                                                        LangMan[(int)EcLanguageManager.Instance.LangParIndex.ParBooleanTrue].Text };
+            BoolEnumValues = new List<string> { LangMan[EcLanguageManager.Instance.LangParIndex.ParBooleanFalse].Text,
+                                                        LangMan[EcLanguageManager.Instance.LangParIndex.ParBooleanTrue].Text };
 
             DeviceVm = deviceVm;
             Slave = slave;

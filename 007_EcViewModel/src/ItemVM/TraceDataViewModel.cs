@@ -343,7 +343,7 @@ namespace EcViewModel.ItemVM
                 ListSelectionHelper.LastAction = ListSelectionHelper.ELastAction.EAddedItem;
                 _device.TraceData.AddVariable(new EcDeviceCfgTraceData.Variable() {
                     Name = vname,
-                    BitOffset = (UInt32)(_device.TraceData.Variables.Count > 0 ? _device.TraceData.Variables.Max((s => { return s.BitOffset; })) + 1 : 0),
+                    BitOffset = (_device.TraceData.Variables.Count > 0 ? _device.TraceData.Variables.Max((s => { return s.BitOffset; })) + 1 : 0),
                     BitSize = dlgvm.SelectedDatatype.BitSize,
                     DataType = dlgvm.SelectedDatatype.Name
                 });

@@ -2113,7 +2113,7 @@ namespace EcViewModel.TreeVM
       /// </summary>
       public void UpdateChildren(bool onChangeTreeStyle = false)
       {
-          TreeViewSubItemViewModel selectedNmOld = MainDialogVm.SelectedTreeNode as TreeViewSubItemViewModel;
+          TreeViewSubItemViewModel selectedNmOld = MainDialogVm.SelectedTreeNode;
 
          var mapping = GetViewModelMapping();
          // Pending cut data is dropped because the nodes it referred to are rebuilt.

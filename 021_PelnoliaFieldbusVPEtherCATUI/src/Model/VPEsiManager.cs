@@ -362,16 +362,16 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
           switch (entry.Type)
           {
             case EcEniEngine.EcEsiManager.AddEsiResult.EType.OldImageFile:
-              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[825].Text, Path.GetFileName(file.Name), ((object[])entry.ArgList)[0], ((object[])entry.ArgList)[1], ((object[])entry.ArgList)[2]);
+              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[825].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2]);
               error = true;
               break;
             case EcEniEngine.EcEsiManager.AddEsiResult.EType.ParameterSizeNotSpecified:
-              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[845].Text, Path.GetFileName(file.Name), ((object[])entry.ArgList)[0], ((object[])entry.ArgList)[1], ((object[])entry.ArgList)[2], ((object[])entry.ArgList)[3]);
+              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[845].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2], entry.ArgList[3]);
               error = true;
               break;
             case EcEniEngine.EcEsiManager.AddEsiResult.EType.NotAllImagesLoaded:
               // The fourth argument is a path, so only its file name is shown.
-              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[826].Text, Path.GetFileName(file.Name), ((object[])entry.ArgList)[0], ((object[])entry.ArgList)[1], ((object[])entry.ArgList)[2], Path.GetFileName((string)((object[])entry.ArgList)[3]));
+              errString = string.Format(EcResources.Language.EcLanguageManager.Instance[826].Text, Path.GetFileName(file.Name), entry.ArgList[0], entry.ArgList[1], entry.ArgList[2], Path.GetFileName((string)entry.ArgList[3]));
               error = true;
               break;
           }

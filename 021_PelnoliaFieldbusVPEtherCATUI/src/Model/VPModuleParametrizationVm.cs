@@ -71,7 +71,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Model
                 var vmTemp = _activeParameterModel;
                 _activeParameterModel = null;
                 RaisePropertyChanged("ConfigurableParameters");
-                _activeParameterModel = vmTemp as VPDeviceParameterModel;
+                _activeParameterModel = vmTemp;
                 RaisePropertyChanged("ConfigurableParameters");
             }
         }

@@ -273,7 +273,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
 
           // Matches engine languages to the host's active language key. If none matches, null is
           // passed to SetLanguage.
-          var languageItem = EcResources.Language.EcLanguageManager.Instance.Languages.FirstOrDefault(langItem => (uint)langItem.Key == VPLanguageManager.Instance.ActiveLanguageKey.Key);
+          var languageItem = EcResources.Language.EcLanguageManager.Instance.Languages.FirstOrDefault(langItem => langItem.Key == VPLanguageManager.Instance.ActiveLanguageKey.Key);
 
           master.EthercatConfiguration.EthercatModelInstance.EcMainDialogViewModel.SetLanguage(languageItem, false);
 

@@ -32,7 +32,7 @@ namespace EcView.TreeTabViews.DeviceTabViews
 
             if( odp != null )
             {
-                odp.ObjectInstance = DataContext as object;
+                odp.ObjectInstance = DataContext;
             }
         }
     }
