@@ -59,8 +59,7 @@ namespace EcView
             DockManager.SaveLayout(stream);
             // Blanks are removed so that the saved text matches the blank-free form that
             // LoadDockManagerLayout converts back.
-            var layout = EcTypeConverter.ConvertByteArrayToString(stream.ToArray()).Replace(" ", "");
-            return layout;
+            return EcTypeConverter.ConvertByteArrayToString(stream.ToArray()).Replace(" ", "");
         }
     }
 }

@@ -605,9 +605,7 @@ namespace EcViewModel.ItemVM
 
             public bool UpdateEntryToSlave(byte chn, EcSlaveDiagSoe.OdEntry entry, object valueToWrite, out uint errorCode, out string errorText)
             {
-                var ret = OdObjectsOnline.WriteOdEntry(chn, entry, valueToWrite, out errorCode, out errorText);
-
-                return ret;
+                return OdObjectsOnline.WriteOdEntry(chn, entry, valueToWrite, out errorCode, out errorText);
             }
         }
     }
