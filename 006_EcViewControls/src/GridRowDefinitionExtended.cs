@@ -41,12 +41,12 @@ namespace EcViewControls
                                                           new PropertyMetadata(true, new PropertyChangedCallback(OnVisibleChanged)));
 
             // This is another way to add a dependency property to the native classes Height property.
-            // By OverrideMetadata to the existing height property, we can add the call back function "CoerceWidth"
+            // By OverrideMetadata to the existing height property, we can add the call back function "CoerceHeight"
             // for setting the height property to 0 if Visible = false.
             // see GridColumnDefinitionExtended.CoerceWidth
             HeightProperty.OverrideMetadata(typeof(GridRowDefinitionExtended),
                                            new FrameworkPropertyMetadata(new GridLength(1, GridUnitType.Star),
-                                                                         null, new CoerceValueCallback(CoerceWidth)));
+                                                                         null, new CoerceValueCallback(CoerceHeight)));
         }
 
         /// <summary>
@@ -70,10 +70,9 @@ namespace EcViewControls
         }
 
         // If Visible = false, set the height to zero pixel.
-        private static object CoerceWidth(DependencyObject obj, object nValue)
+        private static object CoerceHeight(DependencyObject obj, object nValue)
         {
-            // Despite its name, this coerces Height. The cast assumes it is registered only for
-            // this class.
+            // The cast assumes it is registered only for this class.
             var xGridRow = (GridRowDefinitionExtended)obj;
             if (!xGridRow.Visible)
                 return new GridLength(0);
