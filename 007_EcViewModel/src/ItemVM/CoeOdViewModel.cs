@@ -561,8 +561,7 @@ namespace EcViewModel.ItemVM
                 case NotificationCode.EMasterStateChanged:
                     if (_device != null)
                     {
-                        var tmpState = (EcEtherCatState)data;
-                        State = tmpState;
+                        State = (EcEtherCatState)data;
                     }
                     break;
                 case NotificationCode.ESlaveStateChanged:

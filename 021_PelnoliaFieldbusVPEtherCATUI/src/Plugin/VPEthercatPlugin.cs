@@ -187,8 +187,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.UI.Plugin
     {
       // The engine language and text tables are loaded before the output controller is built, so
       // its messages can be resolved.
-      var v = EcResources.Language.EcLanguageManager.Instance;
-      v.Init();
+      EcResources.Language.EcLanguageManager.Instance.Init();
       EcResources.EcTextManager.Instance.Load();
       _ethercatOuputController = new VPEtherCatOutputController();
       RegisterOutputController();
