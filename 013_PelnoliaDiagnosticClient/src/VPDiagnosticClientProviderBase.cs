@@ -204,7 +204,7 @@ namespace Pelnolia.Diagnostic.Client
             {
                 //* Situation where another instance of the client was already opened and closed
                 Bridge.Caller.Proxy.DisConnect();
-                ((IDisposable)Bridge.Caller.Proxy).Dispose();
+                Bridge.Caller.Proxy.Dispose();
                 return true;
             }
             //* returns if client wasn't initialized or server is already disconnected!

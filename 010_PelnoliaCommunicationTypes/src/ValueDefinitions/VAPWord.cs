@@ -62,7 +62,7 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
         public void ValueFromByteArray(byte[] arr)
         {
             // Fewer than two bytes leaves the current value unchanged rather than zeroing it.
-            if(arr == null || ((IEnumerable<byte>)arr).Count() < 2)
+            if(arr == null || arr.Count() < 2)
             {
                 return;
             }
