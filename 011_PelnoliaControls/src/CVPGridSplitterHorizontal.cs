@@ -150,8 +150,8 @@ namespace Pelnolia.Controls
         /// </summary>
         private void OnDragCompleted(object sender, DragCompletedEventArgs e)
         {
-            var value1 = 50.0;
-            var value2 = 50.0;
+            var topRowHeight = 50.0;
+            var bottomRowHeight = 50.0;
 
             if (e.VerticalChange > 0)
             {
@@ -172,8 +172,8 @@ namespace Pelnolia.Controls
 
                     // ActualHeight comes from the last layout pass, so it does not yet reflect
                     // heights assigned just above.
-                    value1 = grid.RowDefinitions[0].ActualHeight;
-                    value2 = grid.RowDefinitions[2].ActualHeight;
+                    topRowHeight = grid.RowDefinitions[0].ActualHeight;
+                    bottomRowHeight = grid.RowDefinitions[2].ActualHeight;
                 }
             }
 
@@ -185,30 +185,30 @@ namespace Pelnolia.Controls
                     if (Math.Abs(grid.RowDefinitions[2].ActualHeight) <= 0 || grid.RowDefinitions[2].Height.Value <= 0)
                     {
                         SplitterState = EVPSplitterState.Bottom;
-                        value1 = double.NaN;
-                        value2 = 0.0;
+                        topRowHeight = double.NaN;
+                        bottomRowHeight = 0.0;
                     }
                     else if (Math.Abs(grid.RowDefinitions[0].ActualHeight) <= 0)
                     {
                         SplitterState = EVPSplitterState.Top;
-                        value1 = 0.0;
-                        value2 = double.NaN;
+                        topRowHeight = 0.0;
+                        bottomRowHeight = double.NaN;
                     }
                     else
                     {
                         SplitterState = EVPSplitterState.Open;
-                        value1 = grid.RowDefinitions[0].ActualHeight;
-                        value2 = grid.RowDefinitions[2].ActualHeight;
+                        topRowHeight = grid.RowDefinitions[0].ActualHeight;
+                        bottomRowHeight = grid.RowDefinitions[2].ActualHeight;
                     }
                 }
             }
 
             // NaN in either value selects a fixed report instead of a computed ratio.
-            if (double.IsNaN(value1))
+            if (double.IsNaN(topRowHeight))
             {
                 OnViewSplitterChangedCommandExecute(0.0);
             }
-            else if (double.IsNaN(value2))
+            else if (double.IsNaN(bottomRowHeight))
             {
                 OnViewSplitterChangedCommandExecute(100);
             }
@@ -216,8 +216,8 @@ namespace Pelnolia.Controls
             {
                 // The sum is never zero here. Either both values are the 50 defaults, or both rows
                 // are open with positive height. Example: 150 and 450 give 150 * 100 / 600 = 25.
-                var value3 = (value1 + value2);
-                OnViewSplitterChangedCommandExecute(value1 * 100.0 / value3);
+                var value3 = (topRowHeight + bottomRowHeight);
+                OnViewSplitterChangedCommandExecute(topRowHeight * 100.0 / value3);
             }
         }
 
