@@ -216,8 +216,7 @@ namespace Pelnolia.Controls
             {
                 // The sum is never zero here. Either both values are the 50 defaults, or both rows
                 // are open with positive height. Example: 150 and 450 give 150 * 100 / 600 = 25.
-                var value3 = (topRowHeight + bottomRowHeight);
-                OnViewSplitterChangedCommandExecute(topRowHeight * 100.0 / value3);
+                OnViewSplitterChangedCommandExecute(topRowHeight * 100.0 / (topRowHeight + bottomRowHeight));
             }
         }
 

@@ -67,8 +67,7 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
             {
                 // The invariant culture keeps the decimal point as '.' regardless of the machine's
                 // locale settings.
-                var val = Value.ToString(CultureInfo.InvariantCulture);
-                return val;
+                return Value.ToString(CultureInfo.InvariantCulture);
             }
         }
 

@@ -173,8 +173,7 @@ namespace Pelnolia.Communication.Types.ValueDefinitions
                 Array.Copy(arr, 2, chars, 0, length);
             }
 
-            var v = new string(VPEncodings.CompilerEncoding.GetChars(chars));
-            Value = v;
+            Value = new string(VPEncodings.CompilerEncoding.GetChars(chars));
         }
 
         #endregion
