@@ -166,18 +166,18 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
       // Only when there is no owner SDB manager do numbers come from the local counter, which
       // starts at 4000 and is pre-incremented, so the first virtual block gets 4001, the next
       // 4002, and so on.
-      sdb7001.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4001) ?? (ushort)(++virtualNumberDataBlock);
+      sdb7001.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4001) ?? ++virtualNumberDataBlock;
       SystemDataBlocks.Add(sdb7001);
 
       foreach (var sdbs in VPS7SystemDataBlock7002.GetSdbsForMasterElement(_masterElement))
       {
-        sdbs.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4002) ?? (ushort)(++virtualNumberDataBlock);
+        sdbs.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4002) ?? ++virtualNumberDataBlock;
         SystemDataBlocks.Add(sdbs);
       }
 
       foreach (var sdbs in VPS7SystemDataBlock7003.GetSdbsForMasterElement(_masterElement))
       {
-        sdbs.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4003) ?? (ushort)(++virtualNumberDataBlock);
+        sdbs.Header.BlockNumber = _ownerSdbManager?.GetFreeNumberOfSdbType(4003) ?? ++virtualNumberDataBlock;
         SystemDataBlocks.Add(sdbs);
       }
 

@@ -192,7 +192,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
                     // from the output range. With input start 10 and output start 4 the diagnostic
                     // address is 4 and the type is 3; on equal starts input wins and the type is
                     // 2.
-                    slave.S7DiagnosticAdressType = (uint)slave.S7DiagnosticAdress == slave.S7StartAdressInput ? 2 : 3;
+                    slave.S7DiagnosticAdressType = slave.S7DiagnosticAdress == slave.S7StartAdressInput ? 2 : 3;
                 }
                 else if (slave.InputImageSize <= 0 && slave.OutputImageSize <= 0)
                 {

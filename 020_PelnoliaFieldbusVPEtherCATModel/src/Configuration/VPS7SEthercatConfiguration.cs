@@ -565,7 +565,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                         // The current slot number is passed to
                                                         // MoveComponent, and the component's own number is
                                                         // raised by one.
-                                                        vpSlaveDevice.MoveComponent(cmp, (int)cmp.SlotNumber++, 0);
+                                                        vpSlaveDevice.MoveComponent(cmp, cmp.SlotNumber++, 0);
                                                     }
                                                     _isFromSync = false;
 
@@ -725,7 +725,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                         vpSlaveDevice.Components.Where(c => c.SlotNumber > moduleSlot.Nr)
                                                     )
                                                 {
-                                                    vpSlaveDevice.MoveComponent(vpComponent, (int)vpComponent.SlotNumber--, 0);
+                                                    vpSlaveDevice.MoveComponent(vpComponent, vpComponent.SlotNumber--, 0);
                                                 }
                                                 _isFromSync = false;
 
@@ -1931,8 +1931,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             {
                 return null;
             }
-            return (VPEthercatSlaveElement)
-                slaveElemIVPItem.SubItems.OfType<VPEthercatSlaveElement>().FirstOrDefault();
+            return slaveElemIVPItem.SubItems.OfType<VPEthercatSlaveElement>().FirstOrDefault();
         }
 
         /// <summary>
@@ -2747,7 +2746,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             if (null == SdbManager.SystemDataBlocks || !SdbManager.SystemDataBlocks.Any())
                 return;
 
-            Cpu.S7HardwareConfigurationProject.SetIsCompileRequired(true, SdbManager.SystemDataBlocks?.Select(s => (int)s.TypeIdentifier)?.ToList());
+            Cpu.S7HardwareConfigurationProject.SetIsCompileRequired(true, SdbManager.SystemDataBlocks?.Select(s => s.TypeIdentifier)?.ToList());
         }
 
         private void SetComponentsParameters(IVPComponent component, EcSlave slave)

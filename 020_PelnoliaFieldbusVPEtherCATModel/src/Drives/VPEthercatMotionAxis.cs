@@ -37,7 +37,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Drives
             }
 
             // 1st searchhing for device definition with same data contained in slave element directly
-            var definition = motionControlSetup.DeviceDefinitions.FirstOrDefault(dvcDefinition => dvcDefinition.IsValid((UInt32)elemSlaveElement.ProductCode, (UInt32)elemSlaveElement.VendorId));
+            var definition = motionControlSetup.DeviceDefinitions.FirstOrDefault(dvcDefinition => dvcDefinition.IsValid(elemSlaveElement.ProductCode, elemSlaveElement.VendorId));
             if (definition != null)
             {
                 return definition;

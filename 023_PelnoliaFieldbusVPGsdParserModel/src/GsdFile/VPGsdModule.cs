@@ -179,7 +179,7 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.GsdFile
             //Bit 6+7
             var ioIdentifier = BitHelper.GetBits(ConfigValues[0], 6, 2);
             var byteSize = GetByteSize(ConfigValues[1], 6);
-            uint nextByteSize = (uint) (ConfigValues.Length > 2 ? GetByteSize(ConfigValues[2], 6) : 0);
+            uint nextByteSize = ConfigValues.Length > 2 ? GetByteSize(ConfigValues[2], 6) : 0;
             switch (ioIdentifier)
             {
                 case 0: // 00000000

@@ -254,7 +254,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter.DataImport
         }
       }
       // Copies length bytes, the sum of all the mapped entries, not the size that was decoded.
-      UpdateParameterDataBlock(parameterDataBlock, (int)parameterByteOffset, (int)firstEthercatParameter.ByteOffset, length);
+      UpdateParameterDataBlock(parameterDataBlock, parameterByteOffset, (int)firstEthercatParameter.ByteOffset, length);
     }
 
     /// <summary>
@@ -318,7 +318,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter.DataImport
       var moduleParameterGroup = ParameterConfiguration.ParameterGroups[0];
       // For vendor id 45054 the GSDML offsets are 4 bytes ahead of the ESI offsets. Example: GSDML
       // offset 6 maps to ESI offset 2.
-      var firstParameterByteOffset = (uint)((DevicesVendorId == 45054) ? PelnoliaModuleGSDMLParameterByteOffset : 0);
+      var firstParameterByteOffset = (DevicesVendorId == 45054) ? PelnoliaModuleGSDMLParameterByteOffset : 0;
       foreach (var parameter in parameterList)
       {
         // First() throws if the configuration has no parameter with this identifier.

@@ -212,7 +212,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlFile.GsdmlObjects
 
             this.ModuleId = GetAttribute(this.RootObject, "ID");
             this.SubmoduleIdentNumber = GetAttribute(this.RootObject, "SubmoduleIdentNumber");
-            this.Api = HasAttribute(this.RootObject, "API") ? (uint)GetAttributeAsUint32(this.RootObject, "API") : 0;
+            this.Api = HasAttribute(this.RootObject, "API") ? GetAttributeAsUint32(this.RootObject, "API") : 0;
             this.WriteableImRecords = new VPGsdmlValueList(GetAttribute(this.RootObject, "Writeable_IM_Records"));
             this.MaxIParameterSize = GetAttributeAsUint32(this.RootObject, "Max_iParameterSize");
             this.SubsysModuleDirIndex = GetAttributeAsUint16(this.RootObject, "SubsysModuleDirIndex");
