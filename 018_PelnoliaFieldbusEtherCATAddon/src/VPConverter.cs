@@ -149,8 +149,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             {
                 decString2 = "0" + decString2;
             }
-            var decString = decString1 + decString2;
-            return decString;
+            return decString1 + decString2;
         }
         //*********************************************************************
         //*********************************************************************

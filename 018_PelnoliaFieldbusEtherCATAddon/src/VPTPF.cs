@@ -81,8 +81,7 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
                 var valueList = from node in XDocument.Load(_tpfPath).Descendants(_ns + nodeName)
                                 select node.Attribute(attributeName);
 
-                var path = valueList.ElementAt(0).Value.ToString(CultureInfo.InvariantCulture);
-                return path;
+                return valueList.ElementAt(0).Value.ToString(CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {

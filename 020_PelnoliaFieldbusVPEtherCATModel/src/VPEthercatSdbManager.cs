@@ -62,8 +62,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model
         var hwConfig = s7MasterElement.OwnerProject.GetHWConfigProjectInstance(s7MasterElement.ItemOwner as VPComponent) as VPS7HardwareConfiguration;
         if (hwConfig != null)
         {
-          var virtualSdbManager = hwConfig.SdbManager as VPSdbManager;
-          this._ownerSdbManager = virtualSdbManager;
+          this._ownerSdbManager = hwConfig.SdbManager as VPSdbManager;
           // If the hardware configuration's SdbManager is not a VPSdbManager, the cast yields null
           // and this call throws.
           _ownerSdbManager.SdbManagerFactory.RegisterSdbManager(this);

@@ -561,8 +561,7 @@ namespace Pelnolia.Fieldbus.VPGsdmlParser.Model.GsdmlManagement
                             String templateName = Templatename;
                             // ItemSource is null for folders built with the parameterless
                             // constructor, such as placeholders.
-                            var tmpItem = ItemSource?.FirstOrDefault() as VPGsdmlCacheItem;
-                            var cacheItem = tmpItem;
+                            var cacheItem = ItemSource?.FirstOrDefault() as VPGsdmlCacheItem;
 
                             if (cacheItem?.GsdmlCacheEntry != null)
                             {
