@@ -16,7 +16,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 
         public bool CanCreate(int typeIdentifier)
         {
-            if (typeIdentifier == 7000)
+            if (typeIdentifier == VPS7SystemDataBlock7000.Sdb7000TypeIdentifier)
             {
                 return true;
             }

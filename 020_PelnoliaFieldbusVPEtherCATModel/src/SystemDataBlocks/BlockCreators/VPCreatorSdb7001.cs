@@ -30,7 +30,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
         public bool CanCreate(Int32 typeIdentifier)
         {
             // Only SDB 7001 is handled by this creator.
-            return typeIdentifier == 7001;
+            return typeIdentifier == VPS7SystemDataBlock7001.Sdb7001TypeIdentifier;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 
         public bool CanCreate(int typeIdentifier)
         {
-            if (typeIdentifier == 7002)
+            if (typeIdentifier == VPS7SystemDataBlock7002.Sdb7002TypeIdentifier)
             {
                 return true;
             }

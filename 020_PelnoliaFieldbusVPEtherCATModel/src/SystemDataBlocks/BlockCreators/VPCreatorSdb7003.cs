@@ -16,7 +16,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 
         public bool CanCreate(int typeIdentifier)
         {
-            if (typeIdentifier == 7003)
+            if (typeIdentifier == VPS7SystemDataBlock7003.Sdb7003TypeIdentifier)
             {
                 return true;
             }

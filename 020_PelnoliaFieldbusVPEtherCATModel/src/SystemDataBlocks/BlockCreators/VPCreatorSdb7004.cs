@@ -17,7 +17,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockCreators
 
         public bool CanCreate(int typeIdentifier)
         {
-            if (typeIdentifier == 7004)
+            if (typeIdentifier == VPS7SystemDataBlock7004.Sdb7004TypeIdentifier)
             {
                 return true;
             }

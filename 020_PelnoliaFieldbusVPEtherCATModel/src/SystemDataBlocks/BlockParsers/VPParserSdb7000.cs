@@ -9,7 +9,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
     {
         public static VPParserSdb7000 Instance = new VPParserSdb7000();
 
-        public VPParserSdb7000() : base(7000)
+        public VPParserSdb7000() : base(VPS7SystemDataBlock7000.Sdb7000TypeIdentifier)
         {
         }
     }

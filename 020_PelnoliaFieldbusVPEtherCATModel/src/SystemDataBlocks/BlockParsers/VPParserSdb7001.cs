@@ -9,7 +9,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
     {
         public static VPParserSdb7001 Instance = new VPParserSdb7001();
 
-        public VPParserSdb7001() : base(7001)
+        public VPParserSdb7001() : base(VPS7SystemDataBlock7001.Sdb7001TypeIdentifier)
         {
         }
     }

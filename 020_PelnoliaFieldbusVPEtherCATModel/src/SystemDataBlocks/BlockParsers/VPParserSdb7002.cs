@@ -9,7 +9,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
     {
         public static VPParserSdb7002 Instance = new VPParserSdb7002();
 
-        public VPParserSdb7002() : base(7002)
+        public VPParserSdb7002() : base(VPS7SystemDataBlock7002.Sdb7002TypeIdentifier)
         {
         }
     }

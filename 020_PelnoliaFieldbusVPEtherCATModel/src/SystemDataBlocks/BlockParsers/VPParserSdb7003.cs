@@ -9,7 +9,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
     {
         public static VPParserSdb7003 Instance = new VPParserSdb7003();
 
-        public VPParserSdb7003() : base(7003)
+        public VPParserSdb7003() : base(VPS7SystemDataBlock7003.Sdb7003TypeIdentifier)
         {
         }
     }

@@ -9,7 +9,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.BlockParsers
     {
         public static VPParserSdb7004 Instance = new VPParserSdb7004();
 
-        public VPParserSdb7004() : base(7004)
+        public VPParserSdb7004() : base(VPS7SystemDataBlock7004.Sdb7004TypeIdentifier)
         {
         }
     }
