@@ -352,13 +352,13 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
             }
             try
             {
-                // flag collects cases that change addresses, so that the addresses are
+                // addressesChanged collects cases that change addresses, so that the addresses are
                 // recalculated once after the switch.
-                bool flag = false;
+                bool addressesChanged = false;
                 switch (args.Code)
                 {
                     case EcCore.NotificationCode.HotConnectFinished:
-                        { // sets flag to update view's new node ids after hot connect
+                        { // sets addressesChanged to update view's new node ids after hot connect
                             LogManager.GlobalLogger.LogWarn(EcResources.Language.EcLanguageManager.Instance.GetText(29165));
                             // Hot-connected slaves are removed first and then added again, so
                             // their project devices get the new node ids.
@@ -372,12 +372,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                 RemoveSlave(item);
                             }
                             OnNewSlavesAdded(list);
-                            flag = true;
+                            addressesChanged = true;
                             break;
                         }
 
                     case EcCore.NotificationCode.EOnSlaveAddressChanged:
-                        flag = true;
+                        addressesChanged = true;
                         break;
 
                     case EcCore.NotificationCode.EOnInitCmdTabChanged:
@@ -459,7 +459,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                             RemoveAllDevices();
                             OnNewSlavesAdded(EthercatModelInstance.EthercatDevice.Slaves);
-                            flag = true;
+                            addressesChanged = true;
 
                             _isBusScanActive = false;
                         }
@@ -475,7 +475,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                             }
 
                             UpdateSlavesS7Addresses(slaveModel);
-                            flag = true;
+                            addressesChanged = true;
                         }
                         break;
                     
@@ -532,7 +532,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 }
                                             }
                                         }
-                                        flag = true;
+                                        addressesChanged = true;
                                         // Each handled case ends with continue, so
                                         // UpdateComponentSlotNumbersForEbusSlaves below runs only
                                         // for codes no case handles.
@@ -570,7 +570,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                     _isFromSync = false;
 
                                                     AddModule(vpSlave, slotList[1].Parent.Slave, modules);
-                                                    flag = true;
+                                                    addressesChanged = true;
                                                 }
                                             }
                                         }
@@ -650,7 +650,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                             var removedSlaves = notificationElem.Data as IEnumerable<EcSlave>;
 
                                             RemoveSlave(removedSlaves.First());
-                                            flag = true;
+                                            addressesChanged = true;
                                         }
                                         continue;
                                  
@@ -758,7 +758,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                             RemoveSlave(oldSlave);
 
                                             AddSlave(new List<EcSlave> { replaceParameter.NewSlave });
-                                            flag = true;
+                                            addressesChanged = true;
                                         }
                                         continue;
 
@@ -799,7 +799,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                         break;
                 }
 
-                if (flag)
+                if (addressesChanged)
                 {
                     CalcAddressesAndUpdateUi();
                 }

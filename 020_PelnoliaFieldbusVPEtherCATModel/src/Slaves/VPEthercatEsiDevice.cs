@@ -242,9 +242,9 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 				int slotNumber = component.SlotNumber;
 				// The confirmation was already asked above, so the base call runs without a second
 				// question.
-				bool flag = base.RemoveComponent(component, automaticImComplete, false);
+				bool removed = base.RemoveComponent(component, automaticImComplete, false);
 				iVPS7SEthercatConfiguration.IsFromFramework = false;
-				if (flag)
+				if (removed)
 				{
 					// Slot numbers of the remaining E-bus components are renumbered first. The
 					// removed component then briefly gets its old slot back so observers see where
@@ -254,7 +254,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Slaves
 					base.UpdateObservers(component, EVPObjectAction.Delete, EventArgs.Empty);
 					component.SlotNumber = -1;
 				}
-				result = flag;
+				result = removed;
 			}
 			catch (VPSystemException)
 			{

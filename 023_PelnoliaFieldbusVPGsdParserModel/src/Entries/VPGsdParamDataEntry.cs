@@ -162,21 +162,21 @@ namespace Pelnolia.Fieldbus.VPGsdParser.Model.Entries
             // Removing the type name leaves only "(n)" or "(n-m)".
             var bitPositionLine = dataLine.Replace(DataTypeName, string.Empty);
             bitPositionLine = bitPositionLine.Replace("(", string.Empty).Replace(")", string.Empty);
-            byte num1;
-            if (byte.TryParse(bitPositionLine, out num1))
+            byte startBit;
+            if (byte.TryParse(bitPositionLine, out startBit))
             {
-                BitPosition = num1;
+                BitPosition = startBit;
                 return;
             }
             var bitPositionLineSplitted = bitPositionLine.Split('-');
-            byte num2;
+            byte endBit;
             // If a value does not parse as a byte (0..255), the bit fields are left at 0 and
             // nothing is thrown.
-            if (bitPositionLineSplitted.Length <= 1 || !byte.TryParse(bitPositionLineSplitted[0], out num1) ||
-                !byte.TryParse(bitPositionLineSplitted[1], out num2)) return;
+            if (bitPositionLineSplitted.Length <= 1 || !byte.TryParse(bitPositionLineSplitted[0], out startBit) ||
+                !byte.TryParse(bitPositionLineSplitted[1], out endBit)) return;
 
-            BitPosition = num1;
-            EndBit = num2;
+            BitPosition = startBit;
+            EndBit = endBit;
         }
 
         private void SetBasicInformation(IEnumerable<string> gsdLinesAsList)
