@@ -22,12 +22,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
         /// -1 means no block has been assigned in the current pass, and the free-address search
         /// then starts at the first bus range. CalcAddress resets both fields on every run.
         /// </summary>
-        private long _lastAssignedInputEndAddress = -1; // assigned EndAdress of last successfully assigned input address range
+        private long _lastAssignedInputEndAddress = LastAssignedAddressInitialValue; // assigned EndAdress of last successfully assigned input address range
         /// <summary>
         /// Unlike the input field, this holds the start of the last output block, not the byte
         /// after it.
         /// </summary>
-        private long _lastAssignedOutputEndAddress = -1; // assigned EndAdress of last successfully assigned output address range
+        private long _lastAssignedOutputEndAddress = LastAssignedAddressInitialValue; // assigned EndAdress of last successfully assigned output address range
 
         #endregion
 
@@ -103,8 +103,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
             IsAdressConfigurationValid = true;
             // Each pass allocates from the start of the bus ranges again. Blocks already saved in
             // CustomProperties are skipped because the free-range checks read them.
-            _lastAssignedInputEndAddress = -1;
-            _lastAssignedOutputEndAddress = -1;
+            _lastAssignedInputEndAddress = LastAssignedAddressInitialValue;
+            _lastAssignedOutputEndAddress = LastAssignedAddressInitialValue;
 
             // This must run before allocation: the free-range checks read CustomProperties, so
             // anything removed there no longer counts as occupied.
@@ -1469,7 +1469,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
             }
 
             // find last used address if enabled
-            if (DeleteAllAddressFlag && -1 < _lastAssignedOutputEndAddress)
+            if (DeleteAllAddressFlag && LastAssignedAddressInitialValue < _lastAssignedOutputEndAddress)
             {
                 // With DeleteAllAddressFlag and an earlier block in this pass, the search resumes
                 // there. Ranges wholly below it are skipped, and a position in a gap moves up to
@@ -1715,7 +1715,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager
             }
 
             // find last used address if enabled
-            if (DeleteAllAddressFlag && -1 < _lastAssignedInputEndAddress)
+            if (DeleteAllAddressFlag && LastAssignedAddressInitialValue < _lastAssignedInputEndAddress)
             {
                 inputStartAddressFound = (int)_lastAssignedInputEndAddress;
                 foreach (var range in S7BussystemInputAddressRanges)
