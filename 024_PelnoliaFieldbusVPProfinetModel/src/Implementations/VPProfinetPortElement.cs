@@ -113,8 +113,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
             // returned. If several items are read, the last one wins.
             if (id != Guid.Empty)
             {
-                VPItemDataObject templateItem = VPItemDataObjectFactory.Instance.CreateDataObject(data, accessor, id)
-                    as VPItemDataObject;
+                VPItemDataObject templateItem = VPItemDataObjectFactory.Instance.CreateDataObject(data, accessor, id);
                 if (templateItem != null)
                 {
                     templateItem.Init(-1);

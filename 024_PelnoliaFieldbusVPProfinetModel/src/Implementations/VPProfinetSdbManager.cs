@@ -531,7 +531,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         {
             if (pnDevice.CountOfInputBytes == 0 && pnDevice.CountOfOutputBytes == 0)
             {
-                moduleInfo.IoAddress = (ushort)pnDevice.DiagnosticAddress;
+                moduleInfo.IoAddress = pnDevice.DiagnosticAddress;
             }
             else
             {

@@ -37,6 +37,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.PnViaPgOp
         }
 
         public override EVPBusComponentType BusComponentType =>
-            (ItemOwner as IVPItem)?.ItemData?.ItemCategory.Value == "hmiDevice" ? EVPBusComponentType.HmiDevice : base.BusComponentType;
+            ItemOwner?.ItemData?.ItemCategory.Value == "hmiDevice" ? EVPBusComponentType.HmiDevice : base.BusComponentType;
     }
 }

@@ -290,7 +290,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                     byte[] blockLengthBytes = this.GetParameterAsBytes(blockLength, "Unsigned16", 0).Bytes;
                     if (blockLengthBytes.Length == 2)
                     {
-                        blockLengthBytes.CopyTo(output.Bytes, (int)(blockLengthOffset.Value + 2));
+                        blockLengthBytes.CopyTo(output.Bytes, blockLengthOffset.Value + 2);
                     }
                     // BlockType is taken from the parent of the walked node, so it is found when
                     // the walk runs on a parameter list under the block.
@@ -300,7 +300,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         byte[] blockType = this.GetParameterAsBytes(blockTypeString , "Hex16", 0).Bytes;
                         if (blockType.Length == 2)
                         {
-                            blockType.CopyTo(output.Bytes, (int)blockLengthOffset.Value);
+                            blockType.CopyTo(output.Bytes, blockLengthOffset.Value);
                         }
                     }
                 }
@@ -423,7 +423,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         {
                             // Recurses into the sibling to measure it, so that sibling's bytes are
                             // built twice.
-                            output.AppendBytes(this.GetParameterAsBytes((int)this.ParseParameter(parentChildNode).Length, dataType, 0).Bytes);
+                            output.AppendBytes(this.GetParameterAsBytes(this.ParseParameter(parentChildNode).Length, dataType, 0).Bytes);
                             break;
                         }
                     }

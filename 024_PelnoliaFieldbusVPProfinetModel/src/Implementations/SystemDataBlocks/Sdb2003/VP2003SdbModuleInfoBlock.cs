@@ -198,7 +198,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
                 moduleInformation.IoAddress = (ushort)(ByteHelper.Instance.MakeUShortRev(stream[bPos + 2], stream[bPos + 3]) & 0x7FFF);
                 moduleInformation.SlotNumber = ByteHelper.Instance.MakeUShortRev(stream[bPos + 4], stream[bPos + 5]);
                 moduleInformation.SubSlotNumber = ByteHelper.Instance.MakeUShortRev(stream[bPos + 6], stream[bPos + 7]);
-                moduleInformation.DiagnosticAddress = (ushort)ByteHelper.Instance.MakeUShortRev(stream[bPos + 8], stream[bPos + 9]);
+                moduleInformation.DiagnosticAddress = ByteHelper.Instance.MakeUShortRev(stream[bPos + 8], stream[bPos + 9]);
                 moduleInformation.DataLength = ByteHelper.Instance.MakeUShortRev(stream[bPos + 10], stream[bPos + 11]);
                 moduleInformation.Const01 = ByteHelper.Instance.MakeUShortRev(stream[bPos + 12], stream[bPos + 13]);
                 moduleInformation.FrameOffsetEnd = ByteHelper.Instance.MakeUShortRev(stream[bPos + 14], stream[bPos + 15]);
