@@ -466,8 +466,8 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 
                     var compilerException = new VPS7CompilerException(this, "::CheckSyntax", (EVPS7CompilerExceptionCode)errorNumber)
                     {
-                        Line = (uint)(IsProgramBlock(arg.Source) ? arg.Line : 0),
-                        Network = (uint)(IsProgramBlock(arg.Source) ? arg.Network : 0),
+                        Line = IsProgramBlock(arg.Source) ? arg.Line : 0,
+                        Network = IsProgramBlock(arg.Source) ? arg.Network : 0,
                         Column = (uint)Math.Max((response?.InvalidPosInLine ?? 0) - 1, 0)
                     };
                     SetCompilerErrorInfo(arg, compilerException, 2);
@@ -611,8 +611,8 @@ namespace Pelnolia.S7System.S7Compiler.Controller
                 compilerException = new VPS7CompilerException(this, "::CheckParameter", (EVPS7CompilerExceptionCode)response.ErrorNumber)
                 {
                     Type = EVPErrorTypes.Message,
-                    Line = (uint)(IsProgramBlock(arg.Source) ? arg.Line : 0),
-                    Network = (uint)(IsProgramBlock(arg.Source) ? arg.Network : 0),
+                    Line = IsProgramBlock(arg.Source) ? arg.Line : 0,
+                    Network = IsProgramBlock(arg.Source) ? arg.Network : 0,
                     Column = 0
                 };
                 SetCompilerErrorInfo(arg, compilerException, 3);
@@ -842,7 +842,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             {
                 if (_lastMnemonic != VPS7TokenProvider.SelectedMnemonic)
                 {
-                    var service = (IVPStlSyntaxCheckService)s7Project.SyntaxCheckServiceManager.GetService();
+                    var service = s7Project.SyntaxCheckServiceManager.GetService();
                     service.SetSyntaxLanguage(VPS7TokenProvider.SelectedMnemonic == EVPMnemonicId.German ?
                         EVPSyntaxLanguage.German :
                         EVPSyntaxLanguage.International);

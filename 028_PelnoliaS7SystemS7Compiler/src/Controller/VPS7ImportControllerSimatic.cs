@@ -46,7 +46,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         {
             // Only the station read and station parse actions are asynchronous; any other action
             // returns false here, including the symbol read, which goes through Call.
-            switch ((EVPCompilerAction)arg.Action)
+            switch (arg.Action)
             {
                 case EVPCompilerAction.ReadStationInfo:
                     return await ReadS7ProjectStations(arg as VPCompilerImportStationArguments);
@@ -66,7 +66,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             var action = arg.Action;
             // The symbol table export is the only synchronous action; the short-circuit skips the
             // read for every other action.
-            return (EVPCompilerAction)action == EVPCompilerAction.ReadSymbolInfo && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
+            return action == EVPCompilerAction.ReadSymbolInfo && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
         }
 
         #endregion
