@@ -48,7 +48,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 		public VPS7CompileControllerScl()
 		{
 			// -1 marks that no translator connection exists.
-			Handle = -1;
+			Handle = InvalidHandle;
 			Type = EVPS7CompilerType.Scl;
 			Wrapper = VPWrapperFactory.Instance.CreateWrapperInstance(EVPCompilerWrapperType.S7CompilerScl) as IVPCompilerWrapperSCL;
 			SystemInterfaceBuffer = new StringBuilder();
@@ -110,7 +110,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			}
 			// Success is judged by the context handle on the argument. An exception thrown after
 			// the handle was set still returns true.
-			return arg.ContextHandle != -1;
+			return arg.ContextHandle != InvalidHandle;
 		}
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 		private void Disconnect(int handle)
 		{
 			// A handle of -1 means no connection was made, so exiting is skipped.
-			if (handle == -1)
+			if (handle == InvalidHandle)
 			{
 				return;
 			}
