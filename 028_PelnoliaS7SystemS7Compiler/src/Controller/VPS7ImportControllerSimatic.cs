@@ -63,10 +63,9 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         /// <returns></returns>
         public override bool Call(IVPCompilerCallArguments arg)
         {
-            var action = arg.Action;
             // The symbol table export is the only synchronous action; the short-circuit skips the
             // read for every other action.
-            return action == EVPCompilerAction.ReadSymbolInfo && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
+            return arg.Action == EVPCompilerAction.ReadSymbolInfo && ReadS7ProjectSymbolic(arg as VPCompilerImportSymbolicArguments);
         }
 
         #endregion
@@ -355,29 +354,26 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         private static Task<VPReadBlocksResponse> ReadBlocksAsync(IVPSimaticImportService simaticImportService, VPCompilerImportParseArguments arg, List<VPBlockInformation> blocks)
         {
             // Launch the long asynchronous task in a separate thread.
-            var response = VPThreadProvider.Instance.StartTask(simaticImportService.ReadBlocks,
+            return VPThreadProvider.Instance.StartTask(simaticImportService.ReadBlocks,
                 new VPReadBlocksRequest
                 {
                     StationNumber = arg.StationNumber,
                     BlocksToRead = blocks
-                });            
-            return response;
+                });
         }
 
         private Task<VPGetInfoAboutStationResponse> GetInfoAboutStationAsync(IVPSimaticImportService simaticImportService, int stationNumber)
         {
             // Launch the long asynchronous task in a separate thread.
-            var response = VPThreadProvider.Instance.StartTask(simaticImportService.GetInfoAboutStation,
+            return VPThreadProvider.Instance.StartTask(simaticImportService.GetInfoAboutStation,
                 new VPGetInfoAboutStationRequest { StationNumber = stationNumber });
-            return response;
         }
 
         private Task<VPGetBlocksOfStationResponse> GetBlocksOfStationAsync(IVPSimaticImportService simaticImportService, VPCompilerImportParseArguments arg)
         {
             // Launch the long asynchronous task in a separate thread.
-            var response = VPThreadProvider.Instance.StartTask(simaticImportService.GetBlocksOfStation,
+            return VPThreadProvider.Instance.StartTask(simaticImportService.GetBlocksOfStation,
                 new VPGetBlocksOfStationRequest { StationNumber = arg.StationNumber });
-            return response;
         }
 
         private static void TryParseRecompileErrorStringWrapper(VPCompilerImportParseArguments arg)
