@@ -316,7 +316,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
 
             var name = VPHardwareVariablesManager.CreateStandardVariableName(cfg, s7HardwareString, actualAddress);
 
-            var variable = new VPS7HardwareVariable
+            return new VPS7HardwareVariable
             {
                 Owner = cfg,
                 Name = name,
@@ -330,8 +330,6 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                 IsDataTypeEditable = false,
                 IsRemoveable = true
             };
-
-            return variable;
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         {
             get
             {
-                int range = 512;
-                return range;
+                return 512;
             }
         }
 

@@ -271,8 +271,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                 {
                     // When an access point is set, only the station id for that access point is
                     // offered. This ignores any filter stored through the setter.
-                    Guid[] moduls = new[] { VPGsdmlFileManager.Instance.GetGsdmlStationId(AccessPointItem) };
-                    return moduls;
+                    return new[] { VPGsdmlFileManager.Instance.GetGsdmlStationId(AccessPointItem) };
                 }
                 else
                     return base.ComponentFilter;

@@ -521,9 +521,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.External
                     {
                         // Each range is an inclusive (first, last) pair: the range (1, 3) accepts
                         // subslots 1, 2 and 3.
-                        var result = module.SubModuleItemRefs.Any(sm =>
+                        return module.SubModuleItemRefs.Any(sm =>
                             sm.AllowedInSubSlots.Ranges.Any(r => r.Item1 <= slotNumber && r.Item2 >= slotNumber));
-                        return result;
                     }
                 }
             }
