@@ -132,16 +132,13 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
 
             // Guid.Parse and int.Parse throw on malformed text, so a bad description fails the
             // whole parse.
-            var command = new ActivateFieldbusSynchronizeWithOb6XCommand
+            return new ActivateFieldbusSynchronizeWithOb6XCommand
             {
                 _name = description.Name,
                 _dataTemplateGuid = Guid.Parse(description.DataTemplateGuid),
                 _interfaceDesignation = feature.Parameters?.FirstOrDefault(f => f.Name == "interfaceDesignation")?.Value ?? string.Empty,
                 _interfaceSubSlotNumber = string.IsNullOrEmpty(subSlotNumberStr) ? 0 : int.Parse(subSlotNumberStr)
             };
-
-
-            return command;
         }
 
 

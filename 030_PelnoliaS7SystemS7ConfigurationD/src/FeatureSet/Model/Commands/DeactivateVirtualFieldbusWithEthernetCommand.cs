@@ -85,12 +85,11 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
             {
                 return null;
             }
-            var command = new DeactivateVirtualFieldbusWithEthernetCommand
+            return new DeactivateVirtualFieldbusWithEthernetCommand
             {
                 _name = description.Name,
                 _dataTemplateGuid = Guid.Parse(description.DataTemplateGuid)
             };
-            return command;
         }
     }
 }

@@ -82,12 +82,11 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
             {
                 return null;
             }
-            var command = new VPActivateMotionControlAxesCommand
+            return new VPActivateMotionControlAxesCommand
             {
                 _counfOfAxes = int.Parse(description.CountAxis), _name = description.Name,
                 _dependsOnMotionControlFeature = feature.Dependencies.Any(d => d.FeatureId == VPActivateMotionControlFeatureCommand.FeatureId)
             };
-            return command;
         }
     }
 }

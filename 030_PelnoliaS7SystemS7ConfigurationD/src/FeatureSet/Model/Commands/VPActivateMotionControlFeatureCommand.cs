@@ -126,8 +126,7 @@ namespace Pelnolia.S7System.S7Configuration.Data.FeatureSet.Model.Commands
             {
                 return null;
             }
-            var command = new VPActivateMotionControlFeatureCommand { _name = description.Name };
-            return command;
+            return new VPActivateMotionControlFeatureCommand { _name = description.Name };
         }
     }
 }
