@@ -14,7 +14,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
   {
     public static bool RegisterCreator()
     {
-      return VPItemFactory.Instance.RegisterCreator((VPItemFactoryCreator) new VPProfinetDriveDevice.VPProfinetDriveDeviceCreator());
+      return VPItemFactory.Instance.RegisterCreator(new VPProfinetDriveDevice.VPProfinetDriveDeviceCreator());
     }
 
     protected VPProfinetDriveDevice(IVPItemOwner owner, IVPItemDataObject data, IVPProject ownerProject) : base(owner, data, ownerProject)
@@ -50,9 +50,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
       {
         case "openSigmaWinPlus":
           // These commands are enabled only when the external tool's program path exists.
-          return ((IVPExternalTools) VPSigmaWinPlus.Instance).ProgramPathExist;
+          return VPSigmaWinPlus.Instance.ProgramPathExist;
         case "openDriveManager":
-          return ((IVPExternalTools) VPDriveWizard.Instance).ProgramPathExist;
+          return VPDriveWizard.Instance.ProgramPathExist;
         default:
           return base.CanExecuteCommand(command, parameter);
       }
@@ -65,10 +65,10 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
       switch (command.Identifier.Name)
       {
         case "openSigmaWinPlus":
-          ((IVPExternalTools) VPSigmaWinPlus.Instance).StartExternalTool();
+          VPSigmaWinPlus.Instance.StartExternalTool();
           break;
         case "openDriveManager":
-          ((IVPExternalTools) VPDriveWizard.Instance).StartExternalTool();
+          VPDriveWizard.Instance.StartExternalTool();
           break;
         default:
           base.ExecuteCommand(command, parameter);
@@ -104,9 +104,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
             };
           }
 
-          return (VPItem)profinetDriveDevice;
+          return profinetDriveDevice;
         }
-        return (VPItem) null;
+        return null;
       }
     }
   }

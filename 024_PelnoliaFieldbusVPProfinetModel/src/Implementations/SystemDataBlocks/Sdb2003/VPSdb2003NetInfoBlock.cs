@@ -47,14 +47,14 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
       NetworkId = 100;
       UnknownBytes = new byte[8]
       {
-        (byte) 0,
-        (byte) 0,
-        (byte) 2,
-        (byte) 0,
-        (byte) 64,
-        (byte) 1,
-        (byte) 160,
-        (byte) 0
+        0,
+        0,
+        2,
+        0,
+        64,
+        1,
+        160,
+        0
       };
     }
 
@@ -105,15 +105,15 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
       StringBuilder stringBuilder = new StringBuilder();
       stringBuilder.AppendLine(GetType().ToString());
       stringBuilder.AppendLine("*********************************************************************************");
-      stringBuilder.AppendFormat("Länge - {0} - 0x{0:X4} Bytes", (object) Length);
+      stringBuilder.AppendFormat("Länge - {0} - 0x{0:X4} Bytes", Length);
       stringBuilder.AppendLine();
-      stringBuilder.AppendFormat("Startposition in SDB: {0} - 0x{0:X4}", (object) StartPositionInSdb);
+      stringBuilder.AppendFormat("Startposition in SDB: {0} - 0x{0:X4}", StartPositionInSdb);
       stringBuilder.AppendLine();
       stringBuilder.AppendLine();
-      stringBuilder.AppendLine(string.Format("Block Version: {0}.{1}", (object) BlockVersionMajor, (object) BlockVersionMinor));
-      stringBuilder.AppendLine(string.Format("DeviceNumber: {0}, NetworkId: {1}", (object) DeviceNumber, (object) NetworkId));
+      stringBuilder.AppendLine(string.Format("Block Version: {0}.{1}", BlockVersionMajor, BlockVersionMinor));
+      stringBuilder.AppendLine(string.Format("DeviceNumber: {0}, NetworkId: {1}", DeviceNumber, NetworkId));
       stringBuilder.AppendLine("Unknown Bytes:");
-      stringBuilder.AppendLine(VPBaseInformationSdb.CreateStreamString((IEnumerable<byte>) UnknownBytes, true));
+      stringBuilder.AppendLine(VPBaseInformationSdb.CreateStreamString(UnknownBytes, true));
       return stringBuilder.ToString();
     }
   }
