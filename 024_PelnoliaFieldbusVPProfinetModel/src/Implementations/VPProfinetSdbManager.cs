@@ -1295,12 +1295,12 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
         /// </summary>
         private static ushort CreateFreeDiagnosticAddress(IVPSdbManager ownerSdbManager)
         {
-            var fpm = ownerSdbManager.HardwareConfiguration?.AddressManager as VPAdressManager;
-            if (fpm == null)
+            var addressManager = ownerSdbManager.HardwareConfiguration?.AddressManager as VPAdressManager;
+            if (addressManager == null)
                 return 0;
 
-            var offset = fpm.InputAddressArea - 1;
-            while (fpm.InputAdressImage.AdressImageEntries.ContainsKey(offset))
+            var offset = addressManager.InputAddressArea - 1;
+            while (addressManager.InputAdressImage.AdressImageEntries.ContainsKey(offset))
             {
                 offset--;
             }

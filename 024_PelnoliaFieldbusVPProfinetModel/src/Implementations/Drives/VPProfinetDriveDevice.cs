@@ -23,17 +23,17 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.Drives
 
     public override void Init()
     {
-      string str1 = this.ItemData.Definitions.GetValue("icon", "value");
-      string str2;
+      string icon = this.ItemData.Definitions.GetValue("icon", "value");
+      string imageSource;
       // A null or empty icon, or one starting with "images" in any case, uses the default drive
       // icon. Any other value is prefixed, so "component/X.png" becomes
       // "/Pelnolia.Icons;component/X.png".
-      if (string.IsNullOrEmpty(str1) || str1.ToLower().StartsWith("images"))
-        str2 = "/Pelnolia.Icons;component/Basic/DriveDevice_48.png";
+      if (string.IsNullOrEmpty(icon) || icon.ToLower().StartsWith("images"))
+        imageSource = "/Pelnolia.Icons;component/Basic/DriveDevice_48.png";
       else
-        str2 = "/Pelnolia.Icons;" + str1;
-      this.ItemUI.ExpandedImageSource = str2;
-      this.ItemUI.ImageSource = str2;
+        imageSource = "/Pelnolia.Icons;" + icon;
+      this.ItemUI.ExpandedImageSource = imageSource;
+      this.ItemUI.ImageSource = imageSource;
       this.ComponentRackType = EVPDeviceRackType.DriveRack;
       this.HardwareStructur.CountOfComponentStructurs = 1;
       // Runs after the icon, rack type and structure count are set, so base initialization sees

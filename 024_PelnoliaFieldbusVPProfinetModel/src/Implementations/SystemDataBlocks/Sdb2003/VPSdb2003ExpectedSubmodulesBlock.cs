@@ -421,12 +421,12 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
 
             // The device's direct submodules use the device slot number but the access point's
             // module ident number.
-            foreach (var ase in ((Pelnolia.VPSystem.VPObjects.IVPItem)sdb2003.PnDevice).SubItems.OfType<IVPPnDeviceSubmodule>())
+            foreach (var submodule in ((Pelnolia.VPSystem.VPObjects.IVPItem)sdb2003.PnDevice).SubItems.OfType<IVPPnDeviceSubmodule>())
             {
                 var subSlot = new VPSdb2003SubSlotBlock()
                 {
-                    SubSlotNumber = (ushort)ase.ChildSlot,
-                    IdentNumber = ase.GsdmlSubModule.SubmoduleIdentNumberAsValue,
+                    SubSlotNumber = (ushort)submodule.ChildSlot,
+                    IdentNumber = submodule.GsdmlSubModule.SubmoduleIdentNumberAsValue,
                     IoType = 0x0000,
                     DataDescription1 = 0x0001,
                     DataLength1 = 0x0000,
@@ -436,30 +436,30 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
 
                 // These three checks exclude each other. A submodule with no input and no output
                 // keeps IoType 0 and length 0.
-                if (ase.ByteSizeInput > 0 && ase.ByteSizeOutput == 0)
+                if (submodule.ByteSizeInput > 0 && submodule.ByteSizeOutput == 0)
                 {
                     subSlot.IoType = (ushort)EVPPnDeviceModuleIoTypes.InputModule;
-                    subSlot.DataLength1 = (ushort)ase.ByteSizeInput;
+                    subSlot.DataLength1 = (ushort)submodule.ByteSizeInput;
                 }
 
-                if (ase.ByteSizeInput == 0 && ase.ByteSizeOutput > 0)
+                if (submodule.ByteSizeInput == 0 && submodule.ByteSizeOutput > 0)
                 {
                     subSlot.IoType = (ushort)EVPPnDeviceModuleIoTypes.OutputModule;
-                    subSlot.DataLength1 = (ushort)ase.ByteSizeOutput;
+                    subSlot.DataLength1 = (ushort)submodule.ByteSizeOutput;
                 }
 
                 // For in/out submodules input goes in the first data set and output in the second.
-                if (ase.ByteSizeInput > 0 && ase.ByteSizeOutput > 0)
+                if (submodule.ByteSizeInput > 0 && submodule.ByteSizeOutput > 0)
                 {
                     subSlot.IoType = (ushort)EVPPnDeviceModuleIoTypes.InOutputModule;
                     subSlot.DataDescription2 = 0x0000;
-                    subSlot.DataLength1 = (ushort)ase.ByteSizeInput;
-                    subSlot.DataLength2 = (ushort)ase.ByteSizeOutput;
+                    subSlot.DataLength1 = (ushort)submodule.ByteSizeInput;
+                    subSlot.DataLength2 = (ushort)submodule.ByteSizeOutput;
                     subSlot.DataLengthIocs2 = 0x0001;
                     subSlot.DataLengthIops2 = 0x0001;
                 }
 
-                this.AddToSlotBlocksList(slotBlocks, subSlot, ase.GsdmlSubModule.Api, sdb2003.PnDevice.SlotNumber, sdb2003.PnDevice.AccessPointItem.ModuleIdentNumber);               
+                this.AddToSlotBlocksList(slotBlocks, subSlot, submodule.GsdmlSubModule.Api, sdb2003.PnDevice.SlotNumber, sdb2003.PnDevice.AccessPointItem.ModuleIdentNumber);               
             }
         }
         

@@ -83,7 +83,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
 
     public override int ExtractBinaryStream(byte[] stream, int pos)
     {
-      int num = base.ExtractBinaryStream(stream, pos);
+      int nextPos = base.ExtractBinaryStream(stream, pos);
       // The cursor skips the two-byte zero field written by CreateBinary. Each pre-increment then
       // lands on the next field in write order.
       int index1 = pos + 1;
@@ -97,7 +97,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks.Sd
       NetworkId = stream[++index2];
       int index3 = index2 + 1;
       UnknownBytes = ByteHelper.GetBytes(stream, index3, 8);
-      return num;
+      return nextPos;
     }
 
     public override string ToExtendedString()
