@@ -29,7 +29,6 @@ using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPModuls;
 using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
-using Encoding = Pelnolia.VPSystem.VPTypes.Constants.VPEncodings;
 
 namespace Pelnolia.S7System.S7Compiler.Controller
 {
@@ -349,7 +348,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			var monitoringExtensible = (IVPSclCodeUnitMonitoringExtension)arg.Source;
 			// The mapping list is sized by the line count of the current ASCII stream. That stream
 			// must already hold the generated STL from CompileToAwl.
-			var linesOfStream = arg.Source.AsciiStream.ExtractLinesOfStream(Encoding.CompilerEncoding).Count;
+			var linesOfStream = arg.Source.AsciiStream.ExtractLinesOfStream(VPEncodings.CompilerEncoding).Count;
 			monitoringExtensible.SclToStlLineMappingList = Wrapper.GetSclToStlLineMappingList(handle, linesOfStream).Value;
 			monitoringExtensible.SclLineToVariableMappingList = Wrapper.GetSclLineToVariablesMapping(handle).Value;
 			monitoringExtensible.MappingListsInitialized = true;
@@ -560,8 +559,8 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 			var modifiedStlSource = new StringBuilder();
 			// Symbol lookups read SystemInterfaceBuffer. CompileToAwl fills it before translating,
 			// so this must run after the interface stream was created.
-			string[] symbolLines = SystemInterfaceBuffer.ExtractLinesOfStream(Encoding.CompilerEncoding).GetLineTextArray();
-			var stlLines = stlSource.ExtractLinesOfStream(Encoding.CompilerEncoding).GetLineTexts();
+			string[] symbolLines = SystemInterfaceBuffer.ExtractLinesOfStream(VPEncodings.CompilerEncoding).GetLineTextArray();
+			var stlLines = stlSource.ExtractLinesOfStream(VPEncodings.CompilerEncoding).GetLineTexts();
 
 			foreach (string line in stlLines)
 			{
@@ -680,7 +679,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
 				return sourceLineNr;
 			}
 
-			var stream = source.MetaAsciiStream.ExtractLinesOfStream(Encoding.CompilerEncoding);
+			var stream = source.MetaAsciiStream.ExtractLinesOfStream(VPEncodings.CompilerEncoding);
 			var beginLine = stream.FirstOrDefault(ln => ln.Text.StartsWith("BEGIN"));
 			var errorLine = stream.FirstOrDefault(ln => ln.Nr == sourceLineNr);
 			// FirstOrDefault yields the default line item when no "BEGIN" line or no matching line
