@@ -33,7 +33,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
    using Pelnolia.VPSystem.VPTypes.Enumeration;
    using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
    using Pelnolia.VPSystem.VPTypes.Extension;
-   using Profinet_VPProfinetNameValidation = Pelnolia.VPSystem.VPTypes.Validation.VPProfinetNameValidation;
+   using VPProfinetNameValidation = Pelnolia.VPSystem.VPTypes.Validation.VPProfinetNameValidation;
 
    /// <summary>
    /// The VPProfinetSlaveElement base class.
@@ -942,7 +942,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
       }
       public int ValidateDnsDeviceName(string dnsDeviceName)
       {
-         return Profinet_VPProfinetNameValidation.ValidateDnsDeviceName(dnsDeviceName);
+         return VPProfinetNameValidation.ValidateDnsDeviceName(dnsDeviceName);
       }
       public virtual void CalculatedAndSetIpAddress(IVPProfinetMasterElement masterElement)
       {
