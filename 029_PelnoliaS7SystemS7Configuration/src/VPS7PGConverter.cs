@@ -22,11 +22,11 @@ namespace Pelnolia.S7System.S7Configuration
             var systemBlock = sdb as VPS7SystemDataBlock;
             if (systemBlock != null)
             {
-                binary.AppendTwoBytesRev((ushort) systemBlock.Header.GeneratorType);
+                binary.AppendTwoBytesRev(systemBlock.Header.GeneratorType);
                 binary.AppendTwoBytesRev((ushort) systemBlock.Header.BlockType);
-                binary.AppendTwoBytesRev((ushort) systemBlock.Header.BlockNumber);
-                binary.AppendByte((byte) systemBlock.Header.IsUnlinked);
-                binary.AppendByte((byte) systemBlock.Header.CodeVersion);
+                binary.AppendTwoBytesRev(systemBlock.Header.BlockNumber);
+                binary.AppendByte(systemBlock.Header.IsUnlinked);
+                binary.AppendByte(systemBlock.Header.CodeVersion);
                 // The length field is the block stream length plus 6.
                 binary.AppendFourBytesRev(sdb.Stream.Length + 6);
                 binary.AppendTwoBytesRev(systemBlock.SystemBlockHeader.ByteLenghtParameterData);
@@ -106,7 +106,7 @@ namespace Pelnolia.S7System.S7Configuration
                     CodeVersion = codeVersion,
                     GeneratorType = generatorType,
                     BlockType = (Pelnolia.VPSystem.VPTypes.Enumeration.EVPBlockTypes) ((byte) blockType),
-                    BlockNumber = (ushort) blockNumber,
+                    BlockNumber = blockNumber,
                     ByteLenghtParameterData = (ushort) parameterDataLength,
                     ByteLenghtComponentsData = (ushort) componentDataLength
                 };

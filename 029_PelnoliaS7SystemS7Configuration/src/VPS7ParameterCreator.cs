@@ -10,7 +10,7 @@ namespace Pelnolia.S7System.S7Configuration
     {
         public static IVPS7ParameterGroup CreateParameterGroup()
         {
-            return new VPS7ParameterGroup((IVPS7BlockParameterGroupOwner) null, (XContainer) null);
+            return new VPS7ParameterGroup(null, (XContainer) null);
         }
 
         public static IVPS7Parameter CreateParameter(IVPS7ParameterOwner owner)
@@ -20,7 +20,7 @@ namespace Pelnolia.S7System.S7Configuration
 
         public static IVPS7ParameterValue CreateParameterValue()
         {
-            return new VPS7ParameterValue((XNode) null, (IVPS7ParameterOwner) null);
+            return new VPS7ParameterValue((XNode) null, null);
         }
     }
 }

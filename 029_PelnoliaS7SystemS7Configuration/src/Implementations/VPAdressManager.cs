@@ -237,7 +237,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         EVPAccessType.InputAccess,
                         (uint)newElementIo.ByteSizeInput));
                 InputAdressImage.AppendNewComponent(
-                    ((IVPItem)newElementIo).ItemOwner as IVPBusComponent, newElementIo);
+                    newElementIo.ItemOwner as IVPBusComponent, newElementIo);
             }
 
             if (newElementIo.ByteSizeOutput > 0)
@@ -249,7 +249,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                         EVPAccessType.OutputAccess,
                         (uint)newElementIo.ByteSizeOutput));
                 OutputAdressImage.AppendNewComponent(
-                    ((IVPItem)newElementIo).ItemOwner as IVPBusComponent, newElementIo);
+                    newElementIo.ItemOwner as IVPBusComponent, newElementIo);
             }
 
             return true;
@@ -473,7 +473,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 
                     foreach (var slaveElement in cpuComponent.Elements.OfType<IVPIntelligentSlaveElement>())
                     {
-                        ((IVPItem)slaveElement).SubItems.OfType<IVPElementIo>().ForEach(e => AppendToImages(cpuComponent, e));
+                        slaveElement.SubItems.OfType<IVPElementIo>().ForEach(e => AppendToImages(cpuComponent, e));
                     }
                 }
                 else
@@ -1010,7 +1010,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                 return;
             }
 
-            AppendToImages((IVPComponent)component, element, true);
+            AppendToImages(component, element, true);
         }
 
         /// <summary>

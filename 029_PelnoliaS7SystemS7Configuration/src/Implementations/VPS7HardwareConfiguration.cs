@@ -177,7 +177,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 				if (cmp != null) {
 					IVPIElemFieldbusMaster master = (cmp.Elements.FirstOrDefault(e => e is IElemFieldbusSlave) as IElemFieldbusSlave)?.FieldbusConfiguration?.MasterElement;
 					if (master?.ItemOwner.ItemOwner is VPCpu300Device masterCpu) {
-						_adressManager = (VPAdressManager)((ICmpCpu)masterCpu.Plcs.ElementAt(0)).S7HardwareConfigurationProject.AddressManager;
+						_adressManager = (VPAdressManager)masterCpu.Plcs.ElementAt(0).S7HardwareConfigurationProject.AddressManager;
 					}
 				}
 			}
@@ -987,7 +987,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations {
 
 		#endregion
 		public void SetAsChanged() {
-			(this as IVPItemUIOwner).SetObjectAsChanged();
+			this.SetObjectAsChanged();
 			var cmp = (ItemOwner as VPComponent);
 			cmp?.OnChangeComponent();
 		}

@@ -340,7 +340,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                             // Feld Timer1Par für Steuern freigeben
                             if (this[2].Value.IsEditable != this[1].Value.ValueAsBool)
                             {
-                                this[2].Value.IsEditable = (bool)this[1].Value.ValueAsBool;
+                                this[2].Value.IsEditable = this[1].Value.ValueAsBool;
                             }
                         }
                     }

@@ -91,7 +91,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
         /// <returns>Copy of the parameters with adjusted property bytepos and id.</returns>
         private IEnumerable<VPS7Parameter> GetParametersOfMaskDefinition(int id)
         {
-            var parameter = ((VPS7ParameterMaskDefinition)(_parameterMaskDefintions.First(maskDefinition => maskDefinition.Id == id)))
+            var parameter = _parameterMaskDefintions.First(maskDefinition => maskDefinition.Id == id)
                 .Parameters.Select(
                     param =>
                     {

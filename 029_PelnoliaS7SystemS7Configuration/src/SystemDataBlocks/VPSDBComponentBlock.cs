@@ -42,7 +42,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
 
             // Blocks with this identifier carry a 42-byte station header ahead of the 36-byte
             // header, so the component data begins 42 bytes later than for other blocks.
-            if ((((IVPS7Block)_owner).Header.Identifier) == 1792)
+            if (_owner.Header.Identifier == 1792)
             {
                 //CPUSdb
 

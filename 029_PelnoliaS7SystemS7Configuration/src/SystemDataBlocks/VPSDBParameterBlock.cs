@@ -114,7 +114,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 return false;
             }
             var start = S7Block.S7BlockHeader.HEADERLENGHT;
-            if (((IVPS7Block)Owner).Header.Identifier == S7Block.S7BlockHeader.HEADERIDENTIFIER_PLUS)
+            if (Owner.Header.Identifier == S7Block.S7BlockHeader.HEADERIDENTIFIER_PLUS)
             {
                 start += S7Block.S7BlockHeader.HEADERLENGHT_PLUS;
             }

@@ -82,7 +82,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.Block31XXConnection
             bin.AppendBytes(new byte[] { 0x03, 0x00, 0x06, 0x00 });
             // The count is cast to a byte, so more than 255 connections are recorded modulo 256.
             bin.AppendByte((byte) connectionNodes.Count());
-            bin.AppendByte((byte)0);
+            bin.AppendByte(0);
 
             foreach (var pck in connectionNodes.Select(conn => new VPS731XXConnectionsSubBlock(conn)))
             {

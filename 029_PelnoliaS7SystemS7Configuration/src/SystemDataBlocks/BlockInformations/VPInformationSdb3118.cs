@@ -5,7 +5,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockInformations
 	{
 		public static string CreateInformations(VPS7SystemDataBlock3118 sdb)
 		{
-			var result = string.Format("SDB Type: {0}", (object)sdb.TypeIdentifier);
+			var result = string.Format("SDB Type: {0}", sdb.TypeIdentifier);
 
 			result += System.Environment.NewLine;
 

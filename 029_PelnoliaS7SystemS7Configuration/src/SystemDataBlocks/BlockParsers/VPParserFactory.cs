@@ -263,7 +263,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockParsers
 		{
 			if (CanParse(defaultSdb))
 			{
-				var sdb = new VPSystemDataBlock32768((ushort)32768);
+				var sdb = new VPSystemDataBlock32768(32768);
 				if (defaultSdb.Stream != null)
 					ExtractBinaryStream(defaultSdb.Stream, sdb);
 				return sdb;
