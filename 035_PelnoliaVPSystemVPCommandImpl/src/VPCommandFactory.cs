@@ -211,7 +211,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl
                 // A non-numeric caption id leaves the gesture text empty and the text id at 0.
                 if (int.TryParse(elemGesture.XPathSelectElement("caption").Attribute("id").Value, out keyDescriptorId))
                     keyDescriptor =
-                        ((VPAbstractLanguageManager) VPSystemCommandImplLanguageManager.Instance).GetText(
+                        VPSystemCommandImplLanguageManager.Instance.GetText(
                             keyDescriptorId);
 
 

@@ -38,7 +38,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
         private void InitializeCommands(VPItem item)
 		{
-			this.CommandContext = item as VPItem;
+			this.CommandContext = item;
 			if (CommandContext == null)
 				throw new NullReferenceException("The creation of command context instance is failed!");
 
@@ -205,7 +205,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
                     // Matches the id just below GlobalLanguageLibrariesInstall and always disables
                     // it.
-                    case (EVPSystemCommandIdentifier)(EVPSystemCommandIdentifier.GlobalLanguageLibrariesInstall - 1): // HACK - removed enum in product version
+                    case EVPSystemCommandIdentifier.GlobalLanguageLibrariesInstall - 1: // HACK - removed enum in product version
                         return false;
                     case EVPSystemCommandIdentifier.AddLanguageDependentObject:
                         return this.CommandManager.ModelViewManager.ProjectManager.ProjectSolution != null;
@@ -238,7 +238,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
                     case EVPSystemCommandIdentifier.GsdmlFileInstall:
                     case EVPSystemCommandIdentifier.InstallNewEsiFile:
                     case EVPSystemCommandIdentifier.ShowEditEhernetDevices:
-                    case (EVPSystemCommandIdentifier)(EVPSystemCommandIdentifier.GlobalLanguageLibrariesInstall - 1): // HACK - removed enum in product version
+                    case EVPSystemCommandIdentifier.GlobalLanguageLibrariesInstall - 1: // HACK - removed enum in product version
                     case EVPSystemCommandIdentifier.AddLanguageDependentObject:
                     case EVPSystemCommandIdentifier.RenameLanguageDependentObject:
                     case EVPSystemCommandIdentifier.DeleteLanguageDependentObject:

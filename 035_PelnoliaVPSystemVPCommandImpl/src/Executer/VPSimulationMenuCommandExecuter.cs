@@ -40,7 +40,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
         private void InitializeCommands(VPItem item)
 		{
 			// A null context throws here, so no executer exists without a business item.
-			this.CommandContext = item as VPItem;
+			this.CommandContext = item;
 			if (CommandContext == null)
 				throw new NullReferenceException("The creation of command context instance is failed!");
 

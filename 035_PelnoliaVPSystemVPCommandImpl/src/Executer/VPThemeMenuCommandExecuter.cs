@@ -33,7 +33,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
         private void InitializeCommands(VPItem item, IVPCommandExecuter childExecuter)
 		{
-			this.CommandContext = item as VPItem;
+			this.CommandContext = item;
 			if (CommandContext == null)
 				throw new NullReferenceException("The creation of command context instance is failed!");
 
@@ -98,7 +98,7 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 
         private void InitializeCommands(VPItem item)
         {
-            this.CommandContext = item as VPItem;
+            this.CommandContext = item;
             if (CommandContext == null)
                 throw new NullReferenceException("The creation of command context instance is failed!");
 
