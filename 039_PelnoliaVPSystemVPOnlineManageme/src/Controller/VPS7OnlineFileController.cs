@@ -82,7 +82,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         protected override bool ReceiveTelegram(EVPJobTypes telegramType, ushort telegramId, IVPAnswer data)
         {
             bool wasHandled = false;
-             switch ((EVPJobTypes)telegramType)
+             switch (telegramType)
             {
                 case EVPJobTypes.PasswordRequired:
                     // The device reports the need for a password as the integer 1; any other value
