@@ -18,34 +18,34 @@ namespace Pelnolia.VPSystem.VPTypes.Enumeration
         /// User buttons share the prefix 0xF0000000 and are numbered 1 to 19 in the low bits. They
         /// overlap the standard button bits, so combine them by equality and not with bitwise OR.
         /// </summary>
-        UserButton1 = unchecked((uint)0xF0000001),
+        UserButton1 = 0xF0000001,
         /// <summary>
         /// For example, UserButton2 &amp; CancelButton is nonzero, so a bit test for CancelButton
         /// also matches this button.
         /// </summary>
-        UserButton2 = unchecked((uint)0xF0000002),
+        UserButton2 = 0xF0000002,
         /// <summary>
         /// UserButton3 also carries the bits for OkButton and CancelButton.
         /// </summary>
-        UserButton3 = unchecked((uint)0xF0000003),
-        UserButton4 = unchecked((uint)0xF0000004),
-        UserButton5 = unchecked((uint)0xF0000005),
-        UserButton6 = unchecked((uint)0xF0000006),
-        UserButton7 = unchecked((uint)0xF0000007),
-        UserButton8 = unchecked((uint)0xF0000008),
-        UserButton9 = unchecked((uint)0xF0000009),
-        UserButton10 = unchecked((uint)0xF000000A),
-        UserButton11 = unchecked((uint)0xF000000B),
-        UserButton12 = unchecked((uint)0xF000000C),
-        UserButton13 = unchecked((uint)0xF000000D),
-        UserButton14 = unchecked((uint)0xF000000E),
-        UserButton15 = unchecked((uint)0xF000000F),
-        UserButton16 = unchecked((uint)0xF0000010),
-        UserButton17 = unchecked((uint)0xF0000011),
-        UserButton18 = unchecked((uint)0xF0000012),
+        UserButton3 = 0xF0000003,
+        UserButton4 = 0xF0000004,
+        UserButton5 = 0xF0000005,
+        UserButton6 = 0xF0000006,
+        UserButton7 = 0xF0000007,
+        UserButton8 = 0xF0000008,
+        UserButton9 = 0xF0000009,
+        UserButton10 = 0xF000000A,
+        UserButton11 = 0xF000000B,
+        UserButton12 = 0xF000000C,
+        UserButton13 = 0xF000000D,
+        UserButton14 = 0xF000000E,
+        UserButton15 = 0xF000000F,
+        UserButton16 = 0xF0000010,
+        UserButton17 = 0xF0000011,
+        UserButton18 = 0xF0000012,
         /// <summary>
         /// Numbering continues in hex; UserButton16 is 0x10.
         /// </summary>
-        UserButton19 = unchecked((uint)0xF0000013),
+        UserButton19 = 0xF0000013,
     }
 }
