@@ -60,7 +60,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             var rst = base.ExtractBinaryStream(stream);
             // The identifier decides the layout: 0x7070 reads three big-endian lengths from offset
             // 30, 0x0700 reads little-endian lengths at offsets 12 and 20.
-            if (Identifier == 0x7070)
+            if (Identifier == HEADERIDENTIFIER)
                 //PELNOLIA Blockheader
             {
                 // Needs 37 bytes so offsets 30-35 exist; otherwise false is returned and the
@@ -74,7 +74,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
                 ByteLenghtReserved = ByteHelper.Instance.MakeUShortRev(stream[++x], stream[++x]);
                 ByteLenghtParameterData = ByteHelper.Instance.MakeUShortRev(stream[++x], stream[++x]);
             }
-            else if (Identifier == 0x0700)
+            else if (Identifier == HEADERIDENTIFIER_PLUS)
                 // Siemens SystemDatablock
             {
                 // This branch does not check the stream length, so a stream shorter than 22 bytes

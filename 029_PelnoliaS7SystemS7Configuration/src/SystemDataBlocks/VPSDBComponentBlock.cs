@@ -38,16 +38,16 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks
             }
 
             // +36 wegen der festen größe des headers;
-            var indexStartComponent = 36 + _owner.SystemBlockHeader.ByteLenghtParameterData;
+            var indexStartComponent = S7Block.S7BlockHeader.HEADERLENGHT + _owner.SystemBlockHeader.ByteLenghtParameterData;
 
             // Blocks with this identifier carry a 42-byte station header ahead of the 36-byte
             // header, so the component data begins 42 bytes later than for other blocks.
-            if (_owner.Header.Identifier == 1792)
+            if (_owner.Header.Identifier == S7Block.S7BlockHeader.HEADERIDENTIFIER_PLUS)
             {
                 //CPUSdb
 
-                indexStartComponent = 42;  // Länge des Stations-Headers;  
-                indexStartComponent = indexStartComponent + 36; //StatusHeader Länge                
+                indexStartComponent = S7Block.S7BlockHeader.HEADERLENGHT_PLUS;  // Länge des Stations-Headers;  
+                indexStartComponent = indexStartComponent + S7Block.S7BlockHeader.HEADERLENGHT; //StatusHeader Länge                
                 indexStartComponent = indexStartComponent + _owner.SystemBlockHeader.ByteLenghtParameterData; 
             }
 
