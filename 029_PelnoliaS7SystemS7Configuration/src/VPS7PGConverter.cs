@@ -127,8 +127,7 @@ namespace Pelnolia.S7System.S7Configuration
                 Array.Copy(buffer, sdbStream, buffer.Length);
                 // CreateBlock returns null for non-system-data block types, and the as-cast gives
                 // null for other block classes.
-                var block = VPS7SystemDataBlockFactory.CreateBlock(sdbStream) as VPS7SystemDataBlock;
-                return block;
+                return VPS7SystemDataBlockFactory.CreateBlock(sdbStream) as VPS7SystemDataBlock;
             }
             return null;
         }

@@ -46,9 +46,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 		{
 			get
 			{
-				List<IVPS7ParameterValidValue> result = Items.Cast<IVPS7ParameterValidValue>().ToList<IVPS7ParameterValidValue>();
-
-				return result;
+				return Items.Cast<IVPS7ParameterValidValue>().ToList<IVPS7ParameterValidValue>();
 			}
 		}
 	}

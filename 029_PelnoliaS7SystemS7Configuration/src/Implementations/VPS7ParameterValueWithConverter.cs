@@ -114,8 +114,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                 // Min and max are formatted invariantly before conversion. They are parsed as
                 // device integers, so a fractional MinValue or MaxValue would throw in
                 // MeasureModeConverter.
-                var minValue = this.Converter.Convert(MinValue.ToString(CultureInfo.InvariantCulture));
-                return minValue;
+                return this.Converter.Convert(MinValue.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -134,9 +133,7 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                     return MaxValue.ToString(CultureInfo.InvariantCulture);
                 }
 
-                var maxValue = this.Converter.Convert(MaxValue.ToString(CultureInfo.InvariantCulture));
-
-                return maxValue;
+                return this.Converter.Convert(MaxValue.ToString(CultureInfo.InvariantCulture));
             }
         }
 
