@@ -137,9 +137,9 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     // "VDB", and not a single file name.
                     string fileTypeNum = data.Parameters[nameof(VPS7InteractionEnum.FileName)].GetValueAsString();
                     IVPFile[] fileList = data.Parameters[nameof(VPS7InteractionEnum.FileList)].GetValue() as IVPFile[];
-                    IVPBlockType type1 = TranslateFileTypeToBlockType(fileTypeNum);
-                    this.ExtractFileList(type1, fileList);
-                    this.InvokeComStatusChanged(new VPReadFileCompleteEventArgs(EVPComStatus.FILE_READ_EXISTFILES_SUCCESS, type1));
+                    IVPBlockType listBlockType = TranslateFileTypeToBlockType(fileTypeNum);
+                    this.ExtractFileList(listBlockType, fileList);
+                    this.InvokeComStatusChanged(new VPReadFileCompleteEventArgs(EVPComStatus.FILE_READ_EXISTFILES_SUCCESS, listBlockType));
                     wasHandled = true;
                     break;
             }
