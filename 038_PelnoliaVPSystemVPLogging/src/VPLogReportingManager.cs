@@ -5,6 +5,7 @@ using NLog;
 using Pelnolia.VPSystem.VPLogging.Language;
 using Pelnolia.VPSystem.VPManagement;
 using Pelnolia.VPSystem.VPManagement.DialogFactory;
+using Pelnolia.VPSystem.VPTypes.Constants;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
 
 namespace Pelnolia.VPSystem.VPLogging
@@ -59,7 +60,7 @@ namespace Pelnolia.VPSystem.VPLogging
             _fileInfoLogger = LogManager.GetLogger("loginfo");
             _emailExceptionLogger = LogManager.GetLogger("emailSender");
 
-            VPDynamicEventManager.Instance.RegisterHandler<string>(VPBindingManager.Instance, "{314FAC1B-1337-7420-9D5C-AC13075FD9B7}", Trace);
+            VPDynamicEventManager.Instance.RegisterHandler<string>(VPBindingManager.Instance, SVPSystemEventKeys.LOGGING_MESSAGE, Trace);
         }
         #endregion
 
