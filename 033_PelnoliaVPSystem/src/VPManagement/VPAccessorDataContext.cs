@@ -20,19 +20,19 @@ namespace Pelnolia.VPSystem.VPManagement
         public static EVPDataSourceBaseContext GetBaseContext(uint context)
         {
             // Masking out the low word gives the base again, e.g. 0x00050002 becomes 0x00050000.
-            return (EVPDataSourceBaseContext)((uint)context & HIWORD);
+            return (EVPDataSourceBaseContext)(context & HIWORD);
         }
 
         public static EVPDataSourceSubContext GetSubContext(uint context)
         {
-            return (EVPDataSourceSubContext)((uint)context & LOWWORD);
+            return (EVPDataSourceSubContext)(context & LOWWORD);
         }
 
         public static EVPDataSourceSubContext GetSubContextPart(uint context, EVPContextMaskWord part)
         {
             // SubContextBase keeps the low byte and SubContextDetail the high byte of the sub
             // context; e.g. 0x102 gives 0x02 and 0x100 respectively.
-            return (EVPDataSourceSubContext)((uint)context & LOWWORD & (ushort)part);
+            return (EVPDataSourceSubContext)(context & LOWWORD & (ushort)part);
         }
 
         public enum EVPBindingType

@@ -47,8 +47,8 @@ namespace Pelnolia.VPSystem.VPManagement.CompatibilityManagement
                     {
                         // Definitions are converted twice: text to binary, then binary to a typed
                         // value. SetValue therefore receives the typed object.
-                        var defValue = VPDataConvertFunction.ConvertStringToBinary((VPDataConvertFunction.EVPValueType)((byte)def.valueType), def.value);
-                        var value = VPDataConvertFunction.ConvertTo((VPDataConvertFunction.EVPValueType)((byte)def.valueType), defValue.ToArray());
+                        var defValue = VPDataConvertFunction.ConvertStringToBinary((VPDataConvertFunction.EVPValueType)def.valueType, def.value);
+                        var value = VPDataConvertFunction.ConvertTo((VPDataConvertFunction.EVPValueType)def.valueType, defValue.ToArray());
                         itemDataObject.Definitions.SetValue(def.name, def.attributeType, value);
                     }
                 }
@@ -58,7 +58,7 @@ namespace Pelnolia.VPSystem.VPManagement.CompatibilityManagement
                 {
                     foreach (var def in item.configurations)
                     {
-                        var defValue = VPDataConvertFunction.ConvertStringToBinary((VPDataConvertFunction.EVPValueType)((byte)def.valueType), def.value);
+                        var defValue = VPDataConvertFunction.ConvertStringToBinary((VPDataConvertFunction.EVPValueType)def.valueType, def.value);
                         // Configurations store the binary form as it is, without the second
                         // conversion that definitions get.
                         itemDataObject.Definitions.SetValue(def.name, def.attribute, defValue);

@@ -177,7 +177,7 @@ namespace Pelnolia.VPSystem.VPManagement.Consistency
             ConsistencyMessageType = EVPConsistencyMessageType.Valid;
             // The text is looked up by code. When no text exists, the fallback text names the
             // code.
-            var text = Langloader.GetText((int)ErrorCode, string.Format(Langloader.GetText(100035026, "@Unbekannte Fehlernummer. {0}"), msgCode));
+            var text = Langloader.GetText(ErrorCode, string.Format(Langloader.GetText(100035026, "@Unbekannte Fehlernummer. {0}"), msgCode));
             Message = text;
         }
 

@@ -179,7 +179,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
                 foreach (var com in this.Commands)
                 {
                     if (com.UiPlacement.IsTree)
-                        yield return (IVPCommand)com;
+                        yield return com;
                 }
 
                 // Only the first matching element across all cpu components is used, and only when

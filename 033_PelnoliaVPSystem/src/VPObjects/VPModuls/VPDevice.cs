@@ -238,7 +238,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
         {
           var slaveComponent = component as ICmpFieldbusSlave;
           // Only the first slave element of each slave component is checked.
-          var elemFieldbusSlave = slaveComponent?.SlaveElements.FirstOrDefault() as IElemFieldbusSlave;
+          var elemFieldbusSlave = slaveComponent?.SlaveElements.FirstOrDefault();
 
           if (elemFieldbusSlave?.FieldbusConfiguration != null)
           {

@@ -68,7 +68,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData.Values
             else if (targetType == typeof (short) || targetType == typeof (ushort))
                 returnValue = Value ? (short) 1 : (short) 0;
             else if (targetType == typeof (int) || targetType == typeof (uint))
-                returnValue = Value ? (int) 1 : (int) 0;
+                returnValue = Value ? 1 : 0;
             // Types not listed keep default(TValue), which is null for reference types. ChangeType
             // then throws, except for strings.
             return (TValue) Convert.ChangeType(returnValue, typeof (TValue));
