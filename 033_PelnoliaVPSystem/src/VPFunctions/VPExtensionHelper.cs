@@ -62,8 +62,7 @@ namespace Pelnolia.VPSystem.VPFunctions
 
     public static PropertyInfo GetProperty(object instance, string propertyName)
     {
-      var property = instance?.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
-      return property;
+      return instance?.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
     }
 
     /// <summary>

@@ -630,8 +630,7 @@ namespace Pelnolia.VPSystem.VPManagement
         /// </summary>
         public static System.Data.Linq.Binary MakeSqlBinaryInstance(byte[] bytes)
         {
-            System.Data.Linq.Binary ret = new System.Data.Linq.Binary(bytes);
-            return ret;
+            return new System.Data.Linq.Binary(bytes);
         }
 
         /// <summary>

@@ -55,8 +55,7 @@ namespace Pelnolia.VPSystem.VPManagement.Language
                             Source = new VPLanguageBinding(this.Id, this.Kind, this.FallbackValue),
                             Mode = BindingMode.OneWay,
                         };
-            var providedValue = b.ProvideValue(serviceProvider);
-            return providedValue;
+            return b.ProvideValue(serviceProvider);
         }
 
         #endregion

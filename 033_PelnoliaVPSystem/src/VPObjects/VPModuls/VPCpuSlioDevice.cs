@@ -202,8 +202,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 			// The base adds the component; the TPA number is set only afterwards, on the component
 			// it returned.
 			VPComponent component = base.AddComponent(data, modulNumber, rackNumber, automaticImComplete);
-			var busComponent = component as IVPBusComponent;
-			var busComponentOwner = busComponent;
+			var busComponentOwner = component as IVPBusComponent;
 			// This applies only to bus components that support TPA; a null or non-bus result is
 			// returned unchanged.
 			if (busComponentOwner != null && busComponentOwner.SupportTpa)

@@ -129,8 +129,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData.Values
         {
             get
             {
-                var returnValue = Value;
-                return returnValue;
+                return Value;
             }
             set
             {
