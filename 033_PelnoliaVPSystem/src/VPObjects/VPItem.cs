@@ -173,7 +173,7 @@ namespace Pelnolia.VPSystem.VPObjects
             }
 
             // add sub object to undo methods here
-            if (messageId == 2)
+            if (messageId == EVPMessageId.IsSaved)
             {
                 if (ItemData != null)
                 {

@@ -30,7 +30,7 @@ namespace Pelnolia.VPSystem.VPManagement.CommandManagement
             Title.CaptionId = 100000077;
             Title.ImageId = 3093;
 
-            Identifier.Id = 109;
+            Identifier.Id = (int)EVPCommandGroupIdentifier.RECENT_PROJECTS;
             _projectManager = projectManager;
             // Without initCommands the group stays empty until the first change event arrives.
             if(initCommands)

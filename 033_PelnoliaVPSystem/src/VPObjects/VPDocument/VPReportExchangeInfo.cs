@@ -260,9 +260,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPDocument
 
     public bool ExecuteCommand(string commandParameter)
     {
-      // Picks the first system command executor whose command group id is 8. Without one, nothing
+      // Picks the first system command executor of the REPORTING command group. Without one, nothing
       // runs and false is returned.
-      var printCmd = CommandMgr.GetExecutors()?.OfType<IVPSystemCommandExecuter>().FirstOrDefault(grp => grp.CommandGroup.Identifier.Id == 8);
+      var printCmd = CommandMgr.GetExecutors()?.OfType<IVPSystemCommandExecuter>().FirstOrDefault(grp => grp.CommandGroup.Identifier.Id == (int)EVPCommandGroupIdentifier.REPORTING);
       if (printCmd != null)
       {
         CommandMgr.ExecuteCommand(printCmd, commandParameter, this);

@@ -1868,9 +1868,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
 
     public override void SendMessageToAllSubItems(uint messageId)
     {
-      // Message ids 3 and 6 register the consistency engine and start it before the message is
+      // AddedToProject and IsChanged register and start the consistency engine before the message is
       // passed on to the sub-items.
-      if (messageId == 3u || messageId == 6u)
+      if (messageId == EVPMessageId.AddedToProject || messageId == EVPMessageId.IsChanged)
       {
         VPBindingManager.Instance.ConsistencyManager.Register(ConsistencyEngine);
         ConsistencyEngine.StartEngine();

@@ -126,9 +126,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPProjectManagement
       {
         try
         {
-          // On message 2 the solution stamps itself with the running assembly's major.minor
+          // On IsSaved the solution stamps itself with the running assembly's major.minor
           // version, e.g. 3.1.
-          if (messageId == 2u)
+          if (messageId == EVPMessageId.IsSaved)
             CreatedOnVersion = VPAssemblyHelper.AssemblyVersion.ToString(2);
         }
         finally

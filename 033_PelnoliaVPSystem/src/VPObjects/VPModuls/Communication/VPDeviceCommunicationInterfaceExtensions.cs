@@ -26,11 +26,11 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls.Communication
 				// run inside the iterator's yield.
 				List<EVPPduSize> toggleOnPduSizes = new List<EVPPduSize>();
 				var toggle = VPBindingManager.Instance.ConfigurationManager.ToggleManager.GetFeatureToggle("device", "pduSize480");
-				// 480 and 960 are cast directly to the enum, so they are offered only when their
-				// toggle exists and is on. Order is 240, then 480, then 960.
-				toggle?.RunActionIfOn(() => toggleOnPduSizes.Add((EVPPduSize)480));
+				// 480 and 960 are offered only when their toggle exists and is on.
+				// Order is 240, then 480, then 960.
+				toggle?.RunActionIfOn(() => toggleOnPduSizes.Add(EVPPduSize.Bytes480));
 				toggle = VPBindingManager.Instance.ConfigurationManager.ToggleManager.GetFeatureToggle("device", "pduSize960");
-				toggle?.RunActionIfOn(() => toggleOnPduSizes.Add((EVPPduSize)960));
+				toggle?.RunActionIfOn(() => toggleOnPduSizes.Add(EVPPduSize.Bytes960));
 				foreach (EVPPduSize pduSize in toggleOnPduSizes)
 				{
 					yield return pduSize;
