@@ -87,7 +87,7 @@ namespace Pelnolia.S7System.S7Value
       try
       {
         base.InsertItem(index, item);
-        this.DataType = (S7DataTypeBaseDefinition.EVPS7DataTypes?)(item?.Value?.S7DataTypeSubstituation) ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None;
+        this.DataType = item?.Value?.S7DataTypeSubstituation ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None;
 
         if (this.Count > this.Limit)
         {

@@ -462,7 +462,7 @@ namespace Pelnolia.S7System.S7Value
                 {
                     // Only TIME# or T# text is parsed as an IEC time; anything else, or a failed
                     // parse, goes to the generic cast.
-                    if (S7DataTypeBaseDefinition.DT_S7_TIME.TryParse(stringValue as string, out TimeSpan retVal))
+                    if (S7DataTypeBaseDefinition.DT_S7_TIME.TryParse(stringValue, out TimeSpan retVal))
                     {
                         return retVal;
                     }

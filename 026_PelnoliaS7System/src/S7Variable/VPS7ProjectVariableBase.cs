@@ -350,7 +350,7 @@ namespace Pelnolia.S7System.S7Variable
                     // spelling must match existing files.
                     if (prefixId != EVPS7Token.Unknown && string.IsNullOrEmpty(adressOffset) == false)
                     {
-                        AddressInfo.SetAddressInfoExplicite((EVPS7Token)prefixId, operandPrefix, adressOffset);
+                        AddressInfo.SetAddressInfoExplicite(prefixId, operandPrefix, adressOffset);
                         this.SubstituateAddress();
                     }
                     else

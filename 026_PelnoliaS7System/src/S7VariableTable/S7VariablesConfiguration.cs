@@ -262,7 +262,7 @@ namespace Pelnolia.S7System.S7VariableTable
         public void Update(VPItem item)
         {
             // Update der Variablen Beschreibung und Namen
-            var hardwareVariableGroup = (VariableGroups[0] as S7VariableGroup<VPS7HardwareVariable>);
+            var hardwareVariableGroup = VariableGroups[0];
             if (hardwareVariableGroup == null)
                 return;
 

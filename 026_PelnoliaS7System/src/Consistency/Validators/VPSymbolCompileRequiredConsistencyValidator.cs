@@ -97,7 +97,7 @@ namespace Pelnolia.S7System.Consistency.Validators
 
                             var renameIconAction = infoMessage.CreateAction(
                                  EVPActionTypes.GotoObject,
-                                 provider.CallbackConsistencyAction) as IVPConsistencyMessageAction;
+                                 provider.CallbackConsistencyAction);
 
                             if (renameIconAction != null)
                             {
@@ -138,7 +138,7 @@ namespace Pelnolia.S7System.Consistency.Validators
                     {
                         var updateUsage = infoMessage.CreateAction(
                              EVPActionTypes.DeclareUpdatingSymbolUsageRequired, 
-                             provider.CallbackConsistencyAction) as IVPConsistencyMessageAction;
+                             provider.CallbackConsistencyAction);
 
                         if (updateUsage != null)
                         {

@@ -205,7 +205,7 @@ namespace Pelnolia.S7System.Consistency.Validators
                     {
                         var renameIconAction = provider.MessageOutputEntryInternal.CreateAction(
                              EVPActionTypes.MultiLevelNavigation,
-                             provider.CallbackConsistencyAction) as IVPConsistencyMessageAction;
+                             provider.CallbackConsistencyAction);
 
                         if (renameIconAction != null)
                         {
