@@ -145,8 +145,7 @@ public class S7TimeStamp
         // Throws if the six calendar fields do not form a valid date, such as month 13 or day 31
         // in a month with fewer days.
         var target = new DateTime(_year, _month, _day, _hour, _minute, _second);
-        var reference = _defaultDatetime;
-        var result = target.Subtract(reference);
+        var result = target.Subtract(_defaultDatetime);
         // Only whole days go into the ushort, so the range is 0 to 65535 days after the base. A
         // date before the base gives a negative day count, and the cast wraps it to a large value
         // instead of failing.
@@ -208,8 +207,7 @@ public class S7TimeStamp
         // The base date plus whole days plus milliseconds gives the calendar value. A time of day
         // of 86400000 or more spills into the next day here instead of failing.
         var timeSpan = new TimeSpan(_date, 0, 0, 0, _timeOfDay);
-        var datetime = _defaultDatetime;
-        var calcDateTime = datetime.Add(timeSpan);
+        var calcDateTime = _defaultDatetime.Add(timeSpan);
         _year = calcDateTime.Year;
         _month = calcDateTime.Month;
         _day = calcDateTime.Day;
@@ -252,8 +250,7 @@ public class S7TimeStamp
         // Rebuilds the time without its sub-second part, so the milliseconds of Now never reach
         // the stream.
         var actualDate = new DateTime(largeYear, largeMonth, largeDay, largeHour, largeMinute, largeSecond);
-        var childDate = baseTime;
-        var result = actualDate.Subtract(childDate);
+        var result = actualDate.Subtract(baseTime);
 
         // Same day and millisecond split as Initialize, and the ushort cast has the same range
         // limit.

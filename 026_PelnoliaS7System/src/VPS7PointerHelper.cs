@@ -84,8 +84,7 @@ namespace Pelnolia.S7System
             {
                 return false;
             }
-            string areaType2 = VPS7PointerHelper.GetNameOfType(areaType, english);
-            areaPointerReturn = MakePointerStr(areaType2, byteAdr, bitAdr);
+            areaPointerReturn = MakePointerStr(VPS7PointerHelper.GetNameOfType(areaType, english), byteAdr, bitAdr);
             return true;
         }
 

@@ -33,8 +33,7 @@ namespace Pelnolia.S7System.Implementation
         owner.OperandType = info.OperandType;
         if( info.DataTypeBase != null )
         {
-          EVPS7VariableOperandType operandType = info.OperandType;
-          switch( operandType )
+          switch( info.OperandType )
           {
             case EVPS7VariableOperandType.PInput:
             // For periphery operands the tag is replaced only when the base type differs, whatever

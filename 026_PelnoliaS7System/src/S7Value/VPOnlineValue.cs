@@ -129,8 +129,7 @@ namespace Pelnolia.S7System.S7Value
             var retVal = 0.0;
             if (Content == null) return retVal;
 
-            var datatype = Value.S7DataTypeSubstituation;
-            switch (datatype)
+            switch (Value.S7DataTypeSubstituation)
             {
                 case S7DataTypeBaseDefinition.EVPS7DataTypes.BOOL:
                     // Content holding a "#" prefix, such as a typed literal, is left at zero

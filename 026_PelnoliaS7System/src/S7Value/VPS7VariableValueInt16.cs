@@ -49,8 +49,7 @@ namespace Pelnolia.S7System.S7Value
             // fall back to the plain decimal text.
             get
             {
-                var eDisplayFormat = ValueDisplayFormat;
-                switch (eDisplayFormat)
+                switch (ValueDisplayFormat)
                 {
                     case EVPS7VariableValueDisplayFormat.BinaryFormat:
                         return VPS7ValueExtension.FormatValueToBinary(this, Convert.ToInt64(Value));

@@ -68,8 +68,7 @@ namespace Pelnolia.S7System.S7Value
             // listed falls back to the L# literal.
             get
             {
-                var eDisplayFormat = ValueDisplayFormat;
-                switch (eDisplayFormat)
+                switch (ValueDisplayFormat)
                 {
                     case EVPS7VariableValueDisplayFormat.BinaryFormat:
                         return VPS7ValueExtension.FormatValueToBinary(this, Convert.ToInt64(Value));

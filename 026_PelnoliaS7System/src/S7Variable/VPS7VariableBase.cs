@@ -1036,8 +1036,7 @@ namespace Pelnolia.S7System.S7Variable
           retVal.SetAttributeValue("pdoSubIndex", PdoInfo.PdoSubIndex);
         }
 
-        XElement datatypeStream = DataType.CreateXmlStream();
-        retVal.Add(datatypeStream);
+        retVal.Add(DataType.CreateXmlStream());
         return retVal;
       }
       catch (System.Exception ex)

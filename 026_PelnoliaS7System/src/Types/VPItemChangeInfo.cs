@@ -188,14 +188,12 @@ namespace Pelnolia.S7System.Types
             {
                 return DateTime.Now;
             }
-            DateTime ret = VPDataConvertFunction.GetLocalTime(timeValue);
-            return ret;
+            return VPDataConvertFunction.GetLocalTime(timeValue);
         }
 
         private uint ConvertToUtc1984(DateTime timeStamp)
         {
-            uint ret = VPDataConvertFunction.GetUtcTimeStamp(timeStamp);
-            return ret;
+            return VPDataConvertFunction.GetUtcTimeStamp(timeStamp);
         }
         #endregion
     }

@@ -36,8 +36,7 @@ namespace Pelnolia.S7System.Types
 
         internal static void Init()
         {
-            var result = LoadXml();
-            Parse(result);
+            Parse(LoadXml());
         }
 
         internal static XDocument LoadXml()

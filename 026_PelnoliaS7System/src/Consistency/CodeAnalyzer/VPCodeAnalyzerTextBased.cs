@@ -292,8 +292,7 @@ namespace Pelnolia.S7System.Consistency.CodeAnalyzer
             }
             catch (System.Exception exception)
             {
-                var ex2 = new VPSystemException(this, "::AnalyzeString", exception);
-                ex2.Flush();
+                new VPSystemException(this, "::AnalyzeString", exception).Flush();
             }
             return new List<IVPAnalyzedCodeLine>();
         }

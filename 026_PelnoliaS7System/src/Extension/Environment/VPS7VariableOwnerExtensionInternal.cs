@@ -23,8 +23,7 @@ namespace Pelnolia.S7System.Extension.Environment
       // When no group holds the variable, a new detached "VAR" group with an address is returned
       // rather than null, so callers never get null but the result may not belong to the owner's
       // groups.
-      S7VariableGroup<TVar> group = owner.VariableGroups<TVar>()?.FirstOrDefault(g => g.Variables.Contains(variable)) ?? new S7VariableGroup<TVar>(owner, "VAR") { HasAddress = true };
-      return group;
+      return owner.VariableGroups<TVar>()?.FirstOrDefault(g => g.Variables.Contains(variable)) ?? new S7VariableGroup<TVar>(owner, "VAR") { HasAddress = true };
     }
 
     public static EVPS7VariableGroupType ExtractGroupTypeByName(this IVPS7VariableOwner owner, string name)

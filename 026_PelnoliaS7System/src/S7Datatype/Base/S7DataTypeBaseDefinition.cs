@@ -853,8 +853,7 @@ namespace Pelnolia.S7System.S7Datatype.Base
                             result = 0;
                         else if (result > 65535)
                             result = 65535;
-                        var newCharacter = Convert.ToChar(result);
-                        return newCharacter.ToString();
+                        return Convert.ToChar(result).ToString();
                     }
                 }
             }

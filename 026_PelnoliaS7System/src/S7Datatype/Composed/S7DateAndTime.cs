@@ -191,8 +191,7 @@ namespace Pelnolia.S7System.S7Datatype.Composed
                     if (parts[0] == 0) parts[0] = 1990;
                     if (parts[1] == 0) parts[1] = 1;
                     if (parts[2] == 0) parts[2] = 1;
-                    var value2 = new DateTime(parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx]);
-                    value = (TType)Convert.ChangeType(value2, TypeCode.DateTime);
+                    value = (TType)Convert.ChangeType(new DateTime(parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx++], parts[idx]), TypeCode.DateTime);
                     return true;
                 }
             }

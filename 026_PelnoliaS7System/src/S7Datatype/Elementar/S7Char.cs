@@ -92,8 +92,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
       {
         // The value is cast to an integer because the "X" format cannot be applied to a double.
         // With "{0:X2}", 65 gives "41".
-        string valueFormatted = string.Format(displayFormat, (short)value);
-        return HexPrefix + valueFormatted;
+        return HexPrefix + string.Format(displayFormat, (short)value);
       }
       else
       {

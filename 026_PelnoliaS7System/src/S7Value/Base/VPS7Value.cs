@@ -224,8 +224,7 @@ namespace Pelnolia.S7System.S7Value.Base
         {
         if (value is Single)
           {
-          Single newVal = (Single)value;
-          this.ValueAsRealFormat = newVal;
+          this.ValueAsRealFormat = (Single)value;
           }
         else
           {

@@ -235,8 +235,7 @@ namespace Pelnolia.S7System.S7Value.Factory
                 // interface type.
                 if (type == S7DataTypeBaseDefinition.EVPS7DataTypes.COUNTER && isOnline)
                 {
-                    IVPS7VariableValue retVal = new VPS7VariableValueCounter(owner);
-                    return retVal;
+                    return new VPS7VariableValueCounter(owner);
                 }
 
                 return Create(owner, type);
