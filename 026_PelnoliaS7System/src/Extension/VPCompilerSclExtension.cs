@@ -139,7 +139,7 @@ namespace Pelnolia.S7System.Extension {
         if (isSystem && (!context.Blocks.OfType<IVPCodeUnit>().Any(delegate(IVPCodeUnit cu) {
           return (cu.IecBlockNumber == blockNumber) || ((cu.IecBlockNumber > 0) && (cu.Header.BlockNumber == blockNumber));
         }))) {
-          blockNumber = (UInt16)(60000 + block.Header.BlockNumber);
+          blockNumber = (UInt16)(S7ConstNames.IEC_BLOCKNUMBER_OFFSET + block.Header.BlockNumber);
         }
 
         String blockType = S7BlockTypes.Parse(block.Header.BlockType);

@@ -46,19 +46,19 @@ namespace Pelnolia.S7System.AddressManagement.Provider
         public double this[IVPAddressCalculatorItem caller, IVPS7VariableEnumeratorItem predeccessor]
 
         {
-            // A null caller or data type maps to 0xff, which finds no listed type and so uses the
+            // A null caller or data type maps to None, which finds no listed type and so uses the
             // default strategy.
-            get => this[((IVPAddressOwner)caller)?.DataType?.Type ?? (S7DataTypeBaseDefinition.EVPS7DataTypes) 0xff].GetOffset(caller, predeccessor);
+            get => this[((IVPAddressOwner)caller)?.DataType?.Type ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None].GetOffset(caller, predeccessor);
         }
         public double this[IVPAddressOwner caller]
 
         {
-            get => this[caller?.DataType?.Type ?? (S7DataTypeBaseDefinition.EVPS7DataTypes) 0xff].GetOffset(caller);
+            get => this[caller?.DataType?.Type ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None].GetOffset(caller);
         }
         public double this[IVPAddressOwner caller, IVPAddressOwner predeccessor]
 
         {
-            get => this[caller?.DataType?.Type ?? (S7DataTypeBaseDefinition.EVPS7DataTypes) 0xff].GetOffset(caller, predeccessor);
+            get => this[caller?.DataType?.Type ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None].GetOffset(caller, predeccessor);
         }
 
         public IVPCalculatorAddressOffsetStrategy this[S7DataTypeBaseDefinition.EVPS7DataTypes type]

@@ -44,8 +44,8 @@ namespace Pelnolia.S7System.AddressManagement.Provider
         public double this[IVPAddressOwner caller]
 
         {
-            // A null caller or data type maps to 0xff and so uses the default size strategy.
-            get => this[caller?.DataType?.Type ?? (S7DataTypeBaseDefinition.EVPS7DataTypes) 0xff].GetSize(caller);
+            // A null caller or data type maps to None and so uses the default size strategy.
+            get => this[caller?.DataType?.Type ?? S7DataTypeBaseDefinition.EVPS7DataTypes.None].GetSize(caller);
         }
 
         public IVPCalculatorAddressSizeStrategy this[S7DataTypeBaseDefinition.EVPS7DataTypes type]
