@@ -323,7 +323,7 @@ namespace Pelnolia.S7System.Implementation
                 List<VPS7HardwareVariable> hardwareVariables = arg.SourceTable.UnionOfVariables<VPS7HardwareVariable>().ToList();
                 // Symbols already linked to one of the current hardware variables. Matching uses
                 // the reference's Equals on the object, not its Id.
-                List<VPS7SymbolVariable> existingSynSymbolsWithHj = arg.TargetTable.UnionOfVariables<VPS7SymbolVariable>().Where(symbol => hardwareVariables.Contains(symbol.HwVariableReference)).ToList();
+                List<VPS7SymbolVariable> existingSynSymbolsWithHw = arg.TargetTable.UnionOfVariables<VPS7SymbolVariable>().Where(symbol => hardwareVariables.Contains(symbol.HwVariableReference)).ToList();
                 // Compares addresses with all spaces removed, so "I 0.0" and "I0.0" are the same
                 // address here. The loop below looks up the hardware variable with an exact
                 // comparison instead, so a spacing-only match is skipped by the continue.
@@ -357,7 +357,7 @@ namespace Pelnolia.S7System.Implementation
                     }
                     // If an existing Symbol with a reference to the hardware exists, only the symbol that is used is kept
                     //  If both symbols are used, nothing is changed
-                    var existingSynSymbol = existingSynSymbolsWithHj.FirstOrDefault(mp => mp.HwVariableReferenceId.Equals(hwVariable.Id));
+                    var existingSynSymbol = existingSynSymbolsWithHw.FirstOrDefault(mp => mp.HwVariableReferenceId.Equals(hwVariable.Id));
                     if (existingSynSymbol != null)
                     {
                         bool existingSynSymbolHashUsage = symbolContainer.SymbolUsages.GetUsagesByVariable(existingSynSymbol).Any();
@@ -410,7 +410,7 @@ namespace Pelnolia.S7System.Implementation
                 // Every candidate in both lists is queued for a consistency check, including ones
                 // the loop above left unchanged or removed.
                 syncSymbolsWithoutHwReference.ForEach(v => v.ConsistencyProvider.QueueConsistencyCheck());
-                existingSynSymbolsWithHj.ForEach(v => v.ConsistencyProvider.QueueConsistencyCheck());
+                existingSynSymbolsWithHw.ForEach(v => v.ConsistencyProvider.QueueConsistencyCheck());
 
                 if (arg.S7ProjectContext != null)
                 {

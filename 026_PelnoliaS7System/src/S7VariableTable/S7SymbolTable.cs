@@ -677,40 +677,40 @@ namespace Pelnolia.S7System.S7VariableTable
                                 // Without a predecessor, a normal variable goes in before the
                                 // first empty placeholder variable, so the placeholder stays last.
                                 // An empty variable goes at the end.
-                                int num = variableGroup.Variables.Count;
+                                int insertIndex = variableGroup.Variables.Count;
                                 if (!isEmptyVariable)
                                 {
                                     TVariable val = variableGroup.Variables.Find((TVariable v) => v.IsEmptyVariable);
                                     if (val != null)
                                     {
-                                        num = variableGroup.Variables.IndexOf(val);
+                                        insertIndex = variableGroup.Variables.IndexOf(val);
                                     }
                                 }
 
-                                if (num < 0)
+                                if (insertIndex < 0)
                                 {
-                                    num = 0;
+                                    insertIndex = 0;
                                 }
 
-                                variableGroup.Variables.Insert(num, (TVariable)s7Variable);
+                                variableGroup.Variables.Insert(insertIndex, (TVariable)s7Variable);
                             }
                             else
                             {
                                 // A predecessor not found in this group falls back to the end.
                                 // With addButton, the new variable goes after the predecessor;
                                 // otherwise it goes before it.
-                                int num2 = variableGroup.Variables.IndexOf((TVariable)predecessor);
-                                if (num2 < 0)
+                                int insertIndex = variableGroup.Variables.IndexOf((TVariable)predecessor);
+                                if (insertIndex < 0)
                                 {
-                                    num2 = variableGroup.Variables.Count;
+                                    insertIndex = variableGroup.Variables.Count;
                                 }
 
-                                if (addButton && num2 < variableGroup.Variables.Count)
+                                if (addButton && insertIndex < variableGroup.Variables.Count)
                                 {
-                                    num2++;
+                                    insertIndex++;
                                 }
 
-                                variableGroup.Variables.Insert(num2, (TVariable)s7Variable);
+                                variableGroup.Variables.Insert(insertIndex, (TVariable)s7Variable);
                             }
                             EvaluateSequences();
                         }

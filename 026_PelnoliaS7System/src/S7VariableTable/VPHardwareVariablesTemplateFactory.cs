@@ -70,9 +70,9 @@ namespace Pelnolia.S7System.S7VariableTable
             IEnumerable<XElement> xVariables = xTemplateDocument.XPathSelectElements(string.Format("variableDefinitions/variables[@varClass='{0}']", varClass));
             foreach (var xVariableGroup in xVariables)
             {
-                var xVariables2 = xVariableGroup.XPathSelectElements("variable");
+                var xGroupVariables = xVariableGroup.XPathSelectElements("variable");
 
-                foreach (var xVariable in xVariables2)
+                foreach (var xVariable in xGroupVariables)
                 {
                     var operandType = GetOperandType(xVariable);
                     var def = new VPS7HardwareVariable{OperandType = operandType};

@@ -130,20 +130,20 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
           if ((valueAsString == "$00") || (valueAsString == "$10") || (valueAsString == "$13"))
             valueAsString = Convert.ToString(Convert.ToChar(byte.Parse(valueAsString.Replace("$", "").Trim())));
         }
-        char result1;
+        char charValue;
         // Succeeds only for a single character, so "7" yields the character '7' rather than code
         // 7.
-        if (System.Char.TryParse(valueAsString, out result1))
+        if (System.Char.TryParse(valueAsString, out charValue))
         {
-          value = (TType)Convert.ChangeType(result1, TypeCode.Char);
+          value = (TType)Convert.ChangeType(charValue, TypeCode.Char);
           return true;
         }
-        byte result2;
+        byte charCode;
         // Longer numeric text is taken as a character code, e.g. "65" gives 'A'. Values above 255
         // are rejected.
-        if (byte.TryParse(valueAsString, out result2))
+        if (byte.TryParse(valueAsString, out charCode))
         {
-          value = (TType)Convert.ChangeType(result2, TypeCode.Char);
+          value = (TType)Convert.ChangeType(charCode, TypeCode.Char);
           return true;
         }
       }
