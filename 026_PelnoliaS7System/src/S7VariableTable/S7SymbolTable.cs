@@ -663,7 +663,7 @@ namespace Pelnolia.S7System.S7VariableTable
                     if (variableGroup != null)
                     {
                         bool isEmptyVariable = false;
-                        if (s7Variable is VPS7VariableBase vPS7Variable && vPS7Variable.IsEmptyVariable)
+                        if (s7Variable is VPS7VariableBase variableBase && variableBase.IsEmptyVariable)
                         {
                             isEmptyVariable = true;
                         }
@@ -680,10 +680,10 @@ namespace Pelnolia.S7System.S7VariableTable
                                 int insertIndex = variableGroup.Variables.Count;
                                 if (!isEmptyVariable)
                                 {
-                                    TVariable val = variableGroup.Variables.Find((TVariable v) => v.IsEmptyVariable);
-                                    if (val != null)
+                                    TVariable firstEmptyVariable = variableGroup.Variables.Find((TVariable v) => v.IsEmptyVariable);
+                                    if (firstEmptyVariable != null)
                                     {
-                                        insertIndex = variableGroup.Variables.IndexOf(val);
+                                        insertIndex = variableGroup.Variables.IndexOf(firstEmptyVariable);
                                     }
                                 }
 
