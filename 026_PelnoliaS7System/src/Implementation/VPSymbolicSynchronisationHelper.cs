@@ -632,19 +632,17 @@ namespace Pelnolia.S7System.Implementation
                 {
                     if (device.Value.Any())
                     {
-                        // Despite its name, this flag is true once at least one entry for this
-                        // device has been written. It puts the "; " separator only between
-                        // entries, never before the first.
-                        bool firstError = false;
+                        // The "; " separator goes only between entries, never before the first.
+                        bool entryWritten = false;
                         errorVariables += device.Key.DeviceName + ": \n";
                         foreach (var wrongVariable in device.Value)
                         {
-                            if (firstError)
+                            if (entryWritten)
                             {
                                 errorVariables += "; ";
                             }
 
-                            firstError = true;
+                            entryWritten = true;
                             errorVariables += wrongVariable.Address + " - " + wrongVariable.Name;
                         }
                     }

@@ -55,7 +55,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             {
                 // RegistrationFailed returns true when registration can proceed, despite its name.
                 // False means the source was null and the error was already flushed.
-                if (!RegistrationFailed(arg)) return false;
+                if (!CanRegister(arg)) return false;
 
                 // The block cache is cleared before registering, so both services start from the
                 // current source. The async path does not do this.
@@ -96,7 +96,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         {
             try
             {
-                if (!RegistrationFailed(arg)) return false;
+                if (!CanRegister(arg)) return false;
                 if (!(CompilerOwner is IVPS7Project s7Project)) return false;
 
                 var buildEnvironmentServices = await GetBuildEnvironmentServices(s7Project);
@@ -868,7 +868,7 @@ namespace Pelnolia.S7System.S7Compiler.Controller
             arg.Error = compilerException;
         }
 
-        private bool RegistrationFailed(VPCompilerRegisterArguments arg)
+        private bool CanRegister(VPCompilerRegisterArguments arg)
         {
             if (arg.Source == null)
             {
