@@ -31,13 +31,13 @@ namespace Pelnolia.Fieldbus.EtherCAT.EtherCATManager {
                                                      {
                                                          try
                                                          {
-                                                             if (exceptionargs.Exception.Source.IndexOf(".v99.2") >= 0)
+                                                             if (exceptionargs.Exception.Source.IndexOf(".v17.2") >= 0)
                                                              {
                                                                  return;
                                                              }
 
                                                              if (exceptionargs.Exception.InnerException != null &&
-                                                                 exceptionargs.Exception.InnerException.Source.IndexOf(".v99.2") >= 0)
+                                                                 exceptionargs.Exception.InnerException.Source.IndexOf(".v17.2") >= 0)
                                                              {
                                                                  return;
                                                              }
