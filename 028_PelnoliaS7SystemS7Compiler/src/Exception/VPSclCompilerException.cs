@@ -61,9 +61,9 @@ namespace Pelnolia.S7System.S7Compiler.Exception
                 Column = (uint)errorSource.Column;
                 // Bit 0x40000000 flags the number; it is removed, so 0x40000000 + 12 is stored as
                 // 12.
-                if ((errorSource.ErrorNumber & 1073741824) > 0)
+                if ((errorSource.ErrorNumber & S7ConstNames.BIT30) > 0)
                 {
-                    ErrorCode = errorSource.ErrorNumber - 1073741824;
+                    ErrorCode = errorSource.ErrorNumber - S7ConstNames.BIT30;
                 }
                 else
                 {
@@ -84,7 +84,7 @@ namespace Pelnolia.S7System.S7Compiler.Exception
             // with the stripped number serves as fallback.
             if ((msgCode & EVPS7CompilerExceptionCode.IsOwnException) > 0)
             {
-                ErrorCode = (int)msgCode - 1073741824;
+                ErrorCode = (int)msgCode - S7ConstNames.BIT30;
                 CompilerErrorType = EVPCompilerErrorType.Unknown;
                 Message = Langloader.GetText((int)msgCode, string.Format(Langloader.GetText(9999, "@Unbekannte Fehlernummer. {0}"), ErrorCode));
             }

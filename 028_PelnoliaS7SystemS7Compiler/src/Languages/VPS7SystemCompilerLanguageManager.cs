@@ -70,7 +70,7 @@ namespace Pelnolia.S7System.S7Compiler.Languages
             {
                 // Ids with bit 0x40000000 set go to the explicit lookup even when they are above
                 // 10000.
-                if (id > 10000 && ((id & 1073741824) <= 0))
+                if (id > 10000 && ((id & S7ConstNames.BIT30) <= 0))
                 {
                     return base.GetText(id);
                 }
