@@ -83,7 +83,7 @@ namespace EcViewModel.DialogsVM
             /// </summary>
             private static bool IsSafetyGroup(EcEsiManager.Device deviceRow, EcEsiManager.DeviceGroup groupRow)
             {
-                return deviceRow.VendorId == 2 && groupRow.Id.Equals("Safety");
+                return deviceRow.VendorId == EcEniSlave.VendorIdBeckhoff && groupRow.Id.Equals("Safety");
             }
 
             public SlaveSelectDialogVendor()
@@ -227,7 +227,7 @@ namespace EcViewModel.DialogsVM
             else if (Slave.IsRootSlave)
             {
                 // A root slave preselects the vendor whose id is 2, if that vendor is listed.
-                _selectedVendor = Vendors.FirstOrDefault(vendor => vendor.VendorId == 2);
+                _selectedVendor = Vendors.FirstOrDefault(vendor => vendor.VendorId == EcEniSlave.VendorIdBeckhoff);
             }
             else
             {
