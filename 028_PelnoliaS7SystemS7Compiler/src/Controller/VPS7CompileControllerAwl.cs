@@ -53,7 +53,6 @@ namespace Pelnolia.S7System.S7Compiler.Controller
         {
             try
             {
-                // RegistrationFailed returns true when registration can proceed, despite its name.
                 // False means the source was null and the error was already flushed.
                 if (!CanRegister(arg)) return false;
 
