@@ -719,6 +719,7 @@ namespace EcCore
             }
             if (mappedIdx == -1)
             {
+                Directory.SetCurrentDirectory(currentDirectory);
                 return false;
             }
             _masterId = (uint) mappedIdx;
@@ -726,6 +727,7 @@ namespace EcCore
             var ret = EcMaster.InitMaster(_masterId, initParms, rasParms);
             if (ret != ECError.EC_NOERROR)
             {
+                Directory.SetCurrentDirectory(currentDirectory);
                 SetLastError(ret);
                 return false;
             }
@@ -748,6 +750,7 @@ namespace EcCore
 
                 if (ret != ECError.EC_NOERROR)
                 {
+                    Directory.SetCurrentDirectory(currentDirectory);
                     SetLastError(ret);
                     return false;
                 }

@@ -3,6 +3,7 @@ namespace EtherCATManager.Tests
     using System;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
 
     using EcCore;
     using EcMasterDotNet;
@@ -15,7 +16,7 @@ namespace EtherCATManager.Tests
     /// </summary>
     public class OnlineTests : IClassFixture<EcEniEngineEsiFolder>
     {
-        internal static EcDevice ConnectAndScan(EcAppInstance app)
+        static void PlaceNativeLibrary()
         {
             // The runner shadow-copies assemblies; the native library must lie beside the copy of
             // EcMasterDotNet.dll, as it lies beside the built one.
@@ -24,7 +25,11 @@ namespace EtherCATManager.Tests
             var built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, library);
             if (!File.Exists(shadow) && File.Exists(built))
                 File.Copy(built, shadow);
+        }
 
+        internal static EcDevice ConnectAndScan(EcAppInstance app)
+        {
+            PlaceNativeLibrary();
             var device = EcDevice.CreateDevice(app.Configuration, app.EmiManager.Emis.FirstOrDefault());
             app.Configuration.AddDevice(device);
             device.SettingsData.Settings.Mode = EcDeviceCfgSettings.MasterMode.ELocal;
@@ -82,6 +87,36 @@ namespace EtherCATManager.Tests
                 finally
                 {
                     device.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void Connect_NoFreeMasterInstance_FailsAndKeepsTheWorkingDirectory()
+        {
+            var slots = (bool[])typeof(EcMasterUnit).GetField("UsedMasterInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var taken = (bool[])slots.Clone();
+            var cwd = Directory.GetCurrentDirectory();
+            PlaceNativeLibrary();
+            using (var app = new EcAppInstance(null, null))
+            {
+                var device = EcDevice.CreateDevice(app.Configuration, app.EmiManager.Emis.FirstOrDefault());
+                app.Configuration.AddDevice(device);
+                device.SettingsData.Settings.Mode = EcDeviceCfgSettings.MasterMode.ELocal;
+                try
+                {
+                    for (var i = 0; i < slots.Length; i++)
+                        slots[i] = true;
+                    Directory.SetCurrentDirectory(Path.GetTempPath());
+                    var work = Directory.GetCurrentDirectory();
+
+                    Assert.False(device.Connect());
+                    Assert.Equal(work, Directory.GetCurrentDirectory());
+                }
+                finally
+                {
+                    taken.CopyTo(slots, 0);
+                    Directory.SetCurrentDirectory(cwd);
                 }
             }
         }
