@@ -1,5 +1,7 @@
 namespace EtherCATManager.Tests
 {
+    using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -24,6 +26,22 @@ namespace EtherCATManager.Tests
             group.ClearAll();
             Assert.False(group.ContainsKey("Slot"));
             Assert.Equal(new[] { "Name" }, list.Keys);
+        }
+
+        [Fact]
+        public void UpgradeTaskTree_TwoDeviceTasksOfOneSlave_BothGoToItsGroup()
+        {
+            var listType = typeof(EcCustomPropertyListV1).Assembly.GetType("EcCore.UpgradeV15.EcTaskList");
+            var append = Enum.Parse(listType.GetNestedType("EType"), "EAppendSlaveById");
+            var list = Activator.CreateInstance(listType, true);
+            var add = listType.GetMethod("Add", new[] { append.GetType(), typeof(object[]) });
+            add.Invoke(list, new[] { append, new object[] { 0u, 0u, 5u } });
+            add.Invoke(list, new[] { append, new object[] { 5u, 0u, 5u } });
+
+            var tree = listType.GetMethod("BuildTree").Invoke(list, null);
+            var slaves = (IList)tree.GetType().GetProperty("Slaves").GetValue(tree);
+            Assert.Equal(1, slaves.Count);
+            Assert.Equal(2, ((IList)slaves[0].GetType().GetProperty("Tasks").GetValue(slaves[0])).Count);
         }
 
         [Fact]

@@ -458,9 +458,9 @@ namespace EcCore.UpgradeV15
                         {
                             // create new slave
                             slaveTask = new EcSlaveTask() { UniqueId = slaveId };
-                            slaveTask.Tasks.Add(task);
                             deviceTask.Slaves.Add(slaveTask);
                         }
+                        slaveTask.Tasks.Add(task);
                     }
                 }
                 else
