@@ -186,9 +186,9 @@ namespace EcEniEngine
             movedAssignments.Add(src.SlotNr, dst.SlotNr);
             _slave.SlaveConfig.Settings.SlotModulePairs.MoveAssignment(src.SlotNr, dst.SlotNr);
             string name = "";
-            // Searches for the pair still at src's number after the move above, so a custom name
-            // is found only if some pair is still listed there.
-            EcConfigSlotModulePair modPair = _slave.SlaveConfig.Settings.SlotModulePairs.FirstOrDefault(p => p.UsedSlotNumber == src.SlotNr);
+            // The move above has already put the pair at dst's number, so its custom name is found
+            // there.
+            EcConfigSlotModulePair modPair = _slave.SlaveConfig.Settings.SlotModulePairs.FirstOrDefault(p => p.UsedSlotNumber == dst.SlotNr);
             if (modPair != null)
             {
                 name = modPair.CustomModuleName;

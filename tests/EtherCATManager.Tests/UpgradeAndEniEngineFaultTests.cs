@@ -54,6 +54,28 @@ namespace EtherCATManager.Tests
         }
 
         [Fact]
+        public void MdpMoveModule_KeepsTheCustomName()
+        {
+            var slave = new EcEniFile().Device.CreateSlave(EcEniEngineEsiFolder.VendorId, EcEniEngineEsiFolder.ProductCode, EcEniEngineEsiFolder.RevisionNo);
+            var info = slave.SlaveConfig.Information;
+            var cached = info.Slots;
+            try
+            {
+                info.Slots = new EcInfoSlotList { new EcInfoSlot { MaxInstances = 2 } };
+                var slots = new EcEniMdpSlotList(slave);
+                Assert.True(slots.AssignSlot(1, new EcEniModuleEntry(new EcInfoModule { Name = "AI4" }, null), "Drive"));
+                slots.GetSlotModulePairs(slave.SlaveConfig.Settings.SlotModulePairs);
+
+                Assert.True(slots.MoveModule(slots[0], slots[1], new Dictionary<uint, uint>()));
+                Assert.Equal("Drive", slots[1].SlotData.Name);
+            }
+            finally
+            {
+                info.Slots = cached;
+            }
+        }
+
+        [Fact]
         public void GroupAdd_MoreMembersThanSlavesBehindTheHead_PairsTheSlavesThereAre()
         {
             var device = new EcEniFile().Device;
