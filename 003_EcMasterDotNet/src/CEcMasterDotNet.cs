@@ -2570,31 +2570,31 @@ namespace EcMasterDotNet
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetNumConnectedSlavesRed(m_dwMasterInstanceId)); return (eRes);
         }
 
-        public ECError ReadSlaveEEPRomReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, ref UInt16 pwReadData, UInt32 dwReadLen, ref UInt32 pdwNumOutData, UInt32 dwTimeout)
+        public ECError ReadSlaveEEPRomReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, IntPtr pwReadData, UInt32 dwReadLen, ref UInt32 pdwNumOutData, UInt32 dwTimeout)
         {
             UInt32 pNativdwClientId = (UInt32)CEcWrapperTypes.Conv(dwClientId);
             UInt32 pNativdwTferId = (UInt32)CEcWrapperTypes.Conv(dwTferId);
             bool pNativbFixedAddressing = (bool)CEcWrapperTypes.Conv(bFixedAddressing);
             UInt16 pNativwSlaveAddress = (UInt16)CEcWrapperTypes.Conv(wSlaveAddress);
             UInt16 pNativwEEPRomStartOffset = (UInt16)CEcWrapperTypes.Conv(wEEPRomStartOffset);
-            UInt16 pNativpwReadData = (UInt16)CEcWrapperTypes.Conv(pwReadData);
+            IntPtr pNativpwReadData = (IntPtr)CEcWrapperTypes.Conv(pwReadData);
             UInt32 pNativdwReadLen = (UInt32)CEcWrapperTypes.Conv(dwReadLen);
             UInt32 pNativpdwNumOutData = (UInt32)CEcWrapperTypes.Conv(pdwNumOutData);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, ref pNativpwReadData, pNativdwReadLen, ref pNativpdwNumOutData, pNativdwTimeout)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, pNativpwReadData, pNativdwReadLen, ref pNativpdwNumOutData, pNativdwTimeout)); return (eRes);
         }
 
-        public ECError WriteSlaveEEPRomReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, ref UInt16 pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout)
+        public ECError WriteSlaveEEPRomReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, IntPtr pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout)
         {
             UInt32 pNativdwClientId = (UInt32)CEcWrapperTypes.Conv(dwClientId);
             UInt32 pNativdwTferId = (UInt32)CEcWrapperTypes.Conv(dwTferId);
             bool pNativbFixedAddressing = (bool)CEcWrapperTypes.Conv(bFixedAddressing);
             UInt16 pNativwSlaveAddress = (UInt16)CEcWrapperTypes.Conv(wSlaveAddress);
             UInt16 pNativwEEPRomStartOffset = (UInt16)CEcWrapperTypes.Conv(wEEPRomStartOffset);
-            UInt16 pNativpwWriteData = (UInt16)CEcWrapperTypes.Conv(pwWriteData);
+            IntPtr pNativpwWriteData = (IntPtr)CEcWrapperTypes.Conv(pwWriteData);
             UInt32 pNativdwWriteLen = (UInt32)CEcWrapperTypes.Conv(dwWriteLen);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecWriteSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, ref pNativpwWriteData, pNativdwWriteLen, pNativdwTimeout)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecWriteSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, pNativpwWriteData, pNativdwWriteLen, pNativdwTimeout)); return (eRes);
         }
 
         public ECError ReloadSlaveEEPRom(bool bFixedAddressing, UInt16 wSlaveAddress, UInt32 dwTimeout)

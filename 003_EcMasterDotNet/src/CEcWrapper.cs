@@ -843,14 +843,14 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetNumConnectedSlavesRed(UInt32 dwInstanceID);
 
         /// <summary>
-        /// pwReadData is a ref to a single UInt16, so native code receives the address of one word
-        /// only. dwReadLen is sent unchanged.
+        /// As for ecReadSlaveEEPRom, pwReadData must point to unmanaged memory large enough for
+        /// dwReadLen words. dwReadLen is sent unchanged.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecReadSlaveEEPRomReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, ref UInt16 pwReadData, UInt32 dwReadLen, ref UInt32 pdwNumOutData, UInt32 dwTimeout);
+        public static extern UInt32 ecReadSlaveEEPRomReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, IntPtr pwReadData, UInt32 dwReadLen, ref UInt32 pdwNumOutData, UInt32 dwTimeout);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecWriteSlaveEEPRomReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, ref UInt16 pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout);
+        public static extern UInt32 ecWriteSlaveEEPRomReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, IntPtr pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecReloadSlaveEEPRom(UInt32 dwInstanceID, bool bFixedAddressing, UInt16 wSlaveAddress, UInt32 dwTimeout);
