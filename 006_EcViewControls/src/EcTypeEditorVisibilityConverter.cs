@@ -63,12 +63,15 @@ namespace EcViewControls
         }
 
         /// <summary>
-        /// Wraps the edited value with the parameter as its kind. A null value throws.
+        /// Wraps the edited value with the parameter as its kind. A null value throws. A bool list
+        /// index is stored as its text, so index 0 gives "True" and 1 gives "False".
         /// </summary>
         public object ConvertBack(object value, Type typeTarget, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value == null || parameter == null || parameter.GetType() != typeof(string))
                 throw new ArgumentNullException();
+            if ((string)parameter == "bool" && value is int)
+                value = ((int)value == 0).ToString();
             return new EcTypeEditorItemValue((string)parameter, value);
         }
     }
