@@ -384,8 +384,8 @@ namespace EcViewModel.ItemVM
         }
 
         /// <summary>
-        /// Lets the user pick a description file for the one based port, clears that port's
-        /// mappings, and stores the file only if it passes the type check.
+        /// Lets the user pick a description file for the one based port and, only if it passes
+        /// the type check, clears that port's mappings and stores the file.
         /// </summary>
         public void AddIodd(int portNr)
         {
@@ -401,16 +401,15 @@ namespace EcViewModel.ItemVM
             {
                 var xmlPath = dlg.FileName;
 
-                // Mappings are cleared before the file type is checked, so choosing a wrong file
-                // still empties the port's mappings while its stored description stays unchanged.
-                ClearPdoEntries(portNr);
-
                 // check file type
                 if (!EcEniSlaveXml.IsIoddFile(xmlPath))
                 {
                     dlgVm.ShowMessageBox(_svm.MainDialogVm, LangMan[EnumLng.LNG._WRONG_IODD_FILE].Text, EcDefaultSettings.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
+                // Mappings are cleared only once the file is accepted, so a wrong file leaves the
+                // port as it was.
+                ClearPdoEntries(portNr);
                 SetIoddPath(portNr, xmlPath);
             }
         }
