@@ -1781,10 +1781,10 @@ namespace EcViewModel.TreeVM
 
                 foreach (var esiSlave in esiSlaves)
                 {
-                    // If the master lacks SoE while this slave supports it, the whole selection is
-                    // dropped rather than only one entry.
+                    // If the master lacks SoE while a chosen device supports it, the whole
+                    // selection is dropped rather than only one entry.
                     if (!Slave.Device.Emi.FeaturesGrp["SoE"].GetAsBoolean(EcEmiProperty.EObject.EValue) &&
-                        Slave.IsSupportedByEniSlave(EcEniSlave.EFeature.ESoe))
+                        esiSlave.IsSupported(EcEniSlave.EFeature.ESoe))
                     {
                         MainDialogVm.Logger.LogMsg(EcResources.Logger.LogMsg.FeatureNotSupportedByMaster, esiSlave.Name, "SoE");
                         esiSlaves.Clear();
