@@ -175,9 +175,6 @@ namespace Pelnolia.Fieldbus.EtherCAT.Addon
             reverse[4] = str[5];
             reverse[5] = str[4];
 
-            // The array is replaced with six zero bytes, so the reordered timestamp is not what
-            // gets returned.
-            reverse = new byte[6];
             return (Encoding.GetEncoding(437).GetString(reverse));
         }
     }
