@@ -44,15 +44,20 @@ namespace Pelnolia.Controls.Implementations
 
             if (oldCommand != null)
             {
-                // This passes the current delegate of this object's own event. Handlers added to
-                // CanExecuteChanged after the Command was set are not forwarded.
-                oldCommand.CanExecuteChanged -= commandReference.CanExecuteChanged;
+                // A handler method, not the event's current delegate, so handlers added to
+                // CanExecuteChanged after the Command was set are forwarded too.
+                oldCommand.CanExecuteChanged -= commandReference.OnCommandCanExecuteChanged;
             }
 
             if (newCommand != null)
             {
-                newCommand.CanExecuteChanged += commandReference.CanExecuteChanged;
+                newCommand.CanExecuteChanged += commandReference.OnCommandCanExecuteChanged;
             }
+        }
+
+        private void OnCommandCanExecuteChanged(object sender, EventArgs e)
+        {
+            CanExecuteChanged?.Invoke(sender, e);
         }
 
         bool ICommand.CanExecute(object parameter)
