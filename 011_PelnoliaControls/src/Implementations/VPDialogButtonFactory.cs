@@ -58,15 +58,26 @@ namespace Pelnolia.Controls.Implementations
         /// <returns></returns>
         public IVPDialogButton CreateButton(EVPDialogButtonTypes buttonType, Func<EVPDialogButtonTypes, bool> commandExecuting, Action<EVPDialogButtonTypes> commandExecuted)
         {
-            // The label text is looked up under the same id as the OK button, with "@" plus the
-            // enum name as the fallback key; the OK icon, IsDefault and TabIndex 1 are used
-            // whatever the button type is.
+            // The label text id and icon are those of the same type in the sets below; a type
+            // without its own text (id 0) shows "@" plus the enum name with the OK icon. IsDefault
+            // and TabIndex 1 are used whatever the button type is.
+            var (textId, icon) = buttonType switch
+            {
+                EVPDialogButtonTypes.OkButton => (100000100, "OK_16"),
+                EVPDialogButtonTypes.CancelButton => (100000101, "Cancel_16"),
+                EVPDialogButtonTypes.YesButton => (100000109, "OK_16"),
+                EVPDialogButtonTypes.NoButton => (100000110, "Abort_16"),
+                EVPDialogButtonTypes.PreviousButton => (80000007, "LEFT_16"),
+                EVPDialogButtonTypes.NextButton => (80000008, "RIGHT_16"),
+                EVPDialogButtonTypes.DoneButton => (80000009, "OK_16"),
+                _ => (0, "OK_16")
+            };
             return new CVPDialogButton
             {
                 Margin = new System.Windows.Thickness(10, 5, 10, 5),
                 Name = String.Format("_{0}", buttonType),
-                Label = VPControlsLanguageManager.Instance.GetText(100000100, String.Format("@{0}", buttonType)),
-                ImageSource = "/Pelnolia.Icons;component/Basic/OK_16.png",
+                Label = VPControlsLanguageManager.Instance.GetText(textId, String.Format("@{0}", buttonType)),
+                ImageSource = String.Format("/Pelnolia.Icons;component/Basic/{0}.png", icon),
                 MinWidth = 100,
                 HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                 IsDefault = true,
