@@ -13,6 +13,7 @@ namespace EtherCATManager.Tests
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations;
+    using Pelnolia.VPSystem.VPManagement.Attributes;
 
     using Xunit;
 
@@ -81,6 +82,16 @@ namespace EtherCATManager.Tests
 
             // ID 2, length 18, then each area's size and that many zero bytes.
             Assert.Equal(new byte[] { 0, 2, 0, 18, 0, 0, 0, 4, 0, 0, 0, 0, 0, 0, 0, 2, 0, 0 }, block);
+        }
+
+        [Fact]
+        public void ConfigurationMembersAreStoredUnderDistinctPersistentKeys()
+        {
+            // Cycle time and diagnostic address once shared a key, so one overwrote the other.
+            var keys = typeof(VPEthercatConfigurationBase).GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .Select(m => m.GetCustomAttribute<PersistentAttribute>()).Where(a => a != null).Select(a => a.Key).ToList();
+            Assert.Equal(8, keys.Count);
+            Assert.Equal(keys.Count, keys.Distinct().Count());
         }
 
         [Fact]

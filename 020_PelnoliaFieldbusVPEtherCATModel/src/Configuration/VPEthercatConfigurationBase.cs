@@ -44,8 +44,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
         private string _defaultIpAddress = "192.168.0.1";
 
         /// <summary>
-        /// The cycle time is in microseconds: 1000 µs is 1 ms. Key 0x10 is also used by
-        /// DiagnosticAddress.
+        /// The cycle time is in microseconds: 1000 µs is 1 ms.
         /// </summary>
         [Persistent(0x10)]
         private uint _cycleTimeOfIoData = 1000; // default is 1ms
@@ -78,7 +77,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
         [Persistent(0x0E)]
         public bool Is7004Enabled { get; set; }
 
-        [Persistent(0x10)]
+        [Persistent(0x11)]
         public int DiagnosticAddress { get; set; }
 
         [IsConfiguration]
