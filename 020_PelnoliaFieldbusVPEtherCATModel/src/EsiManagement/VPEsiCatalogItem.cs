@@ -77,11 +77,10 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.EsiManagement
                                         // in the cache.
                                         if (this.Templatename == vendor.VendorName)
                                         {
-                                            // Every device in the cache is added under the matched
-                                            // vendor, not only devices of that vendor. Each
+                                            // Only the matched vendor's devices are added. Each
                                             // caption has the form "Name [Description - Vers.
                                             // RevisionNo]".
-                                            foreach (var device in EcEsiCache.Instance.Devices.Device)
+                                            foreach (var device in EcEsiCache.Instance.Devices.Device.Where(d => d.VendorId == vendor.VendorId))
                                             {
                                                 var newItem = new VPEsiCatalogItem
                                                 {
