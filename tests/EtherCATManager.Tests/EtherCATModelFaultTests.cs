@@ -1,6 +1,7 @@
 namespace EtherCATManager.Tests
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -12,6 +13,7 @@ namespace EtherCATManager.Tests
     using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.Masters;
+    using Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.SystemDataBlocks.Implementations;
     using Pelnolia.VPSystem.VPManagement.Attributes;
 
@@ -92,6 +94,28 @@ namespace EtherCATManager.Tests
                 .Select(m => m.GetCustomAttribute<PersistentAttribute>()).Where(a => a != null).Select(a => a.Key).ToList();
             Assert.Equal(8, keys.Count);
             Assert.Equal(keys.Count, keys.Distinct().Count());
+        }
+
+        [Fact]
+        public void RemovingAnUncachedModuleWithShiftMovesTheLaterCachedModelsUp()
+        {
+            var table = (IDictionary)typeof(VPParameterModelFactory).GetField("ModelMappingTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var infoType = typeof(VPParameterModelFactory).GetNestedType("VPModuleInformation", BindingFlags.NonPublic);
+            var slave = (EcSlave)FormatterServices.GetUninitializedObject(typeof(EcSlave));
+            var key = Activator.CreateInstance(infoType);
+            infoType.GetProperty("OwnerSlave").SetValue(key, slave);
+            infoType.GetProperty("UsedSlotNumber").SetValue(key, 3u);
+            table.Add(key, FormatterServices.GetUninitializedObject(typeof(VPDeviceParameterModel)));
+            try
+            {
+                // Slot 2 has no cached model; the model of slot 3 now belongs to slot 2.
+                VPParameterModelFactory.RemoveModule(slave, 2, true);
+                Assert.Equal(2u, infoType.GetProperty("UsedSlotNumber").GetValue(key));
+            }
+            finally
+            {
+                table.Remove(key);
+            }
         }
 
         [Fact]

@@ -98,7 +98,8 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
 
         /// <summary>
         /// With moveSubsequentModulesUp, every later slot of the same slave shifts down by one,
-        /// e.g. removing slot 2 turns slots 3 and 4 into 2 and 3.
+        /// also when the removed slot had no cached model, e.g. removing slot 2 turns slots 3 and
+        /// 4 into 2 and 3.
         /// </summary>
         public static void RemoveModule(EcSlave device, uint slotNumber, bool moveSubsequentModulesUp)
         {
@@ -106,12 +107,12 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.ModuleParameter
             if (value.Key != null)
             {
                 ModelMappingTable.Remove(value.Key);
-                if (moveSubsequentModulesUp)
-                {
-                    ModelMappingTable.Keys.OfType<VPModuleInformation>()
-                                    .Where(p => p.OwnerSlave == device && p.UsedSlotNumber > slotNumber)
-                                    .ToList().ForEach(p => p.UsedSlotNumber--);
-                }
+            }
+            if (moveSubsequentModulesUp)
+            {
+                ModelMappingTable.Keys.OfType<VPModuleInformation>()
+                                .Where(p => p.OwnerSlave == device && p.UsedSlotNumber > slotNumber)
+                                .ToList().ForEach(p => p.UsedSlotNumber--);
             }
         }
 
