@@ -11,13 +11,15 @@ namespace EtherCATManager.Tests
     using Pelnolia.Fieldbus.Base.Elements;
     using Pelnolia.Fieldbus.VPEtherCAT.Data;
     using Pelnolia.Fieldbus.VPEtherCAT.Model.AddressManager;
+    using Pelnolia.Fieldbus.VPProfinet.Model.Implementations;
+    using Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks;
     using Pelnolia.VPSystem.VPTypes.Enumeration.Hardware;
 
     using Xunit;
 
     /// <summary>
     /// Model calls under the fieldbus element notifications and the address tab: observers that
-    /// leave while notified and the output start address.
+    /// leave while notified and the output start address; and the PROFINET system data blocks.
     /// </summary>
     public class AddressAndFieldbusFaultTests : IClassFixture<EcEniEngineEsiFolder>
     {
@@ -91,6 +93,19 @@ namespace EtherCATManager.Tests
 
                 Assert.Equal((int)EcSlaveCfgVariables.CalcAbsoluteBitOffsetOfVariable(slave.VariablesData.Variables.Single(v => v.Name == "Out0")), start);
             }
+        }
+
+        [Fact]
+        public void NetworkBlock_DetachesItsController()
+        {
+            // The block and controller constructors need WPF; the setter uses only the field.
+            var sdb = (VPS7SystemDataBlock2002)FormatterServices.GetUninitializedObject(typeof(VPS7SystemDataBlock2002));
+            typeof(VPS7SystemDataBlock2002).GetField("_pnController", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(sdb, FormatterServices.GetUninitializedObject(typeof(VPProfinetMasterElement)));
+
+            sdb.PnController = null;
+
+            Assert.Null(sdb.PnController);
         }
     }
 }

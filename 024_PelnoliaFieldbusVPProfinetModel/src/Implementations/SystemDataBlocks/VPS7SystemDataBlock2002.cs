@@ -41,7 +41,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
         private IVPPnController _pnController;
         /// <summary>
         /// Assigning a new controller updates the MRP device and the header's rack, slot and
-        /// subslot; assigning the same instance again changes nothing.
+        /// subslot; assigning null updates only the MRP device, and assigning the same instance
+        /// again changes nothing.
         /// </summary>
         public IVPPnController PnController
         {
@@ -57,8 +58,10 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         this.MrpBlocks.PnDevice = this._pnController?.Devices?.OfType<VPProfinetSlaveElementSlioCpu>().FirstOrDefault();
 
                     // Both casts expect a controller that is a master element whose owner is a bus
-                    // component; a null controller reaches a null dereference here.
+                    // component; a null controller leaves the header as it is.
                     var pnMaster = (IVPProfinetMasterElement)this.PnController;
+                    if (pnMaster == null)
+                        return;
                     var cmpCp = (IVPBusComponent)pnMaster.ItemOwner;
                     
                     this.ExtensionHeader.RackNumberCp = cmpCp.RackNumber;
