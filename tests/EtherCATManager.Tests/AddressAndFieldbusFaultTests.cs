@@ -107,5 +107,12 @@ namespace EtherCATManager.Tests
 
             Assert.Null(sdb.PnController);
         }
+
+        [Fact]
+        public void MrpBlockProperties_LeaveOutAnEmptyInstanceList()
+        {
+            var adjust = new PDInterfaceMrpDataAdjust(Guid.Empty);
+            Assert.DoesNotContain("MrpInstanceDataAdjustBlock", VPSdbPropertiesHelper.ReturnPropertiesAsDictionary(adjust).Keys);
+        }
     }
 }

@@ -24,8 +24,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                 {
                     if (typeof(List<>).MakeGenericType(type) == property.PropertyType)
                     {
-                        // An empty list matches but sets no flag, so it then falls to the plain
-                        // branch and is added as a raw value.
+                        // An empty list is left out.
                         if (((System.Collections.IList)property.GetValue(newSdbProperties)).Count > 0)
                         {
                             List<Dictionary<string, object>> blockList = new List<Dictionary<string, object>>();
@@ -39,9 +38,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                                 // Keyed by the element type name, not the property name.
                                 outputDictionary.Add(type.Name, blockList);
                             }
-                            isList = true;
-                            break;
                         }
+                        isList = true;
+                        break;
                     }
                 }
                 if (!isList)
