@@ -89,7 +89,7 @@ namespace Pelnolia.S7System.Consistency.Validators
 
                 // CreateAction may return null, in which case the entry is added without a
                 // recompile action.
-                var actionMessage = entry.CreateAction(EVPActionTypes.Public, consistencyProvider.CallbackConsistencyAction);
+                var actionMessage = entry.CreateAction(EVPActionTypes.CompileCodeUnit, consistencyProvider.CallbackConsistencyAction);
                 if (actionMessage != null)
                 {
                     actionMessage.Sequence = 100;
