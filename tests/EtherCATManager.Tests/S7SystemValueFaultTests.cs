@@ -41,6 +41,17 @@ namespace EtherCATManager.Tests
         }
 
         [Fact]
+        public void NegativeTime_IsReadBackNegative()
+        {
+            Assert.Equal(-1500d, S7DataTypeBaseDefinition.DT_S7_TIME.RawToDouble("T#-1S500MS"));
+            Assert.Equal(-1000d, S7DataTypeBaseDefinition.DT_S7_TIME.RawToDouble("-T#1S"));
+            Assert.Equal(-1000d, S7DataTypeBaseDefinition.DT_S7_TIME.RawToDouble("-00:00:01"));
+
+            var time = new VPS7VariableValueIecTime(Variable(EVPS7VariableValueDisplayFormat.DecimalFormat));
+            Assert.Equal(TimeSpan.FromMilliseconds(-1500), time.TryCast("T#-1S500MS"));
+        }
+
+        [Fact]
         public void CharacterText_ShorterThanTheOneBefore_DoesNotKeepItsCharacters()
         {
             var dword = new VPS7VariableValueUInt32(Variable(EVPS7VariableValueDisplayFormat.CharFormat));

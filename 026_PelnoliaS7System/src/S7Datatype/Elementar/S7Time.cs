@@ -40,13 +40,10 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
 
         public override Double RawToDouble(string value)
         {
-            // The sign is read from the raw text because the leading '-' is stripped before
-            // parsing and the TimeSpan is always positive.
-            var isNeg = value.StartsWith("-");
+            // The parsed TimeSpan carries the sign, before or after the prefix.
             TimeSpan ts;
             if (!TryParse(value, out ts)) { ts = TimeSpan.Zero; }
             var ret = ts.TotalMilliseconds;
-            if (isNeg) { ret = -ret; }
             return ret;
         }
         public override string TryParse(string valueAsString)
@@ -140,11 +137,13 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                 {
                     valueAsString = valueAsString.Replace(PrefixLong, @"");
                     valueAsString = valueAsString.Replace(PrefixShort, @"");
-                    if (valueAsString.StartsWith("-")) { valueAsString = valueAsString.Substring(1); }
+                    var isNeg = valueAsString.StartsWith("-");
+                    if (isNeg) { valueAsString = valueAsString.Substring(1); }
                     var p = TimeSpanParts(valueAsString);
                     // Each field is a ushort, so inputs above 65535 fail to parse and that field
                     // is left at 0.
                     tsRet = new TimeSpan(p[0], p[1], p[2], p[3], p[4]);
+                    if (isNeg) { tsRet = tsRet.Negate(); }
                 }
                 value = (TType)(object)tsRet;
                 return true;
