@@ -52,6 +52,13 @@ namespace EtherCATManager.Tests
         }
 
         [Fact]
+        public void LowerCaseTimePrefix_IsParsed()
+        {
+            var time = new VPS7VariableValueIecTime(Variable(EVPS7VariableValueDisplayFormat.DecimalFormat));
+            Assert.Equal(TimeSpan.FromSeconds(5), time.TryCast("t#5s"));
+        }
+
+        [Fact]
         public void CharacterText_ShorterThanTheOneBefore_DoesNotKeepItsCharacters()
         {
             var dword = new VPS7VariableValueUInt32(Variable(EVPS7VariableValueDisplayFormat.CharFormat));

@@ -135,7 +135,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                 // Plain TimeSpan text such as "1:02:03" skips the S7 notation parsing below.
                 if (!TimeSpan.TryParse(valueAsString, out tsRet))
                 {
-                    valueAsString = valueAsString.Replace(PrefixLong, @"");
+                    valueAsString = valueAsString.ToUpper().Replace(PrefixLong, @"");
                     valueAsString = valueAsString.Replace(PrefixShort, @"");
                     var isNeg = valueAsString.StartsWith("-");
                     if (isNeg) { valueAsString = valueAsString.Substring(1); }
