@@ -393,9 +393,8 @@ namespace Pelnolia.S7System.S7Connections.Model
             var text1 = string.Format(VPConnectionsLanguageManager.Instance.GetText(64250062, "@Möchten Sie die Verbindung '{0}' löschen?"), Name);
             var text2 = VPConnectionsLanguageManager.Instance.GetText(64250063, "@Achtung! - Wenn Sie mit Ja bestätigen wird die Verbindung persistent aus dem Projekt entfernt.");
 
-            // Returns true only when the user answers No, so a true result means the deletion was
-            // declined.
-            return VPDialogProviderFactory.ShowUserRequestDialog(title, text1, text2, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.NoButton;
+            // Returns true only when the user answers Yes, so a true result confirms the deletion.
+            return VPDialogProviderFactory.ShowUserRequestDialog(title, text1, text2, null, EVPMessageButtons.YesNo, "/Pelnolia.Icons;component/Basic/Help_128.png") == EVPDialogButtonTypes.YesButton;
         }
 
         /// <summary>
