@@ -1,12 +1,19 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Pelnolia.BuildEnvironment.Contracts;
 using Pelnolia.S7System.CompilerManagement.Arguments;
 using Pelnolia.S7System.S7Compiler.Controller;
+using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.Implementations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
+using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.VPData;
+using Pelnolia.VPSystem.VPObjects.VPElements;
 using Xunit;
 
 namespace EtherCATManager.Tests
@@ -63,6 +70,35 @@ namespace EtherCATManager.Tests
 
             Assert.Equal(5, value.MaxValue);
             Assert.True(value.IsValid);
+        }
+
+        [Fact]
+        public void StoredParameterGroupsAreLoadedBackIntoTheirOwnGroups()
+        {
+            // The element's constructor needs WPF: its stored data is set on a bare element.
+            var element = (VPElementParameter)FormatterServices.GetUninitializedObject(typeof(VPElementParameter));
+            typeof(VPItem).GetField("<ItemData>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(element, new VPItemDataObjectDevice());
+            var configuration = new VPS7ParameterConfiguration(element) { ParameterGroups = new Collection<IVPS7ParameterGroup>() };
+            foreach (var id in new byte[] { 1, 2 })
+            {
+                var parameter = new VPS7Parameter(null) { Identifier = 1, Value = new VPS7ParameterValue(XElement.Parse(
+                    "<parameter><definition dataType=\"BYTE\" isEditable=\"true\"/><configuration defaultValue=\"0\"/></parameter>")) };
+                var group = (IVPS7ParameterGroup)typeof(VPS7Parameter).Assembly.GetType(typeof(VPS7Parameter).FullName + "Group")
+                    .GetConstructor(new[] { typeof(IVPS7BlockParameterGroupOwner), typeof(XContainer) }).Invoke(new object[] { configuration, null });
+                group.GroupIdentifier = id;
+                group.Parameters = new[] { parameter };
+                configuration.ParameterGroups.Add(group);
+            }
+            configuration[1][1].Value.ValueAsString = "5";
+            configuration[2][1].Value.ValueAsString = "7";
+            configuration.Save();
+            configuration[1][1].Value.ValueAsString = "0";
+            configuration[2][1].Value.ValueAsString = "0";
+
+            Assert.True(configuration.Load());
+
+            Assert.Equal("5", configuration[1][1].Value.ValueAsString);
+            Assert.Equal("7", configuration[2][1].Value.ValueAsString);
         }
     }
 }

@@ -186,8 +186,8 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
 
         #region Load/Save
         /// <summary>
-        /// All stored configuration entries with a numeric key are loaded into the first group
-        /// only, whatever group identifier the key holds.
+        /// Each stored configuration entry with a numeric key is loaded into the group whose
+        /// identifier the key holds.
         /// </summary>
         public bool Load()
         {
@@ -202,10 +202,10 @@ namespace Pelnolia.S7System.S7Configuration.Implementations
                     foreach (var group in _ownerElement.ItemData.Configurations.Data)
                     {
                         int id;
-                        if (int.TryParse(group.Key, out id) && ParameterGroups[0] != null)
+                        if (int.TryParse(group.Key, out id) && this[id] != null)
                         {
                             var xValue = group.Value.GetXmlValue("x_value");
-                            ParameterGroups[0].LoadFrom(xValue);
+                            this[id].LoadFrom(xValue);
                         }
                     }
                 }
