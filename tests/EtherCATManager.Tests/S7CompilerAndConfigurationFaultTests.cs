@@ -11,9 +11,11 @@ using Pelnolia.S7System.S7Compiler.Controller;
 using Pelnolia.S7System.S7Configuration;
 using Pelnolia.S7System.S7Configuration.Implementations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
+using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers;
 using Pelnolia.VPSystem.VPObjects;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
+using Pelnolia.VPSystem.VPTypes.Enumeration;
 using Xunit;
 
 namespace EtherCATManager.Tests
@@ -99,6 +101,41 @@ namespace EtherCATManager.Tests
 
             Assert.Equal("5", configuration[1][1].Value.ValueAsString);
             Assert.Equal("7", configuration[2][1].Value.ValueAsString);
+        }
+
+        [Fact]
+        public void IoBlockCompareKeepsTheDifferenceOfAnEarlierSection()
+        {
+            // The blocks' constructors need WPF, and blocks 100-103, their sections and sub-blocks
+            // are internal: two bare blocks of rack 0 are given equal streams and two sections each,
+            // the first of which differs.
+            var assembly = typeof(VPS7SystemDataBlock).Assembly;
+            var ns = typeof(VPS7SystemDataBlock).Namespace + ".";
+            var header = new VPS7SystemBlockHeader { BlockType = EVPBlockTypes.SDB, BlockNumber = 100 };
+            Func<byte, VPS7SystemDataBlock> block = first =>
+            {
+                var sdb = (VPS7SystemDataBlock)FormatterServices.GetUninitializedObject(assembly.GetType(ns + "VPS7SystemDataBlock010X"));
+                sdb.TypeIdentifier = 100;
+                sdb.SystemBlockHeader = header;
+                sdb.ParameterBlock = (IVPSDBParameterBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBParameterBlock"), sdb);
+                sdb.ParameterBlock.ParameterStream = new byte[] { 1 };
+                sdb.ComponentBlock = (IVPSDBComponentBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBComponentBlock"), sdb);
+                sdb.TrailBlock = new VPSDBTrailBlock(sdb) { TrailStream = new byte[] { 2 } };
+                var sectionType = assembly.GetType(ns + "VPS7100Section");
+                var sections = (System.Collections.IList)Activator.CreateInstance(typeof(Collection<>).MakeGenericType(sectionType));
+                foreach (var binary in new[] { new[] { first }, new byte[] { 3 } })
+                {
+                    var section = Activator.CreateInstance(sectionType);
+                    sectionType.GetProperty("Binary").SetValue(section, binary);
+                    sections.Add(section);
+                }
+                sdb.GetType().GetProperty("S7100Sections").SetValue(sdb, sections);
+                return sdb;
+            };
+            var source = block(4);
+
+            Assert.False(VPComparerFactory.CompareSystemDataBlock(source, block(5)));
+            Assert.True(source.SdbCompareInformation.IsParameterBinaryDifferent);
         }
     }
 }

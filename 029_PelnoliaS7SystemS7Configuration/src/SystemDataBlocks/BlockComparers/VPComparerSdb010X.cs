@@ -26,6 +26,7 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
 
                 // Sections pair by index, so the compare block needs at least as many sections as
                 // the source.
+                sourceBlock.SdbCompareInformation.IsParameterBinaryDifferent = false;
                 for (int i = 0; i < source.S7100Sections.Count; i++)
                 {
                     var sourceSection = source.S7100Sections[i];
@@ -34,7 +35,6 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
                     // Sections where both binaries are null are skipped.
                     if (sourceSection.Binary != null || compareSection.Binary != null)
                     {
-                        sourceBlock.SdbCompareInformation.IsParameterBinaryDifferent = false;
                         var compareVal = GeneralFunctions.CompareByteArrays(sourceSection.Binary, compareSection.Binary);
                         // Only a result of -1 counts as a difference.
                         if (compareVal == -1)
