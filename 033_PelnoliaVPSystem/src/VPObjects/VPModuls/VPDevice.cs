@@ -1626,7 +1626,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPModuls
         message = VPSystemLanguageManager.Instance.GetText(5000045,"@Achtung! - Wenn Sie mit Ja bestätigen wird der Baugruppenträger persistent aus dem Projekt entfernt.");
       }
 
-      return VPDialogProviderFactory.ShowUserRequestDialog(caption, title, message, null, EVPMessageButtons.YesNo, icon) == EVPDialogButtonTypes.OkButton;
+      return VPDialogProviderFactory.ShowUserRequestDialog(caption, title, message, null, EVPMessageButtons.YesNo, icon) == EVPDialogButtonTypes.YesButton;
     }
 
     #endregion
