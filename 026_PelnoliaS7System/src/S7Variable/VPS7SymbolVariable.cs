@@ -31,6 +31,7 @@ namespace Pelnolia.S7System.S7Variable
         private VPElement _scopeReference;
         private Guid _scopeId;
         private IVPS7ProjectVariable _hwVariableReference;
+        private IDisposable _hwVariableSubscription;
         private Guid _targetTable;
 
         /// <summary> Gets or sets the reference to the output element</summary>
@@ -398,7 +399,7 @@ namespace Pelnolia.S7System.S7Variable
             // VPS7ProjectVariableBase. This instance always gets one.
             var projectVariable = _hwVariableReference as VPS7ProjectVariableBase;
             if(projectVariable != null)
-                projectVariable.Subscribe(new VPVariableChangedObserver(this, _hwVariableReference));
+                _hwVariableSubscription = projectVariable.Subscribe(new VPVariableChangedObserver(this, _hwVariableReference));
             Subscribe(new VPVariableChangedObserver(this, _hwVariableReference));
         }
 
@@ -409,11 +410,10 @@ namespace Pelnolia.S7System.S7Variable
         private void UnsubscribeObservers(IVPS7ProjectVariable oldHwVariableReference)
         {
             UnsubscribeObservers();
-            // All observers of the old hardware variable are removed, not only the one added for
-            // this variable.
-            var projectVariable = oldHwVariableReference as VPS7ProjectVariableBase;
-            if(projectVariable != null)
-                projectVariable.UnsubscribeObservers();
+            // Only the observer added for this variable leaves the old hardware variable; other
+            // symbol variables linked to it keep theirs.
+            if(oldHwVariableReference is VPS7ProjectVariableBase)
+                _hwVariableSubscription?.Dispose();
         }
 
         /// <summary>
