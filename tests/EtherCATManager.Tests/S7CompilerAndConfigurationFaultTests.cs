@@ -13,6 +13,7 @@ using Pelnolia.S7System.S7Configuration.Implementations;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks;
 using Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers;
 using Pelnolia.VPSystem.VPObjects;
+using Pelnolia.VPSystem.VPObjects.VPComponents.Interfaces;
 using Pelnolia.VPSystem.VPObjects.VPData;
 using Pelnolia.VPSystem.VPObjects.VPElements;
 using Pelnolia.VPSystem.VPTypes.Enumeration;
@@ -103,38 +104,51 @@ namespace EtherCATManager.Tests
             Assert.Equal("7", configuration[2][1].Value.ValueAsString);
         }
 
+        // The blocks' constructors need WPF, and blocks 100-103, their sections and sub-blocks are
+        // internal: a bare block of rack 0 as read from a stream, with equal streams, no modules
+        // and the given section binaries. The blocks share one header: two headers differ in their
+        // time stamps, whose message needs WPF.
+        private static readonly VPS7SystemBlockHeader IoBlockHeader = new VPS7SystemBlockHeader { BlockType = EVPBlockTypes.SDB, BlockNumber = 100 };
+
+        private static VPS7SystemDataBlock IoBlock(params byte[][] binaries)
+        {
+            var assembly = typeof(VPS7SystemDataBlock).Assembly;
+            var ns = typeof(VPS7SystemDataBlock).Namespace + ".";
+            var sdb = (VPS7SystemDataBlock)FormatterServices.GetUninitializedObject(assembly.GetType(ns + "VPS7SystemDataBlock010X"));
+            sdb.TypeIdentifier = 100;
+            sdb.SystemBlockHeader = IoBlockHeader;
+            sdb.ParameterBlock = (IVPSDBParameterBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBParameterBlock"), sdb);
+            sdb.ParameterBlock.ParameterStream = new byte[] { 1 };
+            sdb.ComponentBlock = (IVPSDBComponentBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBComponentBlock"), sdb);
+            sdb.TrailBlock = new VPSDBTrailBlock(sdb) { TrailStream = new byte[] { 2 } };
+            sdb.GetType().GetField("<Components>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sdb, new Collection<ICmpIo>());
+            var sectionType = assembly.GetType(ns + "VPS7100Section");
+            var sections = (System.Collections.IList)Activator.CreateInstance(typeof(Collection<>).MakeGenericType(sectionType));
+            foreach (var binary in binaries)
+            {
+                var section = Activator.CreateInstance(sectionType);
+                sectionType.GetProperty("Binary").SetValue(section, binary);
+                sections.Add(section);
+            }
+            sdb.GetType().GetProperty("S7100Sections").SetValue(sdb, sections);
+            return sdb;
+        }
+
         [Fact]
         public void IoBlockCompareKeepsTheDifferenceOfAnEarlierSection()
         {
-            // The blocks' constructors need WPF, and blocks 100-103, their sections and sub-blocks
-            // are internal: two bare blocks of rack 0 are given equal streams and two sections each,
-            // the first of which differs.
-            var assembly = typeof(VPS7SystemDataBlock).Assembly;
-            var ns = typeof(VPS7SystemDataBlock).Namespace + ".";
-            var header = new VPS7SystemBlockHeader { BlockType = EVPBlockTypes.SDB, BlockNumber = 100 };
-            Func<byte, VPS7SystemDataBlock> block = first =>
-            {
-                var sdb = (VPS7SystemDataBlock)FormatterServices.GetUninitializedObject(assembly.GetType(ns + "VPS7SystemDataBlock010X"));
-                sdb.TypeIdentifier = 100;
-                sdb.SystemBlockHeader = header;
-                sdb.ParameterBlock = (IVPSDBParameterBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBParameterBlock"), sdb);
-                sdb.ParameterBlock.ParameterStream = new byte[] { 1 };
-                sdb.ComponentBlock = (IVPSDBComponentBlock)Activator.CreateInstance(assembly.GetType(ns + "VPSDBComponentBlock"), sdb);
-                sdb.TrailBlock = new VPSDBTrailBlock(sdb) { TrailStream = new byte[] { 2 } };
-                var sectionType = assembly.GetType(ns + "VPS7100Section");
-                var sections = (System.Collections.IList)Activator.CreateInstance(typeof(Collection<>).MakeGenericType(sectionType));
-                foreach (var binary in new[] { new[] { first }, new byte[] { 3 } })
-                {
-                    var section = Activator.CreateInstance(sectionType);
-                    sectionType.GetProperty("Binary").SetValue(section, binary);
-                    sections.Add(section);
-                }
-                sdb.GetType().GetProperty("S7100Sections").SetValue(sdb, sections);
-                return sdb;
-            };
-            var source = block(4);
+            var source = IoBlock(new byte[] { 4 }, new byte[] { 3 });
 
-            Assert.False(VPComparerFactory.CompareSystemDataBlock(source, block(5)));
+            Assert.False(VPComparerFactory.CompareSystemDataBlock(source, IoBlock(new byte[] { 5 }, new byte[] { 3 })));
+            Assert.True(source.SdbCompareInformation.IsParameterBinaryDifferent);
+        }
+
+        [Fact]
+        public void IoBlockCompareReportsASectionMissingFromTheCompareBlock()
+        {
+            var source = IoBlock(new byte[] { 4 }, new byte[] { 3 });
+
+            Assert.False(VPComparerFactory.CompareSystemDataBlock(source, IoBlock(new byte[] { 4 })));
             Assert.True(source.SdbCompareInformation.IsParameterBinaryDifferent);
         }
     }

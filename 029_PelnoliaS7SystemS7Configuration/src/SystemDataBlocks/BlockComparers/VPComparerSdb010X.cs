@@ -24,13 +24,13 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
                 var source = sourceBlock;
                 var compare = compareBlock as VPS7SystemDataBlock010X;
 
-                // Sections pair by index, so the compare block needs at least as many sections as
-                // the source.
+                // Sections pair by index; a section missing from the compare block counts as an
+                // empty one.
                 sourceBlock.SdbCompareInformation.IsParameterBinaryDifferent = false;
                 for (int i = 0; i < source.S7100Sections.Count; i++)
                 {
                     var sourceSection = source.S7100Sections[i];
-                    var compareSection = compare.S7100Sections[i];
+                    var compareSection = i < compare.S7100Sections.Count ? compare.S7100Sections[i] : new VPS7100Section();
 
                     // Sections where both binaries are null are skipped.
                     if (sourceSection.Binary != null || compareSection.Binary != null)
@@ -49,8 +49,9 @@ namespace Pelnolia.S7System.S7Configuration.SystemDataBlocks.BlockComparers
                             // This forces false even when the base compare passed.
                             res = false;
 
-                            // Components pair with sections by the same index.
-                            var item = sourceBlock.Components != null ? sourceBlock.Components[i] as VPComponentIo : null;
+                            // Components pair with sections by the same index; a section past the
+                            // last component has none.
+                            var item = sourceBlock.Components != null && i < sourceBlock.Components.Count ? sourceBlock.Components[i] as VPComponentIo : null;
                             if (item != null && item.ElemParameter != null)
                             {
                                 var pc = item.ElemParameter.ParameterConfiguration as VPS7ParameterConfiguration;
