@@ -711,7 +711,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                                                 RemoveModule(
                                                     moduleSlot,
                                                     addedSlave,
-                                                    args.Code == EcCore.NotificationCode.EOnClearAndMoveSlot);
+                                                    notificationElem.Code == EcCore.NotificationCode.EOnClearAndMoveSlot);
 
                                                 VPEthercatSlaveElement vpSlaveElement = FindSlaveElement(addedSlave);
                                                 IVPDevice vpSlaveDevice = vpSlaveElement.OwnerDevice;
