@@ -43,11 +43,12 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
         #region constructor
 
         /// <summary>
-        /// Leaves the document, parameters and ErrorList unset; only CreateDataBlocks may be used
-        /// on such an instance, since it builds its own parsers.
+        /// Leaves the document and parameters unset; only CreateDataBlocks may be used on such an
+        /// instance, since it builds its own parsers and gathers their errors in ErrorList.
         /// </summary>
         public VPSdbDataConfiguration()
         {
+            this.ErrorList = new List<string>();
         }
 
         public VPSdbDataConfiguration(Dictionary<string, object> parameters)
@@ -105,7 +106,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
 
         /// <summary>
         /// Each tuple is a block name plus its parameter dictionary; entries of any other type are
-        /// skipped, and blocks that are not found are left out of the result.
+        /// skipped, and blocks that are not found are left out of the result, as are blocks whose
+        /// parameters failed to convert, whose errors go to ErrorList.
         /// </summary>
         public List<VPPnDataBlock> CreateDataBlocks(List<Tuple<string, object>> parameters)
         {
@@ -119,7 +121,8 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                     // the given dictionary.
                     VPSdbDataConfiguration config = new VPSdbDataConfiguration((Dictionary<string, object>)set.Item2);
                     var dataBlock = config.CreateFromXml(set.Item1);
-                    if (dataBlock != null)
+                    this.ErrorList.AddRange(config.ErrorList);
+                    if (dataBlock != null && !config.ErrorList.Any())
                     {
                         dataBlocks.Add(dataBlock);
                     }
@@ -377,6 +380,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
                         // looks the block up by name only.
                         XmlNode block = parser.GetBlock(name, subBlock, false);
                         var binary = parser.CreateBinaryFromXml(block);
+                        this.ErrorList.AddRange(parser.ErrorList);
                         if (binary != null)
                         {
                             output.AppendBytes(binary.Bytes);
@@ -573,7 +577,7 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations.SystemDataBlocks
 
         /// <summary>
         /// Conversion failures, such as a bad cast, an overflow or an unknown type, are logged to
-        /// ErrorList and give an empty binary, so the block simply gets shorter.
+        /// ErrorList and give an empty binary; CreateDataBlocks then leaves the shortened block out.
         /// </summary>
         private VPBinary GetParameterAsBytes(object parameterValue, string parameterDataType, int length)
         {
