@@ -378,14 +378,22 @@ namespace EcViewModel.ItemVM
                 return;
             }
 
-            // Only a change in item count replaces the list; lists of the same size are kept as
-            // they are.
+            // A change in item count replaces the list; for lists of the same size the new values
+            // are copied into the existing items, so the bound rows stay in place.
             if (Items.Count != diagObjects.Count)
             {
                 Items = diagObjects;
                 if (startStopJobMon)
                     _deviceVm.Device.JobMon.Stop(_job);
                 return;
+            }
+
+            for (int index = 0; index < diagObjects.Count; index++)
+            {
+                Items[index].Value = diagObjects[index].Value;
+                Items[index].ValueToWrite = diagObjects[index].ValueToWrite;
+                Items[index].EnumValues = diagObjects[index].EnumValues;
+                Items[index].ValueAsString = diagObjects[index].ValueAsString;
             }
 
             if (startStopJobMon)
