@@ -203,12 +203,12 @@ namespace Pelnolia.Fieldbus.Base.Subnet
             {
                 return false;
             }
-            // Another subnet blocks the number only if both of its ID words differ from this
-            // subnet's; a subnet sharing either word does not count as a conflict.
+            // Another subnet blocks the number unless both of its ID words equal this subnet's;
+            // a subnet sharing only one word is still a conflict.
             return !_subNets.Any(bus =>
                 bus != subnet && bus.NumberOfBussystem == numberOfBussystem &&
-                bus.S7SubnetIdHiWord != subnet.S7SubnetIdHiWord &&
-                bus.S7SubnetIdLoWord != subnet.S7SubnetIdLoWord);
+                (bus.S7SubnetIdHiWord != subnet.S7SubnetIdHiWord ||
+                bus.S7SubnetIdLoWord != subnet.S7SubnetIdLoWord));
         }
 
         /// <summary>

@@ -54,6 +54,22 @@ namespace EtherCATManager.Tests
         }
 
         [Fact]
+        public void Initialize_RefusesTheNumberOfASubnetThatSharesOnlyOneIdWord()
+        {
+            var first = Manager.CreateEthernetIpSubnet(Controller("10.7.0.1"));
+            var second = Manager.CreateEthernetIpSubnet(Controller("10.8.0.1"));
+            first.Initialize(70, "SharedWordBus");
+            second.Initialize(71, "SharedWordBus");
+            second.S7SubnetIdHiWord = first.S7SubnetIdHiWord;
+
+            second.Initialize(70, "SharedWordBus");
+
+            Assert.NotEqual(first.NumberOfBussystem, second.NumberOfBussystem);
+            Manager.DeleteSubnet(first);
+            Manager.DeleteSubnet(second);
+        }
+
+        [Fact]
         public void GetNextFreeIpAddress_SkipsTheAddressesOfControllerAndDevices()
         {
             var subnet = Manager.CreateEthernetIpSubnet(Controller("10.3.0.1"));
