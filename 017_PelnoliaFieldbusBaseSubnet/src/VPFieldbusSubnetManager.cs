@@ -123,9 +123,9 @@ namespace Pelnolia.Fieldbus.Base.Subnet
                     "One of the given subnets does not exist");
             }
 
-            // Only Ethernet/IP device interfaces are moved; any other interface kind on fromSubnet
-            // is still detached below but is not added to toSubnet.
-            var devicesToMerge = fromSubnet.Interfaces.OfType<IVPEthernetIpDeviceInterface>().ToList();
+            // Every interface of fromSubnet is moved, whatever its kind, before all are detached
+            // below.
+            var devicesToMerge = fromSubnet.Interfaces.ToList();
 
             // Tracks what was added so a failure part way can undo exactly those additions and
             // leave toSubnet as it was.

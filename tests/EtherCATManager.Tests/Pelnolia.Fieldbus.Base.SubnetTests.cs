@@ -7,6 +7,7 @@ namespace EtherCATManager.Tests
     using Pelnolia.Fieldbus.Base.Subnet;
     using Pelnolia.VPSystem.VPException;
     using Pelnolia.VPSystem.VPObjects.VPModuls;
+    using Pelnolia.VPSystem.VPObjects.VPModuls.FieldbusSubnet;
 
     using Xunit;
 
@@ -27,6 +28,12 @@ namespace EtherCATManager.Tests
             public IPAddress IpAddress { get; set; }
             public IVPDevice OwnerDevice => null;
             public string SubnetInterfaceName => "X1";
+            public string OwnerDeviceName { get; set; }
+        }
+
+        private class Station : IVPSubnetInterface
+        {
+            public string SubnetInterfaceName => "DP";
             public string OwnerDeviceName { get; set; }
         }
 
@@ -115,6 +122,22 @@ namespace EtherCATManager.Tests
             Assert.Contains(device, to.Interfaces);
             Assert.Empty(from.Interfaces);
             Assert.DoesNotContain(from, Manager.Subnets);
+            Manager.DeleteSubnet(to);
+        }
+
+        [Fact]
+        public void MergeSubnets_MovesTheStationsOfAProfibusSubnet()
+        {
+            var from = Manager.CreateProfibusDpSubnet();
+            var to = Manager.CreateProfibusDpSubnet();
+            from.Initialize(80, "DpFrom");
+            to.Initialize(81, "DpTo");
+            var station = new Station { OwnerDeviceName = "ET200" };
+            from.AddInterface(station);
+
+            Manager.MergeSubnets(from, to);
+
+            Assert.Contains(station, to.Interfaces);
             Manager.DeleteSubnet(to);
         }
     }
