@@ -76,13 +76,12 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
             if (status != EVPComStatus.ConnectionLost) return;
             //connection lost
 
-            _readValuesInvokationData.ForEach(invokationData =>
-            {
-                // On connection loss only value reads are failed and removed. Pending SZL, record
-                // and delete entries are left in their lists.
-                invokationData.SetException(LastError as System.Exception ?? new VPOnlineException(this, "ComStatusChanged", "Error"));
-            });
-            _readValuesInvokationData.Clear();
+            // On connection loss every pending request is failed and removed.
+            var exception = LastError as System.Exception ?? new VPOnlineException(this, "ComStatusChanged", "Error");
+            FailObservables(exception);
+            ClearInvokationData();
+            _loginTaskCompletionSource?.TrySetException(exception);
+            _deviceStateTaskCompletionSource?.TrySetException(exception);
         }
 
         protected override void NextCommand(VPOnlineFunctionCall item)
