@@ -193,7 +193,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     }
                     return true;
                 // An error telegram notifies the optional handler and then tears down the
-                // connection. That also clears every pending entry without completing it.
+                // connection. That also fails and clears every pending request.
                 case EVPJobTypes.ServerError:
                     CustomError?.OnError();
                     CleanUpConnection();
@@ -305,12 +305,15 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
         }
 
         /// <summary>
-        /// Pending entries are dropped without any result or exception before the base class tears
-        /// down the link.
+        /// Pending requests are failed and dropped before the base class tears down the link.
         /// </summary>
         protected override void CleanUpConnection()
         {
+            var exception = LastError as System.Exception ?? new VPOnlineDisconnectedException(this, nameof(CleanUpConnection));
+            FailObservables(exception);
             ClearInvokationData();
+            _loginTaskCompletionSource?.TrySetException(exception);
+            _deviceStateTaskCompletionSource?.TrySetException(exception);
             base.CleanUpConnection();
         }
 
