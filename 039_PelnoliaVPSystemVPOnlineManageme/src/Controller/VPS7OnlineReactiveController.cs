@@ -268,7 +268,7 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                     ClearInvokationData();
                     break;
                 case EVPJobTypes.GetDeviceState:
-                    _deviceStateTaskCompletionSource.TrySetException(onlineException);
+                    _deviceStateTaskCompletionSource?.TrySetException(onlineException);
                     break;
                 default:
                     FailObservables(onlineException);
