@@ -60,13 +60,11 @@ namespace Pelnolia.VPSystem.VPCommandImpl.Executer
 			};
 			this.Commands.Add(cmd);
 
-            // This entry carries the same id as the GSD entry, so CanExecute and Execute cannot
-            // tell the two apart; only Name and Title differ.
             cmd = new VPCommand(this)
 			{
 				Identifier =
 						{   Name = "installNewGsdmlFile",
-                            Id = (int)EVPSystemCommandIdentifier.InstallNewGsdFile },
+                            Id = (int)EVPSystemCommandIdentifier.GsdmlFileInstall },
 				Title =
 						{   CaptionId = VPLanguageID.GsdmlFileInstall,
 							ImageId = VPImageID.CommandInstall2 },
