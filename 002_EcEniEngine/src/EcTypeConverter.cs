@@ -1195,7 +1195,7 @@ namespace EcEniEngine
                 return null;
             }
             if (coeOdEntry.Value.Type == EcEniCoeOdDataType.EBoolean ||
-                coeOdEntry.Value.Type == EcEniCoeOdDataType.EBoolean)
+                coeOdEntry.Value.Type == EcEniCoeOdDataType.EBit)
             {
                 // Position 0 means True, matching the order of BoolConstants.
                 updatedCoeOdEntryValue.BooleanValue = (int)valueToWrite == 0;
@@ -1296,7 +1296,7 @@ namespace EcEniEngine
                 return null;
             }
             if (soeOdEntry.Value.Type == EcEniSoeOdDataType.EBoolean ||
-                soeOdEntry.Value.Type == EcEniSoeOdDataType.EBoolean)
+                soeOdEntry.Value.Type == EcEniSoeOdDataType.EBit)
             {
                 // Position 0 means True.
                 updatedCoeOdEntryValue.BooleanValue = (int)valueToWrite == 0;
@@ -1397,8 +1397,8 @@ namespace EcEniEngine
 
             EcEniCoeOdValue retVal;
             // The numeric range is checked first. Types inside it never reach the string or enum
-            // branches below.
-            if (coeOdEntry.Value.Type >= EcEniCoeOdDataType.EBoolean &&
+            // branches below; booleans and bits lie below it and go to the enum branch.
+            if (coeOdEntry.Value.Type >= EcEniCoeOdDataType.EByte &&
                 coeOdEntry.Value.Type <= EcEniCoeOdDataType.EReal64)
             {
                 try
@@ -1426,8 +1426,8 @@ namespace EcEniEngine
             else if (coeOdEntry.Value.Type == EcEniCoeOdDataType.EBoolean ||
                 coeOdEntry.Value.Type == EcEniCoeOdDataType.EBit || coeOdEntry.CoeOdEnumDescription != null)
             {
-                // The enum branch is only reached for types outside the numeric range that carry
-                // an enum description.
+                // The enum branch takes booleans and bits, and types outside the numeric range
+                // that carry an enum description.
                 return UpdateEnumValue(coeOdEntry, enumValues, valueToWrite);
             }
             else
@@ -1463,8 +1463,9 @@ namespace EcEniEngine
             }
 
             EcEniSoeOdValue retVal;
-            // The numeric range is checked first. Types inside it never reach the branches below.
-            if (soeOdEntry.Value.Type >= EcEniSoeOdDataType.EBoolean &&
+            // The numeric range is checked first. Types inside it never reach the branches below;
+            // booleans and bits lie below it and go to the enum branch.
+            if (soeOdEntry.Value.Type >= EcEniSoeOdDataType.EByte &&
                 soeOdEntry.Value.Type <= EcEniSoeOdDataType.EReal64)
             {
                 try

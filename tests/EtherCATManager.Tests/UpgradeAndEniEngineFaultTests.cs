@@ -91,5 +91,15 @@ namespace EtherCATManager.Tests
             var paired = device.CyclicTasksData.SyncUnitPairs.Where(p => p.SyncUnit == group.MsuId).Select(p => p.SlaveAddress).Distinct();
             Assert.Equal(new[] { first.Address, second.Address }, paired.OrderBy(a => a));
         }
+
+        [Fact]
+        public void CreateNewCoeOdValue_Boolean_TakesTheListPositionOfTrueOrFalse()
+        {
+            var entry = new EcEniCoeOdEntry { BitSize = 1 };
+            entry.Value.Type = EcEniCoeOdDataType.EBoolean;
+
+            Assert.True(EcTypeConverter.CreateNewCoeOdValue(entry, 0).BooleanValue);
+            Assert.False(EcTypeConverter.CreateNewCoeOdValue(entry, 1).BooleanValue);
+        }
     }
 }
