@@ -1040,7 +1040,7 @@ namespace EcEniEngine
                 coeOdEntry.Value.Type == EcEniCoeOdDataType.EArrayOfUnsigned32)
             {                
                 // The buffer size is fixed by BitSize/8. Fewer hex tokens leave zero bytes at the
-                // end, and more tokens than fit go past the end of the array, which throws.
+                // end, and more tokens than fit reject the whole value.
                 Byte[] updatedRawValue = new Byte[coeOdEntry.BitSize/8];
                 bool error = false;
                 string dataStr = "";
@@ -1066,8 +1066,8 @@ namespace EcEniEngine
                         try
                         {
                             // Each space-separated token is one hex byte, for example "1F 0A"
-                            // becomes {0x1F, 0x0A}. A bad token or a token above FF rejects the
-                            // whole value.
+                            // becomes {0x1F, 0x0A}. A bad token, a token above FF or one past the
+                            // buffer rejects the whole value.
                             tmp = Convert.ToInt32(buf, 16);
                         }
                         catch (FormatException)
@@ -1075,7 +1075,7 @@ namespace EcEniEngine
                             error = true;
                             break;
                         }
-                        if (tmp < 0 || tmp > 255)
+                        if (tmp < 0 || tmp > 255 || count >= updatedRawValue.Length)
                         {
                             error = true;
                             break;
@@ -1124,8 +1124,8 @@ namespace EcEniEngine
                 soeOdEntry.Value.Type == EcEniSoeOdDataType.EArrayOfInteger32 ||
                 soeOdEntry.Value.Type == EcEniSoeOdDataType.EArrayOfUnsigned32)
             {
-                // The buffer size is fixed by BitSize/8. Extra tokens go past the end of the
-                // array, and missing tokens stay zero.
+                // The buffer size is fixed by BitSize/8. Extra tokens reject the whole value, and
+                // missing tokens stay zero.
                 Byte[] updatedRawValue = new Byte[soeOdEntry.BitSize / 8];
                 bool error = false;
                 string dataStr = "";
@@ -1157,7 +1157,7 @@ namespace EcEniEngine
                             error = true;
                             break;
                         }
-                        if (tmp < 0 || tmp > 255)
+                        if (tmp < 0 || tmp > 255 || count >= updatedRawValue.Length)
                         {
                             error = true;
                             break;

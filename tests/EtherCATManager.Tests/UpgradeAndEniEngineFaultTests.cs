@@ -101,5 +101,15 @@ namespace EtherCATManager.Tests
             Assert.True(EcTypeConverter.CreateNewCoeOdValue(entry, 0).BooleanValue);
             Assert.False(EcTypeConverter.CreateNewCoeOdValue(entry, 1).BooleanValue);
         }
+
+        [Fact]
+        public void CreateNewCoeOdValue_MoreHexBytesThanTheOctetStringHolds_IsRejected()
+        {
+            var entry = new EcEniCoeOdEntry { BitSize = 16 };
+            entry.Value.Type = EcEniCoeOdDataType.EOctetString;
+
+            Assert.Equal(new byte[] { 0x1F, 0x0A }, EcTypeConverter.CreateNewCoeOdValue(entry, "1F 0A").RawValue);
+            Assert.Null(EcTypeConverter.CreateNewCoeOdValue(entry, "1F 0A 01"));
+        }
     }
 }
