@@ -2029,14 +2029,14 @@ namespace EcMasterDotNet
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveRegister(m_dwMasterInstanceId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwRegisterOffset, pNativpbyData, pNativwLen, pNativdwTimeout)); return (eRes);
         }
 
-        public ECError ReadSlaveRegisterReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, byte[] pbyData, UInt16 wLen)
+        public ECError ReadSlaveRegisterReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, IntPtr pbyData, UInt16 wLen)
         {
             UInt32 pNativdwClientId = (UInt32)CEcWrapperTypes.Conv(dwClientId);
             UInt32 pNativdwTferId = (UInt32)CEcWrapperTypes.Conv(dwTferId);
             bool pNativbFixedAddressing = (bool)CEcWrapperTypes.Conv(bFixedAddressing);
             UInt16 pNativwSlaveAddress = (UInt16)CEcWrapperTypes.Conv(wSlaveAddress);
             UInt16 pNativwRegisterOffset = (UInt16)CEcWrapperTypes.Conv(wRegisterOffset);
-            byte[] pNativpbyData = (byte[])CEcWrapperTypes.Conv(pbyData);
+            IntPtr pNativpbyData = (IntPtr)CEcWrapperTypes.Conv(pbyData);
             UInt16 pNativwLen = (UInt16)CEcWrapperTypes.Conv(wLen);
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveRegisterReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwRegisterOffset, pNativpbyData, pNativwLen)); return (eRes);
         }

@@ -587,12 +587,12 @@ namespace EcMasterDotNet
         public static extern UInt32 ecReadSlaveRegister(UInt32 dwInstanceID, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, byte[] pbyData, UInt16 wLen, UInt32 dwTimeout);
 
         /// <summary>
-        /// The Req variants queue the operation under the given client id and transfer id. pbyData
-        /// is pinned only while the call runs, so data delivered after the call returns cannot land
-        /// safely in a managed array.
+        /// The Req variants queue the operation under the given client id and transfer id. A read's
+        /// data arrives after the call returns, so pbyData must point to unmanaged memory that
+        /// stays valid until the transfer is done.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecReadSlaveRegisterReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, byte[] pbyData, UInt16 wLen);
+        public static extern UInt32 ecReadSlaveRegisterReq(UInt32 dwInstanceID, UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, IntPtr pbyData, UInt16 wLen);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecWriteSlaveRegister(UInt32 dwInstanceID, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wRegisterOffset, byte[] pbyData, UInt16 wLen, UInt32 dwTimeout);
