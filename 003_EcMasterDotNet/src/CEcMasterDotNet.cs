@@ -1823,15 +1823,15 @@ namespace EcMasterDotNet
             return (eRes);
         }
 
-        public byte[] GetMasterRedProcessImageInputPtr()
+        public IntPtr GetMasterRedProcessImageInputPtr()
         {
-            byte[] pbyMasterRedProcessImageInputPtr = (byte[])CEcWrapperTypes.ConvRes(CEcWrapper.ecGetMasterRedProcessImageInputPtr(m_dwMasterInstanceId));
+            IntPtr pbyMasterRedProcessImageInputPtr = (IntPtr)CEcWrapperTypes.ConvRes(CEcWrapper.ecGetMasterRedProcessImageInputPtr(m_dwMasterInstanceId));
             return (pbyMasterRedProcessImageInputPtr);
         }
 
-        public byte[] GetMasterRedProcessImageOutputPtr()
+        public IntPtr GetMasterRedProcessImageOutputPtr()
         {
-            byte[] pbyMasterRedProcessImageOutputPtr = (byte[])CEcWrapperTypes.ConvRes(CEcWrapper.ecGetMasterRedProcessImageOutputPtr(m_dwMasterInstanceId));
+            IntPtr pbyMasterRedProcessImageOutputPtr = (IntPtr)CEcWrapperTypes.ConvRes(CEcWrapper.ecGetMasterRedProcessImageOutputPtr(m_dwMasterInstanceId));
             return (pbyMasterRedProcessImageOutputPtr);
         }
 

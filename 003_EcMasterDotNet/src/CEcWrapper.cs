@@ -472,14 +472,14 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetMasterRedState(UInt32 dwInstanceID, ref bool pbActive);
 
         /// <summary>
-        /// A byte[] return type cannot be marshalled from a native pointer, because the marshaller
-        /// has no length for the array. Only the declaration is shown here.
+        /// The image comes back as a native pointer, since an array return has no length that the
+        /// marshaller could use.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
-        public static extern byte[] ecGetMasterRedProcessImageInputPtr(UInt32 dwInstanceID);
+        public static extern IntPtr ecGetMasterRedProcessImageInputPtr(UInt32 dwInstanceID);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern byte[] ecGetMasterRedProcessImageOutputPtr(UInt32 dwInstanceID);
+        public static extern IntPtr ecGetMasterRedProcessImageOutputPtr(UInt32 dwInstanceID);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecScanBus(UInt32 dwInstanceID, UInt32 dwTimeout);
