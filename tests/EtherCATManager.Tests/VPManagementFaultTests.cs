@@ -2,6 +2,7 @@ namespace EtherCATManager.Tests
 {
     using System;
 
+    using Pelnolia.VPSystem.VPException;
     using Pelnolia.VPSystem.VPManagement;
     using Pelnolia.VPSystem.VPManagement.SettingsManagement;
     using Pelnolia.VPSystem.VPObjects.VPData.Values;
@@ -38,6 +39,14 @@ namespace EtherCATManager.Tests
             settings.SetByIdentifier(update);
 
             Assert.Equal(new VPSettingNodeBase[] { property, update }, settings.Settings);
+        }
+
+        [Fact]
+        public void Singleton_OfATypeWithOnlyAPublicConstructor_RaisesTheSingletonException()
+        {
+            var error = Assert.Throws<VPSingletonException>(() => VPSingleton<object>.Instance);
+
+            Assert.Contains("'Object'", error.Message);
         }
     }
 }

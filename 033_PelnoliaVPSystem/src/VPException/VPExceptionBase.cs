@@ -96,8 +96,8 @@ namespace Pelnolia.VPSystem.VPException
         #endregion
 
         /// <summary>
-        /// Sender refers to the exception itself here; the other constructors dereference sender
-        /// and throw on null.
+        /// Sender refers to the exception itself here; the other constructors name a null sender's
+        /// owner "Unknown" as well.
         /// </summary>
         protected VPExceptionBase() : base("")
         {
@@ -109,14 +109,14 @@ namespace Pelnolia.VPSystem.VPException
         protected VPExceptionBase(object sender, string func): base("")
         {
             Sender = sender;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;                  
         }
 
         protected VPExceptionBase(object sender, string func, Exception e):base("", e)
         {
             Sender = sender;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;                       
         }
 
@@ -124,7 +124,7 @@ namespace Pelnolia.VPSystem.VPException
             : base(message, e as Exception)
         {
             Sender = sender;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;            
         }
 
@@ -132,7 +132,7 @@ namespace Pelnolia.VPSystem.VPException
             : base(message, e)
         {
             Sender = sender;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;
             // Only this overload stores the message in _message. The others leave it empty, so
             // Message falls back to the inner exception or base message.
@@ -143,7 +143,7 @@ namespace Pelnolia.VPSystem.VPException
             : base(message)
         {
             Sender = sender;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;
         }
 
@@ -154,7 +154,7 @@ namespace Pelnolia.VPSystem.VPException
             : base("")
         {
             _errorcode = (int)errorCode;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;
             Sender = sender;
         }
@@ -164,7 +164,7 @@ namespace Pelnolia.VPSystem.VPException
             : base("", exception as Exception)
         {
             _errorcode = (int)errorCode;
-            Owner = sender.GetType().Name;
+            Owner = sender?.GetType().Name ?? "Unknown";
             Source = func;
             Sender = sender;
         }
