@@ -39,5 +39,12 @@ namespace EtherCATManager.Tests
 
             Assert.Equal(EVPItemStatus.Changed, content.Status);
         }
+
+        [Fact]
+        public void InitWithSubLevels_WithoutAnAccessor_LoadsNoChildrenAndSucceeds()
+        {
+            Assert.True(new VPItemDataObjectItem().Init(1));
+            Assert.True(new VPItemDataObjectComponent().Init(1));
+        }
     }
 }

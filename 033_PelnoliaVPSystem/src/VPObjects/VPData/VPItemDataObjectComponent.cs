@@ -135,9 +135,6 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             this.SubObjects.Clear();
             this.LastParent = null;
 
-            //Initialize defaults
-            var nextAccessorLevel = this.Accessor.DataSource.CreateAccessor(VPAccessorDataContext.EVPDataSourceBaseContext.Element);
-
             int link = this.DataLink;
 
             // Link 0 has no stored children to query.
@@ -147,6 +144,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             //Exit if required parameter are not initialized
             if (this.DataManager == null || this.Accessor == null)
                 return;
+
+            //Initialize defaults
+            var nextAccessorLevel = this.Accessor.DataSource.CreateAccessor(VPAccessorDataContext.EVPDataSourceBaseContext.Element);
 
             //Get sub objects
             List<IVPResultTreeChildSelection> subList = this.DataManager.GetTreeSubObjectList(

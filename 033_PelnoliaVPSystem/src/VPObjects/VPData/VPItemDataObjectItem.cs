@@ -134,7 +134,6 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             // Decremented once here, so each nested Init receives one level less; level 1 loads
             // only direct children.
             --subObjectLevel;
-            IVPDataAccessor clone = Accessor.DataSource.CreateAccessor(VPAccessorDataContext.EVPDataSourceBaseContext.Modul);
 
             // Without a stored link there is nothing to query, so the object stays without
             // children.
@@ -146,6 +145,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             {
                 return;
             }
+            IVPDataAccessor clone = Accessor.DataSource.CreateAccessor(VPAccessorDataContext.EVPDataSourceBaseContext.Modul);
 
             // First pass: children reached through the Modul context. They share the cloned
             // accessor and inherit this object's Image.
