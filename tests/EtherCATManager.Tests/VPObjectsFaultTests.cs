@@ -44,6 +44,7 @@ namespace EtherCATManager.Tests
         public void InitWithSubLevels_WithoutAnAccessor_LoadsNoChildrenAndSucceeds()
         {
             Assert.True(new VPItemDataObjectItem().Init(1));
+            Assert.True(new VPItemDataObjectSolution().Init(1));
             Assert.True(new VPItemDataObjectComponent().Init(1));
         }
     }

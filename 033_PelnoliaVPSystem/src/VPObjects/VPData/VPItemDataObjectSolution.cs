@@ -132,9 +132,6 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
     /// <param name="subObjectLevel"></param>
     internal override void InitSubData( int subObjectLevel )
     {
-      // The accessor is read before the null check below, so a null Accessor throws here instead
-      // of returning.
-      IVPDataAccessor itemProjectAccessor = this.Accessor.DataSource.CreateAccessor( VPAccessorDataContext.EVPDataSourceBaseContext.ItemProject );
       int myId = this.Data.GetValue<int>( "link" );          // Database Primary Key
       // A link of 0 means the solution is not yet stored, so there are no projects to load.
       if( myId == 0 )
@@ -143,6 +140,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
       if( this.DataManager == null || this.Accessor == null )
         return;
 
+      IVPDataAccessor itemProjectAccessor = this.Accessor.DataSource.CreateAccessor( VPAccessorDataContext.EVPDataSourceBaseContext.ItemProject );
       List<IVPResultChildSelection> list = VPDataManagementExtension.GetSubObjectList( DataManager, itemProjectAccessor, null, myId, null, this );        // Load Elements (not Children)
       if( list != null && list.Count > 0 )
       {
