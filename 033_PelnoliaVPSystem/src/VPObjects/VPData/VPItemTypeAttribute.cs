@@ -379,7 +379,7 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
             /// <summary>
             /// A  expansion module for Sigma-7 module module container item
             /// </summary>
-            public const string DriveOptionModuleSigma7DoubleAxis = "sigma7DoubleAxisRotaryServo";
+            public const string DriveOptionModuleSigma7DoubleAxis = "optionModuleSigma7DoubleAxis";
 
             /// <summary>
             /// HMI display item 
