@@ -1,9 +1,12 @@
 namespace EtherCATManager.Tests
 {
     using System;
+    using System.IO;
+    using System.Xml.Linq;
 
     using Pelnolia.VPSystem.VPException;
     using Pelnolia.VPSystem.VPManagement;
+    using Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize;
     using Pelnolia.VPSystem.VPManagement.SettingsManagement;
     using Pelnolia.VPSystem.VPObjects.VPData.Values;
 
@@ -47,6 +50,22 @@ namespace EtherCATManager.Tests
             var error = Assert.Throws<VPSingletonException>(() => VPSingleton<object>.Instance);
 
             Assert.Contains("'Object'", error.Message);
+        }
+
+        [Fact]
+        public void XmlSerializer_WritesTheGivenSourceWhenNotCompressing()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "item.xml");
+            try
+            {
+                new VPDataObjectXmlSerializer(file).WriteToFile(new XElement("item", "5"), false);
+
+                Assert.Equal("5", XElement.Load(file).Value);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(file), true);
+            }
         }
     }
 }

@@ -99,15 +99,15 @@ namespace Pelnolia.VPSystem.VPManagement.Datamanagement.Serialize
         {
             if (!this.CheckDirectory()) return;
 
-            // The non short-circuit & evaluates both operands. Without a source or without
-            // compression, XmlData is written instead of source.
+            // The non short-circuit & evaluates both operands. Without compression the source is
+            // written plainly; without a source, XmlData is written instead.
             if (source != null & bCompress)
             {
                 VPDataObjectXmlSerializerExtension.Save<XElement>(source, this.FileFullName);
             }
             else
             {
-                this.XmlData.Save(this.FileFullName);
+                (source ?? this.XmlData).Save(this.FileFullName);
             }
         }
 
