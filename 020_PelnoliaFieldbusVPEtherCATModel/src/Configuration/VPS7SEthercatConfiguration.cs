@@ -2119,6 +2119,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
                 IsFromFramework = true;
                 if (!EthercatModelInstance.EthercatDevice.RemoveSlave3(slaveElem.EcSlave, false))
                 {
+                    IsFromFramework = false;
                     throw new VPSystemException(
                         this,
                         "RemoveDevice",
