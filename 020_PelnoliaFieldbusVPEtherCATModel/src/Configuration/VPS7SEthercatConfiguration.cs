@@ -463,6 +463,7 @@ namespace Pelnolia.Fieldbus.VPEtherCAT.Model.Configuration
 
                             _isBusScanActive = false;
                         }
+                        _isBusScanPerformed = false;
                         break;
 
                     case EcCore.NotificationCode.EOnEditPdo:
