@@ -281,8 +281,9 @@ namespace EcCore
                             {
                                 // Progress in percent, for example 512 of 2048 bytes gives 25; the
                                 // multiplication comes before the division so integer division
-                                // does not truncate to 0.
-                                var percentage = foe.dwTransferredBytes * 100 / foe.dwFileSize;
+                                // does not truncate to 0, in 64 bits so large files do not
+                                // overflow. A file size of 0 gives 0.
+                                var percentage = foe.dwFileSize == 0 ? 0 : (ulong)foe.dwTransferredBytes * 100 / foe.dwFileSize;
                                 // A false return from the progress bar aborts the running mailbox
                                 // transfer.
                                 if (!_curProgressBar.Set((int)percentage))

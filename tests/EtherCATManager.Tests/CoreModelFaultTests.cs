@@ -1,14 +1,17 @@
 namespace EtherCATManager.Tests
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
+    using System.Reflection;
     using System.Text;
     using System.Text.RegularExpressions;
 
     using EcCore;
     using EcEniEngine;
+    using EcMasterDotNet;
 
     using Xunit;
 
@@ -110,6 +113,25 @@ namespace EtherCATManager.Tests
                 finally
                 {
                     File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
+        public void FoeProgress_AnEmptyFile_OrOneAbove42MB_ReportsItsPercentage()
+        {
+            using (var app = new EcAppInstance())
+            using (var bar = EcProgressBar.Create(100))
+            {
+                var unit = EcDevice.CreateDevice(app.Configuration).MasterUnit;
+                typeof(EcMasterUnit).GetField("_curProgressBar", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(unit, bar);
+                typeof(EcMasterUnit).GetField("_curMbx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(unit, new IntPtr(1));
+                foreach (var (size, percent) in new[] { (0u, 0), (100u << 20, 50) })
+                {
+                    var foe = new DN_EC_T_MBX_DATA_FOE { dwFileSize = size, dwTransferredBytes = size / 2 };
+                    unit.OnNotificationFromTimer(DN_NotifyType.EC_NOTIFYTYPE_INFO, DN_NotifyCode.EC_E_NOTIFY_MBOXRCV,
+                        new DN_EC_T_MBOXRCV { eMbxTferType = DN_EC_T_MBXTFER_TYPE.eMbxTferType_FOE_DOWNLOAD, MbxData = foe }, null);
+                    Assert.Equal(percent, EcProgress.Current.Value);
                 }
             }
         }
