@@ -1854,10 +1854,13 @@ namespace EcMasterDotNet
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecRescueScan(m_dwMasterInstanceId, pNativdwTimeout)); return (eRes);
         }
 
-        public ECError GetMasterInfo(DN_EC_T_MASTER_INFO pMasterInfo)
+        public ECError GetMasterInfo(out DN_EC_T_MASTER_INFO pMasterInfo)
         {
+            pMasterInfo = new DN_EC_T_MASTER_INFO();
             SDN_EC_T_MASTER_INFO pNativMasterInfo = (SDN_EC_T_MASTER_INFO)CEcWrapperTypes.Conv(pMasterInfo);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterInfo(m_dwMasterInstanceId, pNativMasterInfo)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterInfo(m_dwMasterInstanceId, ref pNativMasterInfo));
+            pMasterInfo = (DN_EC_T_MASTER_INFO)CEcWrapperTypes.Conv(pNativMasterInfo);
+            return (eRes);
         }
 
         public ECError ConfigureMaster(DN_EC_T_CNF_TYPE eCnfType, byte[] pbyCnfData, UInt32 dwCnfDataLen)
@@ -3142,11 +3145,14 @@ namespace EcMasterDotNet
             ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterSyncUnitInfoNumOf(m_dwMasterInstanceId)); return (eRes);
         }
 
-        public ECError GetMasterSyncUnitInfo(UInt16 wMsuId, DN_EC_T_MSU_INFO pMsuInfo)
+        public ECError GetMasterSyncUnitInfo(UInt16 wMsuId, out DN_EC_T_MSU_INFO pMsuInfo)
         {
             UInt16 pNativwMsuId = (UInt16)CEcWrapperTypes.Conv(wMsuId);
+            pMsuInfo = new DN_EC_T_MSU_INFO();
             SDN_EC_T_MSU_INFO pNativpMsuInfo = (SDN_EC_T_MSU_INFO)CEcWrapperTypes.Conv(pMsuInfo);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterSyncUnitInfo(m_dwMasterInstanceId, pNativwMsuId, pNativpMsuInfo)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecGetMasterSyncUnitInfo(m_dwMasterInstanceId, pNativwMsuId, ref pNativpMsuInfo));
+            pMsuInfo = (DN_EC_T_MSU_INFO)CEcWrapperTypes.Conv(pNativpMsuInfo);
+            return (eRes);
         }
         #endregion Auto-generated methods
     }

@@ -487,13 +487,8 @@ namespace EcMasterDotNet
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecRescueScan(UInt32 dwInstanceID, UInt32 dwTimeout);
 
-        /// <summary>
-        /// The info structure is passed by value. Whether results come back depends on whether the
-        /// type is a class or a struct: a class is passed as a pointer, but a struct copy discards
-        /// anything the native side writes.
-        /// </summary>
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecGetMasterInfo(UInt32 dwInstanceID, SDN_EC_T_MASTER_INFO pMasterInfo);
+        public static extern UInt32 ecGetMasterInfo(UInt32 dwInstanceID, ref SDN_EC_T_MASTER_INFO pMasterInfo);
 
         /// <summary>
         /// dwCnfDataLen must not exceed pbyCnfData.Length, because the array is handed over as a
@@ -1083,7 +1078,7 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetMasterSyncUnitInfoNumOf(UInt32 dwInstanceID);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecGetMasterSyncUnitInfo(UInt32 dwInstanceID, UInt16 wMsuId,  SDN_EC_T_MSU_INFO pMsuInfo);
+        public static extern UInt32 ecGetMasterSyncUnitInfo(UInt32 dwInstanceID, UInt16 wMsuId, ref SDN_EC_T_MSU_INFO pMsuInfo);
 
         #endregion
     }
