@@ -2877,11 +2877,14 @@ namespace EcMasterDotNet
             return (eRes);
         }
 
-        public ECError FindOutpVarByNameEx(string szVariableName, DN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry)
+        public ECError FindOutpVarByNameEx(string szVariableName, out DN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry)
         {
             string pNativszVariableName = (string)CEcWrapperTypes.Conv(szVariableName);
+            pProcessVarInfoEntry = new DN_EC_T_PROCESS_VAR_INFO_EX();
             SDN_EC_T_PROCESS_VAR_INFO_EX pNativpProcessVarInfoEntry = (SDN_EC_T_PROCESS_VAR_INFO_EX)CEcWrapperTypes.Conv(pProcessVarInfoEntry);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindOutpVarByNameEx(m_dwMasterInstanceId, pNativszVariableName, pNativpProcessVarInfoEntry)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindOutpVarByNameEx(m_dwMasterInstanceId, pNativszVariableName, ref pNativpProcessVarInfoEntry));
+            pProcessVarInfoEntry = (DN_EC_T_PROCESS_VAR_INFO_EX)CEcWrapperTypes.Conv(pNativpProcessVarInfoEntry);
+            return (eRes);
         }
 
         public ECError FindInpVarByName(string szVariableName, out DN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry)
@@ -2894,11 +2897,14 @@ namespace EcMasterDotNet
             return (eRes);
         }
 
-        public ECError FindInpVarByNameEx(string szVariableName, DN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry)
+        public ECError FindInpVarByNameEx(string szVariableName, out DN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry)
         {
             string pNativszVariableName = (string)CEcWrapperTypes.Conv(szVariableName);
+            pProcessVarInfoEntry = new DN_EC_T_PROCESS_VAR_INFO_EX();
             SDN_EC_T_PROCESS_VAR_INFO_EX pNativpProcessVarInfoEntry = (SDN_EC_T_PROCESS_VAR_INFO_EX)CEcWrapperTypes.Conv(pProcessVarInfoEntry);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindInpVarByNameEx(m_dwMasterInstanceId, pNativszVariableName, pNativpProcessVarInfoEntry)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecFindInpVarByNameEx(m_dwMasterInstanceId, pNativszVariableName, ref pNativpProcessVarInfoEntry));
+            pProcessVarInfoEntry = (DN_EC_T_PROCESS_VAR_INFO_EX)CEcWrapperTypes.Conv(pNativpProcessVarInfoEntry);
+            return (eRes);
         }
 
         public ECError EthDbgMsg(byte byEthTypeByte0, byte byEthTypeByte1, string szMsg)

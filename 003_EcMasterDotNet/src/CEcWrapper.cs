@@ -955,20 +955,20 @@ namespace EcMasterDotNet
         public static extern UInt32 ecGetSlaveOutpVarInfoNumOf(UInt32 dwInstanceID, bool bFixedAddressing, UInt16 wSlaveAddress, ref UInt16 pwSlaveOutpVarInfoNumOf);
 
         /// <summary>
-        /// The name is marshalled as a native string. This call and ecFindInpVarByName pass the info
-        /// struct by ref, while the Ex calls pass it by value.
+        /// The name is marshalled as a native string. This call, ecFindInpVarByName and the Ex calls
+        /// pass the info struct by ref.
         /// </summary>
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecFindOutpVarByName(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO pSlaveOutpVarInfo);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecFindOutpVarByNameEx(UInt32 dwInstanceID, string szVariableName, SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
+        public static extern UInt32 ecFindOutpVarByNameEx(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecFindInpVarByName(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO pProcessVarInfoEntry);
 
         [DllImport("EcMasterDotNetNative")]
-        public static extern UInt32 ecFindInpVarByNameEx(UInt32 dwInstanceID, string szVariableName, SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
+        public static extern UInt32 ecFindInpVarByNameEx(UInt32 dwInstanceID, string szVariableName, ref SDN_EC_T_PROCESS_VAR_INFO_EX pProcessVarInfoEntry);
 
         [DllImport("EcMasterDotNetNative")]
         public static extern UInt32 ecEthDbgMsg(UInt32 dwInstanceID, byte byEthTypeByte0, byte byEthTypeByte1, string szMsg);
