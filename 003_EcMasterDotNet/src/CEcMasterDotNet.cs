@@ -2584,7 +2584,9 @@ namespace EcMasterDotNet
             UInt32 pNativdwReadLen = (UInt32)CEcWrapperTypes.Conv(dwReadLen);
             UInt32 pNativpdwNumOutData = (UInt32)CEcWrapperTypes.Conv(pdwNumOutData);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, pNativpwReadData, pNativdwReadLen, ref pNativpdwNumOutData, pNativdwTimeout)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwEEPRomStartOffset, pNativpwReadData, pNativdwReadLen, ref pNativpdwNumOutData, pNativdwTimeout));
+            pdwNumOutData = pNativpdwNumOutData;
+            return (eRes);
         }
 
         public ECError WriteSlaveEEPRomReq(UInt32 dwClientId, UInt32 dwTferId, bool bFixedAddressing, UInt16 wSlaveAddress, UInt16 wEEPRomStartOffset, IntPtr pwWriteData, UInt32 dwWriteLen, UInt32 dwTimeout)
@@ -2657,7 +2659,9 @@ namespace EcMasterDotNet
             UInt16 pNativwSlaveAddress = (UInt16)CEcWrapperTypes.Conv(wSlaveAddress);
             bool pNativpbSlavePDIAccessActive = (bool)CEcWrapperTypes.Conv(pbSlavePDIAccessActive);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecActiveSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, ref pNativpbSlavePDIAccessActive, pNativdwTimeout)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecActiveSlaveEEPRomReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, ref pNativpbSlavePDIAccessActive, pNativdwTimeout));
+            pbSlavePDIAccessActive = pNativpbSlavePDIAccessActive;
+            return (eRes);
         }
 
         public ECError HCAcceptTopoChange()
@@ -3083,7 +3087,9 @@ namespace EcMasterDotNet
             UInt16 pNativwAdo = (UInt16)CEcWrapperTypes.Conv(wAdo);
             UInt16 pNativpwValue = (UInt16)CEcWrapperTypes.Conv(pwValue);
             UInt32 pNativdwTimeout = (UInt32)CEcWrapperTypes.Conv(dwTimeout);
-            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveIdentificationReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwAdo, ref pNativpwValue, pNativdwTimeout)); return (eRes);
+            ECError eRes = CEcWrapperTypes.ConvResAsError(CEcWrapper.ecReadSlaveIdentificationReq(m_dwMasterInstanceId, pNativdwClientId, pNativdwTferId, pNativbFixedAddressing, pNativwSlaveAddress, pNativwAdo, ref pNativpwValue, pNativdwTimeout));
+            pwValue = pNativpwValue;
+            return (eRes);
         }
 
         public ECError SetSlaveDisabled(bool bFixedAddressing, UInt16 wSlaveAddress, bool bDisabled)
