@@ -5,6 +5,8 @@ namespace EtherCATManager.Tests
     using System.Windows;
     using System.Windows.Input;
 
+    using EcViewModel.ItemVM;
+
     using Pelnolia.Controls.Implementations;
 
     using Xunit;
@@ -41,6 +43,17 @@ namespace EtherCATManager.Tests
             inner.Raise();
 
             Assert.Equal(1, heard);
+        }
+
+        [Fact]
+        public void CfgXmlFilter_WithoutFilters_CannotAddOrCopy()
+        {
+            var vm = new CfgXmlFilterViewModel(null, null);
+            Assert.False(vm.CanAddFilter1);
+            Assert.False(vm.CanCopy);
+            vm.FilterCollection = null;
+            Assert.False(vm.CanAddFilter1);
+            Assert.False(vm.CanCopy);
         }
     }
 }

@@ -153,7 +153,7 @@ namespace EcViewModel.ItemVM
         {
             get
             {
-                if (FilterCollection.Count >= 127 || FilterCollection[0].Name.Equals("EL6751-0010"))
+                if (FilterCollection == null || FilterCollection.Count == 0 || FilterCollection.Count >= 127 || FilterCollection[0].Name.Equals("EL6751-0010"))
                     return false;
                 else return true;
             }
@@ -219,7 +219,7 @@ namespace EcViewModel.ItemVM
         {
             get
             {
-                if (FilterCollection[0].Name.Equals("EL6731"))
+                if (FilterCollection == null || FilterCollection.Count == 0 || FilterCollection[0].Name.Equals("EL6731"))
                     return false;
                 else if (SelectedFirstItem == null || (SelectedFirstItem.Name.Equals("EL6751")) || (SelectedFirstItem.Name.Equals("EL6751-0010")))
                     return false;
