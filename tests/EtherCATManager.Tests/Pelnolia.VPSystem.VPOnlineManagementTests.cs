@@ -1,9 +1,17 @@
 namespace EtherCATManager.Tests
 {
+    using System;
+    using System.Collections.Generic;
     using System.Linq;
+    using System.Reactive.Subjects;
+    using System.Reflection;
+    using System.Runtime.Serialization;
 
+    using Pelnolia.Communication.Core.Interfaces;
     using Pelnolia.VPSystem.VPManagement.Caching;
     using Pelnolia.VPSystem.VPOnlineManagement.Cache;
+    using Pelnolia.VPSystem.VPOnlineManagement.Controller;
+    using Pelnolia.VPSystem.VPOnlineManagement.Exception;
     using Pelnolia.VPSystem.VPOnlineManagement.Extension;
     using Pelnolia.VPSystem.VPTypes.Enumeration;
     using Pelnolia.VPSystem.VPTypes.Extension;
@@ -50,6 +58,35 @@ namespace EtherCATManager.Tests
         {
             Assert.Equal("DB3", new VPS7OnlineFileCacheEntryContent(EVPBlockTypes.DI.ToIVPBlockType(), 3).ComFileType);
             Assert.Equal("FB12", new VPS7OnlineFileCacheEntryContent(EVPBlockTypes.FB.ToIVPBlockType(), 12).ComFileType);
+        }
+
+        private sealed class CyclicReadController : VPS7OnlineReactiveController
+        {
+            private CyclicReadController() : base(null)
+            {
+            }
+
+            public int Pending => _readValuesInvokationData.Count;
+
+            // The constructor loads the language texts, which need WPF, so the list is set by hand.
+            public static CyclicReadController WithCyclicRead()
+            {
+                var controller = (CyclicReadController)FormatterServices.GetUninitializedObject(typeof(CyclicReadController));
+                typeof(VPS7OnlineReactiveController).GetField(nameof(_readValuesInvokationData), BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(controller, new List<VPInvokationData<IEnumerable<IVPValue>, IEnumerable<IVPValue>>>
+                        { new VPInvokationDataObservable<IEnumerable<IVPValue>, IEnumerable<IVPValue>> { Subject = new Subject<IEnumerable<IVPValue>>() } });
+                return controller;
+            }
+        }
+
+        [Fact]
+        public void ReadValuesCyclic_AgainWhileDisconnected_FailsAndDropsTheCyclicRead()
+        {
+            var controller = CyclicReadController.WithCyclicRead();
+            Exception error = null;
+            controller.ReadValuesCyclicAsync(new IVPValue[0]).Subscribe(_ => { }, e => error = e);
+            Assert.IsType<VPOnlineDisconnectedException>(error);
+            Assert.Equal(0, controller.Pending);
         }
     }
 }

@@ -413,12 +413,14 @@ namespace Pelnolia.VPSystem.VPOnlineManagement.Controller
                 _readValuesInvokationData.FirstOrDefault(invokeData => invokeData.IsCyclic());
             if (existingObservable != null)
             {
-                // When disconnected, the existing subject is failed, but the command is still sent
-                // and that same subject is returned.
+                // When disconnected, the existing subject is failed, removed and returned without
+                // sending, so the next call after a reconnect starts a new one.
                 if (!IsConnected)
                 {
                     existingObservable.SetException(
                         new VPOnlineDisconnectedException(this, nameof(ReadValuesCyclicAsync)));
+                    _readValuesInvokationData.Remove(existingObservable);
+                    return existingObservable.AsObservable();
                 }
                 existingObservable.JobId = CreateReadValuesCommand(values, true).Execute();
                 return existingObservable.AsObservable();
