@@ -189,9 +189,9 @@ namespace Pelnolia.Fieldbus.VPProfinet.Model.Implementations
                     var shortInfo = ItemData.Definitions.GetValue("shortInfo", "value");
 
                     // Several candidates without a module id are told apart by name, compared
-                    // against order number plus short info with spaces removed; First throws if
-                    // none matches.
-                    GsdmlModuleItem = moduleList.First(m => m.ModulInfo.Name.ToLower().Replace(" ", string.Empty) == (orderNo + shortInfo).ToLower().Replace(" ", string.Empty));
+                    // against order number plus short info with spaces removed; with none
+                    // matching, no module is chosen and no submodules are created.
+                    GsdmlModuleItem = moduleList.FirstOrDefault(m => m.ModulInfo.Name.ToLower().Replace(" ", string.Empty) == (orderNo + shortInfo).ToLower().Replace(" ", string.Empty));
                 }
                 else
                 {
