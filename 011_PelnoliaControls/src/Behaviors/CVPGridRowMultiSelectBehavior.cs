@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using Pelnolia.VPSystem.VPTypes.Extension;
 
@@ -23,10 +24,11 @@ namespace Pelnolia.Controls.Behaviors
         /// <summary>
         /// Maps each bound list back to its grid, because a list's CollectionChanged gives only the
         /// list as sender. One grid per list: binding the same list to another grid replaces the
-        /// entry.
+        /// entry. The list is held weakly, and its grid only while the list lives, so a closed grid
+        /// and its list are collected without the property being cleared.
         /// </summary>
-        private static readonly Dictionary<INotifyCollectionChanged, CVPGrid> SelectedItemsGridMap
-            = new Dictionary<INotifyCollectionChanged, CVPGrid>();
+        private static readonly ConditionalWeakTable<INotifyCollectionChanged, CVPGrid> SelectedItemsGridMap
+            = new ConditionalWeakTable<INotifyCollectionChanged, CVPGrid>();
 
         public static INotifyCollectionChanged GetSelectedItems(DependencyObject obj)
         {
@@ -105,8 +107,9 @@ namespace Pelnolia.Controls.Behaviors
                 SelectedItemsGridMap.Remove(oldSelectedItems);
             }
 
-            // The indexer overwrites instead of throwing when the same list is bound again.
-            SelectedItemsGridMap[newSelectedItems] = grid;
+            // Removing first keeps Add from throwing when the same list is bound again.
+            SelectedItemsGridMap.Remove(newSelectedItems);
+            SelectedItemsGridMap.Add(newSelectedItems, grid);
         }
 
         private static CVPGrid GetGrid(INotifyCollectionChanged selectedItems)
