@@ -691,9 +691,8 @@ namespace EcEniEngine
             {
                 if (coeOdEntry.Value.Type == EcEniCoeOdDataType.EByte)
                 {
-                    // Each Convert.ToXxx call throws on overflow and on bad text. Only
-                    // FormatException is caught by the caller, so OverflowException reaches the
-                    // caller of CreateNewCoeOdValue.
+                    // Each Convert.ToXxx call throws on overflow and on bad text; the caller
+                    // turns both into a null result.
                     success = updatedCoeOdEntryValue.SetUint(Convert.ToByte(valueToWrite), 1);
                 }
                 if (coeOdEntry.Value.Type == EcEniCoeOdDataType.EWord)
@@ -1075,6 +1074,11 @@ namespace EcEniEngine
                             error = true;
                             break;
                         }
+                        catch (OverflowException)
+                        {
+                            error = true;
+                            break;
+                        }
                         if (tmp < 0 || tmp > 255 || count >= updatedRawValue.Length)
                         {
                             error = true;
@@ -1153,6 +1157,11 @@ namespace EcEniEngine
                             tmp = Convert.ToInt32(buf, 16);
                         }
                         catch (FormatException)
+                        {
+                            error = true;
+                            break;
+                        }
+                        catch (OverflowException)
                         {
                             error = true;
                             break;
@@ -1409,6 +1418,10 @@ namespace EcEniEngine
                 {
                     retVal = null;
                 }
+                catch (OverflowException)
+                {
+                    retVal = null;
+                }
             }
             else if (coeOdEntry.Value.Type == EcEniCoeOdDataType.EVisibleString ||
                 coeOdEntry.Value.Type == EcEniCoeOdDataType.EUnicodeString ||
@@ -1473,6 +1486,10 @@ namespace EcEniEngine
                     retVal = UpdateNumberValue(soeOdEntry, valueToWrite);
                 }
                 catch (FormatException)
+                {
+                    retVal = null;
+                }
+                catch (OverflowException)
                 {
                     retVal = null;
                 }

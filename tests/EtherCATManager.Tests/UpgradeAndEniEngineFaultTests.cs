@@ -111,5 +111,20 @@ namespace EtherCATManager.Tests
             Assert.Equal(new byte[] { 0x1F, 0x0A }, EcTypeConverter.CreateNewCoeOdValue(entry, "1F 0A").RawValue);
             Assert.Null(EcTypeConverter.CreateNewCoeOdValue(entry, "1F 0A 01"));
         }
+
+        [Fact]
+        public void CreateNewOdValue_ValueTooLargeForTheType_IsRejected()
+        {
+            var coe = new EcEniCoeOdEntry { BitSize = 8 };
+            coe.Value.Type = EcEniCoeOdDataType.EUnsigned8;
+            var soe = new EcEniSoeOdObject(null) { BitSize = 8 };
+            soe.Value.Type = EcEniSoeOdDataType.EUnsigned8;
+            var octets = new EcEniCoeOdEntry { BitSize = 40 };
+            octets.Value.Type = EcEniCoeOdDataType.EOctetString;
+
+            Assert.Null(EcTypeConverter.CreateNewCoeOdValue(coe, "300"));
+            Assert.Null(EcTypeConverter.CreateNewSoeOdValue(soe, "300"));
+            Assert.Null(EcTypeConverter.CreateNewCoeOdValue(octets, "0102030405"));
+        }
     }
 }
