@@ -69,5 +69,14 @@ namespace EtherCATManager.Tests
             dint.TryCast("ABCD");
             Assert.Equal(0x41, dint.TryCast("A"));
         }
+
+        [Fact]
+        public void RealTryParse_NonNumericText_Fails()
+        {
+            float value;
+            Assert.True(S7DataTypeBaseDefinition.DT_S7_REAL.TryParse("1.5", out value));
+            Assert.Equal(1.5f, value);
+            Assert.False(S7DataTypeBaseDefinition.DT_S7_REAL.TryParse("abc", out value));
+        }
     }
 }

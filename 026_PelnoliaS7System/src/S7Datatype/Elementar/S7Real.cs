@@ -40,7 +40,7 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
                 return float.Parse(hexValue.ToString(CultureInfo.InvariantCulture), NumberStyles.Integer);
             }
             float ret;
-            // Text that cannot be parsed becomes 0, so TryParse below always succeeds.
+            // Text that cannot be parsed becomes 0.
             return !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out ret) ? 0 : ret;
 
         }
@@ -48,7 +48,9 @@ namespace Pelnolia.S7System.S7Datatype.Elementar
         public override bool TryParse<TType>(string valueAsString, out TType value)
         {
             value = default(TType);
-            if (typeof(TType) == typeof(Single))
+            float ret;
+            if (typeof(TType) == typeof(Single) &&
+                (valueAsString.StartsWith(HexPrefix) || float.TryParse(valueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out ret)))
             {
                 value = (TType)Convert.ChangeType(RawToDouble(valueAsString), TypeCode.Single); //we always convert to double anyway
                 return true;
