@@ -1,9 +1,12 @@
 namespace EtherCATManager.Tests
 {
     using System;
+    using System.Collections.ObjectModel;
+    using System.Runtime.CompilerServices;
     using System.Xml.Linq;
 
     using Pelnolia.VPSystem.VPManagement;
+    using Pelnolia.VPSystem.VPManagement.UserManagement;
     using Pelnolia.VPSystem.VPObjects.VPData;
     using Pelnolia.VPSystem.VPObjects.VPData.Values;
     using Pelnolia.VPSystem.VPTypes.Enumeration;
@@ -46,6 +49,28 @@ namespace EtherCATManager.Tests
             Assert.True(new VPItemDataObjectItem().Init(1));
             Assert.True(new VPItemDataObjectSolution().Init(1));
             Assert.True(new VPItemDataObjectComponent().Init(1));
+        }
+
+        [Fact]
+        public void ProjectFinalizer_RaisesNoChangeOnTheUserListItLeavesBehind()
+        {
+            var users = UsersOfADroppedProject();
+            var changes = 0;
+            users.CollectionChanged += (s, e) => changes++;
+            for (var i = 0; i < 3; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+            Assert.Equal(0, changes);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static ObservableCollection<IVPUser> UsersOfADroppedProject()
+        {
+            var project = new VPItemDataObjectProject();
+            project.UserAccessList.Add(null);
+            return project.UserAccessList;
         }
     }
 }

@@ -122,13 +122,9 @@ namespace Pelnolia.VPSystem.VPObjects.VPData
     /// </summary>
     ~VPItemDataObjectProject( )
     {
-      // The finalizer only clears references; it runs on the finalizer thread, so an
-      // ObservableCollection bound to the UI may raise its change events off the UI thread.
-      if( this._users != null )
-      {
-        this._users.Clear( );
-        this._users = null;
-      }
+      // The finalizer only drops references. It runs on the finalizer thread, so the user list,
+      // which the UI may still bind, is not cleared: that would raise its change events there.
+      this._users = null;
       this._useraccess = null;
     }
 
