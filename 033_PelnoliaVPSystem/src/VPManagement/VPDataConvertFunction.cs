@@ -322,10 +322,11 @@ namespace Pelnolia.VPSystem.VPManagement
 
                             if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out vdatetime))
                             {
-                                // The value is the number of seconds since 1984-01-01 as a signed
-                                // int, without any UTC conversion of the parsed date. For example,
-                                // "1984-01-01 00:01:00" gives {0,0,0,60}.
-                                binary = BitConverter.GetBytes(((int)(vdatetime - new DateTime(1984, 1, 1)).TotalSeconds)).Reverse().ToArray();
+                                // The value is the number of seconds since 1984-01-01 UTC as a
+                                // signed int; the parsed date is converted to UTC as GetUtcTimeStamp
+                                // does. For example, on a UTC machine "1984-01-01 00:01:00" gives
+                                // {0,0,0,60}.
+                                binary = BitConverter.GetBytes(((int)(vdatetime.ToUniversalTime() - new DateTime(1984, 1, 1)).TotalSeconds)).Reverse().ToArray();
                             }
                             else
                             {
